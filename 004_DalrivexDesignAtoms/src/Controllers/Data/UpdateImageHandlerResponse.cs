@@ -1,0 +1,3 @@
+namespace Dalrivex.DesignAtoms.Controllers.Data
+{
+}

@@ -1,0 +1,10 @@
+namespace Dalrivex.DesignAtoms.Rendering
+{
+    /// <summary>
+    /// Carries the index of the data record being rendered.
+    /// </summary>
+    public class RenderingContext
+    {
+        public int DataIndex { get; set; }
+    }
+}

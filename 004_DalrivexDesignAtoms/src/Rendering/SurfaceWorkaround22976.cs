@@ -1,0 +1,25 @@
+using System;
+using Dalrivex.DesignAtoms.Model;
+
+namespace Dalrivex.DesignAtoms.Rendering
+{
+    //The ParentProduct property of the Surface is not set until rendering is completed.
+    public class SurfaceWorkaround22976 : IDisposable
+    {
+        private readonly Surface _surface;
+        private readonly Product _oridParentProduct;
+
+        public SurfaceWorkaround22976(Surface surface)
+        {
+            _surface = surface;
+            // The parent is captured at construction, so create this before rendering changes it;
+            // Dispose restores exactly this value, even if it was null.
+            _oridParentProduct = surface.ParentProduct;
+        }
+
+        public void Dispose()
+        {
+            _surface.ParentProduct = _oridParentProduct;
+        }
+    }
+}

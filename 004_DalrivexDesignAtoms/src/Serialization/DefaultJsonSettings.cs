@@ -1,0 +1,27 @@
+using Dalrivex.DesignAtoms.Configuration;
+using Dalrivex.DesignAtoms.Serialization.Json;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+using System.Collections.Generic;
+
+namespace Dalrivex.DesignAtoms.Serialization
+{
+    public static class DefaultJsonSettings
+    {
+        public static JsonSerializerSettings Get(IConfiguration configuration)
+        {
+            // Reference loops are skipped rather than thrown, and nulls are omitted, so clients
+            // must treat an absent property as null.
+            return new JsonSerializerSettings
+            {
+                ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+                ContractResolver = new CcCamelCaseNamesContractResolver(),
+                NullValueHandling = NullValueHandling.Ignore,
+                Converters = new List<JsonConverter>
+                {
+                    new EffectConverter(configuration.SepiaAlgorithm)
+                }
+            };
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+
+namespace Dalrivex.DesignEditor.Code;
+
+/// <summary>
+/// Path helpers that work with Windows-style backslash separators.
+/// </summary>
+public static class PathUtils
+{
+    public static readonly Regex NormalizeRegex = new("^\\\\+|\\\\+$", RegexOptions.Compiled);
+
+    /// <summary>
+    /// Null passes through unchanged. For example, "/a/b/" becomes "a\b": slashes turn into
+    /// backslashes, then leading and trailing backslashes are stripped.
+    /// </summary>
+    public static string NormalizePath(string path)
+    {
+        path = path?.Replace('/', '\\');
+        if (path is not null)
+        {
+            path = NormalizeRegex.Replace(path, "");
+        }
+
+        return path;
+    }
+
+    public static string GetRelativeFileNameWithoutExtension(string relativeTo, FileInfo file)
+    {
+        if (string.IsNullOrEmpty(relativeTo)) throw new ArgumentNullException(nameof(relativeTo));
+        if (file is null) throw new ArgumentNullException(nameof(file));
+
+        // The directory is made relative by removing every occurrence of relativeTo, not only a
+        // leading one. A file with no directory yields just its name without extension.
+        return Path.Combine(file.DirectoryName?.Replace(relativeTo, string.Empty).TrimStart(Path.DirectorySeparatorChar) ?? string.Empty, Path.GetFileNameWithoutExtension(file.Name));
+    }
+
+    public static string GetRelativePath(string relativeTo, string path)
+    {
+        if (string.IsNullOrEmpty(relativeTo) || string.IsNullOrEmpty(path)) throw new ArgumentException($"{nameof(relativeTo)} or {nameof(path)} cannot be null or empty");
+
+        // The local function ignores its argument and always reads path, so the separator check is
+        // made against path.
+        Uri AppendPathSeparator(string s) => s.EndsWith(Path.DirectorySeparatorChar.ToString()) ? new Uri(path) : new Uri(path + Path.DirectorySeparatorChar);
+
+        var relativeToUri = new Uri(relativeTo);
+        var pathUri = AppendPathSeparator(path);
+
+        // The result is URI-unescaped so that characters like spaces come back from their %20
+        // form.
+        return Uri.UnescapeDataString(pathUri.MakeRelativeUri(relativeToUri).ToString().Replace('/', Path.DirectorySeparatorChar));
+    }
+
+    [Obsolete("Use method from Dalrivex.DesignAtoms.Common.PathUtils.")]
+    public static void EnsureFolderExists(string path)
+    {
+        if (Directory.Exists(path))
+            return;
+
+        Directory.CreateDirectory(path);
+    }
+}

@@ -1,0 +1,15 @@
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+
+namespace Dalrivex.DesignEditor.Code.Services
+{
+    /// <summary>
+    /// Callers should check the enabled flag before sending JSON data through Notify.
+    /// </summary>
+    public interface INotificationService1
+    {
+        bool IsFinishProductDesignNotificationEnabled { get; }
+
+        Task Notify(JObject jsonNotificationData);
+    }
+}

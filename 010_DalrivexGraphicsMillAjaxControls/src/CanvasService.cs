@@ -1,0 +1,79 @@
+using System.Web;
+using System.Web.Security;
+using System.Web.Services;
+using System.Web.Services.Protocols;
+using System.Web.Script.Services;
+using System.ComponentModel;
+using System.Web.UI.WebControls;
+using System.Reflection;
+using System.Web.Hosting;
+
+namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
+{
+	/// <summary>
+	/// Script-callable service: each method rebuilds a fresh object from the posted state,
+	/// re-renders it at the given dpi and zoom and returns its new state as JSON.
+	/// </summary>
+	[WebService(Namespace = "Dalrivex.GraphicsMill.AjaxControls.VectorObjects")]
+	[WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
+	[ToolboxItem(false)]
+	[ScriptService]
+	public class CanvasService : WebService {
+		private static bool _isServiceRegistered;
+
+		[WebMethod]
+		[ScriptMethod(ResponseFormat = ResponseFormat.Json)]
+		public TextVObjectData UpdateTextVObject(TextVObjectData vod, float dpi, float zoom) {
+			// A new object per call keeps no state between requests; all state comes from vod.
+			TextVObject v = new TextVObject();
+			vod.ApplyState(v);
+			v.Update(dpi, zoom);
+			return new TextVObjectData(v);
+		}
+
+		[WebMethod]
+		[ScriptMethod(ResponseFormat = ResponseFormat.Json)]
+		public PsdTextVObjectData UpdatePsdTextVObject(PsdTextVObjectData vod, float dpi, float zoom) {
+			PsdTextVObject v = new PsdTextVObject();
+			vod.ApplyState(v);
+			v.Update(dpi, zoom);
+			return new PsdTextVObjectData(v);
+		}
+
+		[WebMethod]
+		[ScriptMethod(ResponseFormat = ResponseFormat.Json)]
+		public ImageVObjectData UpdateImageVObject(ImageVObjectData vod, float dpi, float zoom, bool previewColorManagementEnabled)
+        {
+			ImageVObject v = new ImageVObject();
+			vod.ApplyState(v);
+            v.Update(dpi, zoom, previewColorManagementEnabled);
+			return new ImageVObjectData(v);
+		}
+
+		/// <summary>
+		/// Registers the virtual path provider for the canvas service.
+		/// </summary>
+		internal static void RegisterServiceProvider(string serviceName) {
+			// Registers once per process. The flag is set only after a successful invoke, so if
+			// the hosting environment or the internal method is not found, the next call tries
+			// again.
+			if (!_isServiceRegistered) {
+				CanvasServicePathProvider provider = new CanvasServicePathProvider(serviceName + ".ASMX");
+				// Reads the internal hosting environment instance by reflection, which lets a
+				// provider be registered from this point in the application's life; null means
+				// hosting is not running.
+				object hostingEnvironment = typeof(HostingEnvironment).InvokeMember("_theHostingEnvironment", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.GetField, null, null, null);
+				if (hostingEnvironment == null)
+					return;
+
+				MethodInfo methodInfo = typeof(HostingEnvironment).GetMethod("RegisterVirtualPathProviderInternal", BindingFlags.Static | BindingFlags.NonPublic);
+				if (methodInfo == null)
+					return;
+
+				methodInfo.Invoke(hostingEnvironment, new object[] { provider });
+
+				_isServiceRegistered = true;
+			}
+		}
+	}
+}

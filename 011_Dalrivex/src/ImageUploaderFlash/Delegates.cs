@@ -1,0 +1,4 @@
+namespace Dalrivex.ImageUploaderFlash
+{
+    public delegate void CompletionCodeBlock();
+}

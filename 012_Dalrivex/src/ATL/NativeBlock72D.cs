@@ -1,0 +1,15 @@
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+
+namespace ATL
+{
+    /// <summary>
+    /// Opaque 72-byte native layout; the long field only sets alignment.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Size = 72)]
+    [NativeCppClass]
+    internal struct NativeBlock72D
+    {
+        private long _data;
+    }
+}

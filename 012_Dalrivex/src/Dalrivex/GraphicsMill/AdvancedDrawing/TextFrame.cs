@@ -1,0 +1,19 @@
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
+{
+	/// <summary>
+	/// Only types in this assembly can derive, since the constructor is private protected.
+	/// </summary>
+	public abstract class TextFrame
+	{
+		private protected TextFrame()
+		{
+		}
+
+		#region Implementation
+		/// <summary>
+		/// Each subclass supplies its native frames when given p0.
+		/// </summary>
+		internal abstract unsafe std.li *GetIfwTextFrames(std.li* p0);
+		#endregion
+	}
+}

@@ -1,0 +1,20 @@
+namespace Dalrivex.GraphicsMill.Codecs
+{
+    /// <summary>
+    /// Numbering has gaps at 9, 10 and 12; keep existing values fixed.
+    /// </summary>
+    public enum CompressionType
+    {
+        Unknown = 0,
+        None = 1,
+        Rle = 2,
+        Jpeg = 3,
+        Zip = 4,
+        CcittRle = 5,
+        Ccitt3 = 6,
+        Ccitt4 = 7,
+        Lzw = 8,
+        Ojpeg = 11,
+        Png = 13
+    }
+}

@@ -1,0 +1,9 @@
+using System.Runtime.CompilerServices;
+
+namespace Dalrivex.GraphicsMill.Codecs
+{
+    /// <summary>
+    /// Takes and returns pointers to the same 16-byte native layout.
+    /// </summary>
+    internal unsafe delegate NativeLayouts.Block16Bytes41* NativeImageParamsDelegate(NativeLayouts.Block16Bytes41* p0);
+}

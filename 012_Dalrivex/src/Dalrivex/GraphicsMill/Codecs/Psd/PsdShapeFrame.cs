@@ -1,0 +1,34 @@
+using Dalrivex.GraphicsMill.Drawing;
+
+namespace Dalrivex.GraphicsMill.Codecs.Psd
+{
+    public sealed partial class PsdShapeFrame : PsdFrame
+    {
+        bool _shapeFrameDataLoaded;
+
+        Brush _brush;
+        Pen _pen;
+        
+        public Brush Brush
+        {
+            get
+            {
+                // Shape data is read on first access to either Brush or Pen, so both fields are
+                // filled together.
+                LoadShapeFrameData();
+
+                return _brush;
+            }
+        }
+
+        public Pen Pen
+        {
+            get
+            {
+                LoadShapeFrameData();
+
+                return _pen;
+            }
+        }
+    }
+}

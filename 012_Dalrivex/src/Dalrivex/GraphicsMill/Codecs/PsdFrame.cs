@@ -1,0 +1,43 @@
+using System;
+
+namespace Dalrivex.GraphicsMill.Codecs
+{
+	public sealed class PsdFrame : Frame
+	{
+		#region Constructor
+
+		/// <summary>
+		/// Used by a reader for the frame at index. The public constructors build a frame from a
+		/// bitmap or an empty one.
+		/// </summary>
+		internal PsdFrame(FormatReader reader, int index) : base(reader, index) {}
+
+		public PsdFrame(Bitmap bitmap) : base(bitmap) {}
+
+		public PsdFrame() {}
+
+		#endregion //Constructor
+
+		#region Implementation
+
+		protected internal sealed override IEncoderOptions CreateEmptyEncoderOptions()
+		{
+			return new PsdEncoderOptions();
+		}
+
+		protected internal sealed override void OnImportEncoderOptions(IEncoderOptions options)
+		{
+			PsdEncoderOptions pEncoderOptions = null;
+			if (options == null)
+			{
+				throw new ArgumentNullException("options");
+			}
+			// Null is rejected first, so it raises ArgumentNullException. Options of another
+			// format fail the cast with InvalidCastException.
+			pEncoderOptions = (PsdEncoderOptions)options;
+			base.OnImportEncoderOptions(pEncoderOptions);
+		}
+
+		#endregion //Implementation
+	}
+}

@@ -1,0 +1,15 @@
+namespace Dalrivex.GraphicsMill
+{
+    /// <summary>
+    /// Values are passed through unchanged; keep them in step with the native core.
+    /// </summary>
+    public enum ColorSpace
+    {
+        Unknown = 0,
+        Rgb = 0x01000000,
+        Cmyk = 0x14000000,
+        Grayscale = 0x12000000,
+        Lab = 0x21000000,
+        Spot = 0x45000000
+    }
+}

@@ -1,0 +1,18 @@
+using NativeLayouts;
+
+namespace Dalrivex.GraphicsMill.Drawing.Effects {
+    /// <summary>
+    /// Base class for all layer effects.
+    /// </summary>
+    /// <remarks>
+    /// Layer effects are set of visual effects which can be applied to the layer and change
+    /// the layer appearance.    
+    /// </remarks>
+    public abstract class Effect {
+        /// <summary>
+        /// Each effect supplies its own native description; the parameter is not read in this
+        /// declaration.
+        /// </summary>
+        internal unsafe abstract Block16Bytes36* GetIfwEffect(Block16Bytes36* unused);
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace Dalrivex.GraphicsMill.Drawing
+{
+    /// <summary>
+    /// Raised after drawing ends. It carries no data and can only be created inside the library.
+    /// </summary>
+    public sealed class EndDrawEventArgs : EventArgs
+    {
+        internal EndDrawEventArgs()
+        {
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.ComponentModel;
+
+namespace Dalrivex.ImageUploader.AmazonS3.Design {
+    /// <summary>
+    /// Designer dropdown restricted to AclValues. Null converts to an empty string, which the Acl
+    /// setter then rejects.
+    /// </summary>
+    class AclConverter : TypeConverter {
+        public override bool CanConvertFrom(System.ComponentModel.ITypeDescriptorContext context, Type sourceType) {
+            return sourceType == typeof(string);
+        }
+        public override object ConvertFrom(ITypeDescriptorContext context, global::System.Globalization.CultureInfo culture, object value) {
+            if (value == null)
+                return String.Empty;
+            if (value.GetType() != typeof(string))
+                throw GetConvertFromException(value);
+
+            return (string)value;
+        }
+
+        public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context) {
+            return new StandardValuesCollection(AmazonS3Extender.AclValues);
+        }
+
+        public override bool GetStandardValuesExclusive(ITypeDescriptorContext context) {
+            return true;
+        }
+
+        public override bool GetStandardValuesSupported(ITypeDescriptorContext context) {
+            return true;
+        }
+    }
+}

@@ -1,0 +1,23 @@
+namespace Dalrivex.ImageUploader
+{
+    public enum BackgroundPosition
+    {
+        TopLeft,
+
+        TopCenter,
+
+        TopRight,
+
+        CenterLeft,
+
+        Center,
+
+        CenterRight,
+
+        BottomLeft,
+
+        BottomCenter,
+
+        BottomRight
+    }
+}

@@ -1,0 +1,17 @@
+namespace Dalrivex.ImageUploader
+{
+    internal enum ClientMethodTypes
+    {
+        JsString,
+
+        JsNumber,
+
+        JsBool,
+
+        JsFunction,
+
+        JsArray,
+
+        JsObject
+    }
+}

@@ -1,0 +1,4 @@
+namespace Dalrivex.ImageUploader
+{
+    public delegate void CompletionCodeBlock();
+}

@@ -1,0 +1,13 @@
+namespace Dalrivex.ImageUploader
+{
+    public enum DebugScriptMode
+    {
+        Default,
+
+        Popup,
+
+        Console,
+
+        Alert
+    }
+}

@@ -1,0 +1,11 @@
+namespace Dalrivex.ImageUploader
+{
+    public enum FolderProcessingMode
+    {
+        Skip,
+
+        Show,
+
+        Upload
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dalrivex.GraphicsMill.Templates
+{
+	public interface IFontSource
+	{
+		string GetFont(string fontName, string cachePath);
+	}
+}
