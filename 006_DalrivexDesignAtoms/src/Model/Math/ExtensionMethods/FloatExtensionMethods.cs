@@ -1,0 +1,25 @@
+namespace Dalrivex.DesignAtoms.Model.Math.ExtensionMethods
+{
+    public static class FloatExtensionMethods
+    {
+        public static bool EqualsOfFloatNumbers(this double a, double b, double tolerance = Utils.DefaultTolerance)
+        {
+            return Utils.EqualsOfFloatNumbers(a, b, tolerance);
+        }
+
+        public static bool EqualsOfFloatNumbers(this float a, double b, double tolerance = Utils.DefaultTolerance)
+        {
+            return Utils.EqualsOfFloatNumbers(a, b, tolerance);
+        }
+
+        public static float ConvertPixelsToPoints(this float dpi, float pixels)
+        {
+            return Utils.ConvertPixelsToPoints(dpi, pixels);
+        }
+
+        public static float ConvertPointsToPixels(this float dpi, float points)
+        {
+            return Utils.ConvertPointsToPixels(dpi, points);
+        }
+    }
+}
