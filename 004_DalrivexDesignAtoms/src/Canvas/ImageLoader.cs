@@ -344,14 +344,14 @@ namespace Dalrivex.DesignAtoms.Canvas
                 var newSourceRect = item.SourceRectangle;
                 if (takeIntoAccountImageDpi)
                 {
-                    newSourceRect.Width = Utils.ConvertPixelsToPoints(hRes, imageSize.Width);
-                    newSourceRect.Height = Utils.ConvertPixelsToPoints(vRes, imageSize.Height);
+                    newSourceRect.Width = Model.Math.Utils.ConvertPixelsToPoints(hRes, imageSize.Width);
+                    newSourceRect.Height = Model.Math.Utils.ConvertPixelsToPoints(vRes, imageSize.Height);
                 }
                 else
                 {
                     // Without the image's own resolution, the caller's DPI is used, 72 by default.
-                    newSourceRect.Width = Utils.ConvertPixelsToPoints(xDpi, imageSize.Width);
-                    newSourceRect.Height = Utils.ConvertPixelsToPoints(yDpi, imageSize.Height);
+                    newSourceRect.Width = Model.Math.Utils.ConvertPixelsToPoints(xDpi, imageSize.Width);
+                    newSourceRect.Height = Model.Math.Utils.ConvertPixelsToPoints(yDpi, imageSize.Height);
                 }
 
                 item.SourceRectangle = newSourceRect;
@@ -368,8 +368,8 @@ namespace Dalrivex.DesignAtoms.Canvas
                     // With takeIntoAccountImageDpi, the resolutions read from the cached file are
                     // used, not the 72 dpi fallback of ExtendedImageSource. Without it, the pixel
                     // counts are compared directly against the rectangle.
-                    destinationSize = Utils.ConvertPixelsToPoints(hRes, extendedSource.Width.Value);
-                    actualSizeLength = Utils.ConvertPixelsToPoints(vRes, extendedSource.Height.Value);
+                    destinationSize = Model.Math.Utils.ConvertPixelsToPoints(hRes, extendedSource.Width.Value);
+                    actualSizeLength = Model.Math.Utils.ConvertPixelsToPoints(vRes, extendedSource.Height.Value);
                 }
                 else
                 {

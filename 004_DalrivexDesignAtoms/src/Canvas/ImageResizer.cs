@@ -366,8 +366,8 @@ namespace Dalrivex.DesignAtoms.Canvas
 								var multiplier = targetDpi / dpi;
 
 								var tempSize = new Size(
-									Convert.ToInt32(Math.Round(options.RectWidth.Value * multiplier)),
-									Convert.ToInt32(Math.Round(options.RectHeight.Value * multiplier)));
+									System.Convert.ToInt32(Math.Round(options.RectWidth.Value * multiplier)),
+									System.Convert.ToInt32(Math.Round(options.RectHeight.Value * multiplier)));
 
 								pipeline.Add(new Resize(tempSize, GetResizeInterpolationMode(), ResizeMode.Stretch));
 								pipeline.Add(new ResolutionModifier(HiresDpi, HiresDpi));
@@ -429,8 +429,8 @@ namespace Dalrivex.DesignAtoms.Canvas
 							const float multiplier = (float)hiresDpi/lowresDpi;
 
 							var tempSize = new Size(
-								Convert.ToInt32(Math.Round(options.RectWidth.Value*multiplier)),
-								Convert.ToInt32(Math.Round(options.RectHeight.Value*multiplier)));
+								System.Convert.ToInt32(Math.Round(options.RectWidth.Value*multiplier)),
+								System.Convert.ToInt32(Math.Round(options.RectHeight.Value*multiplier)));
 
 							pipeline.Add(new Resize(tempSize, GetResizeInterpolationMode(), ResizeMode.Stretch));
 							pipeline.Add(new ResolutionModifier(HiresDpi, HiresDpi));

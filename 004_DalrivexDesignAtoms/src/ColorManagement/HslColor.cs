@@ -30,7 +30,7 @@ namespace Dalrivex.DesignAtoms.ColorManagement
             // Zero saturation means gray: for example L 0.5 gives 128 on every channel.
             if (S == 0)
             {
-                var grayscale = Convert.ToByte(L * 255);
+                var grayscale = System.Convert.ToByte(L * 255);
 
                 return new RgbColor(grayscale, grayscale, grayscale);
             }
@@ -52,9 +52,9 @@ namespace Dalrivex.DesignAtoms.ColorManagement
 
             // Red and blue sample the hue a third of a turn either side of green; Hue2Rgb wraps
             // values outside 0..1.
-            var red = Convert.ToByte(255 * Hue2Rgb(otherTemp, temp, H + 1 / 3f));
-            var green = Convert.ToByte(255 * Hue2Rgb(otherTemp, temp, H));
-            var blue = Convert.ToByte(255 * Hue2Rgb(otherTemp, temp, H - 1 / 3f));
+            var red = System.Convert.ToByte(255 * Hue2Rgb(otherTemp, temp, H + 1 / 3f));
+            var green = System.Convert.ToByte(255 * Hue2Rgb(otherTemp, temp, H));
+            var blue = System.Convert.ToByte(255 * Hue2Rgb(otherTemp, temp, H - 1 / 3f));
 
             return new RgbColor(red, green, blue);
         }

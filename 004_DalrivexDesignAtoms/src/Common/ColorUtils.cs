@@ -80,15 +80,15 @@ namespace Dalrivex.DesignAtoms.Common
             {
                 // \d{1,3} still admits values up to 999, so Convert.ToByte throws
                 // OverflowException on a component such as 300. Nothing here catches it.
-                byte r = Convert.ToByte(match.Groups[1].Value);
-                byte g = Convert.ToByte(match.Groups[2].Value);
-                byte b = Convert.ToByte(match.Groups[3].Value);
+                byte r = System.Convert.ToByte(match.Groups[1].Value);
+                byte g = System.Convert.ToByte(match.Groups[2].Value);
+                byte b = System.Convert.ToByte(match.Groups[3].Value);
                 // The alpha group takes any decimal, so it is scaled from a 0..1 fraction and
                 // clamped before the byte conversion. For example, 0.5 gives 127.5, which rounds
                 // to 128, and 2 becomes 255.
-                double alpha = Convert.ToDouble(match.Groups[4].Value, CultureInfo.InvariantCulture.NumberFormat) * Byte.MaxValue;
+                double alpha = System.Convert.ToDouble(match.Groups[4].Value, CultureInfo.InvariantCulture.NumberFormat) * Byte.MaxValue;
                 alpha = Math.Min(Byte.MaxValue, Math.Max(0, alpha));
-                byte a = Convert.ToByte(alpha);
+                byte a = System.Convert.ToByte(alpha);
 
                 return new RgbColor(r, g, b, a);
             }
@@ -97,9 +97,9 @@ namespace Dalrivex.DesignAtoms.Common
 
             if (match.Success)
             {
-                byte r = Convert.ToByte(match.Groups[1].Value);
-                byte g = Convert.ToByte(match.Groups[2].Value);
-                byte b = Convert.ToByte(match.Groups[3].Value);
+                byte r = System.Convert.ToByte(match.Groups[1].Value);
+                byte g = System.Convert.ToByte(match.Groups[2].Value);
+                byte b = System.Convert.ToByte(match.Groups[3].Value);
 
                 return new RgbColor(r, g, b);
             }
@@ -107,10 +107,10 @@ namespace Dalrivex.DesignAtoms.Common
             match = HtmlDeviceCMYK.Match(color);
             if (match.Success)
             {
-                byte c = Convert.ToByte(match.Groups[1].Value);
-                byte m = Convert.ToByte(match.Groups[2].Value);
-                byte y = Convert.ToByte(match.Groups[3].Value);
-                byte k = Convert.ToByte(match.Groups[4].Value);
+                byte c = System.Convert.ToByte(match.Groups[1].Value);
+                byte m = System.Convert.ToByte(match.Groups[2].Value);
+                byte y = System.Convert.ToByte(match.Groups[3].Value);
+                byte k = System.Convert.ToByte(match.Groups[4].Value);
                 byte a = 255;
                 if (!string.IsNullOrEmpty(match.Groups[6].Value))
                 {
@@ -157,7 +157,7 @@ namespace Dalrivex.DesignAtoms.Common
             match = LabColorRegex.Match(color);
             if (match.Success)
             {
-                byte l = Convert.ToByte(match.Groups[1].Value);
+                byte l = System.Convert.ToByte(match.Groups[1].Value);
                 // The a and b groups allow a leading '-'. Values outside -128..127 make
                 // Convert.ToSByte throw.
                 sbyte a = Convert.ToSByte(match.Groups[2].Value);
@@ -183,7 +183,7 @@ namespace Dalrivex.DesignAtoms.Common
                 Color alternativeColor = ParseWebColor(match.Groups[2].Value);
                 // Solidity must be a single digit with an optional fraction (for example, 0.5). It
                 // is parsed with the invariant culture and defaults to 1 when absent.
-                var solidity = !string.IsNullOrEmpty(match.Groups[4].Value) ? Convert.ToSingle(match.Groups[4].Value, CultureInfo.InvariantCulture) : 1f;
+                var solidity = !string.IsNullOrEmpty(match.Groups[4].Value) ? System.Convert.ToSingle(match.Groups[4].Value, CultureInfo.InvariantCulture) : 1f;
                 byte tint = 255;
                 if (!string.IsNullOrEmpty(match.Groups[7].Value))
                 {
@@ -254,10 +254,10 @@ namespace Dalrivex.DesignAtoms.Common
             var match = gmXmlRGBA.Match(color);
             if (match.Success)
             {
-                byte r = Convert.ToByte(match.Groups[1].Value);
-                byte g = Convert.ToByte(match.Groups[2].Value);
-                byte b = Convert.ToByte(match.Groups[3].Value);
-                byte a = Convert.ToByte(match.Groups[4].Value);
+                byte r = System.Convert.ToByte(match.Groups[1].Value);
+                byte g = System.Convert.ToByte(match.Groups[2].Value);
+                byte b = System.Convert.ToByte(match.Groups[3].Value);
+                byte a = System.Convert.ToByte(match.Groups[4].Value);
 
                 return new RgbColor(r, g, b, a);
             }
@@ -265,9 +265,9 @@ namespace Dalrivex.DesignAtoms.Common
             match = gmXmlRGB.Match(color);
             if (match.Success)
             {
-                byte r = Convert.ToByte(match.Groups[1].Value);
-                byte g = Convert.ToByte(match.Groups[2].Value);
-                byte b = Convert.ToByte(match.Groups[3].Value);
+                byte r = System.Convert.ToByte(match.Groups[1].Value);
+                byte g = System.Convert.ToByte(match.Groups[2].Value);
+                byte b = System.Convert.ToByte(match.Groups[3].Value);
 
                 return new RgbColor(r, g, b);
             }
@@ -275,14 +275,14 @@ namespace Dalrivex.DesignAtoms.Common
             match = gmXmlCMYK.Match(color);
             if (match.Success)
             {
-                byte c = Convert.ToByte(match.Groups[1].Value);
-                byte m = Convert.ToByte(match.Groups[2].Value);
-                byte y = Convert.ToByte(match.Groups[3].Value);
-                byte k = Convert.ToByte(match.Groups[4].Value);
+                byte c = System.Convert.ToByte(match.Groups[1].Value);
+                byte m = System.Convert.ToByte(match.Groups[2].Value);
+                byte y = System.Convert.ToByte(match.Groups[3].Value);
+                byte k = System.Convert.ToByte(match.Groups[4].Value);
                 byte a = 255;
                 if (!string.IsNullOrEmpty(match.Groups[6].Value))
                 {
-                    a = Convert.ToByte(match.Groups[6].Value);
+                    a = System.Convert.ToByte(match.Groups[6].Value);
                 }
 
                 return new CmykColor(c, m, y, k, a);
@@ -291,13 +291,13 @@ namespace Dalrivex.DesignAtoms.Common
             match = gmXmlLab.Match(color);
             if (match.Success)
             {
-                byte l = Convert.ToByte(match.Groups[1].Value);
+                byte l = System.Convert.ToByte(match.Groups[1].Value);
                 sbyte a = Convert.ToSByte(match.Groups[2].Value);
                 sbyte b = Convert.ToSByte(match.Groups[3].Value);
                 byte alpha = 255;
                 if (!string.IsNullOrEmpty(match.Groups[5].Value))
                 {
-                    alpha = Convert.ToByte(match.Groups[5].Value);
+                    alpha = System.Convert.ToByte(match.Groups[5].Value);
                 }
                 return new LabColor(l, a, b, alpha);
             }
@@ -312,10 +312,10 @@ namespace Dalrivex.DesignAtoms.Common
                 // Solidity is parsed with the current thread culture, unlike the invariant-culture
                 // parsing elsewhere. ConvertToGmXmlColorString always writes 1, which parses the
                 // same in any culture.
-                float solidity = Convert.ToSingle(inkSolidity);
+                float solidity = System.Convert.ToSingle(inkSolidity);
 
-                var tint = Convert.ToByte(match.Groups[1].Value);
-                var alpha = Convert.ToByte(match.Groups[2].Value);
+                var tint = System.Convert.ToByte(match.Groups[1].Value);
+                var alpha = System.Convert.ToByte(match.Groups[2].Value);
 
                 return new SpotColor(new Ink(name, alternativeColor) { Solidity = solidity }, tint, alpha);
             }
@@ -479,11 +479,11 @@ namespace Dalrivex.DesignAtoms.Common
         /// </summary>
         private static byte ConvertPercentToByte(string percentValue)
         {
-            var valueAsDouble = Convert.ToDouble(percentValue, CultureInfo.InvariantCulture.NumberFormat);
+            var valueAsDouble = System.Convert.ToDouble(percentValue, CultureInfo.InvariantCulture.NumberFormat);
             valueAsDouble = Math.Min(100, Math.Max(0, valueAsDouble));
             // Clamps to 0..100 before scaling, so "150%" becomes 255 rather than overflowing the
             // byte. Example: 50% gives 50 * 255 / 100 = 127.5, which rounds away from zero to 128.
-            return Convert.ToByte((Math.Round(valueAsDouble * Byte.MaxValue / 100, MidpointRounding.AwayFromZero)));
+            return System.Convert.ToByte((Math.Round(valueAsDouble * Byte.MaxValue / 100, MidpointRounding.AwayFromZero)));
         }
 
         /// <summary>
@@ -534,9 +534,9 @@ namespace Dalrivex.DesignAtoms.Common
             // A fraction is scaled to 0..255 and clamped, so 1.2 becomes 255 and 0.5 becomes
             // 127.5, rounded away from zero to 128. This is also used for the device-cmyk alpha,
             // which is written as a fraction.
-            double valueAsDouble = Convert.ToDouble(relativeValue, CultureInfo.InvariantCulture.NumberFormat) * Byte.MaxValue;
+            double valueAsDouble = System.Convert.ToDouble(relativeValue, CultureInfo.InvariantCulture.NumberFormat) * Byte.MaxValue;
             valueAsDouble = Math.Min(255, Math.Max(0, valueAsDouble));
-            return Convert.ToByte((Math.Round(valueAsDouble, MidpointRounding.AwayFromZero)));
+            return System.Convert.ToByte((Math.Round(valueAsDouble, MidpointRounding.AwayFromZero)));
         }
 
         /// <summary>

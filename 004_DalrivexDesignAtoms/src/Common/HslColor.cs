@@ -29,7 +29,7 @@ namespace Dalrivex.DesignAtoms.Common
             // is outside about 0..1.
             if (S == 0)
             {
-                var v = Convert.ToByte(L * 255);
+                var v = System.Convert.ToByte(L * 255);
                 return new RgbColor(v, v, v);
             }
 
@@ -45,9 +45,9 @@ namespace Dalrivex.DesignAtoms.Common
 
             // Red and blue sample the hue a third of a turn on either side of green, and Hue2Rgb
             // wraps the offset.
-            var r = Convert.ToByte(255 * Hue2Rgb(var1, var2, H + 0.333333333f));
-            var g = Convert.ToByte(255 * Hue2Rgb(var1, var2, H));
-            var b = Convert.ToByte(255 * Hue2Rgb(var1, var2, H - 0.333333333f));
+            var r = System.Convert.ToByte(255 * Hue2Rgb(var1, var2, H + 0.333333333f));
+            var g = System.Convert.ToByte(255 * Hue2Rgb(var1, var2, H));
+            var b = System.Convert.ToByte(255 * Hue2Rgb(var1, var2, H - 0.333333333f));
             return new RgbColor(r, g, b);
         }
 

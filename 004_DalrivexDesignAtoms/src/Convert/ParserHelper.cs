@@ -159,7 +159,7 @@ namespace Dalrivex.DesignAtoms.Convert
                 var borderBounds = ap.GetBounds();
                 // If the offset contour left the bounds unchanged, the bounds are inflated by the
                 // full border width on each side so the stroke is not clipped.
-                if (Utils.EqualsOfRectangleF(bounds, borderBounds))
+                if (Model.Math.Utils.EqualsOfRectangleF(bounds, borderBounds))
                 {
                     borderBounds.Inflate(borderWidth, borderWidth);
                 }
@@ -347,7 +347,7 @@ namespace Dalrivex.DesignAtoms.Convert
                 // In Auto mode a frame counts as formatted when several paragraphs have a nonzero
                 // indent or paragraph spacing, a single paragraph has a positive first-line
                 // indent, or there is more than one formatted text run.
-                hasFormattedParagraphs = textFrame.Paragraphs.Count > 1 && textFrame.Paragraphs.Any(p => !Utils.EqualsOfFloatNumbers(0, p.FirstLineIndent) || !Utils.EqualsOfFloatNumbers(0, p.SpaceAfterParagraph) || !Utils.EqualsOfFloatNumbers(0, p.SpaceBeforeParagraph)) || textFrame.Paragraphs.Count == 1 && textFrame.Paragraphs.First().FirstLineIndent > 0 || textFrame.FormattedText.Count > 1;
+                hasFormattedParagraphs = textFrame.Paragraphs.Count > 1 && textFrame.Paragraphs.Any(p => !Model.Math.Utils.EqualsOfFloatNumbers(0, p.FirstLineIndent) || !Model.Math.Utils.EqualsOfFloatNumbers(0, p.SpaceAfterParagraph) || !Model.Math.Utils.EqualsOfFloatNumbers(0, p.SpaceBeforeParagraph)) || textFrame.Paragraphs.Count == 1 && textFrame.Paragraphs.First().FirstLineIndent > 0 || textFrame.FormattedText.Count > 1;
             }
             else
             {

@@ -109,8 +109,8 @@ namespace Dalrivex.DesignAtoms.Convert
 
             protected bool Equals(Pen other)
             {
-                var bool1 = Utils.EqualsOfFloatNumbers(this.Width, other.Width, 0.0001);
-                var bool2 = Utils.EqualsOfFloatNumbers(this.DashStep, other.DashStep, 0.0001);
+                var bool1 = Model.Math.Utils.EqualsOfFloatNumbers(this.Width, other.Width, 0.0001);
+                var bool2 = Model.Math.Utils.EqualsOfFloatNumbers(this.DashStep, other.DashStep, 0.0001);
                 var bool3 = this.Color.Equals(other.Color);
                 var bool4 = this.AltColor.Equals(other.AltColor);
                 return bool1 && bool2 && bool3 && bool4;
@@ -236,7 +236,7 @@ namespace Dalrivex.DesignAtoms.Convert
             {
                 var bool2 = this.IsVertical.Equals(other.IsVertical);
                 var bool3 = this.Margin.Equals(other.Margin);
-                var bool4 = Utils.EqualsOfFloatNumbers(this.Bleed, other.Bleed, 0.0001);
+                var bool4 = Model.Math.Utils.EqualsOfFloatNumbers(this.Bleed, other.Bleed, 0.0001);
                 var bool5 = this.Pen.Equals(other.Pen);
                 return bool2 && bool3 && bool4 && bool5;
             }
@@ -275,7 +275,7 @@ namespace Dalrivex.DesignAtoms.Convert
             public Item[] CreateItems(RectangleF printAreaBounds)
             {
                 // A zero-width spine falls back to a single folding line.
-                if (Utils.EqualsOfFloatNumbers(this.Width, 0, 0.0001))
+                if (Model.Math.Utils.EqualsOfFloatNumbers(this.Width, 0, 0.0001))
                 {
                     return new[] { this.CreateItem(printAreaBounds) };
                 }

@@ -13,13 +13,13 @@ namespace Dalrivex.DesignAtoms.ExtensionMethods
         {
             if (source is MemoryStream)
             {
-                return Convert.ToBase64String((source as MemoryStream).ToArray());
+                return System.Convert.ToBase64String((source as MemoryStream).ToArray());
             }
 
             using (var ms = new MemoryStream())
             {
                 source.CopyTo(ms);
-                return Convert.ToBase64String(ms.ToArray());
+                return System.Convert.ToBase64String(ms.ToArray());
             }
         }
 

@@ -173,7 +173,7 @@ namespace Dalrivex.DesignAtoms.Licensing
             // The binary string is reversed so that index 0 holds bit 0. For example, 5 becomes
             // "101", so IDML and VDP are enabled. More than 10 bits would overflow the array and
             // make CopyTo throw.
-            Convert.ToString(gmKey.CustomFeatures, 2)
+            System.Convert.ToString(gmKey.CustomFeatures, 2)
                 .ToCharArray()
                 .Reverse()
                 .ToArray()

@@ -100,7 +100,7 @@ namespace Dalrivex.DesignAtoms.Model
                     FauxItalic = watermarkTextConfig.FontSettings.FauxItalic,
                     Size = watermarkTextConfig.FontSettings.Size
                 },
-                Color = new RgbColor(0, 0, 0, Convert.ToByte(255 * watermarkTextConfig.Opacity)),
+                Color = new RgbColor(0, 0, 0, System.Convert.ToByte(255 * watermarkTextConfig.Opacity)),
                 BaselineLocation = new PointF(0, 0)
             };
             // The size is set while the text sits at the origin with no rotation, so the measured
@@ -215,8 +215,8 @@ namespace Dalrivex.DesignAtoms.Model
                 {
                     // Ceiling tiles the whole area, so the last row and column may extend past the
                     // edges. A 200-wide area with 60-wide tiles gives 4 columns.
-                    int countX = Convert.ToInt32(System.Math.Ceiling(width / imageWidth));
-                    int countY = Convert.ToInt32(System.Math.Ceiling(height / imageHeight));
+                    int countX = System.Convert.ToInt32(System.Math.Ceiling(width / imageWidth));
+                    int countY = System.Convert.ToInt32(System.Math.Ceiling(height / imageHeight));
 
                     for (int x = 0; x < countX; x++)
                     {
@@ -268,7 +268,7 @@ namespace Dalrivex.DesignAtoms.Model
         {
             // Scaling both the pixel size and the DPI by the same factor keeps the size in points
             // at 175x100, while adding resolution.
-            using (var image = new Bitmap(Convert.ToInt32(175f * upScale), Convert.ToInt32(100f * upScale),
+            using (var image = new Bitmap(System.Convert.ToInt32(175f * upScale), System.Convert.ToInt32(100f * upScale),
                 PixelFormat.Format32bppArgb, GraphicsMill.RgbColor.Transparent))
             {
                 image.DpiY = image.DpiX = 72 * upScale;

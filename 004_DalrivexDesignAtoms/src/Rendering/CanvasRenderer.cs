@@ -403,7 +403,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                                 // origin.
                                 e.Graphics.Transform.Translate(offset.X, offset.Y);
 
-                                if (!Utils.EqualsOfFloatNumbers(scale, 1))
+                                if (!Model.Math.Utils.EqualsOfFloatNumbers(scale, 1))
                                     e.Graphics.Transform.Scale(scale, scale);
 
                                 DrawItemHandlers(
@@ -421,7 +421,7 @@ namespace Dalrivex.DesignAtoms.Rendering
 
                                 // The scale is undone after drawing so the shared Graphics
                                 // transform is left as it was found apart from the offset.
-                                if (!Utils.EqualsOfFloatNumbers(scale, 1))
+                                if (!Model.Math.Utils.EqualsOfFloatNumbers(scale, 1))
                                     e.Graphics.Transform.Scale(1f / scale, 1f / scale);
                             }));
 
@@ -435,7 +435,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                     if (!DoWriterSupportAlpha(writer, bitmapGenerator.PixelFormat.ToModel()))
                         pipeline.Add(new RemoveAlpha(backgroundColor));
 
-                    if (!Utils.EqualsOfFloatNumbers(scale, 1))
+                    if (!Model.Math.Utils.EqualsOfFloatNumbers(scale, 1))
                         pipeline.Add(new ResolutionModifier(dpi, dpi));
 
                     // Flip and rotation run after drawing and resolution changes, so they operate

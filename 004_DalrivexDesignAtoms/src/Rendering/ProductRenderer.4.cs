@@ -49,7 +49,7 @@ namespace Dalrivex.DesignAtoms.Rendering
 
             resizeMode = resizeMode ?? ResizeMode.Fit;
 
-            var proofImageWidth = Utils.ConvertPointsToPixels(ProofImageDpi, renderBounds.Width);
+            var proofImageWidth = Model.Math.Utils.ConvertPointsToPixels(ProofImageDpi, renderBounds.Width);
             // Rounds up: if the converted pixel width, mapped back to points (pixels * 72 / dpi),
             // falls short of the bounds, one more pixel is added so the image never clips the
             // right edge. E.g. 100.5 pt at 72 dpi gives 100 px, which covers only 100 pt, so it
@@ -59,7 +59,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                 proofImageWidth++;
             }
 
-            var proofImageHeight = Utils.ConvertPointsToPixels(ProofImageDpi, renderBounds.Height);
+            var proofImageHeight = Model.Math.Utils.ConvertPointsToPixels(ProofImageDpi, renderBounds.Height);
             // Same round-up for height, so the bottom edge of the bounds is always covered.
             if (proofImageHeight * 72 / ProofImageDpi < renderBounds.Height)
             {
@@ -649,8 +649,8 @@ namespace Dalrivex.DesignAtoms.Rendering
 
         private static RectangleF RotateRectangle(RectangleF rectangle, float angle)
         {
-            if (Utils.EqualsOfFloatNumbers((double)90, (double)angle, 0.0001) ||
-                Utils.EqualsOfFloatNumbers((double)270, (double)angle, 0.0001))
+            if (Model.Math.Utils.EqualsOfFloatNumbers((double)90, (double)angle, 0.0001) ||
+                Model.Math.Utils.EqualsOfFloatNumbers((double)270, (double)angle, 0.0001))
             {
                 // Swaps X with Y and width with height; it doesn't move the origin.
                 return RectangleF.FromLTRB(rectangle.Top, rectangle.Left, rectangle.Bottom, rectangle.Right);

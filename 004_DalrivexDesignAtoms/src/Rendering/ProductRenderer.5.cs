@@ -169,10 +169,10 @@ namespace Dalrivex.DesignAtoms.Rendering
         private static Rectangle ConvertRectangleInPointsToPixels(float dpi, RectangleF rectangle)
         {
             return new Rectangle(
-                Utils.ConvertPointsToPixels(dpi, rectangle.X),
-                Utils.ConvertPointsToPixels(dpi, rectangle.Y),
-                Utils.ConvertPointsToPixels(dpi, rectangle.Width),
-                Utils.ConvertPointsToPixels(dpi, rectangle.Height));
+                Model.Math.Utils.ConvertPointsToPixels(dpi, rectangle.X),
+                Model.Math.Utils.ConvertPointsToPixels(dpi, rectangle.Y),
+                Model.Math.Utils.ConvertPointsToPixels(dpi, rectangle.Width),
+                Model.Math.Utils.ConvertPointsToPixels(dpi, rectangle.Height));
         }
 
         /// <summary>

@@ -111,9 +111,9 @@ namespace Dalrivex.DesignAtoms.Rendering
                     float watermarkWidthPts = isPortrait ? renderBounds.Height : renderBounds.Width;
                     // Points are used directly as pixel counts here. For example, bounds of 600 by
                     // 800 points rotated 90 degrees give an 800 by 600 watermark.
-                    var watermarkWidthPx = Convert.ToInt32(watermarkWidthPts);
+                    var watermarkWidthPx = System.Convert.ToInt32(watermarkWidthPts);
                     float watermarkHeightPts = isPortrait ? renderBounds.Width : renderBounds.Height;
-                    var watermarkHeightPx = Convert.ToInt32(watermarkHeightPts);
+                    var watermarkHeightPx = System.Convert.ToInt32(watermarkHeightPts);
 
 
 
@@ -219,8 +219,8 @@ namespace Dalrivex.DesignAtoms.Rendering
                                             surface.Height,
                                             renderBounds);
                                         var portionPosition = new Point(
-                                            Utils.ConvertPointsToPixels(resolution, rotatedCropLocation.X),
-                                            Utils.ConvertPointsToPixels(resolution, rotatedCropLocation.Y)
+                                            Model.Math.Utils.ConvertPointsToPixels(resolution, rotatedCropLocation.X),
+                                            Model.Math.Utils.ConvertPointsToPixels(resolution, rotatedCropLocation.Y)
                                         );
                                         bitmapGraphics.DrawImage(printAreaPortion,
                                             portionPosition.X,
@@ -239,8 +239,8 @@ namespace Dalrivex.DesignAtoms.Rendering
                                 {
                                     var paBounds = pa.GetBounds(PrintAreaBoundsType.Source);
                                     var portionPosition = new PointF(
-                                        Utils.ConvertPointsToPixels(resolution, paBounds.X - renderingSurfaceBounds.X),
-                                        Utils.ConvertPointsToPixels(resolution, paBounds.Y - renderingSurfaceBounds.Y));
+                                        Model.Math.Utils.ConvertPointsToPixels(resolution, paBounds.X - renderingSurfaceBounds.X),
+                                        Model.Math.Utils.ConvertPointsToPixels(resolution, paBounds.Y - renderingSurfaceBounds.Y));
                                     using (var printAreaPortion = await RenderPrintAreaProof(
                                             renderingContext, pa, proofConfig, proofRendering, colorProfilesProvider,
                                             resolution, printAreaPdfResolution.Value)
@@ -290,8 +290,8 @@ namespace Dalrivex.DesignAtoms.Rendering
                                     workspaceTransformParams: transformParams))
                             {
                                 var offsetToPrintArea = new PointF(
-                                    Utils.ConvertPointsToPixelsFloat(resolution, -renderBounds.X),
-                                    Utils.ConvertPointsToPixelsFloat(resolution, -renderBounds.Y));
+                                    Model.Math.Utils.ConvertPointsToPixelsFloat(resolution, -renderBounds.X),
+                                    Model.Math.Utils.ConvertPointsToPixelsFloat(resolution, -renderBounds.Y));
                                 bitmapGraphics.DrawImage(surfaceBitmapOver, offsetToPrintArea.X, offsetToPrintArea.Y,
                                     1);
                             }

@@ -401,7 +401,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                         Size = watermarkConfig.Text.FontSettings.Size,
                     },
                     Opacity = watermarkConfig.Text.Opacity,
-                    Color = new RgbColor(0,0,0,Convert.ToByte(255)),
+                    Color = new RgbColor(0,0,0,System.Convert.ToByte(255)),
                     BaselineLocation = new PointF(0, 0),
                 };
 
@@ -469,8 +469,8 @@ namespace Dalrivex.DesignAtoms.Rendering
                     // Rounds the tile count up so the tiles always cover the whole surface, and
                     // the last row or column may run past the edge. For example, an 800 wide
                     // surface with 300 wide tiles gives 3 columns, covering 900.
-                    var xRepeat = Convert.ToInt32(Math.Ceiling(surface.Width / imageWidth));
-                    var yRepeat = Convert.ToInt32(Math.Ceiling(surface.Height / imageHeight));
+                    var xRepeat = System.Convert.ToInt32(Math.Ceiling(surface.Width / imageWidth));
+                    var yRepeat = System.Convert.ToInt32(Math.Ceiling(surface.Height / imageHeight));
 
                     for (int x = 0; x < xRepeat; x++)
                     {
@@ -517,7 +517,7 @@ namespace Dalrivex.DesignAtoms.Rendering
 
             // The fractional width and height are rounded to whole pixels for the output size.
             return await RenderProofImage(product, previewRenderingConfig, 0, 0,
-                new Size(Convert.ToInt32(width), Convert.ToInt32(height)));
+                new Size(System.Convert.ToInt32(width), System.Convert.ToInt32(height)));
         }
 
         public ProductRenderer(IConfiguration configuration, IItemHandlerFactory itemHandlerFactory, IFileCache fileCache,

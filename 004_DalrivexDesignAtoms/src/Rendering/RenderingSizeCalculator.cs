@@ -25,11 +25,11 @@ namespace Dalrivex.DesignAtoms.Rendering
 
             if (value - lowerDoubleValue < delta)
             {
-                return Convert.ToInt32(lowerDoubleValue);
+                return System.Convert.ToInt32(lowerDoubleValue);
             }
             else
             {
-                return Convert.ToInt32(upperDoubleValue);
+                return System.Convert.ToInt32(upperDoubleValue);
             }
         }
     }

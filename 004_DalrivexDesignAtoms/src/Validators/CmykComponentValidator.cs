@@ -71,7 +71,7 @@ namespace Dalrivex.DesignAtoms.Validators
         {
             // Uses the invariant culture so "0.5" parses the same under any server locale; text
             // that is not a number throws FormatException.
-            var componentDoubleValue = Convert.ToDouble(value, CultureInfo.InvariantCulture.NumberFormat);
+            var componentDoubleValue = System.Convert.ToDouble(value, CultureInfo.InvariantCulture.NumberFormat);
 
             return componentDoubleValue >= 0 && componentDoubleValue <= _maxValue;
         }

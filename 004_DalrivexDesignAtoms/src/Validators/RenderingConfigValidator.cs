@@ -67,7 +67,7 @@ namespace Dalrivex.DesignAtoms.Validators
 
             // Dpi is compared through a helper for nullable floats instead of with the !=
             // operator.
-            if (!Utils.EqualsOfNullableFloats(first?.Dpi, other?.Dpi))
+            if (!Model.Math.Utils.EqualsOfNullableFloats(first?.Dpi, other?.Dpi))
             {
                 wrongParams.Add(nameof(RenderingConfig.HiResOutputRendering.Dpi));
             }

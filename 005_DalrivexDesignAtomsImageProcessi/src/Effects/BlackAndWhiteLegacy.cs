@@ -83,7 +83,7 @@ namespace Dalrivex.DesignAtoms.ImageProcessing.Effects
 
                 if (count > 0)
                 {
-                    half = Convert.ToInt32(v / count);
+                    half = System.Convert.ToInt32(v / count);
                 }
 
 
@@ -102,7 +102,7 @@ namespace Dalrivex.DesignAtoms.ImageProcessing.Effects
                 if (count > 0)
                 {
                     // Example: a histogram with 100 pixels at 50 and 100 at 150 gives half = 100.
-                    half = Convert.ToInt32(v / count);
+                    half = System.Convert.ToInt32(v / count);
                 }
 
                 lut.SetPoint(0, 0);

@@ -76,8 +76,8 @@ namespace Dalrivex.DesignAtoms.Configuration
             {
                 return Text == other.Text &&
                        FontSettings.Equals(FontSettings, other.FontSettings) &&
-                       Utils.EqualsOfFloatNumbers(Scale, other.Scale) &&
-                       Utils.EqualsOfFloatNumbers(Opacity, other.Opacity);
+                       Model.Math.Utils.EqualsOfFloatNumbers(Scale, other.Scale) &&
+                       Model.Math.Utils.EqualsOfFloatNumbers(Opacity, other.Opacity);
             }
 
             public override bool Equals(object obj)
@@ -131,7 +131,7 @@ namespace Dalrivex.DesignAtoms.Configuration
                 // Compares the storage ids, which GetBytes leaves out.
                 return Name == other.Name && StaticStorageId == other.StaticStorageId &&
                        StorageId == other.StorageId && Repeat == other.Repeat &&
-                       Utils.EqualsOfFloatNumbers(Opacity, other.Opacity);
+                       Model.Math.Utils.EqualsOfFloatNumbers(Opacity, other.Opacity);
             }
 
             public override bool Equals(object obj)

@@ -107,7 +107,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 rectangle.RotateAt(Angle, center);
             }
 
-            if (!Utils.EqualsOfFloatNumbers(72, dpi))
+            if (!Model.Math.Utils.EqualsOfFloatNumbers(72, dpi))
             {
                 // Brings the pixel measurement back to points. For example, at 200% zoom dpi is
                 // 192, so the scale is 0.375.
@@ -172,8 +172,8 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             var textBounds = advancedText.GetBlackBox(fontRegistry, graphics.DpiX, graphics.DpiY);
             // Each axis is scaled on its own to fill the rectangle, so text gets stretched, not
             // wrapped. A zero extent keeps scale 1, which avoids dividing by zero.
-            var scaleX = !Utils.EqualsOfFloatNumbers(textBounds.Width, 0) ? textRectangle.Width/textBounds.Width : 1;
-            var scaleY = !Utils.EqualsOfFloatNumbers(textBounds.Height, 0) ? textRectangle.Height/textBounds.Height : 1;
+            var scaleX = !Model.Math.Utils.EqualsOfFloatNumbers(textBounds.Width, 0) ? textRectangle.Width/textBounds.Width : 1;
+            var scaleY = !Model.Math.Utils.EqualsOfFloatNumbers(textBounds.Height, 0) ? textRectangle.Height/textBounds.Height : 1;
 
             float alignmentOffset = 0;
             if (Alignment != TextAlignment.Left)
@@ -207,7 +207,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     textRectangle.Y - textBounds.Y + alignmentOffset);
             }
 
-            if (!Utils.EqualsOfFloatNumbers(1, scaleX) || !Utils.EqualsOfFloatNumbers(1, scaleY))
+            if (!Model.Math.Utils.EqualsOfFloatNumbers(1, scaleX) || !Model.Math.Utils.EqualsOfFloatNumbers(1, scaleY))
             {
                 advancedText.Transform.Scale(scaleX, scaleY);
             }
@@ -242,7 +242,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             // DPI.
             var rRect = new RotatedRectangleF(TextRectangle, (float)Angle);
 
-            rRect = Utils.ConvertPointsToPixels(dpi, rRect);
+            rRect = Model.Math.Utils.ConvertPointsToPixels(dpi, rRect);
 
             return rRect;
         }

@@ -89,10 +89,10 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             var sourceCenter = source.GetCenter();
             // A zero-size source gives scale 0 instead of dividing by zero, so a handler built
             // with the parameterless-bounds constructor stays collapsed whatever target is set.
-            var sx = Utils.EqualsOfFloatNumbers(source.Width, 0)
+            var sx = Model.Math.Utils.EqualsOfFloatNumbers(source.Width, 0)
                 ? 0.0f
                 : target.Width / source.Width;
-            var sy = Utils.EqualsOfFloatNumbers(source.Height, 0)
+            var sy = Model.Math.Utils.EqualsOfFloatNumbers(source.Height, 0)
                 ? 0.0f
                 : target.Height / source.Height;
             var angle = target.Angle;
@@ -170,7 +170,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 value = Math.Max(0, Math.Min(value, 1));
 
                 // Writing only on a real change avoids touching Item for float noise.
-                if (!Utils.EqualsOfFloatNumbers(Item.Opacity, value))
+                if (!Model.Math.Utils.EqualsOfFloatNumbers(Item.Opacity, value))
                 {
                     Item.Opacity = value;
                 }
@@ -273,7 +273,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 GetTransformedVectorMask(Transform.Clone(), ControlCenter, rotate).ToAdvancedPath();
             // Paths are built in points at 72 DPI; other DPI values scale them, for example 300
             // DPI gives a factor of about 4.17.
-            if (Utils.EqualsOfFloatNumbers(dpi, 72.0f))
+            if (Model.Math.Utils.EqualsOfFloatNumbers(dpi, 72.0f))
             {
                 return path;
             }
@@ -297,7 +297,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             var dY = vectorMaskCenter.Y - controlCenter.Y;
             // Rotation is applied here around the item center and then zeroed, so Transform below
             // does only scale and shift.
-            if (!Utils.EqualsOfFloatNumbers(transform.Angle, 0) && rotate)
+            if (!Model.Math.Utils.EqualsOfFloatNumbers(transform.Angle, 0) && rotate)
             {
                 vectorMask.RotateAt(transform.Angle, controlCenter);
             }
@@ -322,7 +322,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         protected internal virtual AdvancedDrawing.Path GetDrawingPath(float dpi = 72.0f)
         {
             var path = GetPath();
-            if (Utils.EqualsOfFloatNumbers(dpi, 72.0f))
+            if (Model.Math.Utils.EqualsOfFloatNumbers(dpi, 72.0f))
             {
                 return path;
             }
@@ -339,12 +339,12 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         {
             // Dashes are converted from pixels to points unless the border width is not fixed and
             // the DPI is not 72.
-            if (!fixedBorderWidth && !Utils.EqualsOfFloatNumbers(dpi, 72f))
+            if (!fixedBorderWidth && !Model.Math.Utils.EqualsOfFloatNumbers(dpi, 72f))
             {
                 return dash;
             }
 
-            var actualDash = Utils.ConvertPixelsToPoints(dpi, dash);
+            var actualDash = Model.Math.Utils.ConvertPixelsToPoints(dpi, dash);
             return actualDash?.ToArray();
         }
     }

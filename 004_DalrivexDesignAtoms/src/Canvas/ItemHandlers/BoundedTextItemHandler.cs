@@ -94,7 +94,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             ValidRect = true;
 
             if (oldTransform.HasTranslate || oldTransform.HasScale || 
-                !Utils.EqualsOfFloatNumbers(oldTransform.Angle, oldAngle))
+                !Model.Math.Utils.EqualsOfFloatNumbers(oldTransform.Angle, oldAngle))
             {
                 var newRect = new RotatedRectangleF(TextRectangle, 0f);
                 newRect.Transform(oldTransform, ControlCenter);
@@ -132,7 +132,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 // Only an item with a stroke or shadow loses its cached rectangle when this value
                 // changes; the same rule holds for the setters below.
                 ValidRect = ValidRect && ((Stroke == null && Shadow == null) ||
-                    Utils.EqualsOfFloatNumbers(Item.WrappingMargin, value));
+                    Model.Math.Utils.EqualsOfFloatNumbers(Item.WrappingMargin, value));
                 Item.WrappingMargin = value;
             }
         }
@@ -244,7 +244,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 // The frame is scaled by the inverse before the text transform scales it back. For
                 // example, with hScale 2 a 100 wide frame is laid out 50 wide, then drawn 100
                 // wide.
-                if (!Utils.EqualsOfFloatNumbers(1, hScale) || !Utils.EqualsOfFloatNumbers(1, vScale))
+                if (!Model.Math.Utils.EqualsOfFloatNumbers(1, hScale) || !Model.Math.Utils.EqualsOfFloatNumbers(1, vScale))
                 {
                     var rect = new RotatedRectangleF(rectangle, 0f);
                     rect.Scale(1f / hScale, 1f / vScale);
@@ -311,12 +311,12 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
                 var rect = GetDrawingTextRectangle(dpi);
                 // If the box did not grow, the unrotated drawing rectangle is returned as it is.
-                if (difference < 0f || Utils.EqualsOfFloatNumbers(difference, 0))
+                if (difference < 0f || Model.Math.Utils.EqualsOfFloatNumbers(difference, 0))
                     return rect;
                 rect.Height += difference;
                 var radiansAngle = Item.Transform.Angle;
-                float sin = (float)Math.Sin(Utils.ConvertDegreeToRadian(radiansAngle));
-                float cos = (float)Math.Cos(Utils.ConvertDegreeToRadian(radiansAngle));
+                float sin = (float)Math.Sin(Model.Math.Utils.ConvertDegreeToRadian(radiansAngle));
+                float cos = (float)Math.Cos(Model.Math.Utils.ConvertDegreeToRadian(radiansAngle));
                 var halfDifference = difference / 2;
                 // Growth comes out around the center, so Top and Bottom move the center half the
                 // extra height along the rotated vertical axis. Center stays where it is.
@@ -330,7 +330,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                         break;
                 }
                 // The border width is added so a stroke is not clipped by the grown box.
-                var warpingValue = Utils.ConvertPointsToPixelsFloat(dpi, GetBorderWidth(dpi));
+                var warpingValue = Model.Math.Utils.ConvertPointsToPixelsFloat(dpi, GetBorderWidth(dpi));
                 rect.Width += warpingValue;
                 rect.Height += warpingValue;
                 return rect;
@@ -349,7 +349,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             text.Frames[0] = (TextFrame)GetTextFrame(maximumTextRectangle, Dalrivex.GraphicsMill.AdvancedDrawing.CopyfittingMode.Overflow, IsVertical);
             var blackBox = text.GetBlackBox(fontRegistry, dpi, dpi);
             var difference = blackBox.Height - previousBlackBox.Height;
-            if (difference < 0f || Utils.EqualsOfFloatNumbers(difference, 0))
+            if (difference < 0f || Model.Math.Utils.EqualsOfFloatNumbers(difference, 0))
             {
                 // If the text already fits, the original frame is put back, so the strategy never
                 // shrinks the box.
@@ -464,8 +464,8 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
             // The text counts as cropped only when the real layout matches neither the
             // unbounded-height nor the unbounded-width layout, within 0.01.
-            return !Utils.EqualsOfRectangleF(actualRect, expectedRect, 1e-2) &&
-                   !Utils.EqualsOfRectangleF(actualRect, expectedRectHeight, 1e-2);
+            return !Model.Math.Utils.EqualsOfRectangleF(actualRect, expectedRect, 1e-2) &&
+                   !Model.Math.Utils.EqualsOfRectangleF(actualRect, expectedRectHeight, 1e-2);
         }
 
         protected internal override System.Drawing.RectangleF MeasureText(float dpi = 72, bool includeMargins = true, Func<string, Graphics, bool, FontRegistry, Text> createAdvancedText = null, bool withShadowAndStroke = true)
@@ -508,7 +508,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             // Rotates text rectangle for a specified angle.
             var rect = new RotatedRectangleF(TextRectangle, (float)Angle);
 
-                rect = Utils.ConvertPointsToPixels(dpi, rect);
+                rect = Model.Math.Utils.ConvertPointsToPixels(dpi, rect);
 
             return rect;
         }
@@ -528,7 +528,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             int increase = (int)(Math.Min(currentRect.Width, currentRect.Height) * 0.1f);
             if (increase % 2 == 1)
                 increase++;
-            increase = Math.Max(increase, System.Convert.ToInt32(Utils.ConvertPointsToPixelsFloat(dpi, 2)));
+            increase = Math.Max(increase, System.Convert.ToInt32(Model.Math.Utils.ConvertPointsToPixelsFloat(dpi, 2)));
             var incrementedRect = new System.Drawing.RectangleF(currentRect.X, currentRect.Y, currentRect.Width + increase, currentRect.Height + increase);
             // The left edge is moved back so that centered or right-aligned text keeps its anchor
             // while the frame grows.
@@ -569,7 +569,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             // If the text already fills or overflows the frame, it stays top-aligned.
             if (offset <= 0f)
                 return;
-            if (!Utils.EqualsOfFloatNumbers(1, VerticalScale))
+            if (!Model.Math.Utils.EqualsOfFloatNumbers(1, VerticalScale))
                 offset *= 1 / VerticalScale;
             currentRect.Y += offset;
             currentRect.Height -= offset;

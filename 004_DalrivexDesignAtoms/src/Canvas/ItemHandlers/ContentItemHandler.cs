@@ -685,7 +685,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     {
                         graphics.Transform.Scale(scaleWidth.Value, scaleHeight.Value);
                         var scaledlocation = new PointF(location).Scale(1 / scaleWidth.Value, 1 / scaleHeight.Value);
-                        location = new Point(Convert.ToInt32(Math.Ceiling(scaledlocation.X)), Convert.ToInt32(Math.Ceiling(scaledlocation.Y)));
+                        location = new Point(System.Convert.ToInt32(Math.Ceiling(scaledlocation.X)), System.Convert.ToInt32(Math.Ceiling(scaledlocation.Y)));
                     }
                     // The opacity computed here is used only on the device-profile path; the other
                     // branch passes Opacity directly.

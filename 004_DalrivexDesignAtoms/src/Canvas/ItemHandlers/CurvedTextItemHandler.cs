@@ -215,7 +215,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     0);
 
                 //Если dpi отличается от 72, то конвертируем textSize
-                if (!Utils.EqualsOfFloatNumbers(72, dpi))
+                if (!Model.Math.Utils.EqualsOfFloatNumbers(72, dpi))
                 {
                     // This returns the measurement to points. For example, a 192-pixel width at
                     // 192 dpi becomes 72.
@@ -286,7 +286,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             if (textSize.IsEmpty)
             {
                 var resultX = new PointF(TextPath.GetFirstPoint());
-                if(!Utils.EqualsOfFloatNumbers(72, dpi))
+                if(!Model.Math.Utils.EqualsOfFloatNumbers(72, dpi))
                 {
                     return resultX.Scale(dpi / 72, dpi / 72);
                 }
@@ -355,8 +355,8 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 var curvedTextPath = GetDrawingTextPath(dpi);
 
                 //Если был сделан скейл текста, то нужно скейлить теперь путь, чтобы не было смещений
-                if (!Utils.EqualsOfFloatNumbers(1, HorizontalScale) ||
-                    !Utils.EqualsOfFloatNumbers(1, VerticalScale))
+                if (!Model.Math.Utils.EqualsOfFloatNumbers(1, HorizontalScale) ||
+                    !Model.Math.Utils.EqualsOfFloatNumbers(1, VerticalScale))
                 {
                     // The text is scaled by its transform afterwards, so the baseline is
                     // pre-divided. For a HorizontalScale of 2 the path is halved and then doubled
@@ -401,7 +401,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             // The handler's path stays in points, and only the clone is converted.
             var result = (Path)TextPath.Clone();
 
-            result = Utils.ConvertPointsToPixels(dpi, result);
+            result = Model.Math.Utils.ConvertPointsToPixels(dpi, result);
             return result;
         }
 

@@ -74,11 +74,11 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             // The width is scaled by the graphics' current X scale, so a pre-scaled Graphics still
             // gets the right pen thickness.
             var lineWidth = Math.Abs(GetWidth(dpi * graphics.Transform.Elements[0]));
-            if (Utils.EqualsOfFloatNumbers(0, lineWidth))
+            if (Model.Math.Utils.EqualsOfFloatNumbers(0, lineWidth))
                 return;
             var paths = GetPaths();
             //Если был произведен скейл, то нужно взять этот параметр в расчет
-            if (!Utils.EqualsOfFloatNumbers(dpi, 72))
+            if (!Model.Math.Utils.EqualsOfFloatNumbers(dpi, 72))
             {
                 using (var matrix = new System.Drawing.Drawing2D.Matrix())
                 {

@@ -146,7 +146,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             var paths = GetPaths(dpi);
 
             //Если был произведен скейл, то нужно взять этот параметр в расчет
-            if (!Utils.EqualsOfFloatNumbers(dpi, 72))
+            if (!Model.Math.Utils.EqualsOfFloatNumbers(dpi, 72))
             {
                 using (var matrix = new Matrix())
                 {
@@ -253,7 +253,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         {
             if (FixedLineWidth)
             {
-                return Utils.ConvertPixelsToPoints(dpi, LineWidth);
+                return Model.Math.Utils.ConvertPixelsToPoints(dpi, LineWidth);
             }
             return LineWidth;
         }

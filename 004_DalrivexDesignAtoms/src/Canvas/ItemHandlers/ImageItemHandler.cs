@@ -432,7 +432,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             // Opacity is a fraction scaled to a byte, and it falls back to the configured default
             // when unset. For example, 0.5 gives Math.Round(127.5) = 128. Values outside 0..1 make
             // Convert.ToByte throw OverflowException.
-            byte opacity = Convert.ToByte(Math.Round(MaxOpacity * (overlayEffect.Opacity ?? conf.DefaultColorOverlayOpacity)));
+            byte opacity = System.Convert.ToByte(Math.Round(MaxOpacity * (overlayEffect.Opacity ?? conf.DefaultColorOverlayOpacity)));
             switch (overlayEffect.Color)
             {
                 case RgbColor rgbColor:

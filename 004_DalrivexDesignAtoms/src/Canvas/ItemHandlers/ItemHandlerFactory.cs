@@ -198,9 +198,9 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 case CurvedTextItem curvedItem when
                     curvedItem.FitToPath:
                 case BoundedTextItem boundedItem when
-                    Utils.EqualsOfFloatNumbers(boundedItem.FirstBaselineMinOffset, 0):
+                    Model.Math.Utils.EqualsOfFloatNumbers(boundedItem.FirstBaselineMinOffset, 0):
                 case PathBoundedTextItem pathBoundedItem when
-                    Utils.EqualsOfFloatNumbers(pathBoundedItem.FirstBaselineMinOffset, 0):
+                    Model.Math.Utils.EqualsOfFloatNumbers(pathBoundedItem.FirstBaselineMinOffset, 0):
                     return true;
             }
 

@@ -205,30 +205,30 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 switch (layoutSettings.Orientation)
                 {
                     case AutoLayoutSettings.AutoLayoutOrientation.Horizontal
-                        when Utils.EqualsOfFloatNumbers(tops.Max(), tops.Min()):
+                        when Model.Math.Utils.EqualsOfFloatNumbers(tops.Max(), tops.Min()):
                         alignItems = AutoLayoutSettings.AutoLayoutAlignItems.Top;
                         break;
                     case AutoLayoutSettings.AutoLayoutOrientation.Horizontal
-                        when Utils.EqualsOfFloatNumbers(verticalCenters.Max(), verticalCenters.Min()):
+                        when Model.Math.Utils.EqualsOfFloatNumbers(verticalCenters.Max(), verticalCenters.Min()):
                         alignItems = AutoLayoutSettings.AutoLayoutAlignItems.Center;
                         break;
                     case AutoLayoutSettings.AutoLayoutOrientation.Horizontal
-                        when Utils.EqualsOfFloatNumbers(bottoms.Max(), bottoms.Min()):
+                        when Model.Math.Utils.EqualsOfFloatNumbers(bottoms.Max(), bottoms.Min()):
                         alignItems = AutoLayoutSettings.AutoLayoutAlignItems.Bottom;
                         break;
                     case AutoLayoutSettings.AutoLayoutOrientation.Horizontal:
                         alignItems = AutoLayoutSettings.AutoLayoutAlignItems.Automatic;
                         break;
                     case AutoLayoutSettings.AutoLayoutOrientation.Vertical
-                        when Utils.EqualsOfFloatNumbers(lefts.Max(), lefts.Min()):
+                        when Model.Math.Utils.EqualsOfFloatNumbers(lefts.Max(), lefts.Min()):
                         alignItems = AutoLayoutSettings.AutoLayoutAlignItems.Left;
                         break;
                     case AutoLayoutSettings.AutoLayoutOrientation.Vertical
-                        when Utils.EqualsOfFloatNumbers(horizontalCenters.Max(), horizontalCenters.Min()):
+                        when Model.Math.Utils.EqualsOfFloatNumbers(horizontalCenters.Max(), horizontalCenters.Min()):
                         alignItems = AutoLayoutSettings.AutoLayoutAlignItems.Center;
                         break;
                     case AutoLayoutSettings.AutoLayoutOrientation.Vertical
-                        when Utils.EqualsOfFloatNumbers(rights.Max(), rights.Min()):
+                        when Model.Math.Utils.EqualsOfFloatNumbers(rights.Max(), rights.Min()):
                         alignItems = AutoLayoutSettings.AutoLayoutAlignItems.Right;
                         break;
                     case AutoLayoutSettings.AutoLayoutOrientation.Vertical:
@@ -360,8 +360,8 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     var b = bHandler.Rectangle.Clone();
                     b.RotateAt(-_angle, _center);
                     return _orientation == AutoLayoutSettings.AutoLayoutOrientation.Horizontal
-                        ? Convert.ToInt32(a.Bounds.Left - b.Bounds.Left)
-                        : Convert.ToInt32(a.Bounds.Top - b.Bounds.Top);
+                        ? System.Convert.ToInt32(a.Bounds.Left - b.Bounds.Left)
+                        : System.Convert.ToInt32(a.Bounds.Top - b.Bounds.Top);
                 }
                 catch (Exception ex)
                 {

@@ -216,14 +216,14 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 			var wrappedItem = Item as IWrappedTextItem;
 			if (wrappedItem?.WrappingPath != null && !wrappedItem.WrappingPath.IsEmpty)
 			{
-				var center = Utils.ConvertPointsToPixels(scaleFactor, Rectangle).Center.ToPointF();
+				var center = Model.Math.Utils.ConvertPointsToPixels(scaleFactor, Rectangle).Center.ToPointF();
 				// The margin uses dpi without preview scale, unlike the path and center.
-				var margin = Utils.ConvertPointsToPixels(dpi, wrappedItem.WrappingMargin);
+				var margin = Model.Math.Utils.ConvertPointsToPixels(dpi, wrappedItem.WrappingMargin);
 
-				Path wrappingPathTransformed = Utils.ConvertPointsToPixels(scaleFactor, wrappedItem.WrappingPath);
+				Path wrappingPathTransformed = Model.Math.Utils.ConvertPointsToPixels(scaleFactor, wrappedItem.WrappingPath);
 				// Rotates the wrap shape back by the item angle so it lines up with the unrotated
 				// frames.
-				if (!Utils.EqualsOfFloatNumbers(Angle, 0, 0.0001d))
+				if (!Model.Math.Utils.EqualsOfFloatNumbers(Angle, 0, 0.0001d))
 				{
 					wrappingPathTransformed.RotateAt(-Angle, new PointF(center));
 				}

@@ -479,7 +479,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                             return this.CreateAdvancedText(text, graphics, modifyBoundingPaths, isVector, custFontReg);
                         });
 
-                textCropped = !Utils.EqualsOfRectangleF(baseBounds, extendedBounds);
+                textCropped = !Model.Math.Utils.EqualsOfRectangleF(baseBounds, extendedBounds);
             }
             else
             {
@@ -528,7 +528,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 // the result without changing the item's stored paths.
                 var path = (Path)sourcePath.Clone();
 
-                path = Utils.ConvertPointsToPixels(dpi, path);
+                path = Model.Math.Utils.ConvertPointsToPixels(dpi, path);
 
                 yield return path;
             }

@@ -364,7 +364,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         {
             Path path = GetPath();
 
-            if (!Utils.EqualsOfFloatNumbers(dpi, 72.0F))
+            if (!Model.Math.Utils.EqualsOfFloatNumbers(dpi, 72.0F))
             {
                 using (System.Drawing.Drawing2D.Matrix transform = new System.Drawing.Drawing2D.Matrix())
                 {
@@ -524,7 +524,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 // Translate and Scale stay in the graphics transform after the drawer runs; only
                 // the scale is undone at the end, not the offset.
                 e.Graphics.Transform.Translate(offset.X, offset.Y);
-                if (!Utils.EqualsOfFloatNumbers(scale, 1.0f))
+                if (!Model.Math.Utils.EqualsOfFloatNumbers(scale, 1.0f))
                 {
                     e.Graphics.Transform.Scale(scale, scale);
                 }
@@ -544,7 +544,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     e.Graphics.ClippingPaths.Remove(path);
                 }
 
-                if (!Utils.EqualsOfFloatNumbers(scale, 1.0f))
+                if (!Model.Math.Utils.EqualsOfFloatNumbers(scale, 1.0f))
                 {
                     e.Graphics.Transform.Scale(1 / scale, 1 / scale);
                 }
@@ -563,14 +563,14 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             drawer.Draw += DelegatesUtils.CreateAutoUnsubscribeEventHandler(drawer, (sender, e) =>
             {
                 e.Graphics.Transform.Translate(offset.X, offset.Y);
-                if (!Utils.EqualsOfFloatNumbers(scale, 1.0f))
+                if (!Model.Math.Utils.EqualsOfFloatNumbers(scale, 1.0f))
                 {
                     e.Graphics.Transform.Scale(scale, scale);
                 }
 
                 StrokeShape(e.Graphics, colorSettings, destinationPixelFormat, profilesProvider);
 
-                if (!Utils.EqualsOfFloatNumbers(scale, 1.0f))
+                if (!Model.Math.Utils.EqualsOfFloatNumbers(scale, 1.0f))
                 {
                     e.Graphics.Transform.Scale(1 / scale, 1 / scale);
                 }

@@ -48,7 +48,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 			get { return this.Item.BaselineLocation; }
 			set
 			{
-				if (Utils.EqualsOfPointF(this.BaselineLocation, value))
+				if (Model.Math.Utils.EqualsOfPointF(this.BaselineLocation, value))
 					return;
 
 				this.Item.BaselineLocation = value;
@@ -100,7 +100,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 			else
 				r.RotateAt(this.Angle, rotationCenter);
 
-			if (!Utils.EqualsOfFloatNumbers(72, dpi))
+			if (!Model.Math.Utils.EqualsOfFloatNumbers(72, dpi))
 				r.Scale(72f / dpi, 72f / dpi);
 			Path = Path.CreateRectanglePath(r.ToRectangleF());
 
@@ -170,7 +170,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 				Vertical = IsVertical
 			};
 
-			if (!Utils.EqualsOfFloatNumbers(1, HorizontalScale) || !Utils.EqualsOfFloatNumbers(1, VerticalScale))
+			if (!Model.Math.Utils.EqualsOfFloatNumbers(1, HorizontalScale) || !Model.Math.Utils.EqualsOfFloatNumbers(1, VerticalScale))
 			{
 				// The pivot is divided by the scale because the text transform multiplies it back,
 				// keeping the baseline in place.
@@ -194,7 +194,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
 		private PointF GetDrawingBaselineLocation(float dpi = 72)
 		{
-			return Utils.ConvertPointsToPixelsFloat(dpi, new PointF(this.BaselineLocation));
+			return Model.Math.Utils.ConvertPointsToPixelsFloat(dpi, new PointF(this.BaselineLocation));
 		}
 	}
 }

@@ -209,7 +209,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             var width = Math.Abs(GetWidth(dpi * graphics.Transform.Elements[0]));
 
             // Do not draw if 0 width
-            if (Utils.EqualsOfFloatNumbers(0, width))
+            if (Model.Math.Utils.EqualsOfFloatNumbers(0, width))
                 return;
 
             // Opacity is generated as a separate value only for PDF output, which is marked by a

@@ -46,7 +46,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 		{
 			get
 			{
-				if (!Item.IncludeBorder || Utils.EqualsOfFloatNumbers(BorderWidth, 0))
+				if (!Item.IncludeBorder || Model.Math.Utils.EqualsOfFloatNumbers(BorderWidth, 0))
 					return base.Bounds;
 
 				//Set border bounds
@@ -93,7 +93,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
 			// A fixed border keeps its on-screen size, so it is divided by the zoom factor before
 			// the path is scaled up by dpi/72.
-			float borderWidth = this.FixedBorderWidth && Utils.EqualsOfFloatNumbers(dpi, 72) == false ? this.BorderWidth * 72f / dpi : this.BorderWidth;
+			float borderWidth = this.FixedBorderWidth && Model.Math.Utils.EqualsOfFloatNumbers(dpi, 72) == false ? this.BorderWidth * 72f / dpi : this.BorderWidth;
 
 			// The whole border width is added because the rectangle grows around its centre, half
 			// on each side.
@@ -103,7 +103,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 			var result = tempBounds.GetPath();
 
 			// The path is built in points; at any other dpi it is scaled, e.g. 144 dpi doubles it.
-			if (!Utils.EqualsOfFloatNumbers(dpi, 72))
+			if (!Model.Math.Utils.EqualsOfFloatNumbers(dpi, 72))
 				using (var transform = new Matrix())
 				{
 					var scale = dpi / 72f;

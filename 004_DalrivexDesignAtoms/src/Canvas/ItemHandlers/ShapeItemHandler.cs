@@ -160,8 +160,8 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         {
             // The width is converted from pixels to points when it is fixed or the dpi is 72;
             // otherwise the stored value is used as is.
-            return FixedBorderWidth || Utils.EqualsOfFloatNumbers(dpi, 72)
-                ? Utils.ConvertPixelsToPoints(dpi, BorderWidth)
+            return FixedBorderWidth || Model.Math.Utils.EqualsOfFloatNumbers(dpi, 72)
+                ? Model.Math.Utils.ConvertPixelsToPoints(dpi, BorderWidth)
                 : BorderWidth;
         }
 
@@ -174,14 +174,14 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 // Offset and scale are applied before drawing and the scale is undone afterwards,
                 // so the shared transform keeps only the translation.
                 e.Graphics.Transform.Translate(offset.X, offset.Y);
-                if (!Utils.EqualsOfFloatNumbers(scale, 1.0f))
+                if (!Model.Math.Utils.EqualsOfFloatNumbers(scale, 1.0f))
                     e.Graphics.Transform.Scale(scale, scale);
 
                 // Fill is drawn before stroke so the border stays on top of the interior.
                 FillShape(e.Graphics, colorSettings, destinationPixelFormat, profilesProvider, false);
                 StrokeShape(e.Graphics, colorSettings, destinationPixelFormat, profilesProvider, false);
 
-                if (!Utils.EqualsOfFloatNumbers(scale, 1.0f))
+                if (!Model.Math.Utils.EqualsOfFloatNumbers(scale, 1.0f))
                     e.Graphics.Transform.Scale(1 / scale, 1 / scale);
             }));
 
@@ -242,7 +242,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 var borderWidth = Math.Abs(GetBorderWidth(dpiX * graphics.Transform.Elements[0]));
 
                 // A zero width draws no border at all, including the alternate dash colour.
-                if (!Utils.EqualsOfFloatNumbers(0, borderWidth))
+                if (!Model.Math.Utils.EqualsOfFloatNumbers(0, borderWidth))
                 {
                     using (var path = GetDrawingPath(dpiX))
                     {
@@ -317,10 +317,10 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         {
             // Bounds are in points and are converted with the horizontal dpi for both axes; width
             // and height are rounded to whole pixels.
-            var x = Utils.ConvertPointsToPixelsFloat(graphics.DpiX, this.Bounds.X);
-            var y = Utils.ConvertPointsToPixelsFloat(graphics.DpiX, this.Bounds.Y);
-            var width = Convert.ToInt32(Utils.ConvertPointsToPixelsFloat(graphics.DpiX, this.Bounds.Width));
-            var height = Convert.ToInt32(Utils.ConvertPointsToPixelsFloat(graphics.DpiX, this.Bounds.Height));
+            var x = Model.Math.Utils.ConvertPointsToPixelsFloat(graphics.DpiX, this.Bounds.X);
+            var y = Model.Math.Utils.ConvertPointsToPixelsFloat(graphics.DpiX, this.Bounds.Y);
+            var width = System.Convert.ToInt32(Model.Math.Utils.ConvertPointsToPixelsFloat(graphics.DpiX, this.Bounds.Width));
+            var height = System.Convert.ToInt32(Model.Math.Utils.ConvertPointsToPixelsFloat(graphics.DpiX, this.Bounds.Height));
 
             // The bitmap uses a pixel format of the destination colour space with alpha, filled
             // with that format's transparent colour, so areas outside the shape stay see-through.

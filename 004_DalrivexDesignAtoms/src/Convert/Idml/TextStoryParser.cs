@@ -130,11 +130,11 @@ namespace Dalrivex.DesignAtoms.Convert.Idml
                 }
             }
             // A zero baseline shift or leading (within 0.0001) is left out of the style.
-            if (!Utils.EqualsOfFloatNumbers(0, span.BaselineShift, FloatPrecision))
+            if (!Model.Math.Utils.EqualsOfFloatNumbers(0, span.BaselineShift, FloatPrecision))
             {
                 styleString += $"baseline-shift:{span.BaselineShift}pt;";
             }
-            if (!Utils.EqualsOfFloatNumbers(0, span.Leading, FloatPrecision))
+            if (!Model.Math.Utils.EqualsOfFloatNumbers(0, span.Leading, FloatPrecision))
             {
                 styleString += $"leading:{span.Leading}pt;";
             }
@@ -382,15 +382,15 @@ namespace Dalrivex.DesignAtoms.Convert.Idml
             {
                 foreach (var span in paragraph.Spans)
                 {
-                    if (!Utils.EqualsOfFloatNumbers(leading, span.Leading, FloatPrecision) ||
-                        !Utils.EqualsOfFloatNumbers(autoLeading, span.AutoLeading, FloatPrecision))
+                    if (!Model.Math.Utils.EqualsOfFloatNumbers(leading, span.Leading, FloatPrecision) ||
+                        !Model.Math.Utils.EqualsOfFloatNumbers(autoLeading, span.AutoLeading, FloatPrecision))
                         return null;
                 }
             }
 
             //if autoleading been changed, parse it
-            if (Utils.EqualsOfFloatNumbers(leading, 0, FloatPrecision) &&
-                !Utils.EqualsOfFloatNumbers(autoLeading, 120, FloatPrecision))
+            if (Model.Math.Utils.EqualsOfFloatNumbers(leading, 0, FloatPrecision) &&
+                !Model.Math.Utils.EqualsOfFloatNumbers(autoLeading, 120, FloatPrecision))
                 return firstSpan.FontSize * autoLeading / 100;
 
             return leading;
@@ -446,7 +446,7 @@ namespace Dalrivex.DesignAtoms.Convert.Idml
             {
                 foreach (var span in paragraph.Spans)
                 {
-                    if (!Utils.EqualsOfFloatNumbers(baselineShift, span.BaselineShift, FloatPrecision))
+                    if (!Model.Math.Utils.EqualsOfFloatNumbers(baselineShift, span.BaselineShift, FloatPrecision))
                         return null;
                 }
             }
@@ -494,11 +494,11 @@ namespace Dalrivex.DesignAtoms.Convert.Idml
             if (p1 == null || p2 == null)
                 return false;
 
-            return Utils.EqualsOfFloatNumbers(p1.FirstLineIndent, p2.FirstLineIndent, FloatPrecision) &&
-                   Utils.EqualsOfFloatNumbers(p1.LeftIndent, p2.LeftIndent, FloatPrecision) &&
-                   Utils.EqualsOfFloatNumbers(p1.RightIndent, p2.RightIndent, FloatPrecision) &&
-                   Utils.EqualsOfFloatNumbers(p1.SpaceAfter, p2.SpaceAfter, FloatPrecision) &&
-                   Utils.EqualsOfFloatNumbers(p1.SpaceBefore, p2.SpaceBefore, FloatPrecision) &&
+            return Model.Math.Utils.EqualsOfFloatNumbers(p1.FirstLineIndent, p2.FirstLineIndent, FloatPrecision) &&
+                   Model.Math.Utils.EqualsOfFloatNumbers(p1.LeftIndent, p2.LeftIndent, FloatPrecision) &&
+                   Model.Math.Utils.EqualsOfFloatNumbers(p1.RightIndent, p2.RightIndent, FloatPrecision) &&
+                   Model.Math.Utils.EqualsOfFloatNumbers(p1.SpaceAfter, p2.SpaceAfter, FloatPrecision) &&
+                   Model.Math.Utils.EqualsOfFloatNumbers(p1.SpaceBefore, p2.SpaceBefore, FloatPrecision) &&
                    p1.Justification == p2.Justification;
         }
 
@@ -520,7 +520,7 @@ namespace Dalrivex.DesignAtoms.Convert.Idml
 
                 // Pen and brush colours are compared with ==, so whether two equal colours match
                 // depends on how Color defines that operator.
-                return p1.Color == p2.Color && Utils.EqualsOfFloatNumbers(p1.Width, p2.Width, FloatPrecision);
+                return p1.Color == p2.Color && Model.Math.Utils.EqualsOfFloatNumbers(p1.Width, p2.Width, FloatPrecision);
             };
 
             Func<SolidBrush, SolidBrush, bool> brushEqualFunc = (b1, b2) =>
@@ -537,11 +537,11 @@ namespace Dalrivex.DesignAtoms.Convert.Idml
             // Font size, scales, leading and tracking are compared within 0.0001; auto-leading,
             // baseline shift and skew are not compared.
             return
-                Utils.EqualsOfFloatNumbers(s1.HorizontalScale, s2.HorizontalScale, FloatPrecision) &&
-                Utils.EqualsOfFloatNumbers(s1.VerticalScale, s2.VerticalScale, FloatPrecision) &&
-                Utils.EqualsOfFloatNumbers(s1.FontSize, s2.FontSize, FloatPrecision) &&
-                Utils.EqualsOfFloatNumbers(s1.Leading, s2.Leading, FloatPrecision) &&
-                Utils.EqualsOfFloatNumbers(s1.Tracking, s2.Tracking, FloatPrecision) &&
+                Model.Math.Utils.EqualsOfFloatNumbers(s1.HorizontalScale, s2.HorizontalScale, FloatPrecision) &&
+                Model.Math.Utils.EqualsOfFloatNumbers(s1.VerticalScale, s2.VerticalScale, FloatPrecision) &&
+                Model.Math.Utils.EqualsOfFloatNumbers(s1.FontSize, s2.FontSize, FloatPrecision) &&
+                Model.Math.Utils.EqualsOfFloatNumbers(s1.Leading, s2.Leading, FloatPrecision) &&
+                Model.Math.Utils.EqualsOfFloatNumbers(s1.Tracking, s2.Tracking, FloatPrecision) &&
                 penEqualFunc(s1.Pen, s2.Pen) &&
                 brushEqualFunc(s1.Brush as SolidBrush, s2.Brush as SolidBrush) &&
                 s1.Underline == s2.Underline &&

@@ -35,8 +35,8 @@ namespace Dalrivex.DesignAtoms.Convert.Pdf
                 {
                     // Size follows the trim box, not the full page, so the item matches the
                     // cropped image dimensions.
-                    int width = System.Convert.ToInt32(Utils.ConvertPixelsToPoints(reader.DpiX, trimBox.Width));
-                    int height = System.Convert.ToInt32(Utils.ConvertPixelsToPoints(reader.DpiY, trimBox.Height));
+                    int width = System.Convert.ToInt32(Model.Math.Utils.ConvertPixelsToPoints(reader.DpiX, trimBox.Width));
+                    int height = System.Convert.ToInt32(Model.Math.Utils.ConvertPixelsToPoints(reader.DpiY, trimBox.Height));
 
                     // The cache receives the cropped stream, not the original upload, and the item
                     // is placed at the origin.

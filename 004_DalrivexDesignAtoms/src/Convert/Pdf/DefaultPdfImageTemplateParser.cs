@@ -25,8 +25,8 @@ namespace Dalrivex.DesignAtoms.Convert.Pdf
             {
                 // Pixel size is converted to points at the reader's DPI and rounded to the nearest
                 // integer.
-                int width = System.Convert.ToInt32(Utils.ConvertPixelsToPoints(reader.DpiX, reader.Width));
-                int height = System.Convert.ToInt32(Utils.ConvertPixelsToPoints(reader.DpiY, reader.Height));
+                int width = System.Convert.ToInt32(Model.Math.Utils.ConvertPixelsToPoints(reader.DpiX, reader.Width));
+                int height = System.Convert.ToInt32(Model.Math.Utils.ConvertPixelsToPoints(reader.DpiY, reader.Height));
 
                 // The original PDF stream is cached unchanged, and the item covers the full page
                 // from the origin.

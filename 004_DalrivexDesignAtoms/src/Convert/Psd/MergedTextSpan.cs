@@ -84,10 +84,10 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
                 && Caps == other.Caps
                 && Color == other.Color
                 && FontName == other.FontName
-                && Utils.EqualsOfFloatNumbers(FontSize, other.FontSize, 0.0001)
-                && Utils.EqualsOfFloatNumbers(HorizontalScale, other.HorizontalScale, 0.0001)
-                && Utils.EqualsOfFloatNumbers(Tracking, other.Tracking, 0.0001) 
-                && Utils.EqualsOfFloatNumbers(VerticalScale, other.VerticalScale, 0.0001)
+                && Model.Math.Utils.EqualsOfFloatNumbers(FontSize, other.FontSize, 0.0001)
+                && Model.Math.Utils.EqualsOfFloatNumbers(HorizontalScale, other.HorizontalScale, 0.0001)
+                && Model.Math.Utils.EqualsOfFloatNumbers(Tracking, other.Tracking, 0.0001) 
+                && Model.Math.Utils.EqualsOfFloatNumbers(VerticalScale, other.VerticalScale, 0.0001)
                 && OpenTypeFeatures.SequenceEqual(other.OpenTypeFeatures);
         }
     }

@@ -94,10 +94,10 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
         public static RectangleF ParseRegion(PsdFrame frame)
         {
             return new RectangleF(
-                Utils.ConvertPixelsToPoints(frame.DpiX, frame.X),
-                Utils.ConvertPixelsToPoints(frame.DpiX, frame.Y),
-                Utils.ConvertPixelsToPoints(frame.DpiX, frame.Width),
-                Utils.ConvertPixelsToPoints(frame.DpiX, frame.Height));
+                Model.Math.Utils.ConvertPixelsToPoints(frame.DpiX, frame.X),
+                Model.Math.Utils.ConvertPixelsToPoints(frame.DpiX, frame.Y),
+                Model.Math.Utils.ConvertPixelsToPoints(frame.DpiX, frame.Width),
+                Model.Math.Utils.ConvertPixelsToPoints(frame.DpiX, frame.Height));
         }
 
         public static string GetName(Frame frame, bool skipGroupPrefix, Regex markersRegex, Frame parentLimiterFrame = null)
@@ -471,7 +471,7 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
                             textBox = RectangleF.Union(textBox, rectangle);
                         }
 
-                        var boundedRect = new RotatedRectangleF(Utils.ConvertPixelsToPoints(frame.DpiX, textBox), 0);
+                        var boundedRect = new RotatedRectangleF(Model.Math.Utils.ConvertPixelsToPoints(frame.DpiX, textBox), 0);
 
                         // The rectangle is built unrotated, then rotated about its top-left
                         // corner. This is the point the text box position refers to.
@@ -964,7 +964,7 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
                 {
                     // Placeholder content, path and frames must share one rotation, within 0.1°.
                     // The first smart object seen fixes the angle, and later ones must match it.
-                    if (angle != null && !Utils.EqualsOfFloatNumbers(shapeItem.Transform.Angle, angle.Value, 0.1f))
+                    if (angle != null && !Model.Math.Utils.EqualsOfFloatNumbers(shapeItem.Transform.Angle, angle.Value, 0.1f))
                     {
                         throw new Exception("Placeholder content, placeholder path and placeholder frames should have the same angle!");
                     }
@@ -1022,7 +1022,7 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
 
                     if (frame.Type == FrameType.SmartObject)
                     {
-                        if (angle != null && !Utils.EqualsOfFloatNumbers(contentItem.Transform.Angle, angle.Value, 0.1f))
+                        if (angle != null && !Model.Math.Utils.EqualsOfFloatNumbers(contentItem.Transform.Angle, angle.Value, 0.1f))
                         {
                             throw new Exception("Placeholder content, placeholder path and placeholder frames should have the same angle!");
                         }
@@ -1060,7 +1060,7 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
             // translation then cancels the shift of the center this causes.
             if (shapeItem != null && mainShapeFrame.Type != FrameType.SmartObject)
             {
-                if (angle != null && !Utils.EqualsOfFloatNumbers(angle.Value, 0))
+                if (angle != null && !Model.Math.Utils.EqualsOfFloatNumbers(angle.Value, 0))
                 {
                     Model.Math.PointF shapeItemCenter = (_itemHandlerFactory.CreateItemHandler(shapeItem) as ShapeItemHandler).Rectangle.Center;
                     shapeItem.SourcePath.RotateAt(-angle.Value, shapeItemCenter);
@@ -1385,7 +1385,7 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
                 RectangleF actualBounds = rotatedRectangle.Bounds;
                 rotatedRectangle.Translate(bounds.X - actualBounds.X, bounds.Y - actualBounds.Y);
 
-                if (!Utils.EqualsOfRectangleF(bounds, rotatedRectangle.Bounds, 1))
+                if (!Model.Math.Utils.EqualsOfRectangleF(bounds, rotatedRectangle.Bounds, 1))
                 {
                     _logger.TraceExt($"Unable to extract transform from frame {psdSmartFrame2.Name}. Perspective transform is not supported.");
                     return CreateImageItem(psdSmartFrame2, psdCtx);
@@ -2245,7 +2245,7 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
 
             // The stroke is divided by the preview scale because the item is drawn scaled by it.
             // Example: 4 px at 72 dpi with scale 2 gives 2 pt.
-            float size = Utils.ConvertPixelsToPoints(psdFrame.DpiX, stroke.Size) / scale;
+            float size = Model.Math.Utils.ConvertPixelsToPoints(psdFrame.DpiX, stroke.Size) / scale;
             return new StrokeSettings
             {
                 Size = size,
@@ -2269,8 +2269,8 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
                 // We use logic of view model for display angle and instead of applying this angle in response for server side logic we will use different angle
                 // and for that corresponding calculations should be performed.
                 Angle = 180 - dropShadow.Angle - angle,
-                Distance = Utils.ConvertPixelsToPoints(frame.DpiX, dropShadow.Distance),
-                Size = Utils.ConvertPixelsToPoints(frame.DpiX, dropShadow.Size / 2) // dropShadow.Size = dropShadow.Blur(Photoshop) * 2. We should divide on 2 for correct view on canvas.
+                Distance = Model.Math.Utils.ConvertPixelsToPoints(frame.DpiX, dropShadow.Distance),
+                Size = Model.Math.Utils.ConvertPixelsToPoints(frame.DpiX, dropShadow.Size / 2) // dropShadow.Size = dropShadow.Blur(Photoshop) * 2. We should divide on 2 for correct view on canvas.
             };
         }
 

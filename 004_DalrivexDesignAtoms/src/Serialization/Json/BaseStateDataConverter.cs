@@ -61,7 +61,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
 
             if (String.Equals(type, "stream", StringComparison.InvariantCultureIgnoreCase))
             {
-                return new StreamStateData(new MemoryStream(Convert.FromBase64String(stringValue)));
+                return new StreamStateData(new MemoryStream(System.Convert.FromBase64String(stringValue)));
             }
 
             return null;

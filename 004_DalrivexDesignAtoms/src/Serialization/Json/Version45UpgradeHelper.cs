@@ -52,7 +52,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
             var actualAngle = itemJObject["transform"] is JObject transformJObject
                 ? transformJObject.ToObject<Transform>().Angle
                 : 0;
-            if (Utils.EqualsOfFloatNumbers(actualAngle, 0))
+            if (Model.Math.Utils.EqualsOfFloatNumbers(actualAngle, 0))
                 return null;
 
             T item;
@@ -155,7 +155,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
         /// </summary>
         public static void SetPrintAreaTransform(JObject itemJObject, float translateX, float translateY)
         {
-            if (Utils.EqualsOfFloatNumbers(translateX, 0) && Utils.EqualsOfFloatNumbers(translateY, 0))
+            if (Model.Math.Utils.EqualsOfFloatNumbers(translateX, 0) && Model.Math.Utils.EqualsOfFloatNumbers(translateY, 0))
                 return;
 
             itemJObject[_translateXProperty] = translateX;

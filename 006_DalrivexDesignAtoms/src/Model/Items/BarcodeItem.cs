@@ -55,7 +55,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
                                             && Code128ForceCodesetB == other.Code128ForceCodesetB
                                             && AztecLayers == other.AztecLayers
                                             && QrVersion == other.QrVersion
-                                            && Utils.EqualsOfNullableFloats(XDimension,other.XDimension)
+                                            && Model.Math.Utils.EqualsOfNullableFloats(XDimension,other.XDimension)
                                             && DatabarExpandedSegments == other.DatabarExpandedSegments;
             }
 

@@ -65,7 +65,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
                 // The comparison uses Utils.EqualsOfRectangleF rather than ==, so a value that
                 // helper treats as equal is dropped. The stored rectangle is not replaced and no
                 // PropertyChanged is raised.
-                if (Utils.EqualsOfRectangleF(_textRectangle, value))
+                if (Model.Math.Utils.EqualsOfRectangleF(_textRectangle, value))
                     return;
                 _textRectangle = value;
                 OnPropertyChanged(nameof(TextRectangle));
@@ -86,7 +86,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             get { return _wrappingMargin; }
             set
             {
-                if (Utils.EqualsOfFloatNumbers(_wrappingMargin, value))
+                if (Model.Math.Utils.EqualsOfFloatNumbers(_wrappingMargin, value))
                     return;
                 _wrappingMargin = value;
                 OnPropertyChanged(nameof(WrappingMargin));
@@ -192,7 +192,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             set { 
                 // Both null and non-null values are compared through Utils.EqualsOfNullableFloats,
                 // the same helper Equals uses for this property.
-                if (Utils.EqualsOfNullableFloats(_originalVerticalScale,value))
+                if (Model.Math.Utils.EqualsOfNullableFloats(_originalVerticalScale,value))
                     return;
                 _originalVerticalScale = value;
                 OnPropertyChanged(nameof(OriginalVerticalScale));
@@ -204,7 +204,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             get { return _originalHorizontalScale; }
             set
             {
-                if (Utils.EqualsOfNullableFloats(_originalHorizontalScale, value))
+                if (Model.Math.Utils.EqualsOfNullableFloats(_originalHorizontalScale, value))
                     return;
                 _originalHorizontalScale = value;
                 OnPropertyChanged(nameof(OriginalHorizontalScale));
@@ -242,7 +242,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             {
                 // The float is lifted to float? so the nullable helper can be reused. Neither side
                 // is ever null here.
-                if (Utils.EqualsOfNullableFloats(_firstBaselineMinOffset, value))
+                if (Model.Math.Utils.EqualsOfNullableFloats(_firstBaselineMinOffset, value))
                     return;
                 _firstBaselineMinOffset = value;
                 OnPropertyChanged(nameof(FirstBaselineMinOffset));
@@ -276,7 +276,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
         {
             var baseTextItemEquals = base.Equals(other);
 
-            var textRectangleEquals = Utils.EqualsOfRectangleF(TextRectangle, other.TextRectangle);
+            var textRectangleEquals = Model.Math.Utils.EqualsOfRectangleF(TextRectangle, other.TextRectangle);
             var wrappingMarginEquals = WrappingMargin.Equals(other.WrappingMargin);
             // A null path equals only a null path. Two paths are compared with a 0.01 tolerance.
             var wrappingPathEquals = (WrappingPath == null && other.WrappingPath == null) ||
@@ -287,10 +287,10 @@ namespace Dalrivex.DesignAtoms.Model.Items
             var scheduledFitModeEquals = ScheduledFitMode == other.ScheduledFitMode;
             var shrinkModeEquals = ShrinkMode.Equals(other.ShrinkMode);
             var overflowStrategyEquals = OverflowStrategy.Equals(other.OverflowStrategy);
-            var originalVerticalScaleEquals = Utils.EqualsOfNullableFloats(OriginalVerticalScale, other.OriginalVerticalScale);
-            var originalHorizontalScaleEquals = Utils.EqualsOfNullableFloats(OriginalHorizontalScale, other.OriginalHorizontalScale);
+            var originalVerticalScaleEquals = Model.Math.Utils.EqualsOfNullableFloats(OriginalVerticalScale, other.OriginalVerticalScale);
+            var originalHorizontalScaleEquals = Model.Math.Utils.EqualsOfNullableFloats(OriginalHorizontalScale, other.OriginalHorizontalScale);
             var firstBaselineOffsetEquals = FirstBaselineOffset == other.FirstBaselineOffset;
-            var firstBaselineMinOffsetEquals = Utils.EqualsOfFloatNumbers(FirstBaselineMinOffset, other.FirstBaselineMinOffset);
+            var firstBaselineMinOffsetEquals = Model.Math.Utils.EqualsOfFloatNumbers(FirstBaselineMinOffset, other.FirstBaselineMinOffset);
 
             return baseTextItemEquals &&
                 textRectangleEquals &&

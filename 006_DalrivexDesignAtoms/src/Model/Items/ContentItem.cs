@@ -50,7 +50,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             }
             set
             {
-                if (Utils.EqualsOfFloatNumbers(_maskOpacity, value))
+                if (Model.Math.Utils.EqualsOfFloatNumbers(_maskOpacity, value))
                     return;
                 _maskOpacity = value;
                 OnPropertyChanged(nameof(MaskOpacity));

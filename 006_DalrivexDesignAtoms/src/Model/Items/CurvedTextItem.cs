@@ -102,7 +102,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             }
             set
             {
-                if (Utils.EqualsOfFloatNumbers(_start,value))
+                if (Model.Math.Utils.EqualsOfFloatNumbers(_start,value))
                     return;
                 _start = value;
                 OnPropertyChanged(nameof(Start));
@@ -117,7 +117,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             }
             set
             {
-                if (Utils.EqualsOfFloatNumbers(_end, value))
+                if (Model.Math.Utils.EqualsOfFloatNumbers(_end, value))
                     return;
                 _end = value;
                 OnPropertyChanged(nameof(End));
@@ -142,7 +142,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             get { return _originalFontSize; }
             set
             {
-                if (Utils.EqualsOfFloatNumbers(_originalFontSize, value))
+                if (Model.Math.Utils.EqualsOfFloatNumbers(_originalFontSize, value))
                     return;
                 _originalFontSize = value;
                 OnPropertyChanged(nameof(OriginalFontSize));
@@ -161,7 +161,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
                 // The comparison uses the clamped value, so any value below 0.1 counts as
                 // unchanged once 0.1 is stored.
                 var actVal = System.Math.Max(_fitToPathMinStep, value);
-                if (Utils.EqualsOfFloatNumbers(_fitToPathStep, actVal))
+                if (Model.Math.Utils.EqualsOfFloatNumbers(_fitToPathStep, actVal))
                     return;
                 _fitToPathStep = actVal;
                 OnPropertyChanged(nameof(FitToPathStep));
@@ -218,10 +218,10 @@ namespace Dalrivex.DesignAtoms.Model.Items
             var textPathMatches = TextPath.Equals(other.TextPath, 0.01);
             var fitToPathMatches = FitToPath.Equals(other.FitToPath);
             var stretchIsEquals = Stretch.Equals(other.Stretch);
-            var originalFontSizeEquals = Utils.EqualsOfFloatNumbers(OriginalFontSize, other.OriginalFontSize);
-            var fitToPathStepEquals = Utils.EqualsOfFloatNumbers(FitToPathStep, other.FitToPathStep);
-            var startEquals = Utils.EqualsOfFloatNumbers(Start, other.Start);
-            var endEquals = Utils.EqualsOfFloatNumbers(End, other.End);
+            var originalFontSizeEquals = Model.Math.Utils.EqualsOfFloatNumbers(OriginalFontSize, other.OriginalFontSize);
+            var fitToPathStepEquals = Model.Math.Utils.EqualsOfFloatNumbers(FitToPathStep, other.FitToPathStep);
+            var startEquals = Model.Math.Utils.EqualsOfFloatNumbers(Start, other.Start);
+            var endEquals = Model.Math.Utils.EqualsOfFloatNumbers(End, other.End);
 
             return baseTextItemEquals &&
                 textPathMatches && 
