@@ -21,6 +21,6 @@ namespace Dalrivex.DesignAtoms.Model.Color
         /// Id of the colour profile the channels are defined in, or null for the default profile
         /// of the colour space. Spot colours have none of their own.
         /// </summary>
-        public string Profile { get; }
+        public string Profile { get; set; }
     }
 }

@@ -10,13 +10,17 @@ namespace Dalrivex.DesignAtoms.Model.Color
         {
         }
 
-        public RgbColor(byte r, byte g, byte b, byte alpha, string profile = null)
+        public RgbColor(byte r, byte g, byte b, byte alpha = 255, string profile = null)
             : base(alpha, profile)
         {
             R = r;
             G = g;
             B = b;
         }
+
+        public static RgbColor Transparent => RgbColors.Transparent;
+
+        public static RgbColor Black => RgbColors.Black;
 
         public override ColorSpace ColorSpace => ColorSpace.Rgb;
 

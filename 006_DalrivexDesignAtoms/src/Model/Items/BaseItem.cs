@@ -1,4 +1,3 @@
-using Dalrivex.DesignAtoms.Model.Converters;
 using Newtonsoft.Json;
 
 namespace Dalrivex.DesignAtoms.Model.Items

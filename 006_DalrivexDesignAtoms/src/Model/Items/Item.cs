@@ -2,12 +2,9 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics.Contracts;
 using Dalrivex.DesignAtoms.Canvas.ItemHandlers;
-using Dalrivex.DesignAtoms.Canvas.RenderContainer;
-using Dalrivex.DesignAtoms.Model.Cache.Graphics;
 using Dalrivex.DesignAtoms.Model.Math;
 using Dalrivex.DesignAtoms.Model.Utils;
-using Dalrivex.GraphicsMill;
-using Dalrivex.GraphicsMill.Transforms;
+using Dalrivex.DesignAtoms.Model.Color;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
@@ -354,7 +351,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             }
         }
 
-        public virtual void SetColorProfile(ColorProfile colorProfile)
+        public virtual void SetColorProfile(string profile, ColorSpace colorSpace)
         {
            
         }
