@@ -2,7 +2,7 @@ using System;
 
 namespace Dalrivex.DesignAtoms.ExtensionMethods
 {
-    public static class StringExtensionMethods
+    public static partial class StringExtensionMethods
     {
         /// <summary>
         /// This method is just a safer alternative for the <see cref="string.Substring(System.Int32,System.Int32)"/>

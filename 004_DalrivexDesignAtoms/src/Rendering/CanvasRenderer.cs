@@ -26,7 +26,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
 using Image = System.Drawing.Image;
-using Point = Dalrivex.DesignAtoms.Model.Math.Point;
 using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
 using RectangleF = System.Drawing.RectangleF;
 using SizeF = System.Drawing.SizeF;

@@ -36,7 +36,6 @@ using Dalrivex.DesignAtoms.Storage.FileCache;
 using Dalrivex.DesignAtoms.WebApiUtils;
 using Dalrivex.GraphicsMill.Transforms.DitheringOptions;
 using Path = Dalrivex.DesignAtoms.Model.Math.Path;
-using Point = Dalrivex.DesignAtoms.Model.Math.Point;
 using SystemColor = System.Drawing.Color;
 using DesignAtomsColor = Dalrivex.DesignAtoms.Model.Color.Color;
 using RgbColor = Dalrivex.GraphicsMill.RgbColor;

@@ -4,7 +4,7 @@ using System.IO;
 
 namespace Dalrivex.DesignAtoms.ExtensionMethods
 {
-    public static class StringExtensionMethods
+    public static partial class StringExtensionMethods
     {
         public static string ReplaceFirst(this string source, string oldValue, string newValue)
         {

@@ -5,7 +5,7 @@ namespace Dalrivex.DesignAtoms.Model
     using System.Linq;
 
     using Dalrivex.DesignAtoms.Model.Utils;
-    using Dalrivex.GraphicsMill;
+    using Dalrivex.DesignAtoms.Model.Color;
 
     /// <summary>
     /// Crop mark settings, with optional notes on each side. When no size is given, Margin is 10
@@ -18,7 +18,7 @@ namespace Dalrivex.DesignAtoms.Model
 
         public string Name = "";
         public EdgeSize Margin = _defaultMargin;
-        public Color Color = RgbColor.Black;
+        public Color.Color Color = RgbColor.Black;
         public float WidthPx = 1.0f;
         public EdgeSize Length = _defaultLength;
         public CropMarkText[] LeftNotes;
@@ -30,7 +30,7 @@ namespace Dalrivex.DesignAtoms.Model
         {
         }
 
-        public CropMark(string name, Color color, float widthPx, float? margin = null, float? horizontalMargin = null, float? verticalMargin = null, float? length = null, float? horizontalLength = null, float? verticalLength = null)
+        public CropMark(string name, Color.Color color, float widthPx, float? margin = null, float? horizontalMargin = null, float? verticalMargin = null, float? length = null, float? horizontalLength = null, float? verticalLength = null)
         {
             this.Name = name;
             this.Margin = margin;

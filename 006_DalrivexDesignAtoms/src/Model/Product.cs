@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using Dalrivex.DesignAtoms.Canvas.Collection;
 using Dalrivex.DesignAtoms.Common;
 using Dalrivex.DesignAtoms.Configuration;
-using Dalrivex.DesignAtoms.Model.ColorInWork;
+using Dalrivex.DesignAtoms.Model.Color;
 using Newtonsoft.Json;
 using DesignAtomsItem = Dalrivex.DesignAtoms.Model.Items.Item;
 using BaseItem = Dalrivex.DesignAtoms.Model.Items.BaseItem;

@@ -1,6 +1,6 @@
 using Dalrivex.DesignAtoms.Common;
 using Dalrivex.DesignAtoms.Convert;
-using Dalrivex.GraphicsMill;
+using Dalrivex.DesignAtoms.Model.Color;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

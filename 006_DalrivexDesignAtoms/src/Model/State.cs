@@ -2,7 +2,6 @@ using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 using Dalrivex.DesignAtoms.Model.CustomData;
 using Dalrivex.DesignAtoms.Model.Math;
-using Dalrivex.DesignAtoms.Model.Serializers.Json.Converters;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 using Dalrivex.DesignAtoms.Model.Items;
-using Dalrivex.GraphicsMill;
+using Dalrivex.DesignAtoms.Model.Color;
 
 namespace Dalrivex.DesignAtoms.Model
 {

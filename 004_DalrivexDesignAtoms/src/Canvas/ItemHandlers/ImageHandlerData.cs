@@ -10,7 +10,6 @@ using System.Xml;
 using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.DesignAtoms.Model.Math;
 using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
-using SizeF = Dalrivex.DesignAtoms.Model.Math.SizeF;
 using Dalrivex.DesignAtoms.ColorManagement;
 using Dalrivex.DesignAtoms.Common;
 using Dalrivex.DesignAtoms.Configuration;

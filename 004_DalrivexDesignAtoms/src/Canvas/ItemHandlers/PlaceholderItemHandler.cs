@@ -18,7 +18,6 @@ using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.GraphicsMill.Transforms;
 using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
-using SizeF = Dalrivex.DesignAtoms.Model.Math.SizeF;
 using System.Collections.Generic;
 using System.Linq;
 using System;

@@ -32,9 +32,14 @@ namespace Dalrivex.DesignAtoms.Model.Color
             return obj != null && obj.GetType() == GetType() && Equals((CmykColor)obj);
         }
 
+        public override int ToInt32()
+        {
+            return (C << 24) | (M << 16) | (Y << 8) | K;
+        }
+
         public override int GetHashCode()
         {
-            return ((C << 24) | (M << 16) | (Y << 8) | K) ^ Alpha;
+            return ToInt32();
         }
 
         public override string ToString()

@@ -22,5 +22,10 @@ namespace Dalrivex.DesignAtoms.Model.Color
         /// of the colour space. Spot colours have none of their own.
         /// </summary>
         public string Profile { get; set; }
+
+        /// <summary>
+        /// The channels and alpha packed into one number, for example 0xAARRGGBB for RGB.
+        /// </summary>
+        public abstract int ToInt32();
     }
 }

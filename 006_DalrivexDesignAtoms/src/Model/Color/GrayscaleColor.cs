@@ -23,9 +23,14 @@ namespace Dalrivex.DesignAtoms.Model.Color
             return obj != null && obj.GetType() == GetType() && Equals((GrayscaleColor)obj);
         }
 
+        public override int ToInt32()
+        {
+            return (Alpha << 8) | L;
+        }
+
         public override int GetHashCode()
         {
-            return (L << 8) | Alpha;
+            return ToInt32();
         }
 
         public override string ToString()

@@ -32,9 +32,14 @@ namespace Dalrivex.DesignAtoms.Model.Color
             return obj != null && obj.GetType() == GetType() && Equals((LabColor)obj);
         }
 
+        public override int ToInt32()
+        {
+            return (Alpha << 24) | (L << 16) | ((byte)A << 8) | (byte)B;
+        }
+
         public override int GetHashCode()
         {
-            return (L << 24) | ((byte)A << 16) | ((byte)B << 8) | Alpha;
+            return ToInt32();
         }
 
         public override string ToString()

@@ -18,6 +18,22 @@ namespace Dalrivex.DesignAtoms.Model.Color
             B = b;
         }
 
+        /// <summary>
+        /// A copy of an RGB colour. Other colour spaces need colour management to become RGB and
+        /// are refused.
+        /// </summary>
+        public RgbColor(Color color)
+            : this(AsRgb(color).R, AsRgb(color).G, AsRgb(color).B, color.Alpha, color.Profile)
+        {
+        }
+
+        private static RgbColor AsRgb(Color color)
+        {
+            return color as RgbColor ?? throw new System.NotSupportedException($"A {color.ColorSpace} colour cannot be copied as RGB.");
+        }
+
+        public static RgbColor White => RgbColors.White;
+
         public static RgbColor Transparent => RgbColors.Transparent;
 
         public static RgbColor Black => RgbColors.Black;
@@ -46,9 +62,14 @@ namespace Dalrivex.DesignAtoms.Model.Color
             return obj != null && obj.GetType() == GetType() && Equals((RgbColor)obj);
         }
 
+        public override int ToInt32()
+        {
+            return (Alpha << 24) | (R << 16) | (G << 8) | B;
+        }
+
         public override int GetHashCode()
         {
-            return (R << 24) | (G << 16) | (B << 8) | Alpha;
+            return ToInt32();
         }
 
         public override string ToString()

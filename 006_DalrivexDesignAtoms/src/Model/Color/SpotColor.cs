@@ -29,9 +29,14 @@ namespace Dalrivex.DesignAtoms.Model.Color
             return obj != null && obj.GetType() == GetType() && Equals((SpotColor)obj);
         }
 
+        public override int ToInt32()
+        {
+            return (Alpha << 8) | Tint;
+        }
+
         public override int GetHashCode()
         {
-            return ((Ink?.GetHashCode() ?? 0) * 397) ^ (Tint << 8) ^ Alpha;
+            return ToInt32() ^ (Ink?.GetHashCode() ?? 0);
         }
 
         public override string ToString()

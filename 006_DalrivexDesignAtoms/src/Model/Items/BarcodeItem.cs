@@ -2,13 +2,15 @@ using System;
 using System.Drawing;
 using System.Xml.Serialization;
 using Dalrivex.DesignAtoms.Model.Math;
-using Dalrivex.GraphicsMill;
+using Dalrivex.DesignAtoms.Model.Color;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using NLog;
 
 namespace Dalrivex.DesignAtoms.Model.Items
 {
+    using PointF = System.Drawing.PointF;
+    using Color = Dalrivex.DesignAtoms.Model.Color.Color;
     /// <summary>
     /// Barcode element of a design. Content, format, subtype, options and colour raise change
     /// notifications only when the new value differs from the stored one.

@@ -2,13 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Dalrivex.GraphicsMill;
+using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.DesignAtoms.Model.Math;
 using Dalrivex.DesignAtoms.Model.Utils;
 using Newtonsoft.Json;
 
 namespace Dalrivex.DesignAtoms.Model.Items
 {
+    using Color = Dalrivex.DesignAtoms.Model.Color.Color;
     /// <summary>
     /// Class for lowlevel layout item.
     /// </summary>
@@ -561,32 +562,32 @@ namespace Dalrivex.DesignAtoms.Model.Items
 
         public string ListStyles { get; set; }
 
-        public override void SetColorProfile(ColorProfile colorProfile)
+        public override void SetColorProfile(string profile, ColorSpace colorSpace)
         {
-            base.SetColorProfile(colorProfile);
+            base.SetColorProfile(profile, colorSpace);
 
             if(Color != null)
             {
                 // A profile is only given to colors in its own color space; a null profile is
                 // assigned to every color present, clearing them all. The same rule covers stroke,
                 // shadow and palette colors below, each changed in place.
-                if (colorProfile == null || Color.ColorSpace == colorProfile.ColorSpace)
-                    Color.Profile = colorProfile;
+                if (profile == null || Color.ColorSpace == colorSpace)
+                    Color.Profile = profile;
             }
 
             if (Stroke?.Color != null
-                    && (colorProfile == null
-                    || Stroke?.Color.ColorSpace == colorProfile.ColorSpace))
-                Stroke.Color.Profile = colorProfile;
+                    && (profile == null
+                    || Stroke?.Color.ColorSpace == colorSpace))
+                Stroke.Color.Profile = profile;
 
             if (Shadow?.Color != null
-                    && (colorProfile == null
-                    || Shadow?.Color.ColorSpace == colorProfile.ColorSpace))
-                Shadow.Color.Profile = colorProfile;
+                    && (profile == null
+                    || Shadow?.Color.ColorSpace == colorSpace))
+                Shadow.Color.Profile = profile;
 
             foreach (var color in ColorPalette)
-                if (colorProfile == null || color.ColorSpace == colorProfile.ColorSpace)
-                    color.Profile = colorProfile;
+                if (profile == null || color.ColorSpace == colorSpace)
+                    color.Profile = profile;
         }
 
         protected bool Equals(BaseTextItem other)

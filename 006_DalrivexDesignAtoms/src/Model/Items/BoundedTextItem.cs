@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using Dalrivex.DesignAtoms.Model.Math;
-using Dalrivex.DesignAtoms.Model.Serialization.Json;
+using Dalrivex.DesignAtoms.Serialization.Json;
 using Dalrivex.DesignAtoms.Model.Utils;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Newtonsoft.Json;

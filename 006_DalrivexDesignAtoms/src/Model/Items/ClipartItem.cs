@@ -3,11 +3,12 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using Newtonsoft.Json;
-using Dalrivex.GraphicsMill;
+using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.DesignAtoms.ExtensionMethods;
 
 namespace Dalrivex.DesignAtoms.Model.Items
 {
+    using Color = Dalrivex.DesignAtoms.Model.Color.Color;
     /// <summary>
     /// Group item edited as one unit. Shape colours are tracked in ColorGroups, so one SetColor
     /// call recolours every fill or border that shares a colour.

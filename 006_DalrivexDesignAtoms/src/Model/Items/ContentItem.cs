@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using Dalrivex.DesignAtoms.Model.Utils;
 using System;
-using Dalrivex.GraphicsMill;
+using Dalrivex.DesignAtoms.Model.Color;
 
 namespace Dalrivex.DesignAtoms.Model.Items
 {

@@ -1,9 +1,10 @@
 using Dalrivex.DesignAtoms.Model.Math;
 using Dalrivex.DesignAtoms.Model.Utils;
-using Dalrivex.GraphicsMill;
+using Dalrivex.DesignAtoms.Model.Color;
 
 namespace Dalrivex.DesignAtoms.Model.Items
 {
+    using Color = Dalrivex.DesignAtoms.Model.Color.Color;
     /// <summary>
     /// Represents dashed line object.
     /// </summary>

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Dalrivex.DesignAtoms.Model.Serialization.Json;
+using Dalrivex.DesignAtoms.Serialization.Json.Product;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Newtonsoft.Json;
 

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Dalrivex.DesignAtoms.Model.Serialization.Json;
 
 namespace Dalrivex.DesignAtoms.Model.Items
 {

@@ -3,14 +3,14 @@ using System.Drawing;
 using Dalrivex.DesignAtoms.Canvas.ItemHandlers;
 using Dalrivex.DesignAtoms.Model.Conditions.Items;
 using Dalrivex.DesignAtoms.Model.Math;
-using Dalrivex.DesignAtoms.Model.Serialization.Json;
 using Dalrivex.DesignAtoms.Model.Utils;
-using Dalrivex.GraphicsMill;
+using Dalrivex.DesignAtoms.Model.Color;
 using Newtonsoft.Json;
-using Color = Dalrivex.GraphicsMill.Color;
 
 namespace Dalrivex.DesignAtoms.Model.Items
 {
+    using PointF = System.Drawing.PointF;
+    using Color = Dalrivex.DesignAtoms.Model.Color.Color;
     /// <summary>
     /// Represents grid item.
     /// </summary>

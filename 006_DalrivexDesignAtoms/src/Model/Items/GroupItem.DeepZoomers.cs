@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Dalrivex.DesignAtoms.Model.Conditions.Items;
-using Dalrivex.DesignAtoms.Model.Serialization.Json;
-using Dalrivex.DesignAtoms.Model.Settings;
 using Newtonsoft.Json;
 
 namespace Dalrivex.DesignAtoms.Model.Items

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
 using Dalrivex.DesignAtoms.Model.Conditions.Items;
-using Dalrivex.DesignAtoms.Model.Serialization.Json;
 using Newtonsoft.Json;
 
 namespace Dalrivex.DesignAtoms.Model.Items

@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using Dalrivex.DesignAtoms.Import;
 using Dalrivex.DesignAtoms.Model.Math;
 using Dalrivex.GraphicsMill;
 using Newtonsoft.Json;
 
 namespace Dalrivex.DesignAtoms.Model.Items
 {
+	using PointF = System.Drawing.PointF;
 	/// <summary>
 	/// Image item class.
 	/// </summary>

@@ -4,13 +4,13 @@ using System.Drawing;
 using Dalrivex.DesignAtoms.Canvas.ItemHandlers;
 using Dalrivex.DesignAtoms.Model.Math;
 using Dalrivex.DesignAtoms.Model.Utils;
-using Dalrivex.GraphicsMill;
-using Color = Dalrivex.GraphicsMill.Color;
+using Dalrivex.DesignAtoms.Model.Color;
 using PointF = System.Drawing.PointF;
 
 
 namespace Dalrivex.DesignAtoms.Model.Items
 {
+    using Color = Dalrivex.DesignAtoms.Model.Color.Color;
     /// <summary>
     /// A straight line between two source points, with width, colour, overprint and line-specific
     /// permissions.

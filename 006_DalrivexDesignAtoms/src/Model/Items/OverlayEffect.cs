@@ -1,13 +1,13 @@
 using System;
 using Dalrivex.DesignAtoms.Model.Math;
 using Dalrivex.DesignAtoms.Model.Utils;
-using Dalrivex.GraphicsMill;
-using Dalrivex.GraphicsMill.Transforms;
+using Dalrivex.DesignAtoms.Model.Color;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
 namespace Dalrivex.DesignAtoms.Model.Items
 {
+    using Color = Dalrivex.DesignAtoms.Model.Color.Color;
     /// <summary>
     /// Colour overlay settings. Every member is optional, and an instance with all three null
     /// counts as empty.

@@ -1,13 +1,12 @@
 using System;
 using System.Linq;
 using Dalrivex.DesignAtoms.Model.Math;
-using Dalrivex.DesignAtoms.Model.Serialization;
 using Dalrivex.DesignAtoms.Model.Utils;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Newtonsoft.Json;
 using System.Drawing;
 using Newtonsoft.Json.Converters;
-using Dalrivex.DesignAtoms.Model.Serialization.Json;
+using Dalrivex.DesignAtoms.Serialization.Json;
 
 namespace Dalrivex.DesignAtoms.Model.Items
 {

@@ -27,12 +27,6 @@ namespace Dalrivex.DesignAtoms.Model.Items
         {
         }
 
-        public new virtual RectangleF SourceRectangle
-        {
-            get => SourcePath?.GetBounds() ?? RectangleF.Empty;
-            set => SourcePath = Path.CreateRectanglePath(value);
-        }
-
         public bool IncludeBorder
         {
             get => _includeBorder;

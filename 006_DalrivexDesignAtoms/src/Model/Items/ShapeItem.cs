@@ -71,10 +71,31 @@ namespace Dalrivex.DesignAtoms.Model.Items
         public string SourcePathId { get; set; }
 
         /// <summary>
-        /// Bounds of the source path.
+        /// Bounds of the source path. Setting it scales and moves the path to fill the new
+        /// rectangle; a path without an area is replaced by the rectangle itself.
         /// </summary>
-        [JsonIgnore]
-        public RectangleF SourceRectangle => SourcePath?.GetBounds() ?? RectangleF.Empty;
+        public virtual RectangleF SourceRectangle
+        {
+            get => SourcePath?.GetBounds() ?? RectangleF.Empty;
+            set
+            {
+                var bounds = SourceRectangle;
+                if (Model.Math.Utils.EqualsOfRectangleF(bounds, value))
+                    return;
+
+                if (SourcePath == null || SourcePath.IsEmpty || bounds.Width <= 0 || bounds.Height <= 0)
+                {
+                    SourcePath = Path.CreateRectanglePath(value);
+                    return;
+                }
+
+                var path = SourcePath.Clone();
+                path.Translate(-bounds.X, -bounds.Y);
+                path.Scale(value.Width / bounds.Width, value.Height / bounds.Height);
+                path.Translate(value.X, value.Y);
+                SourcePath = path;
+            }
+        }
 
         public float BorderWidth
         {

@@ -3,18 +3,13 @@ using System.Collections.Generic;
 namespace Dalrivex.DesignAtoms.Model.Math
 {
     /// <summary>
-    /// Compares floats with the model's tolerance.
+    /// Orders floats, counting numbers within the model's tolerance as equal.
     /// </summary>
-    public class FloatComparer : IEqualityComparer<float>
+    public class FloatComparer : IComparer<float>
     {
-        public bool Equals(float x, float y)
+        public int Compare(float x, float y)
         {
-            return Utils.EqualsOfFloatNumbers(x, y);
-        }
-
-        public int GetHashCode(float obj)
-        {
-            return 0;
+            return Utils.EqualsOfFloatNumbers(x, y) ? 0 : x.CompareTo(y);
         }
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Dalrivex.DesignAtoms.Model.ColorInWork;
+using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.DesignAtoms.ExtensionMethods;
 
 namespace Dalrivex.DesignAtoms.Serialization.Json.Product
