@@ -22,7 +22,7 @@ namespace Dalrivex.DesignEditor.Code
 {
     public class QueryParameters
     {
-        private readonly Logger _logger = LogManager.GetCurrentClassLogger();
+        private readonly NLog.Logger _logger = LogManager.GetCurrentClassLogger();
         
         private readonly JsonSerializerSettings _serializerSettings = new JsonSerializerSettings()
         {

@@ -11,7 +11,7 @@ namespace Dalrivex.DesignEditor.Code
 {
 	public class TaskQueue
 	{
-		private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
+		private static readonly NLog.Logger _logger = LogManager.GetCurrentClassLogger();
 
 		private readonly TaskFactory _factory;
 		private readonly ConcurrentDictionary<string, Task> _tasks = new ConcurrentDictionary<string, Task>();

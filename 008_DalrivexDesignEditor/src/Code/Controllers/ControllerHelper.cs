@@ -112,7 +112,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
         }
 
         public static Task<HttpResponseMessage> GetOrAddLongRunningTask(
-            object data, Func<HttpResponseMessage> function, Logger logger = null, TaskFactory factory = null)
+            object data, Func<HttpResponseMessage> function, NLog.Logger logger = null, TaskFactory factory = null)
         {
             var key = Md5Utils.GetMd5(data);
             logger?.TraceExt($"GetOrAddLongRunningTask: data={data}, md5={key}");

@@ -31,7 +31,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
     [AwaitInitializationActionFilter]
     public class FontsController : ApiController
     {
-        private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _logger = LogManager.GetCurrentClassLogger();
 
         private readonly IFontService _fontService;
         private readonly IFontPreviewService _fontPreviewService;

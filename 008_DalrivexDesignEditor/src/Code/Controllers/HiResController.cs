@@ -56,7 +56,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
     [AwaitInitializationActionFilter]
     public class HiResController :ApiController
     {
-        private readonly Logger _logger = LogManager.GetLogger("HiResController");
+        private readonly NLog.Logger _logger = LogManager.GetLogger("HiResController");
         private readonly RenderingController _renderingController;
         private readonly IMergeUtil _mergeUtil;
         private readonly IClientConfigJsonService _clientConfigJsonService;

@@ -14,7 +14,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
 	{
 		private const string _instagramAuthUrl = @"https://api.instagram.com/oauth/access_token";
 
-		private readonly Logger _logger = LogManager.GetLogger("InstagramAuthController");
+		private readonly NLog.Logger _logger = LogManager.GetLogger("InstagramAuthController");
 		
 		private readonly HttpClient _httpClient = new HttpClient();
 		

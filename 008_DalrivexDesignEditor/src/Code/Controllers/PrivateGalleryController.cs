@@ -33,7 +33,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
     [EnableCors(origins: "*", headers: "*", methods: "*")]
     public class PrivateGalleryController : ApiController
     {
-        private readonly Logger _logger = LogManager.GetCurrentClassLogger();
+        private readonly NLog.Logger _logger = LogManager.GetCurrentClassLogger();
         private readonly IMetaDataCache _metaDataCache;
         private readonly ImagePickerController _imagePickerController;
         private readonly IClientConfigJsonService _clientConfigJsonService;

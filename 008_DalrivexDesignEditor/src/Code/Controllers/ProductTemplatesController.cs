@@ -47,7 +47,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
         private readonly IFileCache _fileCache;
         private readonly ISpConfiguration _spConfiguration;
         private readonly IRenderingService _renderingService;
-        private readonly Logger _logger = LogManager.GetCurrentClassLogger();
+        private readonly NLog.Logger _logger = LogManager.GetCurrentClassLogger();
 
         public ProductTemplatesController(ILifetimeScope scope, IFileCache fileCache, ISpConfiguration spConfiguration, IRenderingService renderingService)
         {

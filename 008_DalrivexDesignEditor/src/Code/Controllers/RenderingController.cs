@@ -63,7 +63,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
     [AwaitInitializationActionFilter]
     public class RenderingController : ApiController
     {
-        internal static readonly Logger _logger = LogManager.GetCurrentClassLogger();
+        internal static readonly NLog.Logger _logger = LogManager.GetCurrentClassLogger();
         private readonly IStatesService _statesService;
         private readonly StateSerializer _stateSerializer;
         private readonly IProductArtifactsHelper _artifactsHelper;

@@ -34,7 +34,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
     [AwaitInitializationActionFilter]
     public class StatesController : ApiController
     {
-        private readonly Logger _logger = LogManager.GetLogger("StatesController");
+        private readonly NLog.Logger _logger = LogManager.GetLogger("StatesController");
 
         private readonly IStatesService _statesService;
         private readonly IStatesInfoService _statesInfoService;

@@ -32,7 +32,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
 		private readonly ITokenService _tokenService;
 		private readonly ISpConfiguration _spConfiguration;
 
-		private static readonly Logger _logger = LogManager.GetLogger("UserController");
+		private static readonly NLog.Logger _logger = LogManager.GetLogger("UserController");
 
 		private static readonly ConcurrentDictionary<string, ReaderWriterLockSlim> _lockDictionary = new ConcurrentDictionary<string, ReaderWriterLockSlim>();
 

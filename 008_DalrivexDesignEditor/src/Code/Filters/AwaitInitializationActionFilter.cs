@@ -20,7 +20,7 @@ namespace Dalrivex.DesignEditor.Code.Filters
     /// </summary>
     public class AwaitInitializationActionFilter : ActionFilterAttribute, IAutofacActionFilter
     {
-        private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _logger = LogManager.GetCurrentClassLogger();
 
         public override async Task OnActionExecutingAsync(HttpActionContext actionContext, CancellationToken cancellationToken) {
             await base.OnActionExecutingAsync(actionContext, cancellationToken).ConfigureAwait(false);

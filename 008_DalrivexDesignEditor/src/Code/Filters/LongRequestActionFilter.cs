@@ -18,7 +18,7 @@ namespace Dalrivex.DesignEditor.Code.Filters
     /// </summary>
     public class LongRequestActionFilter : ActionFilterAttribute, IAutofacActionFilter
     {
-        private static readonly Logger _logger = LogManager.GetLogger("LongRequest");
+        private static readonly NLog.Logger _logger = LogManager.GetLogger("LongRequest");
 
         private readonly IRequestCounterService _requestCounterService;
 

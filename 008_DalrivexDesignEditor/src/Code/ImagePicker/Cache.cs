@@ -25,7 +25,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
 {
     public partial class Cache : IMetaDataCache
     {
-        private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _logger = LogManager.GetCurrentClassLogger();
         public const string MetadataDirectoryName = "thumb";
         private const string _metadataExtension = ".meta";
         private const string _defaultExtention = "jpg";

@@ -22,7 +22,7 @@ namespace Dalrivex.DesignEditor.Code.Services
     {
         public const string SurfacesUserInfoKey = "surfaces";
 
-        private readonly Logger _logger = LogManager.GetLogger("UserInfoServiceLog");
+        private readonly NLog.Logger _logger = LogManager.GetLogger("UserInfoServiceLog");
         private readonly IBarcodeService _barcodeService;
         private readonly StateSerializer _stateSerializer;
         private readonly UserImagesProvider _userImagesProvider;

@@ -32,7 +32,7 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
         private readonly string _securityKey;
 
         private readonly HttpClient _client;
-        private readonly Logger _logger = LogManager.GetLogger("ExternalStateStorage");
+        private readonly NLog.Logger _logger = LogManager.GetLogger("ExternalStateStorage");
 
         /// <summary>
         /// These flags only ever go from true to false, and nothing resets them. Once the server

@@ -20,7 +20,7 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
 {
     public class StatesService: IStatesService
     {
-        private static readonly Logger _logger = LogManager.GetLogger("StatesService");
+        private static readonly NLog.Logger _logger = LogManager.GetLogger("StatesService");
         private readonly ITempStateStorage _tempStateStorage;
         private readonly IBackupStateStorage _backupStateStorage;
         private readonly IStateOperationFactory _stateOperationFactory;

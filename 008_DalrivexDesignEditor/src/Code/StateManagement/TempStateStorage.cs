@@ -32,7 +32,7 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
         private readonly IConfiguration _configuration;
         private readonly FileCacheStateSerializer _fileCacheStateSerializer;
         private readonly IImageLoader _imageLoader;
-        private readonly Logger _logger = LogManager.GetLogger("TempStateStorage");
+        private readonly NLog.Logger _logger = LogManager.GetLogger("TempStateStorage");
         private readonly ConcurrentDictionary<string, int> _fileDictionary = new ConcurrentDictionary<string, int>();
         private readonly UserDataTempStatePathResolver _userDataTempStatePathResolver;
         private volatile List<string> _newTempStateFiles = new List<string>();

@@ -68,5 +68,6 @@ namespace Dalrivex.DesignEditor.Code.Configuration.UiConfig
     public enum UploaderType
     {
         Gallery,
+        Underlay,
     }
 }

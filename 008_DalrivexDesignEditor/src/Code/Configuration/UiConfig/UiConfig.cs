@@ -14,19 +14,13 @@ using NLog;
 
 namespace Dalrivex.DesignEditor.Code.Configuration.UiConfig
 {
-    public enum UploaderType
-    {
-        Gallery,
-        Underlay
-    }
-    
     /// <summary>
     /// Reads either an object into FontList or a bare array into SingleFontList. Writing is off,
     /// since CanWrite is false.
     /// </summary>
     public class FontListConverter : JsonConverter
     {
-        private readonly Logger _logger = LogManager.GetCurrentClassLogger();
+        private readonly NLog.Logger _logger = LogManager.GetCurrentClassLogger();
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
@@ -345,12 +339,6 @@ namespace Dalrivex.DesignEditor.Code.Configuration.UiConfig
             Family = extendedFontData.Family;
             Default = extendedFontData.Default;
         }
-    }
-
-    public enum TextEditorMode
-    {
-        Default,
-        Rich
     }
 
     public class CanvasConfig
