@@ -47,7 +47,7 @@ using Dalrivex.DesignEditor.Code.Services;
 using Dalrivex.DesignEditor.Code.Services.PublicGallery;
 using Dalrivex.DesignEditor.Code.StateManagement;
 using Dalrivex.DesignEditor.Code.StateManagement.Operation;
-using Dalrivex.DesignEditor.Code.StateManagement.TempStateStorage;
+using static Dalrivex.DesignEditor.Code.StateManagement.TempStateStorage;
 using Dalrivex.DesignEditor.ServiceFactory;
 using Dalrivex.DesignEditor.Services.LocalGallery;
 using Autofac;
@@ -581,7 +581,7 @@ namespace Dalrivex.DesignEditor
                                                           },
                                                           {
                                                               typeof(IColorManagement),
-                                                              builder => builder.RegisterType<ColorManagement>().As<IColorManagement>().SingleInstance()
+                                                              builder => builder.RegisterType<DesignAtoms.ColorManagement.ColorManagement>().As<IColorManagement>().SingleInstance()
                                                           },
                                                           {
                                                               typeof(ColorConverter),
