@@ -85,7 +85,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
         [HttpPost]
         public async Task<HttpResponseMessage> GenerateHiRes(GenerateHiResRequest request)
         {
-            _logger.InfoExt("begin", method: nameof(GenerateHiRes));
+            _logger.InfoExt("begin", methodName: nameof(GenerateHiRes));
             try
             {
                 if (request == null)
@@ -117,10 +117,10 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 bool storeDataInState = request.StoreDataInState ?? _spConfiguration.HiResControllerStoreDataInState,
                     applyDataToVariablesOnly =  request.ApplyDataToVariablesOnly ?? false;
 
-                _logger.TraceExt("GetProducts begin", method: nameof(GenerateHiRes));
+                _logger.TraceExt("GetProducts begin", methodName: nameof(GenerateHiRes));
                 IEnumerable<StateWithId> products = await GetProducts(request, renderingConfig, currentHttpContext,
                     storeDataInState, applyDataToVariablesOnly).ConfigureAwait(false);
-                _logger.TraceExt("GetProducts end", method: nameof(GenerateHiRes));
+                _logger.TraceExt("GetProducts end", methodName: nameof(GenerateHiRes));
 
                 foreach (var stateWithId in products)
                 {
@@ -197,7 +197,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
             }
             finally
             {
-                _logger.InfoExt("end", method: nameof(GenerateHiRes));
+                _logger.InfoExt("end", methodName: nameof(GenerateHiRes));
             }
         }
 

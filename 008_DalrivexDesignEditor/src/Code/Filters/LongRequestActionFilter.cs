@@ -57,7 +57,7 @@ namespace Dalrivex.DesignEditor.Code.Filters
             var requestDescription = new RequestDescription(actionContext);
 
             _logger.TraceExt($"LongRequestActionFilter action started {requestDescription.Controller}.{requestDescription.Action}",
-                extModuleName: nameof(OnActionExecuting));
+                methodName: nameof(OnActionExecuting));
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace Dalrivex.DesignEditor.Code.Filters
             }
             catch (Exception ex)
             {
-                _logger.ErrorExt(ex, extModuleName: nameof(OnTimerCallback));
+                _logger.ErrorExt(ex, ex.Message, methodName: nameof(OnTimerCallback));
             }
         }
 
@@ -105,7 +105,7 @@ namespace Dalrivex.DesignEditor.Code.Filters
             }
             catch (Exception ex)
             {
-                _logger.ErrorExt(ex, extModuleName: nameof(OnActionExecuted));
+                _logger.ErrorExt(ex, ex.Message, methodName: nameof(OnActionExecuted));
             }
         }
 
@@ -123,7 +123,7 @@ namespace Dalrivex.DesignEditor.Code.Filters
 
             _logger.InfoExt(
                 $"[{context.Id}] {status} {description.Method} {description.Controller}.{description.Action} ({description.Uri}) execution time: {executionTime} started: {startTime:o}",
-                extModuleName: nameof(Log));
+                methodName: nameof(Log));
         }
 
         private class RequestDescription
