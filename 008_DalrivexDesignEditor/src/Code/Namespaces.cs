@@ -15,7 +15,6 @@ namespace Dalrivex.DesignEditor.Code.Helpers { }
 namespace Dalrivex.DesignEditor.Code.ViewModel { }
 namespace Dalrivex.DesignEditor.Code.Errors { }
 namespace Dalrivex.DesignEditor.Code.VDP { }
-namespace Dalrivex.DesignEditor.ServiceBase { }
 namespace Dalrivex.DesignEditor.ServiceBase.Controllers { }
 namespace Dalrivex.DesignEditor.ServiceBase.DataSets { }
 namespace Dalrivex.DesignEditor.ServiceBase.Helpers { }
