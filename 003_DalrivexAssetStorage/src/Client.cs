@@ -70,7 +70,7 @@ namespace Dalrivex.AssetStorage
 	public enum NotificationType
 	{
 
-		Unknown = 0,
+		None = 0,
 
 		Created = 1,
 
