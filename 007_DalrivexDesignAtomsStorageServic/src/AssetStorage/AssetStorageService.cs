@@ -634,7 +634,7 @@ namespace Dalrivex.DesignAtoms.StorageServices.AssetStorage
 
         private static void RemoveImageFromCache(string id)
         {
-            MemoryCache.Default.Remove(GetImageCacheId(id));
+            System.Runtime.Caching.MemoryCache.Default.Remove(GetImageCacheId(id));
         }
 
         private static void AddImageToCache(string id, ImageDto image)
@@ -645,7 +645,7 @@ namespace Dalrivex.DesignAtoms.StorageServices.AssetStorage
             // the old value stays until it expires. UpdateImageMetadata removes the key first so
             // that its new result is stored. Entries expire 5 minutes after they are added,
             // whether or not they are read.
-            MemoryCache.Default.Add(cacheKey, image, DateTimeOffset.Now.AddMinutes(5));
+            System.Runtime.Caching.MemoryCache.Default.Add(cacheKey, image, DateTimeOffset.Now.AddMinutes(5));
         }
 
         private static string GetImageCacheId(string id)

@@ -10,8 +10,6 @@ using Dalrivex.DesignAtoms.ExtensionMethods;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using Dalrivex.DesignAtoms.StorageServices.AssetStorage.Dto.Designs;
 using Dalrivex.DesignAtoms.StorageServices.AssetStorage.Interfaces;
-using Dalrivex.DesignAtoms.StorageServices.AssetStorage.Utilities;
-using Dalrivex.DesignAtoms.StorageServices.AssetStorage.Extensions;
 using NLog;
 using Dalrivex.DesignAtoms.StorageServices.Notification;
 using Dalrivex.DesignAtoms.StorageServices.Notification.Events;
@@ -68,7 +66,7 @@ namespace Dalrivex.DesignAtoms.StorageServices.AssetStorage
             try
             {
                 var stateName = PathUtils.GetName(stateId);
-                var folderPath = PathUtils.GetFolder(stateId);
+                var folderPath = PathUtils.GetFolder(stateId, '/');
                 // The isOptimized flag is stored as a custom field only when true; otherwise no
                 // custom fields are sent.
                 var design = await SaveStateInAssetStorageAsync(folderPath, stateName, stateStream, isOptimized ? new Dictionary<string, object> { { "isOptimized", true } } : null, stateId).ConfigureAwait(false);
@@ -277,7 +275,7 @@ namespace Dalrivex.DesignAtoms.StorageServices.AssetStorage
 
         protected string GetFileCacheStatePrefix(string stateId)
         {
-            var cacheId = Md5Utils.ComputeObjectsCacheName(new string[] { stateId });
+            var cacheId = Md5Utils.ComputeObjectsCacheName(new string[] { stateId }, string.Empty);
             return $"s.{cacheId}";
         }
 

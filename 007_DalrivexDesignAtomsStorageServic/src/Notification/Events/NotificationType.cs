@@ -1,12 +1,12 @@
 namespace Dalrivex.DesignAtoms.StorageServices.Notification.Events
 {
     /// <summary>
-    /// Unknown is the default value, so an event whose type was never set reads as Unknown rather
+    /// None is the default value, so an event whose type was never set reads as None rather
     /// than Created.
     /// </summary>
     public enum NotificationType
     {
-        Unknown,
+        None,
         Created,
         Updated,
         Deleted
