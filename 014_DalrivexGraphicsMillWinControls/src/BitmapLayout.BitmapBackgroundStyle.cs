@@ -11,10 +11,10 @@ namespace Dalrivex.GraphicsMill.WinControls
         /// <summary>
         /// Values are implicit, 0 to 2, so reordering changes what stored integers mean.
         /// </summary>
-        [Description("The background is filled with the solid color. This color is specified with the BitmapBackColor1 property.")]
+        [Description("No specific background for the image is used. The background color is the same as a background color of the entire control.")]
         None,
 
-        [Description("No specific background for the image is used. The background color is the same as a background color of the entire control.")]
+        [Description("The background is filled with the solid color. This color is specified with the BitmapBackColor1 property.")]
         Solid,
 
         /// <summary>
