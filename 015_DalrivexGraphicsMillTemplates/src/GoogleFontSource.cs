@@ -52,7 +52,7 @@ namespace Dalrivex.GraphicsMill.Templates
                 foreach (JToken token in (IEnumerable<JToken>) item["files"]) {
                     JProperty fileName = (JProperty) token;
                     using (WebClient webClient = new WebClient()) {
-                        byte[] fileContent = webClient.DownloadData(fileName.Value.ToString());
+                        byte[] fileContent = webClient.DownloadData(FontSourceSettings.Address(fileName.Value.ToString()));
                         // The cache file name is the family without spaces, the file key and the
                         // URL's extension, for example "OpenSans-regular.ttf".
                         string fileNameExt = Path.Combine(cachePath,
@@ -78,7 +78,7 @@ namespace Dalrivex.GraphicsMill.Templates
 
         private static JObject GetFontList(string url)
         {
-            using (WebClient webClient = new WebClient()) return JObject.Parse(webClient.DownloadString(url));
+            using (WebClient webClient = new WebClient()) return JObject.Parse(webClient.DownloadString(FontSourceSettings.Address(url)));
         }
     }
 }

@@ -94,7 +94,7 @@ namespace Dalrivex.GraphicsMill.Templates
             {
                 using (var wc = new WebClient())
                 {
-                    using (MemoryStream ms = new MemoryStream(wc.DownloadData(url)))
+                    using (MemoryStream ms = new MemoryStream(wc.DownloadData(FontSourceSettings.Address(url))))
                     {
 						return Tools.ExtractFontFilesFromZip(ms, cachePath);
                     }
@@ -117,7 +117,7 @@ namespace Dalrivex.GraphicsMill.Templates
         {
             using (var wc = new WebClient())
             {
-                return JArray.Parse(wc.DownloadString(url));
+                return JArray.Parse(wc.DownloadString(FontSourceSettings.Address(url)));
             }
         }
     }

@@ -1,6 +1,11 @@
 using Dalrivex.GraphicsMill.Drawing;
+using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace Dalrivex.GraphicsMill.Templates;
@@ -44,7 +49,7 @@ internal static class Tools
 		return !string.IsNullOrEmpty(matchFontPath);
 	}
 
-	public static IEnumerable<string> ParseFamilyName(string psFontName)
+	public static string[] ParseFamilyName(string psFontName)
 	{
 		//currently we support only following cases:
 		//BaseName-Weight; BaseNameWeightSuffix; BaseNameSuffix; BaseNameSuffixWeight
@@ -73,11 +78,35 @@ internal static class Tools
 					pieces.RemoveAt(pieces.Count - 1);
 				}
 
-				return candidates;
+				return candidates.ToArray();
 			}
 
 			return [psFontName];
 		}
+	}
+
+	/// <summary>
+	/// Writes the TrueType and OpenType files of a zip archive into the cache folder and returns
+	/// their paths; folders inside the archive are flattened and a file already in the cache is
+	/// kept as it is.
+	/// </summary>
+	public static IEnumerable<string> ExtractFontFilesFromZip(Stream zipStream, string cachePath)
+	{
+		var files = new List<string>();
+		using var archive = new ZipArchive(zipStream, ZipArchiveMode.Read, true);
+		foreach (var entry in archive.Entries)
+		{
+			var extension = Path.GetExtension(entry.Name).ToLowerInvariant();
+			if (extension != ".ttf" && extension != ".otf")
+				continue;
+
+			var filePath = Path.Combine(cachePath, entry.Name);
+			if (!File.Exists(filePath))
+				entry.ExtractToFile(filePath);
+			files.Add(filePath);
+		}
+
+		return files;
 	}
 
 	public static RectangleF GetTransformedBounds(RectangleF sourceRect, Matrix m)
