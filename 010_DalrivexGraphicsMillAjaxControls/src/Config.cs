@@ -75,5 +75,22 @@ namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
             }
         }
 
+        /// <summary>
+        /// Folder of the file cache: a virtual path of the site (default ~/VObjectsCache) or an
+        /// absolute folder. Outside a web host a virtual path falls back to a folder in the
+        /// system temporary folder.
+        /// </summary>
+        public static string FileCacheFolder
+        {
+            get
+            {
+                NameValueCollection nvc = GetSectionCollection();
+                if (nvc != null && nvc["FileCacheFolder"] != null)
+                    return nvc["FileCacheFolder"];
+
+                return "~/VObjectsCache";
+            }
+        }
+
     }
 }
