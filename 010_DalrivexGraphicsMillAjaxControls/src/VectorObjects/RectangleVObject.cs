@@ -5,7 +5,7 @@ namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
     /// <summary>
     /// Rectangle with a fill and a border; the border width is in points.
     /// </summary>
-    public class RectangleVObject : BaseRectangleVObject
+    public partial class RectangleVObject : BaseRectangleVObject
     {
         public RectangleVObject()
             : this(0F, 0F, minDimension, minDimension)

@@ -74,6 +74,12 @@ namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
         public abstract VObjectData GetVObjectData();
 
         /// <summary>
+        /// Path, relative to the site, of the preview Update last rendered into the public file
+        /// cache; null before the first update.
+        /// </summary>
+        public string PreviewFileName { get; set; }
+
+        /// <summary>
         /// Bounds of the untransformed control points.
         /// </summary>
         internal virtual System.Drawing.RectangleF ControlBounds

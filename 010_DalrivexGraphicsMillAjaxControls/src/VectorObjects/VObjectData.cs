@@ -23,6 +23,11 @@ namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
         /// </summary>
         public Permission Prm { get; set; }
 
+        /// <summary>
+        /// The preview file path.
+        /// </summary>
+        public string Prv { get; set; }
+
         protected VObjectData()
         {
         }
@@ -32,6 +37,7 @@ namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
             T = obj.Transform;
             P = obj.ControlPoints;
             Prm = obj.Permissions as Permission;
+            Prv = obj.PreviewFileName;
         }
 
         public virtual void ApplyState(VObject obj)
@@ -40,6 +46,7 @@ namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
             obj.Transform = T;
             if (Prm != null)
                 obj.Permissions = Prm;
+            obj.PreviewFileName = Prv;
         }
     }
 
