@@ -54,23 +54,15 @@ namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
 		/// Registers the virtual path provider for the canvas service.
 		/// </summary>
 		internal static void RegisterServiceProvider(string serviceName) {
-			// Registers once per process. The flag is set only after a successful invoke, so if
-			// the hosting environment or the internal method is not found, the next call tries
+			// Registers once per process. The provider is registered through the public hosting
+			// API; outside a web host there is nothing to register with, and the next call tries
 			// again.
 			if (!_isServiceRegistered) {
 				CanvasServicePathProvider provider = new CanvasServicePathProvider(serviceName + ".ASMX");
-				// Reads the internal hosting environment instance by reflection, which lets a
-				// provider be registered from this point in the application's life; null means
-				// hosting is not running.
-				object hostingEnvironment = typeof(HostingEnvironment).InvokeMember("_theHostingEnvironment", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.GetField, null, null, null);
-				if (hostingEnvironment == null)
+				if (!HostingEnvironment.IsHosted)
 					return;
 
-				MethodInfo methodInfo = typeof(HostingEnvironment).GetMethod("RegisterVirtualPathProviderInternal", BindingFlags.Static | BindingFlags.NonPublic);
-				if (methodInfo == null)
-					return;
-
-				methodInfo.Invoke(hostingEnvironment, new object[] { provider });
+				HostingEnvironment.RegisterVirtualPathProvider(provider);
 
 				_isServiceRegistered = true;
 			}

@@ -12,6 +12,8 @@ using System.Globalization;
 
 namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects.Svg
 {
+    using Color = System.Drawing.Color;
+
     /// <summary>
     /// Serialised as an SVG group holding one path for the outline and one text element for the
     /// message; reading expects both children.
