@@ -10,6 +10,11 @@ using System.Drawing;
 
 namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
 {
+  using Color = System.Drawing.Color;
+  using Graphics = System.Drawing.Graphics;
+  using Pen = System.Drawing.Pen;
+  using SolidBrush = System.Drawing.SolidBrush;
+
   /// <summary>
   /// Speech bubble drawn as a closed polygon, scaled through Transform.ScaleX/ScaleY so Text fits
   /// inside textArea. Any change to text or font settings clears ValidRect, and the fit is
