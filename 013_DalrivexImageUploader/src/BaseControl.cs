@@ -351,6 +351,11 @@ namespace Dalrivex.ImageUploader
         /// reflection, so they reach the partial update; otherwise they go through
         /// Page.ClientScript.
         /// </summary>
+        public void RegisterClientScriptResource(params string[] scriptResources)
+        {
+            RegisterClientScriptResource((IEnumerable<string>)scriptResources);
+        }
+
         public void RegisterClientScriptResource(IEnumerable<string> scriptResources)
         {
             LoadScriptManager();

@@ -57,7 +57,7 @@ namespace Dalrivex.ImageUploader {
                 targetControl = Parent.FindControl(targetControlID) as Uploader;
                 if (targetControl == null) throw new InvalidOperationException(String.Format(
                     CultureInfo.InvariantCulture,
-                    Messages.CanNotLocateUploaderException, targetControlID));
+                    Resources.Messages.CanNotLocateUploaderException, targetControlID));
 
                 _targetControls.Add(targetControlID, targetControl);
                 return targetControl;

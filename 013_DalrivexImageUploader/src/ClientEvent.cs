@@ -1,7 +1,5 @@
 using System.Web.UI;
-using Dalrivex.Web.ClientScript;
 using Dalrivex.ImageUploader.Design;
-using Dalrivex.Web.UI.Design;
 
 namespace Dalrivex.ImageUploader
 {

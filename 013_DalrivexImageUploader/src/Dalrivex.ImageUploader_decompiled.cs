@@ -15,11 +15,6 @@ namespace Dalrivex.ImageUploader {
 	/// </remarks>
 	static partial class LocalizationHelper {
 
-		/// <summary>
-		/// GetString reads this dictionary but never fills or null-checks it, so it must be
-		/// populated before the first lookup or TryGetValue throws.
-		/// </summary>
-		private static Dictionary<string, string> _resources;
 		/// <remarks>
 		/// Returns localized string for the key.
 		/// </remarks>

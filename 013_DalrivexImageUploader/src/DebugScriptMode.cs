@@ -8,6 +8,8 @@ namespace Dalrivex.ImageUploader
 
         Console,
 
-        Alert
+        Alert,
+
+        Disabled
     }
 }

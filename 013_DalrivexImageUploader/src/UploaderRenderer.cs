@@ -43,7 +43,7 @@ namespace Dalrivex.ImageUploader
 
 		    string languageName;
 
-		    if (_uploader.Language == UploaderLanguage.Default)
+		    if (_uploader.Language == Language.Default)
 		        languageName = null;
 		    else
 		        languageName = ClientNamespace + ".language." + LanguageCodeAttribute.GetLanguageCode(_uploader.Language);

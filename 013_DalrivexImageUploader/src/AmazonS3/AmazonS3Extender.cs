@@ -382,11 +382,11 @@ namespace Dalrivex.ImageUploader.AmazonS3 {
         /// </summary>
         private void ValidateSettings() {
             if (String.IsNullOrEmpty(AWSAccessKeyId))
-                throw new InvalidOperationException(String.Format(Messages.EmptyOrNotSetProperty, "AWSAccessKeyId", ID));
+                throw new InvalidOperationException(String.Format(Resources.Messages.EmptyOrNotSetProperty, "AWSAccessKeyId", ID));
             if (String.IsNullOrEmpty(SecretAccessKey))
-                throw new InvalidOperationException(String.Format(Messages.EmptyOrNotSetProperty, "SecretAccessKey", ID));
+                throw new InvalidOperationException(String.Format(Resources.Messages.EmptyOrNotSetProperty, "SecretAccessKey", ID));
             if (String.IsNullOrEmpty(Bucket))
-                throw new InvalidOperationException(String.Format(Messages.EmptyOrNotSetProperty, "Bucket", ID));
+                throw new InvalidOperationException(String.Format(Resources.Messages.EmptyOrNotSetProperty, "Bucket", ID));
             if (Files.Count > 0) {
 
                 foreach (FileSettings fs in Files) {
@@ -403,9 +403,9 @@ namespace Dalrivex.ImageUploader.AmazonS3 {
             List<string> duplicates = new List<string>();
             foreach (MetaProperty mp in fs.Meta) {
                 if (String.IsNullOrEmpty(mp.Name))
-                    throw new InvalidOperationException(String.Format(Messages.MetaPropertyNameException, mp.Name));
+                    throw new InvalidOperationException(String.Format(Resources.Messages.MetaPropertyNameException, mp.Name));
                 if (duplicates.Contains(mp.Name))
-                    throw new Exception(String.Format(Messages.MetaPropertyDuplicateNameException, mp.Name));
+                    throw new Exception(String.Format(Resources.Messages.MetaPropertyDuplicateNameException, mp.Name));
                 else
                     duplicates.Add(mp.Name);
             }

@@ -56,7 +56,7 @@ namespace Dalrivex.ImageUploader.AmazonS3 {
             foreach (string format in AmazonS3Extender.AclValues) {
                 if (format == value) return;
             }
-            throw new ArgumentException(Messages.IncorrectAclValueException);
+            throw new ArgumentException(Resources.Messages.IncorrectAclValueException);
         }
 
         private string _contentType = "";
@@ -90,7 +90,7 @@ namespace Dalrivex.ImageUploader.AmazonS3 {
             // Null or empty is rejected, because ConstructPolicy searches the key for '$'.
             set {
                 if (String.IsNullOrEmpty(value))
-                    throw new ArgumentException(Messages.IncorrectKeyValueException);
+                    throw new ArgumentException(Resources.Messages.IncorrectKeyValueException);
 
                 _key = value;
             }

@@ -27,7 +27,7 @@ namespace Dalrivex.ImageUploader.AmazonS3 {
             // lists all the allowed names.
             set {
                 if(String.IsNullOrEmpty(value))
-                    throw new InvalidOperationException(String.Format(Messages.MetaPropertyFieldException, ""));
+                    throw new InvalidOperationException(String.Format(Resources.Messages.MetaPropertyFieldException, ""));
 
                 string[] standardFields = BaseUploaderExtender.GetStandardPOSTFields();
                 bool match = false;
@@ -44,7 +44,7 @@ namespace Dalrivex.ImageUploader.AmazonS3 {
                         if (i > 0) sb.Append(", ");
                         sb.Append(standardFields[i]);
                     }
-                    throw new InvalidOperationException(String.Format(Messages.MetaPropertyFieldNotDefinedException, value, sb.ToString()));
+                    throw new InvalidOperationException(String.Format(Resources.Messages.MetaPropertyFieldNotDefinedException, value, sb.ToString()));
                 }
 
                 _field = value;

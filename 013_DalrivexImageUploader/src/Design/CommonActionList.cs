@@ -29,10 +29,10 @@ namespace Dalrivex.ImageUploader.Design
 		{
 			return new DesignerActionItemCollection()
 			{
-				new DesignerActionHeaderItem(Messages.DalrivexSupport, "DalrivexSupport"),
-				new DesignerActionMethodItem(this, "OpenSupportHome", Messages.DalrivexSupportHome, "DalrivexSupport", Messages.DalrivexSupportHomeDescription),
-				new DesignerActionMethodItem(this, "OpenOnlineHelp", Messages.DalrivexOnlineHelp, "DalrivexSupport", Messages.DalrivexOnlineHelpDescription),
-				new DesignerActionMethodItem(this, "OpenForums", Messages.DalrivexForums, "DalrivexSupport", Messages.DalrivexForumsDescription)
+				new DesignerActionHeaderItem(Resources.Messages.DalrivexSupport, "DalrivexSupport"),
+				new DesignerActionMethodItem(this, "OpenSupportHome", Resources.Messages.DalrivexSupportHome, "DalrivexSupport", Resources.Messages.DalrivexSupportHomeDescription),
+				new DesignerActionMethodItem(this, "OpenOnlineHelp", Resources.Messages.DalrivexOnlineHelp, "DalrivexSupport", Resources.Messages.DalrivexOnlineHelpDescription),
+				new DesignerActionMethodItem(this, "OpenForums", Resources.Messages.DalrivexForums, "DalrivexSupport", Resources.Messages.DalrivexForumsDescription)
 			};
 		}
 
@@ -52,17 +52,17 @@ namespace Dalrivex.ImageUploader.Design
 
 		protected void OpenSupportHome()
 		{
-			Process.Start(Messages.DalrivexSupportUrl);
+			Process.Start(Resources.Messages.DalrivexSupportUrl);
 		}
 
 		protected void OpenOnlineHelp()
 		{
-			Process.Start(Messages.DalrivexOnlineHelpUrl);
+			Process.Start(Resources.Messages.DalrivexOnlineHelpUrl);
 		}
 
 		protected void OpenForums()
 		{
-			Process.Start(Messages.DalrivexForumsUrl);
+			Process.Start(Resources.Messages.DalrivexForumsUrl);
 		}
 	}
 }

@@ -28,12 +28,12 @@ namespace Dalrivex.ImageUploader.Design
 			{
 				_items = new DesignerActionItemCollection();
 
-				_items.Add(new DesignerActionPropertyItem("LocalizationLanguage", Messages.LocalizeControl, "Localization"));
+				_items.Add(new DesignerActionPropertyItem("LocalizationLanguage", Resources.Messages.LocalizeControl, "Localization"));
 
-				_items.Add(new DesignerActionHeaderItem(Messages.Licensing, "LicenseKey"));
-				_items.Add(new DesignerActionPropertyItem("LicenseKey", Messages.LicenseKeys, "LicenseKey"));
-				_items.Add(new DesignerActionMethodItem(this, "OpenTrialLicenseKey", Messages.RequestTrialLicenseKeys, "LicenseKey"));
-				_items.Add(new DesignerActionMethodItem(this, "OpenFullLicenseKey", Messages.ObtainFullLicenseKeys, "LicenseKey"));
+				_items.Add(new DesignerActionHeaderItem(Resources.Messages.Licensing, "LicenseKey"));
+				_items.Add(new DesignerActionPropertyItem("LicenseKey", Resources.Messages.LicenseKeys, "LicenseKey"));
+				_items.Add(new DesignerActionMethodItem(this, "OpenTrialLicenseKey", Resources.Messages.RequestTrialLicenseKeys, "LicenseKey"));
+				_items.Add(new DesignerActionMethodItem(this, "OpenFullLicenseKey", Resources.Messages.ObtainFullLicenseKeys, "LicenseKey"));
 
 				foreach (DesignerActionItem item in GetDalrivexSupportActionItems())
 					_items.Add(item);
@@ -73,12 +73,12 @@ namespace Dalrivex.ImageUploader.Design
 		}
 		protected void OpenTrialLicenseKey()
 		{
-			Process.Start(Messages.RequestTrialLicenseKeysUrl);
+			Process.Start(Resources.Messages.RequestTrialLicenseKeysUrl);
 		}
 
 		protected void OpenFullLicenseKey()
 		{
-			Process.Start(Messages.ObtainFullLicenseKeysUrl);
+			Process.Start(Resources.Messages.ObtainFullLicenseKeysUrl);
 		}
 	}
 }

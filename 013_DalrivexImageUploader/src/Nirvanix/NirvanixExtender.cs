@@ -148,19 +148,19 @@ namespace Dalrivex.ImageUploader.Nirvanix
         {
             if (String.IsNullOrEmpty(AppKey))
                 throw new InvalidOperationException(string.Format(
-                    Messages.EmptyOrNotSetProperty, "AppKey", this.ID));
+                    Resources.Messages.EmptyOrNotSetProperty, "AppKey", this.ID));
 
             if (String.IsNullOrEmpty(Username))
                 throw new InvalidOperationException(string.Format(
-                    Messages.EmptyOrNotSetProperty, "UserName", this.ID));
+                    Resources.Messages.EmptyOrNotSetProperty, "UserName", this.ID));
 
             if (String.IsNullOrEmpty(Password))
                 throw new InvalidOperationException(string.Format(
-                    Messages.EmptyOrNotSetProperty, "Password", this.ID));
+                    Resources.Messages.EmptyOrNotSetProperty, "Password", this.ID));
 
             if (String.IsNullOrEmpty(DestFolderPath))
                 throw new InvalidOperationException(string.Format(
-                    Messages.EmptyOrNotSetProperty, "DestFolderPath", this.ID));
+                    Resources.Messages.EmptyOrNotSetProperty, "DestFolderPath", this.ID));
         }
 
         private string BuildScript()
@@ -239,7 +239,7 @@ namespace Dalrivex.ImageUploader.Nirvanix
                                 // integer.
                                 if (responseCode != null && responseCode != 0)
                                     throw new NirvanixException(String.Format(
-                                        Messages.NirvanixServiceException, responseCode, GetErrorTypeByCode(responseCode.Value)));
+                                        Resources.Messages.NirvanixServiceException, responseCode, GetErrorTypeByCode(responseCode.Value)));
                                 break;
 
                             case "UploadHost":
@@ -285,7 +285,7 @@ namespace Dalrivex.ImageUploader.Nirvanix
                                 // requested.
                                 if (responseCode != null && responseCode != 0)
                                     throw new NirvanixException(String.Format(
-                                        Messages.NirvanixServiceException, responseCode, GetErrorTypeByCode(responseCode.Value)));
+                                        Resources.Messages.NirvanixServiceException, responseCode, GetErrorTypeByCode(responseCode.Value)));
                                 break;
 
                             case "SessionToken":

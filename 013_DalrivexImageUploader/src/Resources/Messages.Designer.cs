@@ -105,6 +105,15 @@ namespace Dalrivex.ImageUploader.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Amazon S3 region of the bucket.
+        /// </summary>
+        internal static string AmazonS3Extender_Region {
+            get {
+                return ResourceManager.GetString("AmazonS3Extender_Region", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to SecretAccessKey.
         /// </summary>
         internal static string AmazonS3Extender_SecretAccessKey {
@@ -974,6 +983,15 @@ namespace Dalrivex.ImageUploader.Resources {
         internal static string NoHashCodeException {
             get {
                 return ResourceManager.GetString("NoHashCodeException", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Nirvanix service returned response code {0} ({1}).
+        /// </summary>
+        internal static string NirvanixServiceException {
+            get {
+                return ResourceManager.GetString("NirvanixServiceException", resourceCulture);
             }
         }
         
