@@ -16,8 +16,8 @@ namespace Dalrivex.ImageUploader
     public class Thumbnail : BaseControl
     {
         #region JS includes
-        internal const string UploaderScriptDbg = "dalrivex.uploader.js";
-        internal const string UploaderScript = "dalrivex.uploader.min.js";
+        internal const string UploaderScriptDbg = "Dalrivex.ImageUploader.Resources.dalrivex.uploader.js";
+        internal const string UploaderScript = "Dalrivex.ImageUploader.Resources.dalrivex.uploader.min.js";
 #endregion
 
         #region Constants

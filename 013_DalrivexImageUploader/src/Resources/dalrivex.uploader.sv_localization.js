@@ -1,0 +1,1 @@
+/* Placeholder for the uploader client localization script (sv). */
