@@ -31,6 +31,10 @@ namespace Dalrivex.ImageUploader.Nirvanix
         /// 259200 seconds is 3 × 24 × 3600, i.e. 3 days.
         /// </summary>
         private const int DefaultLastByteExpiration = 259200;
+        /// <summary>
+        /// Base address of the Nirvanix web services that the login and storage-node requests go to.
+        /// </summary>
+        private const string DefaultServiceUrl = "https://services.nirvanix.com";
 
         internal const string NirvanixScript = "Dalrivex.ImageUploader.Resources.dalrivex.uploader.nirvanix.min.js";
         internal const string NirvanixScriptDbg = "Dalrivex.ImageUploader.Resources.dalrivex.uploader.nirvanix.js";
@@ -99,6 +103,13 @@ namespace Dalrivex.ImageUploader.Nirvanix
         public int LastByteExpiration { get; set; }
 
         /// <summary>
+        ///     Base address of the Nirvanix web services, for example http://127.0.0.1:8090 for a local server.
+        /// </summary>
+        [Category("Nirvanix API")]
+        [DefaultValue(DefaultServiceUrl)]
+        public string ServiceUrl { get; set; }
+
+        /// <summary>
         ///     Initializes new instance of NirvanixExtender class.
         /// </summary>
         public NirvanixExtender()
@@ -116,6 +127,7 @@ namespace Dalrivex.ImageUploader.Nirvanix
             DestFolderPath = "";
             FirstByteExpiration = DefaultFirstByteExpiration;
             LastByteExpiration = DefaultLastByteExpiration;
+            ServiceUrl = DefaultServiceUrl;
         }
 
         protected override void OnPreRender(EventArgs e)
@@ -194,7 +206,7 @@ namespace Dalrivex.ImageUploader.Nirvanix
         {
             // Each query value is URL-encoded; the session token and folder path may contain
             // reserved characters.
-            string url = @"https://services.nirvanix.com/ws/IMFS/GetStorageNodeExtended.ashx?sessionToken=" +
+            string url = ServiceUrl.TrimEnd('/') + @"/ws/IMFS/GetStorageNodeExtended.ashx?sessionToken=" +
                             HttpUtility.UrlEncode(sessionToken) + "&sizeBytes=" + HttpUtility.UrlEncode(SizeBytes.ToString());
             // The consumer IP is the address of the client requesting this page, and it is sent
             // only when the token is IP-restricted.
@@ -263,7 +275,7 @@ namespace Dalrivex.ImageUploader.Nirvanix
         private string GetSessionToken()
         {
             // Credentials travel in the query string of an HTTPS request.
-            string url = @"https://services.nirvanix.com/ws/Authentication/Login.ashx?appKey=" + HttpUtility.UrlEncode(AppKey) +
+            string url = ServiceUrl.TrimEnd('/') + @"/ws/Authentication/Login.ashx?appKey=" + HttpUtility.UrlEncode(AppKey) +
                                                                             "&username=" + HttpUtility.UrlEncode(Username) +
                                                                             "&password=" + HttpUtility.UrlEncode(Password);
 
