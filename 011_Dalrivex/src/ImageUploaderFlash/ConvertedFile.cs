@@ -1,4 +1,5 @@
 using System;
+using PostFields = Dalrivex.ImageUploader.PostFields;
 using System.Collections.Specialized;
 using System.Globalization;
 using System.IO;

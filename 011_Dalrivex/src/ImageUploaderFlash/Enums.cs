@@ -37,7 +37,8 @@ namespace Dalrivex.ImageUploaderFlash
         Default,
         Popup,
         Console,
-        Alert
+        Alert,
+        None
     }
 
     public enum FolderProcessingMode
@@ -53,6 +54,7 @@ namespace Dalrivex.ImageUploaderFlash
     public enum Language
     {
         Default,
+        None = Default,
         [LanguageCode("cs")]
         Czech,
         [LanguageCode("nl")]

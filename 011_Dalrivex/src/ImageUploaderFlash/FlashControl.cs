@@ -13,7 +13,7 @@ namespace Dalrivex.ImageUploaderFlash
     /// This control is also capable for working with standard file input element when it cannot use Flash plugin. 
 	/// Emits code for embedding applet on a web page.
 	/// </summary>
-    [TypeConverter(typeof(EmptyStringExpandableObjectConverter))]
+    [TypeConverter(typeof(ImageUploader.Design.EmptyStringExpandableObjectConverter))]
     public sealed class FlashControl : BaseClientControl
     {
         internal FlashControl() : base()

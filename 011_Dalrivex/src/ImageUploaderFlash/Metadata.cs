@@ -9,7 +9,7 @@ namespace Dalrivex.ImageUploaderFlash
 	/// than localized ones.
 	/// </summary>
 	[
-	System.ComponentModel.TypeConverter(typeof(Design.EmptyStringExpandableObjectConverter))
+	System.ComponentModel.TypeConverter(typeof(ImageUploader.Design.EmptyStringExpandableObjectConverter))
 	]
 	public class Metadata
 	{

@@ -2,7 +2,6 @@ using Dalrivex.ImageUploaderFlash.Design;
 using Dalrivex.ImageUploaderFlash.Resources;
 using System.ComponentModel;
 using System.Web.UI;
-using LocDefaultValue = Dalrivex.ImageUploaderFlash.Resources.LocDefaultValueAttribute;
 
 namespace Dalrivex.ImageUploaderFlash
 {
@@ -11,7 +10,7 @@ namespace Dalrivex.ImageUploaderFlash
 	/// properties, not to child controls.
 	/// </summary>
 	[
-	System.ComponentModel.TypeConverter(typeof(Design.EmptyStringExpandableObjectConverter)),
+	System.ComponentModel.TypeConverter(typeof(ImageUploader.Design.EmptyStringExpandableObjectConverter)),
 	ParseChildren(true), 
 	PersistChildren(false)
 	]

@@ -9,7 +9,7 @@ namespace Dalrivex.ImageUploaderFlash
 	/// above its maximum passes through unchanged.
 	/// </summary>
 	[
-	System.ComponentModel.TypeConverter(typeof(Design.EmptyStringExpandableObjectConverter))
+	System.ComponentModel.TypeConverter(typeof(ImageUploader.Design.EmptyStringExpandableObjectConverter))
 	]
 	public class Restrictions
 	{

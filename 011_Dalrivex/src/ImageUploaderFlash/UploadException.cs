@@ -1,5 +1,4 @@
 using System;
-using Dalrivex.ImageUploaderFlash.Utils;
 
 namespace Dalrivex.ImageUploaderFlash
 {

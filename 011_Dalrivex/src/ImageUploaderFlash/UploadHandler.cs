@@ -205,7 +205,7 @@ namespace Dalrivex.ImageUploaderFlash
             string destination = DestinationFolder;
             if (string.IsNullOrEmpty(destination))
             {
-                throw new InvalidOperationException(Messages.DestinationFolderCanNotBeNull);
+                throw new InvalidOperationException(Resources.Messages.DestinationFolderCanNotBeNull);
             }
 
             if (!Path.IsPathRooted(destination))

@@ -8,7 +8,7 @@ namespace Dalrivex.ImageUploaderFlash
 
     using Design;
 
-    [Designer(typeof(UploadRequestDesigner))]
+    [Designer(typeof(ImageUploader.Design.UploadRequestDesigner))]
     [NonVisualControl(true)]
     [DefaultEvent("FileUploaded")]
     public class UploadRequest : Control

@@ -1,6 +1,7 @@
 namespace Dalrivex.ImageUploaderFlash
 {
     using System;
+    using PostFields = Dalrivex.ImageUploader.PostFields;
     using System.Collections.Specialized;
     using System.Diagnostics;
     using System.Runtime;

@@ -1,6 +1,7 @@
 namespace Dalrivex.ImageUploaderFlash
 {
     using System;
+    using PostFields = Dalrivex.ImageUploader.PostFields;
     using System.IO;
     using System.Diagnostics;
     using System.Web;

@@ -8,7 +8,7 @@ namespace Dalrivex.ImageUploaderFlash
     /// <summary>
     /// <para>Controls uploading process.</para>
     /// </summary>
-    [TypeConverter(typeof(EmptyStringExpandableObjectConverter))]
+    [TypeConverter(typeof(ImageUploader.Design.EmptyStringExpandableObjectConverter))]
     public sealed class UploadSettings
     {
         /// <summary>

@@ -39,10 +39,10 @@ namespace Dalrivex.ImageUploaderFlash.Design
             // error.
             return new DesignerActionItemCollection
             {
-                new DesignerActionHeaderItem(Messages.DalrivexSupport, "DalrivexSupport"),
-                new DesignerActionMethodItem(this, "OpenSupportHome", Messages.DalrivexSupportHome, "DalrivexSupport", Messages.DalrivexSupportHomeDescription),
-                new DesignerActionMethodItem(this, "OpenOnlineHelp", Messages.DalrivexOnlineHelp, "DalrivexSupport", Messages.DalrivexOnlineHelpDescription),
-                new DesignerActionMethodItem(this, "OpenForums", Messages.DalrivexForums, "DalrivexSupport", Messages.DalrivexForumsDescription)
+                new DesignerActionHeaderItem(Resources.Messages.DalrivexSupport, "DalrivexSupport"),
+                new DesignerActionMethodItem(this, "OpenSupportHome", Resources.Messages.DalrivexSupportHome, "DalrivexSupport", Resources.Messages.DalrivexSupportHomeDescription),
+                new DesignerActionMethodItem(this, "OpenOnlineHelp", Resources.Messages.DalrivexOnlineHelp, "DalrivexSupport", Resources.Messages.DalrivexOnlineHelpDescription),
+                new DesignerActionMethodItem(this, "OpenForums", Resources.Messages.DalrivexForums, "DalrivexSupport", Resources.Messages.DalrivexForumsDescription)
             };
         }
 
@@ -74,17 +74,17 @@ namespace Dalrivex.ImageUploaderFlash.Design
         protected void OpenSupportHome()
         {
             // Opens the URL from resources with the shell's default handler.
-            Process.Start(Messages.DalrivexSupportUrl);
+            Process.Start(Resources.Messages.DalrivexSupportUrl);
         }
 
         protected void OpenOnlineHelp()
         {
-            Process.Start(Messages.DalrivexOnlineHelpUrl);
+            Process.Start(Resources.Messages.DalrivexOnlineHelpUrl);
         }
 
         protected void OpenForums()
         {
-            Process.Start(Messages.DalrivexForumsUrl);
+            Process.Start(Resources.Messages.DalrivexForumsUrl);
         }
     }
 }

@@ -38,15 +38,15 @@ namespace Dalrivex.ImageUploaderFlash.Design
             {
                 _items = new DesignerActionItemCollection();
 
-                _items.Add(new DesignerActionPropertyItem("LocalizationLanguage", Messages.LocalizeControl, "Localization"));
-                _items.Add(new DesignerActionPropertyItem("ViewMode", Messages.ViewMode, "ViewMode"));
+                _items.Add(new DesignerActionPropertyItem("LocalizationLanguage", Resources.Messages.LocalizeControl, "Localization"));
+                _items.Add(new DesignerActionPropertyItem("ViewMode", Resources.Messages.ViewMode, "ViewMode"));
 
-                _items.Add(new DesignerActionHeaderItem(Messages.Licensing, "LicenseKey"));
-                _items.Add(new DesignerActionPropertyItem("LicenseKey", Messages.LicenseKeys, "LicenseKey"));
+                _items.Add(new DesignerActionHeaderItem(Resources.Messages.Licensing, "LicenseKey"));
+                _items.Add(new DesignerActionPropertyItem("LicenseKey", Resources.Messages.LicenseKeys, "LicenseKey"));
 
                 // Method names are bound as strings and must match the protected methods below.
-                _items.Add(new DesignerActionMethodItem(this, "OpenTrialLicenseKey", Messages.RequestTrialLicenseKeys, "LicenseKey"));
-                _items.Add(new DesignerActionMethodItem(this, "OpenFullLicenseKey", Messages.ObtainFullLicenseKeys, "LicenseKey"));
+                _items.Add(new DesignerActionMethodItem(this, "OpenTrialLicenseKey", Resources.Messages.RequestTrialLicenseKeys, "LicenseKey"));
+                _items.Add(new DesignerActionMethodItem(this, "OpenFullLicenseKey", Resources.Messages.ObtainFullLicenseKeys, "LicenseKey"));
 
                 foreach (DesignerActionItem item in GetDalrivexSupportActionItems())
                     _items.Add(item);
@@ -100,12 +100,12 @@ namespace Dalrivex.ImageUploaderFlash.Design
 
         protected void OpenTrialLicenseKey()
         {
-            Process.Start(Messages.RequestTrialLicenseKeysUrl);
+            Process.Start(Resources.Messages.RequestTrialLicenseKeysUrl);
         }
 
         protected void OpenFullLicenseKey()
         {
-            Process.Start(Messages.ObtainFullLicenseKeysUrl);
+            Process.Start(Resources.Messages.ObtainFullLicenseKeysUrl);
         }
     }
 }

@@ -1,4 +1,8 @@
+using System.Runtime.CompilerServices;
 using System.Web.UI;
+
+// The Flash uploader builds on the upload cache, post field names and design helpers of this assembly.
+[assembly: InternalsVisibleTo("Dalrivex.ImageUploaderFlash")]
 
 // Client scripts the controls register through ClientScriptManager.RegisterClientScriptResource.
 [assembly: WebResource("Dalrivex.ImageUploader.Resources.dalrivex.uploader.amazons3.js", "text/javascript")]
