@@ -292,7 +292,7 @@ namespace Dalrivex.DesignAtoms.Canvas
             {
                 // A stream that cannot seek is copied to a temp file first, and that file is then
                 // added to the cache.
-                string tempFile = FileSystemUtils.GetTempFilePath(_configuration.TempDirectory, "tmp");
+                string tempFile = FsUtils.GetTempFilePath(_configuration.TempDirectory, "tmp");
                 try
                 {
                     // CreateNew throws if the temp path already exists, rather than overwriting

@@ -115,7 +115,7 @@ namespace Dalrivex.DesignAtoms.ColorManagement
             {
                 // The temp file keeps the source format, so the repaired image can stand in for
                 // the upload.
-                var tempFilePath = FileSystemUtils.GetTempFilePath(_configuration.TempDirectory, format);
+                var tempFilePath = FsUtils.GetTempFilePath(_configuration.TempDirectory, format);
 
                 using (var bitmap = new Bitmap(image))
                 {

@@ -34,6 +34,21 @@ namespace Dalrivex.DesignAtoms.Common
             return Path.Combine(configuration.TempDirectory, Guid.NewGuid() + "." + extension);
         }
 
+        public static string GetTempFilePath(string tempDirectory, FileFormat format)
+        {
+            return GetTempFilePath(tempDirectory, ImageUtils.GetImageExtension(format));
+        }
+
+        /// <summary>
+        /// A new GUID-named file path in the given directory; the extension may come with or
+        /// without its dot and defaults to "tmp".
+        /// </summary>
+        public static string GetTempFilePath(string tempDirectory, string extension)
+        {
+            extension = string.IsNullOrEmpty(extension) ? "tmp" : extension.TrimStart('.');
+            return Path.Combine(tempDirectory, Guid.NewGuid() + "." + extension);
+        }
+
         /// <summary>
         /// Returns true only when an existing file was deleted; missing files and any exception
         /// give false.

@@ -75,7 +75,7 @@ namespace Dalrivex.DesignAtoms.Common
             _ms.Dispose();
             _fs?.Dispose();
             // The file at filePath is deleted even when the data never spilled over.
-            FileSystemUtils.TryDeleteFile(_filePath);
+            FsUtils.TryDeleteFile(_filePath);
         }
 
         private void CheckOverflow()

@@ -127,7 +127,7 @@ namespace Dalrivex.DesignAtoms.Rendering
 
             // The final file path is taken before rendering so that the catch block can delete it
             // on failure; the buffered stream below uses a separate temp path.
-            var resultPath = FileSystemUtils.GetTempFilePath(_configuration.TempDirectory, hiResRendering.FileFormat.Value);
+            var resultPath = FsUtils.GetTempFilePath(_configuration.TempDirectory, hiResRendering.FileFormat.Value);
             var resultFileName = Path.GetFileName(resultPath);
 
             _logger.DebugExt("FilePath: " + resultPath);
@@ -162,7 +162,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                     // Output is buffered in a size-limited stream and only copied to the result
                     // file after every page succeeded, so a failed render never leaves a partial
                     // file at resultPath.
-                    using (var resultImage = new LimitedMemoryStream(FileSystemUtils.GetTempFilePath(_configuration.TempDirectory, hiResRendering.FileFormat.Value), _configuration.RenderingMemoryStreamMaxSize))
+                    using (var resultImage = new LimitedMemoryStream(FsUtils.GetTempFilePath(_configuration.TempDirectory, hiResRendering.FileFormat.Value), _configuration.RenderingMemoryStreamMaxSize))
                     {
                         var imageColorProfile = GetHiResOutputImageColorProfile(hiResRendering, colorSettings);
 
@@ -342,7 +342,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                 {
                     // Deletion is attempted even if the file was never created; the original
                     // exception is then rethrown unchanged.
-                    FileSystemUtils.TryDeleteFile(resultPath);
+                    FsUtils.TryDeleteFile(resultPath);
                     _logger.Error(ex, "Unable render hi-res");
                     throw;
                 }
@@ -509,7 +509,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                 // mockup.
                 var thumbnailConfig = renderingConfig.GetSurfaceConfig(_mergeUtil, surface, mockupIndex)[isThumbnail ? ProductAreaRendering.Thumbnail : ProductAreaRendering.ProofImage];
 
-                imagePath = FileSystemUtils.GetTempFilePath(_configuration.TempDirectory, thumbnailConfig.FileFormat.Value);
+                imagePath = FsUtils.GetTempFilePath(_configuration.TempDirectory, thumbnailConfig.FileFormat.Value);
                 await this.CreateImageWriterAndRender(thumbnailConfig.FileFormat.Value, imagePath, null,
                     imageWriter => this.RenderSurface(null, surface, renderingConfig, product.WatermarkConfig, imageWriter, maxSize, resizeMode, interpolationMode))
                     .ConfigureAwait(false);

@@ -364,7 +364,7 @@ namespace Dalrivex.DesignAtoms.Rendering
             object state,
             Func<ImageWriter, Task> renderWithImageWriter)
         {
-            var filePath = FileSystemUtils.GetTempFilePath(_configuration.TempDirectory, fileFormat);
+            var filePath = FsUtils.GetTempFilePath(_configuration.TempDirectory, fileFormat);
             try
             {
                 using (var imageWriter = CreateImageWriter(filePath, hiResOutputRendering, hiResColorProfile))

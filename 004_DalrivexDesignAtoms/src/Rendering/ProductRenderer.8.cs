@@ -143,7 +143,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                 var printAreaForCrop = printAreaToCropRect.FirstOrDefault(d => d.CropRectangle != null);
 
                 Bitmap printAreaBitmap = null;
-                string tempFileName = FileSystemUtils.GetTempFilePath(_configuration.TempDirectory, proofConfig.FileFormat.Value);
+                string tempFileName = FsUtils.GetTempFilePath(_configuration.TempDirectory, proofConfig.FileFormat.Value);
                 try
                 {
                     // A smart item turns the proof into a 3D preview. Such a container may have

@@ -91,7 +91,7 @@ namespace Dalrivex.DesignAtoms.Common.ExternalConverter
             // file. The finally block deletes this input copy whether conversion returns or
             // throws. The returned output file is a separate temp file that this method does not
             // delete.
-            var tempFilePath = FileSystemUtils.GetTempFilePath(_configuration.TempDirectory, ".tmp");
+            var tempFilePath = FsUtils.GetTempFilePath(_configuration.TempDirectory, ".tmp");
 
             try
             {
@@ -174,7 +174,7 @@ namespace Dalrivex.DesignAtoms.Common.ExternalConverter
         {
             try
             {
-                var outputPath = FileSystemUtils.GetTempFilePath(_configuration.TempDirectory, ".tmp");
+                var outputPath = FsUtils.GetTempFilePath(_configuration.TempDirectory, ".tmp");
 
                 var args = GetArgs(converter.Arguments, path, outputPath);
 

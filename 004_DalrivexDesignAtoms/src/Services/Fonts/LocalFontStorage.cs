@@ -109,7 +109,7 @@ namespace Dalrivex.DesignAtoms.Services.Fonts
 
                 // Errors are logged with the resolved path and rethrown unchanged; a missing
                 // directory returns false instead.
-                FileSystemUtils.DeleteDirectory(fullPath);
+                FsUtils.DeleteDirectory(fullPath);
 
                 _logger.Info($"{nameof(LocalFontStorage)}.{nameof(RemoveFontDirectory)}: font directory {fullPath} was deleted");
                 return true;
