@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using System.Threading;
+using Dalrivex.DesignAtoms.Configuration;
+using Dalrivex.DesignAtoms.Storage.FileCache;
+using Xunit;
+
+namespace Dalrivex.DesignAtoms.Tests
+{
+    public class ServicesFileCacheTests : IDisposable
+    {
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "filecache-" + Guid.NewGuid().ToString("N"));
+
+        [Fact]
+        public void CleanupEvictsCachedFilesButKeepsSourceFiles()
+        {
+            var configuration = new FileCacheConfiguration(new DefaultApplicationEnvironment())
+            {
+                RootPath = _root, MaxSize = 1000, CleanUpInterval = 1, MaxUtilizationThreshold = 90, UtilizationTarget = 50
+            };
+            using (var fileCache = new FileCache(configuration))
+            {
+                var sourceId = fileCache.AddFile("png", new MemoryStream(new byte[600]), isSource: true);
+                var cachedId = fileCache.AddFile("png", new MemoryStream(new byte[600]));
+
+                using (var stream = fileCache.GetReadStream(cachedId))
+                    Assert.Equal(600, stream.Length);
+
+                for (int i = 0; i < 50 && fileCache.FileExists(cachedId); i++)
+                    Thread.Sleep(100);
+
+                Assert.False(fileCache.FileExists(cachedId));
+                Assert.True(fileCache.FileExists(sourceId));
+                Assert.Null(fileCache.GetReadStream(cachedId));
+            }
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_root))
+                Directory.Delete(_root, true);
+        }
+    }
+}
