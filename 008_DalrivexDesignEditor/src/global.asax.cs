@@ -569,12 +569,14 @@ namespace Dalrivex.DesignEditor
                                                                           ctx.Resolve<IColorManagement>(),
                                                                           ctx.Resolve<IMergeUtil>(),
                                                                           ctx.Resolve<IImageLoader>(),
-                                                                          ctx.Resolve<IFrameConfigHandler>(),
+                                                                          ctx.Resolve<IFrameConfigHandlerFactory>(),
                                                                           ctx.Resolve<IItemHandlerFactory>(),
                                                                           ctx.Resolve<ColorConverter>(),
                                                                           ctx.Resolve<ITemplateStorage>(),
                                                                           ctx.Resolve<ISourceImageParamsReader>(),
                                                                           ctx.Resolve<IFileCacheImageParamsReader>(),
+                                                                          ctx.Resolve<Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter>(),
+                                                                          ctx.Resolve<Dalrivex.DesignAtoms.Convert.Pdf.IPdfParser>(),
                                                                           false
                                                                       )
                                                                   ).As<ITemplateConverter>()
@@ -610,6 +612,18 @@ namespace Dalrivex.DesignEditor
                                                           {
                                                               typeof(IFrameConfigHandler),
                                                               builder => builder.RegisterType<FrameConfigHandler>().As<IFrameConfigHandler>()
+                                                          },
+                                                          {
+                                                              typeof(IFrameConfigHandlerFactory),
+                                                              builder => builder.RegisterType<FrameConfigHandlerFactory>().As<IFrameConfigHandlerFactory>()
+                                                          },
+                                                          {
+                                                              typeof(Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter),
+                                                              builder => builder.RegisterType<Dalrivex.DesignAtoms.ColorManagement.GmColorConverter>().As<Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter>().SingleInstance()
+                                                          },
+                                                          {
+                                                              typeof(Dalrivex.DesignAtoms.Convert.Pdf.IPdfParser),
+                                                              builder => builder.Register(Dalrivex.DesignAtoms.Convert.Pdf.DefaultPdfParserFactory.Create).As<Dalrivex.DesignAtoms.Convert.Pdf.IPdfParser>().SingleInstance()
                                                           },
                                                           {
                                                               typeof(IBarcodeGenerator),

@@ -3,7 +3,7 @@ namespace Dalrivex.DesignAtoms.ExtensionMethods
     using System.Linq;
     using Dalrivex.GraphicsMill;
 
-    public static class PipelineExtensionMethods
+    public static partial class PipelineExtensionMethods
     {
         /// <summary>
         /// Adds an opaque SetAlpha at the end only when the pipeline's output would have no alpha

@@ -4,7 +4,7 @@ using Dalrivex.GraphicsMill.Transforms;
 
 namespace Dalrivex.DesignAtoms.ExtensionMethods
 {
-    public static class PipelineExtensionMethods
+    public static partial class PipelineExtensionMethods
     {
         /// <summary>
         /// Walks the pipeline from its last element back, so the element nearest the output
@@ -41,18 +41,6 @@ namespace Dalrivex.DesignAtoms.ExtensionMethods
             return imageParams.PixelFormat.HasAlpha;
         }
 
-        /// <summary>
-        /// Adds an opaque SetAlpha only when the pipeline would otherwise end without alpha, so
-        /// calling this twice adds at most one element.
-        /// </summary>
-        public static void EnsureSetAlphaChannel(this Pipeline pipeline)
-        {
-            if (!pipeline.HasAlphaChannel())
-            {
-                pipeline.Add(new SetAlpha(1f));
-            }
-        }
-        
         /// <summary>
         /// Returns the format and profile of the last element that fixes them, scanning backwards;
         /// when none does, the given source's values are used.
