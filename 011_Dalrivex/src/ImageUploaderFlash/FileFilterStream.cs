@@ -67,8 +67,7 @@ namespace Dalrivex.ImageUploaderFlash
                 if (buffer[i] == _contentDispositionBytes[_pos])
                     _pos++;
                 else
-                if (buffer[i] == (byte) '\n')
-                    _pos = 0;
+                    _pos = buffer[i] == (byte) '\n' ? 1 : 0;
 
                 i++;
                 if (_pos == _contentDispositionBytes.Length) //it means that string is found
