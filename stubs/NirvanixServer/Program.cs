@@ -81,16 +81,19 @@ namespace NirvanixServer
             return Response(160);
         }
 
+        /// <summary>
+        /// One element a line, indented, as the service writes its responses.
+        /// </summary>
         static string Response(int code, params string[] elements)
         {
-            StringBuilder sb = new StringBuilder("<?xml version=\"1.0\" encoding=\"utf-8\"?><Response><ResponseCode>");
-            sb.Append(code).Append("</ResponseCode>");
+            StringBuilder sb = new StringBuilder("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<Response>\n  <ResponseCode>");
+            sb.Append(code).Append("</ResponseCode>\n");
             if (code == 0 && elements.Length > 2)
-                sb.Append("<GetStorageNode>");
+                sb.Append("  <GetStorageNode>\n");
             for (int i = 0; i + 1 < elements.Length; i += 2)
-                sb.Append('<').Append(elements[i]).Append('>').Append(SecurityElement.Escape(elements[i + 1])).Append("</").Append(elements[i]).Append('>');
+                sb.Append("    <").Append(elements[i]).Append('>').Append(SecurityElement.Escape(elements[i + 1])).Append("</").Append(elements[i]).Append(">\n");
             if (code == 0 && elements.Length > 2)
-                sb.Append("</GetStorageNode>");
+                sb.Append("  </GetStorageNode>\n");
             return sb.Append("</Response>").ToString();
         }
     }
