@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Web;
+using System.Web.Hosting;
 using System.Web.UI;
 using Xunit;
 
@@ -35,6 +37,21 @@ namespace Dalrivex.ImageUploader.Tests
 			files["File0_0"] = new KeyValuePair<string, byte[]>("a.txt", new byte[] { 65 });
 			page.ProcessRequest(MultipartRequest.Post(_root, fields, files));
 			return uploaded;
+		}
+
+		[Fact]
+		public void PageRendersTheUploaderCreatingScript()
+		{
+			StringWriter output = new StringWriter();
+			Page page = new Page();
+			page.Controls.Add(new Uploader { ID = "Uploader1" });
+
+			HttpContext context = new HttpContext(new SimpleWorkerRequest("/", _root, "Upload.aspx", "", output));
+			page.ProcessRequest(context);
+			context.Response.Flush();
+
+			Assert.Contains("var Uploader1 = Dalrivex.ImageUploader.uploader({ id: 'Uploader1' });", output.ToString());
+			Assert.Contains("uploadSettings: { actionUrl: '.'}", output.ToString());
 		}
 
 		[Fact]
