@@ -118,7 +118,7 @@ namespace Dalrivex.DesignAtoms.Configuration
             /// </summary>
             public byte[] GetBytes(string imageFolderPath, IMd5Util md5Util)
             {
-                var imagePath = Path.Combine(imageFolderPath, Name);
+                var imagePath = System.IO.Path.Combine(imageFolderPath, Name);
                 var result = new List<byte>();
                 result.AddRange(BitConverter.GetBytes(Repeat));
                 result.AddRange(BitConverter.GetBytes(Opacity));

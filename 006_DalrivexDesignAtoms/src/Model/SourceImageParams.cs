@@ -1,9 +1,9 @@
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using Dalrivex.GraphicsMill;
-using Dalrivex.GraphicsMill.Codecs;
+using Dalrivex.DesignAtoms.Model.Configuration;
 using System;
 
-namespace Dalrivex.DesignAtoms.Model
+namespace Dalrivex.DesignAtoms.Storage.FileCache
 {
   /// <summary>
   /// Carries only format, size, resolution and pixel format. Reading Ink, Palette or ColorProfile

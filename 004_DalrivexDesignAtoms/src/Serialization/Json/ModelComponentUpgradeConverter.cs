@@ -10,6 +10,7 @@ using NLog;
 
 namespace Dalrivex.DesignAtoms.Serialization.Json
 {
+    using Version = System.Version;
     public class ModelComponentUpgradeConverterException : Exception
     {
         public ModelComponentUpgradeConverterException(string message) : base(message)

@@ -199,7 +199,7 @@ namespace Dalrivex.DesignAtoms.Configuration.RenderingConfig
                     Dpi = 300,
                     FileFormat = GraphicsMill.Codecs.FileFormat.Tiff,
                     ColorSpace = GraphicsMill.ColorSpace.Rgb,
-                    Compression = CompressionType.Uncompressed,
+                    Compression = CompressionType.None,
                     JpegCompressionQuality = 90,
                     BackgroundColor = RgbColor.Transparent,
                     FlipMode = FlipType.None,

@@ -24,6 +24,13 @@ namespace Dalrivex.DesignAtoms.Model.Color
         public string Profile { get; set; }
 
         /// <summary>
+        /// Whether the channels hold 16 bits each. The model's colours hold 8 bits per channel, so
+        /// this is always false.
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public bool IsExtended => false;
+
+        /// <summary>
         /// The channels and alpha packed into one number, for example 0xAARRGGBB for RGB.
         /// </summary>
         public abstract int ToInt32();

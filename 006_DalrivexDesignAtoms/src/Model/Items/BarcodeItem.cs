@@ -199,7 +199,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             {
                 // Colours with an extended (16-bit per channel) pixel format are rejected before
                 // the equality check. Null passes this check.
-                if (value != null && value.PixelFormat.IsExtended)
+                if (value != null && value.IsExtended)
                 {
                     throw new NotSupportedException("16-bit colors are not supported.");
                 }

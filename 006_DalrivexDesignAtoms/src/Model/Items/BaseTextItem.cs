@@ -228,7 +228,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             {
                 // Extended colors are rejected before the equality check, so even reassigning the
                 // current value throws when it is extended. Null is accepted.
-                if (value != null && value.PixelFormat.IsExtended)
+                if (value != null && value.IsExtended)
                     throw new NotSupportedException(@"16-bit colors are not supported.");
 
                 if (_color == value)

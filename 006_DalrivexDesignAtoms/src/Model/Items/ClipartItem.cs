@@ -122,7 +122,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
         /// </summary>
         public void SetColor(ColorGroup colorGroup, Color color)
         {
-            if (!ColorGroups.Contains(colorGroup)) throw new UnexpectedException("Unexpected colorGroup");
+            if (!ColorGroups.Contains(colorGroup)) throw new GraphicsMill.UnexpectedException("Unexpected colorGroup");
 
             colorGroup.Targets.ForEach(target =>
             {

@@ -42,7 +42,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             {
                 // The format is checked before equality, so an extended-format colour throws even
                 // when it would otherwise count as unchanged.
-                if (value.PixelFormat.IsExtended)
+                if (value.IsExtended)
                 {
                     throw new System.NotSupportedException("16-bit colors are not supported.");
                 }

@@ -66,7 +66,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             set
             {
                 // Colors with an extended (16-bit per channel) pixel format are rejected.
-                if (value.PixelFormat.IsExtended)
+                if (value.IsExtended)
                     throw new NotSupportedException("16-bit colors are not supported.");
 
                 _verticalLineColor = value;
@@ -82,7 +82,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
 
             set
             {
-                if (value.PixelFormat.IsExtended)
+                if (value.IsExtended)
                     throw new NotSupportedException("16-bit colors are not supported.");
 
                 _horizontalLineColor = value;

@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 
 namespace Dalrivex.DesignAtoms.Model.Items
 {
+	using Bitmap = Dalrivex.GraphicsMill.Bitmap;
 	using PointF = System.Drawing.PointF;
 	/// <summary>
 	/// Image item class.

@@ -34,6 +34,11 @@ namespace Dalrivex.DesignAtoms.Model.Math
             return EqualsOfFloatNumbers(a.X, b.X, tolerance) && EqualsOfFloatNumbers(a.Y, b.Y, tolerance);
         }
 
+        public static bool EqualsOfPointF(PointF a, PointF b, double tolerance = DefaultTolerance)
+        {
+            return EqualsOfFloatNumbers(a.X, b.X, tolerance) && EqualsOfFloatNumbers(a.Y, b.Y, tolerance);
+        }
+
         public static double ConvertDegreeToRadian(double angle)
         {
             return angle * System.Math.PI / 180.0;
