@@ -485,7 +485,7 @@ namespace Dalrivex.GraphicsMill
         GC.KeepAlive(this);
         return dpiX;
       }
-      protected set
+      set
       {
         ValidateState();
         // The setter stores the value in inches, matching the getter.
@@ -504,7 +504,7 @@ namespace Dalrivex.GraphicsMill
         GC.KeepAlive(this);
         return dpiY;
       }
-      protected set
+      set
       {
         ValidateState();
         Module1.qkh(Module1.qin(_pIfwBitmapData), value, ImagingFramework.LinearUnit.lu_Inch);

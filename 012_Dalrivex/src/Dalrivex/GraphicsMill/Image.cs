@@ -34,17 +34,17 @@ namespace Dalrivex.GraphicsMill
         /// <summary>
         /// Gets or sets a horizontal resolution, in dots per inch, of this image.
         /// </summary>
-        public abstract float DpiX { get; protected set; }
+        public abstract float DpiX { get; set; }
 
         /// <summary>
         /// Gets or sets a vertical resolution, in dots per inch, of this image.
         /// </summary>
-        public abstract float DpiY { get; protected set; }
+        public abstract float DpiY { get; set; }
 
         /// <summary>
         /// Gets or sets a colour profile of this image.
         /// </summary>
-        public abstract ColorProfile ColorProfile { get; protected set; }
+        public abstract ColorProfile ColorProfile { get; set; }
 
         /// <summary>
         /// Gets this image palette.

@@ -3,7 +3,7 @@ namespace Dalrivex.GraphicsMill
     /// <summary>
     /// Values are opaque codes shared with native code; never renumber them.
     /// </summary>
-    internal enum PixelFormatEnum
+    public enum PixelFormatEnum
     {
         /// <summary>
         /// Zero is the default, so an uninitialised value reads as unknown.

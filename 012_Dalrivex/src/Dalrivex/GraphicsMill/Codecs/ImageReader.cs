@@ -1,0 +1,233 @@
+using System;
+using System.IO;
+
+namespace Dalrivex.GraphicsMill.Codecs
+{
+    /// <summary>Base class of the readers: opens an image file through a decoder and hands its frames to a pipeline.</summary>
+    public abstract unsafe partial class ImageReader : PipelineElement, IImageParams
+    {
+        private protected ImagingFramework.ImageDecoder* _pIfwDecoder;
+        private protected FrameCollectionBase _frames;
+        private Stream _ownStream;
+        private FileFormat _fileFormat;
+
+        protected ImageReader(string name)
+            : base(name, true, false, true)
+        {
+        }
+
+        /// <summary>Creates a reader for the image data of the stream.</summary>
+        public static ImageReader Create(Stream stream)
+        {
+            return CodecsRegistry.CreateReader(stream);
+        }
+
+        /// <summary>Creates a reader for the image file.</summary>
+        public static ImageReader Create(string fileName)
+        {
+            return CodecsRegistry.CreateReader(fileName);
+        }
+
+        /// <summary>Recognizes the format of the image data of the stream; the stream position is kept.</summary>
+        public static FileFormat RecognizeFormat(Stream stream)
+        {
+            return CodecsRegistry.RecognizeFormat(stream);
+        }
+
+        /// <summary>Recognizes the format of the image file.</summary>
+        public static FileFormat RecognizeFormat(string fileName)
+        {
+            using (Stream stream = CodecsRegistry.OpenRead(fileName))
+            {
+                return CodecsRegistry.RecognizeFormat(stream);
+            }
+        }
+
+        internal void SetupInternalDecoder(ImagingFramework.ImageDecoder* decoder)
+        {
+            if (decoder == null)
+                throw new InvalidSourceException(ExceptionMessages.INTERNAL_DECODER_ABSENT);
+            _pIfwDecoder = decoder;
+        }
+
+        internal void SetupInternalDecoder(ImagingFramework.ImageDecoder* decoder, Stream stream)
+        {
+            if (stream == null)
+                throw new ArgumentNullException("stream");
+            SetupInternalDecoder(decoder);
+            Open(() => ImagingHelper.ImageDecoder_Open(_pIfwDecoder, stream));
+        }
+
+        internal void SetupInternalDecoder(ImagingFramework.ImageDecoder* decoder, string fileName)
+        {
+            if (fileName == null)
+                throw new ArgumentNullException("fileName");
+            SetupInternalDecoder(decoder);
+            _ownStream = CodecsRegistry.OpenRead(fileName);
+            Open(() => ImagingHelper.ImageDecoder_Open(_pIfwDecoder, _ownStream));
+        }
+
+        private void Open(Action open)
+        {
+            try
+            {
+                open();
+            }
+            catch (InvalidDataException e)
+            {
+                throw new MediaCorruptedException(e.Message, e);
+            }
+        }
+
+        private ImagingFramework.EngineDecoder Decoder
+        {
+            get
+            {
+                ValidateState();
+                return ImagingHelper.Decoder(_pIfwDecoder);
+            }
+        }
+
+        /// <summary>Gets whether the reader is open.</summary>
+        public bool IsOpened
+        {
+            get { return !_isDisposed && _pIfwDecoder != null; }
+        }
+
+        internal int FrameCount
+        {
+            get { return Decoder.FrameCount; }
+        }
+
+        internal ImagingFramework.EngineBitmap ReadFrame(int index)
+        {
+            try
+            {
+                return Decoder.ReadFrame(index);
+            }
+            catch (ArgumentException e)
+            {
+                throw new MediaCorruptedException(e.Message, e);
+            }
+        }
+
+        /// <summary>Gets the format of the file.</summary>
+        public FileFormat FileFormat
+        {
+            get { return _fileFormat; }
+            internal set { _fileFormat = value; }
+        }
+
+        private Frame FirstFrame
+        {
+            get
+            {
+                if (_frames == null)
+                    _frames = new FrameCollectionBase(this);
+                return _frames.GetFrame(0);
+            }
+        }
+
+        public virtual int Width
+        {
+            get { return FirstFrame.Width; }
+        }
+
+        public virtual int Height
+        {
+            get { return FirstFrame.Height; }
+        }
+
+        public virtual PixelFormat PixelFormat
+        {
+            get { return FirstFrame.PixelFormat; }
+        }
+
+        public virtual float DpiX
+        {
+            get { return FirstFrame.DpiX; }
+        }
+
+        public virtual float DpiY
+        {
+            get { return FirstFrame.DpiY; }
+        }
+
+        public virtual ColorProfile ColorProfile
+        {
+            get { return FirstFrame.ColorProfile; }
+        }
+
+        public virtual ColorPalette Palette
+        {
+            get { return FirstFrame.Palette; }
+        }
+
+        public virtual Ink Ink
+        {
+            get { return null; }
+        }
+
+        /// <summary>Gets the frames of the file.</summary>
+        public FrameCollectionBase Frames
+        {
+            get { return _frames; }
+        }
+
+        /// <summary>A reader starts a pipeline with its first frame.</summary>
+        internal override Bitmap Produce()
+        {
+            return FirstFrame.GetBitmap();
+        }
+
+        /// <summary>Closes the reader and its file.</summary>
+        public void Close()
+        {
+            Dispose();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (_pIfwDecoder != null)
+            {
+                ImagingHelper.ImageDecoder_Delete(_pIfwDecoder);
+                _pIfwDecoder = null;
+            }
+            if (_ownStream != null)
+            {
+                _ownStream.Dispose();
+                _ownStream = null;
+            }
+            base.Dispose(disposing);
+        }
+    }
+
+    /// <summary>Reads JPEG files.</summary>
+    public sealed unsafe class JpegReader : ImageReader
+    {
+        public JpegReader(Stream stream) : base("JpegReader") { SetupInternalDecoder(ImagingHelper.NewDecoder("JPEG"), stream); _frames = new FrameCollectionBase(this); }
+
+        public JpegReader(string fileName) : base("JpegReader") { SetupInternalDecoder(ImagingHelper.NewDecoder("JPEG"), fileName); _frames = new FrameCollectionBase(this); }
+    }
+
+    /// <summary>Reads GIF files.</summary>
+    public sealed unsafe class GifReader : ImageReader
+    {
+        public GifReader(Stream stream) : base("GifReader") { SetupInternalDecoder(ImagingHelper.NewDecoder("GIF"), stream); _frames = new FrameCollectionBase(this); }
+
+        public GifReader(string fileName) : base("GifReader") { SetupInternalDecoder(ImagingHelper.NewDecoder("GIF"), fileName); _frames = new FrameCollectionBase(this); }
+    }
+
+    /// <summary>Reads TIFF files.</summary>
+    public sealed unsafe class TiffReader : ImageReader
+    {
+        public TiffReader(Stream stream) : base("TiffReader") { SetupInternalDecoder(ImagingHelper.NewDecoder("TIFF"), stream); _frames = new FrameCollection<TiffFrame>(this); }
+
+        public TiffReader(string fileName) : base("TiffReader") { SetupInternalDecoder(ImagingHelper.NewDecoder("TIFF"), fileName); _frames = new FrameCollection<TiffFrame>(this); }
+
+        public new FrameCollection<TiffFrame> Frames
+        {
+            get { return (FrameCollection<TiffFrame>)_frames; }
+        }
+    }
+}
