@@ -126,3 +126,7 @@ namespace NativeLayouts
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
 	public struct IfwEncoder { private IntPtr _handle; }
 }
+
+/// <summary>The root interface of COM objects, as the engine holds it.</summary>
+[StructLayout(LayoutKind.Sequential, Size = 8)]
+public struct IUnknown { private IntPtr _vtable; }

@@ -154,6 +154,11 @@ public static unsafe class NativeMethods
 		return new InvalidOperationException(error == null ? string.Empty : error.Message);
 	}
 
+	public static void InitTransAffine(agg.trans_affine* a, float m11, float m12, float m21, float m22, float dx, float dy)
+	{
+		a->sx = m11; a->shy = m12; a->shx = m21; a->sy = m22; a->tx = dx; a->ty = dy;
+	}
+
 	/// <summary>The stand-in runs on one thread per call.</summary>
 	public static int GetMultiProcessorSupport()
 	{
@@ -182,4 +187,25 @@ public static unsafe class NativeMethods
 	{
 		s_telemetry = value;
 	}
+}
+
+namespace TextWhizz
+{
+	/// <summary>An exception raised inside the text engine; same block layout as the imaging engine's.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 16)]
+	public struct Exception { private IntPtr _handle; }
+}
+
+namespace LicenseFramework
+{
+	/// <summary>A licence exception raised inside the engine; same block layout as the imaging engine's.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 16)]
+	public struct LicenseException { private IntPtr _handle; }
+}
+
+namespace NativeLayouts
+{
+	/// <summary>The frame block of a decoder.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 16)]
+	public struct NativeBlock030 { private IntPtr _handle; }
 }

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Runtime.Serialization;
 using Dalrivex.GraphicsMill.Codecs;
+using Dalrivex.GraphicsMill.Transforms;
 
 namespace Dalrivex.GraphicsMill
 {
@@ -146,6 +147,35 @@ namespace Dalrivex.GraphicsMill
       protected set
       {
         _ink = value;
+      }
+    }
+
+    /// <summary>Creates a Dalrivex.GraphicsMill.AdvancedDrawing.Graphics that draws on this bitmap.</summary>
+    public Dalrivex.GraphicsMill.AdvancedDrawing.Graphics GetAdvancedGraphics()
+    {
+      ValidateState();
+      return new Dalrivex.GraphicsMill.AdvancedDrawing.Graphics(this);
+    }
+
+    /// <summary>Draws a region of the bitmap on a device context, resized to the destination rectangle, with the opacity.</summary>
+    private void DrawOnInternal(IntPtr hdc, float destinationX, float destinationY, float destinationWidth, float destinationHeight, float sourceX, float sourceY, float sourceWidth, float sourceHeight, CombineMode combine, float opacity, ResizeInterpolationMode interpolationMode)
+    {
+      if (opacity < 0f || opacity > 1f)
+      {
+        throw new ArgumentOutOfRangeException("opacity", ExceptionMessages.OPACITY_OUT_OF_RANGE);
+      }
+      ValidateState();
+      using (Bitmap region = new Crop(Rectangle.Round(new RectangleF(sourceX, sourceY, sourceWidth, sourceHeight))).Process(this))
+      using (Bitmap resized = new Resize((int)Math.Round(destinationWidth), (int)Math.Round(destinationHeight), interpolationMode).Process(region))
+      using (System.Drawing.Bitmap gdiBitmap = resized.ToGdiPlusBitmap())
+      using (System.Drawing.Graphics target = System.Drawing.Graphics.FromHdc(hdc))
+      {
+        System.Drawing.Imaging.ColorMatrix matrix = new System.Drawing.Imaging.ColorMatrix();
+        matrix.Matrix33 = opacity;
+        System.Drawing.Imaging.ImageAttributes attributes = new System.Drawing.Imaging.ImageAttributes();
+        attributes.SetColorMatrix(matrix);
+        target.CompositingMode = combine == CombineMode.Copy ? System.Drawing.Drawing2D.CompositingMode.SourceCopy : System.Drawing.Drawing2D.CompositingMode.SourceOver;
+        target.DrawImage(gdiBitmap, new Rectangle((int)destinationX, (int)destinationY, gdiBitmap.Width, gdiBitmap.Height), 0, 0, gdiBitmap.Width, gdiBitmap.Height, GraphicsUnit.Pixel, attributes);
       }
     }
 

@@ -653,11 +653,11 @@ namespace Dalrivex.GraphicsMill
     }
     #region Drawing features
 
-    /// <summary>Creates a Dalrivex.GraphicsMill.Drawing.Graphics from this Dalrivex.GraphicsMill.Bitmap.</summary>
-    /// <returns>A new instance of the Dalrivex.GraphicsMill.Drawing.Graphics class.</returns>
-    public Dalrivex.GraphicsMill.Drawing.Graphics GetGraphics()
+    /// <summary>Creates a Dalrivex.GraphicsMill.AdvancedDrawing.Graphics from this Dalrivex.GraphicsMill.Bitmap.</summary>
+    /// <returns>A new instance of the Dalrivex.GraphicsMill.AdvancedDrawing.Graphics class.</returns>
+    public Dalrivex.GraphicsMill.AdvancedDrawing.Graphics GetGraphics()
     {
-      return new Dalrivex.GraphicsMill.Drawing.Graphics(this);
+      return new Dalrivex.GraphicsMill.AdvancedDrawing.Graphics(this);
     }
 
     #region Image draw
@@ -724,7 +724,7 @@ namespace Dalrivex.GraphicsMill
       }
       if (topBitmap.IsEmpty)
       {
-        throw new BitmapEmptyException("topBitmap");
+        throw new BitmapEmptyException();
       }
       if (opacity < 0f || opacity > 1f)
       {

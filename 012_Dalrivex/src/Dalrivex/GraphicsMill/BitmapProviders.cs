@@ -91,7 +91,7 @@ namespace Dalrivex.GraphicsMill
         /// <summary>Converts the bitmap to the pixel format.</summary>
         public void Convert(PixelFormat pixelFormat)
         {
-            ColorConverter converter = new ColorConverter(pixelFormat);
+            Transforms.ColorConverter converter = new Transforms.ColorConverter(pixelFormat);
             converter.DestinationProfile = DestinationProfile;
             converter.ColorManagementEngine = ColorManagementEngine;
             converter.TransformationIntent = TransformationIntent;
@@ -102,7 +102,7 @@ namespace Dalrivex.GraphicsMill
         /// <summary>Converts the bitmap to the pixel format with the palette.</summary>
         public void Convert(PixelFormat pixelFormat, ColorPalette palette)
         {
-            ColorConverter converter = new ColorConverter(pixelFormat);
+            Transforms.ColorConverter converter = new Transforms.ColorConverter(pixelFormat);
             converter.Palette = palette;
             _bitmap.ApplyTransform(converter);
             converter.Dispose();

@@ -20,7 +20,7 @@ namespace Dalrivex.GraphicsMill
             if (obj == null)
                 throw new ArgumentNullException("obj");
 
-			return obj.ConvertColorSpace(ColorSpace.GrayScale);
+			return (GrayScaleColor)obj.ConvertColorSpace(ColorSpace.Grayscale);
 		}
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace Dalrivex.GraphicsMill
             if (obj == null)
                 throw new ArgumentNullException("obj");
 
-			return obj.ConvertColorSpace(ColorSpace.Rgb);
+			return (RgbColor)obj.ConvertColorSpace(ColorSpace.Rgb);
 		}
 
         /// <summary>

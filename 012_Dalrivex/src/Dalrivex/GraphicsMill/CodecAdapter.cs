@@ -118,5 +118,32 @@ namespace Dalrivex.GraphicsMill
                 }
             }
         }
+    
+        /// <summary>
+        /// Creates the reader or the writer the file name stands for, on first use; the role asked
+        /// for first is the one the adapter keeps.
+        /// </summary>
+        internal PipelineElement GetUnderlyingElement(bool asSource)
+        {
+            if (_underlyingElement == null)
+            {
+                bool role = asSource ? IsSource : IsReceiver;
+                if (asSource)
+                    _underlyingElement = Codecs.ImageReader.Create(_fileName);
+                else
+                    _underlyingElement = Codecs.ImageWriter.Create(_fileName);
+            }
+            return _underlyingElement;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && _underlyingElement != null)
+            {
+                _underlyingElement.Dispose();
+                _underlyingElement = null;
+            }
+            base.Dispose(disposing);
+        }
     }
 }

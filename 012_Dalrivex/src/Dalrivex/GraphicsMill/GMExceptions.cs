@@ -60,7 +60,7 @@ namespace Dalrivex.GraphicsMill
             {
                 throw new ArgumentNullException("unmanagedException");
             }
-            return NativeMethods.CreateManagedException((ImagingFramework.Exception*)unmanagedException.ToPointer());
+            return Kernel.CreateManagedException((ImagingFramework.Exception*)unmanagedException.ToPointer());
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace Dalrivex.GraphicsMill
             {
                 throw new ArgumentNullException("unmanagedException");
             }
-            return NativeMethods.CreateTextWhizzManagedException((TextWhizz.Exception*)unmanagedException.ToPointer());
+            return Kernel.CreateTextWhizzManagedException((TextWhizz.Exception*)unmanagedException.ToPointer());
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace Dalrivex.GraphicsMill
             {
                 throw new ArgumentNullException("unmanagedException");
             }
-            return NativeMethods.CreateLicenseManagedException((LicenseFramework.LicenseException*)unmanagedException.ToPointer());
+            return Kernel.CreateLicenseManagedException((LicenseFramework.LicenseException*)unmanagedException.ToPointer());
         }
 
         protected GMException(SerializationInfo info, StreamingContext context)
@@ -92,7 +92,7 @@ namespace Dalrivex.GraphicsMill
         {
         }
 
-        public GMException(string message, Exception innerException)
+        public GMException(string message, System.Exception innerException)
             : base(message, innerException)
         {
         }
@@ -135,7 +135,7 @@ namespace Dalrivex.GraphicsMill
         {
         }
 
-        public TrialPeriodTimeException(string message, Exception innerException)
+        public TrialPeriodTimeException(string message, System.Exception innerException)
             : base(message, innerException)
         {
         }
@@ -162,7 +162,7 @@ namespace Dalrivex.GraphicsMill
         {
         }
 
-        public UnsupportedPixelFormatException(string message, Exception innerException)
+        public UnsupportedPixelFormatException(string message, System.Exception innerException)
             : base(message, innerException)
         {
         }
@@ -191,7 +191,7 @@ namespace Dalrivex.GraphicsMill
         {
         }
 
-        public ObjectClosedException(string message, Exception innerException)
+        public ObjectClosedException(string message, System.Exception innerException)
             : base(message, innerException)
         {
         }
@@ -220,7 +220,7 @@ namespace Dalrivex.GraphicsMill
         {
         }
 
-        public ObjectEmptyException(string message, Exception innerException)
+        public ObjectEmptyException(string message, System.Exception innerException)
             : base(message, innerException)
         {
         }
@@ -253,7 +253,7 @@ namespace Dalrivex.GraphicsMill
         {
         }
 
-        public BitmapEmptyException(string message, Exception innerException)
+        public BitmapEmptyException(string message, System.Exception innerException)
             : base(message, innerException)
         {
         }
@@ -271,7 +271,7 @@ namespace Dalrivex.GraphicsMill
         {
         }
 
-        public ColorPaletteEmptyException(string message, Exception innerException)
+        public ColorPaletteEmptyException(string message, System.Exception innerException)
             : base(message, innerException)
         {
         }
@@ -293,6 +293,36 @@ namespace Dalrivex.GraphicsMill
 
         internal unsafe ColorPaletteEmptyException(ImagingFramework.Exception* exception)
             : base(exception)
+        {
+        }
+    }
+}
+
+namespace Dalrivex.GraphicsMill
+{
+    /// <summary>
+    /// Thrown when a pipeline source or a writer cannot be used: it is closed, has no decoder, or
+    /// holds no raster data.
+    /// </summary>
+    [Serializable]
+    public class InvalidSourceException : GMException
+    {
+        protected InvalidSourceException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+
+        public InvalidSourceException(string message, System.Exception innerException)
+            : base(message, innerException)
+        {
+        }
+
+        public InvalidSourceException(string message)
+            : base(message)
+        {
+        }
+
+        public InvalidSourceException()
         {
         }
     }

@@ -8,6 +8,7 @@ using System.Security;
 using Dalrivex.GraphicsMill.Codecs;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
+using ATL;
 
 namespace Dalrivex.GraphicsMill
 {
@@ -168,6 +169,26 @@ namespace Dalrivex.GraphicsMill
             Stream stream2 = File.Create(Path.GetTempFileName(), 16384, FileOptions.DeleteOnClose);
             StreamUtils.Copy(stream, stream2);
             return stream2;
+        }
+    }
+}
+
+namespace Dalrivex.GraphicsMill
+{
+    internal partial class StreamUtils
+    {
+        /// <summary>
+        /// Copies from the source's current position to a COM stream of the engine, in chunks of
+        /// the given size (16384 bytes when zero).
+        /// </summary>
+        public unsafe static void Copy(Stream srcStream, IComStream* pDstStream, uint bufferSize)
+        {
+            if (srcStream == null)
+            {
+                throw new ArgumentNullException("srcStream");
+            }
+            Stream dstStream = ATL.ComStreams.GetStream(pDstStream);
+            StreamUtils.Copy(srcStream, dstStream);
         }
     }
 }

@@ -7,7 +7,7 @@ namespace Dalrivex.GraphicsMill
 	/// <summary>
 	/// Represents an object that specifies a descriptive representation of a color.
 	/// </summary>
-	public class GrayScaleColor : Color
+	public partial class GrayScaleColor : Color
 	{
 		/// <overloads>
 		/// Converts <see cref="GrayScaleColor"/> object to <see cref="CmykColor"/>.
@@ -218,7 +218,7 @@ namespace Dalrivex.GraphicsMill
 		{
 			get 
 			{
-				return Dalrivex.GraphicsMill.ColorSpace.GrayScale;
+				return Dalrivex.GraphicsMill.ColorSpace.Grayscale;
 			}
 		}
 
@@ -363,7 +363,7 @@ namespace Dalrivex.GraphicsMill
 			{
 				// The pixel format with alpha and grayscale channels, matching this color's two
 				// channels.
-				return PixelFormat.Format32bppAGrayScale;
+				return PixelFormat.Format16bppAgrayscale;
 			}
 		}
 	}

@@ -6,7 +6,7 @@ using Dalrivex.GraphicsMill;
 using System.Drawing.Design;
 using System.Drawing;
 namespace Dalrivex.GraphicsMill {
-	public class RgbColor : Dalrivex.GraphicsMill.Color {
+	public partial class RgbColor : Dalrivex.GraphicsMill.Color {
 		#region Predefined colors
 		/// <summary>
 		/// Each named colour is built through the System.Drawing.Color conversion, so it carries
@@ -859,7 +859,7 @@ namespace Dalrivex.GraphicsMill {
 		public static implicit operator GrayScaleColor (RgbColor obj) {
 			if (obj == null)
 				throw new ArgumentNullException("obj");
-			return obj.ConvertColorSpace(ColorSpace.GrayScale);
+			return (GrayScaleColor)obj.ConvertColorSpace(ColorSpace.Grayscale);
 		}
 		
     
@@ -870,7 +870,7 @@ namespace Dalrivex.GraphicsMill {
 		public static implicit operator CmykColor (RgbColor obj) {
 			if (obj == null)
 				throw new ArgumentNullException("obj");
-			return obj.ConvertColorSpace(ColorSpace.Cmyk);
+			return (CmykColor)obj.ConvertColorSpace(ColorSpace.Cmyk);
 		}
 		
     

@@ -7,8 +7,6 @@ namespace Dalrivex.GraphicsMill.Codecs
     /// <summary>Recognizes image formats and creates the readers and writers of the library.</summary>
     public static class CodecsRegistry
     {
-        private static readonly CodecRegistry s_default = new CodecRegistry();
-
         /// <summary>Opens a file for reading; a file that cannot be opened fails with MediaProviderException.</summary>
         internal static Stream OpenRead(string fileName)
         {
@@ -104,7 +102,12 @@ namespace Dalrivex.GraphicsMill.Codecs
 
         public static ImageReader CreateReader(Stream stream)
         {
-            return s_default.CreateReader(stream);
+            if (stream == null)
+                throw new ArgumentNullException("stream");
+            ImageReader reader = CreateReader(RecognizeFormat(stream), stream);
+            if (reader == null)
+                throw new MediaUnsupportedException();
+            return reader;
         }
 
         public static ImageReader CreateReader(string fileName)
@@ -185,21 +188,6 @@ namespace Dalrivex.GraphicsMill.Codecs
                 case FileFormat.Tiff: return new TiffWriter(fileName);
                 default: throw new MediaUnsupportedException();
             }
-        }
-    }
-
-    public partial class CodecRegistry
-    {
-        /// <summary>Creates a reader for the stream: the custom callback first, then the format recognized from the data.</summary>
-        public ImageReader TryCreateReader(Stream stream)
-        {
-            if (_customReaderCreateCallback != null)
-            {
-                CustomImageReader custom = _customReaderCreateCallback(stream);
-                if (custom != null)
-                    return custom;
-            }
-            return CodecsRegistry.CreateReader(CodecsRegistry.RecognizeFormat(stream), stream);
         }
     }
 }

@@ -232,9 +232,9 @@ namespace Dalrivex.GraphicsMill.Codecs
             GC.KeepAlive(this);
         }
 
-        public Dalrivex.GraphicsMill.Drawing.Graphics GetGraphics()
+        public Dalrivex.GraphicsMill.AdvancedDrawing.Graphics GetGraphics()
         {
-            return new Dalrivex.GraphicsMill.Drawing.Graphics(this);
+            return new Dalrivex.GraphicsMill.AdvancedDrawing.Graphics(this);
         }
 
         
@@ -287,7 +287,7 @@ namespace Dalrivex.GraphicsMill.Codecs
     }
 }
 
-namespace Dalrivex.GraphicsMill.Drawing
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
     public abstract class Item : IDisposable
     {
@@ -356,7 +356,7 @@ namespace Dalrivex.GraphicsMill.Drawing
         }
     }
 }
-namespace Dalrivex.GraphicsMill.Drawing
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
     [DefaultMember("Item")]
     public sealed class ContainerItemCollection : Collection<Item>

@@ -1,7 +1,7 @@
 namespace Dalrivex.GraphicsMill.Codecs
 {
     using Dalrivex.GraphicsMill;
-    using Dalrivex.GraphicsMill.Drawing;
+    using Dalrivex.GraphicsMill.AdvancedDrawing;
     using System;
     using System.IO;
 
@@ -445,8 +445,8 @@ namespace Dalrivex.GraphicsMill.Codecs
         /// <summary>
         /// Each call creates a new Graphics bound to this writer; nothing is cached.
         /// </summary>
-        public Dalrivex.GraphicsMill.Drawing.Graphics GetGraphics() =>
-            new Dalrivex.GraphicsMill.Drawing.Graphics(this);
+        public Dalrivex.GraphicsMill.AdvancedDrawing.Graphics GetGraphics() =>
+            new Dalrivex.GraphicsMill.AdvancedDrawing.Graphics(this);
 
         /// <summary>
         /// The dictionary is stored as given, without validation, and null is accepted.

@@ -85,6 +85,27 @@ namespace Dalrivex.GraphicsMill.Codecs
             throw new COMException("Clone is not supported.", E_NOTIMPL);
         }
 
+        /// <summary>
+        /// Copies up to cb bytes from the current position to another stream.
+        /// </summary>
+        public void CopyTo(IStream pstm, Int64 cb, IntPtr pcbRead, IntPtr pcbWritten)
+        {
+            byte[] buffer = new byte[81920];
+            long total = 0;
+            while (total < cb)
+            {
+                int read = m_pStream.Read(buffer, 0, (int)Math.Min(buffer.Length, cb - total));
+                if (read <= 0)
+                    break;
+                pstm.Write(buffer, read, IntPtr.Zero);
+                total += read;
+            }
+            if (pcbRead != IntPtr.Zero)
+                Marshal.WriteInt64(pcbRead, total);
+            if (pcbWritten != IntPtr.Zero)
+                Marshal.WriteInt64(pcbWritten, total);
+        }
+
         public void Commit(Int32 grfCommitFlags)
         {
             m_pStream.Flush();

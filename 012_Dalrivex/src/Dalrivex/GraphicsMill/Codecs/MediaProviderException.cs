@@ -15,7 +15,7 @@ namespace Dalrivex.GraphicsMill.Codecs
         {
         }
 
-        public MediaProviderException(string message, Exception innerException) : base(message, innerException)
+        public MediaProviderException(string message, System.Exception innerException) : base(message, innerException)
         {
         }
 
@@ -46,7 +46,7 @@ namespace Dalrivex.GraphicsMill.Codecs
         {
         }
 
-        public MediaUnsupportedException(string message, Exception innerException) : base(message, innerException)
+        public MediaUnsupportedException(string message, System.Exception innerException) : base(message, innerException)
         {
         }
 
@@ -70,7 +70,7 @@ namespace Dalrivex.GraphicsMill.Codecs
         {
         }
 
-        public MediaCorruptedException(string message, Exception innerException) : base(message, innerException)
+        public MediaCorruptedException(string message, System.Exception innerException) : base(message, innerException)
         {
         }
 
@@ -98,7 +98,7 @@ namespace Dalrivex.GraphicsMill.Codecs
         {
         }
 
-        public MultiFrameException(string message, Exception innerException) : base(message, innerException)
+        public MultiFrameException(string message, System.Exception innerException) : base(message, innerException)
         {
         }
 
@@ -126,7 +126,7 @@ namespace Dalrivex.GraphicsMill.Codecs
         {
         }
 
-        public JpegMarkerException(string message, Exception innerException) : base(message, innerException)
+        public JpegMarkerException(string message, System.Exception innerException) : base(message, innerException)
         {
         }
 

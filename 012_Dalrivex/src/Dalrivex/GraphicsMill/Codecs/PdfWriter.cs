@@ -1,7 +1,7 @@
 namespace Dalrivex.GraphicsMill.Codecs
 {
     using Dalrivex.GraphicsMill;
-    using Dalrivex.GraphicsMill.Drawing;
+    using Dalrivex.GraphicsMill.AdvancedDrawing;
     using System;
     using System.Drawing;
     using System.Runtime.InteropServices;
@@ -277,8 +277,8 @@ namespace Dalrivex.GraphicsMill.Codecs
         /// <summary>
         /// Each call creates a new Graphics bound to this writer; nothing is cached.
         /// </summary>
-        public Dalrivex.GraphicsMill.Drawing.Graphics GetGraphics() =>
-            new Dalrivex.GraphicsMill.Drawing.Graphics(this);
+        public Dalrivex.GraphicsMill.AdvancedDrawing.Graphics GetGraphics() =>
+            new Dalrivex.GraphicsMill.AdvancedDrawing.Graphics(this);
 
 
         public PdfTextOutputMode TextOutputMode =>

@@ -1,6 +1,6 @@
 using System;
 using Dalrivex.GraphicsMill;
-using Dalrivex.GraphicsMill.Drawing;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
 
 
 namespace Dalrivex.GraphicsMill.Codecs

@@ -1,5 +1,5 @@
 using System;
-namespace Dalrivex.GraphicsMill.Drawing
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
 	public sealed class AdvancedGraphicsDrawEventArgs : EventArgs
 	{

@@ -1,6 +1,6 @@
 using System;
 
-namespace Dalrivex.GraphicsMill.Drawing
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
     /// <summary>
     /// Raised before drawing starts. It carries no data and can only be created inside the library.

@@ -1,4 +1,4 @@
-namespace Dalrivex.GraphicsMill.Drawing {
+namespace Dalrivex.GraphicsMill.AdvancedDrawing {
     using System;
     using System.Runtime.InteropServices;
     using System.Security.Permissions;

@@ -3,7 +3,7 @@ using System.Drawing.Text;
 using System.Drawing.Imaging;
 using System.Security.Permissions;
 
-namespace Dalrivex.GraphicsMill.Drawing
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
 	/// <summary>
 	/// Structures of Brush.

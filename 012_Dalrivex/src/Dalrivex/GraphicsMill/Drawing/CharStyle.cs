@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 
 using Dalrivex.Graphics.Internal;
 
-namespace Dalrivex.GraphicsMill.Drawing {
+namespace Dalrivex.GraphicsMill.AdvancedDrawing {
     /// <summary>
     /// Stores setting used for the character level properties.
     /// </summary>

@@ -1,6 +1,6 @@
 using System;
 
-namespace Dalrivex.GraphicsMill.Drawing
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
     /// <summary>
     /// Represents a collection of clipping paths.

@@ -1,4 +1,4 @@
-namespace Dalrivex.GraphicsMill.Drawing
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
 	/// <summary>
 	/// One stop of a gradient: its colour and position, plus an exponent and an encode range.

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 
-namespace Dalrivex.GraphicsMill.Drawing
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
     public sealed class DrawEventArgs : EventArgs
     {

@@ -6,7 +6,7 @@ using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 using System.Diagnostics.CodeAnalysis;
 
-namespace Dalrivex.GraphicsMill.Drawing
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
 	/// <summary>
 	/// Pipeline stage that exposes begin, draw and end events through explicit accessors backed by

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 
-namespace Dalrivex.GraphicsMill.Drawing {
+namespace Dalrivex.GraphicsMill.AdvancedDrawing {
     /// <summary>
     /// Represents a collection of PostScript names of fallback fonts.
     /// </summary>

@@ -1,4 +1,4 @@
-namespace Dalrivex.GraphicsMill.Drawing
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
     /// <summary>
     /// Provides font metrics for the given font, size and style.

@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.Transforms;
 
-namespace Dalrivex.GraphicsMill.Drawing
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
     /// <summary>
     /// Represents a drawing surface.
@@ -1044,4 +1044,4 @@ namespace Dalrivex.GraphicsMill.Drawing
         }
         #endregion
     }   //  End of class Graphics
-}   //  End of namespace Dalrivex.GraphicsMill.Drawing
+}   //  End of namespace Dalrivex.GraphicsMill.AdvancedDrawing

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Collections.Generic;
 using NativeLayouts;
 
-namespace Dalrivex.GraphicsMill.Drawing
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
     /// <summary>
     /// Represents a graphics container  that contains  shapes,

@@ -1,6 +1,6 @@
 using System.Drawing.Drawing2D;
 
-namespace Dalrivex.GraphicsMill.Drawing
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
     /// <summary>
     /// Encapsulates a hatched brush.
@@ -8,9 +8,9 @@ namespace Dalrivex.GraphicsMill.Drawing
     public sealed class HatchBrush : Brush
     {
         /// <summary>
-        /// Converts the specified Dalrivex.GraphicsMill.Drawing.HatchBrush to System.Drawing.Drawing2D.HatchBrush.
+        /// Converts the specified Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush to System.Drawing.Drawing2D.HatchBrush.
         /// </summary>
-        /// <param name="brush">The Dalrivex.GraphicsMill.Drawing.HatchBrush to convert.</param>
+        /// <param name="brush">The Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush to convert.</param>
         /// <returns>A System.Drawing.Drawing2D.HatchBrush that results from the conversion.</returns>
         /// <exception cref="System.ArgumentNullException"><paramref name="brush"/> is <see langword="null"/></exception>
         public static implicit operator System.Drawing.Drawing2D.HatchBrush(HatchBrush brush)
@@ -24,10 +24,10 @@ namespace Dalrivex.GraphicsMill.Drawing
         }
 
         /// <summary>
-        /// Converts the specified System.Drawing.Drawing2D.HatchBrush to Dalrivex.GraphicsMill.Drawing.HatchBrush.
+        /// Converts the specified System.Drawing.Drawing2D.HatchBrush to Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush.
         /// </summary>
         /// <param name="brush">The System.Drawing.Drawing2D.HatchBrush to convert.</param>
-        /// <returns>An Dalrivex.GraphicsMill.Drawing.HatchBrush that results from the conversion.</returns>
+        /// <returns>An Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush that results from the conversion.</returns>
         /// <exception cref="System.ArgumentNullException"><paramref name="brush"/> is <see langword="null"/></exception>
         public static implicit operator HatchBrush(System.Drawing.Drawing2D.HatchBrush brush)
         {
@@ -47,21 +47,21 @@ namespace Dalrivex.GraphicsMill.Drawing
             m_enBrushType = BrushType.Hatch;
 
             this.HatchStyle = HatchStyle.Horizontal;
-            this.ForegroundColor = Dalrivex.GraphicsMill.Drawing.Color.FromRgb(255, 255, 255);
+            this.ForegroundColor = Dalrivex.GraphicsMill.AdvancedDrawing.Color.FromRgb(255, 255, 255);
             // BackgroundColor must be set before TransparentBackground, because transparency is
             // stored as the background's alpha; setting the colour afterwards would replace that
             // alpha with the new colour's own.
-            this.BackgroundColor = Dalrivex.GraphicsMill.Drawing.Color.FromRgb(0, 0, 0);
+            this.BackgroundColor = Dalrivex.GraphicsMill.AdvancedDrawing.Color.FromRgb(0, 0, 0);
             this.TransparentBackground = true;
         }
 
         /// <summary>
-        /// Initializes a new instance of the Dalrivex.GraphicsMill.Drawing.HatchBrush class using the specified style and colors.
+        /// Initializes a new instance of the Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush class using the specified style and colors.
         /// </summary>
-        /// <param name="hatchStyle">The Dalrivex.GraphicsMill.Drawing.HatchStyle enumeration that represents the hatch pattern for this Dalrivex.GraphicsMill.Drawing.HatchBrush.</param>
-        /// <param name="foreColor">The RgbColor that represents the color of lines drawn with this Dalrivex.GraphicsMill.Drawing.HatchBrush.</param>
-        /// <param name="backColor">The RgbColor that represents the color of spaces between the lines drawn with this Dalrivex.GraphicsMill.Drawing.HatchBrush.</param>
-        /// <exception cref="System.ArgumentException"><paramref name="hatchStyle"/> is not a member of Dalrivex.GraphicsMill.Drawing.HatchStyle</exception>
+        /// <param name="hatchStyle">The Dalrivex.GraphicsMill.AdvancedDrawing.HatchStyle enumeration that represents the hatch pattern for this Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush.</param>
+        /// <param name="foreColor">The RgbColor that represents the color of lines drawn with this Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush.</param>
+        /// <param name="backColor">The RgbColor that represents the color of spaces between the lines drawn with this Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush.</param>
+        /// <exception cref="System.ArgumentException"><paramref name="hatchStyle"/> is not a member of Dalrivex.GraphicsMill.AdvancedDrawing.HatchStyle</exception>
         public HatchBrush(HatchStyle hatchStyle, RgbColor foreColor, RgbColor backColor)
         {
             // There is no explicit null check here; the property setters throw
@@ -74,12 +74,12 @@ namespace Dalrivex.GraphicsMill.Drawing
         }
 
         /// <summary>
-        /// Initializes a new instance of the Dalrivex.GraphicsMill.Drawing.HatchBrush class using the specified style and color.
+        /// Initializes a new instance of the Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush class using the specified style and color.
         /// </summary>
-        /// <param name="hatchStyle">The Dalrivex.GraphicsMill.Drawing.HatchStyle enumeration that represents the hatch pattern for this Dalrivex.GraphicsMill.Drawing.HatchBrush.</param>
-        /// <param name="foreColor">The RgbColor that represents the color of lines drawn with this Dalrivex.GraphicsMill.Drawing.HatchBrush. The default background color (the color of the spaces between the lines drawn with this Dalrivex.GraphicsMill.Drawing.HatchBrush) is black (0%, 0%, 0%).</param>
+        /// <param name="hatchStyle">The Dalrivex.GraphicsMill.AdvancedDrawing.HatchStyle enumeration that represents the hatch pattern for this Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush.</param>
+        /// <param name="foreColor">The RgbColor that represents the color of lines drawn with this Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush. The default background color (the color of the spaces between the lines drawn with this Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush) is black (0%, 0%, 0%).</param>
         /// <exception cref="System.ArgumentNullException"><paramref name="foreColor"/> is <see langword="null"/></exception>
-        /// <exception cref="System.ArgumentException"><paramref name="hatchStyle"/> is not a member of Dalrivex.GraphicsMill.Drawing.HatchStyle</exception>
+        /// <exception cref="System.ArgumentException"><paramref name="hatchStyle"/> is not a member of Dalrivex.GraphicsMill.AdvancedDrawing.HatchStyle</exception>
         public HatchBrush(HatchStyle hatchStyle, RgbColor foreColor)
         {
             if (foreColor == null)
@@ -92,14 +92,14 @@ namespace Dalrivex.GraphicsMill.Drawing
 
             // Same order as in the other constructors: the colour first, then the flag that
             // rewrites its alpha.
-            this.BackgroundColor = Dalrivex.GraphicsMill.Drawing.Color.FromRgb(0, 0, 0);
+            this.BackgroundColor = Dalrivex.GraphicsMill.AdvancedDrawing.Color.FromRgb(0, 0, 0);
             this.TransparentBackground = true;
         }
 
         /// <summary>
-        /// Initializes a new instance of the Dalrivex.GraphicsMill.Drawing.HatchBrush class based on the specified System.Drawing.Drawing2D.HatchBrush.
+        /// Initializes a new instance of the Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush class based on the specified System.Drawing.Drawing2D.HatchBrush.
         /// </summary>
-        /// <param name="brush">The System.Drawing.Drawing2D.HatchBrush on which to base this Dalrivex.GraphicsMill.Drawing.HatchBrush.</param>
+        /// <param name="brush">The System.Drawing.Drawing2D.HatchBrush on which to base this Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush.</param>
         /// <exception cref="System.ArgumentNullException"><paramref name="brush"/> is <see langword="null"/></exception>
         public HatchBrush(System.Drawing.Drawing2D.HatchBrush brush)
         {
@@ -109,31 +109,31 @@ namespace Dalrivex.GraphicsMill.Drawing
             m_enBrushType = BrushType.Hatch;
 
             this.HatchStyle = Encoder.ConvertGdiplusHatchStyleToHatchStyleEnum(brush.HatchStyle);
-            this.ForegroundColor = Dalrivex.GraphicsMill.Drawing.Color.FromGdiplusColor(brush.ForegroundColor);
-            this.BackgroundColor = Dalrivex.GraphicsMill.Drawing.Color.FromGdiplusColor(brush.BackgroundColor);
+            this.ForegroundColor = Dalrivex.GraphicsMill.AdvancedDrawing.Color.FromGdiplusColor(brush.ForegroundColor);
+            this.BackgroundColor = Dalrivex.GraphicsMill.AdvancedDrawing.Color.FromGdiplusColor(brush.BackgroundColor);
             // Re-applying the flag normalises alpha to 0 or 255. For example, a GDI+ background
             // with alpha 128 ends up fully opaque with alpha 255, while alpha 0 stays transparent.
             this.TransparentBackground = m_pBackColor.A == 0;
         }
 
         /// <summary>
-        /// Initializes a new instance of the Dalrivex.GraphicsMill.Drawing.HatchBrush class using the <see cref="Dalrivex.GraphicsMill.Drawing.HatchStyle.Horizontal"/> style
-        /// and <see cref="Dalrivex.GraphicsMill.Drawing.Color.White"/> color.
+        /// Initializes a new instance of the Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush class using the <see cref="Dalrivex.GraphicsMill.AdvancedDrawing.HatchStyle.Horizontal"/> style
+        /// and <see cref="Dalrivex.GraphicsMill.AdvancedDrawing.Color.White"/> color.
         /// </summary>
         public HatchBrush()
         {
             m_enBrushType = BrushType.Hatch;
 
             this.HatchStyle = HatchStyle.Horizontal;
-            this.ForegroundColor = Dalrivex.GraphicsMill.Drawing.Color.FromRgb(255, 255, 255);
-            this.BackgroundColor = Dalrivex.GraphicsMill.Drawing.Color.FromRgb(0, 0, 0);
+            this.ForegroundColor = Dalrivex.GraphicsMill.AdvancedDrawing.Color.FromRgb(255, 255, 255);
+            this.BackgroundColor = Dalrivex.GraphicsMill.AdvancedDrawing.Color.FromRgb(0, 0, 0);
             this.TransparentBackground = true;
         }
 
         #region Properties
 
         /// <summary>
-        /// Gets or sets the color of the hatch lines drawn by this Dalrivex.GraphicsMill.Drawing.HatchBrush.
+        /// Gets or sets the color of the hatch lines drawn by this Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush.
         /// </summary>
         /// <exception cref="System.ArgumentNullException">
         /// <paramref name="value"/> is <see langword="null"/>.
@@ -150,7 +150,7 @@ namespace Dalrivex.GraphicsMill.Drawing
         }
 
         /// <summary>
-        /// Gets or sets the color of the spaces between the hatch lines drawn by this Dalrivex.GraphicsMill.Drawing.HatchBrush.
+        /// Gets or sets the color of the spaces between the hatch lines drawn by this Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush.
         /// </summary>
         /// <exception cref="System.ArgumentNullException">
         /// <paramref name="value"/> is <see langword="null"/>.
@@ -167,9 +167,9 @@ namespace Dalrivex.GraphicsMill.Drawing
         }
 
         /// <summary>
-        /// Gets or sets the hatch pattern of this Dalrivex.GraphicsMill.Drawing.HatchBrush.
+        /// Gets or sets the hatch pattern of this Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush.
         /// </summary>
-        /// <exception cref="System.ArgumentException"><paramref name="value"/> is not an Dalrivex.GraphicsMill.Drawing.HatchStyle enumeration.</exception>
+        /// <exception cref="System.ArgumentException"><paramref name="value"/> is not an Dalrivex.GraphicsMill.AdvancedDrawing.HatchStyle enumeration.</exception>
         public HatchStyle HatchStyle
         {
             get { return m_enHatchStyle; }
@@ -198,16 +198,16 @@ namespace Dalrivex.GraphicsMill.Drawing
                 // and keeps R, G and B, so a partly transparent background colour becomes opaque
                 // once this is set to false.
                 if (value == false)
-                    m_pBackColor = Dalrivex.GraphicsMill.Drawing.Color.FromArgb(255, m_pBackColor.R, m_pBackColor.G, m_pBackColor.B);
+                    m_pBackColor = Dalrivex.GraphicsMill.AdvancedDrawing.Color.FromArgb(255, m_pBackColor.R, m_pBackColor.G, m_pBackColor.B);
                 else
-                    m_pBackColor = Dalrivex.GraphicsMill.Drawing.Color.FromArgb(0, m_pBackColor.R, m_pBackColor.G, m_pBackColor.B);
+                    m_pBackColor = Dalrivex.GraphicsMill.AdvancedDrawing.Color.FromArgb(0, m_pBackColor.R, m_pBackColor.G, m_pBackColor.B);
             }
         }
 
         #endregion Properties
 
         /// <summary>
-        /// Converts the Dalrivex.GraphicsMill.Drawing.HatchBrush object to the System.Drawing.Drawing2D.HatchBrush object
+        /// Converts the Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush object to the System.Drawing.Drawing2D.HatchBrush object
         /// using <see cref="HatchStyle"/>, <see cref="ForegroundColor"/> and <see cref="BackgroundColor"/> and <see cref="TransparentBackground"/> properties.
         /// </summary>
         /// <returns>
@@ -236,7 +236,7 @@ namespace Dalrivex.GraphicsMill.Drawing
         }
 
         /// <summary>
-        /// Creates a copy of this Dalrivex.GraphicsMill.Drawing.HatchBrush object.
+        /// Creates a copy of this Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush object.
         /// </summary>
         public sealed override object Clone()
         {

@@ -1,4 +1,4 @@
-namespace Dalrivex.GraphicsMill.Drawing {
+namespace Dalrivex.GraphicsMill.AdvancedDrawing {
     /// <summary>
     /// Pairs a feature tag with a value; the one-argument constructor uses 1, which is the value
     /// that switches a feature on.

@@ -1,6 +1,6 @@
 using Dalrivex.Graphics.Internal;
 
-namespace Dalrivex.GraphicsMill.Drawing {
+namespace Dalrivex.GraphicsMill.AdvancedDrawing {
     /// <summary>
     /// Stores setting used for the paragraph level properties.
     /// </summary>

@@ -4,7 +4,7 @@ using System.Drawing;
 using Dalrivex.Pinvokes;
 using Dalrivex.Graphics.Internal;
 
-namespace Dalrivex.GraphicsMill.Drawing
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
     /// <summary>
     /// Represents a point on a path.

@@ -4,8 +4,9 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Dalrivex.Graphics.Internal;
+using IfwPath = agg.path_storage;
 
-namespace Dalrivex.GraphicsMill.Drawing {
+namespace Dalrivex.GraphicsMill.AdvancedDrawing {
     /// <summary>
     /// Represents the collection of <see cref="PathPoint"/>.
     /// </summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace Dalrivex.GraphicsMill.Drawing
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
     /// <summary>
     /// Text frame that lays text along the Baseline path between Start and End.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Dalrivex.GraphicsMill.Drawing
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
 	/// <summary>
 	/// Defines an object used to draw lines and curves.

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 
-namespace Dalrivex.GraphicsMill.Drawing
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
 	/// <summary>
 	/// A gradient that runs between two circles, each given by a centre point and a radius.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Dalrivex.GraphicsMill.Drawing
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
     /// <summary>
     /// Represents soft mask for compositing operations.

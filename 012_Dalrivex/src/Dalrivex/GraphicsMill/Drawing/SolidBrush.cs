@@ -1,6 +1,6 @@
 using System;
 
-namespace Dalrivex.GraphicsMill.Drawing
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
 	/// <summary>
 	/// A fill made of one colour.

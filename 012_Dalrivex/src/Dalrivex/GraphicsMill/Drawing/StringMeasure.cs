@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-namespace Dalrivex.GraphicsMill.Drawing
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
 	/// <summary>
 	/// A text measurement: width, height, ascender and descender.

@@ -5,11 +5,11 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
-using Dalrivex.GraphicsMill.Drawing.Effects;
+using Dalrivex.GraphicsMill.AdvancedDrawing.Effects;
 using Dalrivex.Graphics.Internal;
 using Dalrivex.Pinvokes;
 
-namespace Dalrivex.GraphicsMill.Drawing {
+namespace Dalrivex.GraphicsMill.AdvancedDrawing {
     /// <summary>
     /// Stores a text and provides methods, which make it possible to draw the text in a drawing surface.
     /// </summary>

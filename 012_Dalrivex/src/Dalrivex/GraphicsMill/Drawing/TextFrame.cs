@@ -1,6 +1,6 @@
 using NativeLayouts;
 
-namespace Dalrivex.GraphicsMill.Drawing {
+namespace Dalrivex.GraphicsMill.AdvancedDrawing {
     /// <summary>
     /// Provides a common access to various text fill types.
     /// </summary>   

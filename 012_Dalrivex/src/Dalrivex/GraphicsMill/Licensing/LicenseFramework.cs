@@ -15,7 +15,7 @@ namespace Dalrivex.GraphicsMill.Licensing
     }
 
     /// <summary>A licence key and where it was found.</summary>
-    internal sealed class LicenseKey
+    public sealed class LicenseKey
     {
         public readonly string key;
         public readonly LicenseKeySource source;

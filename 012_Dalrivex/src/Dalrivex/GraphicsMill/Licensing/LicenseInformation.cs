@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Security.Permissions;
-using Dalrivex.GraphicsMill.Internal;
 
 namespace Dalrivex.GraphicsMill.Licensing
 {

@@ -125,5 +125,36 @@ namespace Dalrivex.GraphicsMill.Transforms
         }
 
         #endregion
+    
+        /// <summary>Mirrors the pixels left to right, top to bottom, or both.</summary>
+        internal override Bitmap Process(Bitmap image)
+        {
+            bool horizontal = _type == FlipType.Horizontal || _type == FlipType.Both;
+            bool vertical = _type == FlipType.Vertical || _type == FlipType.Both;
+            bool diagonal = _type == FlipType.Diagonal;
+            int width = diagonal ? image.Height : image.Width;
+            int height = diagonal ? image.Width : image.Height;
+            Bitmap result = TransformHelper.CreateLike(image, width, height, image.PixelFormat);
+            PixelAccess from = new PixelAccess(image);
+            PixelAccess to = new PixelAccess(result);
+            ushort[] values = new ushort[from.Channels];
+            for (int y = 0; y < image.Height; y++)
+            {
+                for (int x = 0; x < image.Width; x++)
+                {
+                    from.Get(x, y, values);
+                    if (diagonal)
+                    {
+                        to.Set(y, x, values);
+                    }
+                    else
+                    {
+                        to.Set(horizontal ? image.Width - 1 - x : x, vertical ? image.Height - 1 - y : y, values);
+                    }
+                }
+            }
+            GC.KeepAlive(image);
+            return result;
+        }
     }
 }

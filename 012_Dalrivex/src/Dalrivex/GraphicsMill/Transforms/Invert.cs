@@ -12,5 +12,21 @@ namespace Dalrivex.GraphicsMill.Transforms
             : base("Invert")
         {
         }
+    
+        /// <summary>Inverts each colour channel; alpha is kept.</summary>
+        internal override Bitmap Process(Bitmap image)
+        {
+            return new LutTransform(InvertedLut()).Process(image);
+        }
+
+        private static Lut InvertedLut()
+        {
+            Lut lut = new Lut();
+            for (int i = 0; i < lut.Length; i++)
+            {
+                lut[i] = 255 - i;
+            }
+            return lut;
+        }
     }
 }

@@ -1,4 +1,4 @@
-using Dalrivex.GraphicsMill.Drawing;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.GraphicsMill.Transforms.Advanced;
 using Dalrivex.GraphicsMill.Analysis;
 

@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 
-using Dalrivex.GraphicsMill.Drawing;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
 
 namespace Dalrivex.GraphicsMill.Codecs.Idml
 {

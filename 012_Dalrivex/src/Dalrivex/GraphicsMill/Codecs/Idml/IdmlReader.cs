@@ -8,7 +8,7 @@ using System.Security;
 using System.Runtime.ExceptionServices;
 using ImagingFramework;
 using Dalrivex.GraphicsMill;
-using Dalrivex.GraphicsMill.Drawing;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
 
 namespace Dalrivex.GraphicsMill.Codecs.Idml
 {

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.Codecs.Idml;
-using Dalrivex.GraphicsMill.Drawing;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
 
 namespace Dalrivex.GraphicsMill.Codecs.Idml
 {

@@ -1,4 +1,4 @@
-using Dalrivex.GraphicsMill.Drawing;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
 
 namespace Dalrivex.GraphicsMill.Codecs.Psd
 {

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Collections.ObjectModel;
 using System.Drawing.Drawing2D;
 using System.Runtime.InteropServices;
-using Dalrivex.GraphicsMill.Drawing;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
 
 namespace Dalrivex.GraphicsMill.Codecs.Psd
 {

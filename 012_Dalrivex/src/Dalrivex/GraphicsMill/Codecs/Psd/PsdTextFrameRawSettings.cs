@@ -1,7 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Drawing;
 using Dalrivex.GraphicsMill;
-using Dalrivex.GraphicsMill.Drawing;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.GraphicsMill.Transforms;
 
 namespace Dalrivex.GraphicsMill.Codecs.Psd

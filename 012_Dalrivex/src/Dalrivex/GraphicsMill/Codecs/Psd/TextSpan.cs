@@ -1,5 +1,5 @@
 using Dalrivex.GraphicsMill;
-using Dalrivex.GraphicsMill.Drawing;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Drawing;
 
-namespace Dalrivex.GraphicsMill.Drawing.Art
+namespace Dalrivex.GraphicsMill.AdvancedDrawing.Art
 {
     /// <summary>
     /// Artistic text whose characters follow an arc around Center. Bend must lie in [-1, 1].

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 
-namespace Dalrivex.GraphicsMill.Drawing.Art
+namespace Dalrivex.GraphicsMill.AdvancedDrawing.Art
 {
     /// <summary>
     /// Artistic text bent into a valley shape around Center. Unlike RoundText, Bend here must lie

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 
-namespace Dalrivex.GraphicsMill.Drawing.Art
+namespace Dalrivex.GraphicsMill.AdvancedDrawing.Art
 {
     /// <summary>
     /// Text scaled differently at its left and right ends and skewed by Tilt. Both scales must lie

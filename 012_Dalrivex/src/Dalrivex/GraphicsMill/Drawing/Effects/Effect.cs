@@ -1,6 +1,6 @@
 using NativeLayouts;
 
-namespace Dalrivex.GraphicsMill.Drawing.Effects {
+namespace Dalrivex.GraphicsMill.AdvancedDrawing.Effects {
     /// <summary>
     /// Base class for all layer effects.
     /// </summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 
-namespace Dalrivex.GraphicsMill.Drawing.Effects
+namespace Dalrivex.GraphicsMill.AdvancedDrawing.Effects
 {
     /// <summary>
     /// Glow effect settings. Opacity lies in [0, 1] and Size must be strictly positive.

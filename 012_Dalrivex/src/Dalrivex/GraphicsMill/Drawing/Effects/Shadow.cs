@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Drawing;
 
-namespace Dalrivex.GraphicsMill.Drawing.Effects
+namespace Dalrivex.GraphicsMill.AdvancedDrawing.Effects
 {
     /// <summary>
     /// Drop-shadow effect settings, offset by OffsetX and OffsetY. The offsets take any float,

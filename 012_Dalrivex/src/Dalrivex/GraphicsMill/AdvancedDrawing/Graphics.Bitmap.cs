@@ -1,0 +1,25 @@
+using System;
+
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
+{
+    public sealed partial class Graphics
+    {
+        private readonly Bitmap _bitmap;
+
+        /// <summary>Creates a graphics that draws on the bitmap.</summary>
+        internal Graphics(Bitmap bitmap)
+        {
+            if (bitmap == null)
+            {
+                throw new ArgumentNullException("bitmap");
+            }
+            _bitmap = bitmap;
+        }
+
+        /// <summary>Gets the bitmap the graphics draws on.</summary>
+        internal Bitmap Bitmap
+        {
+            get { return _bitmap; }
+        }
+    }
+}
