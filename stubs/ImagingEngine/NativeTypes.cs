@@ -159,6 +159,12 @@ public static unsafe class NativeMethods
 		a->sx = m11; a->shy = m12; a->shx = m21; a->sy = m22; a->tx = dx; a->ty = dy;
 	}
 
+	/// <summary>Creates a PDF decoder block; the stand-in cannot decode PDF, so opening it throws NotSupportedException.</summary>
+	public static ImagingFramework.ImageDecoder* CreatePdfDecoder(float dpiX, float dpiY, uint appDomainId)
+	{
+		return ImagingHelper.NewDecoder("PDF");
+	}
+
 	/// <summary>The stand-in runs on one thread per call.</summary>
 	public static int GetMultiProcessorSupport()
 	{

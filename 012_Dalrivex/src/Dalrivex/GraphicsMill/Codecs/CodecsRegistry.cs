@@ -141,6 +141,7 @@ namespace Dalrivex.GraphicsMill.Codecs
                 case FileFormat.Gif: reader = new GifReader(stream); break;
                 case FileFormat.Bmp: reader = new BmpReader(stream); break;
                 case FileFormat.Tiff: reader = new TiffReader(stream); break;
+                case FileFormat.Pdf: reader = new PdfReader(stream); break;
                 default: return null;
             }
             reader.FileFormat = format;
@@ -158,6 +159,7 @@ namespace Dalrivex.GraphicsMill.Codecs
                 case FileFormat.Gif: reader = new GifReader(fileName); break;
                 case FileFormat.Bmp: reader = new BmpReader(fileName); break;
                 case FileFormat.Tiff: reader = new TiffReader(fileName); break;
+                case FileFormat.Pdf: reader = new PdfReader(fileName); break;
                 default: return null;
             }
             reader.FileFormat = format;

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Drawing.Printing;
-using Dalrivex.GraphicsMill.Metadata;
 
 namespace Dalrivex.GraphicsMill.Codecs
 {

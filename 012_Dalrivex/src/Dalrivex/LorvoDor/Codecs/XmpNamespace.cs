@@ -1,6 +1,6 @@
-namespace Dalrivex.LorvoDor.Codecs
+namespace Dalrivex.GraphicsMill.Codecs
 {
-    using Dalrivex.LorvoDor.Codecs;
+    using Dalrivex.GraphicsMill.Codecs;
     using System;
     using System.Collections;
     using System.Runtime.InteropServices;
