@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 
 namespace Dalrivex.GraphicsMill {
   [DefaultMember("Item")]
-  public sealed class SpotColor : Color {
+  public sealed partial class SpotColor : Color {
 internal Ink _ink;
 internal Byte _tint;
 internal Byte _alpha;
