@@ -238,7 +238,7 @@ namespace NativeLayouts
 	}
 }
 
-namespace Dalrivex.Pinvokes
+namespace Dalrivex.Graphics.Internal
 {
 	public static unsafe class Meta
 	{
@@ -249,11 +249,18 @@ namespace Dalrivex.Pinvokes
 	}
 }
 
-namespace Dalrivex.Graphics.Internal
+namespace Dalrivex.Pinvokes
 {
 	/// <summary>Identifies the path engine's interface version.</summary>
 	public static class PathEngine
 	{
 		public const int Version = 1;
 	}
+}
+
+namespace ImagingFramework.Drawing
+{
+	/// <summary>The drawing surface block of the engine.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 16)]
+	public struct Graphics { private IntPtr _handle; }
 }

@@ -11,7 +11,7 @@ namespace Dalrivex.GraphicsMill.Codecs.ClippingPath
     /// <example>
     /// <code source="CodeExamples\CPW\GetSubPaths.cs" lang="CS" />
     /// </example>
-    public sealed class Subpath
+    public sealed partial class Subpath
     {
         private List<PathPoint> _points;
         private bool _isClosed;
