@@ -1,4 +1,5 @@
 using System.IO;
+using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 
 namespace Dalrivex.DesignAtoms.Common

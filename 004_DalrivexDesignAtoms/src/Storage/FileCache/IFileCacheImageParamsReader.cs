@@ -1,3 +1,5 @@
+using Dalrivex.DesignAtoms.Model;
+
 namespace Dalrivex.DesignAtoms.Storage.FileCache
 {
     /// <summary>
