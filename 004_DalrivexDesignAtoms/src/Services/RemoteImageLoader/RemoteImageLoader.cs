@@ -19,7 +19,7 @@ namespace Dalrivex.DesignAtoms.Services.RemoteImageLoader {
         private readonly HttpClient _httpClient;
         private readonly JsonSerializer _serializer;
         private readonly ILogger _logger;
-        private readonly TaskManager _taskManager;
+        private readonly TaskManager<RequestImageResult> _taskManager;
         private readonly int _retryCount;
 
 
@@ -29,7 +29,7 @@ namespace Dalrivex.DesignAtoms.Services.RemoteImageLoader {
             _httpClient = httpClient;
             _fileCache = fileCache;
             _serializer = new JsonSerializer();
-            _taskManager = new TaskManager();
+            _taskManager = new TaskManager<RequestImageResult>();
         }
 
         /// <summary>
@@ -230,6 +230,16 @@ namespace Dalrivex.DesignAtoms.Services.RemoteImageLoader {
 
             using var metadataStream = this._fileCache.GetReadStream(storageId, false);
             return this.GetMetadataFromStream(metadataStream);
+        }
+
+        private Stream GetStreamFromMetadata(WebImageMetadata metadata) {
+            var stream = new MemoryStream();
+            using (var streamWriter = new StreamWriter(stream, new System.Text.UTF8Encoding(false), 1024, true)) {
+                this._serializer.Serialize(streamWriter, metadata);
+            }
+
+            stream.Position = 0;
+            return stream;
         }
 
         private WebImageMetadata GetMetadataFromStream(Stream stream) {

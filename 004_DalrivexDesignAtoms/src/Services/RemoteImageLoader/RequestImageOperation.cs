@@ -9,7 +9,7 @@ using NLog;
 
 namespace Dalrivex.DesignAtoms.Services.RemoteImageLoader {
     public class RequestImageOperation {
-        private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger _logger = LogManager.GetCurrentClassLogger();
 
         public static async Task<RequestImageResult> RunAsync(HttpClient httpClient, Uri uri,
             bool isHeadRequest, Action<Stream, WebImageMetadata> onRequestCompleteAction, int retryCount) {
