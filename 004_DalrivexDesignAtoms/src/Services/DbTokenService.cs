@@ -375,7 +375,7 @@ namespace Dalrivex.DesignAtoms.Services
             }
         }
         
-        private readonly Logger _logger = LogManager.GetLogger("TokenService");
+        private readonly NLog.Logger _logger = LogManager.GetLogger("TokenService");
         /// <summary>
         /// Per-instance lock, so it orders deletes only among callers sharing one service object.
         /// </summary>

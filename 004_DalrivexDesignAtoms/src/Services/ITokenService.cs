@@ -2,7 +2,6 @@ namespace Dalrivex.DesignAtoms.Services
 {
     using Dalrivex.DesignAtoms;
     using Dalrivex.DesignAtoms.Data;
-    using Dalrivex.DesignAtoms.Diagnostics;
     using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.Runtime.Caching;

@@ -35,7 +35,7 @@ namespace Dalrivex.DesignAtoms.Services
         /// <summary>
         /// Gets the logger
         /// </summary>
-        private readonly Logger _logger = LogManager.GetLogger("TokenService");
+        private readonly NLog.Logger _logger = LogManager.GetLogger("TokenService");
 
         /// <summary>
         /// Synchronization primitive to prevent multiple Update() calls from happening
