@@ -12,7 +12,7 @@ namespace Dalrivex.DesignAtoms.Services
     {
         private readonly string _path;
         private readonly FileSystemWatcher _fileSystemWatcher;
-        private readonly Logger _logger = LogManager.GetCurrentClassLogger();
+        private readonly NLog.Logger _logger = LogManager.GetCurrentClassLogger();
         private readonly DebounceDispatcher _debounceTimer = new DebounceDispatcher();
 
 

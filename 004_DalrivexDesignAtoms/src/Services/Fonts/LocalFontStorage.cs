@@ -14,7 +14,7 @@ namespace Dalrivex.DesignAtoms.Services.Fonts
         private readonly FileSystemWatcherService _fileSystemWatcherService;
         private readonly string _fontDirectory;
         private readonly string[] _fontFileExtensions = { ".ttf", ".otf", ".woff" };
-        private readonly Logger _logger = LogManager.GetCurrentClassLogger();
+        private readonly NLog.Logger _logger = LogManager.GetCurrentClassLogger();
 
         public LocalFontStorage(IConfiguration configuration)
             : this(configuration.FontDirectory)
