@@ -4,6 +4,8 @@ using Dalrivex.GraphicsMill.Drawing;
 
 namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
 {
+    using Graphics = Dalrivex.GraphicsMill.Drawing.Graphics;
+
     /// <summary>
     /// One page of a PDF being written, drawn through the writer's graphics in pixels at the
     /// page's resolution. Each call turns what it draws by the angle in degrees about the given

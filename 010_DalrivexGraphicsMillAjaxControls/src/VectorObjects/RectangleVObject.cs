@@ -2,6 +2,8 @@ using System.Drawing;
 
 namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
 {
+    using Color = System.Drawing.Color;
+
     /// <summary>
     /// Rectangle with a fill and a border; the border width is in points.
     /// </summary>

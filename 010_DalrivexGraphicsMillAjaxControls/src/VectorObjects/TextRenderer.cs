@@ -3,6 +3,14 @@ using System.Drawing.Text;
 
 namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
 {
+    using Bitmap = System.Drawing.Bitmap;
+    using Color = System.Drawing.Color;
+    using Font = System.Drawing.Font;
+    using Graphics = System.Drawing.Graphics;
+    using PointF = System.Drawing.PointF;
+    using SizeF = System.Drawing.SizeF;
+    using SolidBrush = System.Drawing.SolidBrush;
+
     /// <summary>
     /// What to draw: text, font, size in points, style, color and the resolution of the target.
     /// </summary>
