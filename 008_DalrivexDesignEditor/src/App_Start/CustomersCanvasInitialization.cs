@@ -81,7 +81,7 @@ namespace Dalrivex.DesignEditor
 
         /// <summary>
         /// Starts the font loading that AwaitInitializationActionFilter waits for, the token
-        /// database update and the log clean-up.
+        /// database update, the log clean-up and the licence check.
         /// </summary>
         private static void StartServices(IContainer container)
         {
@@ -92,6 +92,7 @@ namespace Dalrivex.DesignEditor
 
             container.Resolve<UpdateAuthDbService>().Init();
             container.Resolve<CleanUpLogsService>().Init();
+            container.Resolve<LicenseService>().Init();
         }
     }
 }

@@ -40,7 +40,7 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
             }
         }
 
-        private string SaveState(string userId, string stateId, Model.SpState state)
+        private string SaveState(string userId, string stateId, Code.Model.SpState state)
         {
             // Stays null unless a backup was taken; the catch block relies on this to skip
             // rollback when there is nothing to restore.
