@@ -10,6 +10,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers.ActionFilters { }
 namespace Dalrivex.DesignEditor.Code.StateManagement.SessionManager { }
 namespace Dalrivex.DesignEditor.Code.ExampleManipulators { }
 namespace Dalrivex.DesignEditor.Models { }
+namespace Dalrivex.DesignEditor.Models.Configs { }
 namespace Dalrivex.DesignEditor.Code.FserverApi { }
 namespace Dalrivex.DesignEditor.Code.Helpers { }
 namespace Dalrivex.DesignEditor.Code.ViewModel { }
