@@ -5,20 +5,22 @@ using System.Web.Routing;
 using Autofac;
 using Autofac.Integration.WebApi;
 using Dalrivex.DesignAtoms.Configuration;
+using Dalrivex.DesignAtoms.Convert.TemplateStorage;
 using Dalrivex.DesignAtoms.ExtensionMethods;
 using Dalrivex.DesignAtoms.Services;
 using Dalrivex.DesignEditor.App_Start;
 using Dalrivex.DesignEditor.Code;
 using Dalrivex.DesignEditor.Code.Configuration;
 using Dalrivex.DesignEditor.Code.Services;
+using Dalrivex.DesignEditor.ServiceFactory;
 using NLog;
 
 namespace Dalrivex.DesignEditor
 {
     /// <summary>
     /// Starts the editor: builds the container from the design core's default bindings and the
-    /// editor's own (Global.DefaultDependecies, which win), registers the Web API controllers, the
-    /// container action filters and the message bus, then configures Web API, maps the editor
+    /// editor's own (Global.DefaultDependecies, which win), registers the Web API controllers (the
+    /// init controller through its factory), the container action filters and the message bus, then configures Web API, maps the editor
     /// page's routes and starts the background services.
     /// </summary>
     public static class CustomersCanvasInitialization
@@ -60,6 +62,10 @@ namespace Dalrivex.DesignEditor
             editorBindings[typeof(ISpConfiguration)] = b => b.RegisterInstance(spConfiguration).As<ISpConfiguration>();
 
             DefaultInjectorFactory.Setup(builder, null, new[] { typeof(CustomersCanvasInitialization).Assembly }, editorBindings);
+            // The init controller is also a service of singletons (rendering, product definitions),
+            // so it is built by its factory for each dependency rather than once per request.
+            builder.Register(c => EditorInitControllerFactory.Create(c.Resolve<ILifetimeScope>(), c.Resolve<ITemplateStorage>()))
+                .AsSelf();
             builder.RegisterWebApiFilterProvider(httpConfiguration);
             MassTransitConfig.ConfigureMessageBus(builder, spConfiguration, _logger);
 
