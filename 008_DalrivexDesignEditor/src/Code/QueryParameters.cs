@@ -11,6 +11,7 @@ using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Serialization.Json;
 using Dalrivex.DesignAtoms.Serialization.Json.Product;
 using Dalrivex.DesignEditor.Code.Configuration;
+using UiConfig = Dalrivex.DesignEditor.Code.Configuration.UiConfig;
 using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.Codecs;
 using Newtonsoft.Json;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using Dalrivex.DesignEditor.Code.Configuration;
+using ItemConfig = Dalrivex.DesignEditor.Code.Configuration.ItemConfig;
 using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Common;
