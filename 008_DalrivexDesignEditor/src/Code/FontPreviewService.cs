@@ -134,7 +134,7 @@
                          foreach (var item in items) {
                              try {
                                  DrawBatchPreviewItem(gr, fontRegistry, item, fontSize, itemWidth, itemHeight, horizontalAlignment, verticalAlignment, dy, measurer);
-                             } catch (Exception ex) {
+                             } catch (System.Exception ex) {
                                  _logger.ErrorExt(ex, $"Unable to generate preview for item [${item.PostscriptName}, ${item.Text}] fontSize ${fontSize} width {itemWidth} height {itemHeight} alignment {horizontalAlignment} {verticalAlignment} dy {dy}");
                              }
  
@@ -384,10 +384,10 @@
          /// </summary>
          private void CalculatePreviewTextSize(RectangleF blackBox, Int32 maxWidth,Int32 requestedWidth, Int32 requestedHeight, out Int32 width, out Int32 height, out Single horizontalScale, out Single verticalScale) {
              // 1 px запаса чтобы символы не обрезались
-             var calcWidth = Convert.ToInt32(Math.Ceiling(blackBox.Width));
+             var calcWidth = global::System.Convert.ToInt32(Math.Ceiling(blackBox.Width));
              // The extra pixel is added to height only; width stays at the ceiling of the black
              // box. Example: a black box of 120.3 x 18.2 gives calcWidth 121 and calcHeight 20.
-             var calcHeight = Convert.ToInt32(Math.Ceiling(blackBox.Height)) + 1;
+             var calcHeight = global::System.Convert.ToInt32(Math.Ceiling(blackBox.Height)) + 1;
  
              if (requestedWidth > 0 && requestedHeight > 0) {
                  // A scale is only ever a shrink: when the requested size is at least the text
@@ -412,7 +412,7 @@
                  // Example: calcHeight 20 and scale 0.826 give ceil(16.52) + 1 = 18. Together with
                  // the +1 already in calcHeight, the height carries two extra pixels in this
                  // branch.
-                 height = Convert.ToInt32(Math.Ceiling(calcHeight * verticalScale)) + 1; // +1 чтобы символы не обрезались
+                 height = global::System.Convert.ToInt32(Math.Ceiling(calcHeight * verticalScale)) + 1; // +1 чтобы символы не обрезались
              } else {
                  // With no usable requested size, and text that fits maxWidth or no maxWidth at
                  // all, the preview is exactly the text's own size at scale 1.

@@ -210,7 +210,7 @@ namespace Dalrivex.DesignEditor.Code
         /// </summary>
         private static string CalculateStorageId(string source, string userId, float size, DateTime lastModified, string extension = null)
         {
-            var storageId = Md5Utils.ComputeFileIdString(Md5Utils.ComputeObjectsHash(source, userId, Convert.ToInt64(size), lastModified));
+            var storageId = Md5Utils.ComputeFileIdString(Md5Utils.ComputeObjectsHash(source, userId, global::System.Convert.ToInt64(size), lastModified));
             // Appends the extension only when the format gave one, for example "<hash>.png".
             return string.IsNullOrEmpty(extension) ? storageId : $"{storageId}.{extension}";
         }

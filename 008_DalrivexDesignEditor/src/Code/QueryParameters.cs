@@ -429,7 +429,7 @@ namespace Dalrivex.DesignEditor.Code
                     // logged as warnings and also ignored.
                     _logger.Trace(exception, "Unable deserialize surfaces value");
                 }
-                catch (Exception exception)
+                catch (System.Exception exception)
                 {
                     _logger.Warn(exception, "Incorrect surfaces value");
                 }
@@ -481,7 +481,7 @@ namespace Dalrivex.DesignEditor.Code
                 {
                     _logger.Trace(exception, "Unable deserialize designLocation value");
                 }
-                catch (Exception exception)
+                catch (System.Exception exception)
                 {
                     _logger.Warn(exception, "Incorrect designLocation value");
                 }
@@ -499,7 +499,7 @@ namespace Dalrivex.DesignEditor.Code
                 {
                     _logger.Trace(exception, "Unable deserialize printArea value");
                 }
-                catch (Exception exception)
+                catch (System.Exception exception)
                 {
                     _logger.Warn(exception, "Incorrect printArea value");
                 }
@@ -518,7 +518,7 @@ namespace Dalrivex.DesignEditor.Code
                 {
                     _logger.Trace(exception, "Unable deserialize safetyLines value");
                 }
-                catch (Exception exception)
+                catch (System.Exception exception)
                 {
                     _logger.Warn(exception, "Incorrect safetyLines value");
                 }
@@ -550,7 +550,7 @@ namespace Dalrivex.DesignEditor.Code
                 {
                     _logger.Trace(exception, "Unable deserialize foldingLines value");
                 }
-                catch (Exception exception)
+                catch (System.Exception exception)
                 {
                     _logger.Warn(exception, "Incorrect foldingLines value");
                 }
@@ -568,7 +568,7 @@ namespace Dalrivex.DesignEditor.Code
                 {
                     _logger.Trace(exception, "Unable deserialize spines value");
                 }
-                catch (Exception exception)
+                catch (System.Exception exception)
                 {
                     _logger.Warn(exception, "Incorrect spines value");
                 }
@@ -661,7 +661,7 @@ namespace Dalrivex.DesignEditor.Code
                 {
                     UserInfo = JsonConvert.DeserializeObject<Dictionary<string, object>>(userInfo);
                 }
-                catch (Exception exception)
+                catch (System.Exception exception)
                 {
                     // Only argument and invalid-operation errors abort construction; any other
                     // failure leaves UserInfo null without logging.
@@ -683,7 +683,7 @@ namespace Dalrivex.DesignEditor.Code
                 {
                     _logger.Trace(exception, "Unable deserialize colorPickerPalette value");
                 }
-                catch (Exception exception)
+                catch (System.Exception exception)
                 {
                     _logger.Warn(exception, "Incorrect colorPickerPalette value");
                 }
@@ -700,7 +700,7 @@ namespace Dalrivex.DesignEditor.Code
                 {
                     _logger.Trace(exception, "Unable deserialize rulers value");
                 }
-                catch (Exception exception)
+                catch (System.Exception exception)
                 {
                     _logger.Warn(exception, "Incorrect rulers value");
                 }
@@ -717,7 +717,7 @@ namespace Dalrivex.DesignEditor.Code
                 {
                     _logger.Trace(exception, "Unable deserialize grid value");
                 }
-                catch (Exception exception)
+                catch (System.Exception exception)
                 {
                     _logger.Warn(exception, "Incorrect grid value");
                 }

@@ -280,7 +280,7 @@ namespace Dalrivex.DesignEditor.Code
             // Convert.ToInt64) and UTC last-modified time, so the same image revision maps to the
             // same id, and any change to size or time yields a new one.
             var dataHash = Md5Utils.ComputeObjectsHash(_tenantId.ToString(), source,
-                userId, Convert.ToInt64(size), lastModified);
+                userId, global::System.Convert.ToInt64(size), lastModified);
 
             var imageId = Md5Utils.ComputeFileIdString(dataHash);
             if (string.IsNullOrEmpty(extension))

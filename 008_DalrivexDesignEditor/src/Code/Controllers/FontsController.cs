@@ -66,7 +66,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 _logger.TraceExt($"{logMessage} - downloading", nameof(BatchPreviewDownload));
                 return new StreamResult(fileStream, "image/png");
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 _logger.ErrorExt(ex, $"{logMessage}. Exception: {ex.Message}", null, nameof(BatchPreviewDownload));
                 throw;
@@ -114,7 +114,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 return Json(response);
 
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 _logger.ErrorExt(ex, $"{logMessage}. Exception: {ex.Message}", null, nameof(BatchPreview));
                 throw;
@@ -124,8 +124,8 @@ namespace Dalrivex.DesignEditor.Code.Controllers
         private BatchFontsPreviewResponse GenerateBatchPreview(BatchFontsPreviewRequest request, int hash, IMethodMeasurer methodMeasurer)
         {
             using var method = methodMeasurer.MeasureMethodPart("GenerateBatchPreview");
-            var itemWidth = Convert.ToInt32(Math.Ceiling(167f * request.Scale)) + 2;
-            var itemHeight = Convert.ToInt32(Math.Ceiling(request.FontSize * request.Scale)) + 2;
+            var itemWidth = global::System.Convert.ToInt32(Math.Ceiling(167f * request.Scale)) + 2;
+            var itemHeight = global::System.Convert.ToInt32(Math.Ceiling(request.FontSize * request.Scale)) + 2;
 
             if (_logger.IsInfoEnabled)
             {
@@ -153,8 +153,8 @@ namespace Dalrivex.DesignEditor.Code.Controllers
         [HttpGet, ActionName("PreviewLegacy")]
         public IHttpActionResult PreviewLegacy(string fontPsName, float fontSize, string previewText, float scale)
         {
-            var width = Convert.ToInt32(System.Math.Ceiling(167f * scale)) + 2;
-            var height = Convert.ToInt32(System.Math.Ceiling(fontSize * scale)) + 2;
+            var width = global::System.Convert.ToInt32(System.Math.Ceiling(167f * scale)) + 2;
+            var height = global::System.Convert.ToInt32(System.Math.Ceiling(fontSize * scale)) + 2;
             return Preview(fontPsName, fontSize * scale, previewText, null, width, height, 
             HorizontalAlignment.Center, VerticalAlignment.Center, "rgba(255, 255, 255, 0)", FileFormat.Png);
         }

@@ -216,14 +216,14 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                     {
                         File.Delete(resFilePath);
                     }
-                    catch (Exception ex)
+                    catch (System.Exception ex)
                     {
                         _ccLogger.Warning(string.Format("Unable to delete {0} file.", resFilePath), ex);
                     }
 
                     return ControllerHelper.ToJsonResponse(result);
                 }
-                catch (Exception)
+                catch (System.Exception)
                 {
                     // On failure the partial output is removed and the exception is rethrown
                     // unchanged.

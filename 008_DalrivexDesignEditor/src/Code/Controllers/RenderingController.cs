@@ -861,7 +861,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 return result;
 
             if (dataOptions.ContainsKey("applyDataToVariablesOnly") && dataOptions["applyDataToVariablesOnly"] != null)
-                result.ApplyDataToVariablesOnly = Convert.ToBoolean(dataOptions["applyDataToVariablesOnly"]);
+                result.ApplyDataToVariablesOnly = global::System.Convert.ToBoolean(dataOptions["applyDataToVariablesOnly"]);
 
             return result;
         }
@@ -958,7 +958,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 {
                     var largeMaxSize = (previewOptions.LargePreviewMaxWidth != null && previewOptions.LargePreviewMaxHeight != null)
                                      ? new Size(previewOptions.LargePreviewMaxWidth.Value, previewOptions.LargePreviewMaxHeight.Value)
-                                     : new Size(Convert.ToInt32(surface.Width), Convert.ToInt32(surface.Height));
+                                     : new Size(global::System.Convert.ToInt32(surface.Width), global::System.Convert.ToInt32(surface.Height));
 
                     toAdd = GetSurfacePreviewUrls(userId, state, surface, i, renderConfig, largeMaxSize, resizeMode, interpolationMode, applicationUrl);
                     previewPdfs.Add(toAdd);

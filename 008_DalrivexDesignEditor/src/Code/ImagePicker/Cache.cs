@@ -82,7 +82,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
                             {
                                 Directory.Delete(folder, true);
                             }
-                            catch (Exception ex)
+                            catch (System.Exception ex)
                             {
                                 _logger.ErrorExt(ex, "Unable to delete folder");
                             }
@@ -90,7 +90,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
                     }
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 _logger.ErrorExt(ex, "Unable to cleanup user cache");
                 throw new CacheException("Unable to cleanup user cache", ex);
@@ -132,7 +132,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
                     GetExceptionStatusCode
                     ).ConfigureAwait(false);
             }
-            catch (Exception ce)
+            catch (System.Exception ce)
             {
                 _logger.ErrorExt(ce, ce.Message);
                 throw;
@@ -158,7 +158,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
             return () => Task.Run(() => GetWebImageMetaDoRequest(assetSourceParams, sync, url));
         }
 
-        private static int? GetExceptionStatusCode(Exception ex)
+        private static int? GetExceptionStatusCode(System.Exception ex)
         {
             var statusCode = (((ex as WebException)?.Response as HttpWebResponse)?.StatusCode);
             if (statusCode.HasValue)
@@ -207,7 +207,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
                 if (Directory.Exists(userFolder))
                     Directory.Delete(userFolder, true);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 _logger.ErrorExt(ex, "Unable to delete user directory");
                 throw new CacheException("Unable to delete user directory", ex);
@@ -234,7 +234,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
                 File.Delete(filePath);
                 File.Delete(GetMetadataPath(filePath));
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 if (ex is IOException || ex is UnauthorizedAccessException)
                 {
@@ -252,7 +252,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
             {
                 File.Delete(GetMetadataPath(filePath));
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 _logger.WarnExt("Unable to delete metadata file: " + ex.Message);
             }
@@ -294,7 +294,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
                     File.Create(Path.Combine(userFolder.FullName, _timeStamp)).Close();
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 throw new CacheException("Unable to update timestamp file", ex);
             }
@@ -311,7 +311,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
             {
                 metadata = MetaData.LoadFromFile(metadataPath);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 if (ex is IOException)
                 {
@@ -375,7 +375,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
                 {
                     Directory.CreateDirectory(metadataFolder);
                 }
-                catch (Exception ex)
+                catch (System.Exception ex)
                 {
                     if (ex is IOException || ex is UnauthorizedAccessException)
                     {
@@ -479,7 +479,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
 
                 return metadata;
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 File.Delete(metadataPath);
 
@@ -564,7 +564,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
 
         #region Exceptions
 
-        public class CacheException : Exception
+        public class CacheException : System.Exception
         {
             public CacheException()
             {
@@ -577,7 +577,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
 
             }
 
-            public CacheException(string message, Exception innerException)
+            public CacheException(string message, System.Exception innerException)
                 : base(message, innerException)
             {
             }

@@ -127,10 +127,10 @@ namespace Dalrivex.DesignEditor.Code.Model
             // Convert.ToInt32 accepts strings and boxed numbers such as Json.NET's long, and
             // throws on non-numeric text; a double like 2.5 is rounded to 2.
             if (dataOptions.ContainsKey("maxWidth") && dataOptions["maxWidth"] != null)
-                previewOptions.MaxWidth = Convert.ToInt32(dataOptions["maxWidth"]);
+                previewOptions.MaxWidth = global::System.Convert.ToInt32(dataOptions["maxWidth"]);
 
             if (dataOptions.ContainsKey("maxHeight") && dataOptions["maxHeight"] != null)
-                previewOptions.MaxHeight = Convert.ToInt32(dataOptions["maxHeight"]);
+                previewOptions.MaxHeight = global::System.Convert.ToInt32(dataOptions["maxHeight"]);
 
             ResizeMode resizeMode;
             // A non-string value or an unknown name is silently ignored, and parsing is
@@ -152,24 +152,24 @@ namespace Dalrivex.DesignEditor.Code.Model
 
             if (dataOptions.ContainsKey("pregeneratePreviewImages") && dataOptions["pregeneratePreviewImages"] != null)
             {
-                previewOptions.PregeneratePreviewImages = Convert.ToBoolean(dataOptions["pregeneratePreviewImages"]);
+                previewOptions.PregeneratePreviewImages = global::System.Convert.ToBoolean(dataOptions["pregeneratePreviewImages"]);
             }
 
             if (dataOptions.ContainsKey("generateProductProof") && dataOptions["generateProductProof"] != null)
             {
-                previewOptions.GenerateProductProof = Convert.ToBoolean(dataOptions["generateProductProof"]);
+                previewOptions.GenerateProductProof = global::System.Convert.ToBoolean(dataOptions["generateProductProof"]);
             }
 
             if (dataOptions.ContainsKey("generateLargePreviews") && dataOptions["generateLargePreviews"] != null)
             {
-                previewOptions.GenerateLargePreviews = Convert.ToBoolean(dataOptions["generateLargePreviews"]);
+                previewOptions.GenerateLargePreviews = global::System.Convert.ToBoolean(dataOptions["generateLargePreviews"]);
             }
 
             if (dataOptions.ContainsKey("largePreviewMaxWidth") && dataOptions["largePreviewMaxWidth"] != null)
-                previewOptions.LargePreviewMaxWidth = Convert.ToInt32(dataOptions["largePreviewMaxWidth"]);
+                previewOptions.LargePreviewMaxWidth = global::System.Convert.ToInt32(dataOptions["largePreviewMaxWidth"]);
 
             if (dataOptions.ContainsKey("largePreviewMaxHeight") && dataOptions["largePreviewMaxHeight"] != null)
-                previewOptions.LargePreviewMaxHeight = Convert.ToInt32(dataOptions["largePreviewMaxHeight"]);
+                previewOptions.LargePreviewMaxHeight = global::System.Convert.ToInt32(dataOptions["largePreviewMaxHeight"]);
 
             // Empty state ids are skipped so an existing id is not cleared, whereas fileName below
             // accepts an empty string.
@@ -190,7 +190,7 @@ namespace Dalrivex.DesignEditor.Code.Model
 
             if (dataOptions.ContainsKey("forceProofImages") && dataOptions["forceProofImages"] != null)
             {
-                previewOptions.ForceProofImages = Convert.ToBoolean(dataOptions["forceProofImages"]);
+                previewOptions.ForceProofImages = global::System.Convert.ToBoolean(dataOptions["forceProofImages"]);
             }
 
             // surfaceIndexes may arrive as a JSON array, an int array, or a JSON string such as
@@ -202,7 +202,7 @@ namespace Dalrivex.DesignEditor.Code.Model
                     var surfaceIndexes = (Newtonsoft.Json.Linq.JArray)dataOptions["surfaceIndexes"];
                     // Each JToken goes through Convert.ToInt32, so elements that are not numeric
                     // make the whole call throw.
-                    var surfaces = surfaceIndexes.Select(Convert.ToInt32).ToArray();
+                    var surfaces = surfaceIndexes.Select(global::System.Convert.ToInt32).ToArray();
                     previewOptions.Surfaces = surfaces;
                 }
                 else

@@ -416,7 +416,7 @@ namespace Dalrivex.DesignEditor.Code.Services
             {
                 File.Delete(resultFilepath);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 _logger.ErrorExt($"Unable to delete {resultFilepath} file. Error: {ex.Message}", null, "AddResultToFileCache");
             }
