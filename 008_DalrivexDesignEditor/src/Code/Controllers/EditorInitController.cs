@@ -167,7 +167,8 @@ namespace Dalrivex.DesignEditor.Code.Controllers
 
         /// <summary>
         /// The cached product of the templates, or the product converted from them (and cached);
-        /// the templates are validated before they are converted.
+        /// the templates are validated before they are converted. A multi-page template alone
+        /// gives one surface for each of its pages.
         /// </summary>
         private Task<Product> GetProductAsync(IList<BaseTemplate> templates, string userId)
         {
@@ -186,7 +187,9 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                         _surfaceValidator.Validate(template, License.IdmlFeatureEnabled);
                     }
 
-                    var result = _surfaceTemplateConverter.Convert(templates);
+                    var result = templates.Count == 1 && templates[0] is MultipageTemplate multipageTemplate
+                        ? _surfaceTemplateConverter.Convert(multipageTemplate)
+                        : _surfaceTemplateConverter.Convert(templates);
                     _productCachingService.CacheProduct(templates, result.Product, result.DesignImages, userId);
                     return result.Product;
                 }
