@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Web.Http;
 using System.Web.Http.Cors;
 using Autofac;
@@ -37,7 +35,7 @@ namespace Dalrivex.DesignEditor.Tests
             config.EnableCors(new EnableCorsAttribute("http://shop.test", "Content-Type", "POST"));
 
             var builder = new ContainerBuilder();
-            builder.RegisterInstance(NullConfiguration.Create()).As<ISpConfiguration>();
+            builder.RegisterInstance(TestConfiguration.Create()).As<ISpConfiguration>();
             builder.RegisterType<RequestCounterService>().As<IRequestCounterService>().SingleInstance();
             builder.RegisterType<LongRequestActionFilter>().AsWebApiActionFilterFor<ApiController>();
             builder.RegisterApiControllers(typeof(FrontEndLogController).Assembly);
@@ -87,26 +85,6 @@ namespace Dalrivex.DesignEditor.Tests
             _client.Dispose();
             _server.Dispose();
             _container.Dispose();
-        }
-
-        /// <summary>
-        /// An ISpConfiguration whose every setting is unset (null or default).
-        /// </summary>
-        private class NullConfiguration : RealProxy
-        {
-            private NullConfiguration() : base(typeof(ISpConfiguration))
-            {
-            }
-
-            public static ISpConfiguration Create() => (ISpConfiguration)new NullConfiguration().GetTransparentProxy();
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                var returnType = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
-                var value = returnType.IsValueType && returnType != typeof(void) ? Activator.CreateInstance(returnType) : null;
-                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
-            }
         }
     }
 }
