@@ -485,7 +485,7 @@ namespace Dalrivex.GraphicsMill
         GC.KeepAlive(this);
         return dpiX;
       }
-      protected set
+      set
       {
         ValidateState();
         // The setter stores the value in inches, matching the getter.
@@ -504,7 +504,7 @@ namespace Dalrivex.GraphicsMill
         GC.KeepAlive(this);
         return dpiY;
       }
-      protected set
+      set
       {
         ValidateState();
         Module1.qkh(Module1.qin(_pIfwBitmapData), value, ImagingFramework.LinearUnit.lu_Inch);
@@ -653,11 +653,11 @@ namespace Dalrivex.GraphicsMill
     }
     #region Drawing features
 
-    /// <summary>Creates a Dalrivex.GraphicsMill.Drawing.Graphics from this Dalrivex.GraphicsMill.Bitmap.</summary>
-    /// <returns>A new instance of the Dalrivex.GraphicsMill.Drawing.Graphics class.</returns>
-    public Dalrivex.GraphicsMill.Drawing.Graphics GetGraphics()
+    /// <summary>Creates a Dalrivex.GraphicsMill.AdvancedDrawing.Graphics from this Dalrivex.GraphicsMill.Bitmap.</summary>
+    /// <returns>A new instance of the Dalrivex.GraphicsMill.AdvancedDrawing.Graphics class.</returns>
+    public Dalrivex.GraphicsMill.AdvancedDrawing.Graphics GetGraphics()
     {
-      return new Dalrivex.GraphicsMill.Drawing.Graphics(this);
+      return new Dalrivex.GraphicsMill.AdvancedDrawing.Graphics(this);
     }
 
     #region Image draw
@@ -724,7 +724,7 @@ namespace Dalrivex.GraphicsMill
       }
       if (topBitmap.IsEmpty)
       {
-        throw new BitmapEmptyException("topBitmap");
+        throw new BitmapEmptyException();
       }
       if (opacity < 0f || opacity > 1f)
       {
