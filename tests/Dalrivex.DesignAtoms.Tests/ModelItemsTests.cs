@@ -1,0 +1,79 @@
+using System.Drawing;
+using Dalrivex.DesignAtoms.Model.Color;
+using Dalrivex.DesignAtoms.Model.Items;
+using Xunit;
+
+namespace Dalrivex.DesignAtoms.Tests
+{
+    public class ModelItemsTests
+    {
+        [Fact]
+        public void DeepCloneOfAPlaceholderIsEqualAndSeparate()
+        {
+            var placeholder = new PlaceholderItem(new ImageItem(), new RectangleF(10, 20, 100, 50))
+            {
+                Name = "photo",
+                BorderColor = new CmykColor(0, 100, 100, 0, 255),
+                ContentResizeMode = PlaceholderItem.ResizeMode.Adjust,
+                BarcodeFormat = WritableBarcodeFormat.QR_CODE
+            };
+            placeholder.Transform.Update(angle: 30);
+
+            var clone = placeholder.DeepClone<PlaceholderItem>();
+
+            Assert.Equal(placeholder, clone);
+            Assert.NotEqual(placeholder.Id, clone.Id);
+            Assert.NotSame(placeholder.Content, clone.Content);
+            Assert.Same(clone, clone.Content.ParentPlaceholder);
+
+            clone.Transform.Angle = 45;
+            clone.SourceRectangle = new RectangleF(0, 0, 10, 10);
+            Assert.Equal(30, placeholder.Transform.Angle);
+            Assert.Equal(new RectangleF(10, 20, 100, 50), placeholder.SourceRectangle);
+        }
+
+        [Fact]
+        public void PermissionChangeRaisesPermissionsChangedOnce()
+        {
+            var rectangle = new RectangleItem(0, 0, 10, 10);
+            var permissionsChanged = 0;
+            var propertyChanged = 0;
+            rectangle.PermissionsChanged += (s, e) => permissionsChanged++;
+            rectangle.ShapePermissions.PropertyChanged += (s, e) => propertyChanged++;
+
+            rectangle.ShapePermissions.AllowChangeFillColor = false;
+
+            Assert.Equal(1, permissionsChanged);
+            Assert.Equal(1, propertyChanged);
+        }
+
+        [Fact]
+        public void ReplacedPermissionsNoLongerNotifyTheItem()
+        {
+            var text = new PlainTextItem("hello");
+            var old = text.TextPermissions;
+            text.TextPermissions = new TextPermissions();
+            var permissionsChanged = 0;
+            text.PermissionsChanged += (s, e) => permissionsChanged++;
+
+            old.AllowChangeText = false;
+            text.TextPermissions.AllowChangeText = false;
+
+            Assert.Equal(1, permissionsChanged);
+        }
+
+        [Fact]
+        public void SettingTheSourceRectangleFitsTheShapeIntoIt()
+        {
+            var ellipse = new EllipseItem(0, 0, 20, 10);
+            var shape = new ShapeItem(ellipse.SourcePath);
+
+            shape.SourceRectangle = new RectangleF(100, 100, 40, 40);
+
+            var bounds = shape.SourceRectangle;
+            Assert.Equal(100, bounds.X, 3);
+            Assert.Equal(140, bounds.Bottom, 3);
+            Assert.Contains("C", shape.SourcePath.ToSvgString());
+        }
+    }
+}
