@@ -20,7 +20,7 @@ using static Dalrivex.DesignAtoms.Model.Const;
 
 namespace Dalrivex.DesignAtoms
 {
-	public class ItemDataHandler : ItemVisitor
+	public class ItemDataHandler : ItemVisitor<Task>
 	{
 		private static readonly NLog.Logger _logger = NLog.LogManager.GetCurrentClassLogger();
 		private readonly ItemData _itemData;

@@ -33,7 +33,7 @@ namespace Dalrivex.DesignAtoms.Model
         private readonly IFileCacheImageParamsReader _fileCacheImageParamsReader;
 
         public ItemDataHandler(IConfiguration configuration, IFileCache fileCache, IImageLoader imageLoader, IItemHandlerFactory itemHandlerFactory,
-            IRemoteImageLoader remoteImageLoader, IFileCacheImageParamsReader fileCacheImageParamsReader, ItemData itemData, Configuration.RenderingConfig.RenderingConfig renderingConfig = null)
+            IRemoteImageLoader remoteImageLoader, IFileCacheImageParamsReader fileCacheImageParamsReader, ItemData itemData, DesignAtoms.Configuration.RenderingConfig.RenderingConfig renderingConfig = null)
             : this(configuration, fileCache, imageLoader, itemHandlerFactory, remoteImageLoader, fileCacheImageParamsReader, itemData, string.Empty, string.Empty)
         { }
 

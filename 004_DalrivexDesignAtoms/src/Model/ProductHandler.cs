@@ -41,14 +41,14 @@ namespace Dalrivex.DesignAtoms.Model
 		private readonly ISurfaceHandler _surfaceHandler;
 		private readonly IMd5Util _md5Util;
 		private readonly IFontService _fontService;
-		private readonly ItemDataHandler.Factory _itemDataHandlerFactory;
+		private readonly DesignAtoms.ItemDataHandler.Factory _itemDataHandlerFactory;
 		#endregion //private members
 
 		#region protected members
 		#endregion //protected members
 
 		#region .ctor
-		public ProductHandler(IMergeUtil mergeUtil, Dalrivex.DesignAtoms.Canvas.ItemHandlers.IItemHandlerFactory itemHandlerFactory, Dalrivex.DesignAtoms.Validators.IItemsDataValidator itemsDataValidator, IMd5Util md5Util, ISurfaceHandler surfaceHandler, IFontService fontService, ItemDataHandler.Factory itemDataHandlerFactory)
+		public ProductHandler(IMergeUtil mergeUtil, Dalrivex.DesignAtoms.Canvas.ItemHandlers.IItemHandlerFactory itemHandlerFactory, Dalrivex.DesignAtoms.Validators.IItemsDataValidator itemsDataValidator, IMd5Util md5Util, ISurfaceHandler surfaceHandler, IFontService fontService, DesignAtoms.ItemDataHandler.Factory itemDataHandlerFactory)
 		{
 			_mergeUtil = mergeUtil;
 			_itemHandlerFactory = itemHandlerFactory;
@@ -278,7 +278,7 @@ namespace Dalrivex.DesignAtoms.Model
             return item.GetItemFontsExtended();
         }
 
-        public async Task ApplyProductTheme(Product product, Configuration.ProductThemeConfig theme, RenderingConfig renderingConfig)
+        public async Task ApplyProductTheme(Product product, DesignAtoms.Configuration.ProductThemeConfig theme, RenderingConfig renderingConfig)
 	    {
 	        var productThemeApplier = new ProductThemeApplier(_itemDataHandlerFactory);
 	        await productThemeApplier.Apply(product, theme, renderingConfig: renderingConfig)

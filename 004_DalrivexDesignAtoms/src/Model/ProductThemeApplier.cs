@@ -11,8 +11,8 @@ namespace Dalrivex.DesignAtoms.Model
 {
     public class ProductThemeApplier
     {
-        private readonly ItemDataHandler.Factory _itemDataHandlerFactory;
-        public ProductThemeApplier(ItemDataHandler.Factory itemDataHandlerFactory)
+        private readonly DesignAtoms.ItemDataHandler.Factory _itemDataHandlerFactory;
+        public ProductThemeApplier(DesignAtoms.ItemDataHandler.Factory itemDataHandlerFactory)
         {
             _itemDataHandlerFactory = itemDataHandlerFactory;
         }
