@@ -14,6 +14,7 @@ using Dalrivex.DesignAtoms.Storage.FileCache;
 using Dalrivex.GraphicsMill;
 using Dalrivex.DesignAtoms.ColorManagement;
 using ColorSpace = Dalrivex.DesignAtoms.Model.Color.ColorSpace;
+using RenderingConfig = Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 
 namespace Dalrivex.DesignAtoms.Canvas
 {

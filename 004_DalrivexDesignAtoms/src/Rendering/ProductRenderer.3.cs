@@ -152,8 +152,8 @@ namespace Dalrivex.DesignAtoms.Rendering
 
             // A quarter-turn rotation swaps the output axes. For example, 1000x600 pixels of
             // bounds becomes a 600x1000 bitmap.
-            if ((workspaceTransformParams.RotateMode == RenderingConfig.RotationType.Rotate90) ||
-                (workspaceTransformParams.RotateMode == RenderingConfig.RotationType.Rotate270))
+            if ((workspaceTransformParams.RotateMode == Configuration.RenderingConfig.RotationType.Rotate90) ||
+                (workspaceTransformParams.RotateMode == Configuration.RenderingConfig.RotationType.Rotate270))
             {
                 (boundsWidth, boundsHeight) = (boundsHeight, boundsWidth);
             }

@@ -217,7 +217,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                     {
                         CropSafetyLineName = "",
                         FileFormat =  FileFormat.Jpeg, 
-                        FlipMode = RenderingConfig.FlipType.None,
+                        FlipMode = Configuration.RenderingConfig.FlipType.None,
                         MockupEnabled = !surface.Mockup.IsEmptyMockup(),
                         SafetyLinesEnabled = false,
                         ShowStubContent = false,

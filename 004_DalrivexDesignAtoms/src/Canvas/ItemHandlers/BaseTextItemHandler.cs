@@ -25,6 +25,7 @@ using System.Linq;
 using System.Text;
 using System.Web;
 using Dalrivex.DesignAtoms.GmConverters;
+using RenderingConfig = Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {

@@ -41,6 +41,7 @@ using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
 using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
 using Rectangle = System.Drawing.Rectangle;
 using RectangleF = System.Drawing.RectangleF;
+using RenderingConfig = Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {

@@ -22,6 +22,7 @@ using Dalrivex.DesignAtoms.Model.Items.SpecialSection;
 using Graphics = Dalrivex.GraphicsMill.AdvancedDrawing.Graphics;
 using Path = Dalrivex.GraphicsMill.AdvancedDrawing.Path;
 using PixelFormat = Dalrivex.GraphicsMill.PixelFormat;
+using RenderingConfig = Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {

@@ -28,6 +28,7 @@ using Dalrivex.DesignAtoms.ExtensionMethods;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using Dalrivex.DesignAtoms.Services;
 using Dalrivex.DesignAtoms.Common;
+using RenderingConfig = Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {

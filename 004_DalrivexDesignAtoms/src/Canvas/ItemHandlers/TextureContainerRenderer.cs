@@ -14,6 +14,7 @@ using ColorSpace = Dalrivex.DesignAtoms.Model.Color.ColorSpace;
 using RectangleF = System.Drawing.RectangleF;
 using SizeF = System.Drawing.SizeF;
 using Size = System.Drawing.Size;
+using RenderingConfig = Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {

@@ -37,6 +37,8 @@ using Dalrivex.DesignAtoms.Canvas.ItemHandlers;
 using System.IO;
 using Dalrivex.DesignAtoms.Canvas;
 using Dalrivex.DesignAtoms.ColorManagement;
+using StrokeSettings = Dalrivex.DesignAtoms.Model.Items.StrokeSettings;
+using ShadowSettings = Dalrivex.DesignAtoms.Model.Items.ShadowSettings;
 
 namespace Dalrivex.DesignAtoms.Convert.Psd
 {
