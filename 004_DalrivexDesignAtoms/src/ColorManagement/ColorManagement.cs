@@ -262,7 +262,7 @@ namespace Dalrivex.DesignAtoms.ColorManagement
                 case ColorSpace.Rgb: return new RgbColor(0, 0, 0, 0);
                 case ColorSpace.Cmyk: return new CmykColor(0, 0, 0, 0, 0);
                 case ColorSpace.Grayscale: return new GrayscaleColor(0, 0);
-                default: throw new ArgumentException(Exceptions.ConNotGetDefaultColorForUnknownColorSpace);
+                default: throw new ArgumentException(Model.Resources.Exceptions.ConNotGetDefaultColorForUnknownColorSpace);
             }
         }
 

@@ -1,5 +1,5 @@
 using Dalrivex.DesignAtoms.Canvas;
-using Dalrivex.DesignAtoms.Canvas.ImageLoader;
+using static Dalrivex.DesignAtoms.Canvas.ImageLoader;
 using Dalrivex.DesignAtoms.Canvas.ItemHandlers;
 using Dalrivex.DesignAtoms.Common;
 using Dalrivex.DesignAtoms.Configuration;

@@ -76,8 +76,8 @@ namespace Dalrivex.DesignAtoms.Storage
             {
                 // Every failure is logged, then rethrown as SerializationException with the
                 // original exception inside.
-                _ccLogger.Error(Exceptions.CanNotSerializeCanvas, ex);
-                throw new SerializationException(Exceptions.CanNotSerializeCanvas, ex);
+                _ccLogger.Error(Model.Resources.Exceptions.CanNotSerializeCanvas, ex);
+                throw new SerializationException(Model.Resources.Exceptions.CanNotSerializeCanvas, ex);
             }
         }
 
@@ -118,8 +118,8 @@ namespace Dalrivex.DesignAtoms.Storage
             }
             catch (Exception ex)
             {
-                _ccLogger.Error(Exceptions.CanNotDeserializeCanvas, ex);
-                throw new SerializationException(Exceptions.CanNotDeserializeCanvas, ex);
+                _ccLogger.Error(Model.Resources.Exceptions.CanNotDeserializeCanvas, ex);
+                throw new SerializationException(Model.Resources.Exceptions.CanNotDeserializeCanvas, ex);
             }
         }
 

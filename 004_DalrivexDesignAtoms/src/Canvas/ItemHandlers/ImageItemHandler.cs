@@ -256,7 +256,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             throw CreateUnexpectedSourceTypeException(Item.Source.Type);
         }
 
-        private ExtendedImageSource GetExtendedImageSource(ImageItem.ImageSource itemSource)
+        private ImageLoader.ExtendedImageSource GetExtendedImageSource(ImageItem.ImageSource itemSource)
         {
             return _imageLoader.GetExtendedImageSource(itemSource);
         }
