@@ -176,8 +176,8 @@ namespace Dalrivex.DesignAtoms.Convert
             {
                 using (var drawer = new Drawer())
                 using (var generator = new ImageGenerator(
-                           UnitConverter.ConvertUnitsToPixels(destDpi, bounds.Width, Unit.Point),
-                           UnitConverter.ConvertUnitsToPixels(destDpi, bounds.Height, Unit.Point),
+                           UnitConverter.ConvertUnitsToPixels(destDpi, bounds.Width, GraphicsMill.Unit.Point),
+                           UnitConverter.ConvertUnitsToPixels(destDpi, bounds.Height, GraphicsMill.Unit.Point),
                            PixelFormatConverter.ToGm(colorManagement.GetPixelFormat(destColorSpace, true)),
                            colorManagement.GetTransparentColor(destColorSpace))
                        {

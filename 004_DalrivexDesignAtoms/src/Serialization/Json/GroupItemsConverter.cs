@@ -23,7 +23,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
             var logMsg = $@"{nameof(GroupItemsConverter)}.{nameof(WriteJson)}";
-            _logger.TraceExt($"{logMsg} start", memberName: nameof(WriteJson));
+            _logger.TraceExt($"{logMsg} start", methodName: nameof(WriteJson));
             // write json direct
             serializer.Serialize(writer, value);
             // without this converter
@@ -44,7 +44,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
                 // Re-added in finally so the shared serializer keeps this converter even when
                 // serialization throws.
                 serializer.Converters.Add(this);
-                _logger.TraceExt($"{logMsg} end", memberName: nameof(WriteJson));
+                _logger.TraceExt($"{logMsg} end", methodName: nameof(WriteJson));
             }
         }
 
@@ -87,12 +87,12 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
         public static List<Item> DeserializeItemsList(JsonConverter converter, JsonSerializer serializer, JArray itemsArray, NLog.ILogger ccLogger)
         {
             string logMsg = $"{nameof(GroupItemsConverter)}.{nameof(SerializeItemsList)}";
-            _logger.TraceExt($"{logMsg} start", memberName: nameof(DeserializeItemsList));
+            _logger.TraceExt($"{logMsg} start", methodName: nameof(DeserializeItemsList));
             try
             {
                 return itemsArray.OfType<JObject>().Select(itemJObject => 
                     {
-                        _logger.TraceExt($"{logMsg} deserialize item start", memberName: nameof(DeserializeItemsList));
+                        _logger.TraceExt($"{logMsg} deserialize item start", methodName: nameof(DeserializeItemsList));
                         JToken typeJToken;
                         if (!itemJObject.TryGetValue(_typePropertyName, out typeJToken))
                             ccLogger.Error("$type not found");
@@ -106,12 +106,12 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
                         serializer.Converters.Add(converter);
                         Item deserializedItem = itemJObject.ToObject(itemType, serializer) as Item;
                         serializer.Converters.Remove(converter);
-                        _logger.TraceExt($"{logMsg} deserialize item [{deserializedItem?.Type}#{deserializedItem?.Id}#{deserializedItem?.Name}] end", memberName: nameof(DeserializeItemsList));
+                        _logger.TraceExt($"{logMsg} deserialize item [{deserializedItem?.Type}#{deserializedItem?.Id}#{deserializedItem?.Name}] end", methodName: nameof(DeserializeItemsList));
                         return deserializedItem;
                     }
                 ).ToList();
             }
-            finally { _logger.TraceExt($"{logMsg} end", memberName: nameof(DeserializeItemsList)); }
+            finally { _logger.TraceExt($"{logMsg} end", methodName: nameof(DeserializeItemsList)); }
 
         }
 
@@ -122,13 +122,13 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
         public static JArray SerializeItemsList(JsonConverter converter, JsonSerializer serializer, IList<Item> items)
         {
             string logMsg = $"{nameof(GroupItemsConverter)}.{nameof(SerializeItemsList)}";
-            _logger.TraceExt($"{logMsg} start", memberName: nameof(SerializeItemsList));
+            _logger.TraceExt($"{logMsg} start", methodName: nameof(SerializeItemsList));
 
             try
             {
                 return JArray.FromObject(items.Select(item =>
                       {
-                          _logger.TraceExt($"{logMsg} serialize item [{item.Type}#{item.Id}#{item.Name}] start", memberName: nameof(SerializeItemsList));
+                          _logger.TraceExt($"{logMsg} serialize item [{item.Type}#{item.Id}#{item.Name}] start", methodName: nameof(SerializeItemsList));
                           serializer.Converters.Add(converter); // for writing without this converter
 
                           string initName = null;
@@ -158,13 +158,13 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
 
                           serializer.Converters.Remove(converter); // without this converter
 
-                          _logger.TraceExt($"{logMsg} serialize item [{item.Type}#{item.Id}#{item.Name}] end", memberName: nameof(SerializeItemsList));
+                          _logger.TraceExt($"{logMsg} serialize item [{item.Type}#{item.Id}#{item.Name}] end", methodName: nameof(SerializeItemsList));
                           return itemsJObject;
                       }
                     )
                     );
             }
-            finally { _logger.TraceExt($"{logMsg} end", memberName: nameof(SerializeItemsList)); }
+            finally { _logger.TraceExt($"{logMsg} end", methodName: nameof(SerializeItemsList)); }
         }
     }
 }

@@ -7,6 +7,7 @@ using System;
 
 namespace Dalrivex.DesignAtoms.Serialization.Json
 {
+    using ShadowSettings = Dalrivex.DesignAtoms.Model.Items.ShadowSettings;
     /// <summary>
     /// Writes only Color, Angle, Distance and Size. Color goes through the injected color
     /// converter.

@@ -8,6 +8,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Dalrivex.DesignAtoms.Serialization.Json
 {
+    using StrokeSettings = Dalrivex.DesignAtoms.Model.Items.StrokeSettings;
     /// <summary>
     /// Writes Color, Size and LineJoin as a name string, and reads these keys without regard to
     /// case.
