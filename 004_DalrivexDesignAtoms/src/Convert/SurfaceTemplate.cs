@@ -1,5 +1,6 @@
 namespace Dalrivex.DesignAtoms.Convert
 {
+    using PointF = System.Drawing.PointF;
     using System;
     using System.Collections.Generic;
     using System.Drawing;
