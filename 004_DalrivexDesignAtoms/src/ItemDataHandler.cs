@@ -615,15 +615,15 @@ namespace Dalrivex.DesignAtoms
 				// An Auto subtype for QR is resolved to Nested here, before serialization.
 				if (_itemData
 					    .BarcodeData
-					    .BarcodeFormat == WritableBarcodeFormat.QrCode && _itemData.BarcodeData.BarcodeSubType == BarcodeSubType.Auto)
+					    .BarcodeFormat == WritableBarcodeFormat.QR_CODE && _itemData.BarcodeData.BarcodeSubType == BarcodeSubType.Auto)
 				{
 					_itemData.BarcodeData.BarcodeSubType = BarcodeSubType.Nested;
 				}
 
 				var barcodeItemSupportsOnlySquare =
-					_itemData.BarcodeData.BarcodeFormat == WritableBarcodeFormat.QrCode ||
-					_itemData.BarcodeData.BarcodeFormat == WritableBarcodeFormat.Aztec ||
-					_itemData.BarcodeData.BarcodeFormat == WritableBarcodeFormat.Pdf417;
+					_itemData.BarcodeData.BarcodeFormat == WritableBarcodeFormat.QR_CODE ||
+					_itemData.BarcodeData.BarcodeFormat == WritableBarcodeFormat.AZTEC ||
+					_itemData.BarcodeData.BarcodeFormat == WritableBarcodeFormat.PDF_417;
 
 				RotatedRectangleF placeholderRect = new RotatedRectangleF(
 					placeholder.SourceRectangle,
@@ -644,7 +644,7 @@ namespace Dalrivex.DesignAtoms
 				// The content is recreated from scratch, so any earlier content of the placeholder
 				// is replaced.
 				placeholder.Content = new BarcodeItem(
-					_itemData.BarcodeData.BarcodeFormat ?? WritableBarcodeFormat.QrCode,
+					_itemData.BarcodeData.BarcodeFormat ?? WritableBarcodeFormat.QR_CODE,
 					BarcodeDataSerializer.Serialize(_itemData.BarcodeData),
 					encodingOptions: new BarcodeItem.EncodingOptions {PureBarcode = true},
 					sourceRect.Location,

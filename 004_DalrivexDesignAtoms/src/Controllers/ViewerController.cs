@@ -315,7 +315,7 @@ namespace Dalrivex.DesignAtoms.Controllers
             var data = JObject.Parse(request.ItemHandlerData);
             var resolution = data["dpi"]?.ToObject<int>() ?? 300;
 
-            var isLinePerimetryBarcode = item.BarcodeFormat == WritableBarcodeFormat.Code128;
+            var isLinePerimetryBarcode = item.BarcodeFormat == WritableBarcodeFormat.CODE_128;
             var isResizeLocked = isLinePerimetryBarcode && !item.ManipulationPermissions.ResizeGrips.Edge && !item.ManipulationPermissions.ResizeGrips.CornerArbitrary;
 
             var profilesProvider = await ColorProfilesPreloader

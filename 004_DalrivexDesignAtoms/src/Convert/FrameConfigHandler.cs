@@ -303,7 +303,7 @@ namespace Dalrivex.DesignAtoms.Convert
                     frameConfig.PlaceholderType = PsdParser.PlaceholderType.Stub;
                     frameConfig.BarcodePlaceholderType = value != null
                         ? Enum.Parse(typeof(WritableBarcodeFormat), value.Replace("-", "_"), true) as WritableBarcodeFormat?
-                        : WritableBarcodeFormat.AztecCode;
+                        : WritableBarcodeFormat.AZTEC;
                 },
 
                 //BarcodePermissions

@@ -251,7 +251,7 @@ namespace Dalrivex.DesignAtoms.Convert
                 // Two-dimensional codes get a square of the shorter side; linear codes take the
                 // longer side as width and a height of width / 2.5, so a 200 x 50 frame gives 200
                 // x 80.
-                var twoDim = barcodeFormat == WritableBarcodeFormat.QrCode || barcodeFormat == WritableBarcodeFormat.DataMatrix || barcodeFormat == WritableBarcodeFormat.Pdf417;
+                var twoDim = barcodeFormat == WritableBarcodeFormat.QR_CODE || barcodeFormat == WritableBarcodeFormat.DATA_MATRIX || barcodeFormat == WritableBarcodeFormat.PDF_417;
                 rect.Width = twoDim ? Math.Min(rect.Width, rect.Height) : Math.Max(rect.Width, rect.Height);
                 rect.Height = twoDim ? rect.Width : (float)(rect.Width / 2.5);
             }
@@ -269,7 +269,7 @@ namespace Dalrivex.DesignAtoms.Convert
             )
             {
                     FillColor = RgbColors.White,
-                    BarcodeSubType = barcodeFormat == WritableBarcodeFormat.Pdf417 ? BarcodeSubType.Pdf417 : BarcodeSubType.Default,
+                    BarcodeSubType = barcodeFormat == WritableBarcodeFormat.PDF_417 ? BarcodeSubType.Pdf417 : BarcodeSubType.Default,
                 };
             placeholderItem.ShapePermissions.AllowChangeFillColor = true;
 

@@ -566,7 +566,7 @@ namespace Dalrivex.DesignAtoms.Convert
 
                     // A QR code barcode placeholder gets the vCard merge-tag subtype. Other
                     // formats leave the barcode's subtype unchanged.
-                    if (BarcodePlaceholderType == WritableBarcodeFormat.QrCode)
+                    if (BarcodePlaceholderType == WritableBarcodeFormat.QR_CODE)
                     {
                         barcode.BarcodeSubType = BarcodeSubType.VCardQRMergeTags;
                     }

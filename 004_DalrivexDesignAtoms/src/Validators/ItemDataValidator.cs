@@ -458,7 +458,7 @@ namespace Dalrivex.DesignAtoms.Validators
                     // EAN_128 with no subtype gets FNC1 in first position before generation. This
                     // also changes the supplied data, not just the check.
                     if (_itemData.BarcodeData.BarcodeFormat == WritableBarcodeFormat.EAN_128 &&
-                        _itemData.BarcodeData.BarcodeSubType == BarcodeSubType.None)
+                        _itemData.BarcodeData.BarcodeSubType == BarcodeSubType.Undefined)
                     {
                         _itemData.BarcodeData.BarcodeSubType = BarcodeSubType.FNC1_In_First_Position;
                     }
