@@ -642,7 +642,7 @@ namespace Dalrivex.DesignAtoms.Convert
             {
                 // The lookup of the last default-rendered container does not exclude an existing
                 // foreground container.
-                var lastNotForeground = surface.Containers.LastOrDefault(x => x.RenderingType == RenderingType.Default);
+                var lastNotForeground = surface.Containers.LastOrDefault(x => x.RenderingType == RenderingType.Normal);
                 if (lastNotForeground == null)
                 {
                     return 0;
@@ -652,11 +652,11 @@ namespace Dalrivex.DesignAtoms.Convert
             }
 
             //Other container
-            if (newContainer.RenderingType == RenderingType.Default)
+            if (newContainer.RenderingType == RenderingType.Normal)
             {
                 // A new default container goes after the last default one that is not the
                 // foreground container; any other rendering type is appended at the end.
-                var lastContainerWithSameRenderingType = surface.Containers.LastOrDefault(x => x.RenderingType == RenderingType.Default && x.Name != Const.FgContainerName);
+                var lastContainerWithSameRenderingType = surface.Containers.LastOrDefault(x => x.RenderingType == RenderingType.Normal && x.Name != Const.FgContainerName);
                 if (lastContainerWithSameRenderingType == null)
                 {
                     return 0;

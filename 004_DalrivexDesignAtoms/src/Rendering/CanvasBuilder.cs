@@ -195,7 +195,7 @@ namespace Dalrivex.DesignAtoms.Rendering
             foreach (CropMark cropMark in printArea.CropMarks)
             {
                 // линии реза
-                var boundsWithSafetyLines = printArea.GetBounds(PrintAreaBoundsType.Trimmed);
+                var boundsWithSafetyLines = printArea.GetBounds(PrintAreaBoundsType.Trim);
                 var cropMarkContainer = new Container(null);
 
                 if (cropMark.LeftNotes != null)

@@ -173,7 +173,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                                 // Channel (non-regular) containers are taken out of the surface so
                                 // the regular pass below renders without them. They are not added
                                 // back, so the product is left without them after this call.
-                                var channelContainers = surface.Containers.Where(c => c.RenderingType != RenderingType.Regular).ToArray();
+                                var channelContainers = surface.Containers.Where(c => c.RenderingType != RenderingType.Normal).ToArray();
                                 foreach (var container in channelContainers)
                                 {
                                     surface.Containers.Remove(container);
@@ -675,7 +675,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                 IsPdfRenderDeviceProfileEnabled(hiResRendering);
             var containerCanvas = await this.CreateCanvas(renderingContext, container, hiResRendering.Dpi.Value, ColorSpaceConverter.ToGm(hiResRendering.ColorSpace.Value)).ConfigureAwait(false);
             // Rendering uses the bleed bounds so that content extends past the trim edge.
-            var bounds = printArea.GetBounds(PrintAreaBoundsType.Bleeds);
+            var bounds = printArea.GetBounds(PrintAreaBoundsType.Bleed);
             // A second provider built from the background colour only converts that colour; the
             // product's provider is still passed for the workspace itself.
             var profileProvider = await CreateColorProfilesProvider(hiResRendering.BackgroundColor).ConfigureAwait(false);

@@ -68,12 +68,12 @@ namespace Dalrivex.DesignAtoms.Rendering
                 var hiResDpi = hiResRendering.Dpi.Value;
                 var printAreasContainers = printAreasSurface.Containers;
 
-                var containersWithNonDefaultRenderingType = printAreasContainers.Where(c => c.RenderingType != RenderingType.Default).ToArray();
+                var containersWithNonDefaultRenderingType = printAreasContainers.Where(c => c.RenderingType != RenderingType.Normal).ToArray();
 
                 if (containersWithNonDefaultRenderingType.Any())
                 {
                     var containersWithDefaultRenderingType =
-                        printAreasContainers.Where(c => c.RenderingType == RenderingType.Default).ToArray();
+                        printAreasContainers.Where(c => c.RenderingType == RenderingType.Normal).ToArray();
 
                     printAreasContainers.Clear();
                     printAreasContainers.AddRange(containersWithDefaultRenderingType);
@@ -101,7 +101,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                     Dpi = hiResDpi,
                     IncludeCropMarks = true,
                     IncludeSafetyLines = surfaceRendering.ProofImage.SafetyLinesEnabled.GetValueOrDefault(),
-                    IncludeOnlyRenderingType = new[] { RenderingType.Default },
+                    IncludeOnlyRenderingType = new[] { RenderingType.Normal },
                     CanvasType = CanvasType.Proof,
                     ForceLegacyTextRendering = renderingContext.ForceLegacyTextRendering
                 };
@@ -265,7 +265,7 @@ namespace Dalrivex.DesignAtoms.Rendering
         {
             if (renderedContainer == null)
             {
-                var surfaceInnerContainers = surface.Containers.Where(c => c.RenderingType != RenderingType.Default).ToArray();
+                var surfaceInnerContainers = surface.Containers.Where(c => c.RenderingType != RenderingType.Normal).ToArray();
 
                 foreach (var container in surfaceInnerContainers)
                 {

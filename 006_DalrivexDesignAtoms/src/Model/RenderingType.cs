@@ -1,12 +1,13 @@
 namespace Dalrivex.DesignAtoms.Model
 {
     /// <summary>
-    /// How the items of a surface container are rendered: normally, or as a grayscale or solid-colour channel.
+    /// How the items of a surface container are rendered: normally, as a grayscale or solid-colour channel, or only in print output.
     /// </summary>
     public enum RenderingType
     {
         Normal,
         Grayscale,
-        Solid
+        Solid,
+        Printing
     }
 }

@@ -26,11 +26,11 @@ namespace Dalrivex.DesignAtoms.Convert.Unit
                 case TextJustification.Right:
                     return TextAlignment.Right;
                 case TextJustification.JustifyLastLeft:
-                    return TextAlignment.JustifyLastAlignLeft;
+                    return TextAlignment.JustifyLastLineLeft;
                 case TextJustification.JustifyLastCenter:
-                    return TextAlignment.JustifyLastAlignCenter;
+                    return TextAlignment.JustifyLastLineCenter;
                 case TextJustification.JustifyLastRight:
-                    return TextAlignment.JustifyLastAlignRight;
+                    return TextAlignment.JustifyLastLineRight;
                 default:
                     throw new NotSupportedException($"TextJustification value of '{value}' not supported.");
             }
