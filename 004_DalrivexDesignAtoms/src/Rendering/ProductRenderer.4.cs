@@ -671,15 +671,15 @@ namespace Dalrivex.DesignAtoms.Rendering
         {
             switch (rotationType)
             {
-                case RotationType.Degrees90:
+                case RotationType.Rotate90:
                     return new PointF(
                         renderBounds.Y + renderBounds.Height - printArea.Y - printArea.Height,
                         printArea.X - renderBounds.X);
-                case RotationType.Degrees180:
+                case RotationType.Rotate180:
                     return new PointF(
                         printArea.X,
                         renderBounds.Y + renderBounds.Height - printArea.Y - printArea.Height);
-                case RotationType.Degrees270:
+                case RotationType.Rotate270:
                     return new PointF(
                         printArea.Y - renderBounds.Y,
                         printArea.X - renderBounds.X);

@@ -106,8 +106,8 @@ namespace Dalrivex.DesignAtoms.Rendering
 
                     // With a quarter-turn rotation, the output's width and height are the bounds'
                     // height and width, so the watermark is sized for the rotated image.
-                    var isPortrait = transformParams.RotateMode == RotationType.Rotation90 ||
-                                     transformParams.RotateMode == RotationType.Rotation270;
+                    var isPortrait = transformParams.RotateMode == RotationType.Rotate90 ||
+                                     transformParams.RotateMode == RotationType.Rotate270;
                     float watermarkWidthPts = isPortrait ? renderBounds.Height : renderBounds.Width;
                     // Points are used directly as pixel counts here. For example, bounds of 600 by
                     // 800 points rotated 90 degrees give an 800 by 600 watermark.
@@ -166,7 +166,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                     if (isProductSmartPattern)
                     {
                         // The 3D preview renderer works only with unrotated output.
-                        if (transformParams.RotateMode != RotationType.Rotation0)
+                        if (transformParams.RotateMode != RotationType.None)
                             throw new UnexpectedException("ProofImage rotation is not supported on 3d preview");
 
                         var smartPrintArea = printAreaForCrop != null ? printAreaForCrop.PrintArea : surface.PrintAreas.First();

@@ -90,15 +90,15 @@ namespace Dalrivex.DesignAtoms.Rendering
             // unchanged, so it turns about the centre.
             switch (RotateMode)
             {
-                case RotationType._90:
+                case RotationType.Rotate90:
                     graphics.Transform.Translate(-pixelSize.Height / 2f, -pixelSize.Width / 2f, MatrixOrder.Append);
                     graphics.Transform.Rotate(90, MatrixOrder.Append);
                     graphics.Transform.Translate(pixelSize.Width / 2f, pixelSize.Height / 2f, MatrixOrder.Append);
                     break;
-                case RotationType._180:
+                case RotationType.Rotate180:
                     graphics.Transform.RotateAt(180, new PointF(pixelSize.Width / 2f, pixelSize.Height / 2f), MatrixOrder.Append);
                     break;
-                case RotationType._270:
+                case RotationType.Rotate270:
                     graphics.Transform.Translate(-pixelSize.Height / 2f, -pixelSize.Width / 2f, MatrixOrder.Append);
                     graphics.Transform.Rotate(270, MatrixOrder.Append);
                     graphics.Transform.Translate(pixelSize.Width / 2f, pixelSize.Height / 2f, MatrixOrder.Append);

@@ -1,7 +1,8 @@
 namespace Dalrivex.DesignAtoms.Model
 {
     /// <summary>
-    /// How the items of a surface container are rendered: normally, as a grayscale or solid-colour channel, or only in print output.
+    /// How the items of a surface container are rendered: normally, as a grayscale or
+    /// solid-colour channel, or only in print output.
     /// </summary>
     public enum RenderingType
     {
