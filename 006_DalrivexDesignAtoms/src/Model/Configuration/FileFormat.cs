@@ -1,7 +1,8 @@
 namespace Dalrivex.DesignAtoms.Model.Configuration
 {
     /// <summary>
-    /// Image and document file formats of the design model; GmConverters.FileFormatConverter maps them to the imaging library's.
+    /// Image and document file formats of the design model; GmConverters.FileFormatConverter maps
+    /// them to the imaging library's.
     /// </summary>
     public enum FileFormat
     {

@@ -1,7 +1,8 @@
 namespace Dalrivex.DesignAtoms.Model.Items
 {
     /// <summary>
-    /// Horizontal alignment of text lines; the JustifyLastLine values justify all lines but the last, which is aligned as named.
+    /// Horizontal alignment of text lines; the JustifyLastLine values justify all lines but the
+    /// last, which is aligned as named.
     /// </summary>
     public enum TextAlignment
     {

@@ -1,7 +1,8 @@
 namespace Dalrivex.DesignAtoms.Model.Items
 {
     /// <summary>
-    /// Barcode formats an item can be rendered in; apart from Imb and Databar the names are those of ZXing.BarcodeFormat, which the handlers parse by name.
+    /// Barcode formats an item can be rendered in; apart from Imb and Databar the names are those
+    /// of ZXing.BarcodeFormat, which the handlers parse by name.
     /// </summary>
     public enum WritableBarcodeFormat
     {
