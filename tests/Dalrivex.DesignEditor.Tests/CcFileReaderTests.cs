@@ -16,7 +16,7 @@ namespace Dalrivex.DesignEditor.Tests
         {
             var path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".png");
             using (var bitmap = new Bitmap(4, 2))
-            using (var graphics = Graphics.FromImage(bitmap))
+            using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
             {
                 graphics.FillRectangle(Brushes.Red, 0, 0, 2, 2);
                 graphics.FillRectangle(Brushes.Blue, 2, 0, 2, 2);

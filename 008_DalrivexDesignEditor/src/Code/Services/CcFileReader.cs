@@ -97,7 +97,7 @@ namespace Dalrivex.DesignEditor.Code.Services
             var height = (int)Math.Ceiling(size.Width * sin + size.Height * cos);
 
             var result = new Bitmap(Math.Max(width, 1), Math.Max(height, 1), PixelFormat.Format32bppArgb);
-            using (var graphics = Graphics.FromImage(result))
+            using (var graphics = System.Drawing.Graphics.FromImage(result))
             {
                 graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
                 graphics.TranslateTransform(result.Width / 2f, result.Height / 2f);
