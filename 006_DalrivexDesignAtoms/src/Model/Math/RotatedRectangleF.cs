@@ -120,29 +120,29 @@ namespace Dalrivex.DesignAtoms.Model.Math
         /// Turns the rectangle by the angle about the point: the center moves around the point and
         /// the angle grows by the same amount.
         /// </summary>
-        public void RotateAt(float angle, PointF point)
+        public void RotateAt(double angle, PointF point)
         {
             var center = Center.RotateAt(angle, point);
             CenterX = center.X;
             CenterY = center.Y;
-            Angle += angle;
+            Angle = (float)(Angle + angle);
         }
 
         /// <summary>
         /// Scales the rectangle about the origin: its center and its size.
         /// </summary>
-        public void Scale(float scaleX, float scaleY)
+        public void Scale(double scaleX, double scaleY)
         {
-            CenterX *= scaleX;
-            CenterY *= scaleY;
-            Width *= scaleX;
-            Height *= scaleY;
+            CenterX = (float)(CenterX * scaleX);
+            CenterY = (float)(CenterY * scaleY);
+            Width = (float)(Width * scaleX);
+            Height = (float)(Height * scaleY);
         }
 
-        public void Translate(float dx, float dy)
+        public void Translate(double dx, double dy)
         {
-            CenterX += dx;
-            CenterY += dy;
+            CenterX = (float)(CenterX + dx);
+            CenterY = (float)(CenterY + dy);
         }
 
         /// <summary>
