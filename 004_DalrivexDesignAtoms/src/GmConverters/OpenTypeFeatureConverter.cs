@@ -10,12 +10,12 @@ namespace Dalrivex.DesignAtoms.GmConverters
     {
         public static Dalrivex.GraphicsMill.AdvancedDrawing.OpenTypeFeatureTag ToGm(this OpenTypeFeatureTag source)
         {
-            return source;
+            return (Dalrivex.GraphicsMill.AdvancedDrawing.OpenTypeFeatureTag)source;
         }
 
         public static OpenTypeFeatureTag ToModel(this Dalrivex.GraphicsMill.AdvancedDrawing.OpenTypeFeatureTag source)
         {
-            return source;
+            return (OpenTypeFeatureTag)source;
         }
 
         public static Dalrivex.GraphicsMill.AdvancedDrawing.OpenTypeFeature ToGm(this OpenTypeFeature source)
