@@ -1,5 +1,6 @@
 namespace Dalrivex.DesignAtoms.Rendering
 {
+    using ResizeInterpolationMode = Dalrivex.DesignAtoms.Configuration.RenderingConfig.ResizeInterpolationMode;
     using System.Collections.Generic;
     using System.Drawing;
     using System.IO;

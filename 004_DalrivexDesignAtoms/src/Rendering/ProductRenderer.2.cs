@@ -1,5 +1,6 @@
 namespace Dalrivex.DesignAtoms.Rendering
 {
+    using ResizeInterpolationMode = Dalrivex.DesignAtoms.Configuration.RenderingConfig.ResizeInterpolationMode;
     using System;
     using System.Collections.Generic;
     using System.IO;
