@@ -5,6 +5,7 @@ using System.Linq;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Math = System.Math;
 using Path = Dalrivex.DesignAtoms.Model.Math.Path;
+using PathPointType = Dalrivex.GraphicsMill.AdvancedDrawing.PathPointType;
 
 namespace Dalrivex.DesignAtoms.ExtensionMethods
 {

@@ -1,5 +1,6 @@
 using System.Drawing.Drawing2D;
 using Dalrivex.DesignAtoms.Model.Math;
+using Matrix = System.Drawing.Drawing2D.Matrix;
 
 namespace Dalrivex.DesignAtoms.ExtensionMethods
 {
