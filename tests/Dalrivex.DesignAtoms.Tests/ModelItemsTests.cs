@@ -1,4 +1,5 @@
 using System.Drawing;
+using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.DesignAtoms.Model.Items;
 using Xunit;
@@ -45,6 +46,23 @@ namespace Dalrivex.DesignAtoms.Tests
 
             Assert.Equal(1, permissionsChanged);
             Assert.Equal(1, propertyChanged);
+        }
+
+        [Fact]
+        public void ItemAddedToAChannelContainerLosesColourPermissions()
+        {
+            var normal = new SurfaceContainer();
+            var channel = new SpotColorContainer();
+            var inNormal = new RectangleItem(0, 0, 10, 10);
+            var inChannel = new RectangleItem(0, 0, 10, 10);
+
+            normal.Items.Add(inNormal);
+            channel.Items.Add(inChannel);
+
+            Assert.Same(channel, inChannel.ParentContainer);
+            Assert.True(inNormal.ShapePermissions.AllowChangeFillColor);
+            Assert.False(inChannel.ShapePermissions.AllowChangeFillColor);
+            Assert.False(inChannel.ItemPermissions.AllowOpacityChange);
         }
 
         [Fact]
