@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using Dalrivex.DesignAtoms.Model.Utils;
 using System;
-using Dalrivex.GraphicsMill;
+using Dalrivex.DesignAtoms.Model.Color;
 
 namespace Dalrivex.DesignAtoms.Model.Items
 {
@@ -50,7 +50,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             }
             set
             {
-                if (Utils.EqualsOfFloatNumbers(_maskOpacity, value))
+                if (Model.Math.Utils.EqualsOfFloatNumbers(_maskOpacity, value))
                     return;
                 _maskOpacity = value;
                 OnPropertyChanged(nameof(MaskOpacity));
