@@ -77,7 +77,7 @@ namespace Dalrivex.GraphicsMill
       EngineBitmap.Allocate(width, height, (int)format);
       if (format.IsIndexed)
       {
-        PaletteInternal = palette ?? new ColorPalette(format.Size == 1 ? ColorPaletteType.Bicolor : ColorPaletteType.Grayscale);
+        PaletteInternal = palette ?? new ColorPalette(format.Size == 1 ? ColorPaletteType.BlackWhite : ColorPaletteType.Grayscale);
       }
 
       if (color != null)

@@ -22,7 +22,7 @@ namespace Dalrivex.GraphicsMill
         {
             switch (type)
             {
-                case ColorPaletteType.Bicolor:
+                case ColorPaletteType.BlackWhite:
                     Add(RgbColor.FromRgb(0, 0, 0));
                     Add(RgbColor.FromRgb(255, 255, 255));
                     break;

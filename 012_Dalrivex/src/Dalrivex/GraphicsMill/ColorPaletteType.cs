@@ -11,7 +11,7 @@ namespace Dalrivex.GraphicsMill
         Windows = 3,
         Mac = 4,
         Grayscale = 5,
-        Bicolor = 6,
+        BlackWhite = 6,
         NeuQuant = 7
     }
 }

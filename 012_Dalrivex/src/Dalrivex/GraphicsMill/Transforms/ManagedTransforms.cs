@@ -73,6 +73,21 @@ namespace Dalrivex.GraphicsMill.Transforms
         /// <summary>Gets or sets the colour that replaces transparency when alpha is dropped.</summary>
         public Color BackgroundColor { get; set; }
 
+        /// <summary>Gets the palette an indexed format gets when none is given: black and white, 16 grays, or the web-safe colours.</summary>
+        private static ColorPalette DefaultPalette(int bitsPerPixel)
+        {
+            if (bitsPerPixel == 1)
+                return new ColorPalette(ColorPaletteType.BlackWhite);
+            if (bitsPerPixel == 4)
+            {
+                ColorPalette grays = new ColorPalette();
+                for (int i = 0; i < 16; i++)
+                    grays.Add(RgbColor.FromRgb((byte)(i * 17), (byte)(i * 17), (byte)(i * 17)));
+                return grays;
+            }
+            return new ColorPalette(ColorPaletteType.WebSafe);
+        }
+
         internal override Bitmap Process(Bitmap image)
         {
             PixelFormat target = DestinationPixelFormat == PixelFormat.FormatUnknown ? image.PixelFormat : DestinationPixelFormat;
@@ -80,7 +95,7 @@ namespace Dalrivex.GraphicsMill.Transforms
             if (target.IsIndexed)
                 result.PaletteInternal = Palette ?? (image.PixelFormat.IsIndexed && image.Palette != null && image.PixelFormat.Size <= target.Size
                     ? (ColorPalette)image.Palette.Clone()
-                    : new ColorPalette(target.Size == 1 ? ColorPaletteType.Bicolor : target.Size == 4 ? ColorPaletteType.Bicolor : ColorPaletteType.WebSafe));
+                    : DefaultPalette(target.Size));
             if (DestinationProfile != null)
                 result.ColorProfile = DestinationProfile;
 
