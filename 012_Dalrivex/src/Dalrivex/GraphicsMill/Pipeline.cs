@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 namespace Dalrivex.GraphicsMill
@@ -7,7 +8,7 @@ namespace Dalrivex.GraphicsMill
     /// An ordered chain of pipeline elements: the first one is a source; the image it produces
     /// passes through each following element in turn, and the last one receives it.
     /// </summary>
-    public class Pipeline : PipelineElement
+    public class Pipeline : PipelineElement, IEnumerable<PipelineElement>
     {
         private readonly List<PipelineElement> _elements = new List<PipelineElement>();
 
@@ -45,6 +46,22 @@ namespace Dalrivex.GraphicsMill
                 _elements.AddRange(pipeline._elements);
             else
                 _elements.Add(element);
+        }
+
+        /// <summary>Removes an element.</summary>
+        public bool Remove(PipelineElement element)
+        {
+            return _elements.Remove(element);
+        }
+
+        public IEnumerator<PipelineElement> GetEnumerator()
+        {
+            return _elements.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return _elements.GetEnumerator();
         }
 
         /// <summary>Removes all elements.</summary>

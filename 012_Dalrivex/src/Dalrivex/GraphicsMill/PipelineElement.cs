@@ -64,6 +64,12 @@ namespace Dalrivex.GraphicsMill
                 throw new ObjectDisposedException(_name);
         }
 
+        /// <summary>Gets whether the element takes images of the pixel format as they are.</summary>
+        public virtual bool IsPixelFormatSupported(PixelFormat format)
+        {
+            return true;
+        }
+
         /// <summary>Produces the image of a source element.</summary>
         internal virtual Bitmap Produce()
         {

@@ -23,17 +23,6 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         JustifyLastAlignRight = JustifyRight
     }
 
-    public enum TextJustification
-    {
-        Left = 0,
-        Center = 1,
-        Right = 2,
-        Full = 3,
-        JustifyLastLeft = 4,
-        JustifyLastCenter = 5,
-        JustifyLastRight = 6
-    }
-
     public enum VerticalAlignment
     {
         Top = 0,
@@ -57,7 +46,9 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         Curs = 10,
         Small_Caps = 11,
         Subscript = 12,
-        Super = 13
+        Super = 13,
+        CapitalToLowerCaseCharacters = 14,
+        LowerToUpperCaseCharacters = 15
     }
 
     public enum LineJoin
@@ -83,7 +74,8 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         EmHeightAscent = 3,
         Leading = 4,
         LineHeight = 5,
-        Fixed = 6
+        Fixed = 6,
+        AscenderHeight = 7
     }
 
     public enum PathPointType

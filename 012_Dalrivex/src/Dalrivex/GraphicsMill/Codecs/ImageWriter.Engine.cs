@@ -50,7 +50,7 @@ namespace Dalrivex.GraphicsMill.Codecs
         }
 
         /// <summary>Gets whether the writer accepts the pixel format as it is.</summary>
-        public virtual bool IsPixelFormatSupported(PixelFormat format)
+        public override bool IsPixelFormatSupported(PixelFormat format)
         {
             return _engineFormat != null && ImagingFramework.EngineDecoder.CanEncode(_engineFormat, (int)format);
         }

@@ -171,5 +171,96 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
                 _pPath = null;
             }
         }
+
+        /// <summary>Creates a closed rectangle path.</summary>
+        public static Path CreateRectanglePath(RectangleF rectangle)
+        {
+            Path path = new Path();
+            path.DrawRectangle(rectangle);
+            return path;
+        }
+
+        /// <summary>Gets the outline as a System.Drawing path.</summary>
+        public GraphicsPath ToGdiPlusGraphicsPath()
+        {
+            return ToGraphicsPath();
+        }
+
+        /// <summary>Moves every point of the path by the offsets.</summary>
+        public void Translate(float dx, float dy)
+        {
+            ApplyTransform(new System.Drawing.Drawing2D.Matrix(1, 0, 0, 1, dx, dy));
+        }
+
+        /// <summary>Transforms every point of the path by the matrix.</summary>
+        public unsafe void ApplyTransform(System.Drawing.Drawing2D.Matrix matrix)
+        {
+            if (matrix == null)
+                throw new ArgumentNullException("matrix");
+            System.Collections.Generic.List<ImagingFramework.PathCommand> commands = ImagingFramework.Paths.Get(GetPathStorage()).Commands;
+            for (int i = 0; i < commands.Count; i++)
+            {
+                ImagingFramework.PathCommand c = commands[i];
+                PointF[] points = { new PointF((float)c.X, (float)c.Y), new PointF((float)c.C1X, (float)c.C1Y), new PointF((float)c.C2X, (float)c.C2Y) };
+                matrix.TransformPoints(points);
+                c.X = points[0].X; c.Y = points[0].Y; c.C1X = points[1].X; c.C1Y = points[1].Y; c.C2X = points[2].X; c.C2Y = points[2].Y;
+                commands[i] = c;
+            }
+            GC.KeepAlive(this);
+        }
+
+        /// <summary>Transforms every point of the path by the matrix.</summary>
+        public void ApplyTransform(Transforms.Matrix matrix)
+        {
+            if (matrix == null)
+                throw new ArgumentNullException("matrix");
+            ApplyTransform((System.Drawing.Drawing2D.Matrix)matrix);
+        }
+
+        /// <summary>Gets the length of the outline, curves flattened.</summary>
+        public float GetLength()
+        {
+            using (GraphicsPath path = ToGraphicsPath())
+            {
+                if (path.PointCount == 0)
+                    return 0;
+                path.Flatten();
+                PointF[] points = path.PathPoints;
+                byte[] types = path.PathTypes;
+                double length = 0;
+                for (int i = 1; i < points.Length; i++)
+                {
+                    if ((types[i] & (byte)System.Drawing.Drawing2D.PathPointType.PathTypeMask) == (byte)System.Drawing.Drawing2D.PathPointType.Start)
+                        continue;
+                    double dx = points[i].X - points[i - 1].X, dy = points[i].Y - points[i - 1].Y;
+                    length += Math.Sqrt(dx * dx + dy * dy);
+                }
+                return (float)length;
+            }
+        }
+
+        /// <summary>Creates a copy of the path.</summary>
+        public unsafe Path Clone()
+        {
+            return new Path(GetIfwPath());
+        }
+
+        /// <summary>Joins the outline with another one; the engine's path clipper is not available.</summary>
+        public void Union(Path path)
+        {
+            throw new NotSupportedException("The imaging engine stand-in cannot combine paths (union).");
+        }
+
+        /// <summary>Keeps the area shared with another outline; the engine's path clipper is not available.</summary>
+        public void Intersect(Path path)
+        {
+            throw new NotSupportedException("The imaging engine stand-in cannot combine paths (intersection).");
+        }
+
+        /// <summary>Removes the area of another outline; the engine's path clipper is not available.</summary>
+        public void Subtract(Path path)
+        {
+            throw new NotSupportedException("The imaging engine stand-in cannot combine paths (subtraction).");
+        }
     }
 }

@@ -37,6 +37,16 @@ namespace Dalrivex.GraphicsMill.Licensing
         public abstract DateTime MaintenanceExpirationDate { get; }
 
         public abstract LicenseKeySource LicenseKeySource { get; }
+
+        public abstract bool IsDeveloper { get; }
+
+        public abstract bool IsDesktopOnly { get; }
+
+        public abstract bool IsEnterprise { get; }
+
+        public abstract DateTime ExpirationDate { get; }
+
+        public abstract string[] CustomFeatures { get; }
     }
 
     /// <summary>A licence read from a key: the key is checked by the engine, which reports its edition.</summary>
@@ -107,6 +117,31 @@ namespace Dalrivex.GraphicsMill.Licensing
             get { return _info.MaintenanceExpirationDate; }
         }
 
+        public override bool IsDeveloper
+        {
+            get { return _info.Edition == "Developer"; }
+        }
+
+        public override bool IsDesktopOnly
+        {
+            get { return _info.Edition == "Desktop"; }
+        }
+
+        public override bool IsEnterprise
+        {
+            get { return _info.Edition == "Enterprise"; }
+        }
+
+        public override DateTime ExpirationDate
+        {
+            get { return EvaluationExpirationDate ?? DateTime.MaxValue; }
+        }
+
+        public override string[] CustomFeatures
+        {
+            get { return _info.CustomFeatures ?? new string[0]; }
+        }
+
         public abstract object Clone();
 
         public override void Dispose()
@@ -129,10 +164,6 @@ namespace Dalrivex.GraphicsMill.Licensing
         {
         }
 
-        public DateTime ExpirationDate
-        {
-            get { return EvaluationExpirationDate ?? DateTime.MaxValue; }
-        }
     }
 
     /// <summary>

@@ -73,6 +73,15 @@ namespace Dalrivex.GraphicsMill.Transforms
         /// <summary>Gets or sets the colour that replaces transparency when alpha is dropped.</summary>
         public Color BackgroundColor { get; set; }
 
+        /// <summary>Converts a colour to the colour space of the destination pixel format.</summary>
+        public Color ConvertColor(Color color)
+        {
+            if (color == null)
+                throw new ArgumentNullException("color");
+            ColorSpace target = DestinationPixelFormat.IsIndexed ? ColorSpace.Rgb : DestinationPixelFormat.ColorSpace;
+            return color.ConvertColorSpace(target);
+        }
+
         /// <summary>Gets the palette an indexed format gets when none is given: black and white, 16 grays, or the web-safe colours.</summary>
         private static ColorPalette DefaultPalette(int bitsPerPixel)
         {

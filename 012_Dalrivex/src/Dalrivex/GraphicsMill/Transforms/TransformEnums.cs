@@ -35,7 +35,8 @@ namespace Dalrivex.GraphicsMill.Transforms
         Lagrange = 11,
         CatmullRom = 12,
         Hamming = 13,
-        Hyperbolic = 14
+        Hyperbolic = 14,
+        Default = Medium
     }
 
     /// <summary>Interpolation used by geometric transforms.</summary>
@@ -67,7 +68,10 @@ namespace Dalrivex.GraphicsMill.Transforms
         Crop = 3,
         Shrink = 4,
         Stretch = 5,
-        Cover = 6
+        Cover = 6,
+        FitSize = 7,
+        SkewToFill = 8,
+        Space = 9
     }
 
     public enum BlendMode
@@ -114,7 +118,8 @@ namespace Dalrivex.GraphicsMill.Transforms
         Ordered = 1,
         FloydSteinberg = 2,
         Atkinson = 3,
-        Advanced = 4
+        Advanced = 4,
+        Default = FloydSteinberg
     }
 
     public enum DistributionKind

@@ -35,4 +35,42 @@ namespace Dalrivex.GraphicsMill.Codecs.Psd
         FillLayer = 13,
         SpotChannel = 14
     }
+    public enum TextJustification
+    {
+        Left = 0,
+        Center = 1,
+        Right = 2,
+        Full = 3,
+        JustifyLastLeft = 4,
+        JustifyLastCenter = 5,
+        JustifyLastRight = 6
+    }
+
+    /// <summary>How a layer of a PSD file is blended with the layers beneath it; the order follows Transforms.BlendMode.</summary>
+    public enum BlendMode
+    {
+        Normal = 0,
+        Multiply = 1,
+        Screen = 2,
+        Overlay = 3,
+        Darken = 4,
+        Lighten = 5,
+        ColorDodge = 6,
+        ColorBurn = 7,
+        HardLight = 8,
+        SoftLight = 9,
+        Difference = 10,
+        Exclusion = 11,
+        Hue = 12,
+        Saturation = 13,
+        Color = 14,
+        Luminosity = 15,
+        LinearBurn = 16,
+        LinearDodge = 17,
+        LinearLight = 18,
+        Divide = 19,
+        Average = 20,
+        Darkest = 21,
+        PassThrough = 22
+    }
 }
