@@ -5,17 +5,17 @@ using Dalrivex.GraphicsMill;
 namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
 	/// <include file='AdvancedDrawing.xdoc' path='class[@name="Brush"]/*'/>
-	public abstract class Brush
+	public abstract partial class Brush
 	{
-		protected Brush()
-		{
-
-		}
-
 		/// <summary>
 		/// Each concrete brush builds its own native brush from the pointer it is given and returns
 		/// the result.
 		/// </summary>
-		internal unsafe abstract std.ky* CreateIfwBrush(std.ky* p0);
+		internal unsafe virtual std.ky* CreateIfwBrush(std.ky* p0)
+		{
+			// The engine block refers to this brush; the renderer reads it through ToGdiplusBrush.
+			ImagingFramework.Blocks.Set(p0, this);
+			return p0;
+		}
 	}
 }

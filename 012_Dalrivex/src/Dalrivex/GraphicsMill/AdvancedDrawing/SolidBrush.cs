@@ -6,7 +6,7 @@ using Dalrivex.GraphicsMill;
 namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
 	/// <include file='AdvancedDrawing.xdoc' path='class[@name="SolidBrush"]/*'/>
-	public sealed class SolidBrush : Brush
+	public sealed partial class SolidBrush : Brush
 	{
 		/// <summary>
 		/// Internal so that other classes in this assembly can read the colour without going

@@ -303,7 +303,10 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         }
 
 
-        internal abstract void Flush();
+        /// <summary>Writes pending changes of the item to its engine block; a managed item has none.</summary>
+        internal virtual void Flush()
+        {
+        }
 
         private void _dispose()
         {

@@ -12,7 +12,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 	/// Pipeline stage that exposes begin, draw and end events through explicit accessors backed by
 	/// private delegate fields.
 	/// </summary>
-	public sealed class Drawer : PipelineElement
+	public class Drawer : PipelineElement
 	{
 		public Drawer() :
 			base("Drawer", true, true, false)

@@ -1,0 +1,56 @@
+// Stand-in for the native imaging engine, which is not served: the blocks of the drawing engine, each holding a managed object.
+using System;
+using System.Runtime.InteropServices;
+
+namespace std
+{
+	/// <summary>A brush block of the drawing engine.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 16)]
+	public struct ky { private IntPtr _handle; }
+
+	/// <summary>A font registry block of the drawing engine.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 16)]
+	public struct lk { private IntPtr _handle; }
+
+	/// <summary>A text frame list block of the text engine.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 16)]
+	public struct li { private IntPtr _handle; }
+
+	/// <summary>A font block of the text engine.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 16)]
+	public struct ll { private IntPtr _handle; }
+}
+
+namespace NativeLayouts
+{
+	/// <summary>A graphics container block of the drawing engine.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 16)]
+	public struct NativeContainerHandle { private IntPtr _handle; }
+
+	/// <summary>A drawing item block of a graphics container.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 16)]
+	public struct NativeItemHandle { private IntPtr _handle; }
+
+	/// <summary>A graphics block of the drawing engine.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 16)]
+	public struct Block16Bytes30 { private IntPtr _handle; }
+
+	/// <summary>An effect block of the drawing engine.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 16)]
+	public struct Block16Bytes36 { private IntPtr _handle; }
+
+	/// <summary>A font registry block of the text engine.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 16)]
+	public struct NativeFontRegistry { private IntPtr _handle; }
+
+	/// <summary>A graphics block as the engine's interface hands it out.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 16)]
+	public struct NativeBlock004 { private IntPtr _handle; }
+}
+
+namespace ImagingFramework
+{
+	/// <summary>Brush settings a brush exports to the renderer.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 64)]
+	public struct BrushSettings { private IntPtr _handle; }
+}
