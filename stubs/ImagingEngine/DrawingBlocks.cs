@@ -39,9 +39,27 @@ namespace NativeLayouts
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
 	public struct Block16Bytes36 { private IntPtr _handle; }
 
-	/// <summary>A font registry block of the text engine.</summary>
+	/// <summary>A font registry block of the text engine; the managed registry keeps the fonts.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
-	public struct NativeFontRegistry { private IntPtr _handle; }
+	public unsafe struct NativeFontRegistry
+	{
+		private IntPtr _handle;
+
+		public static NativeFontRegistry* Create()
+		{
+			return (NativeFontRegistry*)ImagingFramework.Blocks.Allocate(16);
+		}
+
+		public static void Delete(NativeFontRegistry* registry)
+		{
+			ImagingFramework.Blocks.Release(registry);
+			ImagingFramework.Blocks.Free(registry);
+		}
+
+		public void Clear()
+		{
+		}
+	}
 
 	/// <summary>A graphics block as the engine's interface hands it out.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
@@ -52,5 +70,13 @@ namespace ImagingFramework
 {
 	/// <summary>Brush settings a brush exports to the renderer.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 64)]
-	public struct BrushSettings { private IntPtr _handle; }
+	public struct BrushSettings
+	{
+		public int brushType;
+		public int foregroundColor;
+		public int backgroundColor;
+		public int hatchStyle;
+		public int transparentBackground;
+		public int fillMode;
+	}
 }

@@ -6,7 +6,7 @@ using ImagingFramework;
 using NativeLayouts;
 
 /// <summary>Entry points of the engine module.</summary>
-public static unsafe class Module1
+public static unsafe partial class Module1
 {
 	public static void* @new(ulong size)
 	{

@@ -82,7 +82,7 @@ namespace NativeLayouts
 }
 
 /// <summary>Calls into the engine.</summary>
-public static unsafe class NativeMethods
+public static unsafe partial class NativeMethods
 {
 	private sealed class PinnedText : IDisposable
 	{

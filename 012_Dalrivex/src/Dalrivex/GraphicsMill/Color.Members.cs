@@ -45,6 +45,12 @@ namespace Dalrivex.GraphicsMill
 
         public abstract object Clone();
 
+        /// <summary>Gets a copy of the colour.</summary>
+        internal Color GetCopy()
+        {
+            return (Color)Clone();
+        }
+
         /// <summary>Sets the channels from 16-bit values in memory order.</summary>
         internal abstract void ImportArray32(int[] array);
 

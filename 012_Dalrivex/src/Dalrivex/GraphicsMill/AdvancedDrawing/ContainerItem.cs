@@ -9,7 +9,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing {
     /// Represents an item that contains another <see cref="GraphicsContainer"/>.
     /// </summary>
     /// <remarks> Enables nesting of <see cref="GraphicsContainer"/> objects. </remarks>
-    unsafe public class ContainerItem : Item {
+    unsafe public partial class ContainerItem : Item {
 
         /// <summary>
         /// Stays null until set, and Flush then does nothing.

@@ -18,8 +18,14 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 
     public abstract partial class Brush
     {
-        private bool m_bEmpty;
-        private BrushType m_enBrushType;
+        private protected bool m_bEmpty;
+        private protected BrushType m_enBrushType;
+
+        /// <summary>Gets a copy of the brush.</summary>
+        internal Brush GetCopy()
+        {
+            return (Brush)Clone();
+        }
 
         /// <summary>Gets the System.Drawing brush that paints like this one; brushes that only the engine's renderer paints throw NotSupportedException.</summary>
         public virtual System.Drawing.Brush ToGdiplusBrush()
@@ -71,6 +77,85 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         public override object Clone()
         {
             return new SolidBrush((Color)_color.Clone());
+        }
+    }
+
+    /// <summary>The hatch patterns of a hatch brush; the values are those of System.Drawing.</summary>
+    public enum HatchStyle
+    {
+        Horizontal = 0,
+        Vertical = 1,
+        ForwardDiagonal = 2,
+        BackwardDiagonal = 3,
+        Cross = 4,
+        DiagonalCross = 5
+    }
+
+    public sealed partial class HatchBrush
+    {
+        private RgbColor m_pForeColor;
+        private RgbColor m_pBackColor;
+        private HatchStyle m_enHatchStyle;
+    }
+
+    /// <summary>Converts drawing settings to and from the values System.Drawing and the renderer use.</summary>
+    internal static class Encoder
+    {
+        public static HatchStyle ConvertGdiplusHatchStyleToHatchStyleEnum(System.Drawing.Drawing2D.HatchStyle style)
+        {
+            if (!Enum.IsDefined(typeof(HatchStyle), (int)style))
+                throw new NotSupportedException("The hatch style " + style + " is not supported.");
+            return (HatchStyle)(int)style;
+        }
+
+        public static System.Drawing.Drawing2D.HatchStyle Encode_HatchStyle(HatchStyle style)
+        {
+            return (System.Drawing.Drawing2D.HatchStyle)(int)style;
+        }
+
+        public static int Encode_FillMode(System.Drawing.Drawing2D.FillMode mode)
+        {
+            return mode == System.Drawing.Drawing2D.FillMode.Alternate ? (int)FillingRule.EvenOdd : (int)FillingRule.NonZero;
+        }
+    }
+
+    public sealed partial class GraphicsContainer
+    {
+        /// <summary>Creates the container block of the size and resolution.</summary>
+        private unsafe void InitNative(float width, float height, float dpiX, float dpiY)
+        {
+            NativeLayouts.NativeContainerHandle* memory = (NativeLayouts.NativeContainerHandle*)NativeMethods.Allocate(0x10UL);
+            _pIfwGraphicsContainer = NativeMethods.CreateContainerHandle(memory, width, height, dpiX, dpiY);
+        }
+    }
+
+    /// <summary>Walks the items of a container and of the containers nested in it.</summary>
+    internal static class ContainerItemExtensions
+    {
+        public static void Walk(Action<Item, ContainerItem> callback, ContainerItem parent, System.Collections.Generic.IEnumerable<Item> items)
+        {
+            foreach (Item item in items)
+            {
+                callback(item, parent);
+                ContainerItem container = item as ContainerItem;
+                GraphicsContainer content = container != null ? container.ContentContainer : null;
+                if (content != null)
+                    content.Walk((child, childParent) => callback(child, childParent ?? container));
+            }
+        }
+
+        /// <summary>Reads the items of the container block; a container built in managed code holds them already.</summary>
+        public static void InitFromNative(this ContainerItemCollection items)
+        {
+        }
+    }
+
+    public partial class ContainerItem
+    {
+        /// <summary>Gets the container the item holds.</summary>
+        internal GraphicsContainer ContentContainer
+        {
+            get { return _graphicsContainer; }
         }
     }
 }

@@ -14,6 +14,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
                 throw new ArgumentNullException("bitmap");
             }
             _bitmap = bitmap;
+            _transform = new System.Drawing.Drawing2D.Matrix();
         }
 
         /// <summary>Gets the bitmap the graphics draws on.</summary>

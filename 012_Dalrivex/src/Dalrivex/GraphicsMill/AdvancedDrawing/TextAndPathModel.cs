@@ -60,7 +60,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 
     public enum LineCap
     {
-        Flat = 0,
+        Button = 0,
         Square = 1,
         Round = 2
     }

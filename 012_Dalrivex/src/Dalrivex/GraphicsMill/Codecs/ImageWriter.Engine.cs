@@ -38,6 +38,12 @@ namespace Dalrivex.GraphicsMill.Codecs
         }
 
         /// <summary>Creates a writer whose encoding is done by the derived class.</summary>
+        private protected ImageWriter()
+            : this("ImageWriter")
+        {
+        }
+
+        /// <summary>Creates a writer whose encoding is done by the derived class.</summary>
         private protected ImageWriter(string name)
             : base(name, false, true, false)
         {

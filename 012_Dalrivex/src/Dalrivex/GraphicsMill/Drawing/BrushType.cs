@@ -18,5 +18,6 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 		///  Defines a hatch brush.
 		/// </summary>
 		Hatch = 1,
+		Empty = 2,
 	}
 }

@@ -5,7 +5,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
     /// <summary>
     /// Encapsulates a hatched brush.
     /// </summary>
-    public sealed class HatchBrush : Brush
+    public sealed partial class HatchBrush : Brush
     {
         /// <summary>
         /// Converts the specified Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush to System.Drawing.Drawing2D.HatchBrush.
@@ -47,11 +47,11 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             m_enBrushType = BrushType.Hatch;
 
             this.HatchStyle = HatchStyle.Horizontal;
-            this.ForegroundColor = Dalrivex.GraphicsMill.AdvancedDrawing.Color.FromRgb(255, 255, 255);
+            this.ForegroundColor = Dalrivex.GraphicsMill.Color.FromRgb(255, 255, 255);
             // BackgroundColor must be set before TransparentBackground, because transparency is
             // stored as the background's alpha; setting the colour afterwards would replace that
             // alpha with the new colour's own.
-            this.BackgroundColor = Dalrivex.GraphicsMill.AdvancedDrawing.Color.FromRgb(0, 0, 0);
+            this.BackgroundColor = Dalrivex.GraphicsMill.Color.FromRgb(0, 0, 0);
             this.TransparentBackground = true;
         }
 
@@ -92,7 +92,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 
             // Same order as in the other constructors: the colour first, then the flag that
             // rewrites its alpha.
-            this.BackgroundColor = Dalrivex.GraphicsMill.AdvancedDrawing.Color.FromRgb(0, 0, 0);
+            this.BackgroundColor = Dalrivex.GraphicsMill.Color.FromRgb(0, 0, 0);
             this.TransparentBackground = true;
         }
 
@@ -109,8 +109,8 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             m_enBrushType = BrushType.Hatch;
 
             this.HatchStyle = Encoder.ConvertGdiplusHatchStyleToHatchStyleEnum(brush.HatchStyle);
-            this.ForegroundColor = Dalrivex.GraphicsMill.AdvancedDrawing.Color.FromGdiplusColor(brush.ForegroundColor);
-            this.BackgroundColor = Dalrivex.GraphicsMill.AdvancedDrawing.Color.FromGdiplusColor(brush.BackgroundColor);
+            this.ForegroundColor = Dalrivex.GraphicsMill.Color.FromGdiplusColor(brush.ForegroundColor);
+            this.BackgroundColor = Dalrivex.GraphicsMill.Color.FromGdiplusColor(brush.BackgroundColor);
             // Re-applying the flag normalises alpha to 0 or 255. For example, a GDI+ background
             // with alpha 128 ends up fully opaque with alpha 255, while alpha 0 stays transparent.
             this.TransparentBackground = m_pBackColor.A == 0;
@@ -118,15 +118,15 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 
         /// <summary>
         /// Initializes a new instance of the Dalrivex.GraphicsMill.AdvancedDrawing.HatchBrush class using the <see cref="Dalrivex.GraphicsMill.AdvancedDrawing.HatchStyle.Horizontal"/> style
-        /// and <see cref="Dalrivex.GraphicsMill.AdvancedDrawing.Color.White"/> color.
+        /// and <see cref="Dalrivex.GraphicsMill.Color.White"/> color.
         /// </summary>
         public HatchBrush()
         {
             m_enBrushType = BrushType.Hatch;
 
             this.HatchStyle = HatchStyle.Horizontal;
-            this.ForegroundColor = Dalrivex.GraphicsMill.AdvancedDrawing.Color.FromRgb(255, 255, 255);
-            this.BackgroundColor = Dalrivex.GraphicsMill.AdvancedDrawing.Color.FromRgb(0, 0, 0);
+            this.ForegroundColor = Dalrivex.GraphicsMill.Color.FromRgb(255, 255, 255);
+            this.BackgroundColor = Dalrivex.GraphicsMill.Color.FromRgb(0, 0, 0);
             this.TransparentBackground = true;
         }
 
@@ -198,9 +198,9 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
                 // and keeps R, G and B, so a partly transparent background colour becomes opaque
                 // once this is set to false.
                 if (value == false)
-                    m_pBackColor = Dalrivex.GraphicsMill.AdvancedDrawing.Color.FromArgb(255, m_pBackColor.R, m_pBackColor.G, m_pBackColor.B);
+                    m_pBackColor = Dalrivex.GraphicsMill.Color.FromArgb(255, m_pBackColor.R, m_pBackColor.G, m_pBackColor.B);
                 else
-                    m_pBackColor = Dalrivex.GraphicsMill.AdvancedDrawing.Color.FromArgb(0, m_pBackColor.R, m_pBackColor.G, m_pBackColor.B);
+                    m_pBackColor = Dalrivex.GraphicsMill.Color.FromArgb(0, m_pBackColor.R, m_pBackColor.G, m_pBackColor.B);
             }
         }
 

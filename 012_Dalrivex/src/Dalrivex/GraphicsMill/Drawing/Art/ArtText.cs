@@ -19,7 +19,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing.Art
                 throw new ArgumentNullException("font");
             }
             String = text;
-            CharStyle.PostScriptName = font.PostScriptName;
+            CharStyle.PostScriptName = font.PostscriptName;
             CharStyle.Size = font.Size;
         }
 

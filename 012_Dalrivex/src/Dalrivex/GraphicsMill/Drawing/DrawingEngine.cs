@@ -1,0 +1,355 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.Drawing.Text;
+using System.Runtime.InteropServices;
+
+namespace Dalrivex.GraphicsMill.AdvancedDrawing
+{
+    /// <summary>A line of text in one font, placed at a position.</summary>
+    public class PlainText : Text
+    {
+        public PlainText(string text, Font font)
+        {
+            if (text == null)
+                throw new ArgumentNullException("text");
+            if (font == null)
+                throw new ArgumentNullException("font");
+            String = text;
+            CharStyle.PostScriptName = font.PostscriptName;
+            CharStyle.Size = font.Size;
+            Font = font;
+        }
+
+        public PlainText(string text, Font font, Brush brush)
+            : this(text, font)
+        {
+            Brush = brush;
+        }
+
+        public PlainText(string text, Font font, Brush brush, PointF position)
+            : this(text, font, brush)
+        {
+            Position = position;
+        }
+
+        /// <summary>Gets the font the text was made with.</summary>
+        internal Font Font { get; private set; }
+
+        /// <summary>Gets or sets the point on the baseline where the text starts.</summary>
+        public PointF Position { get; set; }
+
+        /// <summary>Gets or sets the alignment of the text about the position.</summary>
+        public TextAlignment Alignment { get; set; }
+    }
+
+    public partial class Text
+    {
+        /// <summary>Gets the System.Drawing family the text's font names, or the generic sans-serif family.</summary>
+        internal static FontFamily ResolveFamily(string postScriptName)
+        {
+            if (!string.IsNullOrEmpty(postScriptName))
+            {
+                string name = postScriptName.Split('-')[0];
+                foreach (FontFamily family in FontFamily.Families)
+                {
+                    if (string.Equals(family.Name, name, StringComparison.OrdinalIgnoreCase)
+                        || string.Equals(family.Name.Replace(" ", string.Empty), name, StringComparison.OrdinalIgnoreCase))
+                        return family;
+                }
+            }
+            return FontFamily.GenericSansSerif;
+        }
+
+        /// <summary>Builds the outline of the text with its first baseline at y = 0, in pixels of the resolution.</summary>
+        internal GraphicsPath CreateOutline(float dpiY)
+        {
+            FontFamily family = ResolveFamily(CharStyle.PostScriptName);
+            float emSize = CharStyle.Size * dpiY / 72f;
+            float ascent = emSize * family.GetCellAscent(System.Drawing.FontStyle.Regular) / family.GetEmHeight(System.Drawing.FontStyle.Regular);
+            GraphicsPath path = new GraphicsPath();
+            path.AddString(String ?? string.Empty, family, (int)System.Drawing.FontStyle.Regular, emSize, new PointF(0, -ascent), StringFormat.GenericTypographic);
+            PlainText plain = this as PlainText;
+            if (plain != null)
+            {
+                RectangleF bounds = path.PointCount == 0 ? RectangleF.Empty : path.GetBounds();
+                float dx = plain.Position.X;
+                if (plain.Alignment == TextAlignment.Center)
+                    dx -= bounds.Width / 2;
+                else if (plain.Alignment == TextAlignment.Right)
+                    dx -= bounds.Width;
+                path.Transform(new System.Drawing.Drawing2D.Matrix(1, 0, 0, 1, dx, plain.Position.Y));
+            }
+            path.Transform(Transform);
+            return path;
+        }
+
+        /// <summary>Gets the box the glyphs of the text cover, relative to the first baseline.</summary>
+        internal RectangleF GetBlackBox(FontRegistry fontRegistry, float dpiX, float dpiY)
+        {
+            using (GraphicsPath path = CreateOutline(dpiY))
+            {
+                return path.PointCount == 0 ? RectangleF.Empty : path.GetBounds();
+            }
+        }
+    }
+
+    public partial class FontRegistry
+    {
+        /// <summary>Fills the family and font lists from the fonts System.Drawing finds.</summary>
+        private void SyncFontsFamilies()
+        {
+            if (_fontFamilies == null)
+                _fontFamilies = new List<string>();
+            if (_fonts == null)
+                _fonts = new List<FontInfo>();
+            _fontFamilies.Clear();
+            foreach (FontFamily family in FontFamily.Families)
+                _fontFamilies.Add(family.Name);
+        }
+
+        /// <summary>Creates a font of the family and style at the size in points.</summary>
+        public Font CreateFont(string family, string style, float size, float dpiX, float dpiY)
+        {
+            if (family == null)
+                throw new ArgumentNullException("family");
+            if (size < 0)
+                throw new ArgumentOutOfRangeException("size", ExceptionMessages.NEGATIVE_FONT_SIZE);
+            string postscriptName = family.Replace(" ", string.Empty) + (string.IsNullOrEmpty(style) || style == "Regular" ? string.Empty : "-" + style.Replace(" ", string.Empty));
+            return new Font(family, style ?? "Regular", postscriptName, size, dpiX, dpiY, this);
+        }
+
+        /// <summary>Creates the font of the PostScript name at the size in points.</summary>
+        public Font CreateFont(string postScriptName, float size, float dpiX, float dpiY)
+        {
+            if (postScriptName == null)
+                throw new ArgumentNullException("postScriptName");
+            string[] parts = postScriptName.Split('-');
+            string family = Text.ResolveFamily(postScriptName).Name;
+            return new Font(family, parts.Length > 1 ? parts[1] : "Regular", postScriptName, size, dpiX, dpiY, this);
+        }
+
+        /// <summary>Hands the fallback font list to the engine; the managed layout reads the list itself.</summary>
+        internal void UpdateFallbackFonts()
+        {
+        }
+    }
+
+    /// <summary>The registry of the fonts installed on the system.</summary>
+    public sealed class InstalledFontRegistry : FontRegistry
+    {
+        internal InstalledFontRegistry()
+        {
+        }
+    }
+
+    public sealed partial class CustomFontRegistry
+    {
+        /// <summary>Hands the font-missing callback to the engine.</summary>
+        private unsafe void InitFontMissingCallback()
+        {
+            _nativeFontMissingDelegate = new NativeFontMissingDelegate(NativeFontMissingCallback);
+            _delegateHandle = GCHandle.Alloc(_nativeFontMissingDelegate);
+        }
+    }
+
+    public sealed partial class Graphics
+    {
+        private readonly GraphicsContainer _container;
+        private readonly Codecs.ImageWriter _writer;
+
+        /// <summary>Creates a graphics that draws into a graphics container.</summary>
+        internal Graphics(GraphicsContainer container)
+        {
+            if (container == null)
+                throw new ArgumentNullException("container");
+            _container = container;
+            _transform = new System.Drawing.Drawing2D.Matrix();
+        }
+
+        /// <summary>Creates a graphics that draws into a vector writer.</summary>
+        internal Graphics(Codecs.ImageWriter writer)
+        {
+            if (writer == null)
+                throw new ArgumentNullException("writer");
+            _writer = writer;
+            _transform = new System.Drawing.Drawing2D.Matrix();
+        }
+
+        public float DpiX
+        {
+            get { return _bitmap != null ? _bitmap.DpiX : _container != null ? _container.DpiX : 72f; }
+        }
+
+        public float DpiY
+        {
+            get { return _bitmap != null ? _bitmap.DpiY : _container != null ? _container.DpiY : 72f; }
+        }
+
+        /// <summary>The transform is read when a drawing is rendered.</summary>
+        private void UpdateAffineMatrix()
+        {
+        }
+
+        /// <summary>The clipping paths are read when a drawing is rendered.</summary>
+        internal void UpdateClippings()
+        {
+        }
+
+        /// <summary>The indexed colours are read when a drawing is rendered.</summary>
+        internal void UpdateIndexedColors()
+        {
+        }
+
+        public void DrawLine(Pen pen, float x1, float y1, float x2, float y2)
+        {
+            if (pen == null)
+                throw new ArgumentNullException("pen");
+            using (Path path = new Path())
+            {
+                path.MoveTo(x1, y1);
+                path.LineTo(x2, y2);
+                DrawPath(pen, path);
+            }
+        }
+
+        /// <summary>Fills the inside of the path with the brush.</summary>
+        public void FillPath(Brush brush, Path path)
+        {
+            if (brush == null)
+                throw new ArgumentNullException("brush");
+            if (path == null)
+                throw new ArgumentNullException("path");
+            using (GraphicsPath outline = path.ToGraphicsPath())
+            using (System.Drawing.Brush gdiBrush = brush.ToGdiplusBrush())
+            {
+                Render(g => g.FillPath(gdiBrush, outline));
+            }
+        }
+
+        /// <summary>Strokes the outline of the path with the pen.</summary>
+        public void DrawPath(Pen pen, Path path)
+        {
+            if (pen == null)
+                throw new ArgumentNullException("pen");
+            if (path == null)
+                throw new ArgumentNullException("path");
+            using (GraphicsPath outline = path.ToGraphicsPath())
+            using (System.Drawing.Pen gdiPen = ToGdiplusPen(pen))
+            {
+                Render(g => g.DrawPath(gdiPen, outline));
+            }
+        }
+
+        /// <summary>Draws the text with its brush (black when it has none) and its pen, if any.</summary>
+        public void DrawText(Text text)
+        {
+            if (text == null)
+                throw new ArgumentNullException("text");
+            using (GraphicsPath outline = text.CreateOutline(DpiY))
+            {
+                using (System.Drawing.Brush gdiBrush = text.Brush != null ? text.Brush.ToGdiplusBrush() : new System.Drawing.SolidBrush(System.Drawing.Color.Black))
+                {
+                    Render(g => g.FillPath(gdiBrush, outline));
+                }
+                if (text.Pen != null)
+                {
+                    using (System.Drawing.Pen gdiPen = ToGdiplusPen(text.Pen))
+                    {
+                        Render(g => g.DrawPath(gdiPen, outline));
+                    }
+                }
+            }
+        }
+
+        /// <summary>Draws the image the pipeline produces with its top-left corner at the point.</summary>
+        public void DrawImage(Pipeline pipeline, float x, float y)
+        {
+            if (pipeline == null)
+                throw new ArgumentNullException("pipeline");
+            RequireBitmap();
+            using (Transforms.Combiner combiner = new Transforms.Combiner(Transforms.CombineMode.Alpha, pipeline, false))
+            {
+                combiner.X = (int)Math.Round(x + (Transform != null ? Transform.OffsetX : 0));
+                combiner.Y = (int)Math.Round(y + (Transform != null ? Transform.OffsetY : 0));
+                _bitmap.ApplyTransform(combiner);
+            }
+        }
+
+        private static System.Drawing.Pen ToGdiplusPen(Pen pen)
+        {
+            System.Drawing.Pen gdiPen = pen.Brush != null
+                ? new System.Drawing.Pen(pen.Brush.ToGdiplusBrush(), pen.Width)
+                : new System.Drawing.Pen(pen.Color.ToGdiplusColor(), pen.Width);
+            gdiPen.LineJoin = pen.LineJoin == LineJoin.Round ? System.Drawing.Drawing2D.LineJoin.Round : pen.LineJoin == LineJoin.Bevel ? System.Drawing.Drawing2D.LineJoin.Bevel : System.Drawing.Drawing2D.LineJoin.Miter;
+            return gdiPen;
+        }
+
+        /// <summary>Copies the rows of a 32-bit ARGB bitmap to a System.Drawing surface of the same size, or back.</summary>
+        private static void CopyPixels(Bitmap bitmap, System.Drawing.Bitmap surface, bool toSurface)
+        {
+            if (bitmap.Width == 0 || bitmap.Height == 0)
+                return;
+            Rectangle all = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
+            System.Drawing.Imaging.BitmapData data = surface.LockBits(all, toSurface ? ImageLockMode.WriteOnly : ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            try
+            {
+                byte[] row = new byte[bitmap.Width * 4];
+                for (int y = 0; y < bitmap.Height; y++)
+                {
+                    IntPtr source = toSurface ? bitmap.Scan0 + y * bitmap.Stride : data.Scan0 + y * data.Stride;
+                    IntPtr target = toSurface ? data.Scan0 + y * data.Stride : bitmap.Scan0 + y * bitmap.Stride;
+                    Marshal.Copy(source, row, 0, row.Length);
+                    Marshal.Copy(row, 0, target, row.Length);
+                }
+            }
+            finally
+            {
+                surface.UnlockBits(data);
+            }
+        }
+
+        private void RequireBitmap()
+        {
+            if (_bitmap == null)
+                throw new NotSupportedException("The imaging engine stand-in draws on bitmaps only, not on graphics containers or vector writers.");
+        }
+
+        /// <summary>
+        /// Draws on the bitmap through System.Drawing: the pixels go to a 32-bit ARGB surface, the
+        /// drawing is made there with the transform and the clipping paths, and the result comes
+        /// back in the bitmap's pixel format.
+        /// </summary>
+        private void Render(Action<System.Drawing.Graphics> draw)
+        {
+            RequireBitmap();
+            PixelFormat format = _bitmap.PixelFormat;
+            using (Bitmap argb = new Transforms.ColorConverter(PixelFormat.Format32bppArgb).Process(_bitmap))
+            using (System.Drawing.Bitmap surface = new System.Drawing.Bitmap(Math.Max(1, argb.Width), Math.Max(1, argb.Height), System.Drawing.Imaging.PixelFormat.Format32bppArgb))
+            {
+                CopyPixels(argb, surface, true);
+                using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(surface))
+                {
+                    g.SmoothingMode = SmoothingMode.AntiAlias;
+                    if (Transform != null)
+                        g.Transform = Transform;
+                    if (_clippingPaths != null)
+                    {
+                        foreach (Path clip in _clippingPaths)
+                        {
+                            using (GraphicsPath clipOutline = clip.ToGraphicsPath())
+                                g.SetClip(clipOutline, CombineMode.Intersect);
+                        }
+                    }
+                    draw(g);
+                }
+                CopyPixels(argb, surface, false);
+                Bitmap result = format == PixelFormat.Format32bppArgb ? new Bitmap(argb) : new Transforms.ColorConverter(format) { Palette = _bitmap.Palette }.Process(argb);
+                _bitmap.Swap(result);
+                result.Dispose();
+            }
+        }
+    }
+}

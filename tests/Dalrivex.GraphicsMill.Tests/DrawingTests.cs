@@ -1,0 +1,52 @@
+using PointF = System.Drawing.PointF;
+using RectangleF = System.Drawing.RectangleF;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
+using Xunit;
+
+namespace Dalrivex.GraphicsMill.Tests
+{
+    public class DrawingTests
+    {
+        private static readonly int White = System.Drawing.Color.White.ToArgb();
+
+        private static int Argb(Bitmap bitmap, int x, int y)
+        {
+            return bitmap.GetPixel(x, y).ToGdiplusColor().ToArgb();
+        }
+
+        [Fact]
+        public void FilledRectanglePathChangesOnlyThePixelsInside()
+        {
+            using (Bitmap bitmap = new Bitmap(20, 20, PixelFormat.Format24bppRgb, RgbColor.FromRgb(255, 255, 255)))
+            {
+                var graphics = bitmap.GetAdvancedGraphics();
+                using (Path path = Path.CreateRectanglePath(new RectangleF(5, 5, 10, 10)))
+                {
+                    graphics.FillPath(new SolidBrush(RgbColor.FromRgb(255, 0, 0)), path);
+                }
+                Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0).ToArgb(), Argb(bitmap, 10, 10));
+                Assert.Equal(White, Argb(bitmap, 2, 2));
+                Assert.Equal(White, Argb(bitmap, 17, 17));
+            }
+        }
+
+        [Fact]
+        public void TextDrawsInsideItsLineAndNotOutside()
+        {
+            using (Bitmap bitmap = new Bitmap(200, 60, PixelFormat.Format24bppRgb, RgbColor.FromRgb(255, 255, 255)))
+            {
+                var graphics = bitmap.GetAdvancedGraphics();
+                Font font = graphics.CreateFont("DejaVu Sans", 20);
+                graphics.DrawText(new PlainText("HHHH", font, new SolidBrush(RgbColor.FromRgb(0, 0, 0)), new PointF(10, 40)));
+                int dark = 0;
+                for (int y = 20; y < 40; y++)
+                    for (int x = 10; x < 100; x++)
+                        if (Argb(bitmap, x, y) != White)
+                            dark++;
+                Assert.True(dark > 50, dark.ToString());
+                for (int x = 0; x < 200; x++)
+                    Assert.Equal(White, Argb(bitmap, x, 55));
+            }
+        }
+    }
+}
