@@ -80,3 +80,32 @@ namespace ImagingFramework
 		public int fillMode;
 	}
 }
+
+namespace NativeLayouts
+{
+	/// <summary>An image block a resolver fills for the SVG and IDML decoders.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 16)]
+	public struct Block16Bytes39 { private IntPtr _handle; }
+
+	/// <summary>The image parameters block of a custom decoder.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 16)]
+	public struct Block16Bytes41 { private IntPtr _handle; }
+
+	/// <summary>A stripe of pixels a custom decoder or encoder exchanges.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 16)]
+	public struct NativeBitmap { private IntPtr _handle; }
+
+	/// <summary>The decoder block of a custom reader.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 16)]
+	public struct NativeImageDecoder { private IntPtr _handle; }
+}
+
+namespace ImagingFramework
+{
+	/// <summary>The order in which a custom decoder delivers its rows.</summary>
+	public enum BottomTopOrder
+	{
+		TopDown = 0,
+		BottomUp = 1
+	}
+}

@@ -2,20 +2,6 @@ using System;
 
 namespace Dalrivex.GraphicsMill
 {
-    /// <summary>A named channel of a colour.</summary>
-    public enum ColorChannel
-    {
-        Red = 0,
-        Green = 1,
-        Blue = 2,
-        Alpha = 3,
-        Cyan = 4,
-        Magenta = 5,
-        Yellow = 6,
-        Black = 7,
-        Gray = 8
-    }
-
     public abstract partial class Color
     {
         /// <summary>Gets the colour as a System.Drawing colour.</summary>
@@ -60,39 +46,23 @@ namespace Dalrivex.GraphicsMill
 
     internal static class Utils
     {
-        /// <summary>Gets the memory-order index of a named channel in a colour space.</summary>
+        /// <summary>
+        /// Gets the memory-order index of a channel in a colour space: the colour channels are
+        /// numbered by their value, and alpha follows the colour channels.
+        /// </summary>
         public static int GetColorChannelIndex(ColorChannel channel, ColorSpace colorSpace)
         {
+            if (channel != ColorChannel.Alpha)
+            {
+                return (int)channel;
+            }
             switch (colorSpace)
             {
-                case ColorSpace.Rgb:
-                    switch (channel)
-                    {
-                        case ColorChannel.Blue: return 0;
-                        case ColorChannel.Green: return 1;
-                        case ColorChannel.Red: return 2;
-                        case ColorChannel.Alpha: return 3;
-                    }
-                    break;
-                case ColorSpace.Cmyk:
-                    switch (channel)
-                    {
-                        case ColorChannel.Black: return 0;
-                        case ColorChannel.Yellow: return 1;
-                        case ColorChannel.Magenta: return 2;
-                        case ColorChannel.Cyan: return 3;
-                        case ColorChannel.Alpha: return 4;
-                    }
-                    break;
+                case ColorSpace.Cmyk: return 4;
                 case ColorSpace.Grayscale:
-                    switch (channel)
-                    {
-                        case ColorChannel.Gray: return 0;
-                        case ColorChannel.Alpha: return 1;
-                    }
-                    break;
+                case ColorSpace.Spot: return 1;
+                default: return 3;
             }
-            throw new ArgumentException(ExceptionMessages.INVALID_CHANNEL_INDEX, "channel");
         }
     }
 }
