@@ -103,3 +103,18 @@ public static unsafe partial class Module1
 		Blocks.Release(item);
 	}
 }
+
+public static unsafe partial class NativeMethods
+{
+	/// <summary>Releases the image a resolver put in an image block.</summary>
+	public static void ReleaseImage(Block16Bytes39* image)
+	{
+		Blocks.Release(image);
+	}
+
+	/// <summary>Releases the container a resolver put in a container block.</summary>
+	public static void ReleaseGC(NativeContainerHandle* container)
+	{
+		Blocks.Set(container, null);
+	}
+}
