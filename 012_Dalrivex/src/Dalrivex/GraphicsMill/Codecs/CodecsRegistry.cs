@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
-using Dalrivex.GraphicsMill.AdvancedDrawing;
+
 
 namespace Dalrivex.GraphicsMill.Codecs
 {
@@ -143,7 +143,7 @@ namespace Dalrivex.GraphicsMill.Codecs
                 case FileFormat.Bmp: reader = new BmpReader(stream); break;
                 case FileFormat.Tiff: reader = new TiffReader(stream); break;
                 case FileFormat.Pdf: reader = new PdfReader(stream); break;
-                case FileFormat.Svg: reader = new SvgReader(stream, FontRegistry.Installed); break;
+                case FileFormat.Svg: reader = new SvgReader(stream, AdvancedDrawing.FontRegistry.Installed); break;
                 default: return null;
             }
             reader.FileFormat = format;
@@ -162,7 +162,7 @@ namespace Dalrivex.GraphicsMill.Codecs
                 case FileFormat.Bmp: reader = new BmpReader(fileName); break;
                 case FileFormat.Tiff: reader = new TiffReader(fileName); break;
                 case FileFormat.Pdf: reader = new PdfReader(fileName); break;
-                case FileFormat.Svg: reader = new SvgReader(fileName, FontRegistry.Installed); break;
+                case FileFormat.Svg: reader = new SvgReader(fileName, AdvancedDrawing.FontRegistry.Installed); break;
                 default: return null;
             }
             reader.FileFormat = format;
