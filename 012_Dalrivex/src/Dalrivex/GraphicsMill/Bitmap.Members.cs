@@ -144,7 +144,7 @@ namespace Dalrivex.GraphicsMill
       {
         return _ink;
       }
-      protected set
+      set
       {
         _ink = value;
       }

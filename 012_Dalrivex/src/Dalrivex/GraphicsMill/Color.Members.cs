@@ -31,6 +31,17 @@ namespace Dalrivex.GraphicsMill
 
         public abstract object Clone();
 
+        /// <summary>Gets or sets the colour profile the channel values refer to.</summary>
+        public ColorProfile Profile { get; set; }
+
+        /// <summary>Converts the colour to the colour space of the pixel format.</summary>
+        public Color Convert(PixelFormat pixelFormat)
+        {
+            Color result = ConvertColorSpace(pixelFormat.IsIndexed ? ColorSpace.Rgb : pixelFormat.ColorSpace);
+            result.Profile = Profile;
+            return result;
+        }
+
         /// <summary>Gets a copy of the colour.</summary>
         internal Color GetCopy()
         {

@@ -54,6 +54,6 @@ namespace Dalrivex.GraphicsMill
         /// <summary>
         /// Gets or sets this image ink.
         /// </summary>
-        public abstract Ink Ink { get; protected set; }
+        public abstract Ink Ink { get; set; }
     }
 }

@@ -50,7 +50,7 @@ namespace Dalrivex.GraphicsMill
 
         public override ColorPalette Palette { get; protected set; }
 
-        public override Ink Ink { get; protected set; }
+        public override Ink Ink { get; set; }
 
         internal override Bitmap Produce()
         {

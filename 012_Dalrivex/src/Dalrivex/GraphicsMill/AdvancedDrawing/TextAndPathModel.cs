@@ -187,13 +187,6 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         Bottom = 2
     }
 
-    public enum StrokePosition
-    {
-        Center = 0,
-        Inside = 1,
-        Outside = 2
-    }
-
     /// <summary>A group a drawing goes to; items drawn on the same layer are composed together.</summary>
     public sealed class Layer
     {

@@ -144,6 +144,7 @@ namespace Dalrivex.GraphicsMill.Codecs
                 case FileFormat.Tiff: reader = new TiffReader(stream); break;
                 case FileFormat.Pdf: reader = new PdfReader(stream); break;
                 case FileFormat.Svg: reader = new SvgReader(stream, AdvancedDrawing.FontRegistry.Installed); break;
+                case FileFormat.Psd: reader = new Psd.PsdReader(stream); break;
                 default: return null;
             }
             reader.FileFormat = format;
@@ -163,6 +164,7 @@ namespace Dalrivex.GraphicsMill.Codecs
                 case FileFormat.Tiff: reader = new TiffReader(fileName); break;
                 case FileFormat.Pdf: reader = new PdfReader(fileName); break;
                 case FileFormat.Svg: reader = new SvgReader(fileName, AdvancedDrawing.FontRegistry.Installed); break;
+                case FileFormat.Psd: reader = new Psd.PsdReader(fileName); break;
                 default: return null;
             }
             reader.FileFormat = format;

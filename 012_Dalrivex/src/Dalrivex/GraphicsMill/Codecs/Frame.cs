@@ -92,7 +92,7 @@ namespace Dalrivex.GraphicsMill.Codecs
             protected set { }
         }
 
-        public override Ink Ink { get; protected set; }
+        public override Ink Ink { get; set; }
 
         /// <summary>Decodes the frame into a new bitmap.</summary>
         public virtual Bitmap GetBitmap()

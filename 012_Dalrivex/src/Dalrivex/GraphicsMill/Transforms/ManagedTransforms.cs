@@ -628,3 +628,104 @@ namespace Dalrivex.GraphicsMill.Transforms
         }
     }
 }
+
+namespace Dalrivex.GraphicsMill.Transforms
+{
+    /// <summary>Blends a top image onto the image passing through, at a position, by a blend mode.</summary>
+    public sealed class Blender : Transform
+    {
+        public Blender(BlendMode blendMode, PipelineElement topImage)
+            : this(blendMode, topImage, false)
+        {
+        }
+
+        public Blender(BlendMode blendMode, PipelineElement topImage, bool autoDisposeTopImage)
+            : base("Blender")
+        {
+            BlendMode = blendMode;
+            TopImage = topImage;
+            AutoDisposeTopImage = autoDisposeTopImage;
+        }
+
+        public BlendMode BlendMode { get; set; }
+
+        public PipelineElement TopImage { get; set; }
+
+        public bool AutoDisposeTopImage { get; set; }
+
+        public int X { get; set; }
+
+        public int Y { get; set; }
+
+        /// <summary>Mixes a top channel value with the bottom one, both 0 to 1.</summary>
+        private double Mix(double top, double bottom)
+        {
+            switch (BlendMode)
+            {
+                case BlendMode.Multiply: return top * bottom;
+                case BlendMode.Screen: return 1 - (1 - top) * (1 - bottom);
+                case BlendMode.Overlay: return bottom < 0.5 ? 2 * top * bottom : 1 - 2 * (1 - top) * (1 - bottom);
+                case BlendMode.HardLight: return top < 0.5 ? 2 * top * bottom : 1 - 2 * (1 - top) * (1 - bottom);
+                case BlendMode.SoftLight: return top < 0.5 ? bottom - (1 - 2 * top) * bottom * (1 - bottom) : bottom + (2 * top - 1) * (Math.Sqrt(bottom) - bottom);
+                case BlendMode.Darken:
+                case BlendMode.Darkest: return Math.Min(top, bottom);
+                case BlendMode.Lighten: return Math.Max(top, bottom);
+                case BlendMode.Difference: return Math.Abs(top - bottom);
+                case BlendMode.Exclusion: return top + bottom - 2 * top * bottom;
+                case BlendMode.ColorDodge: return top >= 1 ? 1 : Math.Min(1, bottom / (1 - top));
+                case BlendMode.ColorBurn: return top <= 0 ? 0 : 1 - Math.Min(1, (1 - bottom) / top);
+                case BlendMode.LinearBurn: return Math.Max(0, top + bottom - 1);
+                case BlendMode.LinearDodge: return Math.Min(1, top + bottom);
+                case BlendMode.LinearLight: return Math.Max(0, Math.Min(1, bottom + 2 * top - 1));
+                case BlendMode.Divide: return top <= 0 ? 1 : Math.Min(1, bottom / top);
+                case BlendMode.Average: return (top + bottom) / 2;
+                default: return top;
+            }
+        }
+
+        internal override Bitmap Process(Bitmap source)
+        {
+            if (TopImage == null)
+                throw new InvalidOperationException(ExceptionMessages.PIPEMAP_SOURCE_ABSENT);
+            Bitmap top = TopImage.Produce();
+            Bitmap result = new Bitmap(source);
+            try
+            {
+                PixelAccess bottomAccess = new PixelAccess(result);
+                PixelAccess topAccess = new PixelAccess(top);
+                ushort[] tb = new ushort[5], bb = new ushort[5];
+                for (int ty = 0; ty < top.Height; ty++)
+                {
+                    int y = Y + ty;
+                    if (y < 0 || y >= result.Height)
+                        continue;
+                    for (int tx = 0; tx < top.Width; tx++)
+                    {
+                        int x = X + tx;
+                        if (x < 0 || x >= result.Width)
+                            continue;
+                        int tr, tg, tbl, ta, r, g, b, a;
+                        topAccess.GetRgba(tx, ty, tb, out tr, out tg, out tbl, out ta);
+                        bottomAccess.GetRgba(x, y, bb, out r, out g, out b, out a);
+                        double alpha = ta / 65535.0;
+                        Func<int, int, int> blend = (t, o) => (int)Math.Round((Mix(t / 65535.0, o / 65535.0) * alpha + o / 65535.0 * (1 - alpha)) * 65535);
+                        int outA = ta + (int)((long)a * (65535 - ta) / 65535);
+                        bottomAccess.SetRgba(x, y, bb, blend(tr, r), blend(tg, g), blend(tbl, b), outA);
+                    }
+                }
+            }
+            finally
+            {
+                top.Dispose();
+            }
+            return result;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && AutoDisposeTopImage && TopImage != null)
+                TopImage.Dispose();
+            base.Dispose(disposing);
+        }
+    }
+}

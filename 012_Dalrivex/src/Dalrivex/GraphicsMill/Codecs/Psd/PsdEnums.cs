@@ -73,4 +73,33 @@ namespace Dalrivex.GraphicsMill.Codecs.Psd
         Darkest = 21,
         PassThrough = 22
     }
+    public enum StrokePosition
+    {
+        Center = 0,
+        Inside = 1,
+        Outside = 2
+    }
+
+
+    /// <summary>The character settings a PSD text layer and each span of its text have.</summary>
+    public interface ITextSettings
+    {
+        string FontName { get; }
+
+        float FontSize { get; }
+
+        Dalrivex.GraphicsMill.Color Color { get; }
+
+        Dalrivex.GraphicsMill.AdvancedDrawing.FontCaps Caps { get; }
+
+        float Tracking { get; }
+
+        float HorizontalScale { get; }
+
+        float VerticalScale { get; }
+
+        float Leading { get; }
+
+        Dalrivex.GraphicsMill.AdvancedDrawing.DigitType DigitType { get; }
+    }
 }

@@ -110,15 +110,15 @@ namespace Dalrivex.GraphicsMill.Codecs.Psd
                             Transforms.BlendMode blendMode = Transforms.BlendMode.Normal;
                             // Codec blend modes from Normal to Hue map to transform modes by
                             // offset, so both enums must keep that range in the same order.
-                            if (frame.BlendMode >= Codecs.BlendMode.Normal && frame.BlendMode <= Codecs.BlendMode.Hue)
+                            if (frame.BlendMode >= BlendMode.Normal && frame.BlendMode <= BlendMode.Hue)
                             {
-                                blendMode = (Transforms.BlendMode)((int)frame.BlendMode - (int)Codecs.BlendMode.Normal);
+                                blendMode = (Transforms.BlendMode)((int)frame.BlendMode - (int)BlendMode.Normal);
                             }
                             else
                             {
                                 // Outside that range only LinearBurn is mapped; any other mode
                                 // falls back to Normal.
-                                blendMode = frame.BlendMode == Codecs.BlendMode.LinearBurn ? Transforms.BlendMode.LinearBurn : blendMode;
+                                blendMode = frame.BlendMode == BlendMode.LinearBurn ? Transforms.BlendMode.LinearBurn : blendMode;
                             }
 
                             Pipeline internalPipeline = new Pipeline();
