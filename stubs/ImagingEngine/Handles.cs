@@ -69,6 +69,22 @@ namespace ImagingFramework
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
 	public struct PngFrame { private IntPtr _handle; }
 
+	[StructLayout(LayoutKind.Sequential, Size = 8)]
+	public struct EpsDecoder { private IntPtr _handle; }
+
+	[StructLayout(LayoutKind.Sequential, Size = 8)]
+	public struct TgaDecoder { private IntPtr _handle; }
+
+	[StructLayout(LayoutKind.Sequential, Size = 8)]
+	public struct WebPDecoder { private IntPtr _handle; }
+
+	/// <summary>The kind of a WebP frame.</summary>
+	public enum WebPFormat
+	{
+		Lossy = 0,
+		Lossless = 1
+	}
+
 	/// <summary>Refers to a frame block of a decoder.</summary>
 	public unsafe struct FramePtr
 	{

@@ -71,6 +71,26 @@ public static unsafe class ImagingHelper
 		return p;
 	}
 
+	public static ContextId Core_createContextId(uint appDomainId) { return new ContextId(appDomainId); }
+
+	public static EpsDecoder* EpsDecoder_create() { return (EpsDecoder*)Blocks.Allocate(8); }
+
+	public static EpsDecoder* EpsDecoder_initialize(EpsDecoder* p, ContextId context) { Blocks.Set(p, new EngineDecoder("EPS")); return p; }
+
+	public static void EpsDecoder_delete(EpsDecoder* p) { Blocks.Release(p); Blocks.Free(p); }
+
+	public static TgaDecoder* TgaDecoder_create() { return (TgaDecoder*)Blocks.Allocate(8); }
+
+	public static TgaDecoder* TgaDecoder_initialize(TgaDecoder* p, ContextId context) { Blocks.Set(p, new EngineDecoder("TGA")); return p; }
+
+	public static void TgaDecoder_delete(TgaDecoder* p) { Blocks.Release(p); Blocks.Free(p); }
+
+	public static WebPDecoder* WebPDecoder_create() { return (WebPDecoder*)Blocks.Allocate(8); }
+
+	public static WebPDecoder* WebPDecoder_initialize(WebPDecoder* p, ContextId context) { Blocks.Set(p, new EngineDecoder("WebP")); return p; }
+
+	public static void WebPDecoder_delete(WebPDecoder* p) { Blocks.Release(p); Blocks.Free(p); }
+
 	/// <summary>Releases a decoder block.</summary>
 	public static void ImageDecoder_Delete(ImageDecoder* decoder)
 	{

@@ -1,6 +1,7 @@
 // Stand-in for the native imaging engine, which is not served: the engine's value types, strings and exceptions.
 using System;
 using System.Runtime.InteropServices;
+using ImagingFramework;
 
 namespace ImagingFramework
 {
@@ -163,6 +164,12 @@ public static unsafe partial class NativeMethods
 	public static ImagingFramework.ImageDecoder* CreatePdfDecoder(float dpiX, float dpiY, uint appDomainId)
 	{
 		return ImagingHelper.NewDecoder("PDF");
+	}
+
+	/// <summary>The format of a WebP frame; the stand-in cannot decode WebP.</summary>
+	public static WebPFormat WebPFrameGetFormat(FramePtr frame)
+	{
+		throw new NotSupportedException("The imaging engine stand-in cannot decode WebP images.");
 	}
 
 	/// <summary>The stand-in runs on one thread per call.</summary>

@@ -145,6 +145,9 @@ namespace Dalrivex.GraphicsMill.Codecs
                 case FileFormat.Pdf: reader = new PdfReader(stream); break;
                 case FileFormat.Svg: reader = new SvgReader(stream, AdvancedDrawing.FontRegistry.Installed); break;
                 case FileFormat.Psd: reader = new Psd.PsdReader(stream); break;
+                case FileFormat.Eps: reader = new EpsReader(stream); break;
+                case FileFormat.WebP: reader = new WebPReader(stream); break;
+                case FileFormat.Tga: reader = new TgaReader(stream); break;
                 default: return null;
             }
             reader.FileFormat = format;
@@ -165,6 +168,9 @@ namespace Dalrivex.GraphicsMill.Codecs
                 case FileFormat.Pdf: reader = new PdfReader(fileName); break;
                 case FileFormat.Svg: reader = new SvgReader(fileName, AdvancedDrawing.FontRegistry.Installed); break;
                 case FileFormat.Psd: reader = new Psd.PsdReader(fileName); break;
+                case FileFormat.Eps: reader = new EpsReader(fileName); break;
+                case FileFormat.WebP: reader = new WebPReader(fileName); break;
+                case FileFormat.Tga: reader = new TgaReader(fileName); break;
                 default: return null;
             }
             reader.FileFormat = format;

@@ -36,15 +36,15 @@ namespace Dalrivex.GraphicsMill.Codecs
                         ImagingFramework.EpsDecoder* decoder = (ImagingFramework.EpsDecoder*)0;
                         try
                         {
-                            decoder = ImagingFramework.EpsDecoder_create();
-                            ImagingFramework.ContextId contextId = ImagingFramework.Core_createContextId((UInt32) AppDomain.CurrentDomain.Id);
+                            decoder = ImagingHelper.EpsDecoder_create();
+                            ImagingFramework.ContextId contextId = ImagingHelper.Core_createContextId((UInt32) AppDomain.CurrentDomain.Id);
                             // Keep the returned pointer. If this call throws, decoder still holds
                             // the created one and the catch deletes it.
-                            decoder = ImagingFramework.EpsDecoder_initialize(decoder, contextId);
+                            decoder = ImagingHelper.EpsDecoder_initialize(decoder, contextId);
                         }
                         catch
                         {
-                            ImagingFramework.EpsDecoder_delete(decoder);
+                            ImagingHelper.EpsDecoder_delete(decoder);
 
                             throw;
                         }
@@ -89,13 +89,13 @@ namespace Dalrivex.GraphicsMill.Codecs
                         ImagingFramework.EpsDecoder* decoder = (ImagingFramework.EpsDecoder*)0;
                         try
                         {
-                            decoder = ImagingFramework.EpsDecoder_create();
-                            ImagingFramework.ContextId contextId = ImagingFramework.Core_createContextId((UInt32) AppDomain.CurrentDomain.Id);
-                            decoder = ImagingFramework.EpsDecoder_initialize(decoder, contextId);
+                            decoder = ImagingHelper.EpsDecoder_create();
+                            ImagingFramework.ContextId contextId = ImagingHelper.Core_createContextId((UInt32) AppDomain.CurrentDomain.Id);
+                            decoder = ImagingHelper.EpsDecoder_initialize(decoder, contextId);
                         }
                         catch
                         {
-                            ImagingFramework.EpsDecoder_delete(decoder);
+                            ImagingHelper.EpsDecoder_delete(decoder);
 
                             throw;
                         }

@@ -9,6 +9,9 @@ namespace Dalrivex.GraphicsMill.Codecs
         private protected ImagingFramework.ImageDecoder* _pIfwDecoder;
         private protected FrameCollectionBase _frames;
         private Stream _ownStream;
+
+        /// <summary>The interface of a decoder restored by deserialization; null for a reader that opens its own decoder.</summary>
+        private protected void* _internalInterface;
         private FileFormat _fileFormat;
 
         protected ImageReader(string name)

@@ -39,15 +39,15 @@ namespace Dalrivex.GraphicsMill.Codecs
                         ImagingFramework.TgaDecoder* decoder = (ImagingFramework.TgaDecoder*)0;
                         try
                         {
-                            decoder = ImagingFramework.TgaDecoder_create();
-                            ImagingFramework.ContextId contextId = ImagingFramework.Core_createContextId((UInt32) AppDomain.CurrentDomain.Id);
+                            decoder = ImagingHelper.TgaDecoder_create();
+                            ImagingFramework.ContextId contextId = ImagingHelper.Core_createContextId((UInt32) AppDomain.CurrentDomain.Id);
                             // The pointer returned here replaces the created one. If this call
                             // throws, the catch deletes the created decoder.
-                            decoder = ImagingFramework.TgaDecoder_initialize(decoder, contextId);
+                            decoder = ImagingHelper.TgaDecoder_initialize(decoder, contextId);
                         }
                         catch
                         {
-                            ImagingFramework.TgaDecoder_delete(decoder);
+                            ImagingHelper.TgaDecoder_delete(decoder);
 
                             throw;
                         }
@@ -90,13 +90,13 @@ namespace Dalrivex.GraphicsMill.Codecs
                         ImagingFramework.TgaDecoder* decoder = (ImagingFramework.TgaDecoder*)0;
                         try
                         {
-                            decoder = ImagingFramework.TgaDecoder_create();
-                            ImagingFramework.ContextId contextId = ImagingFramework.Core_createContextId((UInt32) AppDomain.CurrentDomain.Id);
-                            decoder = ImagingFramework.TgaDecoder_initialize(decoder, contextId);
+                            decoder = ImagingHelper.TgaDecoder_create();
+                            ImagingFramework.ContextId contextId = ImagingHelper.Core_createContextId((UInt32) AppDomain.CurrentDomain.Id);
+                            decoder = ImagingHelper.TgaDecoder_initialize(decoder, contextId);
                         }
                         catch
                         {
-                            ImagingFramework.TgaDecoder_delete(decoder);
+                            ImagingHelper.TgaDecoder_delete(decoder);
 
                             throw;
                         }

@@ -49,15 +49,15 @@ namespace Dalrivex.GraphicsMill.Codecs
                         ImagingFramework.WebPDecoder* decoder = (ImagingFramework.WebPDecoder*)0;
                         try
                         {
-                            decoder = ImagingFramework.WebPDecoder_create();
+                            decoder = ImagingHelper.WebPDecoder_create();
                             // AppDomain.Id is an int. The cast keeps its bits as the unsigned id
                             // for this app domain's context.
-                            ImagingFramework.ContextId contextId = ImagingFramework.Core_createContextId((UInt32)AppDomain.CurrentDomain.Id);
-                            decoder = ImagingFramework.WebPDecoder_initialize(decoder, contextId);
+                            ImagingFramework.ContextId contextId = ImagingHelper.Core_createContextId((UInt32)AppDomain.CurrentDomain.Id);
+                            decoder = ImagingHelper.WebPDecoder_initialize(decoder, contextId);
                         }
                         catch
                         {
-                            ImagingFramework.WebPDecoder_delete(decoder);
+                            ImagingHelper.WebPDecoder_delete(decoder);
 
                             throw;
                         }
@@ -103,13 +103,13 @@ namespace Dalrivex.GraphicsMill.Codecs
                         ImagingFramework.WebPDecoder* decoder = (ImagingFramework.WebPDecoder*)0;
                         try
                         {
-                            decoder = ImagingFramework.WebPDecoder_create();
-                            ImagingFramework.ContextId contextId = ImagingFramework.Core_createContextId((UInt32)AppDomain.CurrentDomain.Id);
-                            decoder = ImagingFramework.WebPDecoder_initialize(decoder, contextId);
+                            decoder = ImagingHelper.WebPDecoder_create();
+                            ImagingFramework.ContextId contextId = ImagingHelper.Core_createContextId((UInt32)AppDomain.CurrentDomain.Id);
+                            decoder = ImagingHelper.WebPDecoder_initialize(decoder, contextId);
                         }
                         catch
                         {
-                            ImagingFramework.WebPDecoder_delete(decoder);
+                            ImagingHelper.WebPDecoder_delete(decoder);
 
                             throw;
                         }
