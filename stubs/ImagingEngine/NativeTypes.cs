@@ -222,3 +222,14 @@ namespace NativeLayouts
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
 	public struct NativeBlock030 { private IntPtr _handle; }
 }
+
+namespace ImagingFramework
+{
+	/// <summary>The IPTC block of the engine.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 8)]
+	public struct IptcDataStorage { private IntPtr _handle; }
+
+	/// <summary>The Adobe image resources block of the engine.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 8)]
+	public struct AdobeResources { private IntPtr _handle; }
+}

@@ -1,6 +1,4 @@
 using Dalrivex.GraphicsMill.AdvancedDrawing;
-using Dalrivex.GraphicsMill.Transforms.Advanced;
-using Dalrivex.GraphicsMill.Analysis;
 
 namespace Dalrivex.GraphicsMill.Transforms
 {
