@@ -23,17 +23,6 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         JustifyLastAlignRight = JustifyRight
     }
 
-    public enum TextJustification
-    {
-        Left = 0,
-        Center = 1,
-        Right = 2,
-        Full = 3,
-        JustifyLastLeft = 4,
-        JustifyLastCenter = 5,
-        JustifyLastRight = 6
-    }
-
     public enum VerticalAlignment
     {
         Top = 0,
@@ -57,7 +46,9 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         Curs = 10,
         Small_Caps = 11,
         Subscript = 12,
-        Super = 13
+        Super = 13,
+        CapitalToLowerCaseCharacters = 14,
+        LowerToUpperCaseCharacters = 15
     }
 
     public enum LineJoin
@@ -69,7 +60,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 
     public enum LineCap
     {
-        Flat = 0,
+        Button = 0,
         Square = 1,
         Round = 2
     }
@@ -83,7 +74,8 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         EmHeightAscent = 3,
         Leading = 4,
         LineHeight = 5,
-        Fixed = 6
+        Fixed = 6,
+        AscenderHeight = 7
     }
 
     public enum PathPointType
@@ -193,13 +185,6 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         Top = 0,
         Middle = 1,
         Bottom = 2
-    }
-
-    public enum StrokePosition
-    {
-        Center = 0,
-        Inside = 1,
-        Outside = 2
     }
 
     /// <summary>A group a drawing goes to; items drawn on the same layer are composed together.</summary>

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 
+
 namespace Dalrivex.GraphicsMill.Codecs
 {
     /// <summary>Recognizes image formats and creates the readers and writers of the library.</summary>
@@ -142,6 +143,11 @@ namespace Dalrivex.GraphicsMill.Codecs
                 case FileFormat.Bmp: reader = new BmpReader(stream); break;
                 case FileFormat.Tiff: reader = new TiffReader(stream); break;
                 case FileFormat.Pdf: reader = new PdfReader(stream); break;
+                case FileFormat.Svg: reader = new SvgReader(stream, AdvancedDrawing.FontRegistry.Installed); break;
+                case FileFormat.Psd: reader = new Psd.PsdReader(stream); break;
+                case FileFormat.Eps: reader = new EpsReader(stream); break;
+                case FileFormat.WebP: reader = new WebPReader(stream); break;
+                case FileFormat.Tga: reader = new TgaReader(stream); break;
                 default: return null;
             }
             reader.FileFormat = format;
@@ -160,6 +166,11 @@ namespace Dalrivex.GraphicsMill.Codecs
                 case FileFormat.Bmp: reader = new BmpReader(fileName); break;
                 case FileFormat.Tiff: reader = new TiffReader(fileName); break;
                 case FileFormat.Pdf: reader = new PdfReader(fileName); break;
+                case FileFormat.Svg: reader = new SvgReader(fileName, AdvancedDrawing.FontRegistry.Installed); break;
+                case FileFormat.Psd: reader = new Psd.PsdReader(fileName); break;
+                case FileFormat.Eps: reader = new EpsReader(fileName); break;
+                case FileFormat.WebP: reader = new WebPReader(fileName); break;
+                case FileFormat.Tga: reader = new TgaReader(fileName); break;
                 default: return null;
             }
             reader.FileFormat = format;

@@ -38,6 +38,12 @@ namespace Dalrivex.GraphicsMill.Codecs
         }
 
         /// <summary>Creates a writer whose encoding is done by the derived class.</summary>
+        private protected ImageWriter()
+            : this("ImageWriter")
+        {
+        }
+
+        /// <summary>Creates a writer whose encoding is done by the derived class.</summary>
         private protected ImageWriter(string name)
             : base(name, false, true, false)
         {
@@ -50,7 +56,7 @@ namespace Dalrivex.GraphicsMill.Codecs
         }
 
         /// <summary>Gets whether the writer accepts the pixel format as it is.</summary>
-        public virtual bool IsPixelFormatSupported(PixelFormat format)
+        public override bool IsPixelFormatSupported(PixelFormat format)
         {
             return _engineFormat != null && ImagingFramework.EngineDecoder.CanEncode(_engineFormat, (int)format);
         }
