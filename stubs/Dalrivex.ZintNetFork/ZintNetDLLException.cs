@@ -17,21 +17,3 @@ namespace ZintNet
         }
     }
 }
-
-namespace Dalrivex.ZintNetFork
-{
-    /// <summary>
-    /// Raised (wrapped in <see cref="ZintNet.ZintNetDLLException"/>) for a symbology whose encoder
-    /// this build does not contain.
-    /// </summary>
-    public class SymbologyNotSupportedException : NotSupportedException
-    {
-        public SymbologyNotSupportedException(ZintNet.Symbology symbology)
-            : base($"The {symbology} symbology encoder is not available in this build of the barcode library.")
-        {
-            Symbology = symbology;
-        }
-
-        public ZintNet.Symbology Symbology { get; }
-    }
-}
