@@ -6,7 +6,6 @@ namespace Dalrivex.DesignAtoms.Model
 
     using Dalrivex.DesignAtoms.Configuration.RenderingConfig;
     using Dalrivex.DesignAtoms.Model.Items;
-    using Dalrivex.DesignAtoms.Model.Items.ConstraintBehaviors;
     using Dalrivex.DesignAtoms.VDP;
     using Dalrivex.GraphicsMill.AdvancedDrawing;
     using Dalrivex.GraphicsMill.Codecs;

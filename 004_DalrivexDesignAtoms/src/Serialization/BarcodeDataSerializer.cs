@@ -10,14 +10,14 @@ namespace Dalrivex.DesignAtoms.Serialization
         {
             // Barcodes other than QR codes carry only the plain value; every sub-type field is
             // ignored for them.
-            if (barcodeData.BarcodeFormat != WritableBarcodeFormat.QRCode)
+            if (barcodeData.BarcodeFormat != WritableBarcodeFormat.QR_CODE)
                 return barcodeData.BarcodeValue;
             
             switch (barcodeData.BarcodeSubType)
             {
                 case BarcodeSubType.Url:
                     return barcodeData.Url;
-                case BarcodeSubType.PhoneNumber:
+                case BarcodeSubType.Phone:
                     return barcodeData.Phone;
                 case BarcodeSubType.Data:
                     return barcodeData.Data;

@@ -15,7 +15,7 @@ namespace Dalrivex.DesignAtoms.Serialization
             return new JsonSerializerSettings
             {
                 ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
-                ContractResolver = new CcCamelCaseNamesContractResolver(),
+                ContractResolver = new CcCamelCaseNamesContractResolver(null),
                 NullValueHandling = NullValueHandling.Ignore,
                 Converters = new List<JsonConverter>
                 {

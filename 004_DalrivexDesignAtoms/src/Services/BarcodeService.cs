@@ -111,8 +111,8 @@ namespace Dalrivex.DesignAtoms.Services
         }
 
         /// <summary>
-        /// Intelligent Mail and GS1 DataBar have their own ZXing formats; every other format is
-        /// matched by name, ignoring case and underscores (QrCode and QR_CODE are the same).
+        /// Intelligent Mail and GS1 DataBar have their own ZXing formats, GS1-128 (EAN_128) is
+        /// Code 128; every other format is matched by name, ignoring case and underscores.
         /// </summary>
         private static BarcodeFormat ToZXingFormat(WritableBarcodeFormat format)
         {
@@ -120,6 +120,8 @@ namespace Dalrivex.DesignAtoms.Services
                 return BarcodeFormat.IMB;
             if (format == WritableBarcodeFormat.Databar)
                 return BarcodeFormat.RSS_EXPANDED;
+            if (format == WritableBarcodeFormat.EAN_128)
+                return BarcodeFormat.CODE_128;
 
             var name = Normalize(format.ToString());
             foreach (BarcodeFormat candidate in Enum.GetValues(typeof(BarcodeFormat)))

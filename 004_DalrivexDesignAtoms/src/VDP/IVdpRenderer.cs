@@ -6,9 +6,7 @@ namespace Dalrivex.DesignAtoms.VDP
 
 	using Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 	using Dalrivex.DesignAtoms.Model;
-	using Dalrivex.DesignAtoms.Model.Assets;
 
-	using Items;
 
 	/// <summary>
 	/// Provides methods for VDP-rendering designs.

@@ -7,10 +7,7 @@ namespace Dalrivex.DesignAtoms.VDP
     using Newtonsoft.Json.Linq;
 
     using Model;
-    using Model.Assets;
     using Model.Items;
-
-    using Utils;
 
     public interface IVdpService
     {

@@ -147,22 +147,22 @@ namespace Dalrivex.DesignAtoms.VDP
                 throw new ArgumentException("SurfacesData Data property must contain at least one ItemDataCollection.", "data");
             }
 
-            _logger.TraceExt("begin", context: "BuildProductsAsync");
+            _logger.TraceExt("begin", methodName: "BuildProductsAsync");
 
 
-            _logger.TraceExt("PreloadExternalImages begin...", context: "BuildProductsAsync");
+            _logger.TraceExt("PreloadExternalImages begin...", methodName: "BuildProductsAsync");
             // Remote images are downloaded into the cache before any surface is built, so binding
             // reads them from the cache. This call sits outside the try, so loader failures reach
             // the caller unwrapped.
             await PreloadExternalImages(data).ConfigureAwait(false);
-            _logger.TraceExt("PreloadExternalImages end...", context: "BuildProductsAsync");
+            _logger.TraceExt("PreloadExternalImages end...", methodName: "BuildProductsAsync");
 
 
             try
             {
-                _logger.TraceExt("building result product surfaces begin...", context: "BuildProductsAsync");
+                _logger.TraceExt("building result product surfaces begin...", methodName: "BuildProductsAsync");
                 var products = await AddSurfacesToProduct(data, sourceProduct, options, splitOptions).ConfigureAwait(false);
-                _logger.TraceExt("building result product surfaces end", context: "BuildProductsAsync");
+                _logger.TraceExt("building result product surfaces end", methodName: "BuildProductsAsync");
 
                 return products;
             }
@@ -173,7 +173,7 @@ namespace Dalrivex.DesignAtoms.VDP
             }
             finally
             {
-                _logger.TraceExt("end", context: "BuildProductsAsync");
+                _logger.TraceExt("end", methodName: "BuildProductsAsync");
             }
         }
 
@@ -211,19 +211,19 @@ namespace Dalrivex.DesignAtoms.VDP
                 throw new ArgumentException("SurfacesData Data property must contain at least one ItemDataCollection.", "data");
             }
 
-            _logger.TraceExt("begin", context: "BuildProductAsync");
+            _logger.TraceExt("begin", methodName: "BuildProductAsync");
             
-            _logger.TraceExt("PreloadExternalImages begin...", context: "BuildProductAsync");
+            _logger.TraceExt("PreloadExternalImages begin...", methodName: "BuildProductAsync");
             // Preloading runs before the try block, so download errors are not turned into
             // VdpProductBuilderException.
             await PreloadExternalImages(data).ConfigureAwait(false);
-            _logger.TraceExt("PreloadExternalImages end...", context: "BuildProductAsync");
+            _logger.TraceExt("PreloadExternalImages end...", methodName: "BuildProductAsync");
             
             try
             {
-                _logger.TraceExt("building result product surfaces begin...", context: "BuildProductAsync");
+                _logger.TraceExt("building result product surfaces begin...", methodName: "BuildProductAsync");
                 var products = await AddSurfacesToProduct(data, sourceProduct, options, SplitOptions.None).ConfigureAwait(false);
-                _logger.TraceExt("building result product surfaces end", context: "BuildProductAsync");
+                _logger.TraceExt("building result product surfaces end", methodName: "BuildProductAsync");
 
                 // First() cannot fail here, because SplitOptions.None always creates exactly one
                 // product before the loop.
@@ -236,7 +236,7 @@ namespace Dalrivex.DesignAtoms.VDP
             }
             finally
             {
-                _logger.TraceExt("end", context: "BuildProductAsync");
+                _logger.TraceExt("end", methodName: "BuildProductAsync");
             }
         }
 

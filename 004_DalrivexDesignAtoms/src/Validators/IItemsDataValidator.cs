@@ -6,7 +6,6 @@ namespace Dalrivex.DesignAtoms.Validators
     using Dalrivex.DesignAtoms.Model;
     using Dalrivex.DesignAtoms.Model.Items;
 
-    using Items;
 
     /// <summary>
     /// Each overload checks items against a different form of data: DataSet, ItemsData or

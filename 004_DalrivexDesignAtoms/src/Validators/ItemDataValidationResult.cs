@@ -42,7 +42,7 @@ namespace Dalrivex.DesignAtoms.Validators
                 case BaseTextItem baseTextItem:
                     // Text that parses as XML is unescaped first so braces written as entities
                     // still count as inline placeholders.
-                    var itemText = TextUtils.IsValidXml(baseTextItem.Text) ? XmlUtils.XmlUnescape(baseTextItem.Text) : baseTextItem.Text;
+                    var itemText = Model.Utils.TextUtils.IsValidXml(baseTextItem.Text) ? XmlUtils.XmlUnescape(baseTextItem.Text) : baseTextItem.Text;
                     var regex = new Regex(@"\{\{(.+?)\}\}");
                     var matches = regex.Matches(itemText);
                     // Any placeholder list entry or a {{name}} pattern, such as "Hi {{first}}",

@@ -16,7 +16,7 @@ namespace Dalrivex.DesignAtoms.Validators
     /// <summary>
     ///     Validator for validating item data relating to particular item
     /// </summary>
-    public class ItemDataValidator : ItemVisitor<List<ValidationResult>>
+    public class ItemDataValidator : ItemVisitor<Task<List<ValidationResult>>>
     {
         /// <summary>
         /// Used to build validators for nested content data, for example placeholder content, which
@@ -458,7 +458,7 @@ namespace Dalrivex.DesignAtoms.Validators
                     // EAN_128 with no subtype gets FNC1 in first position before generation. This
                     // also changes the supplied data, not just the check.
                     if (_itemData.BarcodeData.BarcodeFormat == WritableBarcodeFormat.EAN_128 &&
-                        _itemData.BarcodeData.BarcodeSubType == BarcodeSubType.None)
+                        _itemData.BarcodeData.BarcodeSubType == BarcodeSubType.Undefined)
                     {
                         _itemData.BarcodeData.BarcodeSubType = BarcodeSubType.FNC1_In_First_Position;
                     }
@@ -665,7 +665,7 @@ namespace Dalrivex.DesignAtoms.Validators
         {
             // Only the formatted text is checked, and only when present. A null FormattedText
             // passes, and an empty string is handed to TextUtils.IsValidXml as is.
-            if (_itemData.FormattedText != null && !TextUtils.IsValidXml(_itemData.FormattedText))
+            if (_itemData.FormattedText != null && !Model.Utils.TextUtils.IsValidXml(_itemData.FormattedText))
             {
                 return new List<ValidationResult>
                 {

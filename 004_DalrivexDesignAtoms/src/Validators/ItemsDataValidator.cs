@@ -29,7 +29,7 @@ namespace Dalrivex.DesignAtoms.Validators
                 var itemName = pair.Key;
                 var itemData = pair.Value;
 
-                if (itemData.FormattedText == null && itemData.Text != null && TextUtils.IsValidXml(itemData.Text))
+                if (itemData.FormattedText == null && itemData.Text != null && Model.Utils.TextUtils.IsValidXml(itemData.Text))
                 {
                     logger.Warn("ItemData validation warning for layer " + itemName + ". ItemData.Text cannot contain unescaped xml.");
                 }

@@ -8,6 +8,9 @@ namespace Dalrivex.DesignAtoms.Model.Items
         Undefined,
         Url,
         Phone,
-        VCard
+        VCard,
+        Data,
+        Website,
+        FNC1_In_First_Position
     }
 }

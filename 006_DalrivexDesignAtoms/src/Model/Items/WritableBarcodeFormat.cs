@@ -21,6 +21,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
         UPC_A,
         UPC_E,
         Imb,
-        Databar
+        Databar,
+        EAN_128
     }
 }
