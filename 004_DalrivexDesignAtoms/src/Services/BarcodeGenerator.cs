@@ -5,6 +5,7 @@ namespace Dalrivex.DesignAtoms.Services
     using System.Drawing;
     using System.Drawing.Drawing2D;
     using System.Drawing.Imaging;
+    using System.Drawing.Text;
     using System.IO;
 
     using Dalrivex.DesignAtoms.Services.IMB;
