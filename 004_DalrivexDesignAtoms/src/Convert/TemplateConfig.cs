@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using Dalrivex.DesignAtoms.Convert.Psd;
 using Dalrivex.DesignAtoms.Model.Items;
-using Dalrivex.DesignAtoms.Convert.Tpl;
 using AutoMapper;
 using Newtonsoft.Json;
 using Dalrivex.DesignAtoms.Canvas.ItemHandlers;

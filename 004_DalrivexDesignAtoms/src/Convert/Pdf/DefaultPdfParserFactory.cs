@@ -1,5 +1,4 @@
 using Dalrivex.DesignAtoms.Convert.Unit;
-using Dalrivex.DesignAtoms.Model.Images;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using Autofac;
 
