@@ -1,5 +1,4 @@
 using System.IO;
-using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 
 namespace Dalrivex.DesignAtoms.Common

@@ -1,7 +1,6 @@
 using System.IO;
 using Dalrivex.DesignAtoms.Common.Interfaces;
 using Dalrivex.DesignAtoms.GmConverters;
-using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Configuration;
 using Dalrivex.DesignAtoms.Services;
 using Dalrivex.DesignAtoms.Storage.FileCache;

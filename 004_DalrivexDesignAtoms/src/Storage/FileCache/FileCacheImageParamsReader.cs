@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Dalrivex.DesignAtoms.Common;
 using Dalrivex.DesignAtoms.Common.Caching;
-using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Storage.FileStorage;
 
 namespace Dalrivex.DesignAtoms.Storage.FileCache

@@ -1,5 +1,3 @@
-using Dalrivex.DesignAtoms.Model;
-
 namespace Dalrivex.DesignAtoms.Storage.FileCache
 {
     /// <summary>
