@@ -22,6 +22,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
         UPC_A,
         UPC_E,
         Imb,
-        Databar
+        Databar,
+        EAN_128
     }
 }
