@@ -36,8 +36,19 @@ namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
             if (pixelFormat.ColorSpace == ColorSpace.Cmyk)
                 return new CmykColor(0, 0, 0, 0, 255);
             if (pixelFormat.ColorSpace == ColorSpace.Grayscale)
-                return new GrayscaleColor(255);
+                return new GrayscaleColor(255, 255);
             return RgbColor.White;
+        }
+
+        /// <summary>
+        /// The canvas's profile for the color space, or null when it has none.
+        /// </summary>
+        public ColorProfile GetProfile(ColorSpace colorSpace)
+        {
+            string profile = colorSpace == ColorSpace.Cmyk ? _cmykProfileFileName
+                : colorSpace == ColorSpace.Grayscale ? _grayscaleProfileFileName
+                : _rgbProfileFileName;
+            return string.IsNullOrEmpty(profile) ? null : new ColorProfile(profile);
         }
 
         /// <summary>
@@ -45,11 +56,9 @@ namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
         /// </summary>
         public void Apply(ColorConverter converter)
         {
-            string profile = converter.DestinationPixelFormat.ColorSpace == ColorSpace.Cmyk ? _cmykProfileFileName
-                : converter.DestinationPixelFormat.ColorSpace == ColorSpace.Grayscale ? _grayscaleProfileFileName
-                : _rgbProfileFileName;
-            if (!string.IsNullOrEmpty(profile))
-                converter.DestinationProfile = new ColorProfile(profile);
+            ColorProfile profile = GetProfile(converter.DestinationPixelFormat.ColorSpace);
+            if (profile != null)
+                converter.DestinationProfile = profile;
         }
     }
 }

@@ -17,10 +17,10 @@ namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
             PixelFormat pixelFormat = colorSpace == ColorSpace.Cmyk ? PixelFormat.Format40bppAcmyk
                 : colorSpace == ColorSpace.Grayscale ? PixelFormat.Format16bppAgrayscale
                 : PixelFormat.Format32bppArgb;
-            ColorConverter converter = new ColorConverter(pixelFormat);
-            if (canvas != null)
-                canvas.GetColorManagement(false).Apply(converter);
-            bitmap.Transforms.Apply(converter);
+            ColorProfile profile = canvas != null ? canvas.GetColorManagement(false).GetProfile(colorSpace) : null;
+            if (profile != null)
+                bitmap.ColorManagement.DestinationProfile = profile;
+            bitmap.ColorManagement.Convert(pixelFormat);
         }
 
         /// <summary>
