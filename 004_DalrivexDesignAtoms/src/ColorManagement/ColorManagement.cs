@@ -7,11 +7,17 @@ using Dalrivex.DesignAtoms.ColorManagement.Storage;
 using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.GmConverters;
 using Dalrivex.DesignAtoms.Model.Color;
-using Dalrivex.DesignAtoms.Model.Resources;
 using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.Transforms;
 using ColorSpace = Dalrivex.DesignAtoms.Model.Color.ColorSpace;
 using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
+using Color = Dalrivex.GraphicsMill.Color;
+using SpotColor = Dalrivex.GraphicsMill.SpotColor;
+using Ink = Dalrivex.GraphicsMill.Ink;
+using LabColor = Dalrivex.GraphicsMill.LabColor;
+using RgbColor = Dalrivex.GraphicsMill.RgbColor;
+using CmykColor = Dalrivex.GraphicsMill.CmykColor;
+using GrayscaleColor = Dalrivex.GraphicsMill.GrayscaleColor;
 
 namespace Dalrivex.DesignAtoms.ColorManagement
 {

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Dalrivex.DesignAtoms.ColorManagement.Storage;
 using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.GraphicsMill;
+using Color = Dalrivex.DesignAtoms.Model.Color.Color;
 
 namespace Dalrivex.DesignAtoms.ColorManagement
 {
