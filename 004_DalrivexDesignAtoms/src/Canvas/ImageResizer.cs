@@ -35,6 +35,8 @@ using Bitmap = Dalrivex.GraphicsMill.Bitmap;
 using ColorConverter = Dalrivex.GraphicsMill.Transforms.ColorConverter;
 using ColorSpace = Dalrivex.DesignAtoms.Model.Color.ColorSpace;
 using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
+using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
 
 namespace Dalrivex.DesignAtoms.Canvas
 {

@@ -19,6 +19,7 @@ using Point = System.Drawing.Point;
 using PointF = System.Drawing.PointF;
 using RectangleF = System.Drawing.RectangleF;
 using MathUtils = Dalrivex.DesignAtoms.Model.Math.Utils;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 
 namespace Dalrivex.DesignAtoms.Canvas
 {

@@ -35,6 +35,9 @@ using Dalrivex.DesignAtoms.Convert.TemplateStorage;
 using Autofac;
 using Autofac.Integration.WebApi;
 using Newtonsoft.Json;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
+using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
+using GmColorConverter = Dalrivex.DesignAtoms.ColorManagement.GmColorConverter;
 
 namespace Dalrivex.DesignAtoms.Configuration
 {

@@ -10,6 +10,7 @@ using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.GraphicsMill.Codecs;
 using ColorSpace = Dalrivex.DesignAtoms.Model.Color.ColorSpace;
 using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 
 namespace Dalrivex.DesignAtoms.Drawing;
 

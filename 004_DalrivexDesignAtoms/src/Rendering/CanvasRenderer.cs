@@ -35,6 +35,7 @@ using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
 using DalrivexColor = Dalrivex.GraphicsMill.Color;
 using NLog;
 using Dalrivex.DesignAtoms.Model.Extensions;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 
 namespace Dalrivex.DesignAtoms.Rendering
 {

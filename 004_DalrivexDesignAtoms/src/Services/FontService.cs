@@ -13,6 +13,7 @@ namespace Dalrivex.DesignAtoms.Services
     using Dalrivex.GraphicsMill.AdvancedDrawing;
 
     using Font = Dalrivex.GraphicsMill.AdvancedDrawing.Font;
+    using FontSettings = Dalrivex.DesignAtoms.Model.Items.FontSettings;
 
     /// <summary>
     /// Loads every font file of the font storage into one font registry and answers lookups by

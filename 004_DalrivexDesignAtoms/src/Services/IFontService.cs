@@ -10,6 +10,7 @@ namespace Dalrivex.DesignAtoms.Services
     using Dalrivex.GraphicsMill.AdvancedDrawing;
 
     using Font = Dalrivex.GraphicsMill.AdvancedDrawing.Font;
+    using FontSettings = Dalrivex.DesignAtoms.Model.Items.FontSettings;
     using GmFontStyles = Dalrivex.GraphicsMill.AdvancedDrawing.FontStyle;
 
     /// <summary>

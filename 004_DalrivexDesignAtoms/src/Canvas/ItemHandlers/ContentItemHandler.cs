@@ -41,6 +41,9 @@ using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
 using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
 using Rectangle = System.Drawing.Rectangle;
 using RectangleF = System.Drawing.RectangleF;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
+using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
+using Transform = Dalrivex.GraphicsMill.Transforms.Transform;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {

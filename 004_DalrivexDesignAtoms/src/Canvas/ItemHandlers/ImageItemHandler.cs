@@ -44,6 +44,8 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
     using RgbColor = Dalrivex.DesignAtoms.Model.Color.RgbColor;
     using Size = System.Drawing.Size;
     using Transform = Dalrivex.GraphicsMill.Transforms.Transform;
+    using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
+    using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
 
     public class ImageItemHandler : ContentItemHandler, IPipelineExtender
     {

@@ -13,6 +13,7 @@ using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 using NLog;
 using Color = Dalrivex.GraphicsMill.Color;
+using BlendMode = Dalrivex.DesignAtoms.Model.BlendMode;
 using ILogger = Dalrivex.DesignAtoms.Services.Logger.ILogger;
 using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
 using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
@@ -140,7 +141,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         /// Draws the item on the graphics; vector layers are rasterized first when asked, and a
         /// compression value means PDF output.
         /// </summary>
-        internal abstract void Draw(RenderingContext renderingContext, Graphics graphics, IImageParams destImageParams,
+        internal abstract void Draw(RenderingContext renderingContext, Dalrivex.GraphicsMill.AdvancedDrawing.Graphics graphics, IImageParams destImageParams,
             IRenderingColorSettings colorSettings, IColorProfilesProvider profilesProvider,
             bool rasterizeVectorLayers, CompressionType? pdfCompression, bool isPreview, bool isSingleColorTargetContainer, bool isPdfRenderDeviceProfileEnabled);
 
@@ -206,13 +207,15 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 color = _gmColorConverter.ToGmColor(Layer.SingleOutputColor, profilesProvider);
 
             var destinationColor = _colorManagement.ConvertColor(color, colorSettings, destinationPixelFormat, renderOnPdf);
+
+            // The converter hands back the colour it was given when no conversion is needed; the
+            // caller disposes the result, so it gets a copy of its own.
             if (ReferenceEquals(destinationColor, color))
-                destinationColor = color.GetCopy();
+                destinationColor = (Color)color.Clone();
 
-            if (IsNormalRenderingType() && opacity < 1f)
-                destinationColor.Alpha = (float)(destinationColor.Alpha * Math.Max(0f, opacity));
-
-            return destinationColor;
+            return IsNormalRenderingType() && opacity < 1f
+                ? destinationColor.ScaleAlpha(System.Math.Max(0f, opacity))
+                : destinationColor;
         }
 
         public void Dispose()

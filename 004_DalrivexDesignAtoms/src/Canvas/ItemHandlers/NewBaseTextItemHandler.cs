@@ -28,6 +28,8 @@ using Dalrivex.DesignAtoms.ExtensionMethods;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using Dalrivex.DesignAtoms.Services;
 using Dalrivex.DesignAtoms.Common;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
+using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {

@@ -24,6 +24,8 @@ using System;
 using System.Drawing.Drawing2D;
 using System.Diagnostics;
 using Dalrivex.DesignAtoms.Model.Serialization;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
+using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {

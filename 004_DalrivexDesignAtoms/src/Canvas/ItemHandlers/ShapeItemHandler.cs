@@ -21,6 +21,9 @@ using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
 using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
 using Dalrivex.DesignAtoms.ExtensionMethods;
 using xu = Dalrivex.DesignAtoms.ExtensionMethods.ColorExtensionMethods;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
+using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
+using Color = Dalrivex.GraphicsMill.Color;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {
