@@ -75,7 +75,7 @@ namespace Dalrivex.DesignAtoms.Controllers
         private readonly ITextRenderer _textRenderer;
         private readonly IExternalConverter _externalConverter;
         private readonly JsonSerializerSettings _jsonSerializerSettings;
-        private readonly MobileTextEditorCssFontGenerator _fontGenerator;
+        private readonly Helpers.MobileTextEditorCssFontGenerator _fontGenerator;
         private readonly ISourceImageParamsReader _imageParamsReader;
         private readonly IFileCacheImageParamsReader _fileCacheImageParamsReader;
         private readonly ISvgReaderFactory _svgReaderFactory;
@@ -114,7 +114,7 @@ namespace Dalrivex.DesignAtoms.Controllers
             _textRenderer = textRenderer;
             _externalConverter = new ExternalConverter(_configuration);
             _jsonSerializerSettings = jsonSerializerSettings;
-            _fontGenerator = new MobileTextEditorCssFontGenerator(_fontService, _logger);
+            _fontGenerator = new Helpers.MobileTextEditorCssFontGenerator(_fontService, _logger);
             _imageParamsReader = imageParamsReader;
             _fileCacheImageParamsReader = fileCacheImageParamsReader;
             _svgReaderFactory = svgReaderFactory;

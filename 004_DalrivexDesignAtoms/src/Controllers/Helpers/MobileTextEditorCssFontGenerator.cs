@@ -1,5 +1,5 @@
 using Dalrivex.DesignAtoms.Exceptions;
-using Dalrivex.DesignAtoms.ExtensionsMethods;
+using Dalrivex.DesignAtoms.ExtensionMethods;
 using Dalrivex.DesignAtoms.Services;
 using NLog;
 using System;
