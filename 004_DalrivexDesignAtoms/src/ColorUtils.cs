@@ -15,6 +15,18 @@ namespace Dalrivex.DesignAtoms
 {
     public static class ColorUtils
     {
+        /// <summary>
+        /// The description of the profile a colour names; a spot colour names the profile of its
+        /// ink's alternative colour.
+        /// </summary>
+        public static string GetColorProfileDescription(Color color)
+        {
+            if (color is SpotColor spotColor)
+                return spotColor.Ink?.AlternativeColor?.Profile;
+
+            return color?.Profile;
+        }
+
         public static string ConvertToLabString(GraphicsMill.LabColor color, string rgbPreview = null)
         {
             if (rgbPreview == null)
