@@ -7,6 +7,7 @@ using Dalrivex.DesignAtoms.ColorManagement.Storage;
 using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.GmConverters;
 using Dalrivex.DesignAtoms.Model.Color;
+using Dalrivex.DesignAtoms.Model.Resources;
 using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.Transforms;
 using ColorSpace = Dalrivex.DesignAtoms.Model.Color.ColorSpace;
@@ -268,7 +269,7 @@ namespace Dalrivex.DesignAtoms.ColorManagement
                 case ColorSpace.Rgb: return new RgbColor(0, 0, 0, 0);
                 case ColorSpace.Cmyk: return new CmykColor(0, 0, 0, 0, 0);
                 case ColorSpace.Grayscale: return new GrayscaleColor(0, 0);
-                default: throw new ArgumentException(Exceptions.ConNotGetDefaultColorForUnknownColorSpace);
+                default: throw new ArgumentException(Model.Resources.Exceptions.ConNotGetDefaultColorForUnknownColorSpace);
             }
         }
 

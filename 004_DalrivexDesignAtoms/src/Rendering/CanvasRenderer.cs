@@ -189,7 +189,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                 throw new ArgumentException(null, nameof(bounds));
 
             if (dpi <= 0)
-                throw new ArgumentOutOfRangeException(nameof(dpi), dpi, Exceptions.DpiOutOfRange);
+                throw new ArgumentOutOfRangeException(nameof(dpi), dpi, Model.Resources.Exceptions.DpiOutOfRange);
 
             // A null color space falls back to the enum default, which must still be one of the
             // three supported spaces.
