@@ -36,6 +36,7 @@ using DalrivexColor = Dalrivex.GraphicsMill.Color;
 using NLog;
 using Dalrivex.DesignAtoms.Model.Extensions;
 using RenderingConfig = Dalrivex.DesignAtoms.Configuration.RenderingConfig;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 
 namespace Dalrivex.DesignAtoms.Rendering
 {

@@ -42,6 +42,9 @@ using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
 using Rectangle = System.Drawing.Rectangle;
 using RectangleF = System.Drawing.RectangleF;
 using RenderingConfig = Dalrivex.DesignAtoms.Configuration.RenderingConfig;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
+using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
+using Transform = Dalrivex.GraphicsMill.Transforms.Transform;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {
