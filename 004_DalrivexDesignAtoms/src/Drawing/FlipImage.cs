@@ -105,7 +105,7 @@ public class FlipImage
     /// Mirrors around the image center: with width 200, a point at x=50 becomes 50-100=-50, then
     /// 50, then 150 after flipX.
     /// </summary>
-    private void RenderFlipped(Graphics graphics, ImageReader imageReader, bool flipX, bool flipY, Pipeline image)
+    private void RenderFlipped(Dalrivex.GraphicsMill.AdvancedDrawing.Graphics graphics, ImageReader imageReader, bool flipX, bool flipY, Pipeline image)
     {
         const int ltr = 1;
         const int rtl = -1;

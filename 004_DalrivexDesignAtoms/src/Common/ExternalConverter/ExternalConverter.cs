@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.Configuration.ConvertersConfig;
-using Dalrivex.DesignAtoms.Utils;
 using Dalrivex.GraphicsMill.Codecs;
 using NLog;
 

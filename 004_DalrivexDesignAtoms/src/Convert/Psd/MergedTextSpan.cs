@@ -39,6 +39,7 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
         public float HorizontalScale => _firstSpan.HorizontalScale;
 
         public float Tracking => _firstSpan.Tracking;
+        public float Leading => _firstSpan.Leading;
 
         public FontCaps Caps => _firstSpan.Caps;
 
