@@ -32,6 +32,9 @@ using Path = Dalrivex.DesignAtoms.Model.Math.Path;
 using Pen = Dalrivex.GraphicsMill.AdvancedDrawing.Pen;
 using ResizeGripsPermissions = Dalrivex.DesignAtoms.Model.Items.ResizeGripsPermissions;
 using SolidBrush = Dalrivex.GraphicsMill.AdvancedDrawing.SolidBrush;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
+using Item = Dalrivex.DesignAtoms.Model.Items.Item;
+using ImageItem = Dalrivex.DesignAtoms.Model.Items.ImageItem;
 
 namespace Dalrivex.DesignAtoms.Convert
 {

@@ -10,7 +10,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Dalrivex.DesignAtoms.Canvas;
 using Dalrivex.DesignAtoms.Canvas.Collection;
-using Dalrivex.DesignAtoms.Canvas.ImageLoader;
+using static Dalrivex.DesignAtoms.Canvas.ImageLoader;
 using Dalrivex.DesignAtoms.Common;
 using Dalrivex.DesignAtoms.Common.ExternalConverter;
 using Dalrivex.DesignAtoms.Configuration;
@@ -41,6 +41,9 @@ using Dalrivex.DesignAtoms.Exceptions;
 using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.DesignAtoms.Serialization.Json.Product;
 using Path = Dalrivex.DesignAtoms.Model.Math.Path;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
+using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
+using PointF = System.Drawing.PointF;
 
 namespace Dalrivex.DesignAtoms.Convert
 {

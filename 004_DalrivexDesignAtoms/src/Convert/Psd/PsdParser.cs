@@ -10,12 +10,10 @@ using Dalrivex.DesignAtoms.Convert.TemplateStorage;
 using Dalrivex.DesignAtoms.Exceptions;
 using Dalrivex.DesignAtoms.ExtensionMethods;
 using Dalrivex.DesignAtoms.GmConverters;
-using Dalrivex.DesignAtoms.Interfaces;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.DesignAtoms.Model.Configuration;
 using Dalrivex.DesignAtoms.Model.Items;
-using Dalrivex.DesignAtoms.Model.Items.ItemEffects;
 using Dalrivex.DesignAtoms.Model.Math;
 using Dalrivex.DesignAtoms.Services;
 using Dalrivex.GraphicsMill;
@@ -39,6 +37,10 @@ using Dalrivex.DesignAtoms.Canvas;
 using Dalrivex.DesignAtoms.ColorManagement;
 using StrokeSettings = Dalrivex.DesignAtoms.Model.Items.StrokeSettings;
 using ShadowSettings = Dalrivex.DesignAtoms.Model.Items.ShadowSettings;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
+using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
+using Item = Dalrivex.DesignAtoms.Model.Items.Item;
+using ImageItem = Dalrivex.DesignAtoms.Model.Items.ImageItem;
 
 namespace Dalrivex.DesignAtoms.Convert.Psd
 {

@@ -15,6 +15,7 @@ using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.GraphicsMill.Codecs.Psd;
 using NLog;
 using TextAlignment = Dalrivex.DesignAtoms.Model.Items.TextAlignment;
+using ParagraphSettings = Dalrivex.DesignAtoms.Model.Items.ParagraphSettings;
 
 namespace Dalrivex.DesignAtoms.Convert.Psd
 {
