@@ -1,11 +1,7 @@
 using Dalrivex.DesignAtoms.Convert.Unit;
-using Dalrivex.DesignAtoms.ImageTemplate;
 using Dalrivex.DesignAtoms.Model;
-using Dalrivex.DesignAtoms.Model.Images;
 using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.DesignAtoms.Model.Math;
-using Dalrivex.DesignAtoms.Model.Mockup.CropMark;
-using Dalrivex.DesignAtoms.Model.Text;
 using Dalrivex.DesignAtoms.Model.Utils;
 using Dalrivex.DesignAtoms.Canvas.Collection;
 using Dalrivex.GraphicsMill;
