@@ -66,12 +66,12 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
             var log = $"type '{type}' name '{name}'";
             try
             {
-                _logger.TraceExt($"GetStream. Start: {log}", callerMember: "GetStream");
+                _logger.TraceExt($"GetStream. Start: {log}", methodName: "GetStream");
 
                 var stream = GetStreamByName(type, name);
 
                 // The stream is always a MemoryStream here, so Length is available.
-                _logger.TraceExt($"GetStream. Finish: {log} size '{stream.Length}'", callerMember: "GetStream");
+                _logger.TraceExt($"GetStream. Finish: {log} size '{stream.Length}'", methodName: "GetStream");
 
                 return stream;
             }
@@ -81,12 +81,12 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
                 // the rethrow, which keeps the original stack trace.
                 ex.Name = name;
                 ex.Type = type;
-                _logger.ErrorExt(ex, $"GetStream. Not found: {log} path '{ex.Path}'", callerMember: "GetStream");
+                _logger.ErrorExt(ex, $"GetStream. Not found: {log} path '{ex.Path}'", methodName: "GetStream");
                 throw;
             }
             catch (Exception ex)
             {
-                _logger.ErrorExt(ex, $"GetStream. Fail: {log}", callerMember: "GetStream");
+                _logger.ErrorExt(ex, $"GetStream. Fail: {log}", methodName: "GetStream");
                 throw;
             }
         }
@@ -96,14 +96,14 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
             var log = $"type '{type}' name '{name}'";
             try
             {
-                _logger.TraceExt($"GetMetadata. Start: {log}", callerMember: "GetMetadata");
+                _logger.TraceExt($"GetMetadata. Start: {log}", methodName: "GetMetadata");
 
                 // Always reads the file system and refreshes the cache and mapping. A cached entry
                 // is not used here.
                 var metadata = GetMetadataFromStorageByName(type, name);
 
                 _logger.TraceExt($"GetMetadata. Finish: {log} path '{metadata.Path}' size '{metadata.FileSize}' " +
-                                 $"date '{metadata.LastModified:dd/MM/yyyy hh:mm:ss}'", callerMember: "GetMetadata");
+                                 $"date '{metadata.LastModified:dd/MM/yyyy hh:mm:ss}'", methodName: "GetMetadata");
 
                 return metadata;
             }
@@ -111,12 +111,12 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
             {
                 ex.Name = name;
                 ex.Type = type;
-                _logger.ErrorExt(ex, $"GetMetadata. Not found: {log} path '{ex.Path}'", callerMember: "GetMetadata");
+                _logger.ErrorExt(ex, $"GetMetadata. Not found: {log} path '{ex.Path}'", methodName: "GetMetadata");
                 throw;
             }
             catch (Exception ex)
             {
-                _logger.ErrorExt(ex, $"GetMetadata. Fail: {log}", callerMember: "GetMetadata");
+                _logger.ErrorExt(ex, $"GetMetadata. Fail: {log}", methodName: "GetMetadata");
                 throw;
             }
         }
@@ -126,7 +126,7 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
             var log = $"type '{type}' name '{name}'";
             try
             {
-                _logger.TraceExt($"IsExists. Start: {log}", callerMember: "IsExists");
+                _logger.TraceExt($"IsExists. Start: {log}", methodName: "IsExists");
 
                 // A cache hit only counts if the mapped file still exists. A stale entry is purged
                 // on the way.
@@ -134,7 +134,7 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
                 if (GetMetadataFromCache(pathByMappingName, type) != null)
                 {
                     _logger.TraceExt($"IsExists. Found in cache: {log} path '{pathByMappingName}'",
-                        callerMember: "IsExists");
+                        methodName: "IsExists");
                     return true;
                 }
 
@@ -144,17 +144,17 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
                 if (File.Exists(actualFilePath))
                 {
                     _logger.TraceExt($"IsExists. Found in file system: {log} path '{actualFilePath}'",
-                        callerMember: "IsExists");
+                        methodName: "IsExists");
                     return true;
                 }
 
                 _logger.TraceExt($"IsExists. Not found in file system: {log} path '{actualFilePath}'",
-                    callerMember: "IsExists");
+                    methodName: "IsExists");
                 return false;
             }
             catch (Exception ex)
             {
-                _logger.ErrorExt(ex, $"IsExists. Fail: {log}", callerMember: "IsExists");
+                _logger.ErrorExt(ex, $"IsExists. Fail: {log}", methodName: "IsExists");
                 throw;
             }
         }
@@ -184,7 +184,7 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
             // propagates instead of TemplateImageNotFoundException.
             if (!File.Exists(path))
             {
-                _logger.ErrorExt($"GetStreamByPath. Not found: path '{path}'", callerMember: "GetStreamByPath");
+                _logger.ErrorExt($"GetStreamByPath. Not found: path '{path}'", methodName: "GetStreamByPath");
                 throw new TemplateImageNotFoundException(StorageName, path: path);
             }
 
@@ -196,7 +196,7 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
                 memStream.Position = 0;
 
                 _logger.TraceExt($"GetStreamByPath. Downloaded: path '{path}' size '{memStream.Length}'",
-                    callerMember: "GetStreamByPath");
+                    methodName: "GetStreamByPath");
 
                 return memStream;
             }
@@ -232,7 +232,7 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
                 // carries a null Path.
                 if (!File.Exists(path))
                 {
-                    _logger.ErrorExt($"GetMetadataFromStorageByPath. Not found: {log}", callerMember: "GetMetadataFromStorageByPath");
+                    _logger.ErrorExt($"GetMetadataFromStorageByPath. Not found: {log}", methodName: "GetMetadataFromStorageByPath");
                     throw new TemplateImageNotFoundException(StorageName, path: path);
                 }
 
@@ -249,7 +249,7 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
             catch (Exception ex)
             {
                 // A not-found error is logged both above and here before it propagates.
-                _logger.ErrorExt(ex, $"GetMetadataFromStorageByPath. Fail: {log}", callerMember: "GetMetadataFromStorageByPath");
+                _logger.ErrorExt(ex, $"GetMetadataFromStorageByPath. Fail: {log}", methodName: "GetMetadataFromStorageByPath");
                 throw;
             }
         }
@@ -266,7 +266,7 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
             // returned so callers resolve the path again.
             if (path != null && !File.Exists(path))
             {
-                _logger.TraceExt($"GetPathByMappingName. Not found: path '{path}'", callerMember: "GetPathByMappingName");
+                _logger.TraceExt($"GetPathByMappingName. Not found: path '{path}'", methodName: "GetPathByMappingName");
                 // Because the file is missing, GetNameByMappingPath clears both maps itself and
                 // returns null, so RemoveNameAndPathMapping is skipped.
                 RemoveMetadataFromCache(type, path);
@@ -276,7 +276,7 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
             _logger.TraceExt(
                 string.IsNullOrEmpty(path)
                     ? $"GetPathByMappingName. Not found: name '{name}'"
-                    : $"GetPathByMappingName. Found: name '{name}' path '{path}'", callerMember: "GetPathByMappingName");
+                    : $"GetPathByMappingName. Found: name '{name}' path '{path}'", methodName: "GetPathByMappingName");
 
             return path;
         }
@@ -285,7 +285,7 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
         {
             if (path != null && !File.Exists(path))
             {
-                _logger.TraceExt($"GetNameByMappingPath. Not found: path '{path}'", callerMember: "GetNameByMappingPath");
+                _logger.TraceExt($"GetNameByMappingPath. Not found: path '{path}'", methodName: "GetNameByMappingPath");
 
                 if (_imagesNamesByPathDict.ContainsKey(path))
                     _imagesNamesByPathDict.TryRemove(path, out var dummy);
@@ -308,7 +308,7 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
             _logger.TraceExt(
                 string.IsNullOrEmpty(name)
                     ? $"GetNameByMappingPath. Not found: path '{path}'"
-                    : $"GetNameByMappingPath. Found: path '{path}' name '{name}'", callerMember: "GetNameByMappingPath");
+                    : $"GetNameByMappingPath. Found: path '{path}' name '{name}'", methodName: "GetNameByMappingPath");
 
             return name;
         }
@@ -316,7 +316,7 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
         private void SetNameAndPathMapping(TemplateImageType type, string name, string path)
         {
             _logger.TraceExt($"SetNameAndPathMapping. Set: name '{name}' path '{path}'",
-                callerMember: "SetNameAndPathMapping");
+                methodName: "SetNameAndPathMapping");
 
             // AddOrUpdate overwrites any existing entry, so the last resolution of a name or path
             // wins.
@@ -342,21 +342,21 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
             // removed.
             if (_imagesPathsByNameDict.TryRemove(GetKeyForGettingPathByName(type, name), out var removedPath))
                 _logger.TraceExt($"RemoveNameAndPathMapping. Removed: name '{name}' mapped path '{removedPath}'",
-                    callerMember: "RemoveNameAndPathMapping");
+                    methodName: "RemoveNameAndPathMapping");
             else
             {
                 var message = $"RemoveNameAndPathMapping. Fail: {log}";
-                _logger.ErrorExt(message, callerMember: "RemoveNameAndPathMapping");
+                _logger.ErrorExt(message, methodName: "RemoveNameAndPathMapping");
                 throw new Exception(message);
             }
 
             if (_imagesNamesByPathDict.TryRemove(path, out var removedName))
                 _logger.TraceExt($"RemoveNameAndPathMapping. Removed: path '{path}' mapped name '{removedName}'",
-                    callerMember: "RemoveNameAndPathMapping");
+                    methodName: "RemoveNameAndPathMapping");
             else
             {
                 var message = $"RemoveNameAndPathMapping. Fail: {log}";
-                _logger.ErrorExt(message, callerMember: "RemoveNameAndPathMapping");
+                _logger.ErrorExt(message, methodName: "RemoveNameAndPathMapping");
                 throw new Exception(message);
             }
         }
@@ -375,7 +375,7 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
             _cache.Add(path, metadata);
 
             _logger.TraceExt($"AddMetadataToCache. Added: path '{path}' name '{metadata.Name}' " +
-                             $"size '{metadata.FileSize}' date '{metadata.LastModified:dd/MM/yyyy hh:mm:ss}'", callerMember: "AddMetadataToCache");
+                             $"size '{metadata.FileSize}' date '{metadata.LastModified:dd/MM/yyyy hh:mm:ss}'", methodName: "AddMetadataToCache");
         }
 
         private LocalImageTemplateMetadata GetMetadataFromCache(string path, TemplateImageType type)
@@ -388,7 +388,7 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
 
             if (imageMetadata == null)
             {
-                _logger.TraceExt($"GetMetadataFromCache. Not found: path '{path}'", callerMember: "GetMetadataFromCache");
+                _logger.TraceExt($"GetMetadataFromCache. Not found: path '{path}'", methodName: "GetMetadataFromCache");
                 return null;
             }
 
@@ -396,13 +396,13 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
             if (imageMetadata.Path != null && !File.Exists(imageMetadata.Path))
             {
                 var info = $"GetMetadataFromCache. File not found: path '{path}'";
-                _logger.TraceExt(info, callerMember: "GetMetadataFromCache");
+                _logger.TraceExt(info, methodName: "GetMetadataFromCache");
                 RemoveMetadataFromCache(type, imageMetadata.Path);
                 return null;
             }
 
             _logger.TraceExt($"GetMetadataFromCache. Found: path '{path}' name '{imageMetadata.Name}' " +
-                             $"size '{imageMetadata.FileSize}' date '{imageMetadata.LastModified:dd/MM/yyyy hh:mm:ss}'", callerMember: "GetMetadataFromCache");
+                             $"size '{imageMetadata.FileSize}' date '{imageMetadata.LastModified:dd/MM/yyyy hh:mm:ss}'", methodName: "GetMetadataFromCache");
 
             return imageMetadata;
         }
@@ -413,12 +413,31 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
 
             _cache.Remove(path);
 
-            _logger.TraceExt($"RemoveMetadataFromCache. Removed: path '{path}'", callerMember: "RemoveMetadataFromCache");
+            _logger.TraceExt($"RemoveMetadataFromCache. Removed: path '{path}'", methodName: "RemoveMetadataFromCache");
         }
 
         #endregion
 
         #region Construct a template path
+
+        /// <summary>
+        /// Resolves a name to a path in the folder of its type: designs, mockups and sources each
+        /// in their own folder, configs beside their design or mockup.
+        /// </summary>
+        private string GetFilePath(TemplateImageType type, string name, string defaultExt, string ext)
+        {
+            switch (type)
+            {
+                case TemplateImageType.Design:
+                    return GetDesignFilePath(name, ext);
+                case TemplateImageType.Mockup:
+                    return GetMockupFilePath(name, defaultExt, ext);
+                case TemplateImageType.Source:
+                    return GetImageSourceFilePath(name, defaultExt, ext);
+                default:
+                    return GetConfigFilePath(type, name, defaultExt, ext);
+            }
+        }
 
         private string GetDesignFilePath(string name, string ext = null)
         {
