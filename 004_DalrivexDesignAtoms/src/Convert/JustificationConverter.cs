@@ -17,13 +17,13 @@ public static class JustificationConverter
     {
         switch (justification)
         {
-            case IT.LeftAligned:
+            case IT.LeftAlign:
                 return TwT.Left;
             case IT.LeftJustified:
                 return TwT.JustifyLastLineLeft;
-            case IT.RightAligned:
+            case IT.RightAlign:
                 return TwT.Right;
-            case IT.CenterAligned:
+            case IT.CenterAlign:
                 return TwT.Center;
             case IT.RightJustified:
                 return TwT.JustifyLastLineRight;
@@ -45,17 +45,17 @@ public static class JustificationConverter
         {
             case PT.Left:
                 return TwT.Left;
-            case PT.RightJustified:
+            case PT.JustifyLastRight:
                 return TwT.JustifyLastLineRight;
-            case PT.FullyJustified:
+            case PT.Full:
                 return TwT.Justify;
-            case PT.CenterJustified:
+            case PT.JustifyLastCenter:
                 return TwT.JustifyLastLineCenter;
             case PT.Right:
                 return TwT.Right;
             case PT.Center:
                 return TwT.Center;
-            case PT.LeftJustified:
+            case PT.JustifyLastLeft:
                 return TwT.JustifyLastLineLeft;
             default:
                 return TwT.Left;

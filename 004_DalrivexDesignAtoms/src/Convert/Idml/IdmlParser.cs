@@ -353,7 +353,6 @@ namespace Dalrivex.DesignAtoms.Convert.Idml
                 item.Color = _gmColorConverter.FromGmColor(color);
             }
 
-            item.Alignment = TextStoryParser.GetAlignment(story) ?? item.Alignment;
             item.Underline = TextStoryParser.GetUnderline(story) ?? item.Underline;
             item.Tracking = TextStoryParser.GetTracking(story) ?? item.Tracking;
             item.Leading = TextStoryParser.GetLeading(story) ?? item.Leading;
@@ -365,6 +364,10 @@ namespace Dalrivex.DesignAtoms.Convert.Idml
             item.Stroke = TextStoryParser.GetStrokeSettings(story, _gmColorConverter) ?? item.Stroke;
             item.OverprintText = TextStoryParser.GetTextOverprint(story);
             item.ParagraphSettings = TextStoryParser.GetParagraphSettings(story, item.ParagraphSettings);
+            if (item.ParagraphSettings != null)
+            {
+                item.Alignment = item.ParagraphSettings.Justification;
+            }
 
             if (context != null)
             {

@@ -16,7 +16,7 @@ using System.Text.RegularExpressions;
 using Dalrivex.DesignAtoms.ExtensionMethods;
 using System.Globalization;
 using NLog;
-using TextAlignment = Dalrivex.DesignAtoms.Model.Items.TextAlignment;
+using TextAlignment = Dalrivex.GraphicsMill.AdvancedDrawing.TextAlignment;
 
 namespace Dalrivex.DesignAtoms.Convert.Idml
 {
