@@ -1,3 +1,5 @@
+using System;
+using Dalrivex.DesignAtoms.Convert;
 using Dalrivex.DesignAtoms.GmConverters;
 using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.DesignAtoms.Model.Items;
@@ -5,6 +7,8 @@ using Xunit;
 using GmFeature = Dalrivex.GraphicsMill.AdvancedDrawing.OpenTypeFeature;
 using GmFeatureTag = Dalrivex.GraphicsMill.AdvancedDrawing.OpenTypeFeatureTag;
 using GmMatrix = Dalrivex.GraphicsMill.Transforms.Matrix;
+using IdmlJustification = Dalrivex.GraphicsMill.Codecs.Idml.Justification;
+using PsdJustification = Dalrivex.GraphicsMill.Codecs.Psd.TextJustification;
 
 namespace Dalrivex.DesignAtoms.Tests
 {
@@ -48,6 +52,14 @@ namespace Dalrivex.DesignAtoms.Tests
             Assert.Equal(ColorSpace.Cmyk, PixelFormat.Format32bppCmyk.GetColorSpace());
             Assert.Equal(PixelFormat.Format40bppAcmyk, PixelFormat.Format32bppCmyk.AddAlpha());
             Assert.Equal(PixelFormat.Format24bppRgb, PixelFormat.Format32bppArgb.DiscardAlpha());
+        }
+
+        [Fact]
+        public void LayeredAndPackageJustificationsBecomeModelAlignments()
+        {
+            Assert.Equal(TextAlignment.JustifyLastLineRight, JustificationConverter.ConvertJustificationFromPsd(PsdJustification.JustifyLastRight));
+            Assert.Equal(TextAlignment.Justify, JustificationConverter.ConvertJustificationFromIdml(IdmlJustification.FullyJustified));
+            Assert.Throws<NotImplementedException>(() => JustificationConverter.ConvertJustificationFromIdml(IdmlJustification.ToBindingSide));
         }
     }
 }
