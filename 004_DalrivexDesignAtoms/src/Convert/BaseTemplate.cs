@@ -10,6 +10,7 @@ namespace Dalrivex.DesignAtoms.Convert
     using Dalrivex.DesignAtoms.Model.Items;
     using Dalrivex.DesignAtoms.Model.Math;
     using Newtonsoft.Json;
+    using Path = System.IO.Path;
 
     /// <summary>
     /// Holds the settings shared by all template kinds: guide lines, folding lines, spines and

@@ -35,6 +35,7 @@ using SolidBrush = Dalrivex.GraphicsMill.AdvancedDrawing.SolidBrush;
 using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 using Item = Dalrivex.DesignAtoms.Model.Items.Item;
 using ImageItem = Dalrivex.DesignAtoms.Model.Items.ImageItem;
+using Exception = System.Exception;
 
 namespace Dalrivex.DesignAtoms.Convert
 {
@@ -284,13 +285,13 @@ namespace Dalrivex.DesignAtoms.Convert
 
         public static AutoLayoutSettings.AutoLayoutAlignItems? ConvertAutoLayoutAlign(TemplateConfig.AutoLayoutAlignItems? autoLayoutAlignItems)
         {
-            // A null align value maps to Stretch, while Auto and unknown values map to null.
+            // A null align value maps to None, while Auto and unknown values map to null.
             if (autoLayoutAlignItems != null)
             {
                 switch (autoLayoutAlignItems.Value)
                 {
                     case TemplateConfig.AutoLayoutAlignItems.None:
-                        return AutoLayoutSettings.AutoLayoutAlignItems.Stretch;
+                        return AutoLayoutSettings.AutoLayoutAlignItems.None;
                     case TemplateConfig.AutoLayoutAlignItems.Auto:
                         return null;
                     case TemplateConfig.AutoLayoutAlignItems.Center:
@@ -304,7 +305,7 @@ namespace Dalrivex.DesignAtoms.Convert
                 }
             }
 
-            return AutoLayoutSettings.AutoLayoutAlignItems.Stretch;
+            return AutoLayoutSettings.AutoLayoutAlignItems.None;
         }
 
         public static BooleanAndAuto GetRichTextModeFromItem(BaseTextItem textItem, IFrameConfig frameConfig)
@@ -411,7 +412,7 @@ namespace Dalrivex.DesignAtoms.Convert
             {
                 // The handler works on a deep clone so measuring the bounds cannot change the item
                 // being configured.
-                var itemCopy = item.DeepClone();
+                var itemCopy = item.DeepClone<Item>();
                 using var handler = itemHandlerFactory.CreateItemHandler(itemCopy);
                 var bounds = handler.Bounds;
                 (handler as PlaceholderItemHandler)?.UpdateContentAndFrames(h => bounds = RectangleF.Union(h.Bounds, bounds));

@@ -44,6 +44,7 @@ using Path = Dalrivex.DesignAtoms.Model.Math.Path;
 using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
 using PointF = System.Drawing.PointF;
+using Exception = System.Exception;
 
 namespace Dalrivex.DesignAtoms.Convert
 {
@@ -680,7 +681,7 @@ namespace Dalrivex.DesignAtoms.Convert
                     // Work is done on a temporary surface and a clone of the print area. The
                     // results are merged back into the real surface only after parsing succeeds,
                     // which keeps a second print area from overwriting the first.
-                    var tmpPrintArea = printArea.DeepClone(null);
+                    var tmpPrintArea = printArea.DeepClone<PrintArea>(null);
                     if (reader is PsdReader)
                     {
                         tmpSurface.PrintAreas.Add(surface.PrintAreas[printAreaIndex].Clone() as PrintArea);
@@ -1480,7 +1481,7 @@ namespace Dalrivex.DesignAtoms.Convert
             var originalSurface = stateProduct.Surfaces[surfaceNumber];
             if (originalSurface != null)
             {
-                var newSurface = originalSurface.DeepClone(null, false);
+                var newSurface = originalSurface.DeepClone<Surface>(null, false);
 
                 var notFoundFonts = ApplySurfaceTemplate(newSurface, template);
                 ApplyBaseTemplateParameters(newSurface, template);

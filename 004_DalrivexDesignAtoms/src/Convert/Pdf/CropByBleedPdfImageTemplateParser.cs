@@ -7,6 +7,7 @@ using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.DesignAtoms.Model.Math;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using Dalrivex.GraphicsMill.Codecs;
+using PointF = System.Drawing.PointF;
 
 namespace Dalrivex.DesignAtoms.Convert.Pdf
 {
@@ -31,7 +32,7 @@ namespace Dalrivex.DesignAtoms.Convert.Pdf
                 var trimBox = imageReader.Frames[0].TrimBox;
 
                 using (var cropFile = new CropPdfImage())
-                using (Stream stream = cropFile.Run((ImageReader)imageReader, 0, trimBox))
+                using (Stream stream = cropFile.Run(imageReader, 0, trimBox))
                 {
                     // Size follows the trim box, not the full page, so the item matches the
                     // cropped image dimensions.

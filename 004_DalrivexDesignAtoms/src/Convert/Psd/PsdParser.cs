@@ -41,6 +41,14 @@ using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
 using Item = Dalrivex.DesignAtoms.Model.Items.Item;
 using ImageItem = Dalrivex.DesignAtoms.Model.Items.ImageItem;
+using Exception = System.Exception;
+using PixelFormat = Dalrivex.GraphicsMill.PixelFormat;
+using RgbColor = Dalrivex.GraphicsMill.RgbColor;
+using CmykColor = Dalrivex.GraphicsMill.CmykColor;
+using ParagraphSettings = Dalrivex.DesignAtoms.Model.Items.ParagraphSettings;
+using OpenTypeFeatureTag = Dalrivex.DesignAtoms.Model.Items.OpenTypeFeatureTag;
+using ResizeGripsPermissions = Dalrivex.DesignAtoms.Model.Items.ResizeGripsPermissions;
+using Dalrivex.DesignAtoms.Model.Math.ExtensionMethods;
 
 namespace Dalrivex.DesignAtoms.Convert.Psd
 {
@@ -816,7 +824,7 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
 
         private bool IsChannelContainersHasElements(Model.Surface surface)
         {
-            var channelContainers = surface.Containers.Where(c => c.RenderingType != SurfaceContainerRenderingType.Regular).ToArray();
+            var channelContainers = surface.Containers.Where(c => c.RenderingType != RenderingType.Normal).ToArray();
             return channelContainers.Any() && channelContainers.SelectMany(c => c.Items).ToArray().Length > 0;
         }
 
@@ -869,7 +877,7 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
                     PreviewTextureSource = new ImageItem.ImageSource
                     {
                         StorageId = fileId,
-                        Type = ImageItem.ImageSource.SourceType.Cache
+                        Type = ImageItem.ImageSource.SourceType.FileCache
                     },
                     OutputColor = outputColor
                 };

@@ -15,7 +15,8 @@ using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.GraphicsMill.Codecs.Psd;
 using NLog;
 using TextAlignment = Dalrivex.DesignAtoms.Model.Items.TextAlignment;
-using ParagraphSettings = Dalrivex.DesignAtoms.Model.Items.ParagraphSettings;
+using ParagraphSettings = Dalrivex.GraphicsMill.Codecs.Psd.ParagraphSettings;
+using OpenTypeFeatureTag = Dalrivex.GraphicsMill.AdvancedDrawing.OpenTypeFeatureTag;
 
 namespace Dalrivex.DesignAtoms.Convert.Psd
 {

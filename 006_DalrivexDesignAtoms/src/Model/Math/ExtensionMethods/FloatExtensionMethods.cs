@@ -21,5 +21,10 @@ namespace Dalrivex.DesignAtoms.Model.Math.ExtensionMethods
         {
             return Utils.ConvertPointsToPixels(dpi, points);
         }
+
+        public static double ConvertRadianToDegree(this double angle)
+        {
+            return angle * 180.0 / System.Math.PI;
+        }
     }
 }
