@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Dalrivex.DesignAtoms.Common.Caching;
+using Dalrivex.DesignAtoms.Convert;
 using Dalrivex.DesignAtoms.Convert.TemplateStorage;
 using Xunit;
 
@@ -45,6 +46,13 @@ namespace Dalrivex.DesignAtoms.Tests
             var error = Assert.Throws<TemplateImageNotFoundException>(() => storage.GetStream(TemplateImageType.Source, "card"));
             Assert.Equal("card", error.Name);
             Assert.Equal(TemplateImageType.Source, error.Type);
+        }
+
+        [Fact]
+        public void TemplateConfigSitsBesideTheDesignWithoutItsPackageExtension()
+        {
+            Assert.Equal(Path.Combine("a", "card.json"), new MultipageTemplate { Filename = Path.Combine("a", "card.IDML") }.ConfigFileName);
+            Assert.Equal(Path.Combine("a", "card.pdf.json"), new MultipageTemplate { Filename = Path.Combine("a", "card.pdf") }.ConfigFileName);
         }
 
         public void Dispose()
