@@ -20,6 +20,20 @@ public static unsafe class ImagingHelper
 		System.Threading.Interlocked.Increment(ref s_libInstances);
 	}
 
+	private static string s_tempPath = System.IO.Path.GetTempPath();
+
+	/// <summary>Sets the folder the engine writes temporary files to.</summary>
+	public static void SetTempPath(string path)
+	{
+		s_tempPath = path;
+	}
+
+	/// <summary>Gets the folder the engine writes temporary files to.</summary>
+	public static string TempPath
+	{
+		get { return s_tempPath; }
+	}
+
 	/// <summary>Gets the engine bitmap held by bitmap data.</summary>
 	public static EngineBitmap BitmapData_Get(BitmapData* data)
 	{
