@@ -70,6 +70,10 @@ public static unsafe partial class NativeMethods
 
 	public static double GetDpiX(Container* container) { return Of(container).DpiX; }
 
+	public static double GetWidth(Container* container) { return Of(container).Width; }
+
+	public static double GetHeight(Container* container) { return Of(container).Height; }
+
 	public static double GetDpiY(Container* container) { return Of(container).DpiY; }
 
 	public static double GetOpacity(Container* container) { return Of(container).Opacity; }

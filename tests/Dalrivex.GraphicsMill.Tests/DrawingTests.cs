@@ -48,5 +48,21 @@ namespace Dalrivex.GraphicsMill.Tests
                     Assert.Equal(White, Argb(bitmap, x, 55));
             }
         }
+    
+        [Fact]
+        public void ContainerDrawingIsReplayedAtTheOffset()
+        {
+            using (Bitmap bitmap = new Bitmap(20, 20, PixelFormat.Format24bppRgb, RgbColor.FromRgb(255, 255, 255)))
+            using (GraphicsContainer container = new GraphicsContainer(10, 10, 72, 72))
+            {
+                using (Path path = Path.CreateRectanglePath(new RectangleF(0, 0, 4, 4)))
+                {
+                    container.GetGraphics().FillPath(new SolidBrush(RgbColor.FromRgb(0, 0, 255)), path);
+                }
+                bitmap.GetAdvancedGraphics().DrawContainer(container, 10, 10);
+                Assert.Equal(System.Drawing.Color.FromArgb(0, 0, 255).ToArgb(), Argb(bitmap, 12, 12));
+                Assert.Equal(White, Argb(bitmap, 2, 2));
+            }
+        }
     }
 }

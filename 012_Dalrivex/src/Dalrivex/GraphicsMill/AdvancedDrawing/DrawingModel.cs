@@ -121,6 +121,32 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 
     public sealed partial class GraphicsContainer
     {
+        private readonly System.Collections.Generic.List<Action<System.Drawing.Graphics>> _drawings = new System.Collections.Generic.List<Action<System.Drawing.Graphics>>();
+
+        /// <summary>Keeps a drawing made on the container.</summary>
+        internal void Record(Action<System.Drawing.Graphics> drawing)
+        {
+            _drawings.Add(drawing);
+        }
+
+        /// <summary>Gets the drawings made on the container, in order.</summary>
+        internal System.Collections.Generic.IEnumerable<Action<System.Drawing.Graphics>> Drawings
+        {
+            get { return _drawings; }
+        }
+
+        /// <summary>Gets the width of the container.</summary>
+        public unsafe float Width
+        {
+            get { return (float)NativeMethods.GetWidth(NativeMethods.GetContainer(IfwGraphicsContainer)); }
+        }
+
+        /// <summary>Gets the height of the container.</summary>
+        public unsafe float Height
+        {
+            get { return (float)NativeMethods.GetHeight(NativeMethods.GetContainer(IfwGraphicsContainer)); }
+        }
+
         /// <summary>Creates the container block of the size and resolution.</summary>
         private unsafe void InitNative(float width, float height, float dpiX, float dpiY)
         {

@@ -163,6 +163,13 @@ namespace Dalrivex.GraphicsMill.Codecs
             get { return _quality; }
         }
 
+        internal override void Setup(WriterSettings settings)
+        {
+            JpegSettings jpeg = settings as JpegSettings;
+            if (jpeg != null)
+                Quality = jpeg.Quality;
+        }
+
         public override PixelFormat GetAppropriatePixelFormat(PixelFormat format)
         {
             return PixelFormat.Format24bppRgb;

@@ -87,7 +87,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         }
 
         /// <summary>Gets the box the glyphs of the text cover, relative to the first baseline.</summary>
-        internal RectangleF GetBlackBox(FontRegistry fontRegistry, float dpiX, float dpiY)
+        public RectangleF GetBlackBox(FontRegistry fontRegistry, float dpiX, float dpiY)
         {
             using (GraphicsPath path = CreateOutline(dpiY))
             {
@@ -222,11 +222,9 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
                 throw new ArgumentNullException("brush");
             if (path == null)
                 throw new ArgumentNullException("path");
-            using (GraphicsPath outline = path.ToGraphicsPath())
-            using (System.Drawing.Brush gdiBrush = brush.ToGdiplusBrush())
-            {
-                Render(g => g.FillPath(gdiBrush, outline));
-            }
+            GraphicsPath outline = path.ToGraphicsPath();
+            System.Drawing.Brush gdiBrush = brush.ToGdiplusBrush();
+            Render(g => g.FillPath(gdiBrush, outline), outline, gdiBrush);
         }
 
         /// <summary>Strokes the outline of the path with the pen.</summary>
@@ -236,11 +234,9 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
                 throw new ArgumentNullException("pen");
             if (path == null)
                 throw new ArgumentNullException("path");
-            using (GraphicsPath outline = path.ToGraphicsPath())
-            using (System.Drawing.Pen gdiPen = ToGdiplusPen(pen))
-            {
-                Render(g => g.DrawPath(gdiPen, outline));
-            }
+            GraphicsPath outline = path.ToGraphicsPath();
+            System.Drawing.Pen gdiPen = ToGdiplusPen(pen);
+            Render(g => g.DrawPath(gdiPen, outline), outline, gdiPen);
         }
 
         /// <summary>Draws the text with its brush (black when it has none) and its pen, if any.</summary>
@@ -248,19 +244,16 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         {
             if (text == null)
                 throw new ArgumentNullException("text");
-            using (GraphicsPath outline = text.CreateOutline(DpiY))
+            GraphicsPath outline = text.CreateOutline(DpiY);
+            System.Drawing.Brush gdiBrush = text.Brush != null ? text.Brush.ToGdiplusBrush() : new System.Drawing.SolidBrush(System.Drawing.Color.Black);
+            if (text.Pen != null)
             {
-                using (System.Drawing.Brush gdiBrush = text.Brush != null ? text.Brush.ToGdiplusBrush() : new System.Drawing.SolidBrush(System.Drawing.Color.Black))
-                {
-                    Render(g => g.FillPath(gdiBrush, outline));
-                }
-                if (text.Pen != null)
-                {
-                    using (System.Drawing.Pen gdiPen = ToGdiplusPen(text.Pen))
-                    {
-                        Render(g => g.DrawPath(gdiPen, outline));
-                    }
-                }
+                System.Drawing.Pen gdiPen = ToGdiplusPen(text.Pen);
+                Render(g => { g.FillPath(gdiBrush, outline); g.DrawPath(gdiPen, outline); }, outline, gdiBrush, gdiPen);
+            }
+            else
+            {
+                Render(g => g.FillPath(gdiBrush, outline), outline, gdiBrush);
             }
         }
 
@@ -322,7 +315,49 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         /// drawing is made there with the transform and the clipping paths, and the result comes
         /// back in the bitmap's pixel format.
         /// </summary>
-        private void Render(Action<System.Drawing.Graphics> draw)
+        private void Render(Action<System.Drawing.Graphics> draw, params IDisposable[] resources)
+        {
+            if (_container != null)
+            {
+                // A container keeps the drawing, with the transform of the moment, to be drawn by DrawContainer.
+                System.Drawing.Drawing2D.Matrix transform = Transform != null ? Transform.Clone() : new System.Drawing.Drawing2D.Matrix();
+                _container.Record(g =>
+                {
+                    g.MultiplyTransform(transform);
+                    draw(g);
+                });
+                return;
+            }
+            try
+            {
+                RenderOnBitmap(draw);
+            }
+            finally
+            {
+                foreach (IDisposable resource in resources)
+                    resource.Dispose();
+            }
+        }
+
+        /// <summary>Gets or sets how what is drawn is blended with the pixels beneath.</summary>
+        public Transforms.BlendMode BlendMode { get; set; }
+
+        /// <summary>Draws what was drawn into the container, moved by the offsets.</summary>
+        public void DrawContainer(GraphicsContainer container, float x, float y)
+        {
+            if (container == null)
+                throw new ArgumentNullException("container");
+            foreach (Action<System.Drawing.Graphics> drawing in container.Drawings)
+            {
+                Render(g =>
+                {
+                    g.TranslateTransform(x, y);
+                    drawing(g);
+                });
+            }
+        }
+
+        private void RenderOnBitmap(Action<System.Drawing.Graphics> draw)
         {
             RequireBitmap();
             PixelFormat format = _bitmap.PixelFormat;
