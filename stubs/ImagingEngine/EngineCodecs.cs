@@ -75,6 +75,15 @@ namespace ImagingFramework
 
 		public float DpiY { get { return _image.VerticalResolution; } }
 
+		/// <summary>Gets the EXIF and TIFF tags of the image: tag id, type and raw value bytes.</summary>
+		public IEnumerable<Tuple<int, short, byte[]>> GetTags()
+		{
+			if (_image == null)
+				yield break;
+			foreach (PropertyItem item in _image.PropertyItems)
+				yield return Tuple.Create(item.Id, item.Type, item.Value ?? new byte[0]);
+		}
+
 		/// <summary>Gets the engine pixel format of the decoded image.</summary>
 		public int PixelFormat
 		{

@@ -160,6 +160,12 @@ namespace Dalrivex.GraphicsMill.Codecs
             }
         }
 
+        /// <summary>Gets the frame at the position.</summary>
+        public Frame this[int index]
+        {
+            get { return GetFrame(index); }
+        }
+
         internal Frame GetFrame(int index)
         {
             Load();

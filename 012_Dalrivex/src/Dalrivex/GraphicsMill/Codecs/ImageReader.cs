@@ -171,6 +171,56 @@ namespace Dalrivex.GraphicsMill.Codecs
             get { return null; }
         }
 
+        /// <summary>
+        /// Gets the EXIF tags of the file, keyed by tag id: text as strings, integers as numbers,
+        /// rationals as doubles, several values as arrays, other types as their bytes.
+        /// </summary>
+        public ExifDictionary Exif
+        {
+            get
+            {
+                ExifDictionary exif = new ExifDictionary();
+                foreach (Tuple<int, short, byte[]> tag in Decoder.GetTags())
+                {
+                    object value = DecodeTag(tag.Item2, tag.Item3);
+                    if (value != null && !exif.Contains(tag.Item1))
+                        exif.Add(tag.Item1, value);
+                }
+                return exif;
+            }
+        }
+
+        private static object DecodeTag(short type, byte[] bytes)
+        {
+            switch (type)
+            {
+                case 2:
+                    return System.Text.Encoding.ASCII.GetString(bytes).TrimEnd('\0');
+                case 3:
+                    return Values(bytes.Length / 2, i => (object)BitConverter.ToUInt16(bytes, i * 2));
+                case 4:
+                    return Values(bytes.Length / 4, i => (object)BitConverter.ToUInt32(bytes, i * 4));
+                case 9:
+                    return Values(bytes.Length / 4, i => (object)BitConverter.ToInt32(bytes, i * 4));
+                case 5:
+                    return Values(bytes.Length / 8, i => (object)((double)BitConverter.ToUInt32(bytes, i * 8) / Math.Max(1u, BitConverter.ToUInt32(bytes, i * 8 + 4))));
+                case 10:
+                    return Values(bytes.Length / 8, i => (object)((double)BitConverter.ToInt32(bytes, i * 8) / (BitConverter.ToInt32(bytes, i * 8 + 4) == 0 ? 1 : BitConverter.ToInt32(bytes, i * 8 + 4))));
+                default:
+                    return bytes;
+            }
+        }
+
+        private static object Values(int count, Func<int, object> read)
+        {
+            if (count == 1)
+                return read(0);
+            object[] values = new object[count];
+            for (int i = 0; i < count; i++)
+                values[i] = read(i);
+            return values;
+        }
+
         /// <summary>Gets the frames of the file.</summary>
         public FrameCollectionBase Frames
         {
