@@ -176,8 +176,8 @@ namespace Dalrivex.DesignAtoms.Convert
             {
                 using (var drawer = new Drawer())
                 using (var generator = new ImageGenerator(
-                           UnitConverter.ConvertUnitsToPixels(destDpi, bounds.Width, Unit.Point),
-                           UnitConverter.ConvertUnitsToPixels(destDpi, bounds.Height, Unit.Point),
+                           UnitConverter.ConvertUnitsToPixels(destDpi, bounds.Width, GraphicsMill.Unit.Point),
+                           UnitConverter.ConvertUnitsToPixels(destDpi, bounds.Height, GraphicsMill.Unit.Point),
                            PixelFormatConverter.ToGm(colorManagement.GetPixelFormat(destColorSpace, true)),
                            colorManagement.GetTransparentColor(destColorSpace))
                        {
@@ -251,7 +251,7 @@ namespace Dalrivex.DesignAtoms.Convert
                 // Two-dimensional codes get a square of the shorter side; linear codes take the
                 // longer side as width and a height of width / 2.5, so a 200 x 50 frame gives 200
                 // x 80.
-                var twoDim = barcodeFormat == WritableBarcodeFormat.QrCode || barcodeFormat == WritableBarcodeFormat.DataMatrix || barcodeFormat == WritableBarcodeFormat.Pdf417;
+                var twoDim = barcodeFormat == WritableBarcodeFormat.QR_CODE || barcodeFormat == WritableBarcodeFormat.DATA_MATRIX || barcodeFormat == WritableBarcodeFormat.PDF_417;
                 rect.Width = twoDim ? Math.Min(rect.Width, rect.Height) : Math.Max(rect.Width, rect.Height);
                 rect.Height = twoDim ? rect.Width : (float)(rect.Width / 2.5);
             }
@@ -269,7 +269,7 @@ namespace Dalrivex.DesignAtoms.Convert
             )
             {
                     FillColor = RgbColors.White,
-                    BarcodeSubType = barcodeFormat == WritableBarcodeFormat.Pdf417 ? BarcodeSubType.Pdf417 : BarcodeSubType.Default,
+                    BarcodeSubType = barcodeFormat == WritableBarcodeFormat.PDF_417 ? BarcodeSubType.Pdf417 : BarcodeSubType.Default,
                 };
             placeholderItem.ShapePermissions.AllowChangeFillColor = true;
 
@@ -642,7 +642,7 @@ namespace Dalrivex.DesignAtoms.Convert
             {
                 // The lookup of the last default-rendered container does not exclude an existing
                 // foreground container.
-                var lastNotForeground = surface.Containers.LastOrDefault(x => x.RenderingType == RenderingType.Default);
+                var lastNotForeground = surface.Containers.LastOrDefault(x => x.RenderingType == RenderingType.Normal);
                 if (lastNotForeground == null)
                 {
                     return 0;
@@ -652,11 +652,11 @@ namespace Dalrivex.DesignAtoms.Convert
             }
 
             //Other container
-            if (newContainer.RenderingType == RenderingType.Default)
+            if (newContainer.RenderingType == RenderingType.Normal)
             {
                 // A new default container goes after the last default one that is not the
                 // foreground container; any other rendering type is appended at the end.
-                var lastContainerWithSameRenderingType = surface.Containers.LastOrDefault(x => x.RenderingType == RenderingType.Default && x.Name != Const.FgContainerName);
+                var lastContainerWithSameRenderingType = surface.Containers.LastOrDefault(x => x.RenderingType == RenderingType.Normal && x.Name != Const.FgContainerName);
                 if (lastContainerWithSameRenderingType == null)
                 {
                     return 0;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using Dalrivex.DesignAtoms.Convert.Psd;
 using Dalrivex.DesignAtoms.Model.Items;
-using Dalrivex.DesignAtoms.Convert.Tpl;
 using AutoMapper;
 using Newtonsoft.Json;
 using Dalrivex.DesignAtoms.Canvas.ItemHandlers;
@@ -566,7 +565,7 @@ namespace Dalrivex.DesignAtoms.Convert
 
                     // A QR code barcode placeholder gets the vCard merge-tag subtype. Other
                     // formats leave the barcode's subtype unchanged.
-                    if (BarcodePlaceholderType == WritableBarcodeFormat.QrCode)
+                    if (BarcodePlaceholderType == WritableBarcodeFormat.QR_CODE)
                     {
                         barcode.BarcodeSubType = BarcodeSubType.VCardQRMergeTags;
                     }

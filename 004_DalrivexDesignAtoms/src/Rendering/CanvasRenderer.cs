@@ -35,6 +35,8 @@ using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
 using DalrivexColor = Dalrivex.GraphicsMill.Color;
 using NLog;
 using Dalrivex.DesignAtoms.Model.Extensions;
+using RenderingConfig = Dalrivex.DesignAtoms.Configuration.RenderingConfig;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 
 namespace Dalrivex.DesignAtoms.Rendering
 {
@@ -188,7 +190,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                 throw new ArgumentException(null, nameof(bounds));
 
             if (dpi <= 0)
-                throw new ArgumentOutOfRangeException(nameof(dpi), dpi, Exceptions.DpiOutOfRange);
+                throw new ArgumentOutOfRangeException(nameof(dpi), dpi, Model.Resources.Exceptions.DpiOutOfRange);
 
             // A null color space falls back to the enum default, which must still be one of the
             // three supported spaces.
