@@ -9,6 +9,13 @@ namespace Dalrivex.GraphicsMill.Codecs
         private CompressionType _compression;
         private OutputIntent _outputIntent;
 
+        /// <summary>Creates a writer whose document is produced by the engine without a stream of its own.</summary>
+        public PdfWriter()
+            : base("PdfWriter")
+        {
+            InitProperties();
+        }
+
         public PdfWriter(Stream stream)
             : base("PdfWriter", "PDF", stream)
         {
