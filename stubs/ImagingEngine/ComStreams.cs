@@ -5,9 +5,9 @@ using System.Runtime.InteropServices;
 
 namespace ATL
 {
-	/// <summary>A COM stream of the engine; the block holds the managed stream.</summary>
+	/// <summary>A COM stream of the engine; p refers to the managed stream.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
-	public struct IComStream { private IntPtr _handle; }
+	public unsafe struct IComStream { public void* p; }
 
 	public static unsafe class ComStreams
 	{
@@ -17,6 +17,12 @@ namespace ATL
 			IComStream* p = (IComStream*)ImagingFramework.Blocks.Allocate(8);
 			ImagingFramework.Blocks.Set(p, stream);
 			return p;
+		}
+
+		/// <summary>Gets the managed stream the p of a COM stream refers to.</summary>
+		public static Stream FromPointer(IntPtr p)
+		{
+			return (Stream)System.Runtime.InteropServices.GCHandle.FromIntPtr(p).Target;
 		}
 
 		public static Stream GetStream(IComStream* stream)

@@ -122,3 +122,27 @@ public static unsafe partial class NativeMethods
 		Blocks.Set(container, null);
 	}
 }
+
+public static unsafe partial class NativeMethods
+{
+	/// <summary>Makes a container block refer to the container of another.</summary>
+	public static void SetGC(NativeContainerHandle* target, NativeContainerHandle* source)
+	{
+		Blocks.Set(target, Blocks.Get<EngineContainer>(source));
+	}
+
+	/// <summary>Creates a memory COM stream in the block; returns 0.</summary>
+	public static int CreateStreamOnHGlobal(IntPtr memory, bool deleteOnRelease, IntPtr* stream)
+	{
+		Blocks.Set(stream, new System.IO.MemoryStream());
+		return 0;
+	}
+
+	/// <summary>Creates a COM stream over a temporary file, deleted when closed, in the block; returns 0.</summary>
+	public static int NewTempFile(IntPtr stream)
+	{
+		string path = System.IO.Path.Combine(ImagingHelper.TempPath, System.IO.Path.GetRandomFileName());
+		Blocks.Set((void*)stream, new System.IO.FileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite, System.IO.FileShare.None, 16384, System.IO.FileOptions.DeleteOnClose));
+		return 0;
+	}
+}

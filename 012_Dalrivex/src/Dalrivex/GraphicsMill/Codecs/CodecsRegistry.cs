@@ -148,6 +148,7 @@ namespace Dalrivex.GraphicsMill.Codecs
                 case FileFormat.Eps: reader = new EpsReader(stream); break;
                 case FileFormat.WebP: reader = new WebPReader(stream); break;
                 case FileFormat.Tga: reader = new TgaReader(stream); break;
+                case FileFormat.Idml: reader = new Idml.IdmlReader(stream, AdvancedDrawing.FontRegistry.Installed); break;
                 default: return null;
             }
             reader.FileFormat = format;
@@ -171,6 +172,7 @@ namespace Dalrivex.GraphicsMill.Codecs
                 case FileFormat.Eps: reader = new EpsReader(fileName); break;
                 case FileFormat.WebP: reader = new WebPReader(fileName); break;
                 case FileFormat.Tga: reader = new TgaReader(fileName); break;
+                case FileFormat.Idml: reader = new Idml.IdmlReader(fileName, AdvancedDrawing.FontRegistry.Installed); break;
                 default: return null;
             }
             reader.FileFormat = format;

@@ -1,4 +1,5 @@
 using System;
+using Dalrivex.GraphicsMill.Codecs.Ai;
 using System.Collections.Generic;
 using System.IO;
 using System.Collections.ObjectModel;

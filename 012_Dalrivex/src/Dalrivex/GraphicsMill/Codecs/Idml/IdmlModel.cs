@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
+
+namespace Dalrivex.GraphicsMill.Codecs.Idml
+{
+    /// <summary>The character settings of a piece of IDML text.</summary>
+    public abstract class TextSettings : ITextSettings
+    {
+        public float HorizontalScale { get; internal set; } = 1f;
+        public float VerticalScale { get; internal set; } = 1f;
+        public float FontSize { get; internal set; }
+        public float Leading { get; internal set; }
+        public float AutoLeading { get; internal set; } = 1.2f;
+        public float Tracking { get; internal set; }
+        public bool Underline { get; internal set; }
+        public float BaselineShift { get; internal set; }
+        public float Skew { get; internal set; }
+        public Capitalization Capitalization { get; internal set; }
+        public DigitType DigitType { get; internal set; }
+        public string FontFamily { get; internal set; }
+        public string FontStyle { get; internal set; }
+        public string PostscriptName { get; internal set; }
+        public ReadOnlyCollection<OpenTypeFeature> OpenTypeFeatures { get; internal set; } = new List<OpenTypeFeature>().AsReadOnly();
+        public bool IsNonprintingEnabled { get; internal set; }
+        public bool IsOverprintFillEnabled { get; internal set; }
+        public bool IsOverprintStrokeEnabled { get; internal set; }
+        public bool IsOverprintGapEnabled { get; internal set; }
+        public bool StrikeThrough { get; internal set; }
+    }
+
+    /// <summary>A run of text with one set of character settings.</summary>
+    public sealed class Span : TextSettings
+    {
+        public string Text { get; internal set; }
+    }
+
+    /// <summary>A paragraph of an IDML story: its spans and paragraph settings.</summary>
+    public sealed class Paragraph : TextSettings
+    {
+        private readonly List<Span> _spans = new List<Span>();
+
+        public ReadOnlyCollection<Span> Spans
+        {
+            get { return _spans.AsReadOnly(); }
+        }
+
+        /// <summary>Gets the text of the paragraph, its spans joined.</summary>
+        public string FormattedText
+        {
+            get { return string.Concat(_spans.ConvertAll(s => s.Text)); }
+        }
+
+        public Justification Justification { get; internal set; }
+        public float FirstLineIndent { get; internal set; }
+        public float LeftIndent { get; internal set; }
+        public float RightIndent { get; internal set; }
+        public float SpaceBeforeParagraph { get; internal set; }
+        public float SpaceAfterParagraph { get; internal set; }
+    }
+
+    /// <summary>A story of an IDML document: its paragraphs.</summary>
+    public sealed class TextStory
+    {
+        private readonly List<Paragraph> _paragraphs = new List<Paragraph>();
+
+        public string Id { get; internal set; }
+
+        public ReadOnlyCollection<Paragraph> Paragraphs
+        {
+            get { return _paragraphs.AsReadOnly(); }
+        }
+    }
+
+    /// <summary>A page item of a spread.</summary>
+    public class SpreadItem
+    {
+        public string Name { get; internal set; }
+
+        public SpreadItem Parent { get; internal set; }
+    }
+
+    /// <summary>A spread of an IDML document: its page items.</summary>
+    public sealed class Spread : IDisposable
+    {
+        private readonly List<SpreadItem> _items = new List<SpreadItem>();
+
+        public ReadOnlyCollection<SpreadItem> Items
+        {
+            get { return _items.AsReadOnly(); }
+        }
+
+        public void Dispose()
+        {
+            _items.Clear();
+        }
+    }
+}
