@@ -4,7 +4,7 @@ using System.IO;
 using ImagingFramework;
 
 /// <summary>Helpers of the engine.</summary>
-public static unsafe class ImagingHelper
+public static unsafe partial class ImagingHelper
 {
 	private static readonly object s_counterRegistry = new object();
 	private static int s_libInstances;

@@ -7,7 +7,7 @@ namespace Dalrivex.GraphicsMill.Codecs
     {
         private Stream _stream;
         private bool _ownsStream;
-        private readonly string _engineFormat;
+        private string _engineFormat;
 
         /// <summary>Creates a writer of the engine format to a stream.</summary>
         private protected ImageWriter(string name, string engineFormat, Stream stream)
@@ -47,6 +47,34 @@ namespace Dalrivex.GraphicsMill.Codecs
         private protected ImageWriter(string name)
             : base(name, false, true, false)
         {
+        }
+
+        /// <summary>Takes over an encoder block made by a derived writer, writing to the stream.</summary>
+        private protected void SetupInternalEncoder(ImagingFramework.ImageEncoder* encoder, Stream stream)
+        {
+            if (stream == null)
+                throw new ArgumentNullException("stream");
+            _pIfwEncoder = (NativeLayouts.IfwEncoder*)encoder;
+            _engineFormat = ImagingHelper.EncoderFormat(encoder);
+            _stream = stream;
+        }
+
+        /// <summary>Takes over an encoder block made by a derived writer, writing to the file.</summary>
+        private protected void SetupInternalEncoder(ImagingFramework.ImageEncoder* encoder, string fileName)
+        {
+            if (fileName == null)
+                throw new ArgumentNullException("fileName");
+            _pIfwEncoder = (NativeLayouts.IfwEncoder*)encoder;
+            _engineFormat = ImagingHelper.EncoderFormat(encoder);
+            try
+            {
+                _stream = new System.IO.FileStream(fileName, FileMode.Create, FileAccess.Write);
+            }
+            catch (IOException e)
+            {
+                throw new MediaProviderException(e.Message, e);
+            }
+            _ownsStream = true;
         }
 
         /// <summary>Gets whether the writer is open.</summary>
