@@ -60,6 +60,10 @@ namespace ImagingFramework
 
 namespace ImagingFramework.StripeTransforms
 {
+	/// <summary>A convolution kernel block of the engine.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 16)]
+	public struct CnvMatrix { private IntPtr _handle; }
+
 	public static class FlipTransform
 	{
 		public enum FlipType
