@@ -64,5 +64,16 @@ namespace Dalrivex.GraphicsMill.Tests
                 Assert.Equal(White, Argb(bitmap, 2, 2));
             }
         }
+    
+        [Fact]
+        public void IntersectKeepsTheSharedArea()
+        {
+            using (Path a = Path.CreateRectanglePath(new RectangleF(0, 0, 10, 10)))
+            using (Path b = Path.CreateRectanglePath(new RectangleF(5, 2, 10, 4)))
+            using (Path shared = Path.Intersect(a, b))
+            {
+                Assert.Equal(new RectangleF(5, 2, 5, 4), shared.GetBounds());
+            }
+        }
     }
 }

@@ -245,22 +245,123 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             return new Path(GetIfwPath());
         }
 
-        /// <summary>Joins the outline with another one; the engine's path clipper is not available.</summary>
-        public void Union(Path path)
+        /// <summary>
+        /// Creates the path of the area both paths cover. Curves are flattened; a convex second
+        /// outline clips exactly, any other one through the scan rectangles of a System.Drawing region.
+        /// </summary>
+        public static Path Intersect(Path path1, Path path2)
         {
-            throw new NotSupportedException("The imaging engine stand-in cannot combine paths (union).");
+            if (path1 == null)
+                throw new ArgumentNullException("path1");
+            if (path2 == null)
+                throw new ArgumentNullException("path2");
+            Path result = new Path();
+            using (GraphicsPath subject = path1.ToGraphicsPath())
+            using (GraphicsPath clip = path2.ToGraphicsPath())
+            {
+                subject.Flatten();
+                clip.Flatten();
+                System.Collections.Generic.List<PointF[]> clipFigures = Figures(clip);
+                if (clipFigures.Count == 1 && IsConvex(clipFigures[0]))
+                {
+                    foreach (PointF[] figure in Figures(subject))
+                    {
+                        PointF[] clipped = ClipConvex(figure, clipFigures[0]);
+                        if (clipped.Length < 3)
+                            continue;
+                        result.MoveTo(clipped[0]);
+                        for (int i = 1; i < clipped.Length; i++)
+                            result.LineTo(clipped[i]);
+                        result.Close();
+                    }
+                }
+                else
+                {
+                    using (Region region = new Region(subject))
+                    using (System.Drawing.Drawing2D.Matrix identity = new System.Drawing.Drawing2D.Matrix())
+                    {
+                        region.Intersect(clip);
+                        foreach (RectangleF r in region.GetRegionScans(identity))
+                            result.DrawRectangle(r);
+                    }
+                }
+            }
+            return result;
         }
 
-        /// <summary>Keeps the area shared with another outline; the engine's path clipper is not available.</summary>
-        public void Intersect(Path path)
+        private static System.Collections.Generic.List<PointF[]> Figures(GraphicsPath path)
         {
-            throw new NotSupportedException("The imaging engine stand-in cannot combine paths (intersection).");
+            System.Collections.Generic.List<PointF[]> figures = new System.Collections.Generic.List<PointF[]>();
+            if (path.PointCount == 0)
+                return figures;
+            PointF[] points = path.PathPoints;
+            byte[] types = path.PathTypes;
+            System.Collections.Generic.List<PointF> current = new System.Collections.Generic.List<PointF>();
+            for (int i = 0; i < points.Length; i++)
+            {
+                if ((types[i] & (byte)System.Drawing.Drawing2D.PathPointType.PathTypeMask) == (byte)System.Drawing.Drawing2D.PathPointType.Start && current.Count > 0)
+                {
+                    figures.Add(current.ToArray());
+                    current.Clear();
+                }
+                current.Add(points[i]);
+            }
+            if (current.Count > 0)
+                figures.Add(current.ToArray());
+            return figures;
         }
 
-        /// <summary>Removes the area of another outline; the engine's path clipper is not available.</summary>
-        public void Subtract(Path path)
+        private static float Cross(PointF a, PointF b, PointF p)
         {
-            throw new NotSupportedException("The imaging engine stand-in cannot combine paths (subtraction).");
+            return (b.X - a.X) * (p.Y - a.Y) - (b.Y - a.Y) * (p.X - a.X);
+        }
+
+        private static bool IsConvex(PointF[] polygon)
+        {
+            int sign = 0;
+            for (int i = 0; i < polygon.Length; i++)
+            {
+                float c = Cross(polygon[i], polygon[(i + 1) % polygon.Length], polygon[(i + 2) % polygon.Length]);
+                if (Math.Abs(c) < 1e-6f)
+                    continue;
+                int s = Math.Sign(c);
+                if (sign != 0 && s != sign)
+                    return false;
+                sign = s;
+            }
+            return sign != 0;
+        }
+
+        /// <summary>Clips a polygon by a convex polygon, edge by edge.</summary>
+        private static PointF[] ClipConvex(PointF[] subject, PointF[] clip)
+        {
+            float orientation = 0;
+            for (int i = 0; i < clip.Length; i++)
+                orientation += Cross(clip[i], clip[(i + 1) % clip.Length], clip[(i + 2) % clip.Length]);
+            System.Collections.Generic.List<PointF> output = new System.Collections.Generic.List<PointF>(subject);
+            for (int e = 0; e < clip.Length && output.Count > 0; e++)
+            {
+                PointF a = clip[e], b = clip[(e + 1) % clip.Length];
+                if (a == b)
+                    continue;
+                System.Collections.Generic.List<PointF> input = output;
+                output = new System.Collections.Generic.List<PointF>();
+                Func<PointF, bool> inside = p => Cross(a, b, p) * orientation >= 0;
+                for (int i = 0; i < input.Count; i++)
+                {
+                    PointF current = input[i], previous = input[(i + input.Count - 1) % input.Count];
+                    bool currentIn = inside(current), previousIn = inside(previous);
+                    if (currentIn != previousIn)
+                    {
+                        float d1 = Cross(a, b, previous), d2 = Cross(a, b, current);
+                        float t = d1 / (d1 - d2);
+                        output.Add(new PointF(previous.X + t * (current.X - previous.X), previous.Y + t * (current.Y - previous.Y)));
+                    }
+                    if (currentIn)
+                        output.Add(current);
+                }
+            }
+            return output.ToArray();
         }
     }
 }
