@@ -58,6 +58,12 @@ namespace Dalrivex.GraphicsMill.Codecs.Idml
         public float RightIndent { get; internal set; }
         public float SpaceBeforeParagraph { get; internal set; }
         public float SpaceAfterParagraph { get; internal set; }
+
+        /// <summary>Gets the space before the paragraph; the same value as SpaceBeforeParagraph.</summary>
+        public float SpaceBefore { get { return SpaceBeforeParagraph; } }
+
+        /// <summary>Gets the space after the paragraph; the same value as SpaceAfterParagraph.</summary>
+        public float SpaceAfter { get { return SpaceAfterParagraph; } }
     }
 
     /// <summary>A story of an IDML document: its paragraphs.</summary>
@@ -79,6 +85,14 @@ namespace Dalrivex.GraphicsMill.Codecs.Idml
         public string Name { get; internal set; }
 
         public SpreadItem Parent { get; internal set; }
+
+        private readonly List<SpreadItem> _items = new List<SpreadItem>();
+
+        /// <summary>Gets the items grouped in this one.</summary>
+        public ReadOnlyCollection<SpreadItem> Items
+        {
+            get { return _items.AsReadOnly(); }
+        }
     }
 
     /// <summary>A spread of an IDML document: its page items.</summary>
