@@ -5,7 +5,6 @@ using System.Linq;
 using Dalrivex.DesignAtoms.Common;
 using Dalrivex.DesignAtoms.Convert.Unit;
 using Dalrivex.GraphicsMill.Codecs.Idml;
-using Dalrivex.GraphicsMill.Codecs.Idml.TextStyles;
 using Dalrivex.DesignAtoms.ExtensionMethods;
 using NLog;
 

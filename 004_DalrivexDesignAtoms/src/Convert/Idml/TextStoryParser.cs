@@ -223,7 +223,7 @@ namespace Dalrivex.DesignAtoms.Convert.Idml
             if (firstParagraph == null)
                 return null;
 
-            var justification = firstParagraph.Justification;
+            Justification? justification = firstParagraph.Justification;
 
             if (!justification.HasValue)
                 return null;
