@@ -19,7 +19,6 @@ using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
 using ImageItem = Dalrivex.DesignAtoms.Model.Items.ImageItem;
 using Item = Dalrivex.DesignAtoms.Model.Items.Item;
-using Layer = Dalrivex.GraphicsMill.Codecs.Idml.Layer;
 using Surface = Dalrivex.DesignAtoms.Model.Surface;
 
 namespace Dalrivex.DesignAtoms.Convert.Idml
