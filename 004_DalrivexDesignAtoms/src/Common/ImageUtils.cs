@@ -138,43 +138,41 @@ namespace Dalrivex.DesignAtoms.Common
 
         /// <summary>
         /// Writes the image turned upright as its EXIF orientation tells, in its own format, and
-        /// returns the new stream positioned at its start.
+        /// returns the new stream positioned at its start. Orientations 2-8 are the mirror and
+        /// quarter-turn cases of the EXIF specification; the turns are clockwise.
         /// </summary>
         public static Stream RotateByExif(ImageReader imageReader, ILogger logger)
         {
             var orientation = 1;
             if (imageReader.Exif != null && imageReader.Exif.Contains(ExifOrientationId))
             {
-                int.TryParse(((object[])imageReader.Exif.GetItemArray(ExifOrientationId))[0].ToString(), out orientation);
+                var value = imageReader.Exif[ExifOrientationId];
+                int.TryParse(((value as object[])?[0] ?? value)?.ToString(), out orientation);
             }
 
-            var mode = GetRotateFlipType(orientation);
-            logger.Debug("Rotating image by EXIF orientation {0} ({1}).", orientation, mode);
+            var transforms = new List<PipelineElement>();
+            var angle = orientation == 3 ? 180 : orientation == 5 || orientation == 6 ? 90 : orientation == 7 || orientation == 8 ? 270 : 0;
+            if (angle != 0)
+                transforms.Add(new Rotate(angle));
+            if (orientation == 2 || orientation == 5 || orientation == 7)
+                transforms.Add(new Flip(FlipType.Horizontal));
+            if (orientation == 4)
+                transforms.Add(new Flip(FlipType.Vertical));
+
+            logger.Debug("Rotating image by EXIF orientation {0}.", orientation);
 
             var result = new MemoryStream();
-            var rotate = new RotateAndFlip { Mode = mode };
             using (var writer = ImageWriter.Create(result, GetWriterSettings(imageReader.FileFormat)))
             {
-                Pipeline.Run(imageReader + rotate + writer);
+                var pipeline = new Pipeline(imageReader);
+                transforms.ForEach(pipeline.Add);
+                pipeline.Add(writer);
+                pipeline.Run();
             }
 
+            transforms.ForEach(transform => transform.Dispose());
             result.Position = 0;
             return result;
-        }
-
-        private static RotateFlipType GetRotateFlipType(int orientation)
-        {
-            switch (orientation)
-            {
-                case 2: return RotateFlipType.RotateNoneFlipX;
-                case 3: return RotateFlipType.Rotate180FlipNone;
-                case 4: return RotateFlipType.RotateNoneFlipY;
-                case 5: return RotateFlipType.Rotate90FlipX;
-                case 6: return RotateFlipType.Rotate90FlipNone;
-                case 7: return RotateFlipType.Rotate270FlipX;
-                case 8: return RotateFlipType.Rotate270FlipNone;
-                default: return RotateFlipType.RotateNoneFlipNone;
-            }
         }
 
         private static string GetExtension(string formatName)
