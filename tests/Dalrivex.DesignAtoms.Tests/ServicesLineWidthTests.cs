@@ -1,67 +1,64 @@
 using System.Linq;
+using Dalrivex.DesignAtoms.ImageProcessing;
 using Dalrivex.DesignAtoms.ImageProcessing.LineWidthMeasuring;
 using Dalrivex.DesignAtoms.ImageProcessing.LineWidthMeasuring.ColorGradient;
 using Dalrivex.DesignAtoms.ImageProcessing.LineWidthMeasuring.ColorGradient.Model;
 using Dalrivex.DesignAtoms.ImageProcessing.LineWidthMeasuring.ColorGradient.Strategies;
-using Dalrivex.DesignAtoms.ImageProcessing.LineWidthMeasuring.Math;
 using Dalrivex.DesignAtoms.ImageProcessing.LineWidthMeasuring.Normals;
-using Dalrivex.DesignAtoms.ImageProcessing.LineWidthMeasuring.Path;
 using Dalrivex.DesignAtoms.ImageProcessing.LineWidthMeasuring.RayCasting.Factories;
+using Dalrivex.DesignAtoms.ImageProcessing.Parsing;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Xunit;
 
 namespace Dalrivex.DesignAtoms.Tests
 {
     public class ServicesLineWidthTests
     {
-        private const int StrokeLeft = 20;
-        private const int StrokeWidth = 10;
-
         [Fact]
-        public void PathAlongAStrokeMeasuresItsWidth()
+        public void StrokeOutlinedByAPathMeasuresItsWidth()
         {
-            var gradient = new ColorGradientExtractor(new CentralDifferenceGradient()).GetColorGradient(CreateVerticalStroke(50, 40));
-            var path = new Segment[]
-            {
-                new LineSegment(new VectorF(StrokeLeft, 5), new VectorF(StrokeLeft, 35)),
-                new LineSegment(new VectorF(StrokeLeft + StrokeWidth, 35), new VectorF(StrokeLeft + StrokeWidth, 5))
-            };
-            var normalSource = new VectorNormalSource(new PathNormalExtractor(new LineLengthMeasurer()), new ColorGradientNormalMapper(),
-                new LineWidthNormalPresenter(), path, 2f, gradient);
+            // A 10 px wide vertical stroke, 40 px high, as an outline path and as its raster.
+            var outline = new Path();
+            outline.MoveTo(20, 5);
+            outline.LineTo(30, 5);
+            outline.LineTo(30, 45);
+            outline.LineTo(20, 45);
+            outline.LineTo(20, 5);
 
-            var lengths = new WidthMeasurer(new BresenhamRayFactory()).Measure(normalSource, gradient).Select(m => m.Length).ToList();
+            var gradient = new ColorGradientExtractor(new CentralDifferenceGradient()).GetColorGradient(CreateVerticalStroke(50, 50, 5, 45));
+            var normalSource = new VectorNormalSource(new PathNormalExtractor(new GmPathSegmentMeasurer()), new ColorGradientNormalMapper(),
+                new LineWidthNormalPresenter(), new PathParser().FromGmPath(outline), 2f, gradient);
 
-            Assert.True(lengths.Count >= 30);
-            Assert.All(lengths, length => Assert.InRange(length, StrokeWidth - 1, StrokeWidth));
+            var widths = new WidthMeasurer(new BresenhamRayFactory()).Measure(normalSource, gradient)
+                .Where(m => m.Origin.Y > 8 && m.Origin.Y < 42).Select(m => m.Length).ToList();
+
+            Assert.True(widths.Count >= 20);
+            Assert.All(widths, width => Assert.InRange(width, 9f, 10f));
         }
 
         [Fact]
         public void RasterStrokeMeasuresItsWidthAcrossTheStroke()
         {
-            var gradient = new ColorGradientExtractor(new CentralDifferenceGradient()).GetColorGradient(CreateVerticalStroke(50, 40));
-            var normalSource = new RasterNormalSource(new LineWidthNormalPresenter(), gradient);
-
-            var measurements = new WidthMeasurer(new BresenhamRayFactory()).Measure(normalSource, gradient).ToList();
+            var gradient = new ColorGradientExtractor(new CentralDifferenceGradient()).GetColorGradient(CreateVerticalStroke(50, 40, 0, 40));
+            var measurements = new WidthMeasurer(new BresenhamRayFactory())
+                .Measure(new RasterNormalSource(new LineWidthNormalPresenter(), gradient), gradient).ToList();
 
             Assert.NotEmpty(measurements);
             Assert.All(measurements, m => Assert.Equal(m.Origin.Y, m.End.Y));
-            Assert.All(measurements, m => Assert.InRange(m.Length, StrokeWidth - 1, StrokeWidth));
+            Assert.All(measurements, m => Assert.InRange(m.Length, 9f, 10f));
         }
 
         /// <summary>
-        /// Transparent black with an opaque black band from StrokeLeft, StrokeWidth pixels wide.
+        /// Transparent black with an opaque black band 10 pixels wide from x = 20, between top and
+        /// bottom.
         /// </summary>
-        private static GrayscaleBitmap CreateVerticalStroke(int width, int height)
+        private static GrayscaleBitmap CreateVerticalStroke(int width, int height, int top, int bottom)
         {
             var pixels = new GrayscalePixel[width, height];
             for (int x = 0; x < width; x++)
                 for (int y = 0; y < height; y++)
-                    pixels[x, y] = new GrayscalePixel(0, (byte)(x >= StrokeLeft && x < StrokeLeft + StrokeWidth ? 255 : 0));
+                    pixels[x, y] = new GrayscalePixel(0, (byte)(x >= 20 && x < 30 && y >= top && y < bottom ? 255 : 0));
             return new GrayscaleBitmap(pixels);
-        }
-
-        private class LineLengthMeasurer : IPathSegmentMeasurer
-        {
-            public float MeasureLength(Segment segment) => (segment.End - segment.Start).Magnitude;
         }
     }
 }
