@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Dalrivex.GraphicsMill.Transforms;
 using System.Drawing.Drawing2D;
-using Dalrivex.GraphicsMill.Drawing;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
 using MPoint = Dalrivex.GraphicsMill.AjaxControls.VectorObjects.Math.PointF;
 using Dalrivex.GraphicsMill.AjaxControls.VectorObjects.Math;
 using Dalrivex.GraphicsMill.Codecs;
@@ -14,6 +14,7 @@ namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
   using Graphics = System.Drawing.Graphics;
   using Pen = System.Drawing.Pen;
   using SolidBrush = System.Drawing.SolidBrush;
+  using CombineMode = Dalrivex.GraphicsMill.Transforms.CombineMode;
 
   /// <summary>
   /// Speech bubble drawn as a closed polygon, scaled through Transform.ScaleX/ScaleY so Text fits

@@ -2,10 +2,12 @@ using System;
 using System.Drawing.Drawing2D;
 using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.Transforms;
-using Dalrivex.GraphicsMill.Drawing;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
 
 namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
 {
+    using CombineMode = Dalrivex.GraphicsMill.Transforms.CombineMode;
+
     /// <summary>
     /// Builds mask pipelines for clipping; each branch emits a mask whose format matches the image
     /// being clipped.

@@ -3,7 +3,7 @@ using System.Drawing.Drawing2D;
 using System.Web.Script.Serialization;
 using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.Codecs;
-using Dalrivex.GraphicsMill.Drawing;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.GraphicsMill.Transforms;
 using Dalrivex.GraphicsMill.AjaxControls.VectorObjects.Math;
 
@@ -436,7 +436,7 @@ namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
 
             try
             {
-                using (Dalrivex.GraphicsMill.Drawing.Font f = new Dalrivex.GraphicsMill.Drawing.Font(FontName, fontScale) { Bold = Bold, Italic = Italic, Underline = Underline })
+                using (Dalrivex.GraphicsMill.AdvancedDrawing.Font f = new Dalrivex.GraphicsMill.AdvancedDrawing.Font(FontName, fontScale) { Bold = Bold, Italic = Italic, Underline = Underline })
                 {
                     // The rotation angle is converted to the opposite direction for the PDF page
                     // calls by taking 360 minus Angle.
@@ -501,7 +501,7 @@ namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
                                             for (int i = 0; i < this.Text.Length; i++)
                                             {
                                                 string testStr = text + this.Text[i];
-                                                var sz = Dalrivex.GraphicsMill.Drawing.Graphics.MeasureString(testStr, f);
+                                                var sz = Dalrivex.GraphicsMill.AdvancedDrawing.Graphics.MeasureString(testStr, f);
                                                 Rectangle testRec = new Rectangle(renderingSource, sz);
                                                 if (intersection.Contains(testRec))
                                                 {
@@ -546,7 +546,7 @@ namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
                             page.FillRectangle(this.FillColor, surfRect, angle);
                         if (this.BorderWidth > 0)
                         {
-                            using (Dalrivex.GraphicsMill.Drawing.Pen borderPen = new Dalrivex.GraphicsMill.Drawing.Pen(this.BorderColor, Common.ConvertPointsToPixelsFloat(dpi, this.BorderWidth)))
+                            using (Dalrivex.GraphicsMill.AdvancedDrawing.Pen borderPen = new Dalrivex.GraphicsMill.AdvancedDrawing.Pen(this.BorderColor, Common.ConvertPointsToPixelsFloat(dpi, this.BorderWidth)))
                                 page.DrawRectangle(borderPen, surfRect, angle);
                         }
                         page.DrawString(text, f, this.TextColor, renderingSource.X, renderingSource.Y, angle);

@@ -37,13 +37,13 @@ namespace Dalrivex.GraphicsMill.Templates
                      .Switch(color);
         }
 
-        public static string ToFormatString(this Drawing.TextAlignment alignment)
+        public static string ToFormatString(this AdvancedDrawing.TextAlignment alignment)
         {
-            if (alignment == Drawing.TextAlignment.JustifyCenter)
+            if (alignment == AdvancedDrawing.TextAlignment.JustifyCenter)
                     return "justification-last-center";
-            if (alignment == Drawing.TextAlignment.JustifyLeft)
+            if (alignment == AdvancedDrawing.TextAlignment.JustifyLeft)
                 return "justification-last-left";
-            if (alignment == Drawing.TextAlignment.JustifyRight)
+            if (alignment == AdvancedDrawing.TextAlignment.JustifyRight)
                 return "justification-last-right";
 
             // Other alignments use their lowercased enum name, e.g. Left becomes "left".

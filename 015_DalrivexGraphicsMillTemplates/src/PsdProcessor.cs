@@ -5,7 +5,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using Dalrivex.GraphicsMill.Codecs;
 using Dalrivex.GraphicsMill.Codecs.Psd;
-using Dalrivex.GraphicsMill.Drawing;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.GraphicsMill.Transforms;
 
 namespace Dalrivex.GraphicsMill.Templates
@@ -297,7 +297,7 @@ namespace Dalrivex.GraphicsMill.Templates
         /// <param name="frame">PsdFrame from psd.</param>
         /// <param name="index">Index of PsdFrame.</param>
         /// <param name="gr">Graphics.</param>
-        private void ApplyMasks(GraphicsContainer frameContent, PsdReader reader, PsdFrame frame, int index, Drawing.Graphics gr)
+        private void ApplyMasks(GraphicsContainer frameContent, PsdReader reader, PsdFrame frame, int index, AdvancedDrawing.Graphics gr)
         {
             gr.BlendMode = ConvertBlendMode(frame.BlendMode);
 
@@ -344,7 +344,7 @@ namespace Dalrivex.GraphicsMill.Templates
         /// Draws the content through a luminosity soft mask: white mask pixels keep the content,
         /// black ones hide it.
         /// </summary>
-        private static void DrawWithSoftMask(GraphicsContainer frameContent, Bitmap mask, Drawing.Graphics gr)
+        private static void DrawWithSoftMask(GraphicsContainer frameContent, Bitmap mask, AdvancedDrawing.Graphics gr)
         {
             var softMaskContainer = new GraphicsContainer(frameContent.Width, frameContent.Height, frameContent.DpiX, frameContent.DpiY);
             // The mask takes the container's resolution so DrawImage maps one mask pixel to one

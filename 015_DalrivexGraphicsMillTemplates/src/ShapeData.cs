@@ -1,5 +1,5 @@
 using Dalrivex.GraphicsMill.Codecs.Psd;
-using Dalrivex.GraphicsMill.Drawing;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
 
 namespace Dalrivex.GraphicsMill.Templates
 {

@@ -1,4 +1,5 @@
-using Dalrivex.GraphicsMill.Drawing;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
+using Path = System.IO.Path;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

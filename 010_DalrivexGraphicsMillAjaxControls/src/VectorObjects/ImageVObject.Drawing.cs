@@ -1,11 +1,14 @@
 using System.Drawing.Drawing2D;
 using System.IO;
 using Dalrivex.GraphicsMill.Codecs;
-using Dalrivex.GraphicsMill.Drawing;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.GraphicsMill.Transforms;
 
 namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
 {
+    using CombineMode = Dalrivex.GraphicsMill.Transforms.CombineMode;
+    using Matrix = System.Drawing.Drawing2D.Matrix;
+
     public partial class ImageVObject
     {
         /// <summary>

@@ -1,10 +1,10 @@
 using System;
 using System.Drawing.Drawing2D;
-using Dalrivex.GraphicsMill.Drawing;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
 
 namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
 {
-    using Graphics = Dalrivex.GraphicsMill.Drawing.Graphics;
+    using Graphics = Dalrivex.GraphicsMill.AdvancedDrawing.Graphics;
 
     /// <summary>
     /// One page of a PDF being written, drawn through the writer's graphics in pixels at the
@@ -36,7 +36,7 @@ namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
         /// </summary>
         public void DrawString(string text, Font font, System.Drawing.Color color, int x, int y, float angle)
         {
-            var plainText = new PlainText(text, font, new SolidBrush(color)) { Position = new System.Drawing.PointF(x, y + font.Ascender) };
+            var plainText = new PlainText(text, font, new SolidBrush(color)) { Position = new System.Drawing.PointF(x, y + font.MeasureString(text).Ascender) };
             Rotated(new System.Drawing.PointF(x, y), angle, () => _graphics.DrawText(plainText));
         }
 

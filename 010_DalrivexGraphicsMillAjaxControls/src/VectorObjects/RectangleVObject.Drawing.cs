@@ -1,9 +1,12 @@
 using System.Drawing.Drawing2D;
-using Dalrivex.GraphicsMill.Drawing;
+using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.GraphicsMill.Transforms;
 
 namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
 {
+    using CombineMode = Dalrivex.GraphicsMill.Transforms.CombineMode;
+    using Matrix = System.Drawing.Drawing2D.Matrix;
+
     public partial class RectangleVObject
     {
         public override void Draw(Bitmap bitmap)
