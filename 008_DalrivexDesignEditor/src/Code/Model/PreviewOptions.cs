@@ -1,6 +1,7 @@
 using Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.GraphicsMill.Transforms;
+using ResizeInterpolationMode = Dalrivex.GraphicsMill.Transforms.ResizeInterpolationMode;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
