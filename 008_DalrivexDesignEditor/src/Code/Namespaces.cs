@@ -20,3 +20,4 @@ namespace Dalrivex.DesignEditor.ServiceBase.Controllers { }
 namespace Dalrivex.DesignEditor.ServiceBase.DataSets { }
 namespace Dalrivex.DesignEditor.ServiceBase.Helpers { }
 namespace Dalrivex.DesignEditor.ServiceBase.StateManagement { }
+namespace Dalrivex.DesignAtoms.StorageServices.AssetStorage.Upload { }

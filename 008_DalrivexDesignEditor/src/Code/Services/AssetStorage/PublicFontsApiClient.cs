@@ -3,6 +3,8 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Dalrivex.AssetStorage;
 using Dalrivex.DesignAtoms.StorageServices.AssetStorage.Dto.Fonts;
+using FontDto = Dalrivex.DesignAtoms.StorageServices.AssetStorage.Dto.Fonts.FontDto;
+using PagedOfFontDto = Dalrivex.DesignAtoms.StorageServices.AssetStorage.Dto.Fonts.PagedOfFontDto;
 using Dalrivex.DesignAtoms.StorageServices.AssetStorage.Interfaces;
 using Dalrivex.DesignAtoms.StorageServices.AssetStorage.Upload;
 using Dalrivex.DesignAtoms.StorageServices.Configuration;
