@@ -47,7 +47,7 @@ namespace Dalrivex.DesignEditor.Code.Services.AssetStorage
             } catch (ApiClientException<ProblemDetails> e) {
                 if (e.Result.Status == 404) return null;
                 throw;
-            } catch (ApiClientException e) {
+            } catch (Dalrivex.AssetStorage.ApiClientException e) {
                 if (e.StatusCode == 404) return null;
                 throw;
             }
