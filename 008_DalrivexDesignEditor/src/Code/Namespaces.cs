@@ -1,4 +1,4 @@
-// Namespaces the editor's files name in using directives before any of their types is needed.
+// Namespaces the editor's files name in using directives while none of their types is needed.
 namespace Dalrivex.DesignEditor.Code.Storage { }
 namespace Dalrivex.DesignEditor.Code.Utils.AssetsMappingProviders.Classes { }
 namespace Dalrivex.DesignEditor.Code.Extensions { }
@@ -21,3 +21,4 @@ namespace Dalrivex.DesignEditor.ServiceBase.DataSets { }
 namespace Dalrivex.DesignEditor.ServiceBase.Helpers { }
 namespace Dalrivex.DesignEditor.ServiceBase.StateManagement { }
 namespace Dalrivex.DesignAtoms.StorageServices.AssetStorage.Upload { }
+namespace Dalrivex.DesignAtoms.Tools { }

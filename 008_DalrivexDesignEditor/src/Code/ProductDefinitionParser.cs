@@ -7,7 +7,7 @@ using Dalrivex.DesignEditor.Code.StateManagement;
 using Dalrivex.DesignAtoms.Convert;
 using Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 using Dalrivex.DesignAtoms.Model;
-using Dalrivex.DesignAtoms.Model.Items.ImageItem;
+using static Dalrivex.DesignAtoms.Model.Items.ImageItem;
 using NLog;
 using SurfaceTemplate = Dalrivex.DesignAtoms.Convert.SurfaceTemplate;
 using PrintAreaTemplate = Dalrivex.DesignAtoms.Convert.PrintAreaTemplate;
