@@ -155,7 +155,7 @@
          /// Функция создания превью строки для одного шрифта на общей битмапе (размер строки itemWidthxitemHeight), сдвинутой на dy по оси OY.
          /// </summary>
          private void DrawBatchPreviewItem(
-             Graphics gr,
+             GraphicsMill.AdvancedDrawing.Graphics gr,
              FontRegistry fontRegistry,
              FontPreviewItem item,
              Single fontSize,
@@ -306,7 +306,7 @@
              }
          }
  
-         private void DrawText(Graphics graphics, PlainText text, Int32 width, Int32 height,
+         private void DrawText(GraphicsMill.AdvancedDrawing.Graphics graphics, PlainText text, Int32 width, Int32 height,
              Single scale, PointF translate, RgbColor background) {
              if (background != null && !background.IsTransparent) {
                  graphics.FillRectangle(new SolidBrush(background), 0, 0, width, height);

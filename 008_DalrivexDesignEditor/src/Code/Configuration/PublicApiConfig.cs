@@ -5,6 +5,7 @@ using Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 using Dalrivex.DesignAtoms.Serialization.Json;
 using Dalrivex.DesignEditor.Code.Configuration.UiConfig;
 using Dalrivex.GraphicsMill.Codecs;
+using CompressionType = Dalrivex.DesignAtoms.Configuration.RenderingConfig.CompressionType;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
