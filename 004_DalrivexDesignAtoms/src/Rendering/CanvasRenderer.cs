@@ -36,6 +36,8 @@ using DalrivexColor = Dalrivex.GraphicsMill.Color;
 using NLog;
 using Dalrivex.DesignAtoms.Model.Extensions;
 using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
+using Layer = Dalrivex.DesignAtoms.Canvas.Layer;
+using ColorSpace = Dalrivex.DesignAtoms.Model.Color.ColorSpace;
 
 namespace Dalrivex.DesignAtoms.Rendering
 {

@@ -22,6 +22,7 @@ namespace Dalrivex.DesignAtoms.Rendering
     using Dalrivex.GraphicsMill;
     using Dalrivex.GraphicsMill.Codecs;
     using Dalrivex.GraphicsMill.Transforms;
+    using ResizeInterpolationMode = Dalrivex.DesignAtoms.Configuration.RenderingConfig.ResizeInterpolationMode;
     using NLog;
 
     /// <summary>

@@ -26,6 +26,8 @@ using Bitmap = Dalrivex.GraphicsMill.Bitmap;
 using Color = Dalrivex.GraphicsMill.Color;
 using PdfOptions = Dalrivex.GraphicsMill.Codecs.PdfOptions;
 using Surface = Dalrivex.DesignAtoms.Model.Surface;
+using PointF = System.Drawing.PointF;
+using ResizeInterpolationMode = Dalrivex.DesignAtoms.Configuration.RenderingConfig.ResizeInterpolationMode;
 using NLog;
 
 namespace Dalrivex.DesignAtoms.Rendering

@@ -29,6 +29,7 @@ using Bitmap = Dalrivex.GraphicsMill.Bitmap;
 using Color = Dalrivex.GraphicsMill.Color;
 using RgbProfile = Dalrivex.GraphicsMill.RgbProfile;
 using TextDrawingMode = Dalrivex.DesignAtoms.Model.Items.TextDrawingMode;
+using FileFormat = Dalrivex.DesignAtoms.Model.Configuration.FileFormat;
 
 namespace Dalrivex.DesignAtoms.Rendering
 {

@@ -24,6 +24,9 @@ namespace Dalrivex.DesignAtoms.Model.Configuration
         Svg,
         Tga,
         Tiff,
-        Wmf
+        Wmf,
+        Png24,
+        PngPsd,
+        SvgUncompressed
     }
 }
