@@ -1,6 +1,7 @@
 // Stand-in for the native imaging engine, which is not served: the engine's value types, strings and exceptions.
 using System;
 using System.Runtime.InteropServices;
+using ImagingFramework;
 
 namespace ImagingFramework
 {
@@ -82,7 +83,7 @@ namespace NativeLayouts
 }
 
 /// <summary>Calls into the engine.</summary>
-public static unsafe class NativeMethods
+public static unsafe partial class NativeMethods
 {
 	private sealed class PinnedText : IDisposable
 	{
@@ -165,6 +166,12 @@ public static unsafe class NativeMethods
 		return ImagingHelper.NewDecoder("PDF");
 	}
 
+	/// <summary>The format of a WebP frame; the stand-in cannot decode WebP.</summary>
+	public static WebPFormat WebPFrameGetFormat(FramePtr frame)
+	{
+		throw new NotSupportedException("The imaging engine stand-in cannot decode WebP images.");
+	}
+
 	/// <summary>The stand-in runs on one thread per call.</summary>
 	public static int GetMultiProcessorSupport()
 	{
@@ -214,4 +221,15 @@ namespace NativeLayouts
 	/// <summary>The frame block of a decoder.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
 	public struct NativeBlock030 { private IntPtr _handle; }
+}
+
+namespace ImagingFramework
+{
+	/// <summary>The IPTC block of the engine.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 8)]
+	public struct IptcDataStorage { private IntPtr _handle; }
+
+	/// <summary>The Adobe image resources block of the engine.</summary>
+	[StructLayout(LayoutKind.Sequential, Size = 8)]
+	public struct AdobeResources { private IntPtr _handle; }
 }

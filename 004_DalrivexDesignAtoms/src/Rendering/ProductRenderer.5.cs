@@ -69,12 +69,12 @@ namespace Dalrivex.DesignAtoms.Rendering
                 var hiResDpi = hiResRendering.Dpi.Value;
                 var printAreasContainers = printAreasSurface.Containers;
 
-                var containersWithNonDefaultRenderingType = printAreasContainers.Where(c => c.RenderingType != RenderingType.Default).ToArray();
+                var containersWithNonDefaultRenderingType = printAreasContainers.Where(c => c.RenderingType != RenderingType.Normal).ToArray();
 
                 if (containersWithNonDefaultRenderingType.Any())
                 {
                     var containersWithDefaultRenderingType =
-                        printAreasContainers.Where(c => c.RenderingType == RenderingType.Default).ToArray();
+                        printAreasContainers.Where(c => c.RenderingType == RenderingType.Normal).ToArray();
 
                     printAreasContainers.Clear();
                     printAreasContainers.AddRange(containersWithDefaultRenderingType);
@@ -102,7 +102,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                     Dpi = hiResDpi,
                     IncludeCropMarks = true,
                     IncludeSafetyLines = surfaceRendering.ProofImage.SafetyLinesEnabled.GetValueOrDefault(),
-                    IncludeOnlyRenderingType = new[] { RenderingType.Default },
+                    IncludeOnlyRenderingType = new[] { RenderingType.Normal },
                     CanvasType = CanvasType.Proof,
                     ForceLegacyTextRendering = renderingContext.ForceLegacyTextRendering
                 };
@@ -218,7 +218,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                     {
                         CropSafetyLineName = "",
                         FileFormat =  FileFormat.Jpeg, 
-                        FlipMode = RenderingConfig.FlipType.None,
+                        FlipMode = Configuration.RenderingConfig.FlipType.None,
                         MockupEnabled = !surface.Mockup.IsEmptyMockup(),
                         SafetyLinesEnabled = false,
                         ShowStubContent = false,
@@ -266,7 +266,7 @@ namespace Dalrivex.DesignAtoms.Rendering
         {
             if (renderedContainer == null)
             {
-                var surfaceInnerContainers = surface.Containers.Where(c => c.RenderingType != RenderingType.Default).ToArray();
+                var surfaceInnerContainers = surface.Containers.Where(c => c.RenderingType != RenderingType.Normal).ToArray();
 
                 foreach (var container in surfaceInnerContainers)
                 {

@@ -28,6 +28,7 @@ using Dalrivex.DesignAtoms.ExtensionMethods;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using Dalrivex.DesignAtoms.Services;
 using Dalrivex.DesignAtoms.Common;
+using RenderingConfig = Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
 
