@@ -32,6 +32,17 @@ namespace Dalrivex.DesignAtoms.Canvas
 
         float Zoom { get; set; }
 
+        /// <summary>
+        /// Bounds the text handlers keep font sizes and leading within; null leaves them open.
+        /// </summary>
+        float? MinFontSize { get; set; }
+
+        float? MaxFontSize { get; set; }
+
+        float? MinLeading { get; set; }
+
+        float? MaxLeading { get; set; }
+
         ColorProfile RgbColorProfile { get; set; }
 
         ColorProfile CmykColorProfile { get; set; }

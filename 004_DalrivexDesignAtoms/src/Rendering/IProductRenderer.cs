@@ -10,7 +10,6 @@ namespace Dalrivex.DesignAtoms.Rendering
     using Dalrivex.DesignAtoms.Model;
     using Dalrivex.DesignAtoms.Model.Items;
     using Dalrivex.GraphicsMill.Transforms;
-    using ResizeInterpolationMode = Dalrivex.DesignAtoms.Configuration.RenderingConfig.ResizeInterpolationMode;
 
     /// <summary>
     /// Renders products, print areas and items to hi-res output, proof images or watermark images,

@@ -23,7 +23,6 @@ namespace Dalrivex.DesignAtoms.Rendering
     using Dalrivex.GraphicsMill;
     using Dalrivex.GraphicsMill.Codecs;
     using Dalrivex.GraphicsMill.Transforms;
-    using ResizeInterpolationMode = Dalrivex.DesignAtoms.Configuration.RenderingConfig.ResizeInterpolationMode;
     using NLog;
 
     /// <summary>

@@ -9,12 +9,12 @@ using Dalrivex.DesignAtoms.Storage.FileCache;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 using System;
 using System.Linq;
-using Dalrivex.DesignAtoms.Constants;
 using Dalrivex.DesignAtoms.Model.Math;
 using Math = System.Math;
 using AdvancedDrawing = Dalrivex.GraphicsMill.AdvancedDrawing;
 using Path = Dalrivex.DesignAtoms.Model.Math.Path;
 using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
+using Item = Dalrivex.DesignAtoms.Model.Items.Item;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {

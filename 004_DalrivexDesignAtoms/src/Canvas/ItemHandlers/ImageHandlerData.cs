@@ -14,12 +14,9 @@ using Dalrivex.DesignAtoms.ColorManagement;
 using Dalrivex.DesignAtoms.Common;
 using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.Configuration.RenderingConfig;
-using Dalrivex.DesignAtoms.Core.ImageEditing;
 using Dalrivex.DesignAtoms.ExtensionMethods;
 using Dalrivex.DesignAtoms.ImageProcessing;
-using Dalrivex.DesignAtoms.Managers;
 using Dalrivex.DesignAtoms.Model.Color;
-using Dalrivex.DesignAtoms.Serialization.Exceptions;
 using Dalrivex.DesignAtoms.Serialization.Json;
 using Dalrivex.DesignAtoms.Services.Logger;
 using Dalrivex.DesignAtoms.Storage.FileCache;
@@ -27,10 +24,6 @@ using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.GraphicsMill.Codecs;
 using Dalrivex.GraphicsMill.Transforms;
 using Dalrivex.DesignAtoms.GmConverters;
-using Dalrivex.DesignAtoms.Model.Assets;
-using Dalrivex.DesignAtoms.Serialization.Json.ItemJsonConverters;
-using Dalrivex.DesignAtoms.Serialization.Layout.Json;
-using Dalrivex.DesignAtoms.Serialization.Synchronization;
 using Path = Dalrivex.GraphicsMill.AdvancedDrawing.Path;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers

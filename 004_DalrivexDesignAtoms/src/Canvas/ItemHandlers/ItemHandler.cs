@@ -14,6 +14,7 @@ using Dalrivex.GraphicsMill.AdvancedDrawing;
 using NLog;
 using Color = Dalrivex.GraphicsMill.Color;
 using BlendMode = Dalrivex.DesignAtoms.Model.BlendMode;
+using Item = Dalrivex.DesignAtoms.Model.Items.Item;
 using ILogger = Dalrivex.DesignAtoms.Services.Logger.ILogger;
 using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
 using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
@@ -72,7 +73,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         /// <summary>
         /// The canvas of the layer, or null while the handler is on no layer.
         /// </summary>
-        public Canvas Canvas => Layer?.Canvas as Canvas;
+        public ICanvas Canvas => Layer?.Canvas;
 
         public string UniqueId { get; set; }
 
