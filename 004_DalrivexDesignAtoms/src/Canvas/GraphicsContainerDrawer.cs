@@ -4,6 +4,7 @@ using Dalrivex.DesignAtoms.Rendering;
 using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
+using Color = Dalrivex.GraphicsMill.Color;
 
 namespace Dalrivex.DesignAtoms.Canvas
 {

@@ -1,6 +1,5 @@
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.VDP;
-using Dalrivex.DesignAtoms.Rendering.Dto;
 using Dalrivex.DesignAtoms.ImageProcessing;
 
 namespace Dalrivex.DesignAtoms.Rendering

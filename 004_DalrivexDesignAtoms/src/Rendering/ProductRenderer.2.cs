@@ -9,14 +9,12 @@ namespace Dalrivex.DesignAtoms.Rendering
 
     using Dalrivex.DesignAtoms.Canvas;
     using Dalrivex.DesignAtoms.Common;
-    using Dalrivex.DesignAtoms.Common.Color;
     using Dalrivex.DesignAtoms.Configuration.RenderingConfig;
     using Dalrivex.DesignAtoms.ColorManagement;
     using Dalrivex.DesignAtoms.ExtensionMethods;
     using Dalrivex.DesignAtoms.GmConverters;
     using Dalrivex.DesignAtoms.Model;
     using Dalrivex.DesignAtoms.Model.Configuration;
-    using Dalrivex.DesignAtoms.Model.VirtualTemplate;
     using Dalrivex.DesignAtoms.Services;
     using Dalrivex.DesignAtoms.Validators;
     using Dalrivex.DesignAtoms.Configuration;

@@ -14,7 +14,6 @@ using Dalrivex.DesignAtoms.ExtensionMethods;
 using Dalrivex.DesignAtoms.GmConverters;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Color;
-using Dalrivex.DesignAtoms.Model.ExtensionMethods;
 using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.DesignAtoms.Model.Math;
 using Dalrivex.DesignAtoms.Storage.FileCache;

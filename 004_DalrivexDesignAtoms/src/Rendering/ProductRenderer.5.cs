@@ -19,7 +19,6 @@ using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.DesignAtoms.Model.Configuration;
 using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.DesignAtoms.Model.Math;
-using Dalrivex.DesignAtoms.Model.Rendering;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
@@ -30,6 +29,7 @@ using Color = Dalrivex.GraphicsMill.Color;
 using RgbProfile = Dalrivex.GraphicsMill.RgbProfile;
 using TextDrawingMode = Dalrivex.DesignAtoms.Model.Items.TextDrawingMode;
 using FileFormat = Dalrivex.DesignAtoms.Model.Configuration.FileFormat;
+using Item = Dalrivex.DesignAtoms.Model.Items.Item;
 
 namespace Dalrivex.DesignAtoms.Rendering
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.ColorManagement;
 using Dalrivex.DesignAtoms.Convert;
-using Dalrivex.DesignAtoms.ExtensionMethods.PathExtensionMethods;
+using static Dalrivex.DesignAtoms.ExtensionMethods.PathExtensionMethods;
 using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.DesignAtoms.Model.Math;
 using Dalrivex.DesignAtoms.Storage.FileCache;

@@ -26,6 +26,7 @@ using System.Text;
 using System.Web;
 using Dalrivex.DesignAtoms.GmConverters;
 using RenderingConfig = Dalrivex.DesignAtoms.Configuration.RenderingConfig;
+using ShadowSettings = Dalrivex.DesignAtoms.Model.Items.ShadowSettings;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {

@@ -1,6 +1,4 @@
 using Dalrivex.DesignAtoms.Canvas.Effects;
-using Dalrivex.DesignAtoms.Canvas.ExtensionMethods;
-using Dalrivex.DesignAtoms.Canvas.Extensions;
 using Dalrivex.DesignAtoms.Common;
 using Dalrivex.DesignAtoms.Common.Interfaces;
 using Dalrivex.DesignAtoms.Configuration;
@@ -19,9 +17,7 @@ using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.GraphicsMill.Codecs;
 using Dalrivex.GraphicsMill.Transforms;
-using Dalrivex.DesignAtoms.Imaging;
 using Dalrivex.DesignAtoms.Services.Logger;
-using Dalrivex.DesignAtoms.Utils.ExtensionMethods;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

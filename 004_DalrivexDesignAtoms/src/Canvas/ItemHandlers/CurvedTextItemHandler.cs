@@ -3,7 +3,6 @@ using System.ComponentModel;
 using Dalrivex.DesignAtoms.ColorManagement;
 using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.Convert;
-using Dalrivex.DesignAtoms.Core.MethodMeasurer;
 using Dalrivex.DesignAtoms.ExtensionMethods;
 using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.DesignAtoms.Model.Math;

@@ -28,7 +28,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
     using System.Collections.Generic;
     using System.IO;
     using Dalrivex.DesignAtoms.Canvas.Effects;
-    using Dalrivex.DesignAtoms.Canvas.ImageLoader;
+    using static Dalrivex.DesignAtoms.Canvas.ImageLoader;
 
     using Bitmap = Dalrivex.GraphicsMill.Bitmap;
     using BlendMode = Dalrivex.GraphicsMill.Transforms.BlendMode;
@@ -728,7 +728,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         /// <summary>
         /// NotImplementedException marks source types that none of the branches above handle.
         /// </summary>
-        private Exception CreateUnexpectedSourceTypeException(ImageItem.ImageSource.SourceType type)
+        private System.Exception CreateUnexpectedSourceTypeException(ImageItem.ImageSource.SourceType type)
         {
             return new NotImplementedException($"Unexpected source type: {type}");
         }

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using Dalrivex.DesignAtoms.ExtensionMethods;
 using Dalrivex.DesignAtoms.Model.Items;
-using Dalrivex.DesignAtoms.Constants;
 using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.GraphicsMill.Transforms;

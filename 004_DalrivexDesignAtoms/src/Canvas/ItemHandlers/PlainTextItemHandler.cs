@@ -11,7 +11,6 @@ using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using Dalrivex.DesignAtoms.Convert;
 using Dalrivex.DesignAtoms.ColorManagement;
-using Dalrivex.DesignAtoms.Font;
 using Dalrivex.DesignAtoms.Services;
 using Dalrivex.DesignAtoms.Services.Logger;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Dalrivex.DesignAtoms.Extensions;
 using Dalrivex.DesignAtoms.Model;
 
 namespace Dalrivex.DesignAtoms.Rendering.RenderingTask

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Dalrivex.DesignAtoms.Configuration.RenderingConfig;
-using Dalrivex.DesignAtoms.Extensions;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Configuration;
 using Dalrivex.DesignAtoms.Services;

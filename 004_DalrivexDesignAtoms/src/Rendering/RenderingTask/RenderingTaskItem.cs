@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Dalrivex.DesignAtoms.Extensions;
 using Dalrivex.DesignAtoms.Model;
 
 namespace Dalrivex.DesignAtoms.Rendering.RenderingTask
