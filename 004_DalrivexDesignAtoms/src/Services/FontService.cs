@@ -86,7 +86,7 @@ namespace Dalrivex.DesignAtoms.Services
         /// </summary>
         public static string GetFontMimeType(string fileName)
         {
-            switch (Path.GetExtension(fileName ?? string.Empty).ToLowerInvariant())
+            switch (System.IO.Path.GetExtension(fileName ?? string.Empty).ToLowerInvariant())
             {
                 case ".ttf":
                     return "font/ttf";
@@ -307,7 +307,7 @@ namespace Dalrivex.DesignAtoms.Services
         public Task<Stream> GetFontStreamByPostscriptNameAsync(string psName)
         {
             if (!AllFontsByPsName.TryGetValue(FixFontPsName(psName), out var font))
-                throw new Exceptions.FontNotFoundException("Font with postscript name \"" + psName + "\" not found!");
+                throw new Exceptions.FontNotFoundException("Font with postscript name \"" + psName + "\" not found!", null);
 
             return _fontStorage.GetFontStreamByPath(font.FileNames.Values.First());
         }

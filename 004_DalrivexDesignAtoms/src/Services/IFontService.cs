@@ -11,7 +11,6 @@ namespace Dalrivex.DesignAtoms.Services
 
     using Font = Dalrivex.GraphicsMill.AdvancedDrawing.Font;
     using FontSettings = Dalrivex.DesignAtoms.Model.Items.FontSettings;
-    using GmFontStyles = Dalrivex.GraphicsMill.AdvancedDrawing.FontStyle;
 
     /// <summary>
     /// Font lookup, loading and substitution over a FontRegistry.
