@@ -84,12 +84,12 @@ namespace Dalrivex.DesignAtoms.ColorManagement
         /// </summary>
         public PixelFormat GetPixelFormat(ColorSpace colorSpace, bool withAlpha = true)
         {
-            PixelFormat pixelFormat = PixelFormat.Format32bppRgba;
+            PixelFormat pixelFormat = PixelFormat.Format32bppArgb;
             switch (colorSpace)
             {
-                case ColorSpace.Rgb: pixelFormat = PixelFormat.Format32bppRgba; break;
-                case ColorSpace.Cmyk: pixelFormat = PixelFormat.Format40bppCmyka; break;
-                case ColorSpace.Grayscale: pixelFormat = PixelFormat.Format16bppGrayscaleAlpha; break;
+                case ColorSpace.Rgb: pixelFormat = PixelFormat.Format32bppArgb; break;
+                case ColorSpace.Cmyk: pixelFormat = PixelFormat.Format40bppAcmyk; break;
+                case ColorSpace.Grayscale: pixelFormat = PixelFormat.Format16bppAgrayscale; break;
             }
 
             if (!withAlpha)
