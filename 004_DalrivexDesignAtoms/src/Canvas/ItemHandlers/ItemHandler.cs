@@ -139,6 +139,29 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         }
 
         /// <summary>
+        /// The handler state as JSON of its handler data; setting it applies the data to this
+        /// handler, and a null or empty string changes nothing.
+        /// </summary>
+        public string Data
+        {
+            get => CreateJsonSerializer().Serialize(GetItemHandlerData());
+            set
+            {
+                if (string.IsNullOrEmpty(value))
+                    return;
+
+                var dataType = typeof(ItemHandlerData).Assembly.GetType(typeof(ItemHandlerData).Namespace + "." + GetItemHandlerDataType(), true);
+                var data = (ItemHandlerData)CreateJsonSerializer().Deserialize(value, dataType);
+                data.ApplyState(this);
+            }
+        }
+
+        private Storage.JsonSerializer CreateJsonSerializer()
+        {
+            return new Storage.JsonSerializer(_configuration, _fileCache, _ccLogger, _colorManagement);
+        }
+
+        /// <summary>
         /// Draws the item on the graphics; vector layers are rasterized first when asked, and a
         /// compression value means PDF output.
         /// </summary>

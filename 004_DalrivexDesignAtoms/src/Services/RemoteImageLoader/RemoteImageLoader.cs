@@ -17,7 +17,7 @@ namespace Dalrivex.DesignAtoms.Services.RemoteImageLoader {
     public partial class RemoteImageLoader : IRemoteImageLoader {
         private readonly IFileCache _fileCache;
         private readonly HttpClient _httpClient;
-        private readonly JsonSerializer _serializer;
+        private readonly Newtonsoft.Json.JsonSerializer _serializer;
         private readonly ILogger _logger;
         private readonly TaskManager<RequestImageResult> _taskManager;
         private readonly int _retryCount;
@@ -28,7 +28,7 @@ namespace Dalrivex.DesignAtoms.Services.RemoteImageLoader {
             _retryCount = retryCount;
             _httpClient = httpClient;
             _fileCache = fileCache;
-            _serializer = new JsonSerializer();
+            _serializer = new Newtonsoft.Json.JsonSerializer();
             _taskManager = new TaskManager<RequestImageResult>();
         }
 
