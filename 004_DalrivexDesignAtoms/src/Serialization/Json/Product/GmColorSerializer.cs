@@ -125,6 +125,17 @@ namespace Dalrivex.DesignAtoms.Serialization.Json.Product
             return copy;
         }
 
+        /// <summary>
+        /// Picks the reader by the colour's type name; an unknown name fails with ArgumentException.
+        /// </summary>
+        private Color ReadGmColor(JObject gmColor, JToken type)
+        {
+            if (!_mappedDeserializers.TryGetValue((string)type, out var read))
+                throw new ArgumentException($"Color type {type} is not supported.");
+
+            return read(gmColor);
+        }
+
         private RgbColor ReadGmRgbColor(JObject gmRgbColor)
         {
             // Channels are read as bytes, so each value must be 0–255. A missing or out-of-range
