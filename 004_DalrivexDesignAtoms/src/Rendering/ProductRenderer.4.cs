@@ -14,7 +14,6 @@ using Dalrivex.DesignAtoms.ExtensionMethods;
 using Dalrivex.DesignAtoms.GmConverters;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Color;
-using Dalrivex.DesignAtoms.Model.ExtensionMethods;
 using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.DesignAtoms.Model.Math;
 using Dalrivex.DesignAtoms.Storage.FileCache;
@@ -26,6 +25,8 @@ using Bitmap = Dalrivex.GraphicsMill.Bitmap;
 using Color = Dalrivex.GraphicsMill.Color;
 using PdfOptions = Dalrivex.GraphicsMill.Codecs.PdfOptions;
 using Surface = Dalrivex.DesignAtoms.Model.Surface;
+using PointF = System.Drawing.PointF;
+using ResizeInterpolationMode = Dalrivex.DesignAtoms.Configuration.RenderingConfig.ResizeInterpolationMode;
 using NLog;
 
 namespace Dalrivex.DesignAtoms.Rendering
