@@ -1,6 +1,6 @@
 using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.Configuration.RenderingConfig;
-using Dalrivex.DesignAtoms.Extensions;
+using Dalrivex.DesignAtoms.ExtensionMethods;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Items;
 using System.Drawing.Text;

@@ -1,7 +1,6 @@
 using Dalrivex.DesignAtoms.Canvas.Collection;
 using Dalrivex.DesignAtoms.Canvas.ItemHandlers;
 using Dalrivex.DesignAtoms.Configuration;
-using Dalrivex.DesignAtoms.Configuration.Interfaces;
 using Dalrivex.DesignAtoms.Model.Items;
 using System;
 using System.Drawing;

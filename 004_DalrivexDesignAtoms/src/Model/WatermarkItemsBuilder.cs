@@ -22,6 +22,8 @@ using Bitmap = Dalrivex.GraphicsMill.Bitmap;
 using SolidBrush = Dalrivex.GraphicsMill.AdvancedDrawing.SolidBrush;
 using RgbColor = Dalrivex.DesignAtoms.Model.Color.RgbColor;
 using Path = System.IO.Path;
+using Item = Dalrivex.DesignAtoms.Model.Items.Item;
+using ImageItem = Dalrivex.DesignAtoms.Model.Items.ImageItem;
 
 namespace Dalrivex.DesignAtoms.Model
 {

@@ -7,11 +7,12 @@ using System.Threading.Tasks;
 using Dalrivex.GraphicsMill.Transforms;
 using Dalrivex.DesignAtoms.Canvas;
 using Dalrivex.DesignAtoms.Configuration.RenderingConfig;
-using Dalrivex.DesignAtoms.Extensions;
+using Dalrivex.DesignAtoms.ExtensionMethods;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.DesignAtoms.Model.Resources;
 using Dalrivex.DesignAtoms.Rendering;
+using RenderingContext = Dalrivex.DesignAtoms.Canvas.RenderingContext;
 
 namespace Dalrivex.DesignAtoms.VDP
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Dalrivex.DesignAtoms.Canvas.ItemHandlers.Canvas;
-using Dalrivex.DesignAtoms.Model.Core;
+using Dalrivex.DesignAtoms.Canvas;
 using Dalrivex.DesignAtoms.Model.Items;
 using Autofac;
 using Newtonsoft.Json;

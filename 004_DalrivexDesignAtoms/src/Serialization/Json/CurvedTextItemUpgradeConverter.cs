@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Dalrivex.DesignAtoms.Canvas.ItemHandlers.Canvas;
+using Dalrivex.DesignAtoms.Canvas;
 using Dalrivex.DesignAtoms.Model.Math;
 using Autofac;
 using Newtonsoft.Json;
