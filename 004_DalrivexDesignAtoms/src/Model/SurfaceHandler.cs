@@ -46,7 +46,7 @@ namespace Dalrivex.DesignAtoms.Model
                 return RectangleF.Empty;
 
             //find bounds                
-            var boundsList = items.Select(item => item.DeepClone()).Select(itemClone =>
+            var boundsList = items.Select(item => item.DeepClone<Item>()).Select(itemClone =>
             {
                 // Bounds are read from a deep clone so that creating the handler cannot change the
                 // item on the surface.

@@ -143,7 +143,7 @@ namespace Dalrivex.DesignAtoms.Model
                     using (var stream = _staticStorage.GetReadStream(watermarkImageConfig.StaticStorageId))
                     {
 
-                        var imageParams = _imageParamsReader.GetSourceImageParams(stream);
+                        var imageParams = _imageParamsReader.GetSourceImageParams(stream, 0);
                         // The stream is rewound because reading the parameters moved its position,
                         // and the cache must copy the whole file.
                         stream.Seek(0L, SeekOrigin.Begin);
@@ -274,7 +274,7 @@ namespace Dalrivex.DesignAtoms.Model
                 PixelFormat.Format32bppArgb, GraphicsMill.RgbColor.Transparent))
             {
                 image.DpiY = image.DpiX = 72 * upScale;
-                using (Graphics g = image.GetAdvancedGraphics())
+                using (GraphicsMill.AdvancedDrawing.Graphics g = image.GetAdvancedGraphics())
                 using (FontRegistry fontRegistry = _fontService.GetFontRegistry())
                 {
                     g.FontRegistry = fontRegistry;

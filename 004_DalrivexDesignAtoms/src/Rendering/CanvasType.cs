@@ -24,6 +24,11 @@ namespace Dalrivex.DesignAtoms.Rendering
         /// Canvas built with the geometry the interactive client interface uses, as opposed to the
         /// hi-res or proof output geometry.
         /// </summary>
-        ClientCanvas
+        ClientCanvas,
+
+        /// <summary>
+        /// No canvas geometry: nothing such as watermarks is added for it.
+        /// </summary>
+        None
     }
 }

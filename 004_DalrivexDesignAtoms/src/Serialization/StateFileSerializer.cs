@@ -441,7 +441,7 @@ namespace Dalrivex.DesignAtoms.Serialization
 					public FileFormat FileFormat = FileFormat.Tiff;
 
 					[JsonConverter(typeof(StringEnumConverter))]
-					public ColorSpace ColorSpace = ColorSpace.CMYK;
+					public ColorSpace ColorSpace = ColorSpace.Cmyk;
 
 					[JsonConverter(typeof(StringEnumConverter))]
 					public CompressionType Compression = CompressionType.Lzw;

@@ -72,7 +72,7 @@ namespace Dalrivex.DesignAtoms.Storage
                 }
                 System.Console.WriteLine(stream);
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 // Every failure is logged, then rethrown as SerializationException with the
                 // original exception inside.
@@ -116,7 +116,7 @@ namespace Dalrivex.DesignAtoms.Storage
                     }
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 _ccLogger.Error(Model.Resources.Exceptions.CanNotDeserializeCanvas, ex);
                 throw new SerializationException(Model.Resources.Exceptions.CanNotDeserializeCanvas, ex);
@@ -134,7 +134,7 @@ namespace Dalrivex.DesignAtoms.Storage
         {
             foreach (var imageItemHandler in canvas.GetImageItemHandlers())
             {
-                var imageStorageId = imageItemHandler.Item.Source.Type == Model.Items.ImageItem.ImageSource.SourceType.Image
+                var imageStorageId = imageItemHandler.Item.Source.Type == Model.Items.ImageItem.ImageSource.SourceType.StorageId
                     ? imageItemHandler.Item.Source.StorageId
                     : null;
                 if (!string.IsNullOrEmpty(imageStorageId) && !destStorage.FileExists(imageStorageId))

@@ -280,7 +280,7 @@ namespace Dalrivex.DesignAtoms.VDP
                 var allImageItems = allItems.OfType<ImageItem>();
                 // Only storage-backed image sources can be cached. Other source types are never
                 // counted.
-                var sources = allImageItems.Select(x => x.Source).Where(x => x.Type == ImageItem.ImageSource.SourceType.Image);
+                var sources = allImageItems.Select(x => x.Source).Where(x => x.Type == ImageItem.ImageSource.SourceType.StorageId);
                 var sourceGroupsByImage = sources.GroupBy(x => x.StorageId);
                 foreach (var srcGroup in sourceGroupsByImage)
                 {

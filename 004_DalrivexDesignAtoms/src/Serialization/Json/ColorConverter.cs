@@ -129,7 +129,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
                     // whole write.
                     if (!_srcStorage.FileExists(profileId))
                     {
-                        throw new Exception($"ColorProfile with id {profileId} not found in storage {_srcStorage.GetType()}!");
+                        throw new System.Exception($"ColorProfile with id {profileId} not found in storage {_srcStorage.GetType()}!");
                     }
 
                     // An existing destination file is kept, so repeated writes of colors sharing a
@@ -195,7 +195,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
             {
                 if (!_destStorage.FileExists(profileId))
                 {
-                    throw new Exception($"ColorProfile with id {profileId} not found in storage {_destStorage.GetType()}!");
+                    throw new System.Exception($"ColorProfile with id {profileId} not found in storage {_destStorage.GetType()}!");
                 }
 
                 using (var stream = _destStorage.GetReadStream(profileId))

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Dalrivex.DesignAtoms.Canvas;
 using Dalrivex.DesignAtoms.Model.Math;
+using Dalrivex.DesignAtoms.Model.Math.ExtensionMethods;
 using Autofac;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

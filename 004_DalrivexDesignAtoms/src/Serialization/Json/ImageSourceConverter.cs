@@ -15,6 +15,7 @@ using Dalrivex.DesignAtoms.Storage.FileCache;
 using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.GraphicsMill.Codecs;
+using ImageItem = Dalrivex.DesignAtoms.Model.Items.ImageItem;
 
 namespace Dalrivex.DesignAtoms.Serialization.Json
 {
@@ -121,7 +122,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
                                     $"Image with id {imageId} not found in storage {_runTimeStorage.GetType()}!");
                             }
 
-                            using (var stream = _runTimeStorage.GetReadStream(imageId, autoUpdateLastAccessTime: true))
+                            using (var stream = _runTimeStorage.GetReadStream(imageId))
                             {
                                 _serializationStorage.AddFileWithId(imageId, stream);
                             }
@@ -228,7 +229,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
             // time.
             if (!string.IsNullOrEmpty(imageId) && _serializationStorage != null && _runTimeStorage != null && _serializationStorage.FileExists(imageId))
             {
-                using (var originalStream = _serializationStorage.GetReadStream(imageId, autoUpdateLastAccessTime: true))
+                using (var originalStream = _serializationStorage.GetReadStream(imageId))
                 {
                     // rotate image according to exif orientation
                     if (!ignoreExifRotate)
@@ -261,7 +262,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
 
                                         ImageUtils.GetImageExtension(
 
-                                            FileFormatConverter.ToModel(imageReader.FileFormat)
+                                            GmConverters.FileFormatConverter.ToModel(imageReader.FileFormat)
 
                                         ), rotatedStream, autoCreateId: true
 

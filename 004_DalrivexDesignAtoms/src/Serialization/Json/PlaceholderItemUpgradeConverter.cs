@@ -146,5 +146,19 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
         public override bool CanRead => true;
 
         public override bool CanWrite => false;
+
+        /// <summary>
+        /// Content permissions as 4.2 stored them: the image permissions stood flat in the
+        /// content permissions, and later versions nest them under ImagePermissions.
+        /// </summary>
+        private class ContentPermissionsV42<TImagePermissions>
+        {
+            public ContentPermissionsV42(TImagePermissions imagePermissions)
+            {
+                ImagePermissions = imagePermissions;
+            }
+
+            public TImagePermissions ImagePermissions { get; }
+        }
     }
 }

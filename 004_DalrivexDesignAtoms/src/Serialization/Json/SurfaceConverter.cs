@@ -1,6 +1,7 @@
 using System;
 using Dalrivex.DesignAtoms.ExtensionMethods;
 using Dalrivex.DesignAtoms.Model.Math;
+using Dalrivex.DesignAtoms.Model.Math.ExtensionMethods;
 
 namespace Dalrivex.DesignAtoms.Serialization.Json
 {

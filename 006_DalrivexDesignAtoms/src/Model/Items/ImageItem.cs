@@ -45,7 +45,11 @@ namespace Dalrivex.DesignAtoms.Model.Items
 				/// <summary>
 				///     Image is taken from a url.
 				/// </summary>
-				Url
+				Url,
+				/// <summary>
+				///     Source is a resource named by Path.
+				/// </summary>
+				Resource
 			}
 
 			/// <summary>
@@ -212,7 +216,13 @@ namespace Dalrivex.DesignAtoms.Model.Items
 			public Uri Url
 			{
 				get { return _url; }
+				set { _url = value; }
 			}
+
+			/// <summary>
+			///     Path of a resource or file source.
+			/// </summary>
+			public string Path { get; set; }
 
 			/// <summary>
 			///     Load image using actual size when loading from URL.
@@ -304,6 +314,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
 					_storageId = _storageId,
 					_pageIndex = _pageIndex,
 					_url = _url,
+					Path = Path,
 					_actualSize = _actualSize,
 					_saveAspectRatio = _saveAspectRatio
 				};

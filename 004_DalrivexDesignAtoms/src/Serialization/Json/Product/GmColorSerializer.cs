@@ -106,6 +106,31 @@ namespace Dalrivex.DesignAtoms.Serialization.Json.Product
             return null;
         }
 
+        /// <summary>
+        /// Reads the colour with the reader mapped to its type name. A stored profile id is kept on
+        /// the colour, and the profile is loaded into colour management when it can be found.
+        /// </summary>
+        private Color ReadGmColor(JObject gmColor, JToken type)
+        {
+            var typeName = type.Value<string>();
+            if (typeName == null || !_mappedDeserializers.TryGetValue(typeName, out var deserialize))
+            {
+                var message = $"Color type {typeName} is not supported.";
+                _logger.ErrorExt(message);
+                throw new ArgumentException(message);
+            }
+
+            var color = deserialize(gmColor);
+            var profileId = gmColor["profileId"]?.Value<string>();
+            if (!string.IsNullOrEmpty(profileId))
+            {
+                GetColorProfile(profileId);
+                color.Profile = profileId;
+            }
+
+            return color;
+        }
+
         private JObject UpgradeColorToVersion5(JObject gmColor)
         {
             // Lower-case copies of the old capitalised channel names are added next to them, and
