@@ -17,6 +17,9 @@ using Dalrivex.DesignAtoms.Services.RemoteImageLoader;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using NLog;
 using static Dalrivex.DesignAtoms.Model.Const;
+using FontSettings = Dalrivex.DesignAtoms.Model.Items.FontSettings;
+using ShadowSettings = Dalrivex.DesignAtoms.Model.Items.ShadowSettings;
+using StrokeSettings = Dalrivex.DesignAtoms.Model.Items.StrokeSettings;
 
 namespace Dalrivex.DesignAtoms
 {

@@ -185,7 +185,7 @@ namespace Dalrivex.DesignAtoms.Model
 			// The key is the MD5 of every byte appended above, so any input that changes the
 			// rendered proof (ids, format, flip, watermark, fonts, item ids, margins, safety line
 			// styling) must be appended here or stale surfaces are returned from the cache.
-			return (cacheBytes.ToArray()).CalculateMD5();
+			return Md5Utils.CalculateMD5(cacheBytes.ToArray());
 		}
 
         public IEnumerable<string> GetProductFonts(Product product)
@@ -270,12 +270,12 @@ namespace Dalrivex.DesignAtoms.Model
 
 	    public IEnumerable<string> GetItemFonts(BaseTextItem item)
         {
-            return item.GetItemFonts(_fontService);
+            return Canvas.ItemHandlers.TextUtils.GetItemFonts(item, _fontService);
         }
 
         public IEnumerable<FontInfo> GetItemFontsExtended(BaseTextItem item)
         {
-            return item.GetItemFontsExtended();
+            return Canvas.ItemHandlers.TextUtils.GetItemFontsExtended(item);
         }
 
         public async Task ApplyProductTheme(Product product, DesignAtoms.Configuration.ProductThemeConfig theme, RenderingConfig renderingConfig)

@@ -108,6 +108,22 @@ namespace Dalrivex.DesignAtoms.Model.Math
             Update(1, 1, 0, 0, keepAngle ? (double?)null : 0);
         }
 
+        /// <summary>
+        /// Multiplies the scale factors by the given factors.
+        /// </summary>
+        public void Scale(double scaleX, double scaleY)
+        {
+            Update(scaleX: _scaleX * scaleX, scaleY: _scaleY * scaleY);
+        }
+
+        /// <summary>
+        /// Moves the translation by the given offsets.
+        /// </summary>
+        public void Translate(double dx, double dy)
+        {
+            Update(translateX: _translateX + dx, translateY: _translateY + dy);
+        }
+
         public Transform Clone()
         {
             return new Transform(_scaleX, _scaleY, _translateX, _translateY, _angle);
