@@ -4,7 +4,7 @@ using System.IO;
 using ImagingFramework;
 
 /// <summary>Helpers of the engine.</summary>
-public static unsafe class ImagingHelper
+public static unsafe partial class ImagingHelper
 {
 	private static readonly object s_counterRegistry = new object();
 	private static int s_libInstances;
@@ -18,6 +18,20 @@ public static unsafe class ImagingHelper
 	public static void CounterRegistry_AddCounterRef(object registry, ContextId context, FeatureCounter counter)
 	{
 		System.Threading.Interlocked.Increment(ref s_libInstances);
+	}
+
+	private static string s_tempPath = System.IO.Path.GetTempPath();
+
+	/// <summary>Sets the folder the engine writes temporary files to.</summary>
+	public static void SetTempPath(string path)
+	{
+		s_tempPath = path;
+	}
+
+	/// <summary>Gets the folder the engine writes temporary files to.</summary>
+	public static string TempPath
+	{
+		get { return s_tempPath; }
 	}
 
 	/// <summary>Gets the engine bitmap held by bitmap data.</summary>
