@@ -649,7 +649,7 @@ namespace Dalrivex.DesignAtoms
 				placeholder.Content = new BarcodeItem(
 					_itemData.BarcodeData.BarcodeFormat ?? WritableBarcodeFormat.QR_CODE,
 					BarcodeDataSerializer.Serialize(_itemData.BarcodeData),
-					encodingOptions: new BarcodeItem.EncodingOptions {PureBarcode = true},
+					options: new BarcodeItem.EncodingOptions {PureBarcode = true},
 					sourceRect.Location,
 					sourceRect.Width,
 					sourceRect.Height
@@ -724,7 +724,7 @@ namespace Dalrivex.DesignAtoms
 				image.Source = new ImageItem.ImageSource
 				{
 					Path = imagePath.Substring(7),
-					Type = ImageItem.ImageSource.SourceType.PublicResource,
+					Type = ImageItem.ImageSource.SourceType.PublicImage,
 					SaveAspectRatio = true
 				};
 			}
@@ -745,7 +745,7 @@ namespace Dalrivex.DesignAtoms
 				image.Source = new ImageItem.ImageSource
 				{
 					Path = imagePath.Substring(5),
-					Type = ImageItem.ImageSource.SourceType.UserResource,
+					Type = ImageItem.ImageSource.SourceType.UserImage,
 					SaveAspectRatio = true
 				};
 			}
@@ -759,7 +759,7 @@ namespace Dalrivex.DesignAtoms
 					{
 						var sourceImageParams = _fileCacheImageParamsReader.GetSourceImageParams(key);
 						var isVector = ImageItemHandler.VectorContentSupported(_configuration, sourceImageParams.FileFormat);
-						image.Source = new ImageItem.ImageSource(key, sourceImageParams.Width, sourceImageParams.Height, isVector);
+						image.Source = new ImageItem.ImageSource(key, sourceImageParams.Width, sourceImageParams.Height, isVector, 0);
 					}
 					catch (Exception e)
 					{

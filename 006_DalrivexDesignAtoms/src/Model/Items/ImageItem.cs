@@ -49,7 +49,15 @@ namespace Dalrivex.DesignAtoms.Model.Items
 				/// <summary>
 				///     Source is a resource named by Path.
 				/// </summary>
-				Resource
+				Resource,
+				/// <summary>
+				///     Source is an image of the public gallery named by Path.
+				/// </summary>
+				PublicImage,
+				/// <summary>
+				///     Source is an image of the user's gallery named by Path.
+				/// </summary>
+				UserImage
 			}
 
 			/// <summary>
@@ -238,6 +246,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
 			public bool SaveAspectRatio
 			{
 				get { return _saveAspectRatio; }
+				set { _saveAspectRatio = value; }
 			}
 
 			public void SetStorageId(string storageId, SourceOrigin origin = null)
