@@ -15,6 +15,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ColorSerializer = Dalrivex.DesignAtoms.Serialization.Json.Product.ColorSerializer;
 using GmColorSerializer = Dalrivex.DesignAtoms.Serialization.Json.Product.GmColorSerializer;
+using JsonSerializer = Newtonsoft.Json.JsonSerializer;
 
 namespace Dalrivex.DesignAtoms.Serialization
 {

@@ -22,6 +22,7 @@ using NLog;
 using AutoMapper;
 using FileFormat = Dalrivex.GraphicsMill.Codecs.FileFormat;
 using ColorSpace = Dalrivex.GraphicsMill.ColorSpace;
+using JsonSerializer = Newtonsoft.Json.JsonSerializer;
 
 namespace Dalrivex.DesignAtoms.Serialization
 {

@@ -6,6 +6,7 @@ using Newtonsoft.Json.Linq;
 using Dalrivex.GraphicsMill;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using NLog;
+using JsonSerializer = Newtonsoft.Json.JsonSerializer;
 
 namespace Dalrivex.DesignAtoms.Serialization.Json
 {

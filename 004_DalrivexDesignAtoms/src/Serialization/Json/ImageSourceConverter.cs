@@ -16,6 +16,7 @@ using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.GraphicsMill.Codecs;
 using ImageItem = Dalrivex.DesignAtoms.Model.Items.ImageItem;
+using JsonSerializer = Newtonsoft.Json.JsonSerializer;
 
 namespace Dalrivex.DesignAtoms.Serialization.Json
 {
@@ -264,7 +265,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
 
                                             GmConverters.FileFormatConverter.ToModel(imageReader.FileFormat)
 
-                                        ), rotatedStream, autoCreateId: true
+                                        ), rotatedStream
 
                                     );
                                 }

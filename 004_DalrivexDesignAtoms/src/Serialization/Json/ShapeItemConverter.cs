@@ -13,6 +13,7 @@ using Newtonsoft.Json.Linq;
 using NLog;
 using Path = Dalrivex.DesignAtoms.Model.Math.Path;
 using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
+using JsonSerializer = Newtonsoft.Json.JsonSerializer;
 
 namespace Dalrivex.DesignAtoms.Serialization.Json
 {

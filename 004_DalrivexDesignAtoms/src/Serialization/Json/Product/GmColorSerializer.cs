@@ -106,31 +106,6 @@ namespace Dalrivex.DesignAtoms.Serialization.Json.Product
             return null;
         }
 
-        /// <summary>
-        /// Reads the colour with the reader mapped to its type name. A stored profile id is kept on
-        /// the colour, and the profile is loaded into colour management when it can be found.
-        /// </summary>
-        private Color ReadGmColor(JObject gmColor, JToken type)
-        {
-            var typeName = type.Value<string>();
-            if (typeName == null || !_mappedDeserializers.TryGetValue(typeName, out var deserialize))
-            {
-                var message = $"Color type {typeName} is not supported.";
-                _logger.ErrorExt(message);
-                throw new ArgumentException(message);
-            }
-
-            var color = deserialize(gmColor);
-            var profileId = gmColor["profileId"]?.Value<string>();
-            if (!string.IsNullOrEmpty(profileId))
-            {
-                GetColorProfile(profileId);
-                color.Profile = profileId;
-            }
-
-            return color;
-        }
-
         private JObject UpgradeColorToVersion5(JObject gmColor)
         {
             // Lower-case copies of the old capitalised channel names are added next to them, and
@@ -148,6 +123,17 @@ namespace Dalrivex.DesignAtoms.Serialization.Json.Product
             copy["k"] = copy["K"];
             copy["l"] = copy["L"];
             return copy;
+        }
+
+        /// <summary>
+        /// Picks the reader by the colour's type name; an unknown name fails with ArgumentException.
+        /// </summary>
+        private Color ReadGmColor(JObject gmColor, JToken type)
+        {
+            if (!_mappedDeserializers.TryGetValue((string)type, out var read))
+                throw new ArgumentException($"Color type {type} is not supported.");
+
+            return read(gmColor);
         }
 
         private RgbColor ReadGmRgbColor(JObject gmRgbColor)
