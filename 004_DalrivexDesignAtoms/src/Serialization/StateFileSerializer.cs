@@ -22,6 +22,7 @@ using NLog;
 using AutoMapper;
 using FileFormat = Dalrivex.GraphicsMill.Codecs.FileFormat;
 using ColorSpace = Dalrivex.GraphicsMill.ColorSpace;
+using JsonSerializer = Newtonsoft.Json.JsonSerializer;
 
 namespace Dalrivex.DesignAtoms.Serialization
 {
@@ -441,7 +442,7 @@ namespace Dalrivex.DesignAtoms.Serialization
 					public FileFormat FileFormat = FileFormat.Tiff;
 
 					[JsonConverter(typeof(StringEnumConverter))]
-					public ColorSpace ColorSpace = ColorSpace.CMYK;
+					public ColorSpace ColorSpace = ColorSpace.Cmyk;
 
 					[JsonConverter(typeof(StringEnumConverter))]
 					public CompressionType Compression = CompressionType.Lzw;

@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Dalrivex.DesignAtoms.Canvas.ItemHandlers.Canvas;
+using Dalrivex.DesignAtoms.Canvas;
 using Dalrivex.DesignAtoms.Model.Math;
+using Dalrivex.DesignAtoms.Model.Math.ExtensionMethods;
 using Autofac;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
