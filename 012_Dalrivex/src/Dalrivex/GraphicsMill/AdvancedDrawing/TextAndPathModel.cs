@@ -196,5 +196,11 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 
         /// <summary>Gets or sets the opacity of the layer, from 0 to 1.</summary>
         public float Opacity { get; set; } = 1f;
+
+        /// <summary>Gets or sets whether the items of the layer are shown.</summary>
+        public bool Visible { get; set; } = true;
+
+        /// <summary>Gets or sets whether the items of the layer are printed.</summary>
+        public bool Printable { get; set; } = true;
     }
 }

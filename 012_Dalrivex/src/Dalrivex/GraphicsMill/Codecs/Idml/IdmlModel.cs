@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using RectangleF = System.Drawing.RectangleF;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 
 namespace Dalrivex.GraphicsMill.Codecs.Idml
@@ -28,6 +29,12 @@ namespace Dalrivex.GraphicsMill.Codecs.Idml
         public bool IsOverprintStrokeEnabled { get; internal set; }
         public bool IsOverprintGapEnabled { get; internal set; }
         public bool StrikeThrough { get; internal set; }
+
+        /// <summary>Gets the brush the text is filled with, or null when it has no fill.</summary>
+        public Brush Brush { get; internal set; }
+
+        /// <summary>Gets the pen the text is stroked with, or null when it has no stroke.</summary>
+        public Pen Pen { get; internal set; }
     }
 
     /// <summary>A run of text with one set of character settings.</summary>
@@ -37,7 +44,7 @@ namespace Dalrivex.GraphicsMill.Codecs.Idml
     }
 
     /// <summary>A paragraph of an IDML story: its spans and paragraph settings.</summary>
-    public sealed class Paragraph : TextSettings
+    public class Paragraph : TextSettings
     {
         private readonly List<Span> _spans = new List<Span>();
 
@@ -66,6 +73,11 @@ namespace Dalrivex.GraphicsMill.Codecs.Idml
         public float SpaceAfter { get { return SpaceAfterParagraph; } }
     }
 
+    /// <summary>A paragraph that is an item of a bulleted or numbered list.</summary>
+    public sealed class List : Paragraph
+    {
+    }
+
     /// <summary>A story of an IDML document: its paragraphs.</summary>
     public sealed class TextStory
     {
@@ -86,6 +98,27 @@ namespace Dalrivex.GraphicsMill.Codecs.Idml
 
         public SpreadItem Parent { get; internal set; }
 
+        /// <summary>Gets the bounds of the item on its spread, in points.</summary>
+        public RectangleF Bounds { get; internal set; }
+
+        /// <summary>Gets the layer the item lies on, or null when the document names none.</summary>
+        public Layer Layer { get; internal set; }
+
+        /// <summary>Gets the outline of the item, or null when it has none.</summary>
+        public Path Path { get; internal set; }
+
+        /// <summary>Gets the fill colour, or null when the item is not filled.</summary>
+        public Color FillColor { get; internal set; }
+
+        /// <summary>Gets the stroke colour, or null when the item is not stroked.</summary>
+        public Color StrokeColor { get; internal set; }
+
+        /// <summary>Gets the stroke width in points.</summary>
+        public float StrokeWidth { get; internal set; }
+
+        /// <summary>Gets the opacity of the item, from 0 to 1.</summary>
+        public float Opacity { get; internal set; } = 1f;
+
         private readonly List<SpreadItem> _items = new List<SpreadItem>();
 
         /// <summary>Gets the items grouped in this one.</summary>
@@ -95,10 +128,48 @@ namespace Dalrivex.GraphicsMill.Codecs.Idml
         }
     }
 
-    /// <summary>A spread of an IDML document: its page items.</summary>
+    /// <summary>A text frame: a page item that shows a story.</summary>
+    public sealed class TextFrame : SpreadItem
+    {
+        /// <summary>Gets the story the frame shows, or null when it shows none.</summary>
+        public TextStory Story { get; internal set; }
+    }
+
+    /// <summary>A graphic placed in a frame: an image linked to or embedded in the document.</summary>
+    public sealed class GraphicItem : SpreadItem
+    {
+        internal string LinkResourceUri { get; set; }
+
+        /// <summary>Gets the URI of the linked file, or null when the graphic is embedded.</summary>
+        public string GetFileName()
+        {
+            return string.IsNullOrEmpty(LinkResourceUri) ? null : LinkResourceUri;
+        }
+    }
+
+    /// <summary>A page of a spread: its trim, bleed and slug boxes in spread coordinates, in points.</summary>
+    public sealed class Page
+    {
+        /// <summary>Gets the trim box of the page.</summary>
+        public RectangleF Bounds { get; internal set; }
+
+        /// <summary>Gets the bleed box: the trim box grown by the document's bleed.</summary>
+        public RectangleF BleedBox { get; internal set; }
+
+        /// <summary>Gets the slug box: the trim box grown by the document's slug.</summary>
+        public RectangleF SlugBox { get; internal set; }
+    }
+
+    /// <summary>A spread of an IDML document: its pages and page items.</summary>
     public sealed class Spread : IDisposable
     {
         private readonly List<SpreadItem> _items = new List<SpreadItem>();
+        private readonly List<Page> _pages = new List<Page>();
+
+        public ReadOnlyCollection<Page> Pages
+        {
+            get { return _pages.AsReadOnly(); }
+        }
 
         public ReadOnlyCollection<SpreadItem> Items
         {

@@ -326,6 +326,28 @@ namespace Dalrivex.GraphicsMill.Codecs.Idml
         }
 
         /// <summary>
+        /// Constructor for the <see cref="IdmlReader"/> class.
+        /// </summary>
+        /// <param name="stream">
+        /// Stream instance with an IDML content.
+        /// </param>
+        public IdmlReader(Stream stream)
+            : this(stream, FontRegistry.Installed, 72f, 72f, ColorBitDepth.Bit8)
+        {
+        }
+
+        /// <summary>
+        /// Constructor for the <see cref="IdmlReader"/> class.
+        /// </summary>
+        /// <param name="fileName">
+        /// Name of the file to be read.
+        /// </param>
+        public IdmlReader(string fileName)
+            : this(fileName, FontRegistry.Installed, 72f, 72f, true, ColorBitDepth.Bit8)
+        {
+        }
+
+        /// <summary>
         /// Gets an instance of the font registry.
         /// </summary>
         /// <remarks>
