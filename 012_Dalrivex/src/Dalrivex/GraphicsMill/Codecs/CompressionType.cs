@@ -15,6 +15,18 @@ namespace Dalrivex.GraphicsMill.Codecs
         Ccitt4 = 7,
         Lzw = 8,
         Ojpeg = 11,
-        Png = 13
+        Png = 13,
+
+        /// <summary>Deflate compression: the same as Zip, under the name PDF gives it.</summary>
+        Flate = Zip,
+
+        /// <summary>CCITT one-dimensional modified Huffman run-length coding: the same as CcittRle.</summary>
+        Ccitt1D = CcittRle,
+
+        Gzip = 14,
+        Jpeg2000 = 15,
+
+        /// <summary>The compression the codec chooses by default.</summary>
+        Default = 16
     }
 }

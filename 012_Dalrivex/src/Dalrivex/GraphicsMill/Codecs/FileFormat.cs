@@ -20,6 +20,15 @@ namespace Dalrivex.GraphicsMill.Codecs
         Svg = 12,
         Idml = 13,
         Ai = 14,
-        Custom = 15
+        Custom = 15,
+        Gif87A = 16,
+        Gif89A = 17,
+        GifMultiple = 18,
+        Jp2 = 19,
+        Wmf = 20,
+        Emf = 21,
+        Icon = 22,
+        Ico = 23,
+        Exif = 24
     }
 }

@@ -237,6 +237,16 @@ namespace Dalrivex.GraphicsMill.Codecs
 
         public TiffWriter(string fileName) : base("TiffWriter", "TIFF", fileName) { }
 
+        /// <summary>Gets or sets the compression of the TIFF data.</summary>
+        public CompressionType Compression { get; set; } = CompressionType.None;
+
+        internal override void Setup(WriterSettings settings)
+        {
+            TiffSettings tiff = settings as TiffSettings;
+            if (tiff != null)
+                Compression = tiff.Compression;
+        }
+
         public override PixelFormat GetAppropriatePixelFormat(PixelFormat format)
         {
             return format.HasAlpha ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb;
