@@ -43,9 +43,27 @@ namespace Dalrivex.GraphicsMill
         }
 
         /// <summary>Gets a copy of the colour.</summary>
-        internal Color GetCopy()
+        public Color GetCopy()
         {
             return (Color)Clone();
+        }
+
+        /// <summary>Gets a copy of the colour with its alpha multiplied by the ratio, kept within the channel's range.</summary>
+        public Color ScaleAlpha(float alphaRatio)
+        {
+            int[] channels = new int[ChannelCount];
+            for (int i = 0; i < channels.Length; i++)
+            {
+                channels[i] = GetChannel32(i);
+            }
+
+            int alphaIndex = Utils.GetColorChannelIndex(ColorChannel.Alpha, ColorSpace);
+            channels[alphaIndex] = (int)Math.Max(0, Math.Min(ushort.MaxValue, Math.Round(channels[alphaIndex] * alphaRatio)));
+
+            Color result = GetCopy();
+            result.ImportArray32(channels);
+            result.Profile = Profile;
+            return result;
         }
 
         /// <summary>Sets the channels from 16-bit values in memory order.</summary>

@@ -30,5 +30,11 @@ namespace Dalrivex.GraphicsMill.Codecs.Psd
                 return _pen;
             }
         }
+
+        /// <summary>Gets the colour space of the shape's fill and stroke colours: the colour space of the layer.</summary>
+        public ColorSpace ColorSpace
+        {
+            get { return PixelFormat.ColorSpace; }
+        }
     }
 }

@@ -23,6 +23,7 @@ namespace Dalrivex.GraphicsMill.Codecs.Psd
         Rectangle _boundingRect;
         Size _originalSize;
         RectangleF _warpBounds;
+        byte[] _data;
         #endregion
         /// <summary>
         /// Gets the warp control points.
@@ -149,6 +150,17 @@ namespace Dalrivex.GraphicsMill.Codecs.Psd
 
                 return _boundingRect;
             }
+        }
+
+        /// <summary>
+        /// Gets a new read-only stream over the file the smart object embeds, positioned at its
+        /// start; null when the layer embeds no file.
+        /// </summary>
+        public System.IO.Stream GetData()
+        {
+            LoadSmartFrameData();
+
+            return _data != null ? new System.IO.MemoryStream(_data, false) : null;
         }
     }
 }
