@@ -99,6 +99,12 @@ namespace Dalrivex.GraphicsMill.Transforms
             return copy;
         }
 
+        /// <summary>Gets a System.Drawing matrix with the same elements.</summary>
+        public System.Drawing.Drawing2D.Matrix ToGdiPlusMatrix()
+        {
+            return this;
+        }
+
         public static implicit operator System.Drawing.Drawing2D.Matrix(Matrix matrix)
         {
             float[] e = matrix._elements;
