@@ -70,6 +70,14 @@ namespace Dalrivex.GraphicsMill.Codecs
             _items.Clear();
         }
 
+        /// <summary>Gets the values of an item: the values it was added with, or its one value as an array of one.</summary>
+        public virtual object[] GetItemArray(object key)
+        {
+            object value = this[key];
+            object[] values = value as object[];
+            return values ?? new object[] { value };
+        }
+
         public virtual bool Contains(object key)
         {
             return key != null && _items.ContainsKey(key);
