@@ -66,6 +66,26 @@ namespace Dalrivex.GraphicsMill
             return result;
         }
 
+        /// <summary>
+        /// Sets the channels from the colour converted to this colour's space; the profile is
+        /// kept only when the colour is already in that space.
+        /// </summary>
+        private protected void CopyChannelsFrom(Color color)
+        {
+            if (color == null)
+                throw new ArgumentNullException("color");
+
+            Color converted = color.ConvertColorSpace(ColorSpace);
+            int[] channels = new int[converted.ChannelCount];
+            for (int i = 0; i < channels.Length; i++)
+            {
+                channels[i] = converted.GetChannel32(i);
+            }
+
+            ImportArray32(channels);
+            Profile = color.ColorSpace == ColorSpace ? color.Profile : null;
+        }
+
         /// <summary>Sets the channels from 16-bit values in memory order.</summary>
         internal abstract void ImportArray32(int[] array);
 

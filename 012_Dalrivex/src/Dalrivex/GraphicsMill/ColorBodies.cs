@@ -90,6 +90,12 @@ namespace Dalrivex.GraphicsMill
             _alpha = alpha;
         }
 
+        /// <summary>Creates the grayscale value of a colour of any colour space.</summary>
+        public GrayscaleColor(Color color)
+        {
+            CopyChannelsFrom(color);
+        }
+
         public byte L { get { return _l; } set { _l = value; } }
 
         public byte Alpha { get { return _alpha; } set { _alpha = value; } }
@@ -221,6 +227,12 @@ namespace Dalrivex.GraphicsMill
             _aChannel = aChannel;
             _bChannel = bChannel;
             _alpha = alpha;
+        }
+
+        /// <summary>Creates the Lab value of a colour of any colour space.</summary>
+        public LabColor(Color color)
+        {
+            CopyChannelsFrom(color);
         }
 
         public byte L { get { return _l; } set { _l = value; } }
@@ -555,6 +567,33 @@ namespace Dalrivex.GraphicsMill
         public CmykColor(byte cyan, byte magenta, byte yellow, byte black, byte alpha)
             : this((int)alpha * 257, cyan * 257, magenta * 257, yellow * 257, black * 257)
         {
+        }
+
+        /// <summary>Creates the CMYK value of a colour of any colour space.</summary>
+        public CmykColor(Color color)
+        {
+            CopyChannelsFrom(color);
+        }
+    }
+
+    public partial class RgbColor
+    {
+        /// <summary>Creates an opaque colour from 8-bit channels.</summary>
+        public RgbColor(byte red, byte green, byte blue)
+            : this(red, green, blue, byte.MaxValue)
+        {
+        }
+
+        /// <summary>Creates a colour from 8-bit channels.</summary>
+        public RgbColor(byte red, byte green, byte blue, byte alpha)
+            : this((int)alpha * 257, red * 257, green * 257, blue * 257)
+        {
+        }
+
+        /// <summary>Creates the RGB value of a colour of any colour space.</summary>
+        public RgbColor(Color color)
+        {
+            CopyChannelsFrom(color);
         }
     }
 
