@@ -221,11 +221,12 @@ namespace Dalrivex.GraphicsMill
         private byte _bChannel;
         private byte _alpha;
 
-        public LabColor(byte l, byte aChannel, byte bChannel, byte alpha)
+        /// <summary>Creates a colour from the lightness, the signed a and b channels and the alpha.</summary>
+        public LabColor(byte l, sbyte a, sbyte b, byte alpha)
         {
             _l = l;
-            _aChannel = aChannel;
-            _bChannel = bChannel;
+            _aChannel = (byte)(a + 128);
+            _bChannel = (byte)(b + 128);
             _alpha = alpha;
         }
 
@@ -239,8 +240,8 @@ namespace Dalrivex.GraphicsMill
 
         public byte Alpha { get { return _alpha; } set { _alpha = value; } }
 
-        /// <summary>Gets the b channel.</summary>
-        public byte B { get { return _bChannel; } }
+        /// <summary>Gets the b channel, from -128 to 127.</summary>
+        public sbyte B { get { return (sbyte)(_bChannel - 128); } }
 
         /// <summary>Gets the a channel.</summary>
         public override byte A { get { return (byte)_aChannel; } }
