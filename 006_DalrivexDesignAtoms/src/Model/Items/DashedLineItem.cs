@@ -75,12 +75,12 @@ namespace Dalrivex.DesignAtoms.Model.Items
         }
 
         /// <summary>
-        /// The dash widths are compared exactly, while colours go through ColorUtils.EqualsOfColor.
+        /// The dash widths are compared exactly, while colours go through Model.Utils.ColorUtils.EqualsOfColor.
         /// </summary>
         protected bool Equals(DashedLineItem other)
         {
             return base.Equals(other) && DashWidth.Equals(other.DashWidth) && 
-                   AltDashWidth.Equals(other.AltDashWidth) && ColorUtils.EqualsOfColor(AltColor, other.AltColor);
+                   AltDashWidth.Equals(other.AltDashWidth) && Model.Utils.ColorUtils.EqualsOfColor(AltColor, other.AltColor);
         }
 
         public override bool Equals(object obj)
