@@ -3,6 +3,9 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
+// The path metadata block stays internal to the wrapper, so its namespace is not seen by the wrapper's callers.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Dalrivex.GraphicsMill")]
+
 namespace ImagingFramework
 {
 	/// <summary>The kind of a path command.</summary>
@@ -240,7 +243,7 @@ namespace NativeLayouts
 
 namespace Dalrivex.Graphics.Internal
 {
-	public static unsafe class Meta
+	internal static unsafe class Meta
 	{
 		public static uint ifwPathGetPointCount(agg.path_storage* path)
 		{
