@@ -17,6 +17,14 @@ namespace Dalrivex.GraphicsMill
         }
 
         /// <summary>
+        /// Gets a pipeline that starts with the image.
+        /// </summary>
+        public static implicit operator Pipeline(Image image)
+        {
+            return image == null ? null : new Pipeline(image);
+        }
+
+        /// <summary>
         /// Gets the width, in pixels, of this image.
         /// </summary>
         public abstract int Width { get; }

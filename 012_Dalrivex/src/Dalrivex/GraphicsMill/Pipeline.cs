@@ -89,7 +89,7 @@ namespace Dalrivex.GraphicsMill
             if (!first.IsSource || !first.CanStartPipeline)
                 throw new InvalidOperationException(ExceptionMessages.CANNOT_CREATE_PIPELINE);
 
-            Bitmap current = first.Produce();
+            Bitmap current = first.ProduceOutput();
             try
             {
                 for (int i = 1; i < _elements.Count - 1; i++)
@@ -122,7 +122,7 @@ namespace Dalrivex.GraphicsMill
             if (_elements.Count == 0)
                 throw new InvalidOperationException(ExceptionMessages.PIPELINE_EMPTY);
 
-            Bitmap current = Resolve(_elements[0], true).Produce();
+            Bitmap current = Resolve(_elements[0], true).ProduceOutput();
             for (int i = 1; i < _elements.Count; i++)
                 current = Step(current, _elements[i].Process(current));
             return current;

@@ -76,6 +76,31 @@ namespace Dalrivex.GraphicsMill
             throw new InvalidOperationException(ExceptionMessages.CANNOT_CREATE_PIPELINE);
         }
 
+        /// <summary>Gets the elements the image this element produces passes through, in order, before it goes on.</summary>
+        public System.Collections.Generic.IList<PipelineElement> Receivers
+        {
+            get { return _receivers ?? (_receivers = new System.Collections.Generic.List<PipelineElement>()); }
+        }
+
+        private System.Collections.Generic.List<PipelineElement> _receivers;
+
+        /// <summary>Produces the image of a source element and passes it through the element's receivers.</summary>
+        internal Bitmap ProduceOutput()
+        {
+            Bitmap current = Produce();
+            if (_receivers != null)
+            {
+                foreach (PipelineElement receiver in _receivers)
+                {
+                    Bitmap next = receiver.Process(current);
+                    if (!ReferenceEquals(next, current))
+                        current.Dispose();
+                    current = next;
+                }
+            }
+            return current;
+        }
+
         /// <summary>Processes an image passing through the element; by default it passes unchanged.</summary>
         internal virtual Bitmap Process(Bitmap image)
         {

@@ -183,5 +183,14 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         {
             get { return _graphicsContainer; }
         }
+
+        /// <summary>Gets the container the item holds.</summary>
+        public GraphicsContainer GraphicsContainer
+        {
+            get { return _graphicsContainer; }
+        }
+
+        /// <summary>Gets or sets the transform applied to the nested container when drawn, or null for none.</summary>
+        public System.Drawing.Drawing2D.Matrix Transform { get; set; }
     }
 }

@@ -19,6 +19,12 @@ namespace Dalrivex.GraphicsMill.Codecs
         {
         }
 
+        /// <summary>Gets a pipeline that starts with the reader.</summary>
+        public static implicit operator Pipeline(ImageReader reader)
+        {
+            return reader == null ? null : new Pipeline(reader);
+        }
+
         /// <summary>Creates a reader for the image data of the stream.</summary>
         public static ImageReader Create(Stream stream)
         {

@@ -494,7 +494,7 @@ namespace Dalrivex.GraphicsMill.Transforms
             Bitmap result = new ColorConverter(format).Process(image);
             if (!ReferenceEquals(image, source))
                 image.Dispose();
-            Bitmap mask = maskSource == null ? null : maskSource.Produce();
+            Bitmap mask = maskSource == null ? null : maskSource.ProduceOutput();
             try
             {
                 PixelAccess access = new PixelAccess(result);
@@ -564,7 +564,7 @@ namespace Dalrivex.GraphicsMill.Transforms
         {
             if (TopImage == null)
                 throw new InvalidOperationException(ExceptionMessages.PIPEMAP_SOURCE_ABSENT);
-            Bitmap top = TopImage.Produce();
+            Bitmap top = TopImage.ProduceOutput();
             Bitmap result = new Bitmap(source);
             try
             {
@@ -687,7 +687,7 @@ namespace Dalrivex.GraphicsMill.Transforms
         {
             if (TopImage == null)
                 throw new InvalidOperationException(ExceptionMessages.PIPEMAP_SOURCE_ABSENT);
-            Bitmap top = TopImage.Produce();
+            Bitmap top = TopImage.ProduceOutput();
             Bitmap result = new Bitmap(source);
             try
             {
