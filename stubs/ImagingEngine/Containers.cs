@@ -74,6 +74,8 @@ public static unsafe partial class NativeMethods
 
 	public static double GetHeight(Container* container) { return Of(container).Height; }
 
+	public static void SetSize(Container* container, float width, float height) { EngineContainer c = Of(container); c.Width = width; c.Height = height; }
+
 	public static double GetDpiY(Container* container) { return Of(container).DpiY; }
 
 	public static double GetOpacity(Container* container) { return Of(container).Opacity; }

@@ -123,6 +123,14 @@ namespace Dalrivex.GraphicsMill
             return Find(format.ColorSpace, format.IsExtended, false, format);
         }
 
+        /// <summary>Gets the pixel format of 8 bits per channel with the colour space and alpha of an extended one; other formats are returned as they are.</summary>
+        public static PixelFormat ConvertToSimple(PixelFormat format)
+        {
+            if (!format.IsExtended)
+                return format;
+            return Find(format.ColorSpace, false, format.HasAlpha, format);
+        }
+
         public PixelFormat AddAlpha()
         {
             return AddAlpha(this);

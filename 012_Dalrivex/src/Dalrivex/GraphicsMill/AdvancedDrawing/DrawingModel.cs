@@ -147,6 +147,24 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             get { return (float)NativeMethods.GetHeight(NativeMethods.GetContainer(IfwGraphicsContainer)); }
         }
 
+        /// <summary>Scales the container: its size grows by the factors and what is drawn on it is drawn scaled.</summary>
+        public unsafe void Scale(float scaleX, float scaleY)
+        {
+            NativeMethods.SetSize(NativeMethods.GetContainer(IfwGraphicsContainer), Width * scaleX, Height * scaleY);
+            Action<System.Drawing.Graphics>[] drawings = _drawings.ToArray();
+            _drawings.Clear();
+            foreach (Action<System.Drawing.Graphics> drawing in drawings)
+            {
+                _drawings.Add(g =>
+                {
+                    System.Drawing.Drawing2D.GraphicsState state = g.Save();
+                    g.ScaleTransform(scaleX, scaleY);
+                    drawing(g);
+                    g.Restore(state);
+                });
+            }
+        }
+
         /// <summary>Creates the container block of the size and resolution.</summary>
         private unsafe void InitNative(float width, float height, float dpiX, float dpiY)
         {

@@ -211,6 +211,12 @@ namespace Dalrivex.GraphicsMill.Transforms
 
         public ResizeMode ResizeMode { get; set; }
 
+        /// <summary>Gets the size an image of the given size gets when resized to the target size in the given mode.</summary>
+        public static Size CalculateDimensions(Size imageSize, Size targetSize, ResizeMode resizeMode)
+        {
+            return new Resize(targetSize, resizeMode).GetTargetSize(imageSize.Width, imageSize.Height);
+        }
+
         /// <summary>Gets the size the image gets: a zero side keeps the aspect ratio; Fit keeps it inside the box, Fill covers the box.</summary>
         internal Size GetTargetSize(int width, int height)
         {
