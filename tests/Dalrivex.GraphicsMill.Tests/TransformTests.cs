@@ -39,6 +39,28 @@ namespace Dalrivex.GraphicsMill.Tests
         }
 
         [Fact]
+        public void CalculateDimensionsFitsInsideTheBoxKeepingTheAspectRatio()
+        {
+            Assert.Equal(new Size(100, 50), Resize.CalculateDimensions(new Size(400, 200), new Size(100, 100), ResizeMode.Fit));
+        }
+
+        [Fact]
+        public void EmbossGivesGreyOnFlatAreasAndReliefAtAnEdge()
+        {
+            using (Bitmap bitmap = new Bitmap(4, 1, PixelFormat.Format24bppRgb, RgbColor.FromRgb(0, 0, 0)))
+            using (Emboss emboss = new Emboss(0, 1, 100))
+            using (Bitmap result = new Bitmap())
+            {
+                bitmap.SetPixel(2, 0, RgbColor.FromRgb(255, 255, 255));
+                bitmap.SetPixel(3, 0, RgbColor.FromRgb(255, 255, 255));
+                Pipeline.Run(bitmap + emboss + result);
+                Assert.InRange(result.GetPixel(0, 0).ToGdiplusColor().R, 127, 128);
+                Assert.Equal(255, result.GetPixel(1, 0).ToGdiplusColor().R);
+                Assert.InRange(result.GetPixel(3, 0).ToGdiplusColor().R, 127, 128);
+            }
+        }
+
+        [Fact]
         public void FlipHorizontalMovesThePixelToTheOtherSide()
         {
             using (Bitmap bitmap = Make())
