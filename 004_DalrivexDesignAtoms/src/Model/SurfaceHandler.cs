@@ -1,7 +1,6 @@
 using Dalrivex.DesignAtoms.Canvas.Collection;
 using Dalrivex.DesignAtoms.Canvas.ItemHandlers;
 using Dalrivex.DesignAtoms.Configuration;
-using Dalrivex.DesignAtoms.Configuration.Interfaces;
 using Dalrivex.DesignAtoms.Model.Items;
 using System;
 using System.Drawing;
@@ -47,7 +46,7 @@ namespace Dalrivex.DesignAtoms.Model
                 return RectangleF.Empty;
 
             //find bounds                
-            var boundsList = items.Select(item => item.DeepClone()).Select(itemClone =>
+            var boundsList = items.Select(item => item.DeepClone<Item>()).Select(itemClone =>
             {
                 // Bounds are read from a deep clone so that creating the handler cannot change the
                 // item on the surface.

@@ -1,6 +1,5 @@
 using Dalrivex.DesignAtoms.Canvas;
 using Dalrivex.DesignAtoms.Canvas.ItemHandlers;
-using Dalrivex.DesignAtoms.Canvas.VectorLayers.Text;
 using Dalrivex.DesignAtoms.ColorManagement;
 using Dalrivex.DesignAtoms.Common;
 using Dalrivex.DesignAtoms.Configuration;
@@ -10,8 +9,6 @@ using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.DesignAtoms.Model.Math;
 using Dalrivex.DesignAtoms.Model.Resources;
-using Dalrivex.DesignAtoms.Rendering.Transformations;
-using Dalrivex.DesignAtoms.TextControll;
 using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.GraphicsMill.Codecs;
@@ -34,9 +31,10 @@ using Graphics = Dalrivex.GraphicsMill.AdvancedDrawing.Graphics;
 using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
 using DalrivexColor = Dalrivex.GraphicsMill.Color;
 using NLog;
-using Dalrivex.DesignAtoms.Model.Extensions;
 using RenderingConfig = Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
+using Layer = Dalrivex.DesignAtoms.Canvas.Layer;
+using ColorSpace = Dalrivex.DesignAtoms.Model.Color.ColorSpace;
 
 namespace Dalrivex.DesignAtoms.Rendering
 {

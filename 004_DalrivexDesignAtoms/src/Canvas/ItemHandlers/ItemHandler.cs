@@ -14,6 +14,7 @@ using Dalrivex.GraphicsMill.AdvancedDrawing;
 using NLog;
 using Color = Dalrivex.GraphicsMill.Color;
 using BlendMode = Dalrivex.DesignAtoms.Model.BlendMode;
+using Item = Dalrivex.DesignAtoms.Model.Items.Item;
 using ILogger = Dalrivex.DesignAtoms.Services.Logger.ILogger;
 using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
 using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
@@ -72,7 +73,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         /// <summary>
         /// The canvas of the layer, or null while the handler is on no layer.
         /// </summary>
-        public Canvas Canvas => Layer?.Canvas as Canvas;
+        public ICanvas Canvas => Layer?.Canvas;
 
         public string UniqueId { get; set; }
 
@@ -135,6 +136,29 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         public virtual string GetItemHandlerDataType()
         {
             return "ItemHandlerData";
+        }
+
+        /// <summary>
+        /// The handler state as JSON of its handler data; setting it applies the data to this
+        /// handler, and a null or empty string changes nothing.
+        /// </summary>
+        public string Data
+        {
+            get => CreateJsonSerializer().Serialize(GetItemHandlerData());
+            set
+            {
+                if (string.IsNullOrEmpty(value))
+                    return;
+
+                var dataType = typeof(ItemHandlerData).Assembly.GetType(typeof(ItemHandlerData).Namespace + "." + GetItemHandlerDataType(), true);
+                var data = (ItemHandlerData)CreateJsonSerializer().Deserialize(value, dataType);
+                data.ApplyState(this);
+            }
+        }
+
+        private Storage.JsonSerializer CreateJsonSerializer()
+        {
+            return new Storage.JsonSerializer(_configuration, _fileCache, _ccLogger, _colorManagement);
         }
 
         /// <summary>

@@ -4,6 +4,9 @@ using System.Threading.Tasks;
 using Dalrivex.AssetProcessor;
 using Dalrivex.AssetStorage;
 using Dalrivex.DesignAtoms.StorageServices.AssetStorage.Dto.Images;
+using ImageDto = Dalrivex.DesignAtoms.StorageServices.AssetStorage.Dto.Images.ImageDto;
+using PagedOfImageDto = Dalrivex.DesignAtoms.StorageServices.AssetStorage.Dto.Images.PagedOfImageDto;
+using FolderContentOfImageDto = Dalrivex.DesignAtoms.StorageServices.AssetStorage.Dto.Images.FolderContentOfImageDto;
 using Dalrivex.DesignAtoms.StorageServices.AssetStorage.Interfaces;
 using Dalrivex.DesignAtoms.StorageServices.Configuration;
 using AutoMapper;
@@ -44,7 +47,7 @@ namespace Dalrivex.DesignEditor.Code.Services.AssetStorage
             } catch (ApiClientException<ProblemDetails> e) {
                 if (e.Result.Status == 404) return null;
                 throw;
-            } catch (ApiClientException e) {
+            } catch (Dalrivex.AssetStorage.ApiClientException e) {
                 if (e.StatusCode == 404) return null;
                 throw;
             }
