@@ -31,6 +31,20 @@ namespace Dalrivex.GraphicsMill.Tests
         }
 
         [Fact]
+        public void BentRoundTextRisesInTheMiddle()
+        {
+            using (Bitmap bitmap = new Bitmap(10, 10, PixelFormat.Format24bppRgb))
+            {
+                Font font = bitmap.GetAdvancedGraphics().CreateFont("DejaVu Sans", 20);
+                var straight = new AdvancedDrawing.Art.RoundText("HHHHHHHH", font, new PointF(100, 100), 0f);
+                var bent = new AdvancedDrawing.Art.RoundText("HHHHHHHH", font, new PointF(100, 100), 0.4f);
+                RectangleF flat = straight.GetBlackBox(null, 72, 72), arc = bent.GetBlackBox(null, 72, 72);
+                Assert.True(arc.Height > flat.Height + 5, arc + " " + flat);
+                Assert.True(arc.Top < flat.Top + 1 && arc.Bottom > flat.Bottom + 5, arc + " " + flat);
+            }
+        }
+
+        [Fact]
         public void TextDrawsInsideItsLineAndNotOutside()
         {
             using (Bitmap bitmap = new Bitmap(200, 60, PixelFormat.Format24bppRgb, RgbColor.FromRgb(255, 255, 255)))

@@ -69,6 +69,13 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             FontFamily family = ResolveFamily(CharStyle.PostScriptName);
             float emSize = CharStyle.Size * dpiY / 72f;
             float ascent = emSize * family.GetCellAscent(System.Drawing.FontStyle.Regular) / family.GetEmHeight(System.Drawing.FontStyle.Regular);
+            Art.RoundText round = this as Art.RoundText;
+            if (round != null)
+            {
+                GraphicsPath arc = round.CreateRoundOutline(family, emSize, ascent);
+                arc.Transform(Transform);
+                return arc;
+            }
             GraphicsPath path = new GraphicsPath();
             path.AddString(String ?? string.Empty, family, (int)System.Drawing.FontStyle.Regular, emSize, new PointF(0, -ascent), StringFormat.GenericTypographic);
             PlainText plain = this as PlainText;

@@ -23,6 +23,13 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing.Art
             CharStyle.Size = font.Size;
         }
 
+        /// <summary>Gets or sets the extra space between characters, in thousandths of an em.</summary>
+        public double Tracking
+        {
+            get { return CharStyle.Tracking; }
+            set { CharStyle.Tracking = value; }
+        }
+
         /// <summary>Gets or sets the point the text is laid out about.</summary>
         public PointF Center
         {
