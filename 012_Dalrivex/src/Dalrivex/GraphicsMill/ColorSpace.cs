@@ -10,6 +10,9 @@ namespace Dalrivex.GraphicsMill
         Cmyk = 0x14000000,
         Grayscale = 0x12000000,
         Lab = 0x21000000,
-        Spot = 0x45000000
+        Spot = 0x45000000,
+        Bitmap = 0x11000000,
+        DuoTone = 0x13000000,
+        MultiChannel = 0x46000000
     }
 }

@@ -15,6 +15,14 @@ namespace Dalrivex.GraphicsMill.Codecs
         Ccitt4 = 7,
         Lzw = 8,
         Ojpeg = 11,
-        Png = 13
+        Png = 13,
+        /// <summary>Deflate compression as PDF names it; the same as Zip.</summary>
+        Flate = Zip,
+        /// <summary>CCITT modified Huffman (one-dimensional) compression; the same as CcittRle.</summary>
+        Ccitt1D = CcittRle,
+        Jpeg2000 = 14,
+        Gzip = 15,
+        /// <summary>The compression the codec uses by default.</summary>
+        Default = 16
     }
 }

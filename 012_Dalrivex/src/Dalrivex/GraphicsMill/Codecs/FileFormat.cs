@@ -20,6 +20,16 @@ namespace Dalrivex.GraphicsMill.Codecs
         Svg = 12,
         Idml = 13,
         Ai = 14,
-        Custom = 15
+        Custom = 15,
+        /// <summary>A GIF file; the same as Gif.</summary>
+        Gif89A = Gif,
+        Gif87A = 16,
+        GifMultiple = 17,
+        Jp2 = 18,
+        Ico = 19,
+        Icon = 20,
+        Wmf = 21,
+        Emf = 22,
+        Exif = 23
     }
 }

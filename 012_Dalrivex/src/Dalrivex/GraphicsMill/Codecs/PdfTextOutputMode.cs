@@ -1,11 +1,11 @@
 namespace Dalrivex.GraphicsMill.Codecs
 {
     /// <summary>
-    /// Zero keeps text as text; Outlines is opt-in.
+    /// Zero keeps text as text; VectorPath, text drawn as outlines, is opt-in.
     /// </summary>
     public enum PdfTextOutputMode
     {
         Text = 0,
-        Outlines = 1
+        VectorPath = 1
     }
 }

@@ -294,7 +294,7 @@ namespace Dalrivex.GraphicsMill.Codecs
             this._enablePrinting = false;
             this.Compression = CompressionType.Zip;
             this._quality = 0x55;
-            this._textOutputMode = PdfTextOutputMode.Outlines;
+            this._textOutputMode = PdfTextOutputMode.VectorPath;
             this._title = string.Empty;
             this._author = string.Empty;
             this._subject = string.Empty;
