@@ -42,6 +42,27 @@ namespace Dalrivex.GraphicsMill
             return result;
         }
 
+        /// <summary>Gets whether the colour is fully transparent.</summary>
+        public bool IsTransparent
+        {
+            get { return GetChannel32(Utils.GetColorChannelIndex(ColorChannel.Alpha, ColorSpace)) == 0; }
+        }
+
+        /// <summary>Gets a copy of the colour with its alpha multiplied by the factor.</summary>
+        public Color ScaleAlpha(float factor)
+        {
+            Color result = (Color)Clone();
+            int[] channels = result.ToArray32();
+            int alpha = Utils.GetColorChannelIndex(ColorChannel.Alpha, ColorSpace);
+            if (alpha < channels.Length)
+            {
+                channels[alpha] = (int)Math.Max(0, Math.Min(65535, Math.Round(channels[alpha] * factor)));
+                result.ImportArray32(channels);
+            }
+            result.Profile = Profile;
+            return result;
+        }
+
         /// <summary>Gets a copy of the colour.</summary>
         internal Color GetCopy()
         {

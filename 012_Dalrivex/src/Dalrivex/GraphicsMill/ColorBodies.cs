@@ -84,6 +84,11 @@ namespace Dalrivex.GraphicsMill
         private byte _l;
         private byte _alpha;
 
+        public GrayscaleColor(byte l)
+            : this(l, 255)
+        {
+        }
+
         public GrayscaleColor(byte l, byte alpha)
         {
             _l = l;
@@ -554,6 +559,11 @@ namespace Dalrivex.GraphicsMill
     {
         public CmykColor(byte cyan, byte magenta, byte yellow, byte black, byte alpha)
             : this((int)alpha * 257, cyan * 257, magenta * 257, yellow * 257, black * 257)
+        {
+        }
+
+        public CmykColor(byte cyan, byte magenta, byte yellow, byte black)
+            : this(cyan, magenta, yellow, black, (byte)255)
         {
         }
     }

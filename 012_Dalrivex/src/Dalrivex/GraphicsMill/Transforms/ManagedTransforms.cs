@@ -66,7 +66,13 @@ namespace Dalrivex.GraphicsMill.Transforms
 
         public ColorTransformationIntent TransformationIntent { get; set; }
 
-        public DitheringType DitheringType { get; set; }
+        public DitheringType Dithering { get; set; }
+
+        /// <summary>Gets or sets the profile taken for a source image that carries none.</summary>
+        public ColorProfile DefaultSourceProfile { get; set; }
+
+        /// <summary>Gets or sets the ink a spot-colour destination is printed with.</summary>
+        public Ink Ink { get; set; }
 
         public float DitheringIntensity { get; set; }
 
@@ -107,6 +113,8 @@ namespace Dalrivex.GraphicsMill.Transforms
                     : DefaultPalette(target.Size));
             if (DestinationProfile != null)
                 result.ColorProfile = DestinationProfile;
+            if (Ink != null && target.IsSpot)
+                result.Ink = Ink;
 
             PixelAccess from = new PixelAccess(image);
             PixelAccess to = new PixelAccess(result);
