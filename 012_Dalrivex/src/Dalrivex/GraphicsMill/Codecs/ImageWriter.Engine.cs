@@ -237,6 +237,12 @@ namespace Dalrivex.GraphicsMill.Codecs
 
         public TiffWriter(string fileName) : base("TiffWriter", "TIFF", fileName) { }
 
+        /// <summary>
+        /// Gets or sets the compression of the TIFF file. The engine stand-in encodes through
+        /// System.Drawing, which writes its own lossless TIFF compression whatever is set here.
+        /// </summary>
+        public CompressionType Compression { get; set; } = CompressionType.Lzw;
+
         public override PixelFormat GetAppropriatePixelFormat(PixelFormat format)
         {
             return format.HasAlpha ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb;

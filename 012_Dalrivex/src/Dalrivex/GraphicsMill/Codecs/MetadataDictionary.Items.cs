@@ -65,6 +65,14 @@ namespace Dalrivex.GraphicsMill.Codecs
             Add(key, (object)values);
         }
 
+        /// <summary>Gets the values of an item: an item of several values as they are, a single value as an array of one.</summary>
+        public virtual object GetItemArray(object key)
+        {
+            object value = this[key];
+            object[] values = value as object[];
+            return values ?? new object[] { value };
+        }
+
         public virtual void Clear()
         {
             _items.Clear();
