@@ -209,5 +209,23 @@ namespace Dalrivex.GraphicsMill
                 }
             return histogram;
         }
+
+        /// <summary>Gets, for each level from 0 to 255, the number of red, green and blue samples of that level together.</summary>
+        public int[] GetSumHistogram()
+        {
+            int[] histogram = new int[256];
+            PixelAccess access = new PixelAccess(_bitmap);
+            ushort[] buffer = new ushort[5];
+            for (int y = 0; y < _bitmap.Height; y++)
+                for (int x = 0; x < _bitmap.Width; x++)
+                {
+                    int r, g, b, a;
+                    access.GetRgba(x, y, buffer, out r, out g, out b, out a);
+                    histogram[r >> 8]++;
+                    histogram[g >> 8]++;
+                    histogram[b >> 8]++;
+                }
+            return histogram;
+        }
     }
 }

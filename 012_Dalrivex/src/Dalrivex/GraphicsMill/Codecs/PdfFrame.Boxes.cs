@@ -11,5 +11,12 @@ namespace Dalrivex.GraphicsMill.Codecs
             // The page is decoded by the engine; decoding it fills the frame's raster parameters.
             Reader.ReadFrame(Index).Dispose();
         }
+
+        /// <summary>Gets the vector content of the page as a graphics container; the page is decoded by the engine.</summary>
+        public AdvancedDrawing.GraphicsContainer GetContent()
+        {
+            ValidateState();
+            throw new NotSupportedException("The imaging engine stand-in cannot decode PDF images.");
+        }
     }
 }

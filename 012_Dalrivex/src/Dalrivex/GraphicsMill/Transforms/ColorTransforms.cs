@@ -109,6 +109,51 @@ namespace Dalrivex.GraphicsMill.Transforms
             set { _values[index] = Math.Max(0, Math.Min(255, value)); }
         }
 
+        private SortedDictionary<int, int> _points;
+
+        /// <summary>Gets or sets how the table runs between the points set with SetPoint.</summary>
+        public LutInterpolationMode InterpolationMode
+        {
+            get { return _interpolationMode; }
+            set { _interpolationMode = value; Interpolate(); }
+        }
+
+        private LutInterpolationMode _interpolationMode;
+
+        /// <summary>
+        /// Sets a point the table passes through; between points the table runs straight, before
+        /// the first and after the last it keeps their output level. A point may lie outside 0 to 255.
+        /// </summary>
+        public void SetPoint(int input, int output)
+        {
+            if (_points == null)
+                _points = new SortedDictionary<int, int>();
+            _points[input] = output;
+            Interpolate();
+        }
+
+        private void Interpolate()
+        {
+            if (_points == null || _points.Count == 0)
+                return;
+            List<KeyValuePair<int, int>> points = new List<KeyValuePair<int, int>>(_points);
+            for (int x = 0; x < _values.Length; x++)
+            {
+                int next = points.FindIndex(p => p.Key >= x);
+                double y;
+                if (next < 0)
+                    y = points[points.Count - 1].Value;
+                else if (next == 0 || points[next].Key == x)
+                    y = points[next].Value;
+                else
+                {
+                    KeyValuePair<int, int> a = points[next - 1], b = points[next];
+                    y = a.Value + (double)(b.Value - a.Value) * (x - a.Key) / (b.Key - a.Key);
+                }
+                this[x] = (int)Math.Round(y);
+            }
+        }
+
         public IEnumerator<int> GetEnumerator()
         {
             return ((IEnumerable<int>)_values).GetEnumerator();

@@ -100,6 +100,12 @@ namespace Dalrivex.GraphicsMill.Transforms
         Darkest = 21
     }
 
+    /// <summary>How a look-up table runs between its points: Default runs straight from point to point.</summary>
+    public enum LutInterpolationMode
+    {
+        Default = 0
+    }
+
     public enum FloodFillMode
     {
         Surface = 0,
