@@ -45,6 +45,20 @@ namespace Dalrivex.GraphicsMill.Tests
         }
 
         [Fact]
+        public void CustomRegistryAddsAFontFileOnceByItsPostscriptName()
+        {
+            using (var registry = new CustomFontRegistry())
+            using (var stream = System.IO.File.OpenRead("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf"))
+            {
+                var added = registry.Add(stream);
+                Assert.Equal("DejaVuSans", added[0].PostscriptName);
+                Assert.Equal(FontAddStatus.Added, added[0].Status);
+                Assert.Contains("DejaVu Sans", registry.Families);
+                Assert.Equal(FontAddStatus.AlreadyExists, registry.Add("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf")[0].Status);
+            }
+        }
+
+        [Fact]
         public void TextDrawsInsideItsLineAndNotOutside()
         {
             using (Bitmap bitmap = new Bitmap(200, 60, PixelFormat.Format24bppRgb, RgbColor.FromRgb(255, 255, 255)))

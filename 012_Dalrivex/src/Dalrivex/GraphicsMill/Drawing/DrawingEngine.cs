@@ -50,6 +50,9 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         /// <summary>Gets the System.Drawing family the text's font names, or the generic sans-serif family.</summary>
         internal static FontFamily ResolveFamily(string postScriptName)
         {
+            FontFamily added = PrivateFonts.Find(postScriptName);
+            if (added != null)
+                return added;
             if (!string.IsNullOrEmpty(postScriptName))
             {
                 string name = postScriptName.Split('-')[0];
@@ -113,6 +116,13 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             if (_fonts == null)
                 _fonts = new List<FontInfo>();
             _fontFamilies.Clear();
+            if (this is CustomFontRegistry)
+            {
+                foreach (FontInfo font in _fonts)
+                    if (!_fontFamilies.Contains(font.Family))
+                        _fontFamilies.Add(font.Family);
+                return;
+            }
             foreach (FontFamily family in FontFamily.Families)
                 _fontFamilies.Add(family.Name);
         }

@@ -37,9 +37,9 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         private ClippingPathCollection _clippingPaths;
 
         /// <summary>
-        /// Gets an object that controls fonts registration.
+        /// Gets or sets an object that controls fonts registration.
         /// </summary>
-        public FontRegistry FontRegistry { get { return _fontRegistry; } }
+        public FontRegistry FontRegistry { get { return _fontRegistry; } set { _fontRegistry = value; } }
 
         /// <summary>
         /// Draws a line connecting the two points specified by the coordinate pairs.
