@@ -289,6 +289,38 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             return result;
         }
 
+        /// <summary>Gets the area of the first path that the second one does not cover, as rows of rectangles at an eighth of a unit.</summary>
+        public static Path Subtract(Path path1, Path path2)
+        {
+            return Combine(path1, path2, (region, other) => region.Exclude(other));
+        }
+
+        /// <summary>Gets the area either path covers, as rows of rectangles at an eighth of a unit.</summary>
+        public static Path Union(Path path1, Path path2)
+        {
+            return Combine(path1, path2, (region, other) => region.Union(other));
+        }
+
+        private static Path Combine(Path path1, Path path2, Action<Region, GraphicsPath> operation)
+        {
+            if (path1 == null)
+                throw new ArgumentNullException("path1");
+            if (path2 == null)
+                throw new ArgumentNullException("path2");
+            const float step = 8f;
+            Path result = new Path();
+            using (GraphicsPath subject = path1.ToGraphicsPath())
+            using (GraphicsPath other = path2.ToGraphicsPath())
+            using (Region region = new Region(subject))
+            using (System.Drawing.Drawing2D.Matrix scale = new System.Drawing.Drawing2D.Matrix(step, 0, 0, step, 0, 0))
+            {
+                operation(region, other);
+                foreach (RectangleF r in region.GetRegionScans(scale))
+                    result.DrawRectangle(new RectangleF(r.X / step, r.Y / step, r.Width / step, r.Height / step));
+            }
+            return result;
+        }
+
         private static System.Collections.Generic.List<PointF[]> Figures(GraphicsPath path)
         {
             System.Collections.Generic.List<PointF[]> figures = new System.Collections.Generic.List<PointF[]>();
