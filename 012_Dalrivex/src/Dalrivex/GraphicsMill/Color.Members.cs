@@ -2,8 +2,13 @@ using System;
 
 namespace Dalrivex.GraphicsMill
 {
-    public abstract partial class Color
+    public abstract partial class Color : IDisposable
     {
+        /// <summary>Releases the colour; a colour of the managed library holds no resources.</summary>
+        public void Dispose()
+        {
+        }
+
         /// <summary>Gets the colour as a System.Drawing colour.</summary>
         public abstract System.Drawing.Color ToGdiplusColor();
 

@@ -672,7 +672,7 @@ namespace Dalrivex.GraphicsMill.Transforms
         public int Y { get; set; }
 
         /// <summary>Mixes a top channel value with the bottom one, both 0 to 1.</summary>
-        private double Mix(double top, double bottom)
+        internal double Mix(double top, double bottom)
         {
             switch (BlendMode)
             {
