@@ -59,6 +59,20 @@ namespace Dalrivex.GraphicsMill.Tests
         }
 
         [Fact]
+        public void SmartFrameScalesTheContentIntoItsRectangle()
+        {
+            using (Bitmap bitmap = new Bitmap(20, 20, PixelFormat.Format24bppRgb, RgbColor.FromRgb(255, 255, 255)))
+            using (Bitmap content = new Bitmap(2, 2, PixelFormat.Format24bppRgb, RgbColor.FromRgb(255, 0, 0)))
+            {
+                bitmap.GetAdvancedGraphics().RenderSmartFrame(null, null, null, null, null, new System.Drawing.Rectangle(5, 5, 10, 10),
+                    new System.Drawing.Size(2, 2), null, content, Transforms.InterpolationMode.NearestNeighbor);
+                Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0).ToArgb(), Argb(bitmap, 10, 10));
+                Assert.Equal(White, Argb(bitmap, 2, 2));
+                Assert.Equal(White, Argb(bitmap, 17, 17));
+            }
+        }
+
+        [Fact]
         public void TextDrawsInsideItsLineAndNotOutside()
         {
             using (Bitmap bitmap = new Bitmap(200, 60, PixelFormat.Format24bppRgb, RgbColor.FromRgb(255, 255, 255)))

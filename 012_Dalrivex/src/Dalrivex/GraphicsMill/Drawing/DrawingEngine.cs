@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
@@ -358,6 +359,65 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 
         /// <summary>Gets or sets how what is drawn is blended with the pixels beneath.</summary>
         public Transforms.BlendMode BlendMode { get; set; }
+
+        /// <summary>
+        /// Draws the content of a smart object into its frame: the content, of the smart object's
+        /// size, is scaled into the rectangle, then transformed by the matrix and clipped by the
+        /// vector mask paths. Without a content bitmap the smart object's own image is read from the
+        /// stream. Warping the content through control points (and quilt slices) is done by the
+        /// imaging engine, which the stand-in cannot do.
+        /// </summary>
+        public void RenderSmartFrame(ReadOnlyCollection<PointF> warpControlPoints, ReadOnlyCollection<float> quiltSlicesX, ReadOnlyCollection<float> quiltSlicesY,
+            Transforms.Matrix transform, ReadOnlyCollection<Path> vectorMask, Rectangle smartObjectRectangle, Size smartObjectSize,
+            System.IO.Stream smartObjectContent, Bitmap content, Transforms.InterpolationMode interpolationMode)
+        {
+            if (warpControlPoints != null && warpControlPoints.Count > 0)
+                throw new NotSupportedException("The imaging engine stand-in cannot warp smart object content.");
+            if (content == null && smartObjectContent == null)
+                throw new ArgumentNullException("content");
+            Bitmap source = content ?? new Bitmap(smartObjectContent);
+            try
+            {
+                System.Drawing.Bitmap surface = new System.Drawing.Bitmap(Math.Max(1, source.Width), Math.Max(1, source.Height), System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                using (Bitmap argb = new Transforms.ColorConverter(PixelFormat.Format32bppArgb).Process(source))
+                    CopyPixels(argb, surface, true);
+                GraphicsPath mask = null;
+                if (vectorMask != null && vectorMask.Count > 0)
+                {
+                    mask = new GraphicsPath(FillMode.Winding);
+                    foreach (Path path in vectorMask)
+                        using (GraphicsPath outline = path.ToGraphicsPath())
+                            mask.AddPath(outline, false);
+                }
+                System.Drawing.Drawing2D.Matrix place = new System.Drawing.Drawing2D.Matrix();
+                place.Translate(smartObjectRectangle.X, smartObjectRectangle.Y);
+                place.Scale((float)smartObjectRectangle.Width / Math.Max(1, smartObjectSize.Width), (float)smartObjectRectangle.Height / Math.Max(1, smartObjectSize.Height));
+                if (transform != null)
+                {
+                    float[] e = transform.Elements;
+                    place.Multiply(new System.Drawing.Drawing2D.Matrix(e[0], e[1], e[2], e[3], e[4], e[5]), MatrixOrder.Append);
+                }
+                System.Drawing.Drawing2D.InterpolationMode gdiInterpolation = interpolationMode == Transforms.InterpolationMode.NearestNeighbor
+                    ? System.Drawing.Drawing2D.InterpolationMode.NearestNeighbor
+                    : interpolationMode == Transforms.InterpolationMode.Linear ? System.Drawing.Drawing2D.InterpolationMode.Bilinear : System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+                List<IDisposable> resources = new List<IDisposable> { surface, place };
+                if (mask != null)
+                    resources.Add(mask);
+                Render(g =>
+                {
+                    if (mask != null)
+                        g.SetClip(mask, CombineMode.Intersect);
+                    g.MultiplyTransform(place);
+                    g.InterpolationMode = gdiInterpolation;
+                    g.DrawImage(surface, new RectangleF(0, 0, smartObjectSize.Width, smartObjectSize.Height), new RectangleF(0, 0, surface.Width, surface.Height), GraphicsUnit.Pixel);
+                }, resources.ToArray());
+            }
+            finally
+            {
+                if (!ReferenceEquals(source, content))
+                    source.Dispose();
+            }
+        }
 
         /// <summary>Draws what was drawn into the container, moved by the offsets.</summary>
         public void DrawContainer(GraphicsContainer container, float x, float y)

@@ -42,7 +42,7 @@ namespace Dalrivex.GraphicsMill.Transforms
     /// <summary>Interpolation used by geometric transforms.</summary>
     public enum InterpolationMode
     {
-        NearestNeighbour = 0,
+        NearestNeighbor = 0,
         Linear = 1,
         Medium = 2,
         High = 3,
