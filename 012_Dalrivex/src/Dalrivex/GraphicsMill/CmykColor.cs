@@ -357,7 +357,7 @@ namespace Dalrivex.GraphicsMill
             m_uintA = (ushort)array[4];
         }
 
-        internal override PixelFormat PixelFormat 
+        public override PixelFormat PixelFormat 
         { 
             get 
             { 

@@ -69,7 +69,7 @@ namespace Dalrivex.GraphicsMill
         }
 
         /// <summary>Gets a copy of the colour.</summary>
-        internal Color GetCopy()
+        public Color GetCopy()
         {
             return (Color)Clone();
         }
@@ -78,7 +78,7 @@ namespace Dalrivex.GraphicsMill
         internal abstract void ImportArray32(int[] array);
 
         /// <summary>Gets the pixel format a pixel of this colour has.</summary>
-        internal abstract PixelFormat PixelFormat { get; }
+        public abstract PixelFormat PixelFormat { get; }
     }
 
     internal static class Utils

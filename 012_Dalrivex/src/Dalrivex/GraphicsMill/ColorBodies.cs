@@ -31,7 +31,7 @@ namespace Dalrivex.GraphicsMill
 
         public override ColorSpace ColorSpace { get { return ColorSpace.Rgb; } }
         public override int ChannelCount { get { return 4; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format64bppArgb; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format64bppArgb; } }
 
         public override int GetChannel32(int index)
         {
@@ -104,7 +104,7 @@ namespace Dalrivex.GraphicsMill
 
         public override ColorSpace ColorSpace { get { return ColorSpace.Grayscale; } }
         public override int ChannelCount { get { return 2; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format16bppAgrayscale; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format16bppAgrayscale; } }
 
         public override int GetChannel32(int index)
         {
@@ -169,7 +169,7 @@ namespace Dalrivex.GraphicsMill
 
         public override ColorSpace ColorSpace { get { return ColorSpace.Grayscale; } }
         public override int ChannelCount { get { return 2; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format32bppAgrayscale; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format32bppAgrayscale; } }
 
         public override int GetChannel32(int index)
         {
@@ -241,7 +241,7 @@ namespace Dalrivex.GraphicsMill
 
         public override ColorSpace ColorSpace { get { return ColorSpace.Lab; } }
         public override int ChannelCount { get { return 4; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format32bppAlab; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format32bppAlab; } }
 
         public override int GetChannel32(int index)
         {
@@ -317,7 +317,7 @@ namespace Dalrivex.GraphicsMill
 
         public override ColorSpace ColorSpace { get { return ColorSpace.Lab; } }
         public override int ChannelCount { get { return 4; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format64bppAlab; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format64bppAlab; } }
 
         public override int GetChannel32(int index)
         {
@@ -398,7 +398,7 @@ namespace Dalrivex.GraphicsMill
 
         public override ColorSpace ColorSpace { get { return ColorSpace.Cmyk; } }
         public override int ChannelCount { get { return 5; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format80bppAcmyk; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format80bppAcmyk; } }
 
         public override int GetChannel32(int index)
         {
@@ -464,7 +464,7 @@ namespace Dalrivex.GraphicsMill
         public override int A32 { get { return 65535; } }
         public override ColorSpace ColorSpace { get { return ColorSpace.Rgb; } }
         public override int ChannelCount { get { return 1; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format8bppIndexed; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format8bppIndexed; } }
 
         public override int GetChannel32(int index)
         {
@@ -517,7 +517,7 @@ namespace Dalrivex.GraphicsMill
         public override int A32 { get { return _alpha * 257; } }
         public override ColorSpace ColorSpace { get { return ColorSpace.Spot; } }
         public override int ChannelCount { get { return 2; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format16bppAspot; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format16bppAspot; } }
 
         public override int GetChannel32(int index)
         {

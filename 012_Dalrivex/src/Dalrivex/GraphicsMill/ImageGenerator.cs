@@ -29,6 +29,18 @@ namespace Dalrivex.GraphicsMill
         {
         }
 
+        /// <summary>Creates a generator of the image of what is drawn in the container, on a background of the colour.</summary>
+        public ImageGenerator(AdvancedDrawing.GraphicsContainer graphicsContainer, PixelFormat pixelFormat, Color color)
+            : this((int)Math.Ceiling(graphicsContainer.Width), (int)Math.Ceiling(graphicsContainer.Height), pixelFormat, color)
+        {
+            GraphicsContainer = graphicsContainer;
+            DpiX = graphicsContainer.DpiX;
+            DpiY = graphicsContainer.DpiY;
+        }
+
+        /// <summary>Gets the container whose drawing the generator renders, or null for a plain image.</summary>
+        public AdvancedDrawing.GraphicsContainer GraphicsContainer { get; private set; }
+
         public ImageGenerator(IImageParams imageParams, PixelFormat pixelFormat, Color color)
             : this(imageParams.Width, imageParams.Height, pixelFormat, color)
         {
@@ -60,6 +72,8 @@ namespace Dalrivex.GraphicsMill
             bitmap.DpiX = DpiX;
             bitmap.DpiY = DpiY;
             bitmap.ColorProfile = ColorProfile;
+            if (GraphicsContainer != null)
+                bitmap.GetAdvancedGraphics().DrawContainer(GraphicsContainer, 0, 0);
             return bitmap;
         }
     }

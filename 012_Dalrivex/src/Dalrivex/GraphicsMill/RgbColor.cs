@@ -1153,7 +1153,7 @@ namespace Dalrivex.GraphicsMill {
         /// This must match the 16-bit-per-channel storage: four channels times 16 bits gives 64
         /// bits per pixel.
         /// </summary>
-        internal override PixelFormat PixelFormat {
+        public override PixelFormat PixelFormat {
             get {
                 return PixelFormat.Format64bppArgb;
             }

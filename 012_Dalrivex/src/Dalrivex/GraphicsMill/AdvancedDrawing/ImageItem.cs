@@ -11,12 +11,14 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing {
         Bitmap _bitmap;
 
         /// <summary>
-        /// Sets an image to be added to <see cref="GraphicsContainer"/>.
+        /// Gets or sets an image to be added to <see cref="GraphicsContainer"/>.
         /// </summary>
         /// <value>An image to be added to <see cref="GraphicsContainer"/>.</value>
         public Bitmap Bitmap {
 
-            // There is only a setter, so the image cannot be read back through this property.
+            get {
+                return _bitmap;
+            }
             set {
                 // A null value is rejected, and the parameter name reported is "bitmap" rather
                 // than "value".

@@ -357,6 +357,9 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             }
         }
 
+        /// <summary>Gets or sets whether what is drawn overprints the inks beneath in print output; drawing on a bitmap does not simulate it.</summary>
+        public bool Overprint { get; set; }
+
         /// <summary>Gets or sets how what is drawn is blended with the pixels beneath.</summary>
         public Transforms.BlendMode BlendMode { get; set; }
 

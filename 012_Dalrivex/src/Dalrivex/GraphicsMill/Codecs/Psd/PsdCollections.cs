@@ -76,9 +76,9 @@ namespace Dalrivex.GraphicsMill.Codecs.Psd
 
         public float RightIndent { get; set; }
 
-        public float SpaceBefore { get; set; }
+        public float SpaceBeforeParagraph { get; set; }
 
-        public float SpaceAfter { get; set; }
+        public float SpaceAfterParagraph { get; set; }
 
         public TextDirection Direction { get; set; }
 
