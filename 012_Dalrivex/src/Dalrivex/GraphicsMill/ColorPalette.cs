@@ -47,6 +47,20 @@ namespace Dalrivex.GraphicsMill
             get { return this.Any(c => c.ToGdiplusColor().A < 255); }
         }
 
+        /// <summary>Makes the entries of the colour the key colour: they become fully transparent.</summary>
+        public void SetKeyColor(Color color)
+        {
+            if (color == null)
+                throw new ArgumentNullException("color");
+            System.Drawing.Color key = color.ToGdiplusColor();
+            for (int i = 0; i < Count; i++)
+            {
+                System.Drawing.Color entry = this[i].ToGdiplusColor();
+                if (entry.R == key.R && entry.G == key.G && entry.B == key.B)
+                    this[i] = this[i].ScaleAlpha(0f);
+            }
+        }
+
         public object Clone()
         {
             return new ColorPalette(this.Select(c => (Color)c.Clone()));

@@ -13,6 +13,7 @@ namespace Dalrivex.GraphicsMill
         Spot = 0x45000000,
         Bitmap = 0x11000000,
         DuoTone = 0x13000000,
-        MultiChannel = 0x46000000
+        MultiChannel = 0x46000000,
+        Indexed = 0x47000000
     }
 }

@@ -123,6 +123,22 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
     {
         private readonly System.Collections.Generic.List<Action<System.Drawing.Graphics>> _drawings = new System.Collections.Generic.List<Action<System.Drawing.Graphics>>();
 
+        private readonly System.Collections.Generic.Dictionary<ColorSpace, ColorProfile> _preferredProfiles = new System.Collections.Generic.Dictionary<ColorSpace, ColorProfile>();
+
+        /// <summary>Keeps the first profile of a colour space that the colours drawn into the container carry.</summary>
+        internal void NotePreferredColorProfile(ColorSpace colorSpace, ColorProfile profile)
+        {
+            if (!_preferredProfiles.ContainsKey(colorSpace))
+                _preferredProfiles.Add(colorSpace, profile);
+        }
+
+        /// <summary>Gets the profile of the colour space that the colours drawn into the container carry, or null when none carries one.</summary>
+        public ColorProfile GetPreferredColorProfile(ColorSpace colorSpace)
+        {
+            ColorProfile profile;
+            return _preferredProfiles.TryGetValue(colorSpace, out profile) ? profile : null;
+        }
+
         /// <summary>Keeps a drawing made on the container.</summary>
         internal void Record(Action<System.Drawing.Graphics> drawing)
         {

@@ -242,6 +242,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
                 throw new ArgumentNullException("path");
             GraphicsPath outline = path.ToGraphicsPath();
             System.Drawing.Brush gdiBrush = brush.ToGdiplusBrush();
+            NoteProfile(brush);
             Render(g => g.FillPath(gdiBrush, outline), outline, gdiBrush);
         }
 
@@ -254,7 +255,24 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
                 throw new ArgumentNullException("path");
             GraphicsPath outline = path.ToGraphicsPath();
             System.Drawing.Pen gdiPen = ToGdiplusPen(pen);
+            NoteProfile(pen.Brush);
+            if (pen.Brush == null)
+                NoteProfile(pen.Color);
             Render(g => g.DrawPath(gdiPen, outline), outline, gdiPen);
+        }
+
+        /// <summary>Lets a container note the profile of a solid brush's colour drawn into it.</summary>
+        private void NoteProfile(Brush brush)
+        {
+            SolidBrush solid = brush as SolidBrush;
+            if (solid != null)
+                NoteProfile(solid.Color);
+        }
+
+        private void NoteProfile(Color color)
+        {
+            if (_container != null && color != null && color.Profile != null)
+                _container.NotePreferredColorProfile(color.ColorSpace, color.Profile);
         }
 
         /// <summary>Draws the text with its brush (black when it has none) and its pen, if any.</summary>
@@ -263,6 +281,9 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             if (text == null)
                 throw new ArgumentNullException("text");
             GraphicsPath outline = text.CreateOutline(DpiY);
+            NoteProfile(text.Brush);
+            if (text.Pen != null)
+                NoteProfile(text.Pen.Color);
             System.Drawing.Brush gdiBrush = text.Brush != null ? text.Brush.ToGdiplusBrush() : new System.Drawing.SolidBrush(System.Drawing.Color.Black);
             if (text.Pen != null)
             {
