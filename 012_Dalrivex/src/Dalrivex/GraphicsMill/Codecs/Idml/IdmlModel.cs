@@ -28,6 +28,10 @@ namespace Dalrivex.GraphicsMill.Codecs.Idml
         public bool IsOverprintStrokeEnabled { get; internal set; }
         public bool IsOverprintGapEnabled { get; internal set; }
         public bool StrikeThrough { get; internal set; }
+        /// <summary>Gets the brush the characters are filled with, or null.</summary>
+        public Brush Brush { get; internal set; }
+        /// <summary>Gets the pen the characters are stroked with, or null.</summary>
+        public Pen Pen { get; internal set; }
     }
 
     /// <summary>A run of text with one set of character settings.</summary>
