@@ -240,6 +240,12 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         }
 
         /// <summary>Creates a copy of the path.</summary>
+        public unsafe Path(Path path)
+            : this((path ?? throw new ArgumentNullException("path")).GetIfwPath())
+        {
+        }
+
+        /// <summary>Creates a copy of the path.</summary>
         public unsafe Path Clone()
         {
             return new Path(GetIfwPath());

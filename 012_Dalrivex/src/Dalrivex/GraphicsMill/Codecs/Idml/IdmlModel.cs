@@ -88,6 +88,23 @@ namespace Dalrivex.GraphicsMill.Codecs.Idml
     {
         public string Name { get; internal set; }
 
+        /// <summary>Gets the bounds of the item on the spread, in points.</summary>
+        public System.Drawing.RectangleF Bounds { get; internal set; }
+
+        /// <summary>Gets the outline of the item, or null.</summary>
+        public Path Path { get; internal set; }
+
+        /// <summary>Gets the fill colour, or null for none.</summary>
+        public Color FillColor { get; internal set; }
+
+        /// <summary>Gets the stroke colour, or null for none.</summary>
+        public Color StrokeColor { get; internal set; }
+
+        public float StrokeWidth { get; internal set; }
+
+        /// <summary>Gets the opacity, from 0 to 1.</summary>
+        public float Opacity { get; internal set; } = 1f;
+
         public SpreadItem Parent { get; internal set; }
 
         private readonly List<SpreadItem> _items = new List<SpreadItem>();
@@ -99,10 +116,49 @@ namespace Dalrivex.GraphicsMill.Codecs.Idml
         }
     }
 
-    /// <summary>A spread of an IDML document: its page items.</summary>
+    /// <summary>A text frame of a spread: the story it shows.</summary>
+    public sealed class TextFrame : SpreadItem
+    {
+        public TextStory Story { get; internal set; }
+    }
+
+    /// <summary>A placed graphic of a spread: the file it links to.</summary>
+    public sealed class GraphicItem : SpreadItem
+    {
+        private string _fileName;
+
+        internal GraphicItem(string fileName)
+        {
+            _fileName = fileName;
+        }
+
+        /// <summary>Gets the name of the linked file.</summary>
+        public string GetFileName()
+        {
+            return _fileName;
+        }
+    }
+
+    /// <summary>A page of a spread: its bounds and its bleed and slug boxes, in points.</summary>
+    public sealed class Page
+    {
+        public System.Drawing.RectangleF Bounds { get; internal set; }
+
+        public System.Drawing.RectangleF BleedBox { get; internal set; }
+
+        public System.Drawing.RectangleF SlugBox { get; internal set; }
+    }
+
+    /// <summary>A spread of an IDML document: its pages and page items.</summary>
     public sealed class Spread : IDisposable
     {
         private readonly List<SpreadItem> _items = new List<SpreadItem>();
+        private readonly List<Page> _pages = new List<Page>();
+
+        public ReadOnlyCollection<Page> Pages
+        {
+            get { return _pages.AsReadOnly(); }
+        }
 
         public ReadOnlyCollection<SpreadItem> Items
         {
