@@ -31,6 +31,48 @@ namespace Dalrivex.GraphicsMill.Tests
         }
 
         [Fact]
+        public void BentRoundTextRisesInTheMiddle()
+        {
+            using (Bitmap bitmap = new Bitmap(10, 10, PixelFormat.Format24bppRgb))
+            {
+                Font font = bitmap.GetAdvancedGraphics().CreateFont("DejaVu Sans", 20);
+                var straight = new AdvancedDrawing.Art.RoundText("HHHHHHHH", font, new PointF(100, 100), 0f);
+                var bent = new AdvancedDrawing.Art.RoundText("HHHHHHHH", font, new PointF(100, 100), 0.4f);
+                RectangleF flat = straight.GetBlackBox(null, 72, 72), arc = bent.GetBlackBox(null, 72, 72);
+                Assert.True(arc.Height > flat.Height + 5, arc + " " + flat);
+                Assert.True(arc.Top < flat.Top + 1 && arc.Bottom > flat.Bottom + 5, arc + " " + flat);
+            }
+        }
+
+        [Fact]
+        public void CustomRegistryAddsAFontFileOnceByItsPostscriptName()
+        {
+            using (var registry = new CustomFontRegistry())
+            using (var stream = System.IO.File.OpenRead("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf"))
+            {
+                var added = registry.Add(stream);
+                Assert.Equal("DejaVuSans", added[0].PostscriptName);
+                Assert.Equal(FontAddStatus.Added, added[0].Status);
+                Assert.Contains("DejaVu Sans", registry.Families);
+                Assert.Equal(FontAddStatus.AlreadyExists, registry.Add("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf")[0].Status);
+            }
+        }
+
+        [Fact]
+        public void SmartFrameScalesTheContentIntoItsRectangle()
+        {
+            using (Bitmap bitmap = new Bitmap(20, 20, PixelFormat.Format24bppRgb, RgbColor.FromRgb(255, 255, 255)))
+            using (Bitmap content = new Bitmap(2, 2, PixelFormat.Format24bppRgb, RgbColor.FromRgb(255, 0, 0)))
+            {
+                bitmap.GetAdvancedGraphics().RenderSmartFrame(null, null, null, null, null, new System.Drawing.Rectangle(5, 5, 10, 10),
+                    new System.Drawing.Size(2, 2), null, content, Transforms.InterpolationMode.NearestNeighbor);
+                Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0).ToArgb(), Argb(bitmap, 10, 10));
+                Assert.Equal(White, Argb(bitmap, 2, 2));
+                Assert.Equal(White, Argb(bitmap, 17, 17));
+            }
+        }
+
+        [Fact]
         public void TextDrawsInsideItsLineAndNotOutside()
         {
             using (Bitmap bitmap = new Bitmap(200, 60, PixelFormat.Format24bppRgb, RgbColor.FromRgb(255, 255, 255)))

@@ -2,8 +2,13 @@ using System;
 
 namespace Dalrivex.GraphicsMill
 {
-    public abstract partial class Color
+    public abstract partial class Color : IDisposable
     {
+        /// <summary>Releases the colour; a colour of the managed library holds no resources.</summary>
+        public void Dispose()
+        {
+        }
+
         /// <summary>Gets the colour as a System.Drawing colour.</summary>
         public abstract System.Drawing.Color ToGdiplusColor();
 
@@ -42,29 +47,33 @@ namespace Dalrivex.GraphicsMill
             return result;
         }
 
+        /// <summary>Gets whether the colour is fully transparent.</summary>
+        public bool IsTransparent
+        {
+            get { return GetChannel32(Utils.GetColorChannelIndex(ColorChannel.Alpha, ColorSpace)) == 0; }
+        }
+
+        /// <summary>Gets a copy of the colour with its alpha multiplied by the factor.</summary>
+        public Color ScaleAlpha(float factor)
+        {
+            Color result = (Color)Clone();
+            int[] channels = result.ToArray32();
+            int alpha = Utils.GetColorChannelIndex(ColorChannel.Alpha, ColorSpace);
+            if (alpha < channels.Length)
+            {
+                channels[alpha] = (int)Math.Max(0, Math.Min(65535, Math.Round(channels[alpha] * factor)));
+                result.ImportArray32(channels);
+            }
+            result.Profile = Profile;
+            return result;
+        }
+
         /// <summary>Gets a copy of the colour.</summary>
         public Color GetCopy()
         {
             return (Color)Clone();
         }
 
-        /// <summary>Gets a copy of the colour with its alpha multiplied by the ratio, kept within the channel's range.</summary>
-        public Color ScaleAlpha(float alphaRatio)
-        {
-            int[] channels = new int[ChannelCount];
-            for (int i = 0; i < channels.Length; i++)
-            {
-                channels[i] = GetChannel32(i);
-            }
-
-            int alphaIndex = Utils.GetColorChannelIndex(ColorChannel.Alpha, ColorSpace);
-            channels[alphaIndex] = (int)Math.Max(0, Math.Min(ushort.MaxValue, Math.Round(channels[alphaIndex] * alphaRatio)));
-
-            Color result = GetCopy();
-            result.ImportArray32(channels);
-            result.Profile = Profile;
-            return result;
-        }
 
         /// <summary>
         /// Sets the channels from the colour converted to this colour's space; the profile is
@@ -90,7 +99,7 @@ namespace Dalrivex.GraphicsMill
         internal abstract void ImportArray32(int[] array);
 
         /// <summary>Gets the pixel format a pixel of this colour has.</summary>
-        internal abstract PixelFormat PixelFormat { get; }
+        public abstract PixelFormat PixelFormat { get; }
     }
 
     internal static class Utils

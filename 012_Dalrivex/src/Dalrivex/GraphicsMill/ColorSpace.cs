@@ -19,6 +19,7 @@ namespace Dalrivex.GraphicsMill
         DuoTone = 0x13000000,
 
         /// <summary>Separate ink channels with no composite: a colour mode of PSD documents.</summary>
-        MultiChannel = 0x46000000
+        MultiChannel = 0x46000000,
+        Indexed = 0x47000000
     }
 }

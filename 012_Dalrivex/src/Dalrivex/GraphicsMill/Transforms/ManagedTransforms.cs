@@ -66,7 +66,13 @@ namespace Dalrivex.GraphicsMill.Transforms
 
         public ColorTransformationIntent TransformationIntent { get; set; }
 
-        public DitheringType DitheringType { get; set; }
+        public DitheringType Dithering { get; set; }
+
+        /// <summary>Gets or sets the profile taken for a source image that carries none.</summary>
+        public ColorProfile DefaultSourceProfile { get; set; }
+
+        /// <summary>Gets or sets the ink a spot-colour destination is printed with.</summary>
+        public Ink Ink { get; set; }
 
         public float DitheringIntensity { get; set; }
 
@@ -107,6 +113,8 @@ namespace Dalrivex.GraphicsMill.Transforms
                     : DefaultPalette(target.Size));
             if (DestinationProfile != null)
                 result.ColorProfile = DestinationProfile;
+            if (Ink != null && target.IsSpot)
+                result.Ink = Ink;
 
             PixelAccess from = new PixelAccess(image);
             PixelAccess to = new PixelAccess(result);
@@ -210,6 +218,12 @@ namespace Dalrivex.GraphicsMill.Transforms
         public ResizeInterpolationMode InterpolationMode { get; set; }
 
         public ResizeMode ResizeMode { get; set; }
+
+        /// <summary>Gets the size an image of the given size gets when resized to the target size in the given mode.</summary>
+        public static Size CalculateDimensions(Size imageSize, Size targetSize, ResizeMode resizeMode)
+        {
+            return new Resize(targetSize, resizeMode).GetTargetSize(imageSize.Width, imageSize.Height);
+        }
 
         /// <summary>Gets the size the image gets: a zero side keeps the aspect ratio; Fit keeps it inside the box, Fill covers the box.</summary>
         internal Size GetTargetSize(int width, int height)
@@ -494,7 +508,7 @@ namespace Dalrivex.GraphicsMill.Transforms
             Bitmap result = new ColorConverter(format).Process(image);
             if (!ReferenceEquals(image, source))
                 image.Dispose();
-            Bitmap mask = maskSource == null ? null : maskSource.Produce();
+            Bitmap mask = maskSource == null ? null : maskSource.ProduceOutput();
             try
             {
                 PixelAccess access = new PixelAccess(result);
@@ -564,7 +578,7 @@ namespace Dalrivex.GraphicsMill.Transforms
         {
             if (TopImage == null)
                 throw new InvalidOperationException(ExceptionMessages.PIPEMAP_SOURCE_ABSENT);
-            Bitmap top = TopImage.Produce();
+            Bitmap top = TopImage.ProduceOutput();
             Bitmap result = new Bitmap(source);
             try
             {
@@ -658,7 +672,7 @@ namespace Dalrivex.GraphicsMill.Transforms
         public int Y { get; set; }
 
         /// <summary>Mixes a top channel value with the bottom one, both 0 to 1.</summary>
-        private double Mix(double top, double bottom)
+        internal double Mix(double top, double bottom)
         {
             switch (BlendMode)
             {
@@ -687,7 +701,7 @@ namespace Dalrivex.GraphicsMill.Transforms
         {
             if (TopImage == null)
                 throw new InvalidOperationException(ExceptionMessages.PIPEMAP_SOURCE_ABSENT);
-            Bitmap top = TopImage.Produce();
+            Bitmap top = TopImage.ProduceOutput();
             Bitmap result = new Bitmap(source);
             try
             {
