@@ -3,6 +3,7 @@ using Dalrivex.DesignAtoms.Services.Statistics;
 using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.Codecs;
 using Dalrivex.GraphicsMill.Drawing;
+using VerticalAlignment = Dalrivex.GraphicsMill.AdvancedDrawing.VerticalAlignment;
 using Dalrivex.DesignEditor.Code.Model;
 using System.IO;
 using RgbColor = Dalrivex.GraphicsMill.RgbColor;

@@ -20,6 +20,7 @@ using Stream = System.IO.Stream;
 using Dalrivex.GraphicsMill.Codecs;
 using Dalrivex.DesignAtoms.Model.Math;
 using Dalrivex.GraphicsMill.Drawing;
+using VerticalAlignment = Dalrivex.GraphicsMill.AdvancedDrawing.VerticalAlignment;
 using Dalrivex.DesignAtoms.Services.Statistics;
 using HorizontalAlignment = Dalrivex.GraphicsMill.Drawing.HorizontalAlignment;
 using Dalrivex.DesignAtoms.Common;
