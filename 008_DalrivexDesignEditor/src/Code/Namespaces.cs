@@ -22,3 +22,13 @@ namespace Dalrivex.DesignEditor.ServiceBase.Helpers { }
 namespace Dalrivex.DesignEditor.ServiceBase.StateManagement { }
 namespace Dalrivex.DesignAtoms.StorageServices.AssetStorage.Upload { }
 namespace Dalrivex.DesignAtoms.Tools { }
+namespace Dalrivex.DesignAtoms.Modification { }
+namespace Dalrivex.DesignAtoms.Serialization.Deserialization { }
+namespace Dalrivex.DesignAtoms.Core { }
+namespace Dalrivex.DesignAtoms.Model.Document { }
+namespace Dalrivex.DesignAtoms.Services.Producers { }
+namespace Dalrivex.DesignAtoms.Configuration.Exceptions { }
+namespace Dalrivex.DesignAtoms.Services.FontDataProvider { }
+namespace Dalrivex.DesignAtoms.VectorImage { }
+namespace Dalrivex.DesignAtoms.Extensions { }
+namespace Dalrivex.DesignAtoms.Model.Exceptions { }
