@@ -22,7 +22,7 @@ namespace Dalrivex.DesignEditor.ServiceBase.Helpers { }
 namespace Dalrivex.DesignEditor.ServiceBase.StateManagement { }
 namespace Dalrivex.DesignAtoms.StorageServices.AssetStorage.Upload { }
 namespace Dalrivex.DesignAtoms.Tools { }
-namespace Dalrivex.DesignAtoms.Modification { }
+namespace Dalrivex.DesignAtoms.Modification.Data { }
 namespace Dalrivex.DesignAtoms.Serialization.Deserialization { }
 namespace Dalrivex.DesignAtoms.Core { }
 namespace Dalrivex.DesignAtoms.Model.Document { }

@@ -14,7 +14,7 @@ using Dalrivex.DesignAtoms.Validators;
 using Dalrivex.DesignEditor.Code.Model;
 using Dalrivex.DesignAtoms.Common;
 using Dalrivex.DesignAtoms.Configuration.Exceptions;
-using Dalrivex.DesignAtoms.Convert.TemplateConfig;
+using static Dalrivex.DesignAtoms.Convert.TemplateConfig;
 using ImageFormat = Dalrivex.DesignAtoms.Common.ImageFormat;
 using JsonSerializer = Dalrivex.DesignAtoms.Storage.JsonSerializer;
 
