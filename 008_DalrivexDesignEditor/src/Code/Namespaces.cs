@@ -32,3 +32,4 @@ namespace Dalrivex.DesignAtoms.Services.FontDataProvider { }
 namespace Dalrivex.DesignAtoms.VectorImage { }
 namespace Dalrivex.DesignAtoms.Extensions { }
 namespace Dalrivex.DesignAtoms.Model.Exceptions { }
+namespace HigLabo.Core { }
