@@ -90,6 +90,12 @@ namespace Dalrivex.GraphicsMill
             _alpha = alpha;
         }
 
+        /// <summary>Creates the grayscale value of a colour of any colour space.</summary>
+        public GrayscaleColor(Color color)
+        {
+            CopyChannelsFrom(color);
+        }
+
         public byte L { get { return _l; } set { _l = value; } }
 
         public byte Alpha { get { return _alpha; } set { _alpha = value; } }
@@ -215,20 +221,27 @@ namespace Dalrivex.GraphicsMill
         private byte _bChannel;
         private byte _alpha;
 
-        public LabColor(byte l, byte aChannel, byte bChannel, byte alpha)
+        /// <summary>Creates a colour from the lightness, the signed a and b channels and the alpha.</summary>
+        public LabColor(byte l, sbyte a, sbyte b, byte alpha)
         {
             _l = l;
-            _aChannel = aChannel;
-            _bChannel = bChannel;
+            _aChannel = (byte)(a + 128);
+            _bChannel = (byte)(b + 128);
             _alpha = alpha;
+        }
+
+        /// <summary>Creates the Lab value of a colour of any colour space.</summary>
+        public LabColor(Color color)
+        {
+            CopyChannelsFrom(color);
         }
 
         public byte L { get { return _l; } set { _l = value; } }
 
         public byte Alpha { get { return _alpha; } set { _alpha = value; } }
 
-        /// <summary>Gets the b channel.</summary>
-        public byte B { get { return _bChannel; } }
+        /// <summary>Gets the b channel, from -128 to 127.</summary>
+        public sbyte B { get { return (sbyte)(_bChannel - 128); } }
 
         /// <summary>Gets the a channel.</summary>
         public override byte A { get { return (byte)_aChannel; } }
@@ -555,6 +568,33 @@ namespace Dalrivex.GraphicsMill
         public CmykColor(byte cyan, byte magenta, byte yellow, byte black, byte alpha)
             : this((int)alpha * 257, cyan * 257, magenta * 257, yellow * 257, black * 257)
         {
+        }
+
+        /// <summary>Creates the CMYK value of a colour of any colour space.</summary>
+        public CmykColor(Color color)
+        {
+            CopyChannelsFrom(color);
+        }
+    }
+
+    public partial class RgbColor
+    {
+        /// <summary>Creates an opaque colour from 8-bit channels.</summary>
+        public RgbColor(byte red, byte green, byte blue)
+            : this(red, green, blue, byte.MaxValue)
+        {
+        }
+
+        /// <summary>Creates a colour from 8-bit channels.</summary>
+        public RgbColor(byte red, byte green, byte blue, byte alpha)
+            : this((int)alpha * 257, red * 257, green * 257, blue * 257)
+        {
+        }
+
+        /// <summary>Creates the RGB value of a colour of any colour space.</summary>
+        public RgbColor(Color color)
+        {
+            CopyChannelsFrom(color);
         }
     }
 
