@@ -17,5 +17,8 @@ namespace Dalrivex.DesignAtoms.Model
         public static readonly String SpineAndFoldingContainerName = "Spine&Folding";
 
         public static readonly String CustomUserKey = "__CustomUserKey";
+
+        public static readonly String PublicImageKeyword = "public:";
+        public static readonly String UserImageKeyword = "user:";
     }
 }
