@@ -76,7 +76,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                 case FlipType.Vertical:
                     graphics.Transform.Scale(1, -1, MatrixOrder.Append);
                     break;
-                case FlipType.HV:
+                case FlipType.Diagonal:
                     graphics.Transform.Scale(-1, -1, MatrixOrder.Append);
                     break;
             }
