@@ -10,7 +10,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Dalrivex.DesignAtoms.Canvas;
 using Dalrivex.DesignAtoms.Canvas.Collection;
-using Dalrivex.DesignAtoms.Canvas.ImageLoader;
+using static Dalrivex.DesignAtoms.Canvas.ImageLoader;
 using Dalrivex.DesignAtoms.Common;
 using Dalrivex.DesignAtoms.Common.ExternalConverter;
 using Dalrivex.DesignAtoms.Configuration;
@@ -41,6 +41,10 @@ using Dalrivex.DesignAtoms.Exceptions;
 using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.DesignAtoms.Serialization.Json.Product;
 using Path = Dalrivex.DesignAtoms.Model.Math.Path;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
+using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
+using PointF = System.Drawing.PointF;
+using Exception = System.Exception;
 
 namespace Dalrivex.DesignAtoms.Convert
 {
@@ -677,7 +681,7 @@ namespace Dalrivex.DesignAtoms.Convert
                     // Work is done on a temporary surface and a clone of the print area. The
                     // results are merged back into the real surface only after parsing succeeds,
                     // which keeps a second print area from overwriting the first.
-                    var tmpPrintArea = printArea.DeepClone(null);
+                    var tmpPrintArea = printArea.DeepClone<PrintArea>(null);
                     if (reader is PsdReader)
                     {
                         tmpSurface.PrintAreas.Add(surface.PrintAreas[printAreaIndex].Clone() as PrintArea);
@@ -1477,7 +1481,7 @@ namespace Dalrivex.DesignAtoms.Convert
             var originalSurface = stateProduct.Surfaces[surfaceNumber];
             if (originalSurface != null)
             {
-                var newSurface = originalSurface.DeepClone(null, false);
+                var newSurface = originalSurface.DeepClone<Surface>(null, false);
 
                 var notFoundFonts = ApplySurfaceTemplate(newSurface, template);
                 ApplyBaseTemplateParameters(newSurface, template);

@@ -7,11 +7,12 @@ using System.Threading.Tasks;
 using Dalrivex.GraphicsMill.Transforms;
 using Dalrivex.DesignAtoms.Canvas;
 using Dalrivex.DesignAtoms.Configuration.RenderingConfig;
-using Dalrivex.DesignAtoms.Extensions;
+using Dalrivex.DesignAtoms.ExtensionMethods;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.DesignAtoms.Model.Resources;
 using Dalrivex.DesignAtoms.Rendering;
+using RenderingContext = Dalrivex.DesignAtoms.Canvas.RenderingContext;
 
 namespace Dalrivex.DesignAtoms.VDP
 {
@@ -279,7 +280,7 @@ namespace Dalrivex.DesignAtoms.VDP
                 var allImageItems = allItems.OfType<ImageItem>();
                 // Only storage-backed image sources can be cached. Other source types are never
                 // counted.
-                var sources = allImageItems.Select(x => x.Source).Where(x => x.Type == ImageItem.ImageSource.SourceType.Image);
+                var sources = allImageItems.Select(x => x.Source).Where(x => x.Type == ImageItem.ImageSource.SourceType.StorageId);
                 var sourceGroupsByImage = sources.GroupBy(x => x.StorageId);
                 foreach (var srcGroup in sourceGroupsByImage)
                 {

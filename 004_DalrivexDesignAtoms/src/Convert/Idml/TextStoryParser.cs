@@ -16,6 +16,7 @@ using System.Text.RegularExpressions;
 using Dalrivex.DesignAtoms.ExtensionMethods;
 using System.Globalization;
 using NLog;
+using TextAlignment = Dalrivex.GraphicsMill.AdvancedDrawing.TextAlignment;
 
 namespace Dalrivex.DesignAtoms.Convert.Idml
 {
@@ -222,7 +223,7 @@ namespace Dalrivex.DesignAtoms.Convert.Idml
             if (firstParagraph == null)
                 return null;
 
-            var justification = firstParagraph.Justification;
+            Justification? justification = firstParagraph.Justification;
 
             if (!justification.HasValue)
                 return null;

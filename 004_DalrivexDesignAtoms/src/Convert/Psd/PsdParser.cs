@@ -10,12 +10,10 @@ using Dalrivex.DesignAtoms.Convert.TemplateStorage;
 using Dalrivex.DesignAtoms.Exceptions;
 using Dalrivex.DesignAtoms.ExtensionMethods;
 using Dalrivex.DesignAtoms.GmConverters;
-using Dalrivex.DesignAtoms.Interfaces;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.DesignAtoms.Model.Configuration;
 using Dalrivex.DesignAtoms.Model.Items;
-using Dalrivex.DesignAtoms.Model.Items.ItemEffects;
 using Dalrivex.DesignAtoms.Model.Math;
 using Dalrivex.DesignAtoms.Services;
 using Dalrivex.GraphicsMill;
@@ -39,6 +37,18 @@ using Dalrivex.DesignAtoms.Canvas;
 using Dalrivex.DesignAtoms.ColorManagement;
 using StrokeSettings = Dalrivex.DesignAtoms.Model.Items.StrokeSettings;
 using ShadowSettings = Dalrivex.DesignAtoms.Model.Items.ShadowSettings;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
+using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
+using Item = Dalrivex.DesignAtoms.Model.Items.Item;
+using ImageItem = Dalrivex.DesignAtoms.Model.Items.ImageItem;
+using Exception = System.Exception;
+using PixelFormat = Dalrivex.GraphicsMill.PixelFormat;
+using RgbColor = Dalrivex.GraphicsMill.RgbColor;
+using CmykColor = Dalrivex.GraphicsMill.CmykColor;
+using ParagraphSettings = Dalrivex.DesignAtoms.Model.Items.ParagraphSettings;
+using OpenTypeFeatureTag = Dalrivex.DesignAtoms.Model.Items.OpenTypeFeatureTag;
+using ResizeGripsPermissions = Dalrivex.DesignAtoms.Model.Items.ResizeGripsPermissions;
+using Dalrivex.DesignAtoms.Model.Math.ExtensionMethods;
 
 namespace Dalrivex.DesignAtoms.Convert.Psd
 {
@@ -814,7 +824,7 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
 
         private bool IsChannelContainersHasElements(Model.Surface surface)
         {
-            var channelContainers = surface.Containers.Where(c => c.RenderingType != SurfaceContainerRenderingType.Regular).ToArray();
+            var channelContainers = surface.Containers.Where(c => c.RenderingType != RenderingType.Normal).ToArray();
             return channelContainers.Any() && channelContainers.SelectMany(c => c.Items).ToArray().Length > 0;
         }
 
@@ -867,7 +877,7 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
                     PreviewTextureSource = new ImageItem.ImageSource
                     {
                         StorageId = fileId,
-                        Type = ImageItem.ImageSource.SourceType.Cache
+                        Type = ImageItem.ImageSource.SourceType.FileCache
                     },
                     OutputColor = outputColor
                 };

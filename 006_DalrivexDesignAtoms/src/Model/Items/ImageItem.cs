@@ -45,7 +45,19 @@ namespace Dalrivex.DesignAtoms.Model.Items
 				/// <summary>
 				///     Image is taken from a url.
 				/// </summary>
-				Url
+				Url,
+				/// <summary>
+				///     Source is a resource named by Path.
+				/// </summary>
+				Resource,
+				/// <summary>
+				///     Source is an image of the public gallery named by Path.
+				/// </summary>
+				PublicImage,
+				/// <summary>
+				///     Source is an image of the user's gallery named by Path.
+				/// </summary>
+				UserImage
 			}
 
 			/// <summary>
@@ -212,7 +224,13 @@ namespace Dalrivex.DesignAtoms.Model.Items
 			public Uri Url
 			{
 				get { return _url; }
+				set { _url = value; }
 			}
+
+			/// <summary>
+			///     Path of a resource or file source.
+			/// </summary>
+			public string Path { get; set; }
 
 			/// <summary>
 			///     Load image using actual size when loading from URL.
@@ -228,6 +246,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
 			public bool SaveAspectRatio
 			{
 				get { return _saveAspectRatio; }
+				set { _saveAspectRatio = value; }
 			}
 
 			public void SetStorageId(string storageId, SourceOrigin origin = null)
@@ -304,6 +323,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
 					_storageId = _storageId,
 					_pageIndex = _pageIndex,
 					_url = _url,
+					Path = Path,
 					_actualSize = _actualSize,
 					_saveAspectRatio = _saveAspectRatio
 				};
