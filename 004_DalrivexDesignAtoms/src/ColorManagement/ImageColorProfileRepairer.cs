@@ -128,7 +128,7 @@ namespace Dalrivex.DesignAtoms.ColorManagement
 
                 return tempFilePath;
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 throw new InvalidOperationException("Unable to delete incorrect or corrupted color profile.", ex);
             }

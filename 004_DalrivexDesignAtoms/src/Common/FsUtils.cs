@@ -39,6 +39,11 @@ namespace Dalrivex.DesignAtoms.Common
             return GetTempFilePath(tempDirectory, ImageUtils.GetImageExtension(format));
         }
 
+        public static string GetTempFilePath(string tempDirectory, Model.Configuration.FileFormat format)
+        {
+            return GetTempFilePath(tempDirectory, ImageUtils.GetImageExtension(format));
+        }
+
         /// <summary>
         /// A new GUID-named file path in the given directory; the extension may come with or
         /// without its dot and defaults to "tmp".
