@@ -86,7 +86,7 @@ namespace Dalrivex.DesignAtoms.Model
             var isEqualName = string.Equals(this.Name, other.Name);
             var isEqualMargin = ((this.Margin == null && other.Margin == null) || (this.Margin != null && this.Margin.Equals(other.Margin)));
             var isEqualLength = ((this.Length == null && other.Length == null) || (this.Length != null && this.Length.Equals(other.Length)));
-            var isEqualColor = ColorUtils.EqualsOfColor(this.Color, other.Color);
+            var isEqualColor = Utils.ColorUtils.EqualsOfColor(this.Color, other.Color);
             var isEqualWidthPx = Math.Utils.EqualsOfFloatNumbers(this.WidthPx, other.WidthPx);
 
             // Notes must match in count, order and content, compared through CropMarkText.Equals.

@@ -600,7 +600,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             var textEquals = string.Equals(Text, other.Text);
             // Font must not be null here, or this throws NullReferenceException.
             var fontEquals = Font.Equals(other.Font);
-            var colorEquals = ColorUtils.EqualsOfColor(Color, other.Color);
+            var colorEquals = Utils.ColorUtils.EqualsOfColor(Color, other.Color);
             var permissionEqual = Equals(TextPermissions, other.TextPermissions);
             var alignmentEquals = Alignment == other.Alignment;
             var valuesEquals = Values.SequenceEqual(other.Values);

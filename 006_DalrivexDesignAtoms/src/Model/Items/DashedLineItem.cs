@@ -80,7 +80,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
         protected bool Equals(DashedLineItem other)
         {
             return base.Equals(other) && DashWidth.Equals(other.DashWidth) && 
-                   AltDashWidth.Equals(other.AltDashWidth) && ColorUtils.EqualsOfColor(AltColor, other.AltColor);
+                   AltDashWidth.Equals(other.AltDashWidth) && Utils.ColorUtils.EqualsOfColor(AltColor, other.AltColor);
         }
 
         public override bool Equals(object obj)

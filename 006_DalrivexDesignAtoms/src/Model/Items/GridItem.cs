@@ -116,8 +116,8 @@ namespace Dalrivex.DesignAtoms.Model.Items
                    && Rows == other.Rows
                    && StepX.Equals(other.StepX)
                    && StepY.Equals(other.StepY)
-                   && ColorUtils.EqualsOfColor(VerticalLineColor, other.VerticalLineColor)
-                   && ColorUtils.EqualsOfColor(HorizontalLineColor, other.HorizontalLineColor);
+                   && Utils.ColorUtils.EqualsOfColor(VerticalLineColor, other.VerticalLineColor)
+                   && Utils.ColorUtils.EqualsOfColor(HorizontalLineColor, other.HorizontalLineColor);
         }
 
         public override bool Equals(object obj)

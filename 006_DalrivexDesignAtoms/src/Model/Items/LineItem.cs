@@ -188,7 +188,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             var isWidthEqual = Width.Equals(other.Width);
             var isFixedWidthEqual = FixedWidth == other.FixedWidth;
 
-            var isColorEqual = ColorUtils.EqualsOfColor(Color, other.Color);
+            var isColorEqual = Utils.ColorUtils.EqualsOfColor(Color, other.Color);
 
             // Each endpoint is transformed about its own line's midpoint before comparing. For
             // example, (0,0)–(10,0) uses the centre (5,0). Lines with different source points and

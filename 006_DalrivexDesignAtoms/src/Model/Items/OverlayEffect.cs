@@ -72,7 +72,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             }
             // Opacity values within 0.0001 are equal, for example 0.5 and 0.50005. BlendMode is
             // compared exactly, and two nulls are equal.
-            return ColorUtils.EqualsOfColor(Color, overlayEffect.Color) &&
+            return Utils.ColorUtils.EqualsOfColor(Color, overlayEffect.Color) &&
                    BlendMode == overlayEffect.BlendMode &&
                    Math.Utils.EqualsOfNullableFloats(Opacity, overlayEffect.Opacity, 0.0001);
         }
