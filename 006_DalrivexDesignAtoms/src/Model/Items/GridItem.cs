@@ -116,8 +116,8 @@ namespace Dalrivex.DesignAtoms.Model.Items
                    && Rows == other.Rows
                    && StepX.Equals(other.StepX)
                    && StepY.Equals(other.StepY)
-                   && Utils.ColorUtils.EqualsOfColor(VerticalLineColor, other.VerticalLineColor)
-                   && Utils.ColorUtils.EqualsOfColor(HorizontalLineColor, other.HorizontalLineColor);
+                   && Model.Utils.ColorUtils.EqualsOfColor(VerticalLineColor, other.VerticalLineColor)
+                   && Model.Utils.ColorUtils.EqualsOfColor(HorizontalLineColor, other.HorizontalLineColor);
         }
 
         public override bool Equals(object obj)
