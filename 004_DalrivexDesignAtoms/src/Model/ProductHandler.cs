@@ -420,7 +420,7 @@ namespace Dalrivex.DesignAtoms.Model
                     {
                         // The value is XML-escaped when the item text is rich-text XML so
                         // characters like < do not break the markup.
-                        placeholder.Value = TextUtils.IsValidXml(textItem.Text) ? XmlUtils.XmlEscape(placeholderValue) : placeholderValue;
+                        placeholder.Value = Model.Utils.TextUtils.IsValidXml(textItem.Text) ? XmlUtils.XmlEscape(placeholderValue) : placeholderValue;
                     }
                 }
 
@@ -444,7 +444,7 @@ namespace Dalrivex.DesignAtoms.Model
         {
             var placeholderId = CreateInterpolationPlaceholderId(placeholderName);
 
-            if (TextUtils.IsValidXml(textItem.Text))
+            if (Model.Utils.TextUtils.IsValidXml(textItem.Text))
             {
                 textItem.Text = RichTextBuilder.ReplaceTextInXml(textItem.Text, placeholderId, placeholderValue);
             }
@@ -510,7 +510,7 @@ namespace Dalrivex.DesignAtoms.Model
                 {
                     var placeholderId = CreateInterpolationPlaceholderId(((Match)strPlaceholderInText).Groups[1].Value);
 
-                    if (TextUtils.IsValidXml(textItem.Text))
+                    if (Model.Utils.TextUtils.IsValidXml(textItem.Text))
                     {
                         textItem.Text = RichTextBuilder.ReplaceTextInXml(textItem.Text, placeholderId, string.Empty);
                     }

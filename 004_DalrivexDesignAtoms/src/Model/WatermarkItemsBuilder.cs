@@ -175,7 +175,7 @@ namespace Dalrivex.DesignAtoms.Model
                     var wmFilePath = Path.Combine(watermarkFolderPath, watermarkImageConfig.Name);
                     if (File.Exists(wmFilePath))
                     {
-                        var storageId = _imageLoader.LoadImage(new FileInfo(wmFilePath), shouldDispose: false, fileFormat: null);
+                        var storageId = _imageLoader.LoadImage(new FileInfo(wmFilePath), allowImageFileDelete: false);
                         imageSource = new ImageItem.ImageSource(storageId, 0);
 
                         using (var wmStream = _fileCache.GetReadStream(storageId))

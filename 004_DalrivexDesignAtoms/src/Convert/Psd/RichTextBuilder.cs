@@ -418,5 +418,14 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
 
             return builder.ToString();
         }
+
+        /// <summary>
+        /// Replaces the text in every text node of the rich-text markup; the markup itself is kept
+        /// and the new text is escaped as the text node is written.
+        /// </summary>
+        public static string ReplaceTextInXml(string text, string oldValue, string newValue)
+        {
+            return Canvas.ItemHandlers.TextUtils.ProcessXmlTexts(text, textNode => textNode.Value = textNode.Value.Replace(oldValue, newValue));
+        }
     }
 }

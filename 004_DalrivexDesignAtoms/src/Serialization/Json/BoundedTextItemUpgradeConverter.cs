@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Dalrivex.DesignAtoms.Canvas;
+using Dalrivex.DesignAtoms.Canvas.ItemHandlers;
 using Dalrivex.DesignAtoms.Model.Items;
 using Autofac;
 using Newtonsoft.Json;
