@@ -577,5 +577,39 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         }
 
         #endregion
+
+        /// <summary>
+        /// Turns the wrapping rectangles older items stored into one wrapping path: a closed
+        /// figure per rectangle, turned by its angle about its centre. No rectangle gives null.
+        /// </summary>
+        public static class WrappingPathConverter
+        {
+            public static Path RectanglesToWrappingPath(IEnumerable<RotatedRectangleF> rectangles)
+            {
+                Path path = null;
+                foreach (var rectangle in rectangles ?? new RotatedRectangleF[0])
+                {
+                    if (rectangle == null || rectangle.IsEmpty)
+                        continue;
+
+                    var r = rectangle.ToRectangleF();
+                    var corners = new[]
+                    {
+                        new Model.Math.PointF(r.Left, r.Top), new Model.Math.PointF(r.Right, r.Top),
+                        new Model.Math.PointF(r.Right, r.Bottom), new Model.Math.PointF(r.Left, r.Bottom)
+                    };
+                    foreach (var corner in corners)
+                        corner.RotateAt(rectangle.Angle, rectangle.Center);
+
+                    path = path ?? new Path();
+                    path.MoveTo(corners[0].X, corners[0].Y);
+                    for (var i = 1; i < corners.Length; i++)
+                        path.LineTo(corners[i].X, corners[i].Y);
+                    path.Close();
+                }
+
+                return path;
+            }
+        }
     }
 }
