@@ -169,7 +169,7 @@ namespace Dalrivex.DesignAtoms.Common
                     {
                         File.Delete(pdfPath);
                     }
-                    catch (Exception e)
+                    catch (System.Exception e)
                     {
                         logger?.WarnExt($"Unable to delete temp file {pdfPath}. Reason: {e.Message}");
                     }
