@@ -117,7 +117,7 @@ namespace Dalrivex.DesignAtoms.Rendering.RenderingTask
                 foreach (var printArea in surface.PrintAreas)
                 {
                     var printAreaRendering = renderingConfig.GetHiResOutputRendering(mergeUtil, printArea);
-                    if (printAreaRendering.FileFormat != FileFormat.Pdf)
+                    if (printAreaRendering.FileFormat != GraphicsMill.Codecs.FileFormat.Pdf)
                         return true;
                 }
             }
