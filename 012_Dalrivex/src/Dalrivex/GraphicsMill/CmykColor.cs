@@ -127,6 +127,20 @@ namespace Dalrivex.GraphicsMill
 		{
 		}
 
+		/// <summary>Creates the CMYK colour of a colour of any colour space; its profile is kept.</summary>
+		public CmykColor(Color color)
+		{
+			if (color == null)
+				throw new ArgumentNullException("color");
+			CmykColor cmyk = color as CmykColor ?? (CmykColor)color.ConvertColorSpace(ColorSpace.Cmyk);
+			m_uintA = cmyk.m_uintA;
+			m_uintC = cmyk.m_uintC;
+			m_uintM = cmyk.m_uintM;
+			m_uintY = cmyk.m_uintY;
+			m_uintK = cmyk.m_uintK;
+			Profile = color.Profile;
+		}
+
 		/// <summary>
 		/// Checks the equality of the given object and the current ones.
 		/// </summary>

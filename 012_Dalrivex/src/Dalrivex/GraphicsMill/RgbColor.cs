@@ -949,6 +949,26 @@ namespace Dalrivex.GraphicsMill {
 		/// </summary>
 		public RgbColor() {
 		}
+
+		public RgbColor(byte red, byte green, byte blue)
+			: this(red, green, blue, (byte)255) {
+		}
+
+		public RgbColor(byte red, byte green, byte blue, byte alpha)
+			: this(alpha * 257, red * 257, green * 257, blue * 257) {
+		}
+
+		/// <summary>Creates the RGB colour of a colour of any colour space; its profile is kept.</summary>
+		public RgbColor(Color color) {
+			if (color == null)
+				throw new ArgumentNullException("color");
+			RgbColor rgb = color as RgbColor ?? (RgbColor)color.ConvertColorSpace(ColorSpace.Rgb);
+			m_uintA = rgb.m_uintA;
+			m_uintR = rgb.m_uintR;
+			m_uintG = rgb.m_uintG;
+			m_uintB = rgb.m_uintB;
+			Profile = color.Profile;
+		}
         #endregion
 
         #region Methods

@@ -47,7 +47,7 @@ namespace Dalrivex.GraphicsMill.Codecs
         {
         }
 
-        private ExifDictionary(ExifDictionary source)
+        public ExifDictionary(ExifDictionary source)
         {
             CopyFrom(source);
         }

@@ -279,6 +279,17 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             }
         }
 
+        /// <summary>Creates a registry holding the fonts of another one, with its collision policies.</summary>
+        public CustomFontRegistry(CustomFontRegistry source)
+            : this()
+        {
+            if (source == null)
+                throw new ArgumentNullException("source");
+            _postscriptNameCollisionPolicy = source._postscriptNameCollisionPolicy;
+            _familyStyleCollisionPolicy = source._familyStyleCollisionPolicy;
+            FontList.AddRange(source.FontList);
+        }
+
         public PostscriptNameCollisionPolicy PostscriptNameCollisionPolicy
         {
             get

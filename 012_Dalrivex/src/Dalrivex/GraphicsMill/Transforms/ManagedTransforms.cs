@@ -432,6 +432,11 @@ namespace Dalrivex.GraphicsMill.Transforms
     /// <summary>Sets the alpha channel to a value or to a mask image; an image without alpha gets one.</summary>
     public sealed class SetAlpha : Transform
     {
+        public SetAlpha()
+            : this(1f)
+        {
+        }
+
         public SetAlpha(float alpha)
             : base("SetAlpha")
         {
