@@ -73,6 +73,18 @@ namespace Dalrivex.GraphicsMill.Tests
         }
 
         [Fact]
+        public void OpacityMixesTheFillWithThePixelsBeneath()
+        {
+            using (Bitmap bitmap = new Bitmap(4, 4, PixelFormat.Format24bppRgb, RgbColor.FromRgb(255, 255, 255)))
+            {
+                var graphics = bitmap.GetAdvancedGraphics();
+                graphics.Opacity = 0.5f;
+                graphics.FillRectangle(new SolidBrush(RgbColor.FromRgb(0, 0, 0)), 0, 0, 4, 4);
+                Assert.InRange(bitmap.GetPixel(2, 2).ToGdiplusColor().R, 126, 129);
+            }
+        }
+
+        [Fact]
         public void TextDrawsInsideItsLineAndNotOutside()
         {
             using (Bitmap bitmap = new Bitmap(200, 60, PixelFormat.Format24bppRgb, RgbColor.FromRgb(255, 255, 255)))

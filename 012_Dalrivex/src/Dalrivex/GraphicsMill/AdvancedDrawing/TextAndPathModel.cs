@@ -148,7 +148,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
     /// <summary>How a soft mask takes its values: from luminosity or from alpha.</summary>
     public enum SoftMaskMethod
     {
-        Luminosity = 0,
+        Luminocity = 0,
         Alpha = 1
     }
 

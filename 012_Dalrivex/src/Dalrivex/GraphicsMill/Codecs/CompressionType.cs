@@ -20,6 +20,8 @@ namespace Dalrivex.GraphicsMill.Codecs
         Flate = Zip,
         /// <summary>CCITT modified Huffman (one-dimensional) compression; the same as CcittRle.</summary>
         Ccitt1D = CcittRle,
+        /// <summary>PackBits run-length compression; the same as Rle.</summary>
+        Packbits = Rle,
         Jpeg2000 = 14,
         Gzip = 15,
         /// <summary>The compression the codec uses by default.</summary>

@@ -19,6 +19,9 @@ namespace Dalrivex.GraphicsMill.Codecs
         {
         }
 
+        /// <summary>Gets or sets whether disposing the reader closes the file it opened; true by default.</summary>
+        public bool CloseOnDispose { get; set; } = true;
+
         /// <summary>Gets a pipeline that starts with the reader.</summary>
         public static implicit operator Pipeline(ImageReader reader)
         {
@@ -254,7 +257,8 @@ namespace Dalrivex.GraphicsMill.Codecs
             }
             if (_ownStream != null)
             {
-                _ownStream.Dispose();
+                if (CloseOnDispose)
+                    _ownStream.Dispose();
                 _ownStream = null;
             }
             base.Dispose(disposing);

@@ -458,6 +458,87 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             }
         }
 
+        /// <summary>Gets or sets the opacity, from 0 to 1, that what is drawn gets.</summary>
+        public float Opacity { get; set; } = 1f;
+
+        /// <summary>Gets or sets the soft mask what is drawn is seen through, or null for none.</summary>
+        public SoftMask SoftMask
+        {
+            get { return _softMask; }
+            set { _softMask = value; }
+        }
+
+        /// <summary>Lays a drawn layer over the surface, its alpha scaled by the opacity and by the soft mask.</summary>
+        private void ComposeLayer(System.Drawing.Bitmap surface, System.Drawing.Bitmap layer)
+        {
+            int width = surface.Width, height = surface.Height;
+            byte[] mask = null;
+            if (SoftMask != null)
+            {
+                bool luminosity = SoftMask.Method == SoftMaskMethod.Luminocity;
+                using (System.Drawing.Bitmap maskSurface = new System.Drawing.Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
+                {
+                    using (System.Drawing.Graphics mg = System.Drawing.Graphics.FromImage(maskSurface))
+                    {
+                        mg.SmoothingMode = SmoothingMode.AntiAlias;
+                        if (luminosity)
+                            mg.Clear(System.Drawing.Color.Black);
+                        foreach (Action<System.Drawing.Graphics> drawing in SoftMask.Mask.Drawings)
+                            drawing(mg);
+                    }
+                    byte[] m = ReadArgb(maskSurface);
+                    mask = new byte[width * height];
+                    for (int i = 0; i < mask.Length; i++)
+                        mask[i] = luminosity ? (byte)((m[i * 4 + 2] * 30 + m[i * 4 + 1] * 59 + m[i * 4] * 11) / 100) : m[i * 4 + 3];
+                }
+            }
+            byte[] top = ReadArgb(layer), bottom = ReadArgb(surface);
+            double opacity = Math.Max(0, Math.Min(1, Opacity));
+            for (int i = 0; i < width * height; i++)
+            {
+                double a = top[i * 4 + 3] / 255.0 * opacity * (mask != null ? mask[i] / 255.0 : 1);
+                if (a <= 0)
+                    continue;
+                double ba = bottom[i * 4 + 3] / 255.0, oa = a + ba * (1 - a);
+                for (int c = 0; c < 3; c++)
+                    bottom[i * 4 + c] = (byte)Math.Round((top[i * 4 + c] * a + bottom[i * 4 + c] * ba * (1 - a)) / oa);
+                bottom[i * 4 + 3] = (byte)Math.Round(oa * 255);
+            }
+            WriteArgb(surface, bottom);
+        }
+
+        private static byte[] ReadArgb(System.Drawing.Bitmap surface)
+        {
+            Rectangle all = new Rectangle(0, 0, surface.Width, surface.Height);
+            System.Drawing.Imaging.BitmapData data = surface.LockBits(all, ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            try
+            {
+                byte[] pixels = new byte[surface.Width * surface.Height * 4];
+                for (int y = 0; y < surface.Height; y++)
+                    Marshal.Copy(data.Scan0 + y * data.Stride, pixels, y * surface.Width * 4, surface.Width * 4);
+                return pixels;
+            }
+            finally
+            {
+                surface.UnlockBits(data);
+            }
+        }
+
+        private static void WriteArgb(System.Drawing.Bitmap surface, byte[] pixels)
+        {
+            Rectangle all = new Rectangle(0, 0, surface.Width, surface.Height);
+            System.Drawing.Imaging.BitmapData data = surface.LockBits(all, ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            try
+            {
+                for (int y = 0; y < surface.Height; y++)
+                    Marshal.Copy(pixels, y * surface.Width * 4, data.Scan0 + y * data.Stride, surface.Width * 4);
+            }
+            finally
+            {
+                surface.UnlockBits(data);
+            }
+        }
+
         private void RenderOnBitmap(Action<System.Drawing.Graphics> draw)
         {
             RequireBitmap();
@@ -479,7 +560,26 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
                                 g.SetClip(clipOutline, CombineMode.Intersect);
                         }
                     }
-                    draw(g);
+                    if (Opacity >= 1f && SoftMask == null)
+                    {
+                        draw(g);
+                    }
+                    else
+                    {
+                        using (System.Drawing.Bitmap layer = new System.Drawing.Bitmap(surface.Width, surface.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
+                        {
+                            using (System.Drawing.Graphics lg = System.Drawing.Graphics.FromImage(layer))
+                            {
+                                lg.SmoothingMode = SmoothingMode.AntiAlias;
+                                lg.Transform = g.Transform;
+                                lg.Clip = g.Clip;
+                                draw(lg);
+                            }
+                            g.ResetTransform();
+                            g.ResetClip();
+                            ComposeLayer(surface, layer);
+                        }
+                    }
                 }
                 CopyPixels(argb, surface, false);
                 Bitmap result = format == PixelFormat.Format32bppArgb ? new Bitmap(argb) : new Transforms.ColorConverter(format) { Palette = _bitmap.Palette }.Process(argb);

@@ -11,6 +11,12 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 {
     public sealed partial class CustomFontRegistry
     {
+        /// <summary>Gets whether the registry holds a font of the PostScript name.</summary>
+        public bool Contains(string postscriptName)
+        {
+            return FontList.Exists(f => string.Equals(f.PostscriptName, postscriptName, StringComparison.Ordinal));
+        }
+
         /// <summary>Adds the fonts of a font file (TrueType, OpenType or a collection of them).</summary>
         public ReadOnlyCollection<FontAddResult> Add(string fileName)
         {

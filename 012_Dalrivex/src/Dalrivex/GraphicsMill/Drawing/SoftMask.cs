@@ -17,7 +17,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         private double? _backdrop;
 
         /// <summary>
-        /// Defaults are the Luminosity method with no backdrop; null is rejected here, while the
+        /// Defaults are the Luminocity method with no backdrop; null is rejected here, while the
         /// implicit conversion maps null to null.
         /// </summary>
         public SoftMask(GraphicsContainer mask)
@@ -26,7 +26,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
                 throw new ArgumentNullException("mask");
 
             _mask = mask;
-            _method = SoftMaskMethod.Luminosity;
+            _method = SoftMaskMethod.Luminocity;
             _backdrop = null;
         }
 
