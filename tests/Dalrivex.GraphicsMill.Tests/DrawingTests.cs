@@ -85,6 +85,20 @@ namespace Dalrivex.GraphicsMill.Tests
         }
 
         [Fact]
+        public void GdiPlusDrawerDrawsOnTheImagePassingThrough()
+        {
+            using (var generator = new ImageGenerator(8, 8, PixelFormat.Format24bppRgb, RgbColor.FromRgb(255, 255, 255)))
+            using (var drawer = new GdiPlusGraphicsDrawer())
+            using (var result = new Bitmap())
+            {
+                drawer.Draw += (sender, e) => e.Graphics.FillRectangle(System.Drawing.Brushes.Black, 0, 0, 4, 8);
+                Pipeline.Run(generator + drawer + result);
+                Assert.Equal(System.Drawing.Color.Black.ToArgb(), Argb(result, 1, 1));
+                Assert.Equal(White, Argb(result, 6, 1));
+            }
+        }
+
+        [Fact]
         public void TextDrawsInsideItsLineAndNotOutside()
         {
             using (Bitmap bitmap = new Bitmap(200, 60, PixelFormat.Format24bppRgb, RgbColor.FromRgb(255, 255, 255)))

@@ -78,6 +78,20 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             }
         }
 
+		/// <summary>Raises BeginDraw for the handlers there are.</summary>
+		internal void OnBeginDraw()
+		{
+			if (_beginDraw != null)
+				RaiseBeginDraw(this, new BeginDrawEventArgs());
+		}
+
+		/// <summary>Raises EndDraw for the handlers there are.</summary>
+		internal void OnEndDraw()
+		{
+			if (_endDraw != null)
+				RaiseEndDraw(this, new EndDrawEventArgs());
+		}
+
 		private void RaiseDraw(object sender, DrawEventArgs e)
 		{
 			_draw(sender, e);

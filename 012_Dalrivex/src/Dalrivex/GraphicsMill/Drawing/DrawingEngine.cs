@@ -320,7 +320,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         }
 
         /// <summary>Copies the rows of a 32-bit ARGB bitmap to a System.Drawing surface of the same size, or back.</summary>
-        private static void CopyPixels(Bitmap bitmap, System.Drawing.Bitmap surface, bool toSurface)
+        internal static void CopyPixels(Bitmap bitmap, System.Drawing.Bitmap surface, bool toSurface)
         {
             if (bitmap.Width == 0 || bitmap.Height == 0)
                 return;
