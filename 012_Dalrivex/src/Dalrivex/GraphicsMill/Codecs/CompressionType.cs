@@ -16,15 +16,20 @@ namespace Dalrivex.GraphicsMill.Codecs
         Lzw = 8,
         Ojpeg = 11,
         Png = 13,
-        /// <summary>Deflate compression as PDF names it; the same as Zip.</summary>
+
+        /// <summary>Deflate compression: the same as Zip, under the name PDF gives it.</summary>
         Flate = Zip,
-        /// <summary>CCITT modified Huffman (one-dimensional) compression; the same as CcittRle.</summary>
+
+        /// <summary>CCITT one-dimensional modified Huffman run-length coding: the same as CcittRle.</summary>
         Ccitt1D = CcittRle,
-        /// <summary>PackBits run-length compression; the same as Rle.</summary>
+
+        /// <summary>PackBits run-length compression: the same as Rle.</summary>
         Packbits = Rle,
-        Jpeg2000 = 14,
-        Gzip = 15,
-        /// <summary>The compression the codec uses by default.</summary>
+
+        Gzip = 14,
+        Jpeg2000 = 15,
+
+        /// <summary>The compression the codec chooses by default.</summary>
         Default = 16
     }
 }

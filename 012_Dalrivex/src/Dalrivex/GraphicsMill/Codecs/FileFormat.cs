@@ -21,15 +21,14 @@ namespace Dalrivex.GraphicsMill.Codecs
         Idml = 13,
         Ai = 14,
         Custom = 15,
-        /// <summary>A GIF file; the same as Gif.</summary>
-        Gif89A = Gif,
         Gif87A = 16,
-        GifMultiple = 17,
-        Jp2 = 18,
-        Ico = 19,
-        Icon = 20,
-        Wmf = 21,
-        Emf = 22,
-        Exif = 23
+        Gif89A = 17,
+        GifMultiple = 18,
+        Jp2 = 19,
+        Wmf = 20,
+        Emf = 21,
+        Icon = 22,
+        Ico = 23,
+        Exif = 24
     }
 }

@@ -237,11 +237,15 @@ namespace Dalrivex.GraphicsMill.Codecs
 
         public TiffWriter(string fileName) : base("TiffWriter", "TIFF", fileName) { }
 
-        /// <summary>
-        /// Gets or sets the compression of the TIFF file. The engine stand-in encodes through
-        /// System.Drawing, which writes its own lossless TIFF compression whatever is set here.
-        /// </summary>
-        public CompressionType Compression { get; set; } = CompressionType.Lzw;
+        /// <summary>Gets or sets the compression of the TIFF data.</summary>
+        public CompressionType Compression { get; set; } = CompressionType.None;
+
+        internal override void Setup(WriterSettings settings)
+        {
+            TiffSettings tiff = settings as TiffSettings;
+            if (tiff != null)
+                Compression = tiff.Compression;
+        }
 
         public override PixelFormat GetAppropriatePixelFormat(PixelFormat format)
         {

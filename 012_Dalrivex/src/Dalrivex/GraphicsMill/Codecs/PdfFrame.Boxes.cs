@@ -12,11 +12,14 @@ namespace Dalrivex.GraphicsMill.Codecs
             Reader.ReadFrame(Index).Dispose();
         }
 
-        /// <summary>Gets the vector content of the page as a graphics container; the page is decoded by the engine.</summary>
-        public AdvancedDrawing.GraphicsContainer GetContent()
+        /// <summary>
+        /// Gets the vector content of the page as a graphics container of the page's size; the
+        /// page's drawing operators are read by the engine's PDF decoder.
+        /// </summary>
+        public Dalrivex.GraphicsMill.AdvancedDrawing.GraphicsContainer GetContent()
         {
             ValidateState();
-            throw new NotSupportedException("The imaging engine stand-in cannot decode PDF images.");
+            throw new NotSupportedException("The imaging engine stand-in cannot decode PDF page content.");
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using RectangleF = System.Drawing.RectangleF;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 
 namespace Dalrivex.GraphicsMill.Codecs.Idml
@@ -28,9 +29,11 @@ namespace Dalrivex.GraphicsMill.Codecs.Idml
         public bool IsOverprintStrokeEnabled { get; internal set; }
         public bool IsOverprintGapEnabled { get; internal set; }
         public bool StrikeThrough { get; internal set; }
-        /// <summary>Gets the brush the characters are filled with, or null.</summary>
+
+        /// <summary>Gets the brush the text is filled with, or null when it has no fill.</summary>
         public Brush Brush { get; internal set; }
-        /// <summary>Gets the pen the characters are stroked with, or null.</summary>
+
+        /// <summary>Gets the pen the text is stroked with, or null when it has no stroke.</summary>
         public Pen Pen { get; internal set; }
     }
 
@@ -41,7 +44,7 @@ namespace Dalrivex.GraphicsMill.Codecs.Idml
     }
 
     /// <summary>A paragraph of an IDML story: its spans and paragraph settings.</summary>
-    public sealed class Paragraph : TextSettings
+    public class Paragraph : TextSettings
     {
         private readonly List<Span> _spans = new List<Span>();
 
@@ -70,6 +73,11 @@ namespace Dalrivex.GraphicsMill.Codecs.Idml
         public float SpaceAfter { get { return SpaceAfterParagraph; } }
     }
 
+    /// <summary>A paragraph that is an item of a bulleted or numbered list.</summary>
+    public sealed class List : Paragraph
+    {
+    }
+
     /// <summary>A story of an IDML document: its paragraphs.</summary>
     public sealed class TextStory
     {
@@ -88,24 +96,28 @@ namespace Dalrivex.GraphicsMill.Codecs.Idml
     {
         public string Name { get; internal set; }
 
-        /// <summary>Gets the bounds of the item on the spread, in points.</summary>
-        public System.Drawing.RectangleF Bounds { get; internal set; }
+        public SpreadItem Parent { get; internal set; }
 
-        /// <summary>Gets the outline of the item, or null.</summary>
+        /// <summary>Gets the bounds of the item on its spread, in points.</summary>
+        public RectangleF Bounds { get; internal set; }
+
+        /// <summary>Gets the layer the item lies on, or null when the document names none.</summary>
+        public Layer Layer { get; internal set; }
+
+        /// <summary>Gets the outline of the item, or null when it has none.</summary>
         public Path Path { get; internal set; }
 
-        /// <summary>Gets the fill colour, or null for none.</summary>
+        /// <summary>Gets the fill colour, or null when the item is not filled.</summary>
         public Color FillColor { get; internal set; }
 
-        /// <summary>Gets the stroke colour, or null for none.</summary>
+        /// <summary>Gets the stroke colour, or null when the item is not stroked.</summary>
         public Color StrokeColor { get; internal set; }
 
+        /// <summary>Gets the stroke width in points.</summary>
         public float StrokeWidth { get; internal set; }
 
-        /// <summary>Gets the opacity, from 0 to 1.</summary>
+        /// <summary>Gets the opacity of the item, from 0 to 1.</summary>
         public float Opacity { get; internal set; } = 1f;
-
-        public SpreadItem Parent { get; internal set; }
 
         private readonly List<SpreadItem> _items = new List<SpreadItem>();
 
@@ -116,37 +128,36 @@ namespace Dalrivex.GraphicsMill.Codecs.Idml
         }
     }
 
-    /// <summary>A text frame of a spread: the story it shows.</summary>
+    /// <summary>A text frame: a page item that shows a story.</summary>
     public sealed class TextFrame : SpreadItem
     {
+        /// <summary>Gets the story the frame shows, or null when it shows none.</summary>
         public TextStory Story { get; internal set; }
     }
 
-    /// <summary>A placed graphic of a spread: the file it links to.</summary>
+    /// <summary>A graphic placed in a frame: an image linked to or embedded in the document.</summary>
     public sealed class GraphicItem : SpreadItem
     {
-        private string _fileName;
+        internal string LinkResourceUri { get; set; }
 
-        internal GraphicItem(string fileName)
-        {
-            _fileName = fileName;
-        }
-
-        /// <summary>Gets the name of the linked file.</summary>
+        /// <summary>Gets the URI of the linked file, or null when the graphic is embedded.</summary>
         public string GetFileName()
         {
-            return _fileName;
+            return string.IsNullOrEmpty(LinkResourceUri) ? null : LinkResourceUri;
         }
     }
 
-    /// <summary>A page of a spread: its bounds and its bleed and slug boxes, in points.</summary>
+    /// <summary>A page of a spread: its trim, bleed and slug boxes in spread coordinates, in points.</summary>
     public sealed class Page
     {
-        public System.Drawing.RectangleF Bounds { get; internal set; }
+        /// <summary>Gets the trim box of the page.</summary>
+        public RectangleF Bounds { get; internal set; }
 
-        public System.Drawing.RectangleF BleedBox { get; internal set; }
+        /// <summary>Gets the bleed box: the trim box grown by the document's bleed.</summary>
+        public RectangleF BleedBox { get; internal set; }
 
-        public System.Drawing.RectangleF SlugBox { get; internal set; }
+        /// <summary>Gets the slug box: the trim box grown by the document's slug.</summary>
+        public RectangleF SlugBox { get; internal set; }
     }
 
     /// <summary>A spread of an IDML document: its pages and page items.</summary>
