@@ -33,3 +33,4 @@ namespace Dalrivex.DesignAtoms.VectorImage { }
 namespace Dalrivex.DesignAtoms.Extensions { }
 namespace Dalrivex.DesignAtoms.Model.Exceptions { }
 namespace HigLabo.Core { }
+namespace Dalrivex.DesignAtoms.Canvas.Common { }

@@ -14,7 +14,7 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
     using DesignAtoms.Canvas.Collection;
     using DesignAtoms.Canvas.Common;
     using DesignAtoms.Canvas.ItemHandlers;
-    using DesignAtoms.Canvas.ImageLoader;
+    using static DesignAtoms.Canvas.ImageLoader;
     using DesignAtoms.Configuration;
     using DesignAtoms.Convert;
 	using DesignAtoms.Model;
