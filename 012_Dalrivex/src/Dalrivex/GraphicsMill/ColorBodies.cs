@@ -31,7 +31,7 @@ namespace Dalrivex.GraphicsMill
 
         public override ColorSpace ColorSpace { get { return ColorSpace.Rgb; } }
         public override int ChannelCount { get { return 4; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format64bppArgb; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format64bppArgb; } }
 
         public override int GetChannel32(int index)
         {
@@ -84,6 +84,11 @@ namespace Dalrivex.GraphicsMill
         private byte _l;
         private byte _alpha;
 
+        public GrayscaleColor(byte l)
+            : this(l, 255)
+        {
+        }
+
         public GrayscaleColor(byte l, byte alpha)
         {
             _l = l;
@@ -105,7 +110,7 @@ namespace Dalrivex.GraphicsMill
 
         public override ColorSpace ColorSpace { get { return ColorSpace.Grayscale; } }
         public override int ChannelCount { get { return 2; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format16bppAgrayscale; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format16bppAgrayscale; } }
 
         public override int GetChannel32(int index)
         {
@@ -170,7 +175,7 @@ namespace Dalrivex.GraphicsMill
 
         public override ColorSpace ColorSpace { get { return ColorSpace.Grayscale; } }
         public override int ChannelCount { get { return 2; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format32bppAgrayscale; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format32bppAgrayscale; } }
 
         public override int GetChannel32(int index)
         {
@@ -249,7 +254,7 @@ namespace Dalrivex.GraphicsMill
 
         public override ColorSpace ColorSpace { get { return ColorSpace.Lab; } }
         public override int ChannelCount { get { return 4; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format32bppAlab; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format32bppAlab; } }
 
         public override int GetChannel32(int index)
         {
@@ -325,7 +330,7 @@ namespace Dalrivex.GraphicsMill
 
         public override ColorSpace ColorSpace { get { return ColorSpace.Lab; } }
         public override int ChannelCount { get { return 4; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format64bppAlab; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format64bppAlab; } }
 
         public override int GetChannel32(int index)
         {
@@ -406,7 +411,7 @@ namespace Dalrivex.GraphicsMill
 
         public override ColorSpace ColorSpace { get { return ColorSpace.Cmyk; } }
         public override int ChannelCount { get { return 5; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format80bppAcmyk; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format80bppAcmyk; } }
 
         public override int GetChannel32(int index)
         {
@@ -472,7 +477,7 @@ namespace Dalrivex.GraphicsMill
         public override int A32 { get { return 65535; } }
         public override ColorSpace ColorSpace { get { return ColorSpace.Rgb; } }
         public override int ChannelCount { get { return 1; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format8bppIndexed; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format8bppIndexed; } }
 
         public override int GetChannel32(int index)
         {
@@ -525,7 +530,7 @@ namespace Dalrivex.GraphicsMill
         public override int A32 { get { return _alpha * 257; } }
         public override ColorSpace ColorSpace { get { return ColorSpace.Spot; } }
         public override int ChannelCount { get { return 2; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format16bppAspot; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format16bppAspot; } }
 
         public override int GetChannel32(int index)
         {

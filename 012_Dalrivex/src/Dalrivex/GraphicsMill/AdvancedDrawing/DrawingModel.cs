@@ -123,6 +123,22 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
     {
         private readonly System.Collections.Generic.List<Action<System.Drawing.Graphics>> _drawings = new System.Collections.Generic.List<Action<System.Drawing.Graphics>>();
 
+        private readonly System.Collections.Generic.Dictionary<ColorSpace, ColorProfile> _preferredProfiles = new System.Collections.Generic.Dictionary<ColorSpace, ColorProfile>();
+
+        /// <summary>Keeps the first profile of a colour space that the colours drawn into the container carry.</summary>
+        internal void NotePreferredColorProfile(ColorSpace colorSpace, ColorProfile profile)
+        {
+            if (!_preferredProfiles.ContainsKey(colorSpace))
+                _preferredProfiles.Add(colorSpace, profile);
+        }
+
+        /// <summary>Gets the profile of the colour space that the colours drawn into the container carry, or null when none carries one.</summary>
+        public ColorProfile GetPreferredColorProfile(ColorSpace colorSpace)
+        {
+            ColorProfile profile;
+            return _preferredProfiles.TryGetValue(colorSpace, out profile) ? profile : null;
+        }
+
         /// <summary>Keeps a drawing made on the container.</summary>
         internal void Record(Action<System.Drawing.Graphics> drawing)
         {
@@ -145,6 +161,24 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         public unsafe float Height
         {
             get { return (float)NativeMethods.GetHeight(NativeMethods.GetContainer(IfwGraphicsContainer)); }
+        }
+
+        /// <summary>Scales the container: its size grows by the factors and what is drawn on it is drawn scaled.</summary>
+        public unsafe void Scale(float scaleX, float scaleY)
+        {
+            NativeMethods.SetSize(NativeMethods.GetContainer(IfwGraphicsContainer), Width * scaleX, Height * scaleY);
+            Action<System.Drawing.Graphics>[] drawings = _drawings.ToArray();
+            _drawings.Clear();
+            foreach (Action<System.Drawing.Graphics> drawing in drawings)
+            {
+                _drawings.Add(g =>
+                {
+                    System.Drawing.Drawing2D.GraphicsState state = g.Save();
+                    g.ScaleTransform(scaleX, scaleY);
+                    drawing(g);
+                    g.Restore(state);
+                });
+            }
         }
 
         /// <summary>Creates the container block of the size and resolution.</summary>
@@ -183,5 +217,14 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         {
             get { return _graphicsContainer; }
         }
+
+        /// <summary>Gets the container the item holds.</summary>
+        public GraphicsContainer GraphicsContainer
+        {
+            get { return _graphicsContainer; }
+        }
+
+        /// <summary>Gets or sets the transform applied to the nested container when drawn, or null for none.</summary>
+        public System.Drawing.Drawing2D.Matrix Transform { get; set; }
     }
 }

@@ -42,7 +42,7 @@ namespace Dalrivex.GraphicsMill.Transforms
     /// <summary>Interpolation used by geometric transforms.</summary>
     public enum InterpolationMode
     {
-        NearestNeighbour = 0,
+        NearestNeighbor = 0,
         Linear = 1,
         Medium = 2,
         High = 3,
@@ -98,6 +98,12 @@ namespace Dalrivex.GraphicsMill.Transforms
         Divide = 19,
         Average = 20,
         Darkest = 21
+    }
+
+    /// <summary>How a look-up table runs between its points: Default runs straight from point to point.</summary>
+    public enum LutInterpolationMode
+    {
+        Default = 0
     }
 
     public enum FloodFillMode
