@@ -15,7 +15,7 @@ namespace Dalrivex.DesignEditor.Code
         /// <summary>
         /// Without HiResOutputToSeparateFiles one file holds every surface (surface and print area
         /// -1); with it there is one file for each print area of each surface. With
-        /// HiResOutputChannelContainersToSeparateFiles each channel (non-regular) container gets a
+        /// HiResOutputChannelContainersToSeparateFiles each channel (non-normal) container gets a
         /// file of its own as well.
         /// </summary>
         public IEnumerable<ProductArtifact> ProductArtifacts(Product product, RenderingConfig renderConfig)
@@ -80,7 +80,7 @@ namespace Dalrivex.DesignEditor.Code
 
         private static int ChannelContainerCount(Surface surface)
         {
-            return surface.Containers.Count(c => c.RenderingType != RenderingType.Regular);
+            return surface.Containers.Count(c => c.RenderingType != RenderingType.Normal);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace Dalrivex.DesignEditor.Code.Services
         {
             try
             {
-                License.Check();
+                DesignAtoms.Licensing.License.Check();
             }
             catch (LicenseException ex)
             {
@@ -36,16 +36,16 @@ namespace Dalrivex.DesignEditor.Code.Services
                 return;
             }
 
-            if (!License.IsEnterprise
+            if (!DesignAtoms.Licensing.License.IsEnterprise
                 || !int.TryParse(_spConfiguration.NotifyOnEnterpriseLicenseExpiration, NumberStyles.Integer, CultureInfo.InvariantCulture, out var days))
             {
                 return;
             }
 
-            var daysLeft = (License.ExpirationDate - DateTime.Now).TotalDays;
+            var daysLeft = (DesignAtoms.Licensing.License.ExpirationDate - DateTime.Now).TotalDays;
             if (daysLeft <= days)
             {
-                var message = $"The enterprise license expires on {License.ExpirationDate:yyyy-MM-dd}";
+                var message = $"The enterprise license expires on {DesignAtoms.Licensing.License.ExpirationDate:yyyy-MM-dd}";
                 if (_logger is CcLogger ccLogger)
                 {
                     ccLogger.IssueNotification(message, "Customer`s Canvas license expiration");
