@@ -949,6 +949,7 @@ namespace Dalrivex.GraphicsMill {
 		/// </summary>
 		public RgbColor() {
 		}
+
         #endregion
 
         #region Methods
