@@ -12,10 +12,8 @@ using Dalrivex.DesignAtoms.Model.Resources;
 using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.GraphicsMill.Codecs;
-using Dalrivex.GraphicsMill.SpecialEffects;
 using Dalrivex.GraphicsMill.Templates;
 using Dalrivex.GraphicsMill.Transforms;
-using Dalrivex.TextWhizz.PrintPipeline;
 using Dalrivex.ZintNetFork;
 using System;
 using System.Collections.Generic;
@@ -201,7 +199,7 @@ namespace Dalrivex.DesignAtoms.Rendering
             workspaceTransformParams = workspaceTransformParams
                                        ?? new WorkspaceTransformParams(RenderingConfig.FlipType.None,
                                                                        RenderingConfig.RotationType
-                                                                           .Rotate0);
+                                                                           .None);
 
             // Default background is the white of the destination space with alpha scaled to zero,
             // i.e. fully transparent.
@@ -507,7 +505,7 @@ namespace Dalrivex.DesignAtoms.Rendering
         {
             var tiffWriter = writer as TiffWriter;
             // ZIP-compressed TIFF output is always flattened against the background color.
-            if (tiffWriter != null && CompressionTypeConverter.ToModel(tiffWriter.Compression) == RenderingConfig.CompressionType.Zip)
+            if (tiffWriter != null && CompressionTypeConverter.ToModel(tiffWriter.Compression) == RenderingConfig.CompressionType.Flate)
             {
                 return false;
             }
@@ -534,8 +532,8 @@ namespace Dalrivex.DesignAtoms.Rendering
                 // The current blend mode is saved and restored after each item, so a non-normal
                 // mode on one item never leaks to the next.
                 var blendMode = graphics.BlendMode.ToModel();
-                if (itemHandler.BlendMode != Model.BlendMode.Undefined
-                    && itemHandler.BlendMode != Model.BlendMode.Normal)
+                if (itemHandler.BlendMode != default(Model.BlendMode)
+                    && itemHandler.BlendMode != Model.BlendMode.BlendNormal)
                 {
                     graphics.BlendMode = itemHandler.BlendMode.ToGm();
                 }

@@ -3,7 +3,7 @@ using System.Drawing;
 
 namespace Dalrivex.DesignAtoms.Rendering
 {
-    public class RenderingSizeCalculator
+    public static class RenderingSizeCalculator
     {
         /// <summary>
         /// Converts points to pixels at the given dpi, with 72 points per inch. At 300 dpi, 72
@@ -18,7 +18,7 @@ namespace Dalrivex.DesignAtoms.Rendering
         /// Rounds up, unless the value is within delta above a whole number. With the default
         /// delta, 10.0004 gives 10 and 10.002 gives 11.
         /// </summary>
-        public static int GetRoundedBounds(float value, float delta = 0.001f)
+        public static int GetRoundedBounds(this float value, float delta = 0.001f)
         {
             var lowerDoubleValue = Math.Floor(value);
             var upperDoubleValue = Math.Ceiling(value);

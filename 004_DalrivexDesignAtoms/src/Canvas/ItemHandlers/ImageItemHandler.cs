@@ -9,7 +9,6 @@ using Dalrivex.DesignAtoms.Common.Interfaces;
 using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.ExtensionMethods;
 using Dalrivex.DesignAtoms.GmConverters;
-using Dalrivex.DesignAtoms.ImageProcessing.Scaling;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.DesignAtoms.Model.Configuration;

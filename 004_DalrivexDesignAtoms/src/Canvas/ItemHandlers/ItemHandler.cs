@@ -75,6 +75,28 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         /// </summary>
         public ICanvas Canvas => Layer?.Canvas;
 
+        /// <summary>
+        /// The item's name.
+        /// </summary>
+        public string Name => Item?.Name;
+
+        /// <summary>
+        /// Output resolution of the canvas, or null while the handler is on no canvas.
+        /// </summary>
+        public float? TargetDpi => Canvas?.TargetDpi;
+
+        /// <summary>
+        /// The canvas colour profiles, or null while the handler is on no canvas.
+        /// </summary>
+        public ISourceColorProfiles SourceColorProfilesOrDefault => Canvas == null
+            ? null
+            : new SourceColorProfiles(Canvas.RgbColorProfile, Canvas.CmykColorProfile, Canvas.GrayscaleColorProfile);
+
+        /// <summary>
+        /// Raised when the handler changes the item's geometry itself.
+        /// </summary>
+        public event EventHandler Changed;
+
         public string UniqueId { get; set; }
 
         public object Tag { get; set; }
@@ -240,6 +262,19 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             return IsNormalRenderingType() && opacity < 1f
                 ? destinationColor.ScaleAlpha(System.Math.Max(0f, opacity))
                 : destinationColor;
+        }
+
+        /// <summary>
+        /// A shallow copy: the copy shares the item, layer and permissions of this handler.
+        /// </summary>
+        public virtual object Clone()
+        {
+            return MemberwiseClone();
+        }
+
+        protected void OnChanged()
+        {
+            Changed?.Invoke(this, EventArgs.Empty);
         }
 
         public void Dispose()

@@ -40,12 +40,12 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         /// <summary>
         /// Start of the line with the transform applied.
         /// </summary>
-        public PointF Point0 => Item.SourcePoint0.Clone().Transform(Transform, ControlCenter);
+        public PointF Point0 => new PointF(Item.SourcePoint0).Transform(Transform, ControlCenter);
 
         /// <summary>
         /// End of the line with the transform applied.
         /// </summary>
-        public PointF Point1 => Item.SourcePoint1.Clone().Transform(Transform, ControlCenter);
+        public PointF Point1 => new PointF(Item.SourcePoint1).Transform(Transform, ControlCenter);
 
         public float Width
         {

@@ -9,6 +9,7 @@ using Dalrivex.DesignAtoms.ColorManagement;
 using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using Dalrivex.DesignAtoms.Services.Logger;
+using Matrix = System.Drawing.Drawing2D.Matrix;
 
 #pragma warning disable 1591
 

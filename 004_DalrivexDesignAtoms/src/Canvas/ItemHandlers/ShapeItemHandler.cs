@@ -22,6 +22,7 @@ using xu = Dalrivex.DesignAtoms.ExtensionMethods.ColorExtensionMethods;
 using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
 using Color = Dalrivex.GraphicsMill.Color;
+using ShapeItem = Dalrivex.DesignAtoms.Model.Items.ShapeItem;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {

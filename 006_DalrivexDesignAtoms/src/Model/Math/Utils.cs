@@ -49,6 +49,14 @@ namespace Dalrivex.DesignAtoms.Model.Math
             return pixels * 72f / dpi;
         }
 
+        /// <summary>
+        /// Converts each value; null gives null.
+        /// </summary>
+        public static System.Collections.Generic.IEnumerable<float> ConvertPixelsToPoints(float dpi, System.Collections.Generic.IEnumerable<float> pixels)
+        {
+            return pixels == null ? null : System.Linq.Enumerable.Select(pixels, value => ConvertPixelsToPoints(dpi, value));
+        }
+
         public static float ConvertPointsToPixels(float dpi, float points)
         {
             return points * dpi / 72f;
