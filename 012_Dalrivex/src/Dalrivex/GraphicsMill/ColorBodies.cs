@@ -31,7 +31,7 @@ namespace Dalrivex.GraphicsMill
 
         public override ColorSpace ColorSpace { get { return ColorSpace.Rgb; } }
         public override int ChannelCount { get { return 4; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format64bppArgb; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format64bppArgb; } }
 
         public override int GetChannel32(int index)
         {
@@ -84,10 +84,21 @@ namespace Dalrivex.GraphicsMill
         private byte _l;
         private byte _alpha;
 
+        public GrayscaleColor(byte l)
+            : this(l, 255)
+        {
+        }
+
         public GrayscaleColor(byte l, byte alpha)
         {
             _l = l;
             _alpha = alpha;
+        }
+
+        /// <summary>Creates the grayscale value of a colour of any colour space.</summary>
+        public GrayscaleColor(Color color)
+        {
+            CopyChannelsFrom(color);
         }
 
         public byte L { get { return _l; } set { _l = value; } }
@@ -99,7 +110,7 @@ namespace Dalrivex.GraphicsMill
 
         public override ColorSpace ColorSpace { get { return ColorSpace.Grayscale; } }
         public override int ChannelCount { get { return 2; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format16bppAgrayscale; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format16bppAgrayscale; } }
 
         public override int GetChannel32(int index)
         {
@@ -164,7 +175,7 @@ namespace Dalrivex.GraphicsMill
 
         public override ColorSpace ColorSpace { get { return ColorSpace.Grayscale; } }
         public override int ChannelCount { get { return 2; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format32bppAgrayscale; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format32bppAgrayscale; } }
 
         public override int GetChannel32(int index)
         {
@@ -215,20 +226,27 @@ namespace Dalrivex.GraphicsMill
         private byte _bChannel;
         private byte _alpha;
 
-        public LabColor(byte l, byte aChannel, byte bChannel, byte alpha)
+        /// <summary>Creates a colour from the lightness, the signed a and b channels and the alpha.</summary>
+        public LabColor(byte l, sbyte a, sbyte b, byte alpha)
         {
             _l = l;
-            _aChannel = aChannel;
-            _bChannel = bChannel;
+            _aChannel = (byte)(a + 128);
+            _bChannel = (byte)(b + 128);
             _alpha = alpha;
+        }
+
+        /// <summary>Creates the Lab value of a colour of any colour space.</summary>
+        public LabColor(Color color)
+        {
+            CopyChannelsFrom(color);
         }
 
         public byte L { get { return _l; } set { _l = value; } }
 
         public byte Alpha { get { return _alpha; } set { _alpha = value; } }
 
-        /// <summary>Gets the b channel.</summary>
-        public byte B { get { return _bChannel; } }
+        /// <summary>Gets the b channel, from -128 to 127.</summary>
+        public sbyte B { get { return (sbyte)(_bChannel - 128); } }
 
         /// <summary>Gets the a channel.</summary>
         public override byte A { get { return (byte)_aChannel; } }
@@ -236,7 +254,7 @@ namespace Dalrivex.GraphicsMill
 
         public override ColorSpace ColorSpace { get { return ColorSpace.Lab; } }
         public override int ChannelCount { get { return 4; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format32bppAlab; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format32bppAlab; } }
 
         public override int GetChannel32(int index)
         {
@@ -312,7 +330,7 @@ namespace Dalrivex.GraphicsMill
 
         public override ColorSpace ColorSpace { get { return ColorSpace.Lab; } }
         public override int ChannelCount { get { return 4; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format64bppAlab; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format64bppAlab; } }
 
         public override int GetChannel32(int index)
         {
@@ -393,7 +411,7 @@ namespace Dalrivex.GraphicsMill
 
         public override ColorSpace ColorSpace { get { return ColorSpace.Cmyk; } }
         public override int ChannelCount { get { return 5; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format80bppAcmyk; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format80bppAcmyk; } }
 
         public override int GetChannel32(int index)
         {
@@ -459,7 +477,7 @@ namespace Dalrivex.GraphicsMill
         public override int A32 { get { return 65535; } }
         public override ColorSpace ColorSpace { get { return ColorSpace.Rgb; } }
         public override int ChannelCount { get { return 1; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format8bppIndexed; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format8bppIndexed; } }
 
         public override int GetChannel32(int index)
         {
@@ -512,7 +530,7 @@ namespace Dalrivex.GraphicsMill
         public override int A32 { get { return _alpha * 257; } }
         public override ColorSpace ColorSpace { get { return ColorSpace.Spot; } }
         public override int ChannelCount { get { return 2; } }
-        internal override PixelFormat PixelFormat { get { return PixelFormat.Format16bppAspot; } }
+        public override PixelFormat PixelFormat { get { return PixelFormat.Format16bppAspot; } }
 
         public override int GetChannel32(int index)
         {
@@ -555,6 +573,33 @@ namespace Dalrivex.GraphicsMill
         public CmykColor(byte cyan, byte magenta, byte yellow, byte black, byte alpha)
             : this((int)alpha * 257, cyan * 257, magenta * 257, yellow * 257, black * 257)
         {
+        }
+
+        /// <summary>Creates the CMYK value of a colour of any colour space.</summary>
+        public CmykColor(Color color)
+        {
+            CopyChannelsFrom(color);
+        }
+    }
+
+    public partial class RgbColor
+    {
+        /// <summary>Creates an opaque colour from 8-bit channels.</summary>
+        public RgbColor(byte red, byte green, byte blue)
+            : this(red, green, blue, byte.MaxValue)
+        {
+        }
+
+        /// <summary>Creates a colour from 8-bit channels.</summary>
+        public RgbColor(byte red, byte green, byte blue, byte alpha)
+            : this((int)alpha * 257, red * 257, green * 257, blue * 257)
+        {
+        }
+
+        /// <summary>Creates the RGB value of a colour of any colour space.</summary>
+        public RgbColor(Color color)
+        {
+            CopyChannelsFrom(color);
         }
     }
 
