@@ -575,6 +575,11 @@ namespace Dalrivex.GraphicsMill
         {
         }
 
+        public CmykColor(byte cyan, byte magenta, byte yellow, byte black)
+            : this(cyan, magenta, yellow, black, (byte)255)
+        {
+        }
+
         /// <summary>Creates the CMYK value of a colour of any colour space.</summary>
         public CmykColor(Color color)
         {
