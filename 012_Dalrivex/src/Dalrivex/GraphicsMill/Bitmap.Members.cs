@@ -187,6 +187,10 @@ namespace Dalrivex.GraphicsMill
       ushort[] values = new ushort[5];
       int r, g, b, a;
       access.GetRgba(x, y, values, out r, out g, out b, out a);
+      if (PixelFormat.IsGrayscale)
+      {
+        return new GrayscaleColor((byte)(r >> 8), (byte)(a >> 8));
+      }
       return RgbColor.FromArgb((byte)(a >> 8), (byte)(r >> 8), (byte)(g >> 8), (byte)(b >> 8));
     }
 
