@@ -11,7 +11,7 @@ namespace ImagingFramework
 		public string Edition;
 		public DateTime ExpirationDate;
 		public DateTime MaintenanceExpirationDate;
-		public string[] CustomFeatures;
+		public long CustomFeatures;
 	}
 
 	/// <summary>

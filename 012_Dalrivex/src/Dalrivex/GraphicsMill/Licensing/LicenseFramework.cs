@@ -44,9 +44,10 @@ namespace Dalrivex.GraphicsMill.Licensing
 
         public abstract bool IsEnterprise { get; }
 
-        public abstract DateTime ExpirationDate { get; }
+        public abstract DateTime? ExpirationDate { get; }
 
-        public abstract string[] CustomFeatures { get; }
+        /// <summary>Gets the customer features of the key as bits, bit 0 first.</summary>
+        public abstract long CustomFeatures { get; }
     }
 
     /// <summary>A licence read from a key: the key is checked by the engine, which reports its edition.</summary>
@@ -132,14 +133,14 @@ namespace Dalrivex.GraphicsMill.Licensing
             get { return _info.Edition == "Enterprise"; }
         }
 
-        public override DateTime ExpirationDate
+        public override DateTime? ExpirationDate
         {
-            get { return EvaluationExpirationDate ?? DateTime.MaxValue; }
+            get { return EvaluationExpirationDate; }
         }
 
-        public override string[] CustomFeatures
+        public override long CustomFeatures
         {
-            get { return _info.CustomFeatures ?? new string[0]; }
+            get { return _info.CustomFeatures; }
         }
 
         public abstract object Clone();
@@ -164,6 +165,11 @@ namespace Dalrivex.GraphicsMill.Licensing
         {
         }
 
+        /// <summary>Gets the end of the trial period, or DateTime.MaxValue for a key that is not a trial.</summary>
+        public new DateTime ExpirationDate
+        {
+            get { return base.ExpirationDate ?? DateTime.MaxValue; }
+        }
     }
 
     /// <summary>
