@@ -127,6 +127,7 @@ namespace Dalrivex.GraphicsMill
 		{
 		}
 
+
 		/// <summary>
 		/// Checks the equality of the given object and the current ones.
 		/// </summary>
