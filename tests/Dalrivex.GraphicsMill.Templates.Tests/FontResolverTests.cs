@@ -1,14 +1,11 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using Xunit;
 
 namespace Dalrivex.GraphicsMill.Templates.Tests
 {
     public class FontResolverTests : IDisposable
     {
-        private const string DejaVuFolder = "/usr/share/fonts/truetype/dejavu";
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "FontResolverTests-" + Guid.NewGuid().ToString("N"));
 
         public void Dispose()
@@ -17,45 +14,25 @@ namespace Dalrivex.GraphicsMill.Templates.Tests
                 Directory.Delete(_folder, true);
         }
 
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        [Theory]
-        [InlineData("squirrel")]
-        [InlineData("google")]
-        public void Find_DownloadsTheFontFromTheFontServer(string source)
-        {
-            using (var server = new FontServer.FontServer(FreePort(), DejaVuFolder))
-            {
-                FontSourceSettings.FontServerAddress = server.BaseAddress;
-                var resolver = new FontResolver(Path.Combine(_folder, "cache"));
-                resolver.AddSource(source == "google" ? (IFontSource)new GoogleFontSource("key") : new SquirrelFontSource());
-
-                Assert.True(resolver.Find("DejaVuSerif-Bold"));
-                Assert.True(File.Exists(Path.Combine(_folder, "cache", source == "google" ? "DejaVuSerif-bold.ttf" : "DejaVuSerif-Bold.ttf")));
-                Assert.False(resolver.Find("NoSuchFont-Regular"));
-            }
-        }
-
         [Fact]
-        public void Find_TakesTheFontFromTheFileSystemSource()
+        public void Find_AsksTheSourcesInOrderAndRegistersTheFontFound()
         {
             string fonts = Path.Combine(_folder, "fonts");
             Directory.CreateDirectory(fonts);
-            File.Copy(Path.Combine(DejaVuFolder, "DejaVuSans.ttf"), Path.Combine(fonts, "DejaVuSans.ttf"));
-            File.WriteAllText(Path.Combine(fonts, "broken.ttf"), "not a font");
-            var resolver = new FontResolver(Path.Combine(_folder, "cache"));
-            resolver.AddSource(new FileSystemSource(fonts));
+            File.Copy(Path.Combine(FontSourceTests.DejaVuFolder, "DejaVuSans.ttf"), Path.Combine(fonts, "DejaVuSans.ttf"));
+            using (var server = new FontServer.FontServer(FontSourceTests.FreePort(), FontSourceTests.DejaVuFolder))
+            {
+                FontSourceSettings.FontServerAddress = server.BaseAddress;
+                var resolver = new FontResolver(Path.Combine(_folder, "cache"));
+                resolver.AddSource(new FileSystemSource(fonts));
+                resolver.AddSource(new SquirrelFontSource());
 
-            Assert.True(resolver.Find("DejaVuSans"));
-            Assert.True(File.Exists(Path.Combine(_folder, "cache", "DejaVuSans.ttf")));
-            Assert.False(resolver.Find("DejaVuSerif"));
+                Assert.True(resolver.Find("DejaVuSans"));
+                Assert.True(resolver.Find("DejaVuSerif-Bold"));
+                Assert.True(resolver.FontRegistry.Contains("DejaVuSerif-Bold"));
+                Assert.Equal(new[] { "DejaVuSans.ttf", "DejaVuSerif-Bold.ttf" }, Array.ConvertAll(Directory.GetFiles(Path.Combine(_folder, "cache")), Path.GetFileName));
+                Assert.False(resolver.Find("NoSuchFont-Regular"));
+            }
         }
     }
 }
