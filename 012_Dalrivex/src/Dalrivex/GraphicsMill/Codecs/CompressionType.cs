@@ -23,6 +23,9 @@ namespace Dalrivex.GraphicsMill.Codecs
         /// <summary>CCITT one-dimensional modified Huffman run-length coding: the same as CcittRle.</summary>
         Ccitt1D = CcittRle,
 
+        /// <summary>PackBits run-length compression: the same as Rle.</summary>
+        Packbits = Rle,
+
         Gzip = 14,
         Jpeg2000 = 15,
 
