@@ -4,6 +4,7 @@ using Xunit;
 
 namespace Dalrivex.GraphicsMill.Templates.Tests
 {
+    [Collection("FontServerAddress")]
     public class FontResolverTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "FontResolverTests-" + Guid.NewGuid().ToString("N"));

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Dalrivex.GraphicsMill.Templates.Tests
 {
+    [Collection("FontServerAddress")]
     public class FontSourceTests : IDisposable
     {
         internal const string DejaVuFolder = "/usr/share/fonts/truetype/dejavu";

@@ -1,1 +1,0 @@
-<%@ WebService Class="Dalrivex.GraphicsMill.AjaxControls.VectorObjects.CanvasService" %>
