@@ -41,6 +41,9 @@ namespace Dalrivex.GraphicsMill
         /// <summary>Gets the container whose drawing the generator renders, or null for a plain image.</summary>
         public AdvancedDrawing.GraphicsContainer GraphicsContainer { get; private set; }
 
+        /// <summary>Gets or sets the fonts the text of the container is drawn with; null means the installed fonts.</summary>
+        public AdvancedDrawing.FontRegistry FontRegistry { get; set; }
+
         public ImageGenerator(IImageParams imageParams, PixelFormat pixelFormat, Color color)
             : this(imageParams.Width, imageParams.Height, pixelFormat, color)
         {
@@ -73,7 +76,13 @@ namespace Dalrivex.GraphicsMill
             bitmap.DpiY = DpiY;
             bitmap.ColorProfile = ColorProfile;
             if (GraphicsContainer != null)
-                bitmap.GetAdvancedGraphics().DrawContainer(GraphicsContainer, 0, 0);
+            {
+                using (var graphics = bitmap.GetAdvancedGraphics())
+                {
+                    graphics.FontRegistry = FontRegistry;
+                    graphics.DrawContainer(GraphicsContainer, 0, 0);
+                }
+            }
             return bitmap;
         }
     }

@@ -57,7 +57,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
                 results.Add(new FontAddResult(face.PostscriptName, FontAddStatus.Added, null));
             }
             if (results.Count == 0)
-                results.Add(new FontAddResult(null, FontAddStatus.Failed, null));
+                throw new FontException("The data is not a TrueType or OpenType font.");
             ResetFamilies();
             return results.AsReadOnly();
         }

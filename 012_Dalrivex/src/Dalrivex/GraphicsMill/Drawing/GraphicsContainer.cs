@@ -19,6 +19,22 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         private unsafe NativeContainerHandle* _pIfwGraphicsContainer;
         private EventHandler<EventArgs> _disposed;
         private ContainerItemCollection _items;
+        private bool _layerMaskApplied;
+
+        /// <summary>
+        /// Gets whether the layer mask of the layer the container was rendered from is already
+        /// applied to its content.
+        /// </summary>
+        public bool HasLayerMaskApplied()
+        {
+            return _layerMaskApplied;
+        }
+
+        /// <summary>Marks the content as having the layer mask of its layer applied.</summary>
+        internal void SetLayerMaskApplied(bool value)
+        {
+            _layerMaskApplied = value;
+        }
 
         /// <summary>
         /// Wraps an existing native container in a freshly allocated 16-byte handle. If the
