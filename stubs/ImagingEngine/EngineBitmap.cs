@@ -9,6 +9,7 @@ namespace ImagingFramework
 	{
 		private byte[] _pixels = new byte[0];
 		private GCHandle _pin;
+		private Action _pendingWrite;
 
 		public int Width { get; private set; }
 		public int Height { get; private set; }
@@ -18,7 +19,26 @@ namespace ImagingFramework
 		public double DpiY { get; set; } = 72;
 		public uint[] Palette { get; set; }
 
-		public byte[] Pixels { get { return _pixels; } }
+		public byte[] Pixels { get { Flush(); return _pixels; } }
+
+		/// <summary>
+		/// Sets the action that writes pixels drawn elsewhere (on a System.Drawing surface) back into
+		/// the buffer: it runs once, before the buffer is next read.
+		/// </summary>
+		public void SetPendingWrite(Action write)
+		{
+			Flush();
+			_pendingWrite = write;
+		}
+
+		/// <summary>Runs the pending write back, if any.</summary>
+		public void Flush()
+		{
+			Action write = _pendingWrite;
+			_pendingWrite = null;
+			if (write != null)
+				write();
+		}
 
 		/// <summary>Bits per pixel, read from the second byte of the pixel format code.</summary>
 		public static int BitsPerPixel(int format)
@@ -46,11 +66,12 @@ namespace ImagingFramework
 
 		public IntPtr Scan0
 		{
-			get { return _pin.IsAllocated ? _pin.AddrOfPinnedObject() : IntPtr.Zero; }
+			get { Flush(); return _pin.IsAllocated ? _pin.AddrOfPinnedObject() : IntPtr.Zero; }
 		}
 
 		public EngineBitmap Clone()
 		{
+			Flush();
 			EngineBitmap copy = new EngineBitmap();
 			copy.Allocate(Width, Height, PixelFormat);
 			Buffer.BlockCopy(_pixels, 0, copy._pixels, 0, _pixels.Length);
@@ -63,6 +84,7 @@ namespace ImagingFramework
 		/// <summary>Moves the content of another bitmap into this one, leaving the other empty.</summary>
 		public void TakeFrom(EngineBitmap other)
 		{
+			other.Flush();
 			Free();
 			_pixels = other._pixels; _pin = other._pin;
 			Width = other.Width; Height = other.Height; PixelFormat = other.PixelFormat; Stride = other.Stride;
@@ -73,6 +95,7 @@ namespace ImagingFramework
 
 		private void Free()
 		{
+			_pendingWrite = null;
 			if (_pin.IsAllocated)
 				_pin.Free();
 			_pixels = new byte[0];

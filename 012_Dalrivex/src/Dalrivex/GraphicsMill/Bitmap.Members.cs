@@ -10,6 +10,33 @@ namespace Dalrivex.GraphicsMill
 {
   public sealed partial class Bitmap
   {
+    /// <summary>
+    /// Gets a System.Drawing graphics that draws on the bitmap. The drawing is made on a 32-bit
+    /// ARGB copy of the pixels, which comes back into the bitmap, in its own pixel format, before
+    /// the bitmap's pixels are next read.
+    /// </summary>
+    public System.Drawing.Graphics GetGdiPlusGraphics()
+    {
+      Bitmap argb = PixelFormat == PixelFormat.Format32bppArgb
+        ? this
+        : new Transforms.ColorConverter(PixelFormat.Format32bppArgb).Process(this);
+      System.Drawing.Bitmap surface = new System.Drawing.Bitmap(Math.Max(1, Width), Math.Max(1, Height), System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+      AdvancedDrawing.Graphics.CopyPixels(argb, surface, true);
+      PixelFormat format = PixelFormat;
+      ColorPalette palette = Palette;
+      EngineBitmap.SetPendingWrite(() =>
+      {
+        AdvancedDrawing.Graphics.CopyPixels(argb, surface, false);
+        surface.Dispose();
+        if (ReferenceEquals(argb, this))
+          return;
+        using (Bitmap converted = new Transforms.ColorConverter(format) { Palette = palette }.Process(argb))
+          Buffer.BlockCopy(converted.EngineBitmap.Pixels, 0, EngineBitmap.Pixels, 0, EngineBitmap.Pixels.Length);
+        argb.Dispose();
+      });
+      return System.Drawing.Graphics.FromImage(surface);
+    }
+
     /// <summary>Initializes a new instance of the Dalrivex.GraphicsMill.Bitmap class
     /// from a System.Drawing.Bitmap.</summary>
     /// <param name="bitmap">The System.Drawing.Bitmap to copy.</param>

@@ -21,6 +21,9 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             String = text;
             CharStyle.PostScriptName = font.PostscriptName;
             CharStyle.Size = font.Size;
+            CharStyle.FauxBold = font.Bold;
+            CharStyle.FauxItalic = font.Italic;
+            CharStyle.Underline = font.Underline;
             Font = font;
         }
 
@@ -175,6 +178,14 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 
     public sealed partial class Graphics
     {
+        /// <summary>Gets the size in pixels of the box the text takes in one line of the font.</summary>
+        public static Size MeasureString(string value, Font font)
+        {
+            if (font == null)
+                throw new ArgumentNullException("font");
+            return font.MeasureBox(value);
+        }
+
         private readonly GraphicsContainer _container;
         private readonly Codecs.ImageWriter _writer;
 

@@ -7,7 +7,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
     /// <summary>
     /// Represents font used to calculate dimensions of rendered text.
     /// </summary>
-    public sealed class Font
+    public sealed class Font : IDisposable
     {
         private string _family;
         private string _style;
@@ -39,6 +39,30 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             this._characters = new List<char>();
             this._openTypeFeatures = new List<OpenTypeFeatureTag>();
         }
+
+        /// <summary>
+        /// Initializes a font of the family (or PostScript name) and the size in points, at 72 dpi,
+        /// found among the installed fonts.
+        /// </summary>
+        public Font(string name, float size)
+            : this(name, "Regular", name, size, 72f, 72f, null)
+        {
+        }
+
+        /// <summary>
+        /// Gets or sets whether the text is drawn bold.
+        /// </summary>
+        public bool Bold { get; set; }
+
+        /// <summary>
+        /// Gets or sets whether the text is drawn italic.
+        /// </summary>
+        public bool Italic { get; set; }
+
+        /// <summary>
+        /// Gets or sets whether the text is drawn underlined.
+        /// </summary>
+        public bool Underline { get; set; }
 
         /// <summary>
         /// Gets specified font family.
@@ -145,6 +169,73 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             // Keeps this font reachable until the measurement is done.
             GC.KeepAlive(this);
             return measure;
+        }
+
+        /// <summary>
+        /// Gets the x coordinates where each character of the text starts, and after them where the
+        /// text ends, when the text starts at x.
+        /// </summary>
+        public float[] GetCharacterPositions(string value, int x)
+        {
+            if (value == null)
+            {
+                throw new ArgumentNullException("value");
+            }
+
+            float[] positions = new float[value.Length + 1];
+            using (System.Drawing.Font gdiFont = CreateGdiFont())
+            using (System.Drawing.Bitmap surface = new System.Drawing.Bitmap(1, 1))
+            using (System.Drawing.Graphics measurer = System.Drawing.Graphics.FromImage(surface))
+            using (StringFormat format = (StringFormat)StringFormat.GenericTypographic.Clone())
+            {
+                format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
+                for (int i = 0; i <= value.Length; i++)
+                {
+                    positions[i] = x + (i == 0 ? 0f : measurer.MeasureString(value.Substring(0, i), gdiFont, PointF.Empty, format).Width);
+                }
+            }
+
+            return positions;
+        }
+
+        /// <summary>
+        /// Gets the size in pixels of the box the text takes in one line: its advance width and the
+        /// line height of the font.
+        /// </summary>
+        internal Size MeasureBox(string value)
+        {
+            using (System.Drawing.Font gdiFont = CreateGdiFont())
+            using (System.Drawing.Bitmap surface = new System.Drawing.Bitmap(1, 1))
+            using (System.Drawing.Graphics measurer = System.Drawing.Graphics.FromImage(surface))
+            using (StringFormat format = (StringFormat)StringFormat.GenericTypographic.Clone())
+            {
+                format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
+                SizeF size = measurer.MeasureString(value ?? string.Empty, gdiFont, PointF.Empty, format);
+                return new Size((int)Math.Ceiling(size.Width), (int)Math.Ceiling(gdiFont.GetHeight(measurer)));
+            }
+        }
+
+        /// <summary>
+        /// Creates the System.Drawing font of the family, size in pixels at the vertical resolution
+        /// and the bold, italic and underline settings.
+        /// </summary>
+        private System.Drawing.Font CreateGdiFont()
+        {
+            System.Drawing.FontStyle style = System.Drawing.FontStyle.Regular;
+            if (Bold)
+                style |= System.Drawing.FontStyle.Bold;
+            if (Italic)
+                style |= System.Drawing.FontStyle.Italic;
+            if (Underline)
+                style |= System.Drawing.FontStyle.Underline;
+            return new System.Drawing.Font(Text.ResolveFamily(_postscriptName), Math.Max(1f, _size * _dpiY / 72f), style, GraphicsUnit.Pixel);
+        }
+
+        /// <summary>
+        /// Releases the font; it holds no resources beyond its managed settings.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 }
