@@ -1,0 +1,1 @@
+<%@ WebService Class="Dalrivex.GraphicsMill.AjaxControls.VectorObjects.CanvasService" %>
