@@ -143,5 +143,26 @@ namespace Dalrivex.GraphicsMill.Tests
                 Assert.Equal(new RectangleF(5, 2, 5, 4), shared.GetBounds());
             }
         }
+
+        [Fact]
+        public void GdiPlusGraphicsDrawingLandsInTheBitmap()
+        {
+            using (Bitmap bitmap = new Bitmap(20, 20, PixelFormat.Format24bppRgb, RgbColor.FromRgb(255, 255, 255)))
+            {
+                using (System.Drawing.Graphics graphics = bitmap.GetGdiPlusGraphics())
+                    graphics.FillRectangle(System.Drawing.Brushes.Red, 5, 5, 10, 10);
+                Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0).ToArgb(), Argb(bitmap, 10, 10));
+                Assert.Equal(White, Argb(bitmap, 2, 2));
+            }
+        }
+
+        [Fact]
+        public void CustomRegistryRefusesAFileThatIsNoFont()
+        {
+            using (var registry = new CustomFontRegistry())
+            {
+                Assert.Throws<FontException>(() => registry.Add(new System.IO.MemoryStream(new byte[64])));
+            }
+        }
     }
 }
