@@ -465,9 +465,10 @@ namespace Dalrivex.TextWhizz
         {
             foreach (string name in new[] { style.FontName }.Concat(_fallbackFonts).Concat(new[] { DefaultFontName }))
             {
-                FontFamily family = _fonts.Find(name);
+                string libraryName;
+                FontFamily family = _fonts.Find(name, out libraryName);
                 if (family != null)
-                    return new KeyValuePair<string, FontFamily>(name, family);
+                    return new KeyValuePair<string, FontFamily>(libraryName, family);
             }
             throw new ApplicationException(DefaultFontName);
         }

@@ -8,9 +8,9 @@ using System.Runtime.InteropServices;
 namespace Dalrivex.TextWhizz.Shaping
 {
     /// <summary>
-    /// Finds the font family of a PostScript name the same way the imaging library does (fonts added
-    /// to the viewer first, then the installed families by name without the style part and spaces),
-    /// and measures runs with it.
+    /// Finds the font family of a PostScript name the way the imaging library does (fonts added to
+    /// the viewer first, then the installed families by name without the style part and spaces), and
+    /// measures runs with it.
     /// </summary>
     internal sealed class FontCatalog : IDisposable
     {
@@ -39,15 +39,30 @@ namespace Dalrivex.TextWhizz.Shaping
                 _added[postscriptName] = families[families.Length - 1];
         }
 
-        /// <summary>Gets the family of the PostScript name, or null when neither an added nor an installed font has it.</summary>
-        public FontFamily Find(string postscriptName)
+        /// <summary>
+        /// Gets the family of the PostScript name, or null when neither an added nor an installed font
+        /// has it, and the name the imaging library is to find it by. An added font that is installed
+        /// too is found as the installed family: libgdiplus gives no metrics for fonts added from memory.
+        /// </summary>
+        public FontFamily Find(string postscriptName, out string libraryName)
         {
+            libraryName = postscriptName;
             if (string.IsNullOrEmpty(postscriptName))
                 return null;
             FontFamily family;
             if (_added.TryGetValue(postscriptName, out family))
-                return family;
-            string name = postscriptName.Split('-')[0];
+            {
+                FontFamily installed = FindInstalled(family.Name);
+                if (installed == null)
+                    return family;
+                libraryName = installed.Name;
+                return installed;
+            }
+            return FindInstalled(postscriptName.Split('-')[0]);
+        }
+
+        private static FontFamily FindInstalled(string name)
+        {
             foreach (FontFamily installed in FontFamily.Families)
             {
                 if (string.Equals(installed.Name, name, StringComparison.OrdinalIgnoreCase)
