@@ -22,6 +22,8 @@ namespace Dalrivex.TextWhizz.Shaping
         public float RightIndent;
         public float SpaceBefore;
         public float SpaceAfter;
+        private string _fontFamily;
+        private string _fontStyle;
 
         public TextStyle Clone()
         {
@@ -43,6 +45,15 @@ namespace Dalrivex.TextWhizz.Shaping
                 switch (name)
                 {
                     case "font-name": FontName = value; break;
+                    case "font-family":
+                        _fontFamily = value;
+                        FontName = PostscriptName(_fontFamily, _fontStyle);
+                        break;
+                    case "font-style":
+                        _fontStyle = value;
+                        if (_fontFamily != null)
+                            FontName = PostscriptName(_fontFamily, _fontStyle);
+                        break;
                     case "font-size": FontSize = Length(value); break;
                     case "color": Color = int.Parse(value, CultureInfo.InvariantCulture); break;
                     case "pen-color": PenColor = int.Parse(value, CultureInfo.InvariantCulture); break;
@@ -61,6 +72,8 @@ namespace Dalrivex.TextWhizz.Shaping
                     case "bold":
                     case "italic":
                     case "underline":
+                    case "sub":
+                    case "sup":
                         if (Flag(value))
                             throw new NotSupportedException("The text style '" + name + "' is not supported by the imaging library's text drawing.");
                         break;
@@ -74,6 +87,12 @@ namespace Dalrivex.TextWhizz.Shaping
                         throw new NotSupportedException("The text style '" + name + "' is not supported.");
                 }
             }
+        }
+
+        /// <summary>Gets the PostScript name of a family and style the way the imaging library's registry makes it.</summary>
+        private static string PostscriptName(string family, string style)
+        {
+            return family.Replace(" ", string.Empty) + (string.IsNullOrEmpty(style) || style == "Regular" ? string.Empty : "-" + style.Replace(" ", string.Empty));
         }
 
         private static float Length(string value)
