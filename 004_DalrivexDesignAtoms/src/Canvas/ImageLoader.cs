@@ -137,7 +137,7 @@ namespace Dalrivex.DesignAtoms.Canvas
                 if (allowImageFileDelete)
                     sourceImage.Delete();
             }
-            catch (Exception ex)
+            catch (global::System.Exception ex)
             {
                 _logger.Error(ex, "Unable to delete {0} file.", sourceImage.Name);
             }
@@ -170,13 +170,13 @@ namespace Dalrivex.DesignAtoms.Canvas
 
             switch (source.Type)
             {
-                case ImageItem.ImageSource.SourceType.NoSource:
+                case ImageItem.ImageSource.SourceType.None:
                     return null;
-                case ImageItem.ImageSource.SourceType.LocalFile:
+                case ImageItem.ImageSource.SourceType.File:
                     return LoadImage(source.FileSource);
-                case ImageItem.ImageSource.SourceType.FileCache:
+                case ImageItem.ImageSource.SourceType.StorageId:
                     return source.StorageId;
-                case ImageItem.ImageSource.SourceType.RemoteUrl:
+                case ImageItem.ImageSource.SourceType.Url:
                     // An already cached remote image is reused without downloading.
                     if (source.StorageId != null)
                         return source.StorageId;
@@ -193,7 +193,7 @@ namespace Dalrivex.DesignAtoms.Canvas
 
         public void Update(ImageItem item, bool needToDownloadImage, bool actualSize, bool preserveAspectRatio, bool takeIntoAccountImageDpi, string sourceUrl = null, float xDpi = 72f, float yDpi = 72f)
         {
-            if (needToDownloadImage && item.Source.Type == ImageItem.ImageSource.SourceType.RemoteUrl)
+            if (needToDownloadImage && item.Source.Type == ImageItem.ImageSource.SourceType.Url)
             {
                 var imageUri = item.Source.Url;
                 var storageId = _remoteImageLoader.GetImageUrlCacheName(imageUri);
@@ -211,12 +211,12 @@ namespace Dalrivex.DesignAtoms.Canvas
             }
             // These are separate checks, not else-if, so each one tests the source type as it
             // stands after the earlier steps.
-            if (needToDownloadImage && item.Source.Type == ImageItem.ImageSource.SourceType.PublicImages)
+            if (needToDownloadImage && item.Source.Type == ImageItem.ImageSource.SourceType.PublicImage)
             {
                 var publicImagesMetadata = this._publicImagesProvider.GetMetadata(item.Source.Path).GetAwaiter().GetResult();
                 SetItemImage(item, publicImagesMetadata.StorageId, item.Source.PageIndex, actualSize, preserveAspectRatio, takeIntoAccountImageDpi);
             }
-            if (needToDownloadImage && item.Source.Type == ImageItem.ImageSource.SourceType.UserImages)
+            if (needToDownloadImage && item.Source.Type == ImageItem.ImageSource.SourceType.UserImage)
             {
                 // The session context is an optional constructor argument and is required only for
                 // user images.
@@ -268,7 +268,7 @@ namespace Dalrivex.DesignAtoms.Canvas
                 else
                     throw ExceptionFactory.DownloadDeny();
             }
-            catch (Exception ex)
+            catch (global::System.Exception ex)
             {
                 // Every failure, including DownloadDeny, is rethrown as CanNotDownloadImage with
                 // the URL.
@@ -325,14 +325,14 @@ namespace Dalrivex.DesignAtoms.Canvas
                 // afterwards, so a remote-URL source keeps that type whatever those setters do to
                 // it.
                 var isRemoteUrlSource = false;
-                if (item.Source.Type == ImageItem.ImageSource.SourceType.RemoteUrl)
+                if (item.Source.Type == ImageItem.ImageSource.SourceType.Url)
                     isRemoteUrlSource = true;
 
                 item.Source.StorageId = storageFileId;
                 item.Source.PageIndex = pageIndex;
 
                 if (isRemoteUrlSource)
-                    item.Source.Type = ImageItem.ImageSource.SourceType.RemoteUrl;
+                    item.Source.Type = ImageItem.ImageSource.SourceType.Url;
             }
 
             ImageUtils.GetImageSize(_fileCacheImageParamsReader, storageFileId, pageIndex, out imageSize, out hRes, out vRes);
@@ -411,11 +411,11 @@ namespace Dalrivex.DesignAtoms.Canvas
         {
             switch (imageSource.Type)
             {
-                case ImageItem.ImageSource.SourceType.LocalFile:
+                case ImageItem.ImageSource.SourceType.File:
                     return LoadImage(imageSource.FileSource);
-                case ImageItem.ImageSource.SourceType.FileCache:
+                case ImageItem.ImageSource.SourceType.StorageId:
                     return imageSource.StorageId;
-                case ImageItem.ImageSource.SourceType.RemoteUrl:
+                case ImageItem.ImageSource.SourceType.Url:
                     if (_configuration.AllowDownloadImageToCache)
                         return _remoteImageLoader.DownloadImageToCache(imageSource.Url);
 
@@ -431,7 +431,7 @@ namespace Dalrivex.DesignAtoms.Canvas
             sourceRect.Height = height;
 
             // A NoSource item has no ratio, which would throw, so only the given side changes.
-            if (calculateWidth && item.Source.Type != ImageItem.ImageSource.SourceType.NoSource)
+            if (calculateWidth && item.Source.Type != ImageItem.ImageSource.SourceType.None)
                 sourceRect.Width = CalculateImageItemWidth(item, height);
 
             item.SourceRectangle = sourceRect;
@@ -442,7 +442,7 @@ namespace Dalrivex.DesignAtoms.Canvas
             var sourceRect = item.SourceRectangle;
             sourceRect.Width = width;
 
-            if (calculateHeight && item.Source.Type != ImageItem.ImageSource.SourceType.NoSource)
+            if (calculateHeight && item.Source.Type != ImageItem.ImageSource.SourceType.None)
                 sourceRect.Height = CalculateImageItemHeight(item, width);
 
             item.SourceRectangle = sourceRect;
@@ -478,15 +478,15 @@ namespace Dalrivex.DesignAtoms.Canvas
             // A remote URL without a cache entry is downloaded, and the StorageId is written into
             // the caller's own source object. With downloads disabled, no size is read, so Width
             // and Height stay null.
-            if(imageSource.Type == ImageItem.ImageSource.SourceType.RemoteUrl && imageSource.StorageId == null)
+            if(imageSource.Type == ImageItem.ImageSource.SourceType.Url && imageSource.StorageId == null)
             {
                 if (this._configuration.AllowDownloadImageToCache)
                 {
                     imageSource.StorageId = await this._remoteImageLoader.DownloadImageToCacheAsync(imageSource.Url).ConfigureAwait(false);
-                    imageSource.Type = ImageItem.ImageSource.SourceType.RemoteUrl;
+                    imageSource.Type = ImageItem.ImageSource.SourceType.Url;
                 }
             }
-            else if(imageSource.Type == ImageItem.ImageSource.SourceType.UserImages)
+            else if(imageSource.Type == ImageItem.ImageSource.SourceType.UserImage)
             {
                 var userId = this._sessionContext.GetUserId();
                 var userImagesMetadata = await this._userImagesProvider.GetMetadata(imageSource.Path, userId).ConfigureAwait(false);
@@ -494,7 +494,7 @@ namespace Dalrivex.DesignAtoms.Canvas
                 // object is left unchanged, unlike in the remote branch.
                 imageSource = new ImageItem.ImageSource(userImagesMetadata.StorageId, imageSource.PageIndex);
             }
-            else if(imageSource.Type == ImageItem.ImageSource.SourceType.PublicImages)
+            else if(imageSource.Type == ImageItem.ImageSource.SourceType.PublicImage)
             {
                 var publicImageMetadata = await this._publicImagesProvider.GetMetadata(imageSource.Path).ConfigureAwait(false);
                 imageSource = new ImageItem.ImageSource(publicImageMetadata.StorageId, imageSource.PageIndex);
@@ -537,7 +537,7 @@ namespace Dalrivex.DesignAtoms.Canvas
 
             public float GetRatioWidthToHeight()
             {
-                if (_source.Type == ImageItem.ImageSource.SourceType.NoSource)
+                if (_source.Type == ImageItem.ImageSource.SourceType.None)
                     throw new InvalidOperationException(string.Format("Cannot calculate image size for source type {0}.", Source.Type));
 
                 if (!Width.HasValue || !Height.HasValue)
@@ -551,7 +551,7 @@ namespace Dalrivex.DesignAtoms.Canvas
             {
                 switch (_source.Type)
                 {
-                    case ImageItem.ImageSource.SourceType.LocalFile:
+                    case ImageItem.ImageSource.SourceType.File:
                         
                         using (var fileStream = new FileStream(_source.FileSource.FullName, FileMode.Open, FileAccess.Read, FileShare.Read))
                         {
@@ -564,7 +564,7 @@ namespace Dalrivex.DesignAtoms.Canvas
                         }
 
                         break;
-                    case ImageItem.ImageSource.SourceType.FileCache:
+                    case ImageItem.ImageSource.SourceType.StorageId:
                         var sourceParams = _fileCacheImageParamsReader.GetSourceImageParams(_source.StorageId, _source.PageIndex);
                         Width = sourceParams.Width;
                         Height = sourceParams.Height;
@@ -572,7 +572,7 @@ namespace Dalrivex.DesignAtoms.Canvas
                         VerticalResolution = sourceParams.DpiY;
                         IsVector = ImageItemHandler.VectorContentSupported(_configuration, sourceParams.FileFormat);
                         break;
-                    case ImageItem.ImageSource.SourceType.RemoteUrl:
+                    case ImageItem.ImageSource.SourceType.Url:
                         // A remote URL that has not been cached yet leaves Width, Height and
                         // IsVector null.
                         if (_source.StorageId != null)

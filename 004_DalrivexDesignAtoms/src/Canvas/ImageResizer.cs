@@ -37,6 +37,8 @@ using ColorSpace = Dalrivex.DesignAtoms.Model.Color.ColorSpace;
 using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
 using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
+using FileFormat = Dalrivex.GraphicsMill.Codecs.FileFormat;
+using RgbColor = Dalrivex.GraphicsMill.RgbColor;
 
 namespace Dalrivex.DesignAtoms.Canvas
 {
@@ -159,7 +161,7 @@ namespace Dalrivex.DesignAtoms.Canvas
 					}
 
 				}
-				catch (Exception)
+				catch (global::System.Exception)
 				{
 					// A failed render must not leave a partial file under this id, or the
 					// cache-hit check above would return it on the next call.
@@ -560,7 +562,7 @@ namespace Dalrivex.DesignAtoms.Canvas
 					pipeline.Run();
 				}
 			}
-			catch (Exception ex)
+			catch (global::System.Exception ex)
 			{
 				_logger.ErrorExt(ex, "Exception in WriteThumbnail: " + ex.Message);
 				throw;

@@ -92,7 +92,7 @@ namespace Dalrivex.DesignAtoms.Canvas
                     tempStream.CopyTo(stream);
                 }
             }
-            catch (Exception)
+            catch (global::System.Exception)
             {
                 // Drops a partially written image so a later call renders again instead of serving
                 // a broken cache hit.

@@ -100,7 +100,7 @@ namespace Dalrivex.DesignAtoms.ColorManagement
 
         public LabColor FromGmLabColor(GmLabColor lab)
         {
-            return new LabColor(lab.L, lab.A, lab.B, lab.Alpha, lab.Profile?.Description);
+            return new LabColor(lab.L, (sbyte)(lab.A - 128), lab.B, lab.Alpha, lab.Profile?.Description);
         }
 
         public GrayscaleColor FromGmGrayscaleColor(GmGrayscaleColor grayscale)

@@ -204,7 +204,7 @@ namespace Dalrivex.DesignAtoms.Common
                     return c;
                 }
             }
-            catch (Exception)
+            catch (global::System.Exception)
             {
             }
 

@@ -99,7 +99,7 @@ namespace Dalrivex.DesignAtoms.Common
 
         public Model.Color.LabColor FromGmLabColor(LabColor lab)
         {
-            return new Model.Color.LabColor(lab.L, lab.A, lab.B, lab.Alpha, lab.Profile?.Description);
+            return new Model.Color.LabColor(lab.L, (sbyte)(lab.A - 128), lab.B, lab.Alpha, lab.Profile?.Description);
         }
 
         public Model.Color.GrayscaleColor FromGmGrayscaleColor(GrayscaleColor grayscale)

@@ -1402,7 +1402,7 @@ namespace Dalrivex.DesignAtoms.Convert
                             var stream = _templateStorage.GetStream(TemplateImageType.Source, previewTextureName);
                             var extension = previewTextureSource.FileSource.Extension.Replace(".", "");
                             previewTextureSource.StorageId = _fileCache.AddFile(extension, stream, true);
-                            previewTextureSource.Type = ImageItem.ImageSource.SourceType.FileCache;
+                            previewTextureSource.Type = ImageItem.ImageSource.SourceType.StorageId;
                         }
 
                         var container = surface.Containers.FirstOrDefault(c => c.Name == channelContainer.Name);

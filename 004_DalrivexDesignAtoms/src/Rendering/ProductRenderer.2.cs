@@ -22,6 +22,8 @@ namespace Dalrivex.DesignAtoms.Rendering
     using Dalrivex.GraphicsMill.Codecs;
     using Dalrivex.GraphicsMill.Transforms;
     using NLog;
+    using FileFormat = Dalrivex.DesignAtoms.Model.Configuration.FileFormat;
+    using PdfTextOutputMode = Dalrivex.DesignAtoms.Model.Configuration.PdfTextOutputMode;
 
     /// <summary>
     /// Renders images and prints at high resolutions for later printing of the final design on a material.
@@ -337,7 +339,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (global::System.Exception ex)
                 {
                     // Deletion is attempted even if the file was never created; the original
                     // exception is then rethrown unchanged.

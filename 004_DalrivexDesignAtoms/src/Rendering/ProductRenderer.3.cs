@@ -26,6 +26,7 @@ using NLog;
 using Bitmap = Dalrivex.GraphicsMill.Bitmap;
 using Pipeline = Dalrivex.GraphicsMill.Pipeline;
 using PixelFormat = Dalrivex.GraphicsMill.PixelFormat;
+using FileFormat = Dalrivex.DesignAtoms.Model.Configuration.FileFormat;
 
 namespace Dalrivex.DesignAtoms.Rendering
 {
@@ -416,7 +417,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                 }
                 if (safetyLinesCrops.Count > 1)
                 {
-                    throw new Exception("SafetyLines crop configuration inconsistent.");
+                    throw new global::System.Exception("SafetyLines crop configuration inconsistent.");
                 }
             }
 

@@ -23,11 +23,13 @@ using Dalrivex.GraphicsMill.Templates;
 using Dalrivex.GraphicsMill.Transforms;
 using Bitmap = Dalrivex.GraphicsMill.Bitmap;
 using Color = Dalrivex.GraphicsMill.Color;
-using PdfOptions = Dalrivex.GraphicsMill.Codecs.PdfOptions;
 using Surface = Dalrivex.DesignAtoms.Model.Surface;
 using PointF = System.Drawing.PointF;
 using ResizeInterpolationMode = Dalrivex.DesignAtoms.Configuration.RenderingConfig.ResizeInterpolationMode;
 using NLog;
+using Item = Dalrivex.DesignAtoms.Model.Items.Item;
+using RgbColor = Dalrivex.GraphicsMill.RgbColor;
+using PixelFormat = Dalrivex.GraphicsMill.PixelFormat;
 
 namespace Dalrivex.DesignAtoms.Rendering
 {

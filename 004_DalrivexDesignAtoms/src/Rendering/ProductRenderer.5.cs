@@ -26,8 +26,6 @@ using Dalrivex.GraphicsMill.Codecs;
 using Dalrivex.GraphicsMill.Transforms;
 using Bitmap = Dalrivex.GraphicsMill.Bitmap;
 using Color = Dalrivex.GraphicsMill.Color;
-using RgbProfile = Dalrivex.GraphicsMill.RgbProfile;
-using TextDrawingMode = Dalrivex.DesignAtoms.Model.Items.TextDrawingMode;
 using FileFormat = Dalrivex.DesignAtoms.Model.Configuration.FileFormat;
 using Item = Dalrivex.DesignAtoms.Model.Items.Item;
 

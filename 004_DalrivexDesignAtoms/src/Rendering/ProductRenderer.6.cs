@@ -26,7 +26,6 @@ using Dalrivex.DesignAtoms.Canvas;
 using Dalrivex.DesignAtoms.Canvas.ItemHandlers;
 using Dalrivex.DesignAtoms.Rendering.RenderingTask;
 using Dalrivex.DesignAtoms.Storage.FileCache;
-using Dalrivex.GraphicsMill.Transforms.DitheringOptions;
 using Path = Dalrivex.DesignAtoms.Model.Math.Path;
 using SystemColor = System.Drawing.Color;
 using DesignAtomsColor = Dalrivex.DesignAtoms.Model.Color.Color;
@@ -38,6 +37,8 @@ using RectangleF = System.Drawing.RectangleF;
 using ColorSpace = Dalrivex.DesignAtoms.Model.Color.ColorSpace;
 using FileFormat = Dalrivex.DesignAtoms.Model.Configuration.FileFormat;
 using ColorProfile = Dalrivex.GraphicsMill.ColorProfile;
+using ImageItem = Dalrivex.DesignAtoms.Model.Items.ImageItem;
+using Item = Dalrivex.DesignAtoms.Model.Items.Item;
 
 namespace Dalrivex.DesignAtoms.Rendering
 {
@@ -267,7 +268,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                 }
                 _renderingNotifier?.OnRenderingBegin(state);
             }
-            catch (Exception e)
+            catch (global::System.Exception e)
             {
                 _logger.ErrorExt(e, "Caught exception from rendering notifier for OnRenderingBegin event.", null, "OnRenderingBegin");
             }
@@ -279,7 +280,7 @@ namespace Dalrivex.DesignAtoms.Rendering
             {
                 _renderingNotifier?.OnRenderedPrintArea(state, width, height, dpi);
             }
-            catch (Exception e)
+            catch (global::System.Exception e)
             {
                 _logger.ErrorExt(e, "Caught exception from rendering notifier for OnRenderedPrintArea event.", null, "OnRenderedPrintArea");
             }
@@ -291,7 +292,7 @@ namespace Dalrivex.DesignAtoms.Rendering
             {
                 _renderingNotifier?.OnRenderedFile(state, length);
             }
-            catch (Exception e)
+            catch (global::System.Exception e)
             {
                 _logger.ErrorExt(e, "Caught exception from rendering notifier for OnRenderedFile event.", null, "OnRenderedFile");
             }
@@ -303,7 +304,7 @@ namespace Dalrivex.DesignAtoms.Rendering
             {
                 _renderingNotifier?.OnRenderingEnd(state);
             }
-            catch (Exception e)
+            catch (global::System.Exception e)
             {
                 _logger.ErrorExt(e, "Caught exception from rendering notifier for OnRenderingEnd event.", null, "OnRenderingEnd");
             }

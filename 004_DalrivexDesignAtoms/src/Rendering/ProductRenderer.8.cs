@@ -20,8 +20,9 @@ using Dalrivex.GraphicsMill.Codecs;
 using Dalrivex.GraphicsMill.Transforms;
 using NLog;
 using Bitmap = Dalrivex.GraphicsMill.Bitmap;
-using Rectangle = Dalrivex.GraphicsMill.Rectangle;
 using ResizeInterpolationMode = Dalrivex.DesignAtoms.Configuration.RenderingConfig.ResizeInterpolationMode;
+using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
+using FlipType = Dalrivex.DesignAtoms.Configuration.RenderingConfig.FlipType;
 
 namespace Dalrivex.DesignAtoms.Rendering
 {
@@ -356,7 +357,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                     }
 
                 }
-                catch (Exception)
+                catch (global::System.Exception)
                 {
                     // A partly written temporary file is removed on any failure, then the
                     // exception is rethrown unchanged.

@@ -15,7 +15,6 @@ using Dalrivex.DesignAtoms.Storage;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
-using Dalrivex.GraphicsMill.AdvancedDrawing.Typography;
 using Dalrivex.GraphicsMill.Codecs;
 using Dalrivex.GraphicsMill.Transforms;
 using NLog;
@@ -27,6 +26,13 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Web;
 using Color = Dalrivex.GraphicsMill.Color;
+using RgbColor = Dalrivex.DesignAtoms.Model.Color.RgbColor;
+using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
+using Transform = Dalrivex.DesignAtoms.Model.Math.Transform;
+using ImageItem = Dalrivex.DesignAtoms.Model.Items.ImageItem;
+using Path = System.IO.Path;
+using FileFormat = Dalrivex.DesignAtoms.Model.Configuration.FileFormat;
+using FlipType = Dalrivex.DesignAtoms.Configuration.RenderingConfig.FlipType;
 
 namespace Dalrivex.DesignAtoms.Rendering
 {
@@ -342,7 +348,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                 {
                     File.Delete(tempFilePath);
                 }
-                catch (Exception e)
+                catch (global::System.Exception e)
                 {
                     _logger.Warn(e, "RenderWatermarkToStorageId: Unable to delete " + tempFilePath + " file.");
                 }

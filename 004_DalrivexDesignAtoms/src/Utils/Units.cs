@@ -11,12 +11,12 @@ namespace Dalrivex.DesignAtoms.Utils
         /// </summary>
         public static int ConvertPointsToPixels(float dpi, float points)
         {
-            return (int)UnitConverter.ConvertUnitsToPixels(dpi, points, Dalrivex.GraphicsMill.Unit.TypographicalPoints);
+            return (int)UnitConverter.ConvertUnitsToPixels(dpi, points, Dalrivex.GraphicsMill.Unit.Point);
         }
 
         public static float ConvertPixelsToPoints(float dpi, int pixels)
         {
-            return UnitConverter.ConvertPixelsToUnits(dpi, pixels, Dalrivex.GraphicsMill.Unit.TypographicalPoints);
+            return UnitConverter.ConvertPixelsToUnits(dpi, pixels, Dalrivex.GraphicsMill.Unit.Point);
         }
 
         /// <summary>

@@ -423,7 +423,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     },
                     isPinned: false);
                 }
-                catch (Exception e)
+                catch (global::System.Exception e)
                 {
                     // A partly written cache entry is deleted so that a later FileExists check
                     // does not treat it as a finished image.

@@ -27,6 +27,7 @@ using System.Web;
 using Dalrivex.DesignAtoms.GmConverters;
 using RenderingConfig = Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 using ShadowSettings = Dalrivex.DesignAtoms.Model.Items.ShadowSettings;
+using FontSettings = Dalrivex.DesignAtoms.Model.Items.FontSettings;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {

@@ -41,6 +41,8 @@ using RenderingConfig = Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
 using Transform = Dalrivex.GraphicsMill.Transforms.Transform;
+using Item = Dalrivex.DesignAtoms.Model.Items.Item;
+using Matrix = Dalrivex.GraphicsMill.Transforms.Matrix;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {
@@ -434,7 +436,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                             return new VectorContentDrawObject(container, isPreprocessed: false, isReUsable: false, imageParams);
                         }
                     }
-                    catch (Exception ex)
+                    catch (global::System.Exception ex)
                     {
                         _logger.ErrorExt(ex, "Exception " + ex.Message);
                         throw;

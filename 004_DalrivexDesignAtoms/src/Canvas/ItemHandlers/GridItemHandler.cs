@@ -10,12 +10,12 @@ using Dalrivex.DesignAtoms.Services.Logger;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
-using Dalrivex.GraphicsMill.Codecs.Pdf;
 using Color = Dalrivex.GraphicsMill.Color;
 using Path = Dalrivex.GraphicsMill.AdvancedDrawing.Path;
 using RectangleF = System.Drawing.RectangleF;
 using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
 using CompressionType = Dalrivex.DesignAtoms.Configuration.RenderingConfig.CompressionType;
+using Matrix = System.Drawing.Drawing2D.Matrix;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {

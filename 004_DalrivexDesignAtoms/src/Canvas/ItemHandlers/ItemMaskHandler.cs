@@ -7,7 +7,6 @@ using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.GraphicsMill.Transforms;
-using Point = Dalrivex.GraphicsMill.Point;
 using Rectangle = System.Drawing.Rectangle;
 using Path = Dalrivex.GraphicsMill.AdvancedDrawing.Path;
 using PixelFormat = Dalrivex.GraphicsMill.PixelFormat;

@@ -363,7 +363,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                         ? System.Convert.ToInt32(a.Bounds.Left - b.Bounds.Left)
                         : System.Convert.ToInt32(a.Bounds.Top - b.Bounds.Top);
                 }
-                catch (Exception ex)
+                catch (global::System.Exception ex)
                 {
                     var handlerDescriptor = new Func<BaseRectangleItemHandler, string>(handler =>
                     {
@@ -471,7 +471,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             var itemHandlers = ItemHandlers;
             if (itemHandlers.Count != order.Length)
             {
-                throw new Exception("itemsOrder length does not match itemHandlers length");
+                throw new global::System.Exception("itemsOrder length does not match itemHandlers length");
             }
 
             foreach (var itemsOrderElement in order)
@@ -595,7 +595,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     {
                         // Only Center and RightBottom reach this point, because LeftTop already
                         // returned earlier.
-                        throw new Exception(
+                        throw new global::System.Exception(
                             $"Invalid _applyAnchor operation. Orientation: '{orientation}' AnchorPoint: '{anchorPoint}'");
                     }
                 }
@@ -611,7 +611,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     }
                     else
                     {
-                        throw new Exception(
+                        throw new global::System.Exception(
                             $"Invalid _applyAnchor operation. Orientation: '{orientation}' AnchorPoint: '{anchorPoint}'");
                     }
                 }

@@ -22,13 +22,13 @@ using Path = Dalrivex.DesignAtoms.Model.Math.Path;
 using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
 using RectangleF = System.Drawing.RectangleF;
 using Graphics = Dalrivex.GraphicsMill.AdvancedDrawing.Graphics;
-using ItemOffsets = Dalrivex.DesignAtoms.Model.Items.ItemOffsets;
 using Dalrivex.DesignAtoms.GmConverters;
 using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.DesignAtoms.Canvas.ItemHandlers;
 using Dalrivex.DesignAtoms.ImageProcessing;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.DesignAtoms.Exceptions;
+using TextAlignment = Dalrivex.GraphicsMill.AdvancedDrawing.TextAlignment;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {

@@ -23,6 +23,8 @@ using System.Drawing.Drawing2D;
 using System.Diagnostics;
 using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
+using Transform = Dalrivex.GraphicsMill.Transforms.Transform;
+using RgbColor = Dalrivex.GraphicsMill.RgbColor;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {

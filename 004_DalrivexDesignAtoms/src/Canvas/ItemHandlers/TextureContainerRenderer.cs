@@ -15,6 +15,7 @@ using RectangleF = System.Drawing.RectangleF;
 using SizeF = System.Drawing.SizeF;
 using Size = System.Drawing.Size;
 using RenderingConfig = Dalrivex.DesignAtoms.Configuration.RenderingConfig;
+using RgbColor = Dalrivex.GraphicsMill.RgbColor;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {

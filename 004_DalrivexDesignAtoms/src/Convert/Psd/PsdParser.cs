@@ -877,7 +877,7 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
                     PreviewTextureSource = new ImageItem.ImageSource
                     {
                         StorageId = fileId,
-                        Type = ImageItem.ImageSource.SourceType.FileCache
+                        Type = ImageItem.ImageSource.SourceType.StorageId
                     },
                     OutputColor = outputColor
                 };
