@@ -51,7 +51,7 @@ namespace Dalrivex.DesignAtoms.Canvas
         /// <param name="overprint">Indicates whether overprint is enabled while the container is drawn.</param>
         /// <param name="isSingleColorTargetContainer">Indicates whether the container is drawn as a single color target.</param>
         /// <param name="singleTargetColor"> An optional color to be used for drawing the target.</param>
-        public void DrawGraphicsContainer(Graphics graphics, GraphicsContainer container, bool overprint, bool isSingleColorTargetContainer = false, Color singleTargetColor = null)
+        public void DrawGraphicsContainer(Graphics graphics, GraphicsContainer container, bool overprint = false, bool isSingleColorTargetContainer = false, Color singleTargetColor = null)
         {
             // A new processor per call applies opacity, device-profile and single-colour settings
             // to the container items before drawing, so the container is changed in place.

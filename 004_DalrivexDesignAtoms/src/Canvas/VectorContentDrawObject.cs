@@ -19,12 +19,12 @@ namespace Dalrivex.DesignAtoms.Canvas
 
         public VectorContentDrawObject(
             GraphicsContainer container,
-            bool reusable,
             bool isPreprocessed,
+            bool isReUsable,
             IImageParams imageParams)
         {
             Container = container;
-            Reusable = reusable;
+            Reusable = isReUsable;
             IsPreprocessed = isPreprocessed;
             ImageParams = imageParams;
         }

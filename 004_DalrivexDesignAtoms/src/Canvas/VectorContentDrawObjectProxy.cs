@@ -10,7 +10,7 @@ namespace Dalrivex.DesignAtoms.Canvas
     internal class VectorContentDrawObjectProxy : VectorContentDrawObject
     {
         public VectorContentDrawObjectProxy(VectorContentDrawObject source)
-            : base(source.Container, true, source.IsPreprocessed, source.ImageParams)
+            : base(source.Container, source.IsPreprocessed, true, source.ImageParams)
         { }
 
         public override void Dispose()

@@ -24,6 +24,7 @@ namespace Dalrivex.DesignAtoms.GmConverters
                     return Dalrivex.GraphicsMill.Codecs.CompressionType.Gzip;
 
                 case RenderingConfig.CompressionType.Jpeg:
+                case RenderingConfig.CompressionType.JpegPreferred:
                     return Dalrivex.GraphicsMill.Codecs.CompressionType.Jpeg;
 
                 case RenderingConfig.CompressionType.Jpeg2000:

@@ -18,6 +18,7 @@ namespace Dalrivex.DesignAtoms.Model
         BlendDifference,
         BlendExclusion,
         BlendDivide,
-        BlendAverage
+        BlendAverage,
+        BlendPassThrough
     }
 }

@@ -855,7 +855,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             var location = GetDrawingRectangle(dpi).Bounds.Location;
 
             // NORMAL and PASSTHROUGH both copy over the background; any other mode uses a blender.
-            if (Item.BlendMode == BlendMode.NORMAL || Item.BlendMode == BlendMode.PASSTHROUGH)
+            if (Item.BlendMode == BlendMode.BlendNormal || Item.BlendMode == BlendMode.BlendPassThrough)
             {
                 return new Combiner(CombineMode.Copy, pipeline, true)
                 {

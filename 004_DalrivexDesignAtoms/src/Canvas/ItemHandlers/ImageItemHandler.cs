@@ -154,17 +154,17 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         /// </summary>
         protected override string GetObjectId()
         {
-            if (Item.Source.Type == ImageItem.ImageSource.SourceType.Unknown)
+            if (Item.Source.Type == ImageItem.ImageSource.SourceType.None)
             {
                 return null;
             }
 
-            if (Item.Source.Type == ImageItem.ImageSource.SourceType.AdminSpaceImage)
+            if (Item.Source.Type == ImageItem.ImageSource.SourceType.StorageId)
             {
                 return Item.Source.StorageId;
             }
 
-            if (Item.Source.Type == ImageItem.ImageSource.SourceType.RemoteImage)
+            if (Item.Source.Type == ImageItem.ImageSource.SourceType.Url)
             {
                 return Item.Source.Url.ToString();
             }
@@ -188,17 +188,17 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         /// </summary>
         protected override async Task<bool> IsImageAvailableAsync()
         {
-            if (Item.Source.Type == ImageItem.ImageSource.SourceType.Unknown)
+            if (Item.Source.Type == ImageItem.ImageSource.SourceType.None)
             {
                 return false;
             }
 
-            if (Item.Source.Type == ImageItem.ImageSource.SourceType.AdminSpaceImage)
+            if (Item.Source.Type == ImageItem.ImageSource.SourceType.StorageId)
             {
                 return _fileCache.FileExists(Item.Source.StorageId);
             }
 
-            if (Item.Source.Type == ImageItem.ImageSource.SourceType.RemoteImage)
+            if (Item.Source.Type == ImageItem.ImageSource.SourceType.Url)
             {
                 return await _remoteImageLoader.IsExistsAsync(Item.Source.Url).ConfigureAwait(false);
             }
@@ -227,17 +227,17 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                                                                   IColorProfilesProvider profilesProvider,
                                                                   IRenderingColorSettings colorSettings)
         {
-            if (Item.Source.Type == ImageItem.ImageSource.SourceType.Unknown)
+            if (Item.Source.Type == ImageItem.ImageSource.SourceType.None)
             {
                 return null;
             }
 
-            if (Item.Source.Type == ImageItem.ImageSource.SourceType.AdminSpaceImage)
+            if (Item.Source.Type == ImageItem.ImageSource.SourceType.StorageId)
             {
                 return _fileCache.GetReadStream(Item.Source.StorageId, false);
             }
 
-            if (Item.Source.Type == ImageItem.ImageSource.SourceType.RemoteImage)
+            if (Item.Source.Type == ImageItem.ImageSource.SourceType.Url)
             {
                 var cacheFileId = await _remoteImageLoader.DownloadImageToCacheAsync(Item.Source.Url).ConfigureAwait(false);
                 return _fileCache.GetReadStream(cacheFileId, false);
@@ -646,7 +646,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             sourceRectangle.Width = width;
             // The other side is recomputed from the source aspect ratio only when the source type
             // is known. Otherwise only the given side changes.
-            if (calculateHeight && Item.Source.Type != ImageItem.ImageSource.SourceType.Unknown)
+            if (calculateHeight && Item.Source.Type != ImageItem.ImageSource.SourceType.None)
             {
                 sourceRectangle.Height = CalculateHeight(width);
             }
@@ -660,7 +660,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         {
             var sourceRectangle = Item.SourceRectangle;
             sourceRectangle.Height = height;
-            if (calculateWidth && Item.Source.Type != ImageItem.ImageSource.SourceType.Unknown)
+            if (calculateWidth && Item.Source.Type != ImageItem.ImageSource.SourceType.None)
             {
                 sourceRectangle.Width = CalculateWidth(height);
             }
@@ -692,7 +692,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         /// </summary>
         private float GetRatioWidthToHeight()
         {
-            if (Item.Source.Type == ImageItem.ImageSource.SourceType.Unknown)
+            if (Item.Source.Type == ImageItem.ImageSource.SourceType.None)
             {
                 throw new InvalidOperationException(
                     $"Cannot calculate image size for source type {Item.Source.Type}.");

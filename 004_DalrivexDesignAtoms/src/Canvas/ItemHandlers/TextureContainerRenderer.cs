@@ -130,7 +130,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     // The mask is one bit per pixel, so Group 4 fax compression fits it. The
                     // writer's own setting is restored in finally, so later pages keep it even if
                     // rendering throws.
-                    pdfWriter.Compression = CompressionType.Ccitt_Group4_FAX;
+                    pdfWriter.Compression = CompressionType.Ccitt4;
                     _renderer.Render(renderingContext, pdfWriter, canvas, textureDpi, backgroundColor, destinationColorSpace, colorSettings, profilesProvider, bounds, isPreview, true, workspaceTransformParams, pdfBoxes, isPdfRenderDeviceProfileEnabled);
                 }
                 finally

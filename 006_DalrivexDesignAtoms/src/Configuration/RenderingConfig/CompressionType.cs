@@ -14,6 +14,7 @@ namespace Dalrivex.DesignAtoms.Configuration.RenderingConfig
         Jpeg2000,
         Ccitt1D,
         Ccitt3,
-        Ccitt4
+        Ccitt4,
+        JpegPreferred
     }
 }
