@@ -150,7 +150,7 @@ namespace Dalrivex.DesignAtoms.ColorManagement
 
             // A device link profile cannot act as a destination on its own, so it is replaced by
             // the source profile of its color space.
-            destinationColorProfile = destinationColorProfile != null && destinationColorProfile.DeviceClass == DeviceClass.Link
+            destinationColorProfile = destinationColorProfile != null && destinationColorProfile.DeviceClass == ColorProfileClass.Link
                 ? GetProfileOrDefault(ColorSpaceConverter.ToModel(destinationColorProfile.ColorSpace), colorSettings.SourceProfiles)
                 : destinationColorProfile;
 
@@ -495,7 +495,7 @@ namespace Dalrivex.DesignAtoms.ColorManagement
             /// </summary>
             public override int GetHashCode()
             {
-                return (ColorProfile?.GetHashCode() ?? 0) * 397 ^ (PixelFormat?.GetHashCode() ?? 0);
+                return (ColorProfile?.GetHashCode() ?? 0) * 397 ^ PixelFormat.GetHashCode();
             }
         }
     }

@@ -152,6 +152,12 @@ namespace Dalrivex.DesignAtoms.Configuration.RenderingConfig
             public string GrayscaleColorProfileName;
             public string CmykColorProfileName;
 
+            /// <summary>
+            /// Names the profile of the target device; when set, hi-res output is converted to it
+            /// instead of the profile picked by color space.
+            /// </summary>
+            public string DestinationColorProfileName;
+
             public PdfFormat PdfFormat;
 
             public float? Dpi = 300;
@@ -178,6 +184,7 @@ namespace Dalrivex.DesignAtoms.Configuration.RenderingConfig
                     RgbColorProfileName == s.RgbColorProfileName &&
                     CmykColorProfileName == s.CmykColorProfileName &&
                     GrayscaleColorProfileName == s.GrayscaleColorProfileName &&
+                    DestinationColorProfileName == s.DestinationColorProfileName &&
                     PdfFormat == s.PdfFormat;
 
                 if (resultEquality)
