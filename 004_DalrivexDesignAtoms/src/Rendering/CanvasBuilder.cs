@@ -14,7 +14,7 @@ using Dalrivex.DesignAtoms.Model.Math;
 using Dalrivex.DesignAtoms.Services;
 using Dalrivex.DesignAtoms.Services.Logger;
 using Dalrivex.DesignAtoms.Storage.FileCache;
-using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
+using PointF = System.Drawing.PointF;
 
 namespace Dalrivex.DesignAtoms.Rendering
 {

@@ -22,7 +22,7 @@ namespace Dalrivex.DesignAtoms.Rendering
     using Dalrivex.GraphicsMill.Codecs;
     using Dalrivex.GraphicsMill.Transforms;
     using NLog;
-    using FileFormat = Dalrivex.DesignAtoms.Model.Configuration.FileFormat;
+    using FileFormat = Dalrivex.GraphicsMill.Codecs.FileFormat;
     using PdfTextOutputMode = Dalrivex.DesignAtoms.Model.Configuration.PdfTextOutputMode;
 
     /// <summary>

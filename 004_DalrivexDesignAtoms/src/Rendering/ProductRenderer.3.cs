@@ -26,7 +26,7 @@ using NLog;
 using Bitmap = Dalrivex.GraphicsMill.Bitmap;
 using Pipeline = Dalrivex.GraphicsMill.Pipeline;
 using PixelFormat = Dalrivex.GraphicsMill.PixelFormat;
-using FileFormat = Dalrivex.DesignAtoms.Model.Configuration.FileFormat;
+using FileFormat = Dalrivex.GraphicsMill.Codecs.FileFormat;
 
 namespace Dalrivex.DesignAtoms.Rendering
 {

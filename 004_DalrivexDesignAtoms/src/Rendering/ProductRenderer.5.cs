@@ -26,7 +26,7 @@ using Dalrivex.GraphicsMill.Codecs;
 using Dalrivex.GraphicsMill.Transforms;
 using Bitmap = Dalrivex.GraphicsMill.Bitmap;
 using Color = Dalrivex.GraphicsMill.Color;
-using FileFormat = Dalrivex.DesignAtoms.Model.Configuration.FileFormat;
+using FileFormat = Dalrivex.GraphicsMill.Codecs.FileFormat;
 using Item = Dalrivex.DesignAtoms.Model.Items.Item;
 
 namespace Dalrivex.DesignAtoms.Rendering

@@ -15,6 +15,7 @@ using Dalrivex.GraphicsMill.Codecs;
 using Dalrivex.GraphicsMill.Transforms;
 using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.DesignAtoms.Model.Math;
+using Dalrivex.DesignAtoms.Model.Math.ExtensionMethods;
 using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.ColorManagement;
 using NLog;
@@ -35,7 +36,7 @@ using Bitmap = Dalrivex.GraphicsMill.Bitmap;
 using SolidBrush = Dalrivex.GraphicsMill.AdvancedDrawing.SolidBrush;
 using RectangleF = System.Drawing.RectangleF;
 using ColorSpace = Dalrivex.DesignAtoms.Model.Color.ColorSpace;
-using FileFormat = Dalrivex.DesignAtoms.Model.Configuration.FileFormat;
+using FileFormat = Dalrivex.GraphicsMill.Codecs.FileFormat;
 using ColorProfile = Dalrivex.GraphicsMill.ColorProfile;
 using ImageItem = Dalrivex.DesignAtoms.Model.Items.ImageItem;
 using Item = Dalrivex.DesignAtoms.Model.Items.Item;
@@ -121,7 +122,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                     var source = textureContainer.PreviewTextureSource;
                     // Local sources load from disk by full path, and all others are read from the
                     // file cache by storage ID.
-                    if (source.Type == ImageItem.ImageSource.SourceType.Local)
+                    if (source.Type == ImageItem.ImageSource.SourceType.File)
                     {
                         return new Bitmap(source.FileSource.FullName);
                     }

@@ -71,7 +71,7 @@ namespace Dalrivex.DesignAtoms.Rendering
             IColorProfilesProvider colorProfilesProvider = await CreateColorProfilesProvider(surface).ConfigureAwait(false);
             bool proofImageMockupEnabled = proofConfig.MockupEnabled.GetValueOrDefault();
 
-            var transformParams = new WorkspaceTransformParams(FlipType.Unmodified,
+            var transformParams = new WorkspaceTransformParams(FlipType.None,
                 NormalizeRotateMode(proofConfig.RotateMode, surface.RotateAngle));
 
 

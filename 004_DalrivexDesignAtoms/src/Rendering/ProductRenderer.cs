@@ -27,11 +27,11 @@ using System.Threading.Tasks;
 using System.Web;
 using Color = Dalrivex.GraphicsMill.Color;
 using RgbColor = Dalrivex.DesignAtoms.Model.Color.RgbColor;
-using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
+using PointF = System.Drawing.PointF;
 using Transform = Dalrivex.DesignAtoms.Model.Math.Transform;
 using ImageItem = Dalrivex.DesignAtoms.Model.Items.ImageItem;
 using Path = System.IO.Path;
-using FileFormat = Dalrivex.DesignAtoms.Model.Configuration.FileFormat;
+using FileFormat = Dalrivex.GraphicsMill.Codecs.FileFormat;
 using FlipType = Dalrivex.DesignAtoms.Configuration.RenderingConfig.FlipType;
 
 namespace Dalrivex.DesignAtoms.Rendering

@@ -67,7 +67,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
             // Converts back to 72-dpi points; at zoom 1.5 the dpi is 144, so the rectangle scales
             // by 0.5.
-            if (!Model.Math.Utils.EqualsOfFloatNumbers(72, dpi, delta: 0.0001))
+            if (!Model.Math.Utils.EqualsOfFloatNumbers(72, dpi, 0.0001))
                 measurementRectangle.Scale(72 / dpi, 72 / dpi);
 
             Path = Model.Math.Path.CreateRectanglePath(measurementRectangle.ToRectangleF());
