@@ -634,12 +634,12 @@ namespace Dalrivex.DesignAtoms.Rendering
             RenderingConfig.HiResOutputRendering hiResRendering)
         {
             if (renderingContext.ForceLegacyTextRendering
-                || hiResRendering.PdfTextOutputMode == PdfTextOutputMode.Path)
+                || hiResRendering.PdfTextOutputMode == PdfTextOutputMode.VectorPath)
             {
                 return true;
             }
 
-            return _configuration.PdfTextOutputMode == PdfTextOutputMode.Path;
+            return _configuration.PdfTextOutputMode == PdfTextOutputMode.VectorPath;
         }
 
         private bool IsPdfRenderDeviceProfileEnabled(
