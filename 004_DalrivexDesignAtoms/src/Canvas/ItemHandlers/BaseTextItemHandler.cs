@@ -7,6 +7,7 @@ using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.DesignAtoms.Model.Math;
+using Dalrivex.DesignAtoms.Model.Math.ExtensionMethods;
 using Dalrivex.DesignAtoms.Services;
 using Dalrivex.DesignAtoms.Services.Logger;
 using Dalrivex.DesignAtoms.Services.Statistics;

@@ -22,6 +22,21 @@ namespace Dalrivex.DesignAtoms.Model.Math.ExtensionMethods
             return Utils.ConvertPointsToPixels(dpi, points);
         }
 
+        public static float ConvertPointsToPixelsFloat(this float dpi, float points)
+        {
+            return Utils.ConvertPointsToPixelsFloat(dpi, points);
+        }
+
+        public static double ConvertDegreeToRadian(this double angle)
+        {
+            return Utils.ConvertDegreeToRadian(angle);
+        }
+
+        public static float ScaleFloat(this float value, float scale, float min, float max)
+        {
+            return Utils.ScaleFloat(value, scale, min, max);
+        }
+
         public static double ConvertRadianToDegree(this double angle)
         {
             return angle * 180.0 / System.Math.PI;
