@@ -37,7 +37,7 @@ using ColorSpace = Dalrivex.DesignAtoms.Model.Color.ColorSpace;
 using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
 using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
-using FileFormat = Dalrivex.GraphicsMill.Codecs.FileFormat;
+using FileFormat = Dalrivex.DesignAtoms.Model.Configuration.FileFormat;
 using RgbColor = Dalrivex.GraphicsMill.RgbColor;
 
 namespace Dalrivex.DesignAtoms.Canvas
@@ -256,7 +256,7 @@ namespace Dalrivex.DesignAtoms.Canvas
 						sourceStream = GetSourceStream(options);
 					}
 					var format = FileFormatConverter.ToModel(ImageReader.RecognizeFormat(sourceStream));
-					if (Canvas.ItemHandlers.ImageItemHandler.VectorContentSupported(_configuration, format, _externalConverter))
+					if (ImageItemHandler.VectorContentSupported(_configuration, format, _externalConverter))
 					{
 						var destinationSize = GetDestinationSize(options);
 
