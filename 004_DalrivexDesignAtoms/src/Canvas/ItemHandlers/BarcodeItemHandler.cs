@@ -31,6 +31,7 @@ using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
 using PointF = System.Drawing.PointF;
 using RgbColor = Dalrivex.GraphicsMill.RgbColor;
 using SolidBrush = Dalrivex.GraphicsMill.AdvancedDrawing.SolidBrush;
+using xu = Dalrivex.DesignAtoms.ExtensionMethods.ColorExtensionMethods;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {

@@ -378,7 +378,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             if(Item.Mask?.VectorMask != null)
             {
                 Path vectorMaskPath = base.GetClippingPath(dpi, rotate);
-                path = Path.Intersect(path, vectorMaskPath);
+                path = GraphicsMill.AdvancedDrawing.Path.Intersect(path, vectorMaskPath);
             }
 
             return path;
@@ -462,7 +462,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                         pipeline.Add(GetFillShapeDrawer(colorSettings, destImageParams.PixelFormat.ToModel(), profilesProvider, scale, offset));
 
                         ScaleAlpha shapeOpacityTransform = new ScaleAlpha(GetAlphaChannel(dpi, deps2))
-                            { Scale = IsNormalRenderingType() ? Content.Opacity : 1f };
+                            { AlphaRatio = IsNormalRenderingType() ? Content.Opacity : 1f };
                         Transform combiner = Content.GetImageCombiner(destImageParams, colorSettings, profilesProvider, scale, deps2, shapeOpacityTransform, offset, isPreview, isSingleColorContainer);
                         if (combiner != null)
                             pipeline.Add(combiner);

@@ -201,7 +201,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             return fillColor?.GetCopy();
         }
 
-        protected internal virtual void FillShape(Graphics graphics, IRenderingColorSettings colorSettings, PixelFormat destinationPixelFormat, IColorProfilesProvider profilesProvider, bool renderOnPdf)
+        protected internal virtual void FillShape(Graphics graphics, IRenderingColorSettings colorSettings, PixelFormat destinationPixelFormat, IColorProfilesProvider profilesProvider, bool renderOnPdf = false)
         {
             var bounds = this.Bounds;
             // Shapes with zero or negative extent draw nothing.
@@ -231,7 +231,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         }
 
         protected internal void StrokeShape(Graphics graphics, IRenderingColorSettings colorSettings, PixelFormat destinationPixelFormat, 
-            IColorProfilesProvider profilesProvider, bool renderOnPdf)
+            IColorProfilesProvider profilesProvider, bool renderOnPdf = false)
         {
             var bounds = Bounds;
             if (bounds.Width > 0 && bounds.Height > 0)

@@ -41,10 +41,10 @@ namespace Dalrivex.DesignAtoms.Storage.FileCache
             Protect(fileId, isSource);
         }
 
-        public void WriteToStream(string fileId, Action<Stream> action, bool isSource = false)
+        public void WriteToStream(string fileId, Action<Stream> action, bool isPinned = false)
         {
             _storage.WriteToStream(fileId, action);
-            Protect(fileId, isSource);
+            Protect(fileId, isPinned);
         }
 
         public Stream GetReadStream(string fileId, bool isSource = false)

@@ -23,7 +23,7 @@ namespace Dalrivex.DesignAtoms.Storage.FileCache
         /// <summary>
         /// Gives the action a writable stream.
         /// </summary>
-        void WriteToStream(string fileId, Action<Stream> action, bool isSource = false);
+        void WriteToStream(string fileId, Action<Stream> action, bool isPinned = false);
 
         /// <summary>
         /// False if nothing was removed.
