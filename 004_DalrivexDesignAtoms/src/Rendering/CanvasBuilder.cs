@@ -328,46 +328,46 @@ namespace Dalrivex.DesignAtoms.Rendering
         private BoundedTextItem CropMarkGetText(CropMark cropMark, RectangleF bounds, CropMarkText text, string edge)
         {
             var rect = CropMarkGetTextPlacement(cropMark, bounds, text, edge);
-            var textAlignment = TextAlignment.Start;
-            var textVerticalAlignment = TextVerticalAlignment.Start;
+            var textAlignment = TextAlignment.Left;
+            var textVerticalAlignment = TextVerticalAlignment.Top;
             switch (text.Alignment)
             {
-                case CropMarkTextAlignment.Start:
-                    textAlignment = TextAlignment.Start;
+                case CropMarkTextAlignment.Left:
+                    textAlignment = TextAlignment.Left;
                     break;
                 case CropMarkTextAlignment.Center:
                     textAlignment = TextAlignment.Center;
                     break;
-                case CropMarkTextAlignment.End:
-                    textAlignment = TextAlignment.End;
+                case CropMarkTextAlignment.Right:
+                    textAlignment = TextAlignment.Right;
                     break;
                 default:
-                    textAlignment = TextAlignment.Start;
+                    textAlignment = TextAlignment.Left;
                     break;
             }
 
             // Left and right notes are turned 90 degrees so they read along the vertical edge.
-            // Vertical alignment is End on top and right and Start on bottom and left, which moves
+            // Vertical alignment is Bottom on top and right and Top on bottom and left, which moves
             // the text toward the outer side of the page on each edge.
             var angle = 0;
             switch (edge)
             {
                 case "left":
                     angle = 90;
-                    textVerticalAlignment = TextVerticalAlignment.Start;
+                    textVerticalAlignment = TextVerticalAlignment.Top;
                     break;
 
                 case "top":
-                    textVerticalAlignment = TextVerticalAlignment.End;
+                    textVerticalAlignment = TextVerticalAlignment.Bottom;
                     break;
 
                 case "right":
-                    textVerticalAlignment = TextVerticalAlignment.End;
+                    textVerticalAlignment = TextVerticalAlignment.Bottom;
                     angle = 90;
                     break;
 
                 case "bottom":
-                    textVerticalAlignment = TextVerticalAlignment.Start;
+                    textVerticalAlignment = TextVerticalAlignment.Top;
                     break;
             }
 

@@ -195,10 +195,10 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     : AutoLayoutSettings.AutoLayoutOrientation.Vertical;
             }
             layoutSettings.Orientation = orientation.Value;
-            layoutSettings.AnchorPoint = anchorPoint ?? AutoLayoutSettings.AutoLayoutAnchorPoint.LeftTop;
+            layoutSettings.AnchorPoint = anchorPoint ?? AutoLayoutSettings.AutoLayoutAnchorPoint.Start;
             
             // Cases are tried in order: a shared edge or centre along the cross axis picks that
-            // alignment, and Automatic is used only when none line up. Edge is checked before
+            // alignment, and None is used only when none line up. Edge is checked before
             // centre, then the far edge.
             if (alignItems == null)
             {
@@ -206,7 +206,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 {
                     case AutoLayoutSettings.AutoLayoutOrientation.Horizontal
                         when Model.Math.Utils.EqualsOfFloatNumbers(tops.Max(), tops.Min()):
-                        alignItems = AutoLayoutSettings.AutoLayoutAlignItems.Top;
+                        alignItems = AutoLayoutSettings.AutoLayoutAlignItems.Start;
                         break;
                     case AutoLayoutSettings.AutoLayoutOrientation.Horizontal
                         when Model.Math.Utils.EqualsOfFloatNumbers(verticalCenters.Max(), verticalCenters.Min()):
@@ -214,14 +214,14 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                         break;
                     case AutoLayoutSettings.AutoLayoutOrientation.Horizontal
                         when Model.Math.Utils.EqualsOfFloatNumbers(bottoms.Max(), bottoms.Min()):
-                        alignItems = AutoLayoutSettings.AutoLayoutAlignItems.Bottom;
+                        alignItems = AutoLayoutSettings.AutoLayoutAlignItems.End;
                         break;
                     case AutoLayoutSettings.AutoLayoutOrientation.Horizontal:
-                        alignItems = AutoLayoutSettings.AutoLayoutAlignItems.Automatic;
+                        alignItems = AutoLayoutSettings.AutoLayoutAlignItems.None;
                         break;
                     case AutoLayoutSettings.AutoLayoutOrientation.Vertical
                         when Model.Math.Utils.EqualsOfFloatNumbers(lefts.Max(), lefts.Min()):
-                        alignItems = AutoLayoutSettings.AutoLayoutAlignItems.Left;
+                        alignItems = AutoLayoutSettings.AutoLayoutAlignItems.Start;
                         break;
                     case AutoLayoutSettings.AutoLayoutOrientation.Vertical
                         when Model.Math.Utils.EqualsOfFloatNumbers(horizontalCenters.Max(), horizontalCenters.Min()):
@@ -229,10 +229,10 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                         break;
                     case AutoLayoutSettings.AutoLayoutOrientation.Vertical
                         when Model.Math.Utils.EqualsOfFloatNumbers(rights.Max(), rights.Min()):
-                        alignItems = AutoLayoutSettings.AutoLayoutAlignItems.Right;
+                        alignItems = AutoLayoutSettings.AutoLayoutAlignItems.End;
                         break;
                     case AutoLayoutSettings.AutoLayoutOrientation.Vertical:
-                        alignItems = AutoLayoutSettings.AutoLayoutAlignItems.Automatic;
+                        alignItems = AutoLayoutSettings.AutoLayoutAlignItems.None;
                         break;
                 }
             }
@@ -560,7 +560,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
         /// <summary>
         /// Shifts all computed rectangles by one offset so the union of the run lines up with the
-        /// layout's centre or its right or bottom edge along the main axis. LeftTop returns the
+        /// layout's centre or its right or bottom edge along the main axis. Start returns the
         /// list unchanged, because the positions already start at the left or top. Example: run
         /// union centre x 80, layout centre x 100, Center anchor gives dx = -20, so every rectangle
         /// moves 20 to the right.
@@ -571,7 +571,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             {
                 return inputRects;
             }
-            if (anchorPoint == AutoLayoutSettings.AutoLayoutAnchorPoint.LeftTop)
+            if (anchorPoint == AutoLayoutSettings.AutoLayoutAnchorPoint.Start)
             {
                 return inputRects;
             }
@@ -587,13 +587,13 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     {
                         dx = boundsRect.GetCenter().X - layoutRect.GetCenter().X;
                     }
-                    else if (anchorPoint == AutoLayoutSettings.AutoLayoutAnchorPoint.RightBottom)
+                    else if (anchorPoint == AutoLayoutSettings.AutoLayoutAnchorPoint.End)
                     {
                         dx = boundsRect.Right - layoutRect.Right;
                     }
                     else
                     {
-                        // Only Center and RightBottom reach this point, because LeftTop already
+                        // Only Center and End reach this point, because Start already
                         // returned earlier.
                         throw new global::System.Exception(
                             $"Invalid _applyAnchor operation. Orientation: '{orientation}' AnchorPoint: '{anchorPoint}'");
@@ -605,7 +605,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     {
                         dy = boundsRect.GetCenter().Y - layoutRect.GetCenter().Y;
                     }
-                    else if (anchorPoint == AutoLayoutSettings.AutoLayoutAnchorPoint.RightBottom)
+                    else if (anchorPoint == AutoLayoutSettings.AutoLayoutAnchorPoint.End)
                     {
                         dy = boundsRect.Bottom - layoutRect.Bottom;
                     }
@@ -680,7 +680,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
         /// <summary>
         /// Returns the child's axis-aligned bounds, relative to the layout angle, moved so that its
-        /// alignment point lands on currentPoint. With Automatic alignment only the main axis
+        /// alignment point lands on currentPoint. With None alignment only the main axis
         /// moves, so the cross-axis position the child already had is kept.
         /// </summary>
         private RectangleF _getItemHandlerPositionRect(BaseRectangleItemHandler element,
@@ -694,12 +694,12 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             var elementPositionRect = elementRect.Bounds;
             var originPoint = _getOriginalPoint(elementPositionRect, alignItems, orientation);
             var dPoint = currentPoint - originPoint;
-            if (alignItems != AutoLayoutSettings.AutoLayoutAlignItems.Automatic ||
+            if (alignItems != AutoLayoutSettings.AutoLayoutAlignItems.None ||
                 orientation == AutoLayoutSettings.AutoLayoutOrientation.Horizontal)
             {
                 elementPositionRect.X += dPoint.X;
             }
-            if (alignItems != AutoLayoutSettings.AutoLayoutAlignItems.Automatic ||
+            if (alignItems != AutoLayoutSettings.AutoLayoutAlignItems.None ||
                 orientation == AutoLayoutSettings.AutoLayoutOrientation.Vertical)
             {
                 elementPositionRect.Y += dPoint.Y;
@@ -719,7 +719,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         /// <summary>
         /// Returns the point that children align to: the top edge at left, centre or right for a
         /// column, or the left edge at top, centre or bottom for a row. It is pushed along the main
-        /// axis by offset. Automatic uses the same corner as Left or Top.
+        /// axis by offset. None uses the same corner as Start.
         /// </summary>
         private PointF _getOriginalPoint(RectangleF layoutRect,
             AutoLayoutSettings.AutoLayoutAlignItems alignItems, AutoLayoutSettings.AutoLayoutOrientation orientation, float offset = 0)
@@ -727,8 +727,8 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             PointF originPoint;
             if (orientation == AutoLayoutSettings.AutoLayoutOrientation.Vertical)
             {
-                if (alignItems == AutoLayoutSettings.AutoLayoutAlignItems.Left ||
-                    alignItems == AutoLayoutSettings.AutoLayoutAlignItems.Automatic)
+                if (alignItems == AutoLayoutSettings.AutoLayoutAlignItems.Start ||
+                    alignItems == AutoLayoutSettings.AutoLayoutAlignItems.None)
                 {
                     originPoint = new PointF(layoutRect.Left, layoutRect.Top);
                 }
@@ -745,8 +745,8 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             }
             else
             {
-                if (alignItems == AutoLayoutSettings.AutoLayoutAlignItems.Top ||
-                    alignItems == AutoLayoutSettings.AutoLayoutAlignItems.Automatic)
+                if (alignItems == AutoLayoutSettings.AutoLayoutAlignItems.Start ||
+                    alignItems == AutoLayoutSettings.AutoLayoutAlignItems.None)
                 {
                     originPoint = new PointF(layoutRect.Left, layoutRect.Top);
                 }
