@@ -332,13 +332,13 @@ namespace Dalrivex.DesignAtoms.Rendering
             var textVerticalAlignment = TextVerticalAlignment.Top;
             switch (text.Alignment)
             {
-                case CropMarkTextAlignment.Left:
+                case CropMarkTextAlignment.Start:
                     textAlignment = TextAlignment.Left;
                     break;
                 case CropMarkTextAlignment.Center:
                     textAlignment = TextAlignment.Center;
                     break;
-                case CropMarkTextAlignment.Right:
+                case CropMarkTextAlignment.End:
                     textAlignment = TextAlignment.Right;
                     break;
                 default:

@@ -129,6 +129,11 @@ namespace Dalrivex.DesignAtoms.Model
     {
         public RgbColor PreviewColor;
 
+        /// <summary>
+        /// The colour this container's content is output in; null keeps the content's own colours.
+        /// </summary>
+        public Dalrivex.DesignAtoms.Model.Color.Color OutputColor;
+
         public SpotColorContainer() : base()
         {
             RenderingType = RenderingType.Grayscale;
@@ -148,6 +153,7 @@ namespace Dalrivex.DesignAtoms.Model
 
             base.DeepClone(clone, keepIds);
             (clone as SpotColorContainer).PreviewColor = new RgbColor(PreviewColor);
+            (clone as SpotColorContainer).OutputColor = OutputColor;
             return clone;
         }
     }
@@ -161,6 +167,11 @@ namespace Dalrivex.DesignAtoms.Model
         public Dalrivex.DesignAtoms.Model.Items.ImageItem.ImageSource PreviewTextureSource;
 
         public string PreviewTextureName;
+
+        /// <summary>
+        /// The colour this container's content is output in; null keeps the content's own colours.
+        /// </summary>
+        public Dalrivex.DesignAtoms.Model.Color.Color OutputColor;
 
         public TextureContainer() : base()
         {
@@ -176,6 +187,7 @@ namespace Dalrivex.DesignAtoms.Model
 
             base.DeepClone(clone, keepIds);
             (clone as TextureContainer).PreviewTextureName = PreviewTextureName;
+            (clone as TextureContainer).OutputColor = OutputColor;
             (clone as TextureContainer).PreviewTextureSource = PreviewTextureSource?.Clone();
             return clone;
         }

@@ -5,6 +5,11 @@ namespace Dalrivex.DesignAtoms.Model.Items
     /// </summary>
     public class MockupVisualizationPermissions : VisualizationPermissions
     {
+        /// <summary>
+        /// Whether the mockup container is left out of proof images.
+        /// </summary>
+        public bool NoProof { get; set; }
+
         public new MockupVisualizationPermissions Clone()
         {
             return (MockupVisualizationPermissions)MemberwiseClone();

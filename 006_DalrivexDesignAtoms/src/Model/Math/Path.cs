@@ -241,6 +241,33 @@ namespace Dalrivex.DesignAtoms.Model.Math
         }
 
         /// <summary>
+        /// A rectangle with each corner rounded by an elliptic quarter arc of its own radii, given
+        /// in the order top-left, top-right, bottom-right, bottom-left (Width is the horizontal
+        /// radius, Height the vertical one). Null radii give a plain rectangle.
+        /// </summary>
+        public static Path CreateRoundedRectanglePath(RectangleF rectangle, SizeF[] radiuses)
+        {
+            if (radiuses == null)
+                return CreateRectanglePath(rectangle);
+
+            float l = rectangle.Left, t = rectangle.Top, ri = rectangle.Right, b = rectangle.Bottom;
+            SizeF tl = radiuses[0], tr = radiuses[1], br = radiuses[2], bl = radiuses[3];
+            var k = (float)(1 - Kappa);
+            var path = new Path();
+            path.MoveTo(l + tl.Width, t);
+            path.LineTo(ri - tr.Width, t);
+            path.CubicTo(ri - tr.Width * k, t, ri, t + tr.Height * k, ri, t + tr.Height);
+            path.LineTo(ri, b - br.Height);
+            path.CubicTo(ri, b - br.Height * k, ri - br.Width * k, b, ri - br.Width, b);
+            path.LineTo(l + bl.Width, b);
+            path.CubicTo(l + bl.Width * k, b, l, b - bl.Height * k, l, b - bl.Height);
+            path.LineTo(l, t + tl.Height);
+            path.CubicTo(l, t + tl.Height * k, l + tl.Width * k, t, l + tl.Width, t);
+            path.Close();
+            return path;
+        }
+
+        /// <summary>
         /// An ellipse inscribed in the rectangle, made of four cubic Bézier arcs starting at the
         /// rightmost point.
         /// </summary>
