@@ -671,7 +671,7 @@ namespace Dalrivex.DesignAtoms.Canvas
 			{
 				return ResizeInterpolationMode.Default;
 			}
-			return ResizeInterpolationMode.Anisotropic_9_0;
+			return ResizeInterpolationMode.Anisotropic9;
 		}
 
 		private Resize GetResize(IResizeOptions options)
@@ -694,7 +694,7 @@ namespace Dalrivex.DesignAtoms.Canvas
 					{
 						var tempWidth = UnitConverter.ConvertUnitsToPixels(HiresDpi, options.RectWidth.Value, Unit.Inch);
 						var tempHeight = UnitConverter.ConvertUnitsToPixels(HiresDpi, options.RectHeight.Value, Unit.Inch);
-						return new Size(tempWidth, tempHeight);
+						return new Size((int)tempWidth, (int)tempHeight);
 					}
 				}
 			}
@@ -766,7 +766,7 @@ namespace Dalrivex.DesignAtoms.Canvas
 				// A container with no preferred pixel format falls back to 8-bit CMYK.
 				if (_pixelFormat == default(PixelFormat))
 				{
-					_pixelFormat = PixelFormat.Cmyk8;
+					_pixelFormat = PixelFormat.Format32bppCmyk;
 				}
 
 				if (!skipScale)

@@ -50,7 +50,7 @@ namespace Dalrivex.DesignAtoms.Common
             return GetExtension(format.ToString());
         }
 
-        public static string GetImageExtension(ModelFileFormat format)
+        public static string GetImageExtension(this ModelFileFormat format)
         {
             return GetExtension(format.ToString());
         }

@@ -57,6 +57,33 @@ namespace Dalrivex.DesignAtoms.Rendering
         }
 
         /// <summary>
+        /// Sends the item to the processing of its kind; the items of a nested container are
+        /// processed the same way.
+        /// </summary>
+        private void ProcessItem(Item item, CancellationToken cancellationToken)
+        {
+            switch (item)
+            {
+                case TextItem textItem:
+                    ProcessTextItem(textItem);
+                    break;
+                case ImageItem imageItem:
+                    ProcessImageItem(imageItem);
+                    break;
+                case ShapeItem shapeItem:
+                    ProcessShapeItem(shapeItem);
+                    break;
+                case ContainerItem containerItem:
+                    foreach (Item child in containerItem.GraphicsContainer.Items)
+                    {
+                        cancellationToken.ThrowIfCancellationRequested();
+                        ProcessItem(child, cancellationToken);
+                    }
+                    break;
+            }
+        }
+
+        /// <summary>
         /// Brushes and pens are left untouched unless opacity, profile stripping, spot conversion
         /// or a full destination color setup gives something to do.
         /// </summary>
