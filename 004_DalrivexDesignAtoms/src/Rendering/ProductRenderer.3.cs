@@ -85,7 +85,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                 getRenderer = await GetRenderer(containers.Single(), isPreview);
             }
 
-            var canvas = _canvasBuilder.BuildCanvas(surface, printArea, watermarkConfig, new CanvasBuilderSettings { IncludeCropMarks = true, MockupEnabled = false, CanvasType = isPreview ? CanvasType.Preview : CanvasType.PrintArea, IncludeSafetyLines = false, ForceLegacyTextRendering = IsForceLegacyTextRenderingRequired(renderingContext, printAreaConfig) }, containers!, getRenderer!);
+            var canvas = _canvasBuilder.BuildCanvas(surface, printArea, watermarkConfig, new CanvasBuilderSettings { IncludeCropMarks = true, MockupEnabled = false, CanvasType = isPreview ? CanvasType.Proof : CanvasType.Hires, IncludeSafetyLines = false, ForceLegacyTextRendering = IsForceLegacyTextRenderingRequired(renderingContext, printAreaConfig) }, containers!, getRenderer!);
             var offset = _surfaceHandler.GetOffset(surface, printArea);
             // PDF boxes are computed only for PDF output. Other formats pass null.
             var pdfBoxes = Equals(printAreaConfig.FileFormat, FileFormat.Pdf) ? GetPdfBoxes(printArea, offset).ToArray() : null;

@@ -52,7 +52,7 @@ namespace Dalrivex.DesignAtoms.Rendering
 
             resizeMode = resizeMode ?? ResizeMode.Fit;
 
-            var proofImageWidth = Model.Math.Utils.ConvertPointsToPixels(ProofImageDpi, renderBounds.Width);
+            var proofImageWidth = Utils.Units.ConvertPointsToPixels(ProofImageDpi, renderBounds.Width);
             // Rounds up: if the converted pixel width, mapped back to points (pixels * 72 / dpi),
             // falls short of the bounds, one more pixel is added so the image never clips the
             // right edge. E.g. 100.5 pt at 72 dpi gives 100 px, which covers only 100 pt, so it
@@ -62,7 +62,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                 proofImageWidth++;
             }
 
-            var proofImageHeight = Model.Math.Utils.ConvertPointsToPixels(ProofImageDpi, renderBounds.Height);
+            var proofImageHeight = Utils.Units.ConvertPointsToPixels(ProofImageDpi, renderBounds.Height);
             // Same round-up for height, so the bottom edge of the bounds is always covered.
             if (proofImageHeight * 72 / ProofImageDpi < renderBounds.Height)
             {

@@ -168,10 +168,10 @@ namespace Dalrivex.DesignAtoms.Rendering
         private static Rectangle ConvertRectangleInPointsToPixels(float dpi, RectangleF rectangle)
         {
             return new Rectangle(
-                Model.Math.Utils.ConvertPointsToPixels(dpi, rectangle.X),
-                Model.Math.Utils.ConvertPointsToPixels(dpi, rectangle.Y),
-                Model.Math.Utils.ConvertPointsToPixels(dpi, rectangle.Width),
-                Model.Math.Utils.ConvertPointsToPixels(dpi, rectangle.Height));
+                Utils.Units.ConvertPointsToPixels(dpi, rectangle.X),
+                Utils.Units.ConvertPointsToPixels(dpi, rectangle.Y),
+                Utils.Units.ConvertPointsToPixels(dpi, rectangle.Width),
+                Utils.Units.ConvertPointsToPixels(dpi, rectangle.Height));
         }
 
         /// <summary>
@@ -278,7 +278,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                 MockupEnabled = proofConfig?.MockupEnabled ?? false,
                 IncludeSafetyLines = proofConfig?.SafetyLinesEnabled ?? false,
                 Dpi = dpi ?? RenderingConfig.HiResOutputRendering.GetDefault().Dpi ?? ProofImageDpi,
-                CanvasType = isPreview ? CanvasType.Preview : CanvasType.Proof,
+                CanvasType = CanvasType.Proof,
                 ForceLegacyTextRendering = renderingContext.ForceLegacyTextRendering,
                 IncludeSpineAndFoldingLines = proofConfig?.SpineAndFoldingLinesEnabled ?? false
             };
@@ -397,7 +397,7 @@ namespace Dalrivex.DesignAtoms.Rendering
 
             var fileWriter = fileFormat == FileFormat.Pdf && !isPreview && IsPdfRenderDeviceProfileEnabled(hiResOutputRendering)
                 ? new PdfWriter(stream, new OutputIntent { Profile = hiResColorProfile })
-                : ImageWriter.Create(FileFormatConverter.ToGm(fileFormat), stream);
+                : ImageWriter.Create(fileFormat, stream);
 
             SetImageWriterParams(
                 fileWriter,

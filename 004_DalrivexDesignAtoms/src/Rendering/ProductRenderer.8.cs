@@ -220,8 +220,8 @@ namespace Dalrivex.DesignAtoms.Rendering
                                             surface.Height,
                                             renderBounds);
                                         var portionPosition = new Point(
-                                            Model.Math.Utils.ConvertPointsToPixels(resolution, rotatedCropLocation.X),
-                                            Model.Math.Utils.ConvertPointsToPixels(resolution, rotatedCropLocation.Y)
+                                            Utils.Units.ConvertPointsToPixels(resolution, rotatedCropLocation.X),
+                                            Utils.Units.ConvertPointsToPixels(resolution, rotatedCropLocation.Y)
                                         );
                                         bitmapGraphics.DrawImage(printAreaPortion,
                                             portionPosition.X,
