@@ -369,12 +369,12 @@ namespace Dalrivex.DesignAtoms.Configuration
                 if (!_defaultColorOverlayBlendMode.HasValue)
                 {
                     string blendModeStr = GetParameter("DefaultColorOverlayBlendMode");
-                    BlendMode result = BlendMode.Overlay;
+                    BlendMode result = BlendMode.BlendOverlay;
                     // Unknown names fall back to Overlay explicitly, because a failed TryParse
                     // would otherwise leave the enum's zero value.
                     if (blendModeStr != null && !Enum.TryParse(blendModeStr, out result))
                     {
-                        result = BlendMode.Overlay;
+                        result = BlendMode.BlendOverlay;
                     }
 
                     _defaultColorOverlayBlendMode = result;
@@ -639,7 +639,7 @@ namespace Dalrivex.DesignAtoms.Configuration
                 // Vector is the fallback when the value is missing or unrecognised.
                 _pdfTextOutputMode = EnumParser.TryParse<PdfTextOutputMode>(
                     GetParameter("PdfTextOutputMode"),
-                    PdfTextOutputMode.Vector);
+                    PdfTextOutputMode.VectorPath);
                 
                 return _pdfTextOutputMode.Value;
             }

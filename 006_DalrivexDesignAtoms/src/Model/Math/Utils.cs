@@ -104,19 +104,19 @@ namespace Dalrivex.DesignAtoms.Model.Math
             return new SizeF(width * scale, height * scale);
         }
 
-        public static float RoundFloat(float value, int digits)
+        public static float RoundFloat(this float value, int digits)
         {
             return (float)System.Math.Round(value, digits);
         }
 
         /// <summary>
-        /// Multiplies the value by the scale and keeps the result within min and max.
+        /// Multiplies the value by the scale and keeps the result within min and max where they are given.
         /// </summary>
-        public static float ScaleFloat(float value, float scale, float min, float max)
+        public static float ScaleFloat(this float value, float scale, float? min, float? max)
         {
             var result = value * scale;
-            if (result < min) return min;
-            if (result > max) return max;
+            if (result < min) return min.Value;
+            if (result > max) return max.Value;
             return result;
         }
     }
