@@ -150,7 +150,7 @@ namespace Dalrivex.DesignAtoms.ColorManagement
 
             // A device link profile cannot act as a destination on its own, so it is replaced by
             // the source profile of its color space.
-            destinationColorProfile = destinationColorProfile != null && destinationColorProfile.DeviceClass == DeviceClass.Link
+            destinationColorProfile = destinationColorProfile != null && destinationColorProfile.DeviceClass == ColorProfileClass.Link
                 ? GetProfileOrDefault(ColorSpaceConverter.ToModel(destinationColorProfile.ColorSpace), colorSettings.SourceProfiles)
                 : destinationColorProfile;
 
@@ -491,11 +491,11 @@ namespace Dalrivex.DesignAtoms.ColorManagement
             }
 
             /// <summary>
-            /// 397 is a prime factor that mixes the two hashes; null parts add zero.
+            /// 397 is a prime factor that mixes the two hashes; a null profile adds zero.
             /// </summary>
             public override int GetHashCode()
             {
-                return (ColorProfile?.GetHashCode() ?? 0) * 397 ^ (PixelFormat?.GetHashCode() ?? 0);
+                return (ColorProfile?.GetHashCode() ?? 0) * 397 ^ PixelFormat.GetHashCode();
             }
         }
     }
