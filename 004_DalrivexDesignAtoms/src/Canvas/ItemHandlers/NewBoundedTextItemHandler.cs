@@ -269,7 +269,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 			}
 		}
 
-		private static TextWhizz.FirstBaselineOffset FirstBaselineOffsetToTextWhizz(FirstBaselineOffset offset)
+		private static TextWhizz.FirstBaselineOffset FirstBaselineOffsetToTextWhizz(Model.Items.FirstBaselineOffset offset)
 		{
 			switch (offset)
 			{
