@@ -67,7 +67,7 @@ namespace Dalrivex.DesignAtoms.ColorManagement
         {
             // A missing color space counts as CMYK when a profile is picked by color space, but
             // validation still compares against the raw value.
-            var colorSpace = hiResRenderingConfig.ColorSpace ?? Model.Color.ColorSpace.Cmyk;
+            var colorSpace = hiResRenderingConfig.ColorSpace.HasValue ? Dalrivex.DesignAtoms.GmConverters.ColorSpaceConverter.ToModel(hiResRenderingConfig.ColorSpace.Value) : Model.Color.ColorSpace.Cmyk;
             // A named destination profile overrides the color space switch and must agree with the
             // configured color space, or an exception is thrown.
             if (IsTargetDeviceModeEnabled(hiResRenderingConfig))
@@ -125,7 +125,7 @@ namespace Dalrivex.DesignAtoms.ColorManagement
             // If no color space is configured, this stays null, and a loaded profile with any
             // color space fails the comparison below.
             var renderingColorSpace = hiResRenderingConfig.ColorSpace.HasValue
-                ? Dalrivex.DesignAtoms.GmConverters.ColorSpaceConverter.ToGm(hiResRenderingConfig.ColorSpace.Value)
+                ? hiResRenderingConfig.ColorSpace.Value
                 : (Dalrivex.GraphicsMill.ColorSpace?)null;
 
             if (destinationColorSpace != renderingColorSpace)

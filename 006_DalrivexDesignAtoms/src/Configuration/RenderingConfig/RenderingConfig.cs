@@ -151,6 +151,7 @@ namespace Dalrivex.DesignAtoms.Configuration.RenderingConfig
             public string RgbColorProfileName;
             public string GrayscaleColorProfileName;
             public string CmykColorProfileName;
+            public string DestinationColorProfileName;
 
             public PdfFormat PdfFormat;
 
