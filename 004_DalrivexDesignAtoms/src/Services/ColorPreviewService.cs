@@ -73,7 +73,7 @@ namespace Dalrivex.DesignAtoms.Services
             // The cast relies on ConvertColor returning an RgbColor for the RGB plus alpha format.
             previewColor = (RgbColor) _colorManagement.ConvertColor(color,
                 colorSettings,
-                PixelFormat.Rgb | PixelFormat.PlusAlpha,
+                PixelFormat.Format32bppArgb,
                 false);
 
             if (profile != null)
