@@ -1,3 +1,4 @@
+using Dalrivex.DesignAtoms.GmConverters;
 using Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 
 using System.Threading.Tasks;
@@ -67,7 +68,7 @@ namespace Dalrivex.DesignAtoms.ColorManagement
         {
             // A missing color space counts as CMYK when a profile is picked by color space, but
             // validation still compares against the raw value.
-            var colorSpace = hiResRenderingConfig.ColorSpace.HasValue ? Dalrivex.DesignAtoms.GmConverters.ColorSpaceConverter.ToModel(hiResRenderingConfig.ColorSpace.Value) : Model.Color.ColorSpace.Cmyk;
+            var colorSpace = hiResRenderingConfig.ColorSpace?.ToModel() ?? Model.Color.ColorSpace.Cmyk;
             // A named destination profile overrides the color space switch and must agree with the
             // configured color space, or an exception is thrown.
             if (IsTargetDeviceModeEnabled(hiResRenderingConfig))

@@ -636,7 +636,7 @@ namespace Dalrivex.DesignAtoms.Configuration
                 if (_pdfTextOutputMode.HasValue)
                     return _pdfTextOutputMode.Value;
 
-                // Vector is the fallback when the value is missing or unrecognised.
+                // VectorPath is the fallback when the value is missing or unrecognised.
                 _pdfTextOutputMode = EnumParser.TryParse<PdfTextOutputMode>(
                     GetParameter("PdfTextOutputMode"),
                     PdfTextOutputMode.VectorPath);

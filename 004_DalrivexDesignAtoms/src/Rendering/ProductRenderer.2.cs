@@ -22,7 +22,7 @@ namespace Dalrivex.DesignAtoms.Rendering
     using Dalrivex.GraphicsMill.Codecs;
     using Dalrivex.GraphicsMill.Transforms;
     using NLog;
-    using FileFormat = Dalrivex.DesignAtoms.Model.Configuration.FileFormat;
+    using FileFormat = Dalrivex.GraphicsMill.Codecs.FileFormat;
     using PdfTextOutputMode = Dalrivex.DesignAtoms.Model.Configuration.PdfTextOutputMode;
 
     /// <summary>
@@ -634,12 +634,12 @@ namespace Dalrivex.DesignAtoms.Rendering
             RenderingConfig.HiResOutputRendering hiResRendering)
         {
             if (renderingContext.ForceLegacyTextRendering
-                || hiResRendering.PdfTextOutputMode == PdfTextOutputMode.Path)
+                || hiResRendering.PdfTextOutputMode == PdfTextOutputMode.VectorPath)
             {
                 return true;
             }
 
-            return _configuration.PdfTextOutputMode == PdfTextOutputMode.Path;
+            return _configuration.PdfTextOutputMode == PdfTextOutputMode.VectorPath;
         }
 
         private bool IsPdfRenderDeviceProfileEnabled(

@@ -151,6 +151,11 @@ namespace Dalrivex.DesignAtoms.Configuration.RenderingConfig
             public string RgbColorProfileName;
             public string GrayscaleColorProfileName;
             public string CmykColorProfileName;
+
+            /// <summary>
+            /// Names the profile of the target device; when set, hi-res output is converted to it
+            /// instead of the profile picked by color space.
+            /// </summary>
             public string DestinationColorProfileName;
 
             public PdfFormat PdfFormat;
@@ -179,6 +184,7 @@ namespace Dalrivex.DesignAtoms.Configuration.RenderingConfig
                     RgbColorProfileName == s.RgbColorProfileName &&
                     CmykColorProfileName == s.CmykColorProfileName &&
                     GrayscaleColorProfileName == s.GrayscaleColorProfileName &&
+                    DestinationColorProfileName == s.DestinationColorProfileName &&
                     PdfFormat == s.PdfFormat;
 
                 if (resultEquality)
