@@ -491,7 +491,7 @@ namespace Dalrivex.DesignAtoms.ColorManagement
             }
 
             /// <summary>
-            /// 397 is a prime factor that mixes the two hashes; null parts add zero.
+            /// 397 is a prime factor that mixes the two hashes; a null profile adds zero.
             /// </summary>
             public override int GetHashCode()
             {
