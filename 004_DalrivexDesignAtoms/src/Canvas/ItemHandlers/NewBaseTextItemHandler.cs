@@ -49,7 +49,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             item.PropertyChanged += this.UpdateControlPointsHandler;
         }
 
-        public BaseTextItem Item => this.BaseItem as BaseTextItem;
+        public new BaseTextItem Item => base.Item as BaseTextItem;
         public override bool IsEmpty => TextUtils.IsEmpty(this.Item.Text);
 
         protected abstract RectangleF GetBounds();
@@ -179,7 +179,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 // Measuring uses sRGB without device profiles, since colour has no effect on the
                 // geometry.
                 var renderingColorSettings = new RenderingColorSettings(null, null, this._colorManagement.Srgb);
-                var colorPalette = GetColorPalette(renderingColorSettings, Model.Color.PixelFormat.Format64bppPRgba,
+                var colorPalette = GetColorPalette(renderingColorSettings, Model.Color.PixelFormat.Format64bppArgb,
                     ColorProfilesPreloader.Empty, false);
                 return this.RenderForMeasure(viewer, graphics, colorPalette, dpi);
             }
@@ -359,7 +359,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                         this.Item.Font.PostScriptName
                     }
                     };
-                this._logger.ErrorExt(ex, "Exception in SetDefaultStyles Message: " + ex.Message, null, "SetDefaultStyles");
+                _logger.ErrorExt(ex, "Exception in SetDefaultStyles Message: " + ex.Message, null, "SetDefaultStyles");
                 throw;
             }
         }

@@ -64,7 +64,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 		/// </summary>
 		private RectangleF GetBoundedTextRectangle(bool disableExpand)
 		{
-			if (BoundedTextItem.OverflowStrategy != OverflowStrategy.AutoSize)
+			if (BoundedTextItem.OverflowStrategy != OverflowStrategy.ExpandBox)
 			{
 				return BoundedTextItem.TextRectangle;
 			}
@@ -175,17 +175,17 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 				if (this.BoundedTextItem != null)
 				{
 					shapeTextFrame.verticalAlignment = VerticalAlignmentToTextWhizz(BoundedTextItem.VerticalAlignment);
-					if (BoundedTextItem.OverflowStrategy == OverflowStrategy.ClipText)
+					if (BoundedTextItem.OverflowStrategy == OverflowStrategy.Crop)
 					{
 						shapeTextFrame.copyFittingMode = TextWhizz.CopyFittingMode.Clip;
 					}
-					else if (BoundedTextItem.OverflowStrategy == OverflowStrategy.CopyFit)
+					else if (BoundedTextItem.OverflowStrategy == OverflowStrategy.ReduceType)
 					{
 						shapeTextFrame.copyFittingMode = TextWhizz.CopyFittingMode.Scale;
 					}
-					else if (BoundedTextItem.OverflowStrategy == OverflowStrategy.AutoSize)
+					else if (BoundedTextItem.OverflowStrategy == OverflowStrategy.ExpandBox)
 					{
-						// AutoSize grows the frame vertically, anchored on the side matching the
+						// ExpandBox grows the frame vertically, anchored on the side matching the
 						// vertical alignment.
 						shapeTextFrame.autoSizeMode = TextWhizz.AutoSizeMode.Vertical;
 						shapeTextFrame.autoSizeAnchor = VerticalAlignmentToTextWhizzAnchor(BoundedTextItem.VerticalAlignment);
@@ -244,7 +244,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 			{
 				case TextVerticalAlignment.Top:
 					return TextWhizz.VerticalAlignment.Top;
-				case TextVerticalAlignment.Middle:
+				case TextVerticalAlignment.Center:
 					return TextWhizz.VerticalAlignment.Middle;
 				case TextVerticalAlignment.Bottom:
 					return TextWhizz.VerticalAlignment.Bottom;
@@ -260,7 +260,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 			{
 				case TextVerticalAlignment.Top:
 					return TextWhizz.AutoSizeAnchor.Top;
-				case TextVerticalAlignment.Middle:
+				case TextVerticalAlignment.Center:
 					return TextWhizz.AutoSizeAnchor.Middle;
 				case TextVerticalAlignment.Bottom:
 					return TextWhizz.AutoSizeAnchor.Bottom;
@@ -273,22 +273,22 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 		{
 			switch (offset)
 			{
-				case FirstBaselineOffset.AscentOffset:
+				case Model.Items.FirstBaselineOffset.AscenderHeight:
 					return TextWhizz.FirstBaselineOffset.Ascent;
 
-				case FirstBaselineOffset.LineHeightOffset:
+				case Model.Items.FirstBaselineOffset.LineHeight:
 					return TextWhizz.FirstBaselineOffset.LineHeight;
 
-				case FirstBaselineOffset.XHeightOffset:
+				case Model.Items.FirstBaselineOffset.XHeight:
 					return TextWhizz.FirstBaselineOffset.XHeight;
 
-				case FirstBaselineOffset.EmHeightAscentOffset:
+				case Model.Items.FirstBaselineOffset.EmHeightAscent:
 					return TextWhizz.FirstBaselineOffset.EmHeightAscent;
 
-				case FirstBaselineOffset.CapHeightOffset:
+				case Model.Items.FirstBaselineOffset.CapHeight:
 					return TextWhizz.FirstBaselineOffset.CapHeight;
 
-				case FirstBaselineOffset.LeadingOffset:
+				case Model.Items.FirstBaselineOffset.Leading:
 					return TextWhizz.FirstBaselineOffset.Leading;
 
 				default:

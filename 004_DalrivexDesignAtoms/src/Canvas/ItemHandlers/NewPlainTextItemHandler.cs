@@ -15,6 +15,7 @@ using Dalrivex.TextWhizz;
 using Dalrivex.TextWhizz.Shaping;
 using Graphics = Dalrivex.GraphicsMill.AdvancedDrawing.Graphics;
 using PointF = System.Drawing.PointF;
+using TextOrientation = Dalrivex.TextWhizz.TextOrientation;
 
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers

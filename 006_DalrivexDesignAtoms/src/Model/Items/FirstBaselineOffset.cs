@@ -10,6 +10,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
         XHeight,
         LineHeight,
         Leading,
-        Fixed
+        Fixed,
+        EmHeightAscent
     }
 }
