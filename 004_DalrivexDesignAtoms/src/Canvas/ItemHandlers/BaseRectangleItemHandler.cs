@@ -286,7 +286,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             return path;
         }
 
-        protected Path GetTransformedVectorMask(Transform transform, PointF controlCenter, bool rotate)
+        protected Path GetTransformedVectorMask(Transform transform, PointF controlCenter, bool rotate = true)
         {
             // The mask is cloned so the item's stored mask is never changed.
             var vectorMask = (Path)Item.Mask.VectorMask.Clone();

@@ -895,7 +895,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             var maxFontSize = TextUtils.GetMaxFontSize(this, IsFormatted);
             // An estimate of the largest glyph side: 15 times the largest font size, in pixels at
             // the given dpi.
-            return dpi.ConvertPointsToPixels((float) 15 * maxFontSize);
+            return (int)dpi.ConvertPointsToPixels((float) 15 * maxFontSize);
         }
 
         private RotatedRectangleF GetDrawingRectangle(float dpi = 72)
@@ -1087,12 +1087,12 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             Func<Dictionary<string, string[]>, bool> convert = styles =>
             {
                 var color = ColorUtils.ParseGmXmlColor(styles, string.Empty);
-                if (color == null || isPreview && color.ColorSpace == GraphicsMill.ColorSpace.Undefined)
+                if (color == null || isPreview && color.ColorSpace == GraphicsMill.ColorSpace.Unknown)
                 {
                     return false;
                 }
 
-                if (renderOnPdf && color.ColorSpace == GraphicsMill.ColorSpace.Pantone)
+                if (renderOnPdf && color.ColorSpace == GraphicsMill.ColorSpace.Spot)
                 {
                     return false;
                 }
@@ -1102,7 +1102,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     : _colorManagement.ConvertColor(color, colorSettings, destinationPixelFormat, renderOnPdf);
                 styles["color"] = new[] {ColorUtils.ConvertToGmXmlColor(convertedColor)};
 
-                if (color.ColorSpace == GraphicsMill.ColorSpace.Pantone)
+                if (color.ColorSpace == GraphicsMill.ColorSpace.Spot)
                 {
                     styles.Remove("ink-name");
                     styles.Remove("ink-solidity");

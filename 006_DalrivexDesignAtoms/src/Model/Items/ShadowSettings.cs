@@ -14,9 +14,9 @@ namespace Dalrivex.DesignAtoms.Model.Items
 
         public float Angle { get; set; }
 
-        public float Distance { get; set; }
+        public float? Distance { get; set; }
 
-        public float Size { get; set; }
+        public float? Size { get; set; }
 
         public ShadowSettings Clone()
         {
@@ -27,8 +27,16 @@ namespace Dalrivex.DesignAtoms.Model.Items
         {
             return Equals(Color, other.Color)
                 && Model.Math.Utils.EqualsOfFloatNumbers(Angle, other.Angle)
-                && Model.Math.Utils.EqualsOfFloatNumbers(Distance, other.Distance)
-                && Model.Math.Utils.EqualsOfFloatNumbers(Size, other.Size);
+                && EqualsOfOptionalFloats(Distance, other.Distance)
+                && EqualsOfOptionalFloats(Size, other.Size);
+        }
+
+        /// <summary>
+        /// Two unset values are equal; a set value equals only a set value within the tolerance.
+        /// </summary>
+        private static bool EqualsOfOptionalFloats(float? a, float? b)
+        {
+            return a.HasValue == b.HasValue && (!a.HasValue || Model.Math.Utils.EqualsOfFloatNumbers(a.Value, b.Value));
         }
 
         public override bool Equals(object obj)
