@@ -244,7 +244,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         /// on a normal layer the item opacity scales its alpha.
         /// </summary>
         protected Color GetDestinationColor(Color color, IColorProfilesProvider profilesProvider, IRenderingColorSettings colorSettings,
-            PixelFormat destinationPixelFormat, float opacity, bool renderOnPdf)
+            PixelFormat? destinationPixelFormat, float opacity, bool renderOnPdf)
         {
             if (color == null)
                 return null;
