@@ -160,6 +160,11 @@ namespace Dalrivex.DesignAtoms.Configuration.RenderingConfig
 
             public PdfFormat PdfFormat;
 
+            /// <summary>
+            /// How text is written into PDF output; null leaves it to the application setting.
+            /// </summary>
+            public Model.Configuration.PdfTextOutputMode? PdfTextOutputMode;
+
             public float? Dpi = 300;
 
             public int? JpegCompressionQuality = 90;
@@ -185,6 +190,7 @@ namespace Dalrivex.DesignAtoms.Configuration.RenderingConfig
                     CmykColorProfileName == s.CmykColorProfileName &&
                     GrayscaleColorProfileName == s.GrayscaleColorProfileName &&
                     DestinationColorProfileName == s.DestinationColorProfileName &&
+                    PdfTextOutputMode == s.PdfTextOutputMode &&
                     PdfFormat == s.PdfFormat;
 
                 if (resultEquality)
