@@ -70,6 +70,15 @@ namespace Dalrivex.DesignAtoms.Model
         public Surface ParentSurface;
 
         /// <summary>
+        /// True when no under or over container holds an item.
+        /// </summary>
+        public bool IsEmptyMockup()
+        {
+            return (UnderContainers == null || UnderContainers.All(c => !c.Items.Any()))
+                && (OverContainers == null || OverContainers.All(c => !c.Items.Any()));
+        }
+
+        /// <summary>
         /// Containers are added to the clone's collections, so its handlers reparent them and reset
         /// wrapping in the over containers.
         /// </summary>
