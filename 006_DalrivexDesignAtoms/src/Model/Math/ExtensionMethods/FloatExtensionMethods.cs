@@ -32,11 +32,6 @@ namespace Dalrivex.DesignAtoms.Model.Math.ExtensionMethods
             return Utils.ConvertDegreeToRadian(angle);
         }
 
-        public static float ScaleFloat(this float value, float scale, float min, float max)
-        {
-            return Utils.ScaleFloat(value, scale, min, max);
-        }
-
         public static double ConvertRadianToDegree(this double angle)
         {
             return angle * 180.0 / System.Math.PI;
