@@ -37,6 +37,8 @@ using ColorSpace = Dalrivex.DesignAtoms.Model.Color.ColorSpace;
 using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
 using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
+using FileFormat = Dalrivex.DesignAtoms.Model.Configuration.FileFormat;
+using RgbColor = Dalrivex.GraphicsMill.RgbColor;
 
 namespace Dalrivex.DesignAtoms.Canvas
 {
@@ -159,7 +161,7 @@ namespace Dalrivex.DesignAtoms.Canvas
 					}
 
 				}
-				catch (Exception)
+				catch (global::System.Exception)
 				{
 					// A failed render must not leave a partial file under this id, or the
 					// cache-hit check above would return it on the next call.
@@ -254,7 +256,7 @@ namespace Dalrivex.DesignAtoms.Canvas
 						sourceStream = GetSourceStream(options);
 					}
 					var format = FileFormatConverter.ToModel(ImageReader.RecognizeFormat(sourceStream));
-					if (Canvas.ItemHandlers.ImageItemHandler.VectorContentSupported(_configuration, format, _externalConverter))
+					if (ImageItemHandler.VectorContentSupported(_configuration, format, _externalConverter))
 					{
 						var destinationSize = GetDestinationSize(options);
 
@@ -560,7 +562,7 @@ namespace Dalrivex.DesignAtoms.Canvas
 					pipeline.Run();
 				}
 			}
-			catch (Exception ex)
+			catch (global::System.Exception ex)
 			{
 				_logger.ErrorExt(ex, "Exception in WriteThumbnail: " + ex.Message);
 				throw;
@@ -669,7 +671,7 @@ namespace Dalrivex.DesignAtoms.Canvas
 			{
 				return ResizeInterpolationMode.Default;
 			}
-			return ResizeInterpolationMode.Anisotropic_9_0;
+			return ResizeInterpolationMode.Anisotropic9;
 		}
 
 		private Resize GetResize(IResizeOptions options)
@@ -692,7 +694,7 @@ namespace Dalrivex.DesignAtoms.Canvas
 					{
 						var tempWidth = UnitConverter.ConvertUnitsToPixels(HiresDpi, options.RectWidth.Value, Unit.Inch);
 						var tempHeight = UnitConverter.ConvertUnitsToPixels(HiresDpi, options.RectHeight.Value, Unit.Inch);
-						return new Size(tempWidth, tempHeight);
+						return new Size((int)tempWidth, (int)tempHeight);
 					}
 				}
 			}
@@ -764,7 +766,7 @@ namespace Dalrivex.DesignAtoms.Canvas
 				// A container with no preferred pixel format falls back to 8-bit CMYK.
 				if (_pixelFormat == default(PixelFormat))
 				{
-					_pixelFormat = PixelFormat.Cmyk8;
+					_pixelFormat = PixelFormat.Format32bppCmyk;
 				}
 
 				if (!skipScale)

@@ -22,6 +22,8 @@ namespace Dalrivex.DesignAtoms.Rendering
     using Dalrivex.GraphicsMill.Codecs;
     using Dalrivex.GraphicsMill.Transforms;
     using NLog;
+    using FileFormat = Dalrivex.GraphicsMill.Codecs.FileFormat;
+    using PdfTextOutputMode = Dalrivex.DesignAtoms.Model.Configuration.PdfTextOutputMode;
 
     /// <summary>
     /// Renders images and prints at high resolutions for later printing of the final design on a material.
@@ -337,7 +339,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (global::System.Exception ex)
                 {
                     // Deletion is attempted even if the file was never created; the original
                     // exception is then rethrown unchanged.
@@ -632,12 +634,12 @@ namespace Dalrivex.DesignAtoms.Rendering
             RenderingConfig.HiResOutputRendering hiResRendering)
         {
             if (renderingContext.ForceLegacyTextRendering
-                || hiResRendering.PdfTextOutputMode == PdfTextOutputMode.Path)
+                || hiResRendering.PdfTextOutputMode == PdfTextOutputMode.VectorPath)
             {
                 return true;
             }
 
-            return _configuration.PdfTextOutputMode == PdfTextOutputMode.Path;
+            return _configuration.PdfTextOutputMode == PdfTextOutputMode.VectorPath;
         }
 
         private bool IsPdfRenderDeviceProfileEnabled(

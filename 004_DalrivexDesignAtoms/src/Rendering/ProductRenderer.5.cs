@@ -26,9 +26,7 @@ using Dalrivex.GraphicsMill.Codecs;
 using Dalrivex.GraphicsMill.Transforms;
 using Bitmap = Dalrivex.GraphicsMill.Bitmap;
 using Color = Dalrivex.GraphicsMill.Color;
-using RgbProfile = Dalrivex.GraphicsMill.RgbProfile;
-using TextDrawingMode = Dalrivex.DesignAtoms.Model.Items.TextDrawingMode;
-using FileFormat = Dalrivex.DesignAtoms.Model.Configuration.FileFormat;
+using FileFormat = Dalrivex.GraphicsMill.Codecs.FileFormat;
 using Item = Dalrivex.DesignAtoms.Model.Items.Item;
 
 namespace Dalrivex.DesignAtoms.Rendering
@@ -170,10 +168,10 @@ namespace Dalrivex.DesignAtoms.Rendering
         private static Rectangle ConvertRectangleInPointsToPixels(float dpi, RectangleF rectangle)
         {
             return new Rectangle(
-                Model.Math.Utils.ConvertPointsToPixels(dpi, rectangle.X),
-                Model.Math.Utils.ConvertPointsToPixels(dpi, rectangle.Y),
-                Model.Math.Utils.ConvertPointsToPixels(dpi, rectangle.Width),
-                Model.Math.Utils.ConvertPointsToPixels(dpi, rectangle.Height));
+                Utils.Units.ConvertPointsToPixels(dpi, rectangle.X),
+                Utils.Units.ConvertPointsToPixels(dpi, rectangle.Y),
+                Utils.Units.ConvertPointsToPixels(dpi, rectangle.Width),
+                Utils.Units.ConvertPointsToPixels(dpi, rectangle.Height));
         }
 
         /// <summary>
@@ -280,7 +278,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                 MockupEnabled = proofConfig?.MockupEnabled ?? false,
                 IncludeSafetyLines = proofConfig?.SafetyLinesEnabled ?? false,
                 Dpi = dpi ?? RenderingConfig.HiResOutputRendering.GetDefault().Dpi ?? ProofImageDpi,
-                CanvasType = isPreview ? CanvasType.Preview : CanvasType.Proof,
+                CanvasType = CanvasType.Proof,
                 ForceLegacyTextRendering = renderingContext.ForceLegacyTextRendering,
                 IncludeSpineAndFoldingLines = proofConfig?.SpineAndFoldingLinesEnabled ?? false
             };
@@ -399,7 +397,7 @@ namespace Dalrivex.DesignAtoms.Rendering
 
             var fileWriter = fileFormat == FileFormat.Pdf && !isPreview && IsPdfRenderDeviceProfileEnabled(hiResOutputRendering)
                 ? new PdfWriter(stream, new OutputIntent { Profile = hiResColorProfile })
-                : ImageWriter.Create(FileFormatConverter.ToGm(fileFormat), stream);
+                : ImageWriter.Create(fileFormat, stream);
 
             SetImageWriterParams(
                 fileWriter,

@@ -15,6 +15,7 @@ using Dalrivex.GraphicsMill.Codecs;
 using Dalrivex.GraphicsMill.Transforms;
 using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.DesignAtoms.Model.Math;
+using Dalrivex.DesignAtoms.Model.Math.ExtensionMethods;
 using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.ColorManagement;
 using NLog;
@@ -26,7 +27,6 @@ using Dalrivex.DesignAtoms.Canvas;
 using Dalrivex.DesignAtoms.Canvas.ItemHandlers;
 using Dalrivex.DesignAtoms.Rendering.RenderingTask;
 using Dalrivex.DesignAtoms.Storage.FileCache;
-using Dalrivex.GraphicsMill.Transforms.DitheringOptions;
 using Path = Dalrivex.DesignAtoms.Model.Math.Path;
 using SystemColor = System.Drawing.Color;
 using DesignAtomsColor = Dalrivex.DesignAtoms.Model.Color.Color;
@@ -36,8 +36,10 @@ using Bitmap = Dalrivex.GraphicsMill.Bitmap;
 using SolidBrush = Dalrivex.GraphicsMill.AdvancedDrawing.SolidBrush;
 using RectangleF = System.Drawing.RectangleF;
 using ColorSpace = Dalrivex.DesignAtoms.Model.Color.ColorSpace;
-using FileFormat = Dalrivex.DesignAtoms.Model.Configuration.FileFormat;
+using FileFormat = Dalrivex.GraphicsMill.Codecs.FileFormat;
 using ColorProfile = Dalrivex.GraphicsMill.ColorProfile;
+using ImageItem = Dalrivex.DesignAtoms.Model.Items.ImageItem;
+using Item = Dalrivex.DesignAtoms.Model.Items.Item;
 
 namespace Dalrivex.DesignAtoms.Rendering
 {
@@ -120,7 +122,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                     var source = textureContainer.PreviewTextureSource;
                     // Local sources load from disk by full path, and all others are read from the
                     // file cache by storage ID.
-                    if (source.Type == ImageItem.ImageSource.SourceType.Local)
+                    if (source.Type == ImageItem.ImageSource.SourceType.File)
                     {
                         return new Bitmap(source.FileSource.FullName);
                     }
@@ -267,7 +269,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                 }
                 _renderingNotifier?.OnRenderingBegin(state);
             }
-            catch (Exception e)
+            catch (global::System.Exception e)
             {
                 _logger.ErrorExt(e, "Caught exception from rendering notifier for OnRenderingBegin event.", null, "OnRenderingBegin");
             }
@@ -279,7 +281,7 @@ namespace Dalrivex.DesignAtoms.Rendering
             {
                 _renderingNotifier?.OnRenderedPrintArea(state, width, height, dpi);
             }
-            catch (Exception e)
+            catch (global::System.Exception e)
             {
                 _logger.ErrorExt(e, "Caught exception from rendering notifier for OnRenderedPrintArea event.", null, "OnRenderedPrintArea");
             }
@@ -291,7 +293,7 @@ namespace Dalrivex.DesignAtoms.Rendering
             {
                 _renderingNotifier?.OnRenderedFile(state, length);
             }
-            catch (Exception e)
+            catch (global::System.Exception e)
             {
                 _logger.ErrorExt(e, "Caught exception from rendering notifier for OnRenderedFile event.", null, "OnRenderedFile");
             }
@@ -303,7 +305,7 @@ namespace Dalrivex.DesignAtoms.Rendering
             {
                 _renderingNotifier?.OnRenderingEnd(state);
             }
-            catch (Exception e)
+            catch (global::System.Exception e)
             {
                 _logger.ErrorExt(e, "Caught exception from rendering notifier for OnRenderingEnd event.", null, "OnRenderingEnd");
             }

@@ -20,8 +20,9 @@ using Dalrivex.GraphicsMill.Codecs;
 using Dalrivex.GraphicsMill.Transforms;
 using NLog;
 using Bitmap = Dalrivex.GraphicsMill.Bitmap;
-using Rectangle = Dalrivex.GraphicsMill.Rectangle;
 using ResizeInterpolationMode = Dalrivex.DesignAtoms.Configuration.RenderingConfig.ResizeInterpolationMode;
+using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
+using FlipType = Dalrivex.DesignAtoms.Configuration.RenderingConfig.FlipType;
 
 namespace Dalrivex.DesignAtoms.Rendering
 {
@@ -70,7 +71,7 @@ namespace Dalrivex.DesignAtoms.Rendering
             IColorProfilesProvider colorProfilesProvider = await CreateColorProfilesProvider(surface).ConfigureAwait(false);
             bool proofImageMockupEnabled = proofConfig.MockupEnabled.GetValueOrDefault();
 
-            var transformParams = new WorkspaceTransformParams(FlipType.Unmodified,
+            var transformParams = new WorkspaceTransformParams(FlipType.None,
                 NormalizeRotateMode(proofConfig.RotateMode, surface.RotateAngle));
 
 
@@ -219,8 +220,8 @@ namespace Dalrivex.DesignAtoms.Rendering
                                             surface.Height,
                                             renderBounds);
                                         var portionPosition = new Point(
-                                            Model.Math.Utils.ConvertPointsToPixels(resolution, rotatedCropLocation.X),
-                                            Model.Math.Utils.ConvertPointsToPixels(resolution, rotatedCropLocation.Y)
+                                            Utils.Units.ConvertPointsToPixels(resolution, rotatedCropLocation.X),
+                                            Utils.Units.ConvertPointsToPixels(resolution, rotatedCropLocation.Y)
                                         );
                                         bitmapGraphics.DrawImage(printAreaPortion,
                                             portionPosition.X,
@@ -356,7 +357,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                     }
 
                 }
-                catch (Exception)
+                catch (global::System.Exception)
                 {
                     // A partly written temporary file is removed on any failure, then the
                     // exception is rethrown unchanged.

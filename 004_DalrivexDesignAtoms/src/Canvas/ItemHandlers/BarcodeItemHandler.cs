@@ -31,6 +31,7 @@ using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
 using PointF = System.Drawing.PointF;
 using RgbColor = Dalrivex.GraphicsMill.RgbColor;
 using SolidBrush = Dalrivex.GraphicsMill.AdvancedDrawing.SolidBrush;
+using xu = Dalrivex.DesignAtoms.ExtensionMethods.ColorExtensionMethods;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {
@@ -423,7 +424,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     },
                     isPinned: false);
                 }
-                catch (Exception e)
+                catch (global::System.Exception e)
                 {
                     // A partly written cache entry is deleted so that a later FileExists check
                     // does not treat it as a finished image.

@@ -152,7 +152,18 @@ namespace Dalrivex.DesignAtoms.Configuration.RenderingConfig
             public string GrayscaleColorProfileName;
             public string CmykColorProfileName;
 
+            /// <summary>
+            /// Names the profile of the target device; when set, hi-res output is converted to it
+            /// instead of the profile picked by color space.
+            /// </summary>
+            public string DestinationColorProfileName;
+
             public PdfFormat PdfFormat;
+
+            /// <summary>
+            /// How text is written into PDF output; null leaves it to the application setting.
+            /// </summary>
+            public Model.Configuration.PdfTextOutputMode? PdfTextOutputMode;
 
             public float? Dpi = 300;
 
@@ -178,6 +189,8 @@ namespace Dalrivex.DesignAtoms.Configuration.RenderingConfig
                     RgbColorProfileName == s.RgbColorProfileName &&
                     CmykColorProfileName == s.CmykColorProfileName &&
                     GrayscaleColorProfileName == s.GrayscaleColorProfileName &&
+                    DestinationColorProfileName == s.DestinationColorProfileName &&
+                    PdfTextOutputMode == s.PdfTextOutputMode &&
                     PdfFormat == s.PdfFormat;
 
                 if (resultEquality)
