@@ -748,3 +748,110 @@ namespace Dalrivex.GraphicsMill.Transforms
         }
     }
 }
+
+namespace Dalrivex.GraphicsMill.Transforms
+{
+    /// <summary>Maps the image's pixels by an affine matrix onto a canvas of the transformed bounds, filled with the background colour.</summary>
+    public sealed class MatrixTransform : Transform
+    {
+        public MatrixTransform()
+            : base("MatrixTransform")
+        {
+            InterpolationMode = InterpolationMode.Medium;
+        }
+
+        public Matrix Matrix { get; set; }
+
+        public InterpolationMode InterpolationMode { get; set; }
+
+        public Color BackgroundColor { get; set; }
+
+        internal override Bitmap Process(Bitmap source)
+        {
+            Bitmap image = TransformHelper.Direct(source);
+            Matrix matrix = Matrix == null ? new Matrix() : (Matrix)Matrix.Clone();
+            PointF[] corners = { new PointF(0, 0), new PointF(image.Width, 0), new PointF(0, image.Height), new PointF(image.Width, image.Height) };
+            matrix.TransformPoints(corners);
+            double minX = double.MaxValue, minY = double.MaxValue, maxX = double.MinValue, maxY = double.MinValue;
+            foreach (PointF p in corners)
+            {
+                minX = Math.Min(minX, p.X); minY = Math.Min(minY, p.Y);
+                maxX = Math.Max(maxX, p.X); maxY = Math.Max(maxY, p.Y);
+            }
+            int width = Math.Max(1, (int)Math.Round(maxX - minX));
+            int height = Math.Max(1, (int)Math.Round(maxY - minY));
+            Bitmap result = TransformHelper.CreateLike(image, width, height, image.PixelFormat);
+            if (BackgroundColor != null)
+                result.Fill(BackgroundColor);
+
+            // Each destination pixel centre is mapped back through the inverse matrix into the source.
+            Matrix inverse = (Matrix)matrix.Clone();
+            inverse.Invert();
+            float[] e = inverse.Elements;
+            bool nearest = InterpolationMode == InterpolationMode.NearestNeighbor;
+            PixelAccess from = new PixelAccess(image);
+            PixelAccess to = new PixelAccess(result);
+            int channels = from.Channels;
+            ushort[] p00 = new ushort[channels], p01 = new ushort[channels], p10 = new ushort[channels], p11 = new ushort[channels], output = new ushort[channels];
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                {
+                    double dx = x + 0.5 + minX, dy = y + 0.5 + minY;
+                    double sx = dx * e[0] + dy * e[2] + e[4], sy = dx * e[1] + dy * e[3] + e[5];
+                    if (sx < 0 || sy < 0 || sx >= image.Width || sy >= image.Height)
+                        continue;
+                    if (nearest)
+                    {
+                        from.Get((int)sx, (int)sy, output);
+                    }
+                    else
+                    {
+                        double fx0 = sx - 0.5, fy0 = sy - 0.5;
+                        int x0 = Clamp((int)Math.Floor(fx0), image.Width), y0 = Clamp((int)Math.Floor(fy0), image.Height);
+                        int x1 = Clamp(x0 + 1, image.Width), y1 = Clamp(y0 + 1, image.Height);
+                        double fx = Math.Max(0, Math.Min(1, fx0 - Math.Floor(fx0))), fy = Math.Max(0, Math.Min(1, fy0 - Math.Floor(fy0)));
+                        from.Get(x0, y0, p00); from.Get(x1, y0, p01); from.Get(x0, y1, p10); from.Get(x1, y1, p11);
+                        for (int c = 0; c < channels; c++)
+                        {
+                            double top = p00[c] + (p01[c] - p00[c]) * fx;
+                            double bottom = p10[c] + (p11[c] - p10[c]) * fx;
+                            output[c] = (ushort)Math.Round(top + (bottom - top) * fy);
+                        }
+                    }
+                    to.Set(x, y, output);
+                }
+            GC.KeepAlive(image);
+            if (!ReferenceEquals(image, source))
+                image.Dispose();
+            return result;
+        }
+
+        private static int Clamp(int value, int size)
+        {
+            return value < 0 ? 0 : value >= size ? size - 1 : value;
+        }
+    }
+
+    /// <summary>Passes the image on unchanged with its resolution set.</summary>
+    public sealed class ResolutionModifier : Transform
+    {
+        public ResolutionModifier(float dpiX, float dpiY)
+            : base("ResolutionModifier")
+        {
+            DpiX = dpiX;
+            DpiY = dpiY;
+        }
+
+        public float DpiX { get; set; }
+
+        public float DpiY { get; set; }
+
+        internal override Bitmap Process(Bitmap image)
+        {
+            Bitmap result = new Bitmap(image);
+            result.DpiX = DpiX;
+            result.DpiY = DpiY;
+            return result;
+        }
+    }
+}
