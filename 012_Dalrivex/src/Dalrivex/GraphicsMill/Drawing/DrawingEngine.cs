@@ -47,6 +47,16 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 
         /// <summary>Gets or sets the alignment of the text about the position.</summary>
         public TextAlignment Alignment { get; set; }
+
+        /// <summary>Gets or sets whether a line is drawn under the text.</summary>
+        public bool Underline
+        {
+            get { return CharStyle.Underline; }
+            set { CharStyle.Underline = value; }
+        }
+
+        /// <summary>Gets or sets whether the characters stand one under another, centred on the position.</summary>
+        public bool Vertical { get; set; }
     }
 
     public partial class Text
@@ -84,15 +94,45 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
                 return arc;
             }
             GraphicsPath path = new GraphicsPath();
-            path.AddString(String ?? string.Empty, family, (int)System.Drawing.FontStyle.Regular, emSize, new PointF(0, -ascent), StringFormat.GenericTypographic);
             PlainText plain = this as PlainText;
+            if (plain != null && plain.Vertical)
+            {
+                // Each character is centred on x = 0 and set one line below the one before.
+                float lineHeight = emSize * family.GetLineSpacing(System.Drawing.FontStyle.Regular) / family.GetEmHeight(System.Drawing.FontStyle.Regular);
+                string chars = String ?? string.Empty;
+                for (int i = 0; i < chars.Length; i++)
+                {
+                    using (GraphicsPath glyph = new GraphicsPath())
+                    {
+                        glyph.AddString(chars.Substring(i, 1), family, (int)System.Drawing.FontStyle.Regular, emSize, new PointF(0, -ascent + i * lineHeight), StringFormat.GenericTypographic);
+                        if (glyph.PointCount == 0)
+                            continue;
+                        RectangleF glyphBounds = glyph.GetBounds();
+                        glyph.Transform(new System.Drawing.Drawing2D.Matrix(1, 0, 0, 1, -glyphBounds.X - glyphBounds.Width / 2, 0));
+                        path.AddPath(glyph, false);
+                    }
+                }
+            }
+            else
+                path.AddString(String ?? string.Empty, family, (int)System.Drawing.FontStyle.Regular, emSize, new PointF(0, -ascent), StringFormat.GenericTypographic);
+            if (CharStyle.Underline && path.PointCount > 0)
+            {
+                // The underline runs under the glyphs a tenth of the em below the baseline, a twentieth of the em thick;
+                // vertical text gets it down its right side.
+                RectangleF glyphs = path.GetBounds();
+                float offset = emSize / 10, thickness = Math.Max(1f, emSize / 20);
+                if (plain != null && plain.Vertical)
+                    path.AddRectangle(new RectangleF(glyphs.Right + offset, glyphs.Top, thickness, glyphs.Height));
+                else
+                    path.AddRectangle(new RectangleF(glyphs.Left, offset, glyphs.Width, thickness));
+            }
             if (plain != null)
             {
                 RectangleF bounds = path.PointCount == 0 ? RectangleF.Empty : path.GetBounds();
                 float dx = plain.Position.X;
-                if (plain.Alignment == TextAlignment.Center)
+                if (!plain.Vertical && plain.Alignment == TextAlignment.Center)
                     dx -= bounds.Width / 2;
-                else if (plain.Alignment == TextAlignment.Right)
+                else if (!plain.Vertical && plain.Alignment == TextAlignment.Right)
                     dx -= bounds.Width;
                 path.Transform(new System.Drawing.Drawing2D.Matrix(1, 0, 0, 1, dx, plain.Position.Y));
             }
