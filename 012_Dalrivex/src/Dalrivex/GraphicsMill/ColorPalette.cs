@@ -6,7 +6,7 @@ namespace Dalrivex.GraphicsMill
 {
     /// <summary>An ordered list of colours that the pixels of an indexed image refer to.</summary>
     [Serializable]
-    public class ColorPalette : List<Color>, ICloneable
+    public class ColorPalette : List<Color>, ICloneable, IDisposable
     {
         public ColorPalette()
         {
@@ -64,6 +64,11 @@ namespace Dalrivex.GraphicsMill
         public object Clone()
         {
             return new ColorPalette(this.Select(c => (Color)c.Clone()));
+        }
+
+        /// <summary>Ends the palette's use; its colours are managed values that images made with it go on sharing, so nothing is released.</summary>
+        public void Dispose()
+        {
         }
     }
 }

@@ -52,6 +52,14 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             this._aliases = aliases;
         }
 
+        /// <summary>
+        /// Creates the description of a font known by its names only; it has no aliases.
+        /// </summary>
+        public FontInfo(String postscriptName, String family, String style, String fullName)
+            : this(postscriptName, family, style, fullName, new ReadOnlyCollection<String>(new String[0]))
+        {
+        }
+
         #endregion
 
 

@@ -192,6 +192,12 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             ApplyTransform(new System.Drawing.Drawing2D.Matrix(1, 0, 0, 1, dx, dy));
         }
 
+        /// <summary>Scales every point of the path about the origin by the factors.</summary>
+        public void Scale(float sx, float sy)
+        {
+            ApplyTransform(new System.Drawing.Drawing2D.Matrix(sx, 0, 0, sy, 0, 0));
+        }
+
         /// <summary>Transforms every point of the path by the matrix.</summary>
         public unsafe void ApplyTransform(System.Drawing.Drawing2D.Matrix matrix)
         {

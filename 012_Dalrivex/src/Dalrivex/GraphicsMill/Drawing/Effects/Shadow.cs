@@ -10,6 +10,16 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing.Effects
     /// </summary>
     public class Shadow : Effect, IDisposable
     {
+        /// <summary>Creates a fully opaque shadow of the colour, blurred by the size, offset by the offsets.</summary>
+        public Shadow(Color color, float size, float offsetX, float offsetY)
+        {
+            Color = color;
+            Size = size;
+            OffsetX = offsetX;
+            OffsetY = offsetY;
+            Opacity = 1f;
+        }
+
         // Methods
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
