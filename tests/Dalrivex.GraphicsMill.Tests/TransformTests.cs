@@ -61,6 +61,20 @@ namespace Dalrivex.GraphicsMill.Tests
         }
 
         [Fact]
+        public void MatrixTransformByAQuarterTurnGivesTheRotatedSizeAndMovesThePixel()
+        {
+            using (Bitmap bitmap = Make())
+            using (MatrixTransform rotate = new MatrixTransform { Matrix = Matrix.CreateRotate(90), InterpolationMode = InterpolationMode.NearestNeighbor, BackgroundColor = Blue })
+            using (Bitmap result = new Bitmap())
+            {
+                Pipeline.Run(bitmap + rotate + result);
+                Assert.Equal(new Size(2, 4), new Size(result.Width, result.Height));
+                Assert.Equal(Red.ToGdiplusColor().ToArgb(), Argb(result, 1, 0));
+                Assert.Equal(Blue.ToGdiplusColor().ToArgb(), Argb(result, 0, 0));
+            }
+        }
+
+        [Fact]
         public void FlipHorizontalMovesThePixelToTheOtherSide()
         {
             using (Bitmap bitmap = Make())
