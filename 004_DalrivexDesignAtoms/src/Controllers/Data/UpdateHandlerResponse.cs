@@ -1,5 +1,3 @@
-using Dalrivex.DesignAtoms.Model.CombinedImages;
-using Dalrivex.DesignAtoms.Model.ImageProcessing;
 using Dalrivex.GraphicsMill;
 using Newtonsoft.Json;
 

@@ -38,6 +38,7 @@ using Dalrivex.DesignAtoms.ColorManagement;
 using StrokeSettings = Dalrivex.DesignAtoms.Model.Items.StrokeSettings;
 using ShadowSettings = Dalrivex.DesignAtoms.Model.Items.ShadowSettings;
 using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
+using ShapeItem = Dalrivex.DesignAtoms.Model.Items.ShapeItem;
 using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
 using Item = Dalrivex.DesignAtoms.Model.Items.Item;
 using ImageItem = Dalrivex.DesignAtoms.Model.Items.ImageItem;
