@@ -112,10 +112,10 @@ namespace Dalrivex.DesignAtoms.Rendering
 
                 imageItem.Bitmap = BlackAndWhite.GetBitmap(
                     bitmap,
-                    dithering: DitheringType.FloydSteinberg,
-                    threshold: 0.7f,
-                    convertToBlackAndWhite: false,
-                    monoColor: _singleTargetColor);
+                    ditheringType: DitheringType.FloydSteinberg,
+                    intensity: 0.7f,
+                    transparent: false,
+                    finalColor: _singleTargetColor);
                 return;
             }
             // Spot bitmaps are only converted in place to the container's preferred pixel format;
@@ -348,7 +348,7 @@ namespace Dalrivex.DesignAtoms.Rendering
         /// profiles, without the destination profile.
         /// </summary>
         private IColorConverter GetColorConverter(DAColor sourcePixelFormat, ColorProfile sourceColorProfile, DAColor destinationPixelFormat) =>
-            _colorManagement.GetColorConverter(sourcePixelFormat, sourceColorProfile, new RenderingColorSettings(_colorSettings?.SourceProfiles, _colorSettings?.TargetDeviceProfile), destinationPixelFormat);
+            _colorManagement.GetColorConverter(sourcePixelFormat, sourceColorProfile, new RenderingColorSettings(_colorSettings?.SourceProfiles, _colorSettings?.TargetDeviceProfile, null), destinationPixelFormat);
 
         private IColorConverter GetColorConverter(DAColor sourcePixelFormat, ColorProfile sourceColorProfile) =>
             _colorManagement.GetColorConverter(sourcePixelFormat, sourceColorProfile, _colorSettings, _destinationPixelFormat);

@@ -184,10 +184,10 @@ namespace Dalrivex.DesignAtoms.Rendering
                                 // container remains.
                                 var hasRegularContainers = surface.Containers.Any();
 
-                                var workspaceTransformParams = new WorkspaceTransformParams(Configuration.RenderingConfig.FlipType.None, Configuration.RenderingConfig.RotationType.None)
+                                var workspaceTransformParams = new WorkspaceTransformParams(DesignAtoms.Configuration.RenderingConfig.FlipType.None, DesignAtoms.Configuration.RenderingConfig.RotationType.None)
                                 {
-                                    FlipMode = hiResRendering.FlipMode ?? Configuration.RenderingConfig.FlipType.None,
-                                    RotateMode = this.NormalizeRotateMode(hiResRendering.RotateMode, surface.RotateAngle)
+                                    FlipMode = hiResRendering.FlipMode ?? DesignAtoms.Configuration.RenderingConfig.FlipType.None,
+                                    RotateMode = NormalizeRotateMode(hiResRendering.RotateMode, surface.RotateAngle)
                                 };
 
                                 // The regular pass runs only when no specific container is
@@ -199,7 +199,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                                     // It is only meaningful when a single surface was selected,
                                     // which the validation enforces.
                                     var printAreas = printAreaIndex <= -1 ? surface.PrintAreas.ToList() : new List<PrintArea> { surface.PrintAreas[printAreaIndex] };
-                                    var offset = _surfaceHandler.GetOffset(surface);
+                                    var offset = _surfaceHandler.GetOffset(surface, null);
 
                                     foreach (var printArea in printAreas)
                                     {
@@ -276,7 +276,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                                     foreach (var container in channelContainers)
                                     {
                                         var printAreas = printAreaIndex <= -1 ? surface.PrintAreas.ToList() : new List<PrintArea> { surface.PrintAreas[printAreaIndex] };
-                                        var offset = _surfaceHandler.GetOffset(surface);
+                                        var offset = _surfaceHandler.GetOffset(surface, null);
 
                                         foreach (var printArea in printAreas)
                                         {
@@ -431,11 +431,6 @@ namespace Dalrivex.DesignAtoms.Rendering
                 await CreateImageWriterAndRender(FileFormat.Pdf, stream, null, null, true, null,
                 async imageWriter =>
                 {
-                    var image = Dalrivex.GraphicsMill.Template.Template.CreateImage(imageWriter);
-                    var compositionEditor = image.Compose();
-                    // The flag is cleared while rendering and set again afterwards. If rendering
-                    // throws it stays false.
-                    product.Updated = false;
                     // Surfaces keep their position in product.Surfaces, so surfaceIndexes refer to
                     // the original indexes; unknown indexes are silently ignored.
                     for (int i = 0; i < product.Surfaces.Count; i++)
@@ -444,22 +439,10 @@ namespace Dalrivex.DesignAtoms.Rendering
                         if (surfaceIndexes != null && !surfaceIndexes.Contains(i))
                             continue;
 
+                        // Each surface is written to the document as a page of its own.
                         var surface = product.Surfaces[i];
-                        var thumbnailConfig = renderingConfig.GetSurfaceConfig(_mergeUtil, surface).ProofImage;
-                        var surfaceThumbnail = await this.RenderSurface(renderingContext, surface, renderingConfig, watermarkConfig, thumbnailConfig.FileFormat.Value, maxSize, resizeMode).ConfigureAwait(false);
-                        compositionEditor.Items.Add().DrawSource(surfaceThumbnail);
+                        await this.RenderSurface(renderingContext, surface, renderingConfig, watermarkConfig, imageWriter, maxSize, resizeMode).ConfigureAwait(false);
                     }
-                    // Every component is rendered regardless of surfaceIndexes and is appended
-                    // after the surfaces.
-                    foreach (PluginObject c in product.Components)
-                    {
-                        var canvas = await this.CreateCanvasByDataTemplates(renderingContext, c, renderingConfig.ProofImage.Dpi.Value, null).ConfigureAwait(false);
-                        var thumbnailConfig = renderingConfig.ProofImage;
-                        var image2 = await this.RenderCanvas(canvas, thumbnailConfig.ColorSpace.Value, thumbnailConfig.Dpi.Value, maxSize, resizeMode).ConfigureAwait(false);
-                        compositionEditor.Items.Add().DrawSource(image2.Frames[0]);
-                    }
-                    compositionEditor.Finish();
-                    product.Updated = true;
                 }).ConfigureAwait(false);
             }
         }
@@ -506,14 +489,14 @@ namespace Dalrivex.DesignAtoms.Rendering
                 // surfaceIndex is not range-checked here; an out-of-range value throws from the
                 // list indexer.
                 var surface = product.Surfaces[surfaceIndex];
-                // isThumbnail selects between the thumbnail and proof configs for the given
-                // mockup.
-                var thumbnailConfig = renderingConfig.GetSurfaceConfig(_mergeUtil, surface, mockupIndex)[isThumbnail ? ProductAreaRendering.Thumbnail : ProductAreaRendering.ProofImage];
+                // The surface's proof config gives the output format; a thumbnail passes its own
+                // proof config in the rendering config.
+                var thumbnailConfig = renderingConfig.GetSurfaceConfig(_mergeUtil, surface).ProofImage;
 
                 imagePath = FsUtils.GetTempFilePath(_configuration.TempDirectory, thumbnailConfig.FileFormat.Value);
-                await this.CreateImageWriterAndRender(thumbnailConfig.FileFormat.Value, imagePath, null,
-                    imageWriter => this.RenderSurface(null, surface, renderingConfig, product.WatermarkConfig, imageWriter, maxSize, resizeMode, interpolationMode))
-                    .ConfigureAwait(false);
+                using (var renderingContext = this.CreateRenderingContext())
+                using (var imageWriter = this.CreateImageWriter(imagePath))
+                    await this.RenderSurface(renderingContext, surface, renderingConfig, product.WatermarkConfig, imageWriter, maxSize, resizeMode).ConfigureAwait(false);
             }
 
             return imagePath;
@@ -545,10 +528,7 @@ namespace Dalrivex.DesignAtoms.Rendering
 
             return this.CreateImageWriterAndRender(fileFormat, stream, null, null, true, null, async imageWriter =>
             {
-                using (var image = await this.RenderSurface(renderingContext, surface, renderingConfig, watermarkConfig, fileFormat, maxSize, resizeMode).ConfigureAwait(false))
-                {
-                    image.SaveTo(imageWriter);
-                }
+                await this.RenderSurface(renderingContext, surface, renderingConfig, watermarkConfig, imageWriter, maxSize, resizeMode).ConfigureAwait(false);
             });
         }
 
@@ -674,13 +654,10 @@ namespace Dalrivex.DesignAtoms.Rendering
 
             var isPdfRenderDeviceProfileEnabled =
                 IsPdfRenderDeviceProfileEnabled(hiResRendering);
-            var containerCanvas = await this.CreateCanvas(renderingContext, container, hiResRendering.Dpi.Value, ColorSpaceConverter.ToGm(hiResRendering.ColorSpace.Value)).ConfigureAwait(false);
+            var containerCanvas = await this.CreateCanvas(renderingContext, container, hiResRendering.Dpi.Value, hiResRendering.ColorSpace.Value).ConfigureAwait(false);
             // Rendering uses the bleed bounds so that content extends past the trim edge.
             var bounds = printArea.GetBounds(PrintAreaBoundsType.Bleed);
-            // A second provider built from the background colour only converts that colour; the
-            // product's provider is still passed for the workspace itself.
-            var profileProvider = await CreateColorProfilesProvider(hiResRendering.BackgroundColor).ConfigureAwait(false);
-            containerCanvas.RenderWorkspace(renderingContext, writer, hiResRendering.Dpi.Value, hiResRendering.ColorSpace.Value, colorSettings, profilesProvider, bounds, _gmColorConverter.ToGmColor(hiResRendering.BackgroundColor, profileProvider), false, workspaceTransformParams, isPdf ? pdfBoxes.ToArray() : null, isPdfRenderDeviceProfileEnabled);
+            containerCanvas.RenderWorkspace(renderingContext, writer, hiResRendering.Dpi.Value, hiResRendering.ColorSpace.Value.ToModel(), colorSettings, profilesProvider, bounds, hiResRendering.BackgroundColor, false, workspaceTransformParams, isPdf ? pdfBoxes.ToArray() : null, isPdfRenderDeviceProfileEnabled);
             // Progress is reported from the print area's own bounds, not the bleed bounds that
             // were rendered.
             OnRenderedPrintArea(state, printArea.Bounds.Width, printArea.Bounds.Height, hiResRendering.Dpi.Value);

@@ -11,6 +11,7 @@ using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 using Dalrivex.DesignAtoms.Convert;
 using Dalrivex.DesignAtoms.Exceptions;
+using Dalrivex.DesignAtoms.GmConverters;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.DesignAtoms.Model.Configuration;
@@ -44,11 +45,10 @@ namespace Dalrivex.DesignAtoms.Rendering
 
             var isPdfRenderDeviceProfileEnabled = IsPdfRenderDeviceProfileEnabled(hiResRendering);
 
-            Dalrivex.DesignAtoms.Canvas.ICanvas canvas = CreateCanvas(printArea, hiResRendering.Dpi!.Value, canvasBuilderSettings);
+            Dalrivex.DesignAtoms.Canvas.ICanvas canvas = CreateCanvas(printArea, hiResRendering.Dpi!.Value, canvasBuilderSettings, null);
             var bounds = printArea.GetBounds(PrintAreaBoundsType.WithMarginSafetyLinesCropMarks);
 
-            var backgroundColors = await CreateColorProfilesProvider(hiResRendering.BackgroundColor).ConfigureAwait(false);
-            canvas?.RenderWorkspace(renderingContext, writer, hiResRendering.Dpi.Value, hiResRendering.ColorSpace.Value, colorSettings, profilesProvider, bounds, _gmColorConverter.ToGmColor(hiResRendering.BackgroundColor, backgroundColors), false, workspaceTransformParams, isPdf ? pdfBoxes.ToArray() : null, isPdfRenderDeviceProfileEnabled);
+            canvas?.RenderWorkspace(renderingContext, writer, hiResRendering.Dpi.Value, hiResRendering.ColorSpace.Value.ToModel(), colorSettings, profilesProvider, bounds, hiResRendering.BackgroundColor, false, workspaceTransformParams, isPdf ? pdfBoxes.ToArray() : null, isPdfRenderDeviceProfileEnabled);
 
             // Reports the print-area size in its own units together with the dpi that was used for
             // rendering.
@@ -89,11 +89,10 @@ namespace Dalrivex.DesignAtoms.Rendering
             var offset = _surfaceHandler.GetOffset(surface, printArea);
             // PDF boxes are computed only for PDF output. Other formats pass null.
             var pdfBoxes = Equals(printAreaConfig.FileFormat, FileFormat.Pdf) ? GetPdfBoxes(printArea, offset).ToArray() : null;
-            var backgroundColorProvider = await CreateColorProfilesProvider(printAreaConfig.BackgroundColor ?? renderingConfig.DefaultHiResOutputRendering.BackgroundColor).ConfigureAwait(false);
 
             var isPdfRenderDeviceProfileEnabled = IsPdfRenderDeviceProfileEnabled(printAreaConfig);
 
-            var colorSpace = isPreview ? ProofImageColorSpace : printAreaConfig.ColorSpace ?? renderingConfig.DefaultHiResOutputRendering.ColorSpace!.Value;
+            var colorSpace = isPreview ? ProofImageColorSpace : (printAreaConfig.ColorSpace ?? renderingConfig.DefaultHiResOutputRendering.ColorSpace!.Value).ToModel();
             var dpi = isPreview ? ProofImageDpi : printAreaConfig.Dpi ?? renderingConfig.DefaultHiResOutputRendering.Dpi!.Value;
             var bounds = printArea.GetBounds(PrintAreaBoundsType.WithMarginSafetyLinesCropMarks);
 
@@ -103,7 +102,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                 RotateMode = NormalizeRotateMode(printAreaConfig.RotateMode ?? renderingConfig.DefaultHiResOutputRendering.RotateMode, surface.RotateAngle)
             };
 
-            canvas.RenderWorkspace(renderingContext, imageWriter, dpi, colorSpace, colorSettings, profilesProvider, bounds, _gmColorConverter.ToGmColor(printAreaConfig.BackgroundColor ?? renderingConfig.DefaultHiResOutputRendering.BackgroundColor, backgroundColorProvider), isPreview, workspaceTransformParams, pdfBoxes, isPdfRenderDeviceProfileEnabled);
+            canvas.RenderWorkspace(renderingContext, imageWriter, dpi, colorSpace, colorSettings, profilesProvider, bounds, printAreaConfig.BackgroundColor ?? renderingConfig.DefaultHiResOutputRendering.BackgroundColor, isPreview, workspaceTransformParams, pdfBoxes, isPdfRenderDeviceProfileEnabled);
             OnRenderedPrintArea(state, printArea.Bounds.Width, printArea.Bounds.Height, dpi);
         }
 
