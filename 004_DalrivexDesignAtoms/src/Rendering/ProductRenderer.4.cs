@@ -459,13 +459,13 @@ namespace Dalrivex.DesignAtoms.Rendering
                 .ConfigureAwait(false))
             {
                 var resizeMode = _configuration.UseAnisotropic9ResizeMode
-                    ? ResizeInterpolationMode.Anisotropic9
-                    : ResizeInterpolationMode.NearestNeighbor;
+                    ? Dalrivex.GraphicsMill.Transforms.ResizeInterpolationMode.Anisotropic9
+                    : Dalrivex.GraphicsMill.Transforms.ResizeInterpolationMode.NearestNeighbour;
                 // Stretch to the exact smart object size, which the smart frame rendering expects
                 // for the content.
                 printAreaRender.Transforms.Resize(
-                    smartItem.SmartObjectSize,
-                    ResizeInterpolationModeConverter.ToGm(resizeMode),
+                    smartItem.SmartObjectSize.Width, smartItem.SmartObjectSize.Height,
+                    resizeMode,
                     ResizeMode.Stretch);
 
                 var paths = smartItem.VectorMask

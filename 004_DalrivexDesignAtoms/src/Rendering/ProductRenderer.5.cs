@@ -129,7 +129,7 @@ namespace Dalrivex.DesignAtoms.Rendering
 
             _logger.TraceExt("render canvas");
             resultBitmap = canvas.RenderWorkspace(renderingContext, dpi, ProofImageColorSpace, colorSettings, profilesProvider,
-                workspaceTransformParams: workspaceTransformParams, resetOpacity: true);
+                workspaceTransformParams: workspaceTransformParams);
             _logger.TraceExt("render canvas done");
 
             if (channelCanvases != null)
@@ -137,7 +137,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                 foreach (var subContainerCanvas in channelCanvases)
                 {
                     using (var renderedCanvasBitmap = subContainerCanvas.RenderWorkspace(renderingContext, dpi, ProofImageColorSpace, colorSettings, profilesProvider,
-                        workspaceTransformParams: workspaceTransformParams, resetOpacity: true, detachItemsFromNormal: true))
+                        workspaceTransformParams: workspaceTransformParams))
                     using (var resultBitmapGraphics = resultBitmap.GetAdvancedGraphics())
                         resultBitmapGraphics.DrawImage(renderedCanvasBitmap, 0, 0);
                 }

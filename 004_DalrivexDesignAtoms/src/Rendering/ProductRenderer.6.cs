@@ -72,6 +72,48 @@ namespace Dalrivex.DesignAtoms.Rendering
             return writer;
         }
 
+        /// <summary>
+        /// Applies the hi-res output settings that the writer's format takes: JPEG quality, TIFF
+        /// compression, and for PDF the compression, quality, document information and text
+        /// output mode. Unset values keep the writer's defaults; an unset text output mode takes
+        /// the application setting.
+        /// </summary>
+        private void SetImageWriterParams(
+            ImageWriter writer,
+            Configuration.RenderingConfig.CompressionType? compression,
+            int? jpegCompressionQuality,
+            RenderingConfig.PdfMeta pdfMeta,
+            ColorProfile colorProfile,
+            Model.Configuration.PdfTextOutputMode? pdfTextOutputMode)
+        {
+            switch (writer)
+            {
+                case JpegWriter jpegWriter:
+                    if (jpegCompressionQuality.HasValue)
+                        jpegWriter.Quality = jpegCompressionQuality.Value;
+                    break;
+                case TiffWriter tiffWriter:
+                    if (compression.HasValue)
+                        tiffWriter.Compression = GmConverters.CompressionTypeConverter.ToGm(compression.Value);
+                    break;
+                case PdfWriter pdfWriter:
+                    if (compression.HasValue)
+                        pdfWriter.Compression = GmConverters.CompressionTypeConverter.ToGm(compression.Value);
+                    if (jpegCompressionQuality.HasValue)
+                        pdfWriter.Quality = jpegCompressionQuality.Value;
+                    if (pdfMeta != null)
+                    {
+                        pdfWriter.Title = pdfMeta.Title ?? string.Empty;
+                        pdfWriter.Author = pdfMeta.Author ?? string.Empty;
+                        pdfWriter.Subject = pdfMeta.Subject ?? string.Empty;
+                        pdfWriter.Creator = pdfMeta.Creator ?? string.Empty;
+                        pdfWriter.Keywords = pdfMeta.Keywords ?? string.Empty;
+                    }
+                    pdfWriter.TextOutputMode = Common.GmPdfTextOutputModeConverter.ConvertToGm(pdfTextOutputMode ?? _configuration.PdfTextOutputMode);
+                    break;
+            }
+        }
+
         private static GmColor GetProofImageBackgroundColor(FileFormat format)
         {
             // JPEG has no alpha channel, so proofs in that format get a white background instead

@@ -43,23 +43,38 @@ namespace Dalrivex.GraphicsMill.Codecs
         }
 
         /// <summary>
-        /// The document-information getters are read-only here. InitProperties sets them to empty
-        /// strings, so they start out non-null.
+        /// The document-information strings; InitProperties sets them to empty strings, so they
+        /// start out non-null.
         /// </summary>
-        public string Title =>
-            this._title;
+        public string Title
+        {
+            get => this._title;
+            set => this._title = value;
+        }
 
-        public string Author =>
-            this._author;
+        public string Author
+        {
+            get => this._author;
+            set => this._author = value;
+        }
 
-        public string Subject =>
-            this._subject;
+        public string Subject
+        {
+            get => this._subject;
+            set => this._subject = value;
+        }
 
-        public string Creator =>
-            this._creator;
+        public string Creator
+        {
+            get => this._creator;
+            set => this._creator = value;
+        }
 
-        public string Keywords =>
-            this._keywords;
+        public string Keywords
+        {
+            get => this._keywords;
+            set => this._keywords = value;
+        }
 
         public string Metadata =>
             this._metadata;
@@ -281,8 +296,11 @@ namespace Dalrivex.GraphicsMill.Codecs
             new Dalrivex.GraphicsMill.AdvancedDrawing.Graphics(this);
 
 
-        public PdfTextOutputMode TextOutputMode =>
-            this._textOutputMode;
+        public PdfTextOutputMode TextOutputMode
+        {
+            get => this._textOutputMode;
+            set => this._textOutputMode = value;
+        }
 
         /// <summary>
         /// These are the defaults: printing off, Zip compression, quality 0x55 (85 on the 0 to 100
