@@ -484,7 +484,7 @@ namespace Dalrivex.DesignAtoms.Rendering
 
                             // The width is set proportionally, so each tile keeps the aspect ratio
                             // fitted above.
-                            _imageLoader.SetImageItemWidth(imageItem, imageWidth, proportional: true);
+                            _imageLoader.SetImageItemWidth(imageItem, imageWidth, calculateHeight: true);
 
                             surfaceContainer.Items.Add(imageItem);
                         }

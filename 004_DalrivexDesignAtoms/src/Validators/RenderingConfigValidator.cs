@@ -12,6 +12,8 @@ using Dalrivex.DesignAtoms.Model.Math;
 using Dalrivex.DesignAtoms.Services;
 
 using NLog;
+using ColorSpace = Dalrivex.GraphicsMill.ColorSpace;
+using FileFormat = Dalrivex.GraphicsMill.Codecs.FileFormat;
 
 namespace Dalrivex.DesignAtoms.Validators
 {
