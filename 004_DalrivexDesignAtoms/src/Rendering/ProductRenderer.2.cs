@@ -489,6 +489,9 @@ namespace Dalrivex.DesignAtoms.Rendering
                 // surfaceIndex is not range-checked here; an out-of-range value throws from the
                 // list indexer.
                 var surface = product.Surfaces[surfaceIndex];
+                // Defaults are merged under the given configuration, as the other proof paths do,
+                // so a partial configuration still has hi-res and proof settings.
+                renderingConfig = _mergeUtil.Merge(RenderingConfig.GetDefault(), renderingConfig);
                 // The surface's proof config gives the output format; a thumbnail passes its own
                 // proof config in the rendering config.
                 var thumbnailConfig = renderingConfig.GetSurfaceConfig(_mergeUtil, surface).ProofImage;
