@@ -246,7 +246,7 @@ namespace Dalrivex.DesignAtoms.Canvas
 					// other temporaries after the pipeline.
 					tempDispoables.Add(fontRegistry);
 
-					pipeline = new Pipeline(source);
+					pipeline = new Pipeline((PipelineElement)source);
 					pipeline.Add(progressReporter);
 				}
 				else
@@ -571,7 +571,7 @@ namespace Dalrivex.DesignAtoms.Canvas
 			{
 				pipeline?.DisposeAllElements();
 				// Sources and streams are disposed after the pipelines that read from them.
-				source?.Dispose();
+				(source as IDisposable)?.Dispose();
 				sourceStream?.Dispose();
 				pipelineBeforeResize?.DisposeAllElements();
 				foreach (var tempDispoable in tempDispoables)

@@ -18,5 +18,22 @@ namespace Dalrivex.DesignAtoms.ExtensionMethods
         {
             return _converter.ToGmColor(color, profilesProvider);
         }
+
+        /// <summary>
+        /// Gives the RGB equivalent of an imaging-library colour of any colour space.
+        /// </summary>
+        public static System.Drawing.Color ToRgbColor(this GraphicsMill.Color color)
+        {
+            return color.ToGdiplusColor();
+        }
+
+        /// <summary>
+        /// Writes the colour as a CSS rgba value whose alpha is the colour's own alpha times the opacity.
+        /// </summary>
+        public static string ToRgbaColor(this System.Drawing.Color color, float opacity)
+        {
+            var alpha = color.A / 255f * opacity;
+            return string.Format("rgba({0},{1},{2},{3})", color.R, color.G, color.B, alpha.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        }
     }
 }

@@ -32,7 +32,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
             switch (propertyChangedEventArgs.PropertyName)
             {
-                case nameof(Item.Location):
+                case nameof(Item.Center):
                 case nameof(Item.Bend):
                     ValidRect = false;
                     break;

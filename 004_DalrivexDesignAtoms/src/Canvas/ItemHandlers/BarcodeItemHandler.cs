@@ -205,7 +205,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 reader.GetContent(), 
                 destSize, 
                 ResizeMode.FitSize,
-                scaleAndClip: scaleWorkaroundRequired));
+                skipScale: !scaleWorkaroundRequired));
 
             if (scaleWorkaroundRequired)
             {

@@ -293,7 +293,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         /// </summary>
         private RotatedRectangleF CalculateExtendedRectangle(float dpi)
         {
-            using (var gmBitmap = new Dalrivex.GraphicsMill.Bitmap(1, 1, (PixelFormat)System.Drawing.Imaging.PixelFormat.Format32bppArgb))
+            using (var gmBitmap = new Dalrivex.GraphicsMill.Bitmap(1, 1, PixelFormat.Format32bppArgb))
             using (var gmGraphics = gmBitmap.GetAdvancedGraphics())
             using (var fontRegistry = _fontService.GetFontRegistry())
             {

@@ -380,7 +380,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         /// Returns the union of the text rectangle and its black box, grown by margin on every
         /// side. An empty text rectangle yields an empty result even when a black box exists.
         /// </summary>
-        internal static System.Drawing.RectangleF MeasureTextWithRectangle(System.Drawing.RectangleF textBlackBox, System.Drawing.RectangleF textRectangle, int margin)
+        internal static System.Drawing.RectangleF MeasureTextWithRectangle(this System.Drawing.RectangleF textBlackBox, System.Drawing.RectangleF textRectangle, int margin)
         {
             if (textRectangle.IsEmpty)
                 return System.Drawing.RectangleF.Empty;

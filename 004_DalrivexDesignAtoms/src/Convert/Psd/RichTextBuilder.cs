@@ -123,7 +123,7 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
         /// Returns the index of the colour, adding it only if no equal colour is present yet, so
         /// repeated colours share one index. For example, red, blue, red gives indexes 0, 1, 0.
         /// </summary>
-        public static int AddColorToPalette(List<Color> palette, Color color)
+        public static int AddColorToPalette<TColor>(List<TColor> palette, TColor color)
         {
             int colorIndex = palette.FindIndex(c => Equals(c,color));
 

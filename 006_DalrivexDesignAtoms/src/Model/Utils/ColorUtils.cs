@@ -7,9 +7,9 @@ namespace Dalrivex.DesignAtoms.Model.Utils
     {
         /// <summary>
         /// Both null counts as equal; otherwise the colours must be of the same kind with the same
-        /// channels, alpha and profile.
+        /// channels, alpha and profile (model colours and imaging-library colours alike).
         /// </summary>
-        public static bool EqualsOfColor(Color.Color color1, Color.Color color2)
+        public static bool EqualsOfColor<TColor>(TColor color1, TColor color2) where TColor : class
         {
             if (ReferenceEquals(color1, color2))
                 return true;
