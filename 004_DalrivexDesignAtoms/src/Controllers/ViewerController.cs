@@ -329,7 +329,7 @@ namespace Dalrivex.DesignAtoms.Controllers
                 ? _colorManagement.DefaultPreviewColorSettings
                 : await _previewColorSettingsParser.Parse(request.ColorSettings).ConfigureAwait(false);
 
-            itemHandler.Encode(resolution, profilesProvider, colorSettings, applyColorProfile: true, fitRectangle: isResizeLocked);
+            itemHandler.Encode(resolution, profilesProvider, colorSettings, useRgbColorSpace: false, updateSize: isResizeLocked);
 
             var stubTextSize = data["size"]?.ToObject<int>() ?? Math.Max((int)itemHandler.Rectangle.Width, (int)itemHandler.Rectangle.Height);
             var fontPostScriptName = data["stubPostScriptName"]?.ToString();
@@ -437,7 +437,7 @@ namespace Dalrivex.DesignAtoms.Controllers
 
                 return ReturnFile(HttpContext.Current, thumbnailId, ImageUtils.GetImageMimeType(resizeOptions.FileFormat));
             }
-            catch (Exception exception)
+            catch (System.Exception exception)
             {
                 _logger.ErrorExt(exception, "Exception in Img");
                 return new HttpResponseMessage(HttpStatusCode.NotFound);
@@ -562,7 +562,7 @@ namespace Dalrivex.DesignAtoms.Controllers
                 string mime = FontService.GetFontMimeType(fontFileName);
                 return StreamToResponse(fontStream, mime);
             }
-            catch (Exception)
+            catch (System.Exception)
             {
                 fontStream?.Close();
                 throw;
@@ -689,8 +689,7 @@ namespace Dalrivex.DesignAtoms.Controllers
                     canvas.ScreenXDpi * canvas.Zoom,
                     textImageColorSettings,
                     profilesProvider,
-                    out textCropped,
-                    debug: false);
+                    out textCropped);
 
                 itemHandler.CurrentTextImage.TextCropped = textCropped;
                 itemHandler.CurrentTextImage.CacheFileId = cacheFileId;
@@ -929,7 +928,7 @@ namespace Dalrivex.DesignAtoms.Controllers
                         break;
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 result.Error = true;
                 result.ErrorMessage = ex.Message;
@@ -1255,7 +1254,7 @@ namespace Dalrivex.DesignAtoms.Controllers
 
         private Stream RenderSvgPreview(Stream sourceImage, IRenderingColorSettings colorSettings, CancellationToken cancellationToken)
         {
-            using (var reader = new SvgReader(sourceImage))
+            using (var reader = _svgReaderFactory.Create(sourceImage, _fontService.GetFontRegistry()))
             {
                 using (var graphicsContainer = reader.GetContent())
                 {

@@ -88,7 +88,7 @@ public class FlipImage
             }
 
             // Saved in the source file format, with the source DPI kept on the bitmap above.
-            tempBitmap.Save(flippedMemoryStream, imageReader.FileFormat.ToModel().GetWriterSettings());
+            tempBitmap.Save(flippedMemoryStream, ImageUtils.GetWriterSettings(imageReader.FileFormat.ToModel()));
         }
 
         // Rewind so readers start at the beginning of the written image.

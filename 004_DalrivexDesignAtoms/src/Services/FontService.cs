@@ -71,6 +71,11 @@ namespace Dalrivex.DesignAtoms.Services
             public string FullName { get; set; }
 
             public Dictionary<string, string> FileNames { get; set; } = new Dictionary<string, string>();
+
+            /// <summary>
+            /// Size in bytes of the face's font file.
+            /// </summary>
+            public long FontSize { get; set; }
         }
 
         /// <summary>
@@ -410,11 +415,13 @@ namespace Dalrivex.DesignAtoms.Services
         {
             var registry = new CustomFontRegistry();
             var fileByPsName = new Dictionary<string, string>();
+            var sizeByFile = new Dictionary<string, long>();
 
             foreach (var file in await _fontStorage.GetFontFilesAsync(string.Empty, true).ConfigureAwait(false))
             {
                 using (var stream = await _fontStorage.GetFontStreamByPath(file).ConfigureAwait(false))
                 {
+                    sizeByFile[file] = stream.CanSeek ? stream.Length : 0;
                     // One file may hold several faces; the first file seen for a postscript name
                     // wins.
                     foreach (var added in registry.Add(stream))
@@ -437,7 +444,8 @@ namespace Dalrivex.DesignAtoms.Services
                     Family = info.Family,
                     Style = info.Style,
                     FullName = info.FullName,
-                    FileNames = new Dictionary<string, string> { { info.PostscriptName, file } }
+                    FileNames = new Dictionary<string, string> { { info.PostscriptName, file } },
+                    FontSize = sizeByFile[file]
                 });
             }
 

@@ -8,6 +8,7 @@ using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
+using Item = Dalrivex.DesignAtoms.Model.Items.Item;
 
 namespace Dalrivex.DesignAtoms.Services
 {

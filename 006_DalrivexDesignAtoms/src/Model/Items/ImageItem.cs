@@ -57,7 +57,11 @@ namespace Dalrivex.DesignAtoms.Model.Items
 				/// <summary>
 				///     Source is an image of the user's gallery named by Path.
 				/// </summary>
-				UserImage
+				UserImage,
+				/// <summary>
+				///     Image is taken from an image collection.
+				/// </summary>
+				Collection
 			}
 
 			/// <summary>

@@ -195,6 +195,18 @@ namespace Dalrivex.GraphicsMill.Codecs
     {
         private int _quality;
         private CompressionType _compression;
+        private readonly int _width;
+        private readonly int _height;
+
+        /// <summary>Creates a writer of an SVG document of the size in pixels to a stream; the document is encoded by the engine.</summary>
+        public SvgWriter(Stream stream, int width, int height)
+            : base("SvgWriter", "SVG", stream)
+        {
+            _width = width;
+            _height = height;
+            SetDefaultParameters();
+        }
+
         internal sealed override void Setup(WriterSettings settings)
         {
             // Settings for any other format are ignored without error and the current compression

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace Dalrivex.DesignEditor.Code.Services
+namespace Dalrivex.DesignAtoms.Services
 {
     /// <summary>
     /// Runs tasks on the thread pool with at most the given number running at once; the rest

@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 
-namespace Dalrivex.DesignEditor.Code
+namespace Dalrivex.DesignAtoms.Common
 {
     /// <summary>
     /// Gallery times: milliseconds since 1970-01-01 (the client's time stamps) and the JSON date
