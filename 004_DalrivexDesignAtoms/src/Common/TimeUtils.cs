@@ -4,8 +4,8 @@ using System.Globalization;
 namespace Dalrivex.DesignAtoms.Common
 {
     /// <summary>
-    /// Gallery times: milliseconds since 1970-01-01 (the client's time stamps) and the JSON date
-    /// strings the gallery dialog shows.
+    /// Times as milliseconds since 1970-01-01 (the client's time stamps) and the JSON date
+    /// strings the gallery dialog and the licence information show.
     /// </summary>
     public static class TimeUtils
     {
