@@ -255,7 +255,7 @@ namespace Dalrivex.DesignAtoms.Convert
                 ["SACBC"] = (value, frameConfig) => frameConfig.ShapePermissions.AllowChangeBorderColor = ParseBoolMarkerValue(value),
 
                 //Text wrapping
-                ["TWM"] = (value, frameConfig) => frameConfig.TextWrappingMode = ParseEnumMarkerValue<Canvas.ItemHandlers.TextWrappingMode>(value),
+                ["TWM"] = (value, frameConfig) => frameConfig.TextWrappingMode = ParseEnumMarkerValue<TextWrappingMode>(value),
 
                 //Image gallery
                 ["IASF"] = (value, frameConfig) => frameConfig.ImageAllowedGallerySubfolder = value,

@@ -35,6 +35,7 @@ using SolidBrush = Dalrivex.GraphicsMill.AdvancedDrawing.SolidBrush;
 using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 using Item = Dalrivex.DesignAtoms.Model.Items.Item;
 using ImageItem = Dalrivex.DesignAtoms.Model.Items.ImageItem;
+using ShapeItem = Dalrivex.DesignAtoms.Model.Items.ShapeItem;
 using Exception = System.Exception;
 
 namespace Dalrivex.DesignAtoms.Convert
@@ -180,8 +181,8 @@ namespace Dalrivex.DesignAtoms.Convert
             {
                 using (var drawer = new Drawer())
                 using (var generator = new ImageGenerator(
-                           UnitConverter.ConvertUnitsToPixels(destDpi, bounds.Width, GraphicsMill.Unit.Point),
-                           UnitConverter.ConvertUnitsToPixels(destDpi, bounds.Height, GraphicsMill.Unit.Point),
+                           (int)UnitConverter.ConvertUnitsToPixels(destDpi, bounds.Width, GraphicsMill.Unit.Point),
+                           (int)UnitConverter.ConvertUnitsToPixels(destDpi, bounds.Height, GraphicsMill.Unit.Point),
                            PixelFormatConverter.ToGm(colorManagement.GetPixelFormat(destColorSpace, true)),
                            colorManagement.GetTransparentColor(destColorSpace))
                        {
@@ -366,9 +367,9 @@ namespace Dalrivex.DesignAtoms.Convert
 
         public static BooleanAndAuto GetRichTextMode(IFrameConfig frameConfig)
         {
-            // Any overflow strategy other than None or Clip forces rich text off, whatever
+            // Any overflow strategy other than Auto or Crop forces rich text off, whatever
             // RichTextMode says.
-            if (frameConfig.OverflowStrategy != null && frameConfig.OverflowStrategy != OverflowStrategy.None && frameConfig.OverflowStrategy != OverflowStrategy.Clip)
+            if (frameConfig.OverflowStrategy != null && frameConfig.OverflowStrategy != OverflowStrategy.Auto && frameConfig.OverflowStrategy != OverflowStrategy.Crop)
             {
                 return BooleanAndAuto.False;
             }
@@ -544,7 +545,7 @@ namespace Dalrivex.DesignAtoms.Convert
             var itemHandler = (BaseRectangleItemHandler)itemHandlerFactory.CreateItemHandler(item);
             if (item.TextWrappingMode == TextWrappingMode.BoundingBox)
             {
-                currentPaths.Add(new RotatedRectangleF(itemHandler.Bounds).GetPath());
+                currentPaths.Add(new RotatedRectangleF(itemHandler.Bounds, 0).GetPath());
             }
             else if (item.TextWrappingMode == TextWrappingMode.ContourItem)
             {

@@ -395,10 +395,7 @@ namespace Dalrivex.DesignAtoms.Convert
 
                 TextPermissions.CopyTo(textItem.TextPermissions);
 
-                if (allowTextFormatting.HasValue)
-                {
-                    textItem.TextPermissions.AllowTextFormatting = allowTextFormatting;
-                }
+                textItem.TextPermissions.AllowTextFormatting = allowTextFormatting;
 
                 // A text placeholder always starts empty, and any text it had from the design file
                 // is discarded.

@@ -1868,7 +1868,7 @@ namespace Dalrivex.DesignAtoms.Convert
         {
             using (var stream = designImage.Stream)
             {
-                var imageSource = _imageLoader.CreateImageSource(stream);
+                var imageSource = _imageLoader.CreateImageSource(stream, 0);
                 var extendedImageSource = _imageLoader.GetExtendedImageSource(imageSource);
 
                 return new ImageItem(imageSource, new PointF(0f, 0f), extendedImageSource.Width, extendedImageSource.Height);

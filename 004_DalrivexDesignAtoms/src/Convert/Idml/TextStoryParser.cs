@@ -320,7 +320,7 @@ namespace Dalrivex.DesignAtoms.Convert.Idml
                 var fontFamily = string.IsNullOrEmpty(firstSpan?.FontFamily) ? firstParagraph.FontFamily : firstSpan.FontFamily;
                 var fontStyle = string.IsNullOrEmpty(firstSpan?.FontStyle) ? firstParagraph.FontStyle : firstSpan.FontStyle;
 
-                var fontSettings = fontService.FindSuitableFont(fontFamily, italic: false, bold: false, fontStyle: fontStyle);
+                var fontSettings = fontService.FindSuitableFont(fontFamily, requestedItalic: false, requestedBold: false, requestedStyle: fontStyle);
                 if (!string.IsNullOrWhiteSpace(fontSettings?.PostScriptName))
                 {
                     settings.PostScriptName = fontSettings.PostScriptName;

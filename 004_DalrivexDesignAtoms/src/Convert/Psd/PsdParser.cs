@@ -869,7 +869,7 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
                 string fileId = _fileCache.AddFile(
                     format,
                     imageStream,
-                    returnId: true);
+                    isSource: true);
 
                 container = new TextureContainer
                 {
@@ -1431,7 +1431,7 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
                         fileId = _fileCache.AddFile(
                             ImageUtils.GetImageExtension(format),
                             psdSmartFrame2.GetData(),
-                            returnId: true);
+                            isSource: true);
                     }
                     else
                     {
@@ -1480,7 +1480,7 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
                                             }
 
                                             ms.Position = 0;
-                                            fileId = _fileCache.AddFile("tiff", ms, returnId: true);
+                                            fileId = _fileCache.AddFile("tiff", ms, isSource: true);
                                         }
                                     }
                                 }
@@ -1517,7 +1517,7 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
                                 }
 
                                 memoryStream.Position = 0;
-                                fileId = _fileCache.AddFile("tiff", memoryStream, returnId: true);
+                                fileId = _fileCache.AddFile("tiff", memoryStream, isSource: true);
                             }
                         }
                     }

@@ -68,6 +68,10 @@ namespace Dalrivex.DesignAtoms.Model.Items
             _placeholderPermissions.PropertyChanged += OnPermissionsChanged;
             _contentPermissions = new ContentPermissions();
             _contentPermissions.PropertyChanged += OnPermissionsChanged;
+            // The placeholder holds image content, so it takes the image violation settings.
+            _violationSettings.PropertyChanged -= OnPermissionsChanged;
+            _violationSettings = new ImageViolationSettings();
+            _violationSettings.PropertyChanged += OnPermissionsChanged;
             Content = content;
         }
 
@@ -226,6 +230,19 @@ namespace Dalrivex.DesignAtoms.Model.Items
                 _contentPermissions.PropertyChanged += OnPermissionsChanged;
                 OnPermissionsChanged();
             }
+        }
+
+        public new ImageViolationSettings ViolationSettings
+        {
+            get => _violationSettings as ImageViolationSettings;
+            set => SetViolationSettings(value);
+        }
+
+        protected override void SetViolationSettings(ViolationSettings value)
+        {
+            if (!(value is ImageViolationSettings))
+                throw new ArgumentException("Placeholder ViolationSettings property must has ImageViolationSettings type!");
+            base.SetViolationSettings(value);
         }
 
         /// <summary>

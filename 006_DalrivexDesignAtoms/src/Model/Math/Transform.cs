@@ -124,6 +124,17 @@ namespace Dalrivex.DesignAtoms.Model.Math
             Update(translateX: _translateX + dx, translateY: _translateY + dy);
         }
 
+        /// <summary>
+        /// The transform that undoes this one about the same center: reciprocal scale, opposite
+        /// angle, and the negated translation taken through that scale and rotation. Exact when the
+        /// scale is uniform or the angle is zero.
+        /// </summary>
+        public Transform GetInverted()
+        {
+            var translate = new PointF((float)-_translateX, (float)-_translateY).Scale(1 / _scaleX, 1 / _scaleY).Rotate(-_angle);
+            return new Transform(1 / _scaleX, 1 / _scaleY, translate.X, translate.Y, -_angle);
+        }
+
         public Transform Clone()
         {
             return new Transform(_scaleX, _scaleY, _translateX, _translateY, _angle);

@@ -49,6 +49,12 @@ namespace Dalrivex.DesignAtoms.Model.Math
             return pixels * 72f / dpi;
         }
 
+        public static RectangleF ConvertPixelsToPoints(float dpi, RectangleF rectangle)
+        {
+            return new RectangleF(ConvertPixelsToPoints(dpi, rectangle.X), ConvertPixelsToPoints(dpi, rectangle.Y),
+                ConvertPixelsToPoints(dpi, rectangle.Width), ConvertPixelsToPoints(dpi, rectangle.Height));
+        }
+
         /// <summary>
         /// Converts each value; null gives null.
         /// </summary>
