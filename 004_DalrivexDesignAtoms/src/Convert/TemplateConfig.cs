@@ -395,7 +395,10 @@ namespace Dalrivex.DesignAtoms.Convert
 
                 TextPermissions.CopyTo(textItem.TextPermissions);
 
-                textItem.TextPermissions.AllowTextFormatting = allowTextFormatting;
+                if (allowTextFormatting.HasValue)
+                {
+                    textItem.TextPermissions.AllowTextFormatting = allowTextFormatting;
+                }
 
                 // A text placeholder always starts empty, and any text it had from the design file
                 // is discarded.

@@ -15,7 +15,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
         private bool _allowChangeTextBIU;
         private bool _allowChangeShadow;
         private bool _allowChangeStroke;
-        private bool _allowTextFormatting;
+        private bool? _allowTextFormatting;
         private bool _allowChangeStrokeColor;
 
         public bool AllowChangeText
@@ -146,7 +146,10 @@ namespace Dalrivex.DesignAtoms.Model.Items
             }
         }
 
-        public bool AllowTextFormatting
+        /// <summary>
+        /// Null until set: a template's frame config then decides.
+        /// </summary>
+        public bool? AllowTextFormatting
         {
             get { return _allowTextFormatting; }
             set
@@ -179,7 +182,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
         }
 
         /// <summary>
-        /// Every permission defaults to true.
+        /// Every permission but AllowTextFormatting defaults to true.
         /// </summary>
         public TextPermissions() : this(true)
         {
@@ -196,7 +199,6 @@ namespace Dalrivex.DesignAtoms.Model.Items
             AllowChangeTextBIU = defaultValue;
             AllowChangeShadow = defaultValue;
             AllowChangeStroke = defaultValue;
-            AllowTextFormatting = defaultValue;
             AllowChangeStrokeColor = defaultValue;
         }
 
