@@ -1,11 +1,11 @@
 using System;
 using System.Globalization;
 
-namespace Dalrivex.DesignEditor.Code
+namespace Dalrivex.DesignAtoms.Common
 {
     /// <summary>
-    /// Gallery times: milliseconds since 1970-01-01 (the client's time stamps) and the JSON date
-    /// strings the gallery dialog shows.
+    /// Times as milliseconds since 1970-01-01 (the client's time stamps) and the JSON date
+    /// strings the gallery dialog and the licence information show.
     /// </summary>
     public static class TimeUtils
     {
