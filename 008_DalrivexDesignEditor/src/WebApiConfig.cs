@@ -25,6 +25,7 @@ using MultipartDataMediaFormatter.Infrastructure;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using WebApiConfigHelper = Dalrivex.DesignAtoms.Configuration.WebApiConfig;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 
 namespace Dalrivex.DesignEditor
 {

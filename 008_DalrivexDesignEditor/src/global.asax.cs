@@ -58,6 +58,11 @@ using Newtonsoft.Json;
 using Dalrivex.GraphicsMill;
 using CustomInitializer.Telemetry;
 using Microsoft.ApplicationInsights.Extensibility;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
+using IVdpService = Dalrivex.DesignAtoms.VDP.IVdpService;
+using IVdpProductBuilder = Dalrivex.DesignAtoms.VDP.IVdpProductBuilder;
+using VdpService = Dalrivex.DesignAtoms.VDP.VdpService;
+using VdpProductBuilder = Dalrivex.DesignAtoms.VDP.VdpProductBuilder;
 
 namespace Dalrivex.DesignEditor
 {
@@ -397,11 +402,7 @@ namespace Dalrivex.DesignEditor
                                                                                               // IConfiguration.
                                                                                               var configuration = ctx.Resolve<Dalrivex.DesignAtoms.Configuration.IConfiguration>();
                                                                                               var fontStorage = ctx.Resolve<IFontStorage>();
-                                                                                              var memoryCachingService =
-                                                                                                  ctx.Resolve<IMemoryCachingService>();
-                                                                                              // The last argument is passed as false; the other
-                                                                                              // three services all come from the container.
-                                                                                              return new FontService(configuration, fontStorage, memoryCachingService, false);
+                                                                                              return new FontService(configuration, fontStorage);
                                                                                           })
                                                                                 .As<IFontService>()
                                                                                 .SingleInstance()
@@ -571,7 +572,7 @@ namespace Dalrivex.DesignEditor
                                                                           ctx.Resolve<IImageLoader>(),
                                                                           ctx.Resolve<IFrameConfigHandlerFactory>(),
                                                                           ctx.Resolve<IItemHandlerFactory>(),
-                                                                          ctx.Resolve<ColorConverter>(),
+                                                                          ctx.Resolve<Dalrivex.DesignAtoms.Serialization.Json.Product.JsonColorConverter>(),
                                                                           ctx.Resolve<ITemplateStorage>(),
                                                                           ctx.Resolve<ISourceImageParamsReader>(),
                                                                           ctx.Resolve<IFileCacheImageParamsReader>(),

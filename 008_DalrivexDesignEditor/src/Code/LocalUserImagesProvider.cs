@@ -7,6 +7,7 @@ using Dalrivex.DesignAtoms.ExtensionMethods;
 using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.DesignAtoms.Storage.FileStorage;
 using Dalrivex.DesignAtoms.VDP;
+using IUserImagesProvider = Dalrivex.DesignAtoms.Services.IUserImagesProvider;
 using Dalrivex.GraphicsMill.Codecs;
 using Newtonsoft.Json;
 using NLog;

@@ -13,6 +13,7 @@ using Dalrivex.DesignAtoms.StorageServices.AssetStorage.Dto.Images;
 using Dalrivex.DesignAtoms.StorageServices.AssetStorage.Interfaces;
 using Dalrivex.DesignAtoms.StorageServices.Notification.Events;
 using Dalrivex.DesignAtoms.VDP;
+using IUserImagesProvider = Dalrivex.DesignAtoms.Services.IUserImagesProvider;
 using Dalrivex.GraphicsMill.Codecs;
 using NLog;
 using ImageUtils = Dalrivex.DesignAtoms.Common.ImageUtils;

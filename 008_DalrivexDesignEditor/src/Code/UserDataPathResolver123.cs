@@ -7,6 +7,7 @@ namespace Dalrivex.DesignEditor.Code
     using Configuration;
 
     using DesignAtoms.Common;
+    using DesignAtoms.Configuration;
 
     public class UserDataPathResolver123 : IUserDataPathResolver
     {

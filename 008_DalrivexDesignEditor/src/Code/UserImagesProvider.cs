@@ -3,6 +3,7 @@ using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.DesignAtoms.Services.RemoteImageLoader;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using Dalrivex.DesignAtoms.VDP;
+using IUserImagesProvider = Dalrivex.DesignAtoms.Services.IUserImagesProvider;
 using Dalrivex.GraphicsMill.Codecs;
 using Newtonsoft.Json;
 using System;

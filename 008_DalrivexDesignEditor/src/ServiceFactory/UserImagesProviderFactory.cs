@@ -2,6 +2,7 @@ using Dalrivex.DesignEditor.Code;
 using Dalrivex.DesignEditor.Code.Configuration;
 using Dalrivex.DesignAtoms.StorageServices.AssetStorage;
 using Dalrivex.DesignAtoms.VDP;
+using IUserImagesProvider = Dalrivex.DesignAtoms.Services.IUserImagesProvider;
 using Autofac;
 using Dalrivex.DesignAtoms.Common.Caching;
 using Dalrivex.DesignAtoms.Storage.FileStorage;

@@ -16,7 +16,7 @@ namespace Dalrivex.DesignEditor.App_Start.ServiceFactory
             // container before this factory runs.
             var configuration = context.Resolve<DesignAtoms.Configuration.IConfiguration>();
             var fileCache = context.Resolve<DesignAtoms.Storage.FileCache.IFileCache>();
-            var colorManagement = context.Resolve<DesignAtoms.Common.IColorManagement>();
+            var colorManagement = context.Resolve<DesignAtoms.ColorManagement.IColorManagement>();
             var imageLoader = context.Resolve<DesignAtoms.Canvas.IImageLoader>();
             var lifetimeScope = context.Resolve<ILifetimeScope>();
             var fontService = context.Resolve<DesignAtoms.Services.IFontService>();
@@ -26,7 +26,7 @@ namespace Dalrivex.DesignEditor.App_Start.ServiceFactory
             var settings = new JsonSerializerSettings
             {
                 ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
-                ContractResolver = new DesignAtoms.Serialization.Json.CcCamelCaseNamesContractResolver(),
+                ContractResolver = new DesignAtoms.Serialization.Json.CcCamelCaseNamesContractResolver(context as IContainer),
                 Converters = converters
             };
 

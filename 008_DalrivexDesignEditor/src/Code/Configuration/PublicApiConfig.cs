@@ -34,7 +34,7 @@ namespace Dalrivex.DesignEditor.Code.Configuration
             public int? HiResOutputJpegCompressionQuality;
 
             [JsonConverter(typeof (StringEnumConverter))]
-            public GraphicsMill.Transforms.FlipType? HiResOutputFlipMode;
+            public FlipType? HiResOutputFlipMode;
 
             [JsonConverter(typeof (StringEnumConverter))]
             public RotationType? HiResOutputRotateMode;
@@ -51,13 +51,13 @@ namespace Dalrivex.DesignEditor.Code.Configuration
             public bool? ProofImageShowStubContent;
 
             [JsonConverter(typeof (StringEnumConverter))]
-            public GraphicsMill.Transforms.FlipType? ProofImageFlipMode;
+            public FlipType? ProofImageFlipMode;
 
             [JsonConverter(typeof (StringEnumConverter))]
             public RotationType? ProofImageRotateMode;
 
             [JsonConverter(typeof (StringEnumConverter))]
-            public GraphicsMill.Transforms.ResizeInterpolationMode? ProofImageInterpolationMode;
+            public ResizeInterpolationMode? ProofImageInterpolationMode;
 
             public bool? ProofImageInStringPlaceholderHintsEnabled;
             public bool? HiResOutputInStringPlaceholderHintsEnabled;
@@ -79,9 +79,9 @@ namespace Dalrivex.DesignEditor.Code.Configuration
                 HiResOutputBackgroundColor = "rgba(255,255,255,0)",
                 HiResOutputCompression = CompressionType.Jpeg,
                 HiResOutputJpegCompressionQuality = 90,
-                HiResOutputFlipMode = GraphicsMill.Transforms.FlipType.None,
-                HiResOutputRotateMode = RotationType.Rotate0CCW,
-                HiResOutputPdfFormat = PdfFormat.Pdf14,
+                HiResOutputFlipMode = FlipType.None,
+                HiResOutputRotateMode = RotationType.None,
+                HiResOutputPdfFormat = PdfFormat.Default,
 
 
                 ProofImageFileFormat = FileFormat.Jpeg,
@@ -90,8 +90,8 @@ namespace Dalrivex.DesignEditor.Code.Configuration
                 ProofImageSpineAndFoldingLinesEnabled = true,
                 ProofImageMockupEnabled = true,
                 ProofImageShowStubContent = false,
-                ProofImageFlipMode = GraphicsMill.Transforms.FlipType.None,
-                ProofImageRotateMode = RotationType.Rotate0CCW,
+                ProofImageFlipMode = FlipType.None,
+                ProofImageRotateMode = RotationType.None,
                 ProofImageInStringPlaceholderHintsEnabled = true
             };
 
@@ -132,7 +132,7 @@ namespace Dalrivex.DesignEditor.Code.Configuration
                     Dpi = HiResOutputDpi,
                     FileFormat = HiResOutputFileFormat,
                     ColorSpace = HiResOutputColorSpace,
-                    BackgroundColor = HiResOutputBackgroundColor != null ? ColorUtils.ParseWebColor(HiResOutputBackgroundColor) : null,
+                    BackgroundColor = HiResOutputBackgroundColor != null ? DesignAtoms.Common.ColorUtils.ParseWebColor(HiResOutputBackgroundColor) : null,
                     Compression = HiResOutputCompression,
                     JpegCompressionQuality = HiResOutputJpegCompressionQuality,
                     FlipMode = HiResOutputFlipMode,

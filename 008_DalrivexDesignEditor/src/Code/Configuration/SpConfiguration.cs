@@ -10,6 +10,7 @@ using Dalrivex.DesignEditor.Code.Configuration.MessageBus;
 using Dalrivex.DesignEditor.Code.StateManagement;
 using Dalrivex.DesignEditor.Code.Storage;
 using Dalrivex.DesignAtoms.Storage;
+using DefaultApplicationEnvironment = Dalrivex.DesignAtoms.Configuration.DefaultApplicationEnvironment;
 
 namespace Dalrivex.DesignEditor.Code.Configuration
 {

@@ -1,6 +1,7 @@
 using Autofac;
 using Dalrivex.DesignAtoms.Canvas;
 using Dalrivex.DesignAtoms.Common;
+using Dalrivex.DesignAtoms.Common.Interfaces;
 using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.Serialization;
 using Dalrivex.DesignAtoms.Services;

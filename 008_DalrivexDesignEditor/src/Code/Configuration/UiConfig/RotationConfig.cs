@@ -12,11 +12,11 @@ namespace Dalrivex.DesignEditor.Code.Configuration.UiConfig
             return new RotationConfig
             {
                 Algorithm = RotationAlgorithm.Workspace,
-                Type = RotationType.Rotation90
+                Type = RotationType.Rotate90
             };
         }
 
         public RotationAlgorithm Algorithm = RotationAlgorithm.Workspace;
-        public RotationType Type = RotationType.Rotation90;
+        public RotationType Type = RotationType.Rotate90;
     }
 }
