@@ -47,7 +47,7 @@ namespace Dalrivex.DesignEditor.Code
 
         public async Task<Stream> GetStream(string source, string userId)
         {
-            _logger.TraceExt($"GetStream Start: source '{source}' user '{userId}'", memberName: nameof(GetStream));
+            _logger.TraceExt($"GetStream Start: source '{source}' user '{userId}'", methodName: nameof(GetStream));
             var path = string.Empty;
             try
             {
@@ -78,25 +78,25 @@ namespace Dalrivex.DesignEditor.Code
                     await stream.CopyToAsync(ms).ConfigureAwait(false);
                     ms.Position = 0;
                     _logger.TraceExt($"GetStream Download: source '{source}' userId '{userId}' size '{ms.Length}'",
-                               memberName: nameof(GetStream));
+                               methodName: nameof(GetStream));
                     return ms;
                 }
             }
             catch (FileNotFoundException ex)
             {
-                _logger.ErrorExt(ex, $"GetStream Not found: path '{path}' source '{source}' userId '{userId}'", memberName: nameof(GetStream));
+                _logger.ErrorExt(ex, $"GetStream Not found: path '{path}' source '{source}' userId '{userId}'", methodName: nameof(GetStream));
                 throw;
             }
             catch (Exception ex)
             {
-                _logger.ErrorExt(ex, $"GetStream Fail: path '{path}' source '{source}' user '{userId}'", memberName: nameof(GetStream));
+                _logger.ErrorExt(ex, $"GetStream Fail: path '{path}' source '{source}' user '{userId}'", methodName: nameof(GetStream));
                 throw;
             }
         }
 
         public async Task<ImageMetaData> GetMetadata(string source, string userId)
         {
-            _logger.TraceExt($"GetMetadata Start: source '{source}' user '{userId}'", memberName: nameof(GetMetadata));
+            _logger.TraceExt($"GetMetadata Start: source '{source}' user '{userId}'", methodName: nameof(GetMetadata));
             try
             {
                 if (userId == null)
@@ -117,7 +117,7 @@ namespace Dalrivex.DesignEditor.Code
                                $"storageId '{cached.Metadata.StorageId}' " +
                                $"size '{cached.FileSize}' " +
                                $"date '{cached.LastModified:dd/MM/yyyy hh:mm:ss}'",
-                               memberName: nameof(GetMetadata));
+                               methodName: nameof(GetMetadata));
                     return cached.Metadata;
                 }
                 // GetStream already returns a MemoryStream, but it is copied again here. The
@@ -138,25 +138,25 @@ namespace Dalrivex.DesignEditor.Code
                                $"storageId '{data.Metadata.StorageId}' " +
                                $"size '{data.FileSize}' " +
                                $"date '{data.LastModified:dd/MM/yyyy hh:mm:ss}'",
-                               memberName: nameof(GetMetadata));
+                               methodName: nameof(GetMetadata));
                     return data.Metadata;
                 }
             }
             catch (FileNotFoundException ex)
             {
-                _logger.ErrorExt(ex, $"GetMetadata Not found: source '{source}' userId '{userId}'", memberName: nameof(GetMetadata));
+                _logger.ErrorExt(ex, $"GetMetadata Not found: source '{source}' userId '{userId}'", methodName: nameof(GetMetadata));
                 throw;
             }
             catch (Exception ex)
             {
-                _logger.ErrorExt(ex, $"GetMetadata Fail: source '{source}' user '{userId}'", memberName: nameof(GetMetadata));
+                _logger.ErrorExt(ex, $"GetMetadata Fail: source '{source}' user '{userId}'", methodName: nameof(GetMetadata));
                 throw;
             }
         }
 
         public async Task<bool> IsExists(string source, string userId)
         {
-            _logger.TraceExt($"IsExists Start: source '{source}' user '{userId}'", memberName: nameof(IsExists));
+            _logger.TraceExt($"IsExists Start: source '{source}' user '{userId}'", methodName: nameof(IsExists));
             var path = string.Empty;
             try
             {
@@ -172,15 +172,15 @@ namespace Dalrivex.DesignEditor.Code
                 // Task.Run moves the blocking file check off the calling thread.
                 if (await Task.Run(() => File.Exists(path)))
                 {
-                    _logger.TraceExt($"IsExists Found: path '{path}' source '{source}' user '{userId}'", memberName: nameof(IsExists));
+                    _logger.TraceExt($"IsExists Found: path '{path}' source '{source}' user '{userId}'", methodName: nameof(IsExists));
                     return true;
                 }
-                _logger.TraceExt($"IsExists Not found: path '{path}' source '{source}' user '{userId}'", memberName: nameof(IsExists));
+                _logger.TraceExt($"IsExists Not found: path '{path}' source '{source}' user '{userId}'", methodName: nameof(IsExists));
                 return false;
             }
             catch (Exception ex)
             {
-                _logger.ErrorExt(ex, $"IsExists Fail: path '{path}' source '{source}' user '{userId}'", memberName: nameof(IsExists));
+                _logger.ErrorExt(ex, $"IsExists Fail: path '{path}' source '{source}' user '{userId}'", methodName: nameof(IsExists));
                 throw;
             }
         }
@@ -229,7 +229,7 @@ namespace Dalrivex.DesignEditor.Code
             var result = _imageInfoCache.Get(key);
             if (result == null)
             {
-                _logger.TraceExt($"GetImageInfoFromCache Not found: key '{key}'", memberName: nameof(GetImageInfoFromCache));
+                _logger.TraceExt($"GetImageInfoFromCache Not found: key '{key}'", methodName: nameof(GetImageInfoFromCache));
                 return null;
             }
             // Exact equality is required: any change to the write time, later or earlier, drops
@@ -240,13 +240,13 @@ namespace Dalrivex.DesignEditor.Code
             {
                 _logger.TraceExt($"GetImageInfoFromCache Found: key '{key}' " +
                                  $"size '{result.FileSize}' date '{cachedDate:dd/MM/yyyy hh:mm:ss}'",
-                                 memberName: nameof(GetImageInfoFromCache));
+                                 methodName: nameof(GetImageInfoFromCache));
                 return result;
             }
             _logger.TraceExt($"GetImageInfoFromCache Out of date: key '{key}' " +
                              $"originalDate '{originalDate:dd/MM/yyyy hh:mm:ss}' " +
                              $"cachedDate '{cachedDate:dd/MM/yyyy hh:mm:ss}'",
-                             memberName: nameof(GetImageInfoFromCache));
+                             methodName: nameof(GetImageInfoFromCache));
             RemoveImageInfoFromCache(source, userId);
             return null;
         }
@@ -266,14 +266,14 @@ namespace Dalrivex.DesignEditor.Code
             _logger.TraceExt("AddImageInfoToCache: " +
                        $"key '{key}' storageId '{imageInfo.Metadata.StorageId}' " +
                        $"size '{size}' date '{date:dd/MM/yyyy hh:mm:ss}'",
-                       memberName: nameof(AddImageInfoToCache));
+                       methodName: nameof(AddImageInfoToCache));
         }
 
         private void RemoveImageInfoFromCache(string source, string userId)
         {
             var key = GetKeyForImageInfoCache(source, userId);
             _imageInfoCache.Remove(key);
-            _logger.TraceExt($"RemoveImageInfoFromCache: key '{key}'", memberName: nameof(RemoveImageInfoFromCache));
+            _logger.TraceExt($"RemoveImageInfoFromCache: key '{key}'", methodName: nameof(RemoveImageInfoFromCache));
         }
 
         private UserImageInfo GetImageInfoFromStream(string source, string userId, Stream stream, string storageId)

@@ -52,6 +52,52 @@ public static class PathUtils
         return Uri.UnescapeDataString(pathUri.MakeRelativeUri(relativeToUri).ToString().Replace('/', Path.DirectorySeparatorChar));
     }
 
+    /// <summary>
+    /// Two folders match when their full paths are equal, ignoring case and trailing separators.
+    /// </summary>
+    public static bool AreFoldersMatch(DirectoryInfo first, DirectoryInfo second)
+    {
+        return first != null && second != null && AreFoldersMatch(first.FullName, second.FullName);
+    }
+
+    public static bool AreFoldersMatch(string first, string second)
+    {
+        if (first == null || second == null) return false;
+
+        return string.Equals(Path.GetFullPath(first).TrimEnd('/', '\\'), Path.GetFullPath(second).TrimEnd('/', '\\'),
+            StringComparison.OrdinalIgnoreCase);
+    }
+
+    /// <summary>
+    /// A folder given relative to the gallery root is included in rootFolder (also relative) when
+    /// it is that folder or lies below it.
+    /// </summary>
+    public static bool IsIncludedInRootFolder(string folderPath, string rootFolder)
+    {
+        var root = NormalizePath(rootFolder ?? string.Empty);
+        var folder = NormalizePath(folderPath ?? string.Empty);
+
+        return root.Length == 0 || folder.Equals(root, StringComparison.OrdinalIgnoreCase) ||
+            folder.StartsWith(root + "\\", StringComparison.OrdinalIgnoreCase);
+    }
+
+    /// <summary>
+    /// The path of a file below rootPath with '/' separators, as download URLs carry it; a path
+    /// outside rootPath is only given '/' separators.
+    /// </summary>
+    public static string ExtractFilePath(string rootPath, string filePath)
+    {
+        if (!string.IsNullOrEmpty(rootPath) && Path.IsPathRooted(filePath))
+        {
+            var root = Path.GetFullPath(rootPath).TrimEnd('/', '\\');
+            var file = Path.GetFullPath(filePath);
+            if (file.StartsWith(root, StringComparison.OrdinalIgnoreCase))
+                filePath = file.Substring(root.Length);
+        }
+
+        return NormalizePath(filePath)?.Replace('\\', '/');
+    }
+
     [Obsolete("Use method from Dalrivex.DesignAtoms.Common.PathUtils.")]
     public static void EnsureFolderExists(string path)
     {

@@ -512,7 +512,7 @@ namespace Dalrivex.DesignEditor.Code
                 return new SpotColorContainer
                 {
                     Name = spotColorContainerDefinition.Name,
-                    PreviewColor = spotColorContainerDefinition.PreviewColor,
+                    PreviewColor = spotColorContainerDefinition.PreviewColor == null ? null : new DesignAtoms.Model.Color.RgbColor(spotColorContainerDefinition.PreviewColor.R, spotColorContainerDefinition.PreviewColor.G, spotColorContainerDefinition.PreviewColor.B, spotColorContainerDefinition.PreviewColor.A),
                     TranslationKey = spotColorContainerDefinition.TranslationKey
                 };
             }
@@ -523,7 +523,7 @@ namespace Dalrivex.DesignEditor.Code
                 {
                     Name = textureContainerDefinition.Name,
                     PreviewTextureName = textureContainerDefinition.Texture,
-                    PreviewTextureSource = new ImageSource(new FileInfo(textureContainerDefinition.Texture)),
+                    PreviewTextureSource = new ImageSource(new FileInfo(textureContainerDefinition.Texture), 0),
                     TranslationKey = textureContainerDefinition.TranslationKey
                 };
             }

@@ -176,12 +176,12 @@ namespace Dalrivex.DesignEditor.Code
 
                 if (!string.IsNullOrWhiteSpace(C))
                 {
-                    pen.Color = new RgbColor(DesignAtoms.Common.ColorUtils.ParseWebColor(C));
+                    pen.Color = new DesignAtoms.Model.Color.RgbColor(DesignAtoms.ColorUtils.ParseWebColor(C));
                 }
 
                 if (!string.IsNullOrWhiteSpace(Ac))
                 {
-                    pen.AltColor = new RgbColor(DesignAtoms.Common.ColorUtils.ParseWebColor(Ac));
+                    pen.AltColor = new DesignAtoms.Model.Color.RgbColor(DesignAtoms.ColorUtils.ParseWebColor(Ac));
                 }
                 return pen;
             }
@@ -256,7 +256,7 @@ namespace Dalrivex.DesignEditor.Code
 
                 if (!string.IsNullOrWhiteSpace(Fc))
                 {
-                    spine.FillColor = new RgbColor(DesignAtoms.Common.ColorUtils.ParseWebColor(Fc));
+                    spine.FillColor = new DesignAtoms.Model.Color.RgbColor(DesignAtoms.ColorUtils.ParseWebColor(Fc));
                 }
 
                 return spine;
@@ -288,12 +288,12 @@ namespace Dalrivex.DesignEditor.Code
 
                 if (!string.IsNullOrWhiteSpace(c))
                 {
-                    safetyLine.Color = new RgbColor(DesignAtoms.Common.ColorUtils.ParseWebColor(c));
+                    safetyLine.Color = new DesignAtoms.Model.Color.RgbColor(DesignAtoms.ColorUtils.ParseWebColor(c));
                 }
 
                 if (!string.IsNullOrWhiteSpace(ac))
                 {
-                    safetyLine.AltColor = new RgbColor(DesignAtoms.Common.ColorUtils.ParseWebColor(ac));
+                    safetyLine.AltColor = new DesignAtoms.Model.Color.RgbColor(DesignAtoms.ColorUtils.ParseWebColor(ac));
                 }
 
                 if (s != null)

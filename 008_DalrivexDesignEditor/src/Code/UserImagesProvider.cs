@@ -70,7 +70,7 @@ namespace Dalrivex.DesignEditor.Code
         /// </summary>
         private async Task<Tuple<string, Stream>> GetImageStreamFromWeb(string source)
         {
-            _logger.TraceExt($"GetImageStreamFromWeb Start: source '{source}'", memberName: nameof(GetImageStreamFromWeb));
+            _logger.TraceExt($"GetImageStreamFromWeb Start: source '{source}'", methodName: nameof(GetImageStreamFromWeb));
             try
             {
                 if (source == null)
@@ -93,19 +93,19 @@ namespace Dalrivex.DesignEditor.Code
                     ms.Position = 0;
                     _logger.TraceExt("GetImageStreamFromWeb Download: " +
                                $"source '{source}' storageId '{storageId}' size '{ms.Length}'",
-                               memberName: nameof(GetImageStreamFromWeb));
+                               methodName: nameof(GetImageStreamFromWeb));
                     // Item1 is the storage id and Item2 the stream.
                     return new Tuple<string, Stream>(storageId, ms);
                 }
             }
             catch (FileNotFoundException ex)
             {
-                _logger.ErrorExt(ex, $"GetImageStreamFromWeb Not found: source '{source}'", memberName: nameof(GetImageStreamFromWeb));
+                _logger.ErrorExt(ex, $"GetImageStreamFromWeb Not found: source '{source}'", methodName: nameof(GetImageStreamFromWeb));
                 throw;
             }
             catch (Exception ex)
             {
-                _logger.ErrorExt(ex, $"GetImageStreamFromWeb Fail: source '{source}'", memberName: nameof(GetImageStreamFromWeb));
+                _logger.ErrorExt(ex, $"GetImageStreamFromWeb Fail: source '{source}'", methodName: nameof(GetImageStreamFromWeb));
                 throw;
             }
         }
@@ -116,7 +116,7 @@ namespace Dalrivex.DesignEditor.Code
         /// </summary>
         private async Task<ImageMetaData> GetImageMetadataFromWeb(string source)
         {
-            _logger.TraceExt($"GetImageMetadataFromWeb Start: source '{source}'", memberName: nameof(GetImageMetadataFromWeb));
+            _logger.TraceExt($"GetImageMetadataFromWeb Start: source '{source}'", methodName: nameof(GetImageMetadataFromWeb));
             try
             {
                 if (source == null)
@@ -138,12 +138,12 @@ namespace Dalrivex.DesignEditor.Code
             }
             catch (FileNotFoundException ex)
             {
-                _logger.ErrorExt(ex, $"GetImageMetadataFromWeb Not found: source '{source}'", memberName: nameof(GetImageMetadataFromWeb));
+                _logger.ErrorExt(ex, $"GetImageMetadataFromWeb Not found: source '{source}'", methodName: nameof(GetImageMetadataFromWeb));
                 throw;
             }
             catch (Exception ex)
             {
-                _logger.ErrorExt(ex, $"GetImageMetadataFromWeb Fail: source '{source}'", memberName: nameof(GetImageMetadataFromWeb));
+                _logger.ErrorExt(ex, $"GetImageMetadataFromWeb Fail: source '{source}'", methodName: nameof(GetImageMetadataFromWeb));
                 throw;
             }
         }
@@ -153,7 +153,7 @@ namespace Dalrivex.DesignEditor.Code
         /// </summary>
         private async Task<bool> IsWebImageExists(string source)
         {
-            _logger.TraceExt($"IsWebImageExists Start: source '{source}'", memberName: nameof(IsWebImageExists));
+            _logger.TraceExt($"IsWebImageExists Start: source '{source}'", methodName: nameof(IsWebImageExists));
             try
             {
                 if (source == null)
@@ -162,15 +162,15 @@ namespace Dalrivex.DesignEditor.Code
                 }
                 if (await _remoteImageLoader.IsExistsAsync(new Uri(source)).ConfigureAwait(false))
                 {
-                    _logger.TraceExt($"IsWebImageExists Found: source '{source}'", memberName: nameof(IsWebImageExists));
+                    _logger.TraceExt($"IsWebImageExists Found: source '{source}'", methodName: nameof(IsWebImageExists));
                     return true;
                 }
-                _logger.TraceExt($"IsWebImageExists Not found: source '{source}'", memberName: nameof(IsWebImageExists));
+                _logger.TraceExt($"IsWebImageExists Not found: source '{source}'", methodName: nameof(IsWebImageExists));
                 return false;
             }
             catch (Exception ex)
             {
-                _logger.ErrorExt(ex, $"IsWebImageExists Fail: source '{source}'", memberName: nameof(IsWebImageExists));
+                _logger.ErrorExt(ex, $"IsWebImageExists Fail: source '{source}'", methodName: nameof(IsWebImageExists));
                 throw;
             }
         }

@@ -37,10 +37,11 @@ namespace Dalrivex.DesignEditor.ServiceFactory
             // conversion in this controller uses the supplied storage.
             var surfaceTemplateConverter = new TemplateConverter(scope.Resolve<IFontSubstitutionService>(),
                 scope.Resolve<IFontService>(), scope.Resolve<IConfiguration>(), scope.Resolve<IFileCache>(),
-                scope.Resolve<IColorManagement>(), scope.Resolve<IMergeUtil>(),
-                scope.Resolve<IImageLoader>(), scope.Resolve<IFrameConfigHandler>(),
-                scope.Resolve<IItemHandlerFactory>(), scope.Resolve<ColorConverter>(), templateStorage,
-                scope.Resolve<ISourceImageParamsReader>(), scope.Resolve<IFileCacheImageParamsReader>());
+                scope.Resolve<Dalrivex.DesignAtoms.ColorManagement.IColorManagement>(), scope.Resolve<IMergeUtil>(),
+                scope.Resolve<IImageLoader>(), scope.Resolve<IFrameConfigHandlerFactory>(),
+                scope.Resolve<IItemHandlerFactory>(), scope.Resolve<Dalrivex.DesignAtoms.Serialization.Json.Product.JsonColorConverter>(), templateStorage,
+                scope.Resolve<ISourceImageParamsReader>(), scope.Resolve<IFileCacheImageParamsReader>(),
+                scope.Resolve<Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter>(), scope.Resolve<Dalrivex.DesignAtoms.Convert.Pdf.IPdfParser>());
 
             // The same validator instance goes both to the product caching service and to the
             // controller, so both check surfaces against the same storage.

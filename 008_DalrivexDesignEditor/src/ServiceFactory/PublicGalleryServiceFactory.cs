@@ -30,12 +30,12 @@ namespace Dalrivex.DesignEditor.ServiceFactory
             var fileCache = context.Resolve<IFileCache>();
             var fileCacheImageParamsReader = context.Resolve<IFileCacheImageParamsReader>();
 
-            // addImagesFromAllSubfolders is always true; the last argument is true unless
+            // The gallery is always the public one; the last argument is true unless
             // OnlyFirstLevelSubfoldersInitialization is set, and a null setting also counts as
             // true.
             var publicGalleryService = new LocalPublicGalleryService(categoriesManager, metaDataCache, fileCache, fileCacheImageParamsReader,
                 spConfiguration.PublicGalleryFolderPath, spConfiguration.RootCategoryName, spConfiguration.AllCategoryName,
-                spConfiguration.AppUrl, addImagesFromAllSubfolders: true, spConfiguration.OnlyFirstLevelSubfoldersInitialization == false);
+                spConfiguration.AppUrl, isPublicGallery: true, spConfiguration.OnlyFirstLevelSubfoldersInitialization == false);
 
             return publicGalleryService;
         }

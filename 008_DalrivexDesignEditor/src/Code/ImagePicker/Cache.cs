@@ -2,6 +2,7 @@ using Dalrivex.DesignAtoms.Canvas.ItemHandlers;
 using Dalrivex.DesignAtoms.Common;
 using Dalrivex.DesignAtoms.Common.ExternalConverter;
 using Dalrivex.DesignAtoms.ExtensionMethods;
+using Dalrivex.DesignAtoms.GmConverters;
 using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Items;
@@ -18,6 +19,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using Path = System.IO.Path;
 using System.Net;
 using System.Threading.Tasks;
 
@@ -188,7 +190,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
                     Enum.TryParse(ext, true, out format);
                 }
 
-                var isVectorContent = ImageItemHandler.VectorContentSupported(_configuration, format);
+                var isVectorContent = ImageItemHandler.VectorContentSupported(_configuration, format.ToModel());
 
                 return ImageMetadataFactory.Create(_fileCacheImageParamsReader, tmpStorageId, "tmp", 0, isVectorContent);
             }
@@ -362,7 +364,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
             }
             return Utils.EqualsOfFloatNumbers(metadata.DateCreated, timeStamp, 0.0001) &&
                    metadata.EditingEnabled == IsEditingEnabled(format) &&
-                   metadata.IsVector == ImageItemHandler.VectorContentSupported(_configuration, format) && 
+                   metadata.IsVector == ImageItemHandler.VectorContentSupported(_configuration, format.ToModel()) && 
                    shapeSizeCorrect && correct;
         }
 
@@ -403,7 +405,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
             var sourceImageParams = GetStreamSourceImageParams(newStreamSource, pageIndex);
             var shapeSize = new Size();
 
-            if (sourceImageParams.FileFormat == FileFormat.Svg)
+            if (sourceImageParams.FileFormat.ToGm() == FileFormat.Svg)
             {
                 newStreamSource.Seek(0, SeekOrigin.Begin);
                 shapeSize = GetSvgSize(newStreamSource);
@@ -411,7 +413,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
 
             var pageCount = 0;
             Size[] pageSizes = null;
-            if (sourceImageParams.FileFormat == FileFormat.Pdf)
+            if (sourceImageParams.FileFormat.ToGm() == FileFormat.Pdf)
             {
                 newStreamSource.Seek(0, SeekOrigin.Begin);
                 pageCount = GetPageCount(newStreamSource, out pageSizes);
@@ -433,7 +435,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
                 Width = sourceImageParams.Width,
                 Height = sourceImageParams.Height,
                 SourceStorageId = sourceStorageId,
-                EditingEnabled = IsEditingEnabled(format),
+                EditingEnabled = IsEditingEnabled(format.ToGm()),
                 IsVector = ImageItemHandler.VectorContentSupported(_configuration, format, null),
                 ShapeWidth = shapeSize.Width,
                 ShapeHeight = shapeSize.Height
@@ -466,7 +468,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
                 var sourceImageParams = _fileCacheImageParamsReader.GetSourceImageParams(storageId, 0);
 
                 var shapeSize = new Size();
-                if (sourceImageParams.FileFormat == FileFormat.Svg)
+                if (sourceImageParams.FileFormat.ToGm() == FileFormat.Svg)
                 {
                     using (var stream = _fileCache.GetReadStream(storageId, true))
                     {
@@ -514,7 +516,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
         {
             return format != FileFormat.Psd
                    && format != FileFormat.Unknown
-                   && !ImageItemHandler.VectorContentSupported(_configuration, format, null);
+                   && !ImageItemHandler.VectorContentSupported(_configuration, format.ToModel(), null);
         }
 
         private bool IsCached(string filePath, MetaData metadata)
@@ -530,6 +532,43 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
             }
         }
         #endregion
+
+        /// <summary>
+        /// The size of an SVG shape in points, read from the root element's width and height (with
+        /// their units) or, where those are missing or relative, from its viewBox in pixels.
+        /// </summary>
+        private static Size GetSvgSize(Stream stream)
+        {
+            var root = System.Xml.Linq.XDocument.Load(stream).Root;
+            if (root == null)
+                return new Size();
+
+            var viewBox = ((string)root.Attribute("viewBox"))?.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+            float ToPoints(string value, int viewBoxIndex)
+            {
+                var match = System.Text.RegularExpressions.Regex.Match(value ?? string.Empty, @"^\s*([0-9.]+)\s*(px|pt|in|mm|cm|pc)?\s*$");
+                if (match.Success)
+                {
+                    var number = float.Parse(match.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+                    switch (match.Groups[2].Value)
+                    {
+                        case "pt": return number;
+                        case "in": return number * 72f;
+                        case "mm": return number * 72f / 25.4f;
+                        case "cm": return number * 72f / 2.54f;
+                        case "pc": return number * 12f;
+                        default: return number * 0.75f;
+                    }
+                }
+
+                return viewBox != null && viewBox.Length == 4
+                    ? float.Parse(viewBox[viewBoxIndex], System.Globalization.CultureInfo.InvariantCulture) * 0.75f
+                    : 0f;
+            }
+
+            return new Size((int)Math.Round(ToPoints((string)root.Attribute("width"), 2)),
+                (int)Math.Round(ToPoints((string)root.Attribute("height"), 3)));
+        }
 
         private int GetPageCount(Stream stream)
         {

@@ -6,6 +6,7 @@ using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.Serialization;
 using Dalrivex.DesignAtoms.Services;
 using Dalrivex.DesignAtoms.Storage.FileCache;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 
 namespace Dalrivex.DesignEditor.Code.Serialization
 {

@@ -32,6 +32,8 @@ using Dalrivex.GraphicsMill.Codecs.Psd;
 using Dalrivex.GraphicsMill.Transforms;
 using Newtonsoft.Json;
 using NLog;
+using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 
 namespace Dalrivex.DesignEditor.Code.Services
 {
@@ -49,7 +51,8 @@ namespace Dalrivex.DesignEditor.Code.Services
             IColorManagement colorManagement,
             ISourceImageParamsReader imageParamsReader,
             IFileCacheImageParamsReader fileCacheImageParamsReader,
-            ISvgReaderFactory svgReaderFactory
+            ISvgReaderFactory svgReaderFactory,
+            IGmColorConverter gmColorConverter
         )
         {
             _fileCache = fileCache;
@@ -64,6 +67,7 @@ namespace Dalrivex.DesignEditor.Code.Services
             _imageParamsReader = imageParamsReader;
             _fileCacheImageParamsReader = fileCacheImageParamsReader;
             _svgReaderFactory = svgReaderFactory;
+            _gmColorConverter = gmColorConverter;
         }
         
         public async Task<string> RenderTemplateThumbnailByProduct(string filePath, int width, int height, bool onlyMainContainer = false, ProductThemeConfig productTheme = null)
@@ -119,7 +123,7 @@ namespace Dalrivex.DesignEditor.Code.Services
 
                 // The result is stored only when the renderer returns a path; on null the id is
                 // still returned, pointing at nothing in the cache.
-                string tmpFileName = ((ProductRenderer) _productRenderer).RenderProofImage(product, initData.RenderingConfig, 0, 0, targetSize);
+                string tmpFileName = await ((ProductRenderer) _productRenderer).RenderProofImage(product, initData.RenderingConfig, 0, 0, targetSize);
                 
                 if (tmpFileName != null)
                 {
@@ -222,8 +226,8 @@ namespace Dalrivex.DesignEditor.Code.Services
                 pageIndex: pageIndex
             );
 
-            var imageResizer = new ImageResizer(_configuration, _fileCache, _fontService, _externalConverter, _svgReaderFactory);
-            return imageResizer.GetThumbnail(imageResizeOptions);
+            var imageResizer = new ImageResizer(_configuration, _fileCache, _fontService, _externalConverter, _svgReaderFactory, _gmColorConverter, _colorManagement);
+            return await imageResizer.GetThumbnail(imageResizeOptions);
         }
         private static void UpdateTextsForThumbnail(Product product) 
         {
@@ -306,7 +310,7 @@ namespace Dalrivex.DesignEditor.Code.Services
             });
 
             // A target height of 0 lets the height follow from the width.
-            var thumbnailPath = ((ProductRenderer) _productRenderer).RenderProofImage(product, RenderingConfig.GetDefault(), 0, 0, new Size(width, 0));
+            var thumbnailPath = await ((ProductRenderer) _productRenderer).RenderProofImage(product, RenderingConfig.GetDefault(), 0, 0, new Size(width, 0));
             if (thumbnailPath != null)
             {
                 AddResultToFileCache(thumbnailId, thumbnailPath);
@@ -376,7 +380,7 @@ namespace Dalrivex.DesignEditor.Code.Services
             return ControllerHelper.GetOrAddLongRunningTask<string>(
                 new { thumbnailCacheId, actionName = nameof(RenderThumbnailToCache) }, () =>
                 {
-                    string resultFilepath = ((ProductRenderer)_productRenderer).RenderThumbnail(product, renderingSettings, index, maxSize);
+                    string resultFilepath = ((ProductRenderer)_productRenderer).RenderThumbnail(product, renderingSettings, index, maxSize).GetAwaiter().GetResult();
                     if (resultFilepath != null)
                     {
                         AddResultToFileCache(thumbnailCacheId, resultFilepath);
@@ -436,5 +440,6 @@ namespace Dalrivex.DesignEditor.Code.Services
         private readonly ISourceImageParamsReader _imageParamsReader;
         private readonly IFileCacheImageParamsReader _fileCacheImageParamsReader;
         private readonly ISvgReaderFactory _svgReaderFactory;
+        private readonly IGmColorConverter _gmColorConverter;
     }
 }

@@ -161,7 +161,7 @@ namespace Dalrivex.DesignEditor.Code.Services
                 // value, so it is reported and skipped.
                 if (itemsWithName != null && itemsWithName.Any(i => i is BaseTextItem) && itemsWithName.Any(i => i is ContentItem || i is PlaceholderItem))
                 {
-                    validationResults.Add(new ValidationResult(showMessageOnClient: true, string.Format("Mixed item type for user data key \"{0}\"", itemName)));
+                    validationResults.Add(new ValidationResult(error: true, string.Format("Mixed item type for user data key \"{0}\"", itemName)));
                     continue;
                 }
 
@@ -178,7 +178,7 @@ namespace Dalrivex.DesignEditor.Code.Services
                         isValidUserData = await _userImagesProvider.IsExists(imageId, userId).ConfigureAwait(false);
                         if (!isValidUserData)
                         {
-                            validationResults.Add(new ItemDataImageNotFoundValidationResult(itemName, imageId, showMessageOnClient: true));
+                            validationResults.Add(new ItemDataImageNotFoundValidationResult(itemName, imageId, error: true));
                         }
                     }
 
@@ -198,7 +198,7 @@ namespace Dalrivex.DesignEditor.Code.Services
                     }
                     catch (Exception)
                     {
-                        validationResults.Add(new ItemDataImageNotFoundValidationResult(itemName, itemValueImageId, showMessageOnClient: true));
+                        validationResults.Add(new ItemDataImageNotFoundValidationResult(itemName, itemValueImageId, error: true));
                     }
                 }
                 else if (itemValueObject != null)
@@ -208,7 +208,7 @@ namespace Dalrivex.DesignEditor.Code.Services
                     ValidationResult validationResult = _barcodeService.ValidateBarcodeContentData(barcodeData);
                     if (validationResult.Error)
                     {
-                        validationResults.Add(new BarcodeDataValidationResult(itemName, showMessageOnClient: true, validationResult.ErrorMessage));
+                        validationResults.Add(new BarcodeDataValidationResult(itemName, error: true, validationResult.ErrorMessage));
                         continue;
                     }
 
@@ -220,7 +220,7 @@ namespace Dalrivex.DesignEditor.Code.Services
                     }
 
                     // A DataMatrix barcode with no subtype gets ECC 200 as its default.
-                    if (barcodeData.BarcodeFormat == WritableBarcodeFormat.DataMatrix && barcodeData.BarcodeSubType == BarcodeSubType.Undefined)
+                    if (barcodeData.BarcodeFormat == WritableBarcodeFormat.DATA_MATRIX && barcodeData.BarcodeSubType == BarcodeSubType.Undefined)
                     {
                         barcodeData.BarcodeSubType = BarcodeSubType.DataMatrixEcc200;
                     }

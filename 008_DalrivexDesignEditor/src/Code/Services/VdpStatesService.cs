@@ -265,7 +265,7 @@ namespace Dalrivex.DesignEditor.Code.Services
             
             // Variable data is applied after theming, so data values take precedence over theme
             // defaults.
-            await _vdpService.ApplyStateVdpData(spState, storeDataInState, dataSet, itemsData, options, publicFolderPath, imageFolderPath).ConfigureAwait(false);
+            await _vdpService.ApplyStateVdpData(spState, storeDataInState, dataSet, itemsData, options).ConfigureAwait(false);
             _logger.TraceExt($"save state {vdpStateId} (storeInCache: {storeInCache}) begin ..");
 
             if (storeInCache)

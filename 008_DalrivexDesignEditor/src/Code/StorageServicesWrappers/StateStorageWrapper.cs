@@ -56,7 +56,7 @@ namespace Dalrivex.DesignEditor.Code.StorageServicesWrappers
 
         public void CopyState(string sourceStateId, string destUserId, string destStateId, bool overwrite = false)
         {
-            _stateStorage.CopyState(sourceStateId: sourceStateId, destUserId: destUserId, destStateId: destStateId, overwrite: overwrite);
+            _stateStorage.CopyState(sourceStateId: sourceStateId, targetUserId: destUserId, targetStateId: destStateId, overwrite: overwrite);
         }
 
         public byte[] GetStateHash(string stateId)

@@ -356,7 +356,7 @@ namespace Dalrivex.DesignEditor.Services.AssetStorage
             if (!string.IsNullOrEmpty(path) && path == "/")
                 return null;
 
-            PagedOfImageDto imagesStorageItems = await _assetStorageService.GetImages("/");
+            PagedOfImageDto imagesStorageItems = await _assetStorageService.GetImages("/", null, null);
 
             // The root category appears only when the storage root directly holds images.
             if (imagesStorageItems.Total == 0)

@@ -59,6 +59,7 @@ namespace Dalrivex.DesignEditor.Code.Services.PublicGallery
             _rootCategoryName = rootCategoryName;
             _allCategoryName = allCategoryName;
             _appUrl = appUrl;
+            _isPublicGallery = isPublicGallery;
 
             _hasEmptyCategoriesCheck = hasEmptyCategoriesCheck;
         }

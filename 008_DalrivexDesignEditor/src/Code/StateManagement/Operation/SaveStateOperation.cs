@@ -299,7 +299,7 @@ namespace Dalrivex.DesignEditor.Code.StateManagement.Operation
 			// passes none.
 			ISerializableStorage dataStorage = (optimized ? _spConfiguration.StateFileStorage : null);
 			MemoryStream memoryStream = new MemoryStream();
-			_stateFileSerializer.Serialize(state, memoryStream, dataStorage, withDataDeflate: false);
+			_stateFileSerializer.Serialize(state, memoryStream, dataStorage);
 			memoryStream.Seek(0L, SeekOrigin.Begin);
 			return memoryStream;
 		}
