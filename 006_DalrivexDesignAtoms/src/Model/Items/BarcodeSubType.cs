@@ -20,6 +20,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
         Framed,
         Nested,
         Pdf417,
-        FNC1_In_First_Position
+        FNC1_In_First_Position,
+        DataMatrixEcc200
     }
 }

@@ -29,6 +29,7 @@ namespace Dalrivex.GraphicsMill.Codecs
         Emf = 21,
         Icon = 22,
         Ico = 23,
-        Exif = 24
+        Exif = 24,
+        Cdr = 25
     }
 }
