@@ -63,7 +63,7 @@
                  var font = CreateFont(fontRegistry, fontPsName, fontSize);
  
                  var text = new PlainText(previewText, font, new SolidBrush(RgbColor.Black));
-                 var blackBox = text.GetBlackBox();
+                 var blackBox = text.GetBlackBox(font.FontRegistry, font.DpiX, font.DpiY);
                  // As in CreatePreviewItemText, this moves the ink origin to (0,0). Here the text
                  // is drawn unscaled into the width x height canvas. maxWidth and the alignment
                  // parameters do not affect this output.
@@ -216,7 +216,7 @@
                  var text = new PlainText(previewText, font, new SolidBrush(RgbColor.Black));
                  using (measurer?.MeasureMethodPart($"GetBlackBox(fontSize: {fontSize})")) // FOR MEASUREMENT
                  {
-                     blackBox = text.GetBlackBox();
+                     blackBox = text.GetBlackBox(font.FontRegistry, font.DpiX, font.DpiY);
                  }
                  // The text is shifted by minus the black box origin so its visible ink starts at
                  // (0,0), which the size and position calculations assume.
@@ -227,7 +227,7 @@
  
          private Font CreateFont(FontRegistry fontRegistry, FontPsName psName, Single fontSize) {
              // All previews render fonts at a fixed 72 dpi, so font size in points equals pixels.
-             return _fontService.CreateFont(fontRegistry, psName, fontSize, _dpi, _dpi, false, false, false);
+             return _fontService.CreateFont(fontRegistry, psName, fontSize, _dpi, _dpi);
          }
          
          /// <summary>
@@ -432,7 +432,9 @@
              // render, and the last write wins.
              if (!_cachedPreviews.TryGetValue(key, out var previewFile) || !_fileCache.FileExists(previewFile)) {
                  var itemHandler = CreateFontPreviewItemHandler(fontPsName, previewText, fontSize, scale);
-                 previewFile = _textRenderer.RenderToFile(itemHandler, _dpi, out _);
+                 // The preview is black text, so no colour profiles take part in it.
+                 previewFile = _textRenderer.RenderToFile(itemHandler, _dpi, DesignAtoms.ColorManagement.RenderingColorSettings.Empty,
+                     DesignAtoms.ColorManagement.ColorProfilesPreloader.Empty, out _);
                  _cachedPreviews[key] = previewFile;
              }
              return _fileCache.GetReadStream(previewFile);

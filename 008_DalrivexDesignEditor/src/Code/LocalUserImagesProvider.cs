@@ -201,7 +201,7 @@ namespace Dalrivex.DesignEditor.Code
             stream.Position = 0;
             _logger.TraceExt("AddImageToFileStorage: " +
                              $"storageId '{storageId}' source '{source}' user '{userId}' size '{size}' " +
-                             $"date '{lastModified:dd/MM/yyyy hh:mm:ss}'", memberName: nameof(AddImageToFileStorage));
+                             $"date '{lastModified:dd/MM/yyyy hh:mm:ss}'", methodName: nameof(AddImageToFileStorage));
             return storageId;
         }
 

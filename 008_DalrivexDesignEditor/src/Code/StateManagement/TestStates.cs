@@ -24,6 +24,9 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
 	using GraphicsMill;
 	using Dalrivex.DesignEditor.Code.Model;
 	using Path = DesignAtoms.Model.Math.Path;
+	using PointF = System.Drawing.PointF;
+	using RgbColor = DesignAtoms.Model.Color.RgbColor;
+	using RgbColors = DesignAtoms.Model.Color.RgbColors;
 
 	public static class TestStates
 	{
@@ -325,13 +328,13 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
             // AddRange puts these after any safety line already on the print area.
             surface.PrintAreas.First().SafetyLines.AddRange(new[]
             {
-                new SafetyLine("bleed", 0f, RgbColor.Lime, RgbColor.Transparent, 5f, 1f, 5, 20),
-                new SafetyLine("new", 0f, RgbColor.Coral, RgbColor.Transparent, 5f, 1f, 20, 5)
+                new SafetyLine("bleed", 0f, RgbColors.FromGdiPlusColor(System.Drawing.Color.Lime), RgbColor.Transparent, 5f, 1f, 5, 20),
+                new SafetyLine("new", 0f, RgbColors.FromGdiPlusColor(System.Drawing.Color.Coral), RgbColor.Transparent, 5f, 1f, 20, 5)
             });
 
             // The background rectangle is inset 20 on each side, 360 x 360 on the 400 surface.
             // Inserting at index 0 puts the background container before the main one.
-            var bgContainer = new SurfaceContainer(new[] { new ImageItem { SourceRectangle = new RectangleF(20, 20, surface.Width - 40, surface.Height - 40), FillColor = RgbColor.WhiteSmoke } }, true)
+            var bgContainer = new SurfaceContainer(new[] { new ImageItem { SourceRectangle = new RectangleF(20, 20, surface.Width - 40, surface.Height - 40), FillColor = RgbColors.FromGdiPlusColor(System.Drawing.Color.WhiteSmoke) } }, true)
             {
                 Name = Const.BgContainerName,
             };
@@ -510,7 +513,7 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
 				new LineItem
 				{
 					Name = "Line",
-					Color = RgbColor.BlueViolet,
+					Color = RgbColors.FromGdiPlusColor(System.Drawing.Color.BlueViolet),
 					Width = 5,
 					SourcePoint0 = new Point(10, height/2),
 					SourcePoint1 = new Point(width/2, height/2),
@@ -524,7 +527,7 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
 				new LineItem
 				{
 					Name = "Line",
-					Color = RgbColor.BlueViolet,
+					Color = RgbColors.FromGdiPlusColor(System.Drawing.Color.BlueViolet),
 					Width = 5,
 					SourcePoint0 = new Point(3, height),
 					SourcePoint1 = new Point(3, height/2),
@@ -539,7 +542,7 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
 				{
 					Name = "Rectangle",
 					SourceRectangle = new RectangleF(10, 10, width/4 - 20, height/4 - 20),
-					FillColor = RgbColor.Beige,
+					FillColor = RgbColors.FromGdiPlusColor(System.Drawing.Color.Beige),
 					Visible = visible,
 					Locked = locked,
 					VisualizationPermissions = visualizationPermissions.Clone(),
@@ -551,7 +554,7 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
 				{
 					Name = "Ellipse",
 					SourceRectangle = new RectangleF(10, height/4, width/4 - 20, height/4 - 20),
-					FillColor = RgbColor.BlueViolet,
+					FillColor = RgbColors.FromGdiPlusColor(System.Drawing.Color.BlueViolet),
 					Visible = visible,
 					Locked = locked,
 					VisualizationPermissions = visualizationPermissions.Clone(),
@@ -563,8 +566,8 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
 				{
 					Name = "Shape",
 					SourcePath = pathObject,
-					FillColor = RgbColor.Coral,
-					BorderColor = RgbColor.BlueViolet,
+					FillColor = RgbColors.FromGdiPlusColor(System.Drawing.Color.Coral),
+					BorderColor = RgbColors.FromGdiPlusColor(System.Drawing.Color.BlueViolet),
 					Visible = visible,
 					Locked = locked,
 					VisualizationPermissions = visualizationPermissions.Clone(),
@@ -706,7 +709,7 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
 			bgContainer.Items.Add(new RectangleItem { SourceRectangle = new RectangleF(0, 0, surface.Width, surface.Height), FillColor = RgbColor.White, Locked = true });
 			// The region is painted on the background so it can be seen. Both background
 			// rectangles are locked.
-			bgContainer.Items.Add(new RectangleItem { SourceRectangle = mainContainerRegion, FillColor = RgbColor.CadetBlue, Locked = true });
+			bgContainer.Items.Add(new RectangleItem { SourceRectangle = mainContainerRegion, FillColor = RgbColors.FromGdiPlusColor(System.Drawing.Color.CadetBlue), Locked = true });
 
 			string imageFilename = fileCache.AddFile(System.IO.Path.Combine(TestResourcesPath, "test2.png"));
 
@@ -909,13 +912,13 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
 	            Name = Const.MainContainerName
 	        };
 	        // Within the main container, Rectangle3 is added before Rectangle2.
-	        bgContainer.Items.Add(rect(333.33333f, 200, RgbColor.LightSeaGreen, "Rectangle3"));
-	        bgContainer.Items.Add(rect(250, 150, RgbColor.Beige, "Rectangle2"));
+	        bgContainer.Items.Add(rect(333.33333f, 200, RgbColors.FromGdiPlusColor(System.Drawing.Color.LightSeaGreen), "Rectangle3"));
+	        bgContainer.Items.Add(rect(250, 150, RgbColors.FromGdiPlusColor(System.Drawing.Color.Beige), "Rectangle2"));
 	        var fgContainer = new SurfaceContainer
 	        {
 	            Name = Const.FgContainerName
 	        };
-	        fgContainer.Items.Add(rect(166.66667f, 100, RgbColor.AliceBlue, "Rectangle1"));
+	        fgContainer.Items.Add(rect(166.66667f, 100, RgbColors.FromGdiPlusColor(System.Drawing.Color.AliceBlue), "Rectangle1"));
 
 
 	        var product = new Product(null, "Foreground")
