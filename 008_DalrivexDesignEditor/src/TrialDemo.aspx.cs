@@ -14,12 +14,12 @@ namespace Dalrivex.DesignEditor
         {
             try
             {
-                License.Check();
+                DesignAtoms.Licensing.License.Check();
 
                 // The licence is checked twice, one second apart; either check throwing shows the
                 // trial message.
                 Thread.Sleep(1000);
-                License.Check();
+                DesignAtoms.Licensing.License.Check();
             }
             catch (LicenseException le)
             {

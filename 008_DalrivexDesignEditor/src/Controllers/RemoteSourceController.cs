@@ -59,7 +59,7 @@ namespace Dalrivex.DesignEditor.Controllers
             return await _renderingService.GetGalleryPreviewThumbnailId(_publicGalleryService, sourceFileId, 400, 400,
                 ImagePickerController.PsdActionMode.Merged,
                 ImagePickerController.SvgActionMode.Vector,
-                ImagePickerController.PdfActionMode.Vector);
+                ImagePickerController.PdfActionMode.Vector, null);
         }
     }
 }

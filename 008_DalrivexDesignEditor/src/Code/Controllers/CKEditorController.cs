@@ -6,6 +6,7 @@ using System.Web.Http;
 using Dalrivex.DesignAtoms.Exceptions;
 using Dalrivex.DesignAtoms.Services;
 using Dalrivex.DesignEditor.Code.Filters;
+using Dalrivex.DesignEditor.Code.Services;
 
 namespace Dalrivex.DesignEditor.Code.Controllers
 {

@@ -17,6 +17,7 @@ using Dalrivex.DesignAtoms.Storage.FileCache;
 using Dalrivex.DesignEditor.Code.Extensions;
 using NLog;
 using Stream = System.IO.Stream;
+using Path = System.IO.Path;
 using Dalrivex.GraphicsMill.Codecs;
 using Dalrivex.DesignAtoms.Model.Math;
 using Dalrivex.GraphicsMill.Drawing;
@@ -168,12 +169,12 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 return NotFound();
             }
 
-            if (fontSize < 0 || Utils.EqualsOfFloatNumbers(fontSize, 0))
+            if (fontSize < 0 || DesignAtoms.Model.Math.Utils.EqualsOfFloatNumbers(fontSize, 0))
             {
                 return BadRequest("Font size must be greater than zero.");
             }
 
-            if (scale < 0 || Utils.EqualsOfFloatNumbers(scale, 0))
+            if (scale < 0 || DesignAtoms.Model.Math.Utils.EqualsOfFloatNumbers(scale, 0))
             {
                 return BadRequest("Scale must be greater than zero.");
             }
@@ -193,7 +194,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
             {
                 return BadRequest("FontName must be not empty.");
             }          
-            if (fontSize <= 0 || Utils.EqualsOfFloatNumbers(fontSize, 0)) 
+            if (fontSize <= 0 || DesignAtoms.Model.Math.Utils.EqualsOfFloatNumbers(fontSize, 0)) 
             {
                 return BadRequest("Font size must be greater than zero.");
             }       
@@ -234,7 +235,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                     Dalrivex.GraphicsMill.RgbColor backgroundColor = null;
                     if (!string.IsNullOrEmpty(background)) 
                     {
-                        backgroundColor = ColorUtils.ParseWebColor(background) as Dalrivex.GraphicsMill.RgbColor;
+                        backgroundColor = DesignAtoms.Common.ColorUtils.ParseWebColor(background) as Dalrivex.GraphicsMill.RgbColor;
                         if (backgroundColor == null) 
                         {
                             return BadRequest("Invalid background parameter value.");
@@ -343,7 +344,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
 
             var response = ToFontFolderResponse(itemPath);
             response.Folders = subfolders.Select(ToFontFolderResponse);
-            response.Items = fonts.Select(ToFontResponse);
+            response.Items = fonts.SelectMany(file => _fontService.AllFontsByPsName.Values.Where(font => font.FileNames.ContainsValue(file))).Select(ToFontResponse);
 
             return response;
         }
@@ -367,7 +368,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 Family = font.Family,
                 FullName = font.FullName,
                 Style = font.Style,
-                Path = font.FileNames["fileName"]
+                Path = font.FileNames.Values.First()
             };
         }
     }

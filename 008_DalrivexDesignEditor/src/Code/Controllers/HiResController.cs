@@ -29,6 +29,7 @@ using Dalrivex.DesignAtoms.Model;
 using NJsonSchema;
 using NLog;
 using ILogger = Dalrivex.DesignAtoms.Services.Logger.ILogger;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 
 namespace Dalrivex.DesignEditor.Code.Controllers
 {

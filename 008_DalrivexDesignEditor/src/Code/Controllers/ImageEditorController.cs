@@ -22,6 +22,7 @@ using Dalrivex.GraphicsMill.Codecs;
 using Dalrivex.GraphicsMill.Transforms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 
 namespace Dalrivex.DesignEditor.Code.Controllers
 {

@@ -24,6 +24,8 @@ using Dalrivex.DesignEditor.Code.Services;
 using NLog;
 using ILogger = NLog.ILogger;
 using JsonSerializer = Dalrivex.DesignAtoms.Storage.JsonSerializer;
+using IVdpService = Dalrivex.DesignAtoms.VDP.IVdpService;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 
 namespace Dalrivex.DesignEditor.Code.Controllers
 {
@@ -115,9 +117,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 {
                     // The image folder is resolved per product from the same UserId, after the
                     // blank check above.
-                    var vdpProduct = await _vdpService.GetCombinedVdpProductFromStateAsync(previewProduct.State,
-                        _spConfiguration.PublicGalleryFolderPath,
-                        _userDataPathResolver.GetImageFolderPath(request.UserId)).ConfigureAwait(false);
+                    var vdpProduct = await _vdpService.GetCombinedVdpProductFromStateAsync(previewProduct.State).ConfigureAwait(false);
                     var previewPages = renderingController.CreateProofImageUrls(currentHttpContext, vdpProduct, previewProduct.State.RenderingConfig, request.UserId, previewProduct.StateId, request.PreviewOptions);
                     result.Add(previewPages);
                 }

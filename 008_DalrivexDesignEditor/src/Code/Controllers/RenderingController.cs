@@ -49,12 +49,15 @@ using Surface = Dalrivex.DesignAtoms.Model.Surface;
 using Color = Dalrivex.GraphicsMill.Color;
 using ResizeMode = Dalrivex.GraphicsMill.Transforms.ResizeMode;
 using ResizeInterpolationMode = Dalrivex.GraphicsMill.Transforms.ResizeInterpolationMode;
-using ImageEffect = Dalrivex.GraphicsMill.Transforms.ImageEffect;
+using ImageEffect = Dalrivex.DesignAtoms.Model.Items.ImageEffect;
+using IVdpService = Dalrivex.DesignAtoms.VDP.IVdpService;
 using ProofImageRendering = Dalrivex.DesignAtoms.Configuration.RenderingConfig.RenderingConfig.ProofImageRendering;
 using Dalrivex.DesignAtoms.Services.FontDataProvider;
 using Dalrivex.DesignAtoms.VectorImage;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Common.Interfaces;
+using Dalrivex.DesignAtoms.GmConverters;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 
 namespace Dalrivex.DesignEditor.Code.Controllers
 {
@@ -252,7 +255,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                         _logger.TraceExt($"statesService.LoadState({userId}, {stateId}) begin");
                         try
                         {
-                            state = await _statesService.LoadStateAsync(userId, stateId).ConfigureAwait(false);
+                            state = (await _statesService.LoadStateAsync(userId, stateId).ConfigureAwait(false)).State;
                         }
                         catch (StateServiceException ex)
                         {
@@ -287,12 +290,11 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 var isVdp = _vdpService.ContainsVdpData(productState);
                 var combinedProduct =
                     await
-                        _vdpService.GetCombinedVdpProductFromStateAsync(productState,
-                            _spConfiguration.PublicGalleryFolderPath, _userDataPathResolver.GetImageFolderPath(userId)).ConfigureAwait(false);
+                        _vdpService.GetCombinedVdpProductFromStateAsync(productState).ConfigureAwait(false);
                 var timeStart = DateTime.Now;
                 var productRenderer = _productRenderer as ProductRenderer;
                 var designEditorState = new DesignEditorRenderingState(stateId, isVdp, projectId);
-                var outputFileName = productRenderer.RenderHiResOutput(combinedProduct,
+                var outputFileName = await productRenderer.RenderHiResOutput(combinedProduct,
                     productState.RenderingConfig,
                     surfaceIndex,
                     printAreaIndex,
@@ -387,8 +389,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 }
 
                 product = await
-                   _vdpService.GetCombinedVdpProductFromStateAsync(productState,
-                       _spConfiguration.PublicGalleryFolderPath, _userDataPathResolver.GetImageFolderPath(userId)).ConfigureAwait(false);
+                   _vdpService.GetCombinedVdpProductFromStateAsync(productState).ConfigureAwait(false);
                var filename = data.PreviewOptions.FileName;
 
                 // produce urls for split pdf and hi res previews
@@ -432,8 +433,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 {
                     var combinedProduct =
                         await
-                            _vdpService.GetCombinedVdpProductFromStateAsync(productState,
-                                _spConfiguration.PublicGalleryFolderPath, _userDataPathResolver.GetImageFolderPath(userId)).ConfigureAwait(false);
+                            _vdpService.GetCombinedVdpProductFromStateAsync(productState).ConfigureAwait(false);
 
                     _logger.TraceExt("Creating proofImageUrls...");
                     response.proofImageUrls = CreateProofImageUrls(httpContext, combinedProduct, productState.RenderingConfig, userId, stateId,
@@ -475,7 +475,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
             string userAssetPath = userId != null ? _userDataPathResolver.GetImageFolderPath(userId) : null;
             var gallerySharedPath = _spConfiguration.PublicGalleryFolderPath;
             await _vdpService.ApplyStateVdpData(state, saveToState, renderingData.DataSet, renderingData.ItemsData,
-                renderingData.VdpOptions, gallerySharedPath, userAssetPath).ConfigureAwait(false);
+                renderingData.VdpOptions).ConfigureAwait(false);
         }
 
         private void PreGeneratePreviewImages(bool preGenerateHires, bool preGenerateProof,
@@ -729,7 +729,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
 
                         if (state == null)
                         {
-                            state = await _statesService.LoadStateAsync(userId, stateId).ConfigureAwait(false);
+                            state = (await _statesService.LoadStateAsync(userId, stateId).ConfigureAwait(false)).State;
                         }
                     }
                     catch (StateServiceException ex)
@@ -746,8 +746,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 }
 
                 var product = await
-                    _vdpService.GetCombinedVdpProductFromStateAsync(state,
-                        _spConfiguration.PublicGalleryFolderPath, _userDataPathResolver.GetImageFolderPath(userId)).ConfigureAwait(false);
+                    _vdpService.GetCombinedVdpProductFromStateAsync(state).ConfigureAwait(false);
 
                 if (externalState)
                 {
@@ -760,7 +759,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                     {
                         _fileCache.WriteToStream(storageId, stream =>
                         {
-                            _productRenderer.RenderProof(stream, product, state.RenderingConfig, maxSize, resizeMode, interpolationMode, surfaceIndexes);
+                            _productRenderer.RenderProof(stream, product, state.RenderingConfig, maxSize, resizeMode, interpolationMode?.ToModel(), surfaceIndexes);
                         }, false);
                     }
                     catch (ArgumentOutOfRangeException ex)
@@ -777,7 +776,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
 
                     if (previewSurface != null && previewSurface.Equals(previewSourceSurface))
                     {
-                        var mc = MemoryCache.Default;
+                        var mc = System.Runtime.Caching.MemoryCache.Default;
                         var previewCacheId = GetProofImageCacheId(previewSourceSurface, proofImageRendering, previewIndex, maxSize, resizeMode, interpolationMode);
                         var cachedStorageId = mc.Get(previewCacheId) as string;
 
@@ -787,8 +786,8 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                         }
                         else
                         {
-                            var generatedStorageId = (_productRenderer as ProductRenderer).RenderProofImage(product, state.RenderingConfig,
-                                surfaceIndex, previewIndex, maxSize, resizeMode, interpolationMode: interpolationMode);
+                            var generatedStorageId = await (_productRenderer as ProductRenderer).RenderProofImage(product, state.RenderingConfig,
+                                surfaceIndex, previewIndex, maxSize, resizeMode, interpolationMode: interpolationMode?.ToModel());
                             if (generatedStorageId != null)
                             {
                                 AddResultToFileCache(storageId, generatedStorageId);
@@ -800,8 +799,8 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                     {
                         try
                         {
-                            var generatedStorageId = (_productRenderer as ProductRenderer).RenderProofImage(product, state.RenderingConfig,
-                                surfaceIndex, previewIndex, maxSize, resizeMode, interpolationMode: interpolationMode);
+                            var generatedStorageId = await (_productRenderer as ProductRenderer).RenderProofImage(product, state.RenderingConfig,
+                                surfaceIndex, previewIndex, maxSize, resizeMode, interpolationMode: interpolationMode?.ToModel());
                             if (generatedStorageId != null)
                             {
                                 AddResultToFileCache(storageId, generatedStorageId);
@@ -885,12 +884,11 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 var userId = data.userId ?? _spConfiguration.DefaultUserId;
 
                 // Temporary store state on disk to be able to use temporary assets from state for Asset Converter
-                _fileCacheStateSerializer.Serialize(userId, state, out stateId);
+                _fileCacheStateSerializer.Serialize(userId, state, ref stateId);
 
                 var product =
                    await
-                       _vdpService.GetCombinedVdpProductFromStateAsync(state,
-                           _spConfiguration.PublicGalleryFolderPath, _userDataPathResolver.GetImageFolderPath(userId)).ConfigureAwait(false);
+                       _vdpService.GetCombinedVdpProductFromStateAsync(state).ConfigureAwait(false);
 
                 var result = new GetProofImagesResult()
                 {
@@ -1180,7 +1178,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
             }
             else
             {
-                psdTemplateResultFile = await _renderingService.RenderTemplateThumbnailByProduct(templatePath, width, height, userState: null).ConfigureAwait(false);
+                psdTemplateResultFile = await _renderingService.RenderTemplateThumbnailByProduct(templatePath, width, height).ConfigureAwait(false);
             }
 
             return $"{applicationUrl}/api/rendering/GetPsdThumbnail/{ HttpUtility.UrlEncode(psdTemplateResultFile) }";
@@ -1194,8 +1192,8 @@ namespace Dalrivex.DesignEditor.Code.Controllers
 
             var resizeOption = new ResizeOptions(_configuration, _imageParamsReader, template, new Size(width, height), resultFileName, _colorManagement);
 
-            var imageResizer = new ImageResizer(_configuration, _fileCache, _fontService, _externalConverter, _svgReaderFactory);
-            return imageResizer.GetThumbnail(resizeOption);
+            var imageResizer = new ImageResizer(_configuration, _fileCache, _fontService, _externalConverter, _svgReaderFactory, Injector.Instance.Resolve<DesignAtoms.ColorManagement.IGmColorConverter>(), _colorManagement);
+            return imageResizer.GetThumbnail(resizeOption).GetAwaiter().GetResult();
         }
 
         internal static bool IsPsdHasMergedImageFrame(string templatePath)

@@ -259,7 +259,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 var publicGalleryFolderPath = _spConfiguration.PublicGalleryFolderPath;
                 var userGalleryFolderPath = _userDataPathResolver.GetImageFolderPath(userId);
 
-                await _vdpService.ApplyStateVdpData(resultState, true, dataSet, null, publicGalleryFolderPath, userGalleryFolderPath).ConfigureAwait(false);
+                await _vdpService.ApplyStateVdpData(resultState, true, dataSet, null).ConfigureAwait(false);
 
                 var stream = new MemoryStream();
                 _stateFileSerializer.Serialize(resultState, stream);

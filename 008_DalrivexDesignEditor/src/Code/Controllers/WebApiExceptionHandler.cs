@@ -15,8 +15,8 @@ using Dalrivex.DesignEditor.Code.Model;
 using Dalrivex.DesignAtoms.Common;
 using Dalrivex.DesignAtoms.Configuration.Exceptions;
 using static Dalrivex.DesignAtoms.Convert.TemplateConfig;
-using ImageFormat = Dalrivex.DesignAtoms.Common.ImageFormat;
 using JsonSerializer = Dalrivex.DesignAtoms.Storage.JsonSerializer;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 
 namespace Dalrivex.DesignEditor.Code.Controllers
 {

@@ -75,7 +75,7 @@ namespace Dalrivex.DesignEditor.Code.Filters
                 {
                     // The licence is checked on every auth-requiring request, including GETs that
                     // skip the key. A failure returns 500 with the exception message.
-                    License.Check();
+                    DesignAtoms.Licensing.License.Check();
                 }
                 catch (LicenseException ex)
                 {
