@@ -2,6 +2,7 @@ using System.IO;
 using System.Text;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Serialization.Json.Product;
+using Dalrivex.DesignAtoms.Storage.FileCache;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -9,7 +10,8 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
 {
     /// <summary>
     /// Reads and writes a whole State through one serializer that carries the product, colour and
-    /// base state data converters.
+    /// base state data converters, and the imaging library's colour converter for the rendering
+    /// settings' background colours.
     /// </summary>
     public class StateSerializer
     {
@@ -20,12 +22,13 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
         /// </summary>
         private readonly Encoding _encoding = Encoding.Unicode;
 
-        public StateSerializer(ProductJsonConverter productConverter, JsonColorConverter colorConverter, BaseStateDataConverter baseStateDataConverter)
+        public StateSerializer(ProductJsonConverter productConverter, JsonColorConverter colorConverter, BaseStateDataConverter baseStateDataConverter, IFileCache fileCache = null)
         {
             _jsonSerializer = JsonSerializer.CreateDefault();
             _jsonSerializer.Converters.Add(productConverter);
             _jsonSerializer.Converters.Add(colorConverter);
             _jsonSerializer.Converters.Add(baseStateDataConverter);
+            _jsonSerializer.Converters.Add(new ColorConverter(fileCache, null));
         }
 
         public void Serialize(State state, Stream toStream)
