@@ -92,6 +92,16 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 				RaiseEndDraw(this, new EndDrawEventArgs());
 		}
 
+		/// <summary>Raises BeginDraw, then Draw with a graphics on the image passing through, then EndDraw.</summary>
+		internal override Bitmap Process(Bitmap image)
+		{
+			OnBeginDraw();
+			if (_draw != null)
+				RaiseDraw(this, new DrawEventArgs(image.GetAdvancedGraphics(), image.Width, image.Height));
+			OnEndDraw();
+			return image;
+		}
+
 		private void RaiseDraw(object sender, DrawEventArgs e)
 		{
 			_draw(sender, e);
