@@ -1,6 +1,8 @@
+using System;
 using System.Drawing;
 using System.IO;
 using Dalrivex.DesignAtoms.Configuration.RenderingConfig;
+using Dalrivex.DesignAtoms.Exceptions;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.DesignAtoms.Model.Items;
@@ -85,6 +87,20 @@ namespace Dalrivex.DesignAtoms.Tests
                     Assert.Equal(new Size(100, 50), image.Size);
                     Assert.Equal(Red, image.GetPixel(25, 15).ToArgb());
                 }
+            }
+        }
+    
+        [Fact]
+        public void AFontNotInstalledIsReportedAsMissing()
+        {
+            using (var core = WithDejaVu())
+            {
+                var renderer = core.Resolve<IProductRenderer>();
+
+                var error = Assert.Throws<AggregateException>(() => renderer.RenderProof(new MemoryStream(), MakeProduct("NoSuchFont-Regular").Surfaces[0], PngProof()).Wait());
+
+                var missing = Assert.IsType<MissingFontException>(error.InnerException);
+                Assert.Contains("NoSuchFont-Regular", missing.MissingFonts);
             }
         }
     }

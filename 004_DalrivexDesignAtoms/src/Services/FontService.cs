@@ -309,10 +309,14 @@ namespace Dalrivex.DesignAtoms.Services
             EnsureReady();
         }
 
+        /// <summary>
+        /// A null stream for a postscript name no loaded font has; the text handlers then leave the
+        /// font to the viewer's fallback fonts.
+        /// </summary>
         public Task<Stream> GetFontStreamByPostscriptNameAsync(string psName)
         {
             if (!AllFontsByPsName.TryGetValue(FixFontPsName(psName), out var font))
-                throw new Exceptions.FontNotFoundException("Font with postscript name \"" + psName + "\" not found!", null);
+                return Task.FromResult<Stream>(null);
 
             return _fontStorage.GetFontStreamByPath(font.FileNames.Values.First());
         }
