@@ -87,6 +87,7 @@ namespace Dalrivex.DesignAtoms.Tests
                     Assert.Equal(new Size(100, 50), image.Size);
                     Assert.Equal(Red, image.GetPixel(25, 15).ToArgb());
                 }
+                File.Delete(path);
             }
         }
     

@@ -1,8 +1,6 @@
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using Autofac;
-using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.DesignAtoms.Model.Items;
