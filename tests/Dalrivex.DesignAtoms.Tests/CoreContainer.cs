@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 using Autofac;
 using Dalrivex.DesignAtoms.Common;
 using Dalrivex.DesignAtoms.Configuration;
@@ -11,8 +10,7 @@ namespace Dalrivex.DesignAtoms.Tests
 {
     /// <summary>
     /// The container DefaultInjectorFactory builds, with the core's settings pointed into a temp
-    /// folder: the default CMYK and grayscale profiles (profile headers written here), fonts and
-    /// the file cache.
+    /// folder: fonts and the file cache.
     /// </summary>
     public sealed class CoreContainer : IDisposable
     {
@@ -24,9 +22,6 @@ namespace Dalrivex.DesignAtoms.Tests
         {
             Directory.CreateDirectory(Path.Combine(Root, "Fonts"));
             Settings["FontDirectory"] = Path.Combine(Root, "Fonts");
-            Settings["ColorProfilesDirectory"] = Root;
-            Settings["CmykColorProfileFileName"] = WriteProfileHeader("cmyk.icc", "prtr", "CMYK");
-            Settings["GrayscaleColorProfileFileName"] = WriteProfileHeader("gray.icc", "prtr", "GRAY");
             Settings["RootPath"] = Path.Combine(Root, "FileCache");
         }
 
@@ -47,19 +42,6 @@ namespace Dalrivex.DesignAtoms.Tests
         }
 
         public T Resolve<T>() => Container.Resolve<T>();
-
-        private string WriteProfileHeader(string name, string deviceClass, string colorSpace)
-        {
-            var data = new byte[132];
-            data[3] = 132;
-            Encoding.ASCII.GetBytes(deviceClass).CopyTo(data, 12);
-            Encoding.ASCII.GetBytes(colorSpace).CopyTo(data, 16);
-            Encoding.ASCII.GetBytes("Lab ").CopyTo(data, 20);
-            Encoding.ASCII.GetBytes("acsp").CopyTo(data, 36);
-            var path = Path.Combine(Root, name);
-            File.WriteAllBytes(path, data);
-            return path;
-        }
 
         public void Dispose()
         {
