@@ -539,7 +539,9 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
         /// </summary>
         private static Size GetSvgSize(Stream stream)
         {
-            var root = System.Xml.Linq.XDocument.Load(stream).Root;
+            System.Xml.Linq.XElement root;
+            using (var reader = System.Xml.XmlReader.Create(stream, new System.Xml.XmlReaderSettings { DtdProcessing = System.Xml.DtdProcessing.Ignore }))
+                root = System.Xml.Linq.XDocument.Load(reader).Root;
             if (root == null)
                 return new Size();
 
