@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Dalrivex.DesignAtoms.ColorManagement;
 using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.ExtensionMethods;
@@ -101,7 +102,26 @@ namespace Dalrivex.DesignAtoms.Canvas.Effects
         }
 
         /// <summary>
-        /// Picks the elements for one effect of a list: colorize, filters; other effects add none.
+        /// How far, from 0 to 1 of the full range, a channel may differ from a picked colour and
+        /// still be erased by auto erase.
+        /// </summary>
+        public const float AutoEraseThreshold = 0.1f;
+
+        /// <summary>
+        /// Auto erase: the colour picked at each point becomes transparent all over the image.
+        /// </summary>
+        public static IEnumerable<PipelineElement> GetPipelineElements(AutoEraseEffect effect)
+        {
+            var result = new List<PipelineElement>();
+            foreach (var point in effect.Points)
+                result.Add(new Transparentize(point.PointColor) { Threshold = AutoEraseThreshold });
+
+            return result;
+        }
+
+        /// <summary>
+        /// Picks the elements for one effect of a list: colorize, filters, crop, auto erase; other
+        /// effects add none.
         /// </summary>
         public static IEnumerable<PipelineElement> GetPipelineElements(BaseImageEffect effect, IConfiguration configuration, IImageParams source,
             Pipeline currentPipeline, IColorManagement colorManagement, IRenderingColorSettings colorSettings,
@@ -114,9 +134,31 @@ namespace Dalrivex.DesignAtoms.Canvas.Effects
                         colorSettings.TargetDeviceProfile, gmColorConverter, profilesProvider, deps);
                 case FiltersEffect filters:
                     return GetPipelineElements(filters, source, currentPipeline, colorManagement, colorSettings);
+                case CropEffect crop:
+                    return new List<PipelineElement> { new Crop(crop.X, crop.Y, crop.AfterCropWidth, crop.AfterCropHeight) };
+                case AutoEraseEffect autoErase:
+                    return GetPipelineElements(autoErase);
                 default:
                     return new List<PipelineElement>();
             }
+        }
+
+        /// <summary>
+        /// The elements for one effect an image is edited with: the colours are read with the
+        /// default source profiles and no target device is simulated, as for print output.
+        /// </summary>
+        public static IEnumerable<PipelineElement> GetPipelineElements(BaseImageEffect effect, IConfiguration configuration, IImageParams source,
+            Pipeline currentPipeline, IColorManagement colorManagement, IList<IDisposable> deps)
+        {
+            // The profile is loaded on the thread pool, so a request's synchronization context
+            // cannot block its continuation.
+            var profilesProvider = effect is ColorizeEffect colorize
+                ? Task.Run(() => ColorProfilesPreloader.LoadProfileOf(colorManagement.ColorProfileManager, colorize.Color)).GetAwaiter().GetResult()
+                : ColorProfilesPreloader.Empty;
+
+            return GetPipelineElements(effect, configuration, source, currentPipeline, colorManagement,
+                new RenderingColorSettings(colorManagement.DefaultSourceColorProfiles, null, null), new GmColorConverter(),
+                profilesProvider, deps);
         }
     }
 }

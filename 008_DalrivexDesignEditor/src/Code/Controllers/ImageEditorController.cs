@@ -6,12 +6,14 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Web.Http;
+using Autofac;
 using Dalrivex.DesignAtoms.Canvas;
 using Dalrivex.DesignAtoms.Canvas.Effects;
 using Dalrivex.DesignAtoms.Common;
 using Dalrivex.DesignAtoms.Common.ExternalConverter;
 using Dalrivex.DesignAtoms.Common.Interfaces;
 using Dalrivex.DesignAtoms.Configuration;
+using Dalrivex.DesignAtoms.GmConverters;
 using Dalrivex.DesignAtoms.Model.Effects;
 using Dalrivex.DesignAtoms.Services;
 using Dalrivex.DesignAtoms.Services.Logger;
@@ -79,7 +81,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 new ResizeOptions(_configuration, _fileCache, _imageParamsReader, _fileCacheImageParamsReader, id, new System.Drawing.Size(width, height),
                     effects: p?.Effects, colorManagement: _colorManagement, preview: true);
 
-            var thumbPath = new ImageResizer(_configuration, _fileCache, _fontService, _externalConverter, _svgReaderFactory).GetThumbnail(resizeOptions);
+            var thumbPath = new ImageResizer(_configuration, _fileCache, _fontService, _externalConverter, _svgReaderFactory, Injector.Instance.Resolve<DesignAtoms.ColorManagement.IGmColorConverter>(), _colorManagement).GetThumbnail(resizeOptions).GetAwaiter().GetResult();
 
             return ControllerHelper.CacheFileToResponse(_fileCache, thumbPath);
         }
@@ -105,8 +107,8 @@ namespace Dalrivex.DesignEditor.Code.Controllers
             if (point != null)
                 color = point.PointColor is RgbColor
                     ? (RgbColor) point.PointColor
-                    : (RgbColor) ColorManagement.ConvertColor(_colorManagement, point.PointColor,
-                        new ColorManagement.ImageParams(Dalrivex.GraphicsMill.PixelFormat.Format24bppRgb, ColorManagement.GetSrgbProfile()));
+                    : (RgbColor) _colorManagement.ConvertColor(point.PointColor, _colorManagement.DefaultPreviewColorSettings,
+                        DesignAtoms.Model.Color.PixelFormat.Format24bppRgb);
 
             color = CreateContrastColor(color);
 
@@ -116,7 +118,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
 
             return ControllerHelper.ToJsonResponse(new
             {
-                textColor = color.ConvertToWebColor(),
+                textColor = ColorUtils.ConvertToWebColor(color),
                 isWhiteMode = luma > 128
             });
         }
@@ -194,7 +196,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 {
                     format = FileFormat.Png;
                 }
-                var resFilePath = _configuration.GetTempFilePath(format);
+                var resFilePath = FsUtils.GetTempFilePath(_configuration, format);
                 pipeline.Add(ImageWriter.Create(resFilePath));
 
                 try
@@ -244,7 +246,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
         {
             // Special case to handle psd files which were uplaoded to the server before
             // uploader started to convert psd to tiff.
-            if (_fileCacheImageParamsReader.GetSourceImageParams(id, 0).FileFormat == FileFormat.Psd)
+            if (_fileCacheImageParamsReader.GetSourceImageParams(id, 0).FileFormat.ToGm() == FileFormat.Psd)
             {
                 // The PSD stream is disposed once the conversion returns. The returned TIFF stream
                 // is separate and belongs to the caller.

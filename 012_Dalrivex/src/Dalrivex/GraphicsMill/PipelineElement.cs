@@ -70,6 +70,21 @@ namespace Dalrivex.GraphicsMill
             return true;
         }
 
+        /// <summary>Gets the pixel formats the element takes as they are.</summary>
+        public virtual PixelFormat[] SupportedPixelFormats
+        {
+            get
+            {
+                System.Collections.Generic.List<PixelFormat> formats = new System.Collections.Generic.List<PixelFormat>();
+                foreach (PixelFormat format in PixelFormat.Known)
+                {
+                    if (IsPixelFormatSupported(format))
+                        formats.Add(format);
+                }
+                return formats.ToArray();
+            }
+        }
+
         /// <summary>Produces the image of a source element.</summary>
         internal virtual Bitmap Produce()
         {

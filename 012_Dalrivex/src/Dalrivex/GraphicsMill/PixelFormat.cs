@@ -49,6 +49,19 @@ namespace Dalrivex.GraphicsMill
 
         private static readonly PixelFormatEnum[] s_all = (PixelFormatEnum[])Enum.GetValues(typeof(PixelFormatEnum));
 
+        /// <summary>Gets every defined pixel format except the unknown one.</summary>
+        internal static System.Collections.Generic.IEnumerable<PixelFormat> Known
+        {
+            get
+            {
+                foreach (PixelFormatEnum value in s_all)
+                {
+                    if (value != PixelFormatEnum.FormatUnknown)
+                        yield return new PixelFormat(value);
+                }
+            }
+        }
+
         /// <summary>Gets the number of bits per pixel.</summary>
         public int Size
         {
