@@ -71,9 +71,10 @@ namespace ImagingFramework
 
 		public int Height { get { return _image.Height; } }
 
-		public float DpiX { get { return _image.HorizontalResolution; } }
+		/// <summary>Gets the resolution; an image that declares none counts as 72 DPI.</summary>
+		public float DpiX { get { return _image.HorizontalResolution > 0 ? _image.HorizontalResolution : 72f; } }
 
-		public float DpiY { get { return _image.VerticalResolution; } }
+		public float DpiY { get { return _image.VerticalResolution > 0 ? _image.VerticalResolution : 72f; } }
 
 		/// <summary>Gets the EXIF and TIFF tags of the image: tag id, type and raw value bytes.</summary>
 		public IEnumerable<Tuple<int, short, byte[]>> GetTags()
@@ -127,8 +128,8 @@ namespace ImagingFramework
 			EngineBitmap result = new EngineBitmap();
 			int format = PixelFormat;
 			result.Allocate(_image.Width, _image.Height, format);
-			result.DpiX = _image.HorizontalResolution;
-			result.DpiY = _image.VerticalResolution;
+			result.DpiX = DpiX;
+			result.DpiY = DpiY;
 			if (_image.PixelFormat.HasFlag(System.Drawing.Imaging.PixelFormat.Indexed))
 			{
 				Color[] entries = _image.Palette.Entries;

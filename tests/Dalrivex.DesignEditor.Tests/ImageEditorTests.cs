@@ -55,12 +55,8 @@ namespace Dalrivex.DesignEditor.Tests
                 g.Clear(Color.White);
                 g.FillRectangle(Brushes.Red, 20, 0, 20, 30);
                 bitmap.Save(jpeg, ImageFormat.Jpeg);
-                // The JFIF header is made to declare 72 dots per inch: System.Drawing writes none.
-                var bytes = jpeg.ToArray();
-                bytes[13] = 1;
-                bytes[15] = 72;
-                bytes[17] = 72;
-                sourceId = fileCache.AddFile("jpg", new MemoryStream(bytes), true);
+                jpeg.Position = 0;
+                sourceId = fileCache.AddFile("jpg", jpeg, true);
             }
             var data = new ImageEditorController.ImageEditorData();
             data.Effects.Add(new CropEffect { X = 10, Y = 5, AfterCropWidth = 20, AfterCropHeight = 10 });
