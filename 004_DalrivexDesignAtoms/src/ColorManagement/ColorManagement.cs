@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
@@ -33,6 +34,7 @@ namespace Dalrivex.DesignAtoms.ColorManagement
 
         private readonly IConfiguration _configuration;
         private readonly IColorProfileManager _colorProfileManager;
+        private readonly ConcurrentDictionary<string, ColorProfile> _profilesById = new ConcurrentDictionary<string, ColorProfile>();
 
         public ColorManagement(IConfiguration configuration, IColorProfileManager colorProfileManager)
         {
@@ -295,6 +297,16 @@ namespace Dalrivex.DesignAtoms.ColorManagement
                 case ColorSpace.Rgb: return new RgbColor(255, 255, 255);
                 default: throw new ArgumentException();
             }
+        }
+
+        public void AddColorProfile(string id, ColorProfile colorProfile)
+        {
+            _profilesById[id] = colorProfile;
+        }
+
+        public ColorProfile GetColorProfile(string id)
+        {
+            return id != null && _profilesById.TryGetValue(id, out var colorProfile) ? colorProfile : null;
         }
 
         /// <summary>

@@ -99,5 +99,15 @@ namespace Dalrivex.DesignAtoms.ColorManagement
         /// <param name="cp2">The target profile.</param>
         /// <returns>Returns true if the profiles are equal, otherwise false.</returns>
         bool CompareProfiles(ColorProfile cp1, ColorProfile cp2);
+
+        /// <summary>
+        /// Keeps the profile under its file id, so colours read later with that id share it.
+        /// </summary>
+        void AddColorProfile(string id, ColorProfile colorProfile);
+
+        /// <summary>
+        /// The profile kept under the file id, or null.
+        /// </summary>
+        ColorProfile GetColorProfile(string id);
     }
 }

@@ -5,7 +5,7 @@ using Dalrivex.GraphicsMill.Transforms;
 namespace Dalrivex.DesignAtoms.Common
 {
     /// <summary>
-    /// Colour conversions through the profiles of an <see cref="IColorManagement"/>: on-screen
+    /// Colour conversions through the profiles of an <see cref="DesignAtoms.ColorManagement.IColorManagement"/>: on-screen
     /// previews, conversions to another colour space and the storing of colour profiles.
     /// </summary>
     public static class ColorManagement
@@ -52,16 +52,16 @@ namespace Dalrivex.DesignAtoms.Common
         /// <summary>
         /// The profile colour management holds for the colour space; sRGB for RGB when it holds none.
         /// </summary>
-        private static ColorProfile GetProfile(IColorManagement colorManagement, ColorSpace colorSpace)
+        private static ColorProfile GetProfile(DesignAtoms.ColorManagement.IColorManagement colorManagement, ColorSpace colorSpace)
         {
             switch (colorSpace)
             {
                 case ColorSpace.Cmyk:
-                    return colorManagement?.CmykColorProfile;
+                    return colorManagement?.DefaultCmykProfile;
                 case ColorSpace.Grayscale:
-                    return colorManagement?.GrayscaleColorProfile;
+                    return colorManagement?.DefaultGrayscaleProfile;
                 case ColorSpace.Rgb:
-                    return colorManagement?.RgbColorProfile ?? GetSrgbProfile();
+                    return colorManagement?.DefaultRgbProfile ?? GetSrgbProfile();
                 default:
                     return null;
             }
@@ -71,7 +71,7 @@ namespace Dalrivex.DesignAtoms.Common
         /// A converter from colours of the source image to the destination colour space, with the
         /// destination profile colour management holds for that space.
         /// </summary>
-        public static ColorConverter GetColorConverter(IColorManagement colorManagement, ImageParams source, ColorSpace destinationColorSpace)
+        public static ColorConverter GetColorConverter(DesignAtoms.ColorManagement.IColorManagement colorManagement, ImageParams source, ColorSpace destinationColorSpace)
         {
             return new ColorConverter(GetPixelFormat(destinationColorSpace))
             {
@@ -84,7 +84,7 @@ namespace Dalrivex.DesignAtoms.Common
         /// Converts the colour to the pixel format and profile of the destination; a colour without
         /// a profile is read with the profile colour management holds for its colour space.
         /// </summary>
-        public static Color ConvertColor(IColorManagement colorManagement, Color color, ImageParams destination)
+        public static Color ConvertColor(DesignAtoms.ColorManagement.IColorManagement colorManagement, Color color, ImageParams destination)
         {
             var converter = new ColorConverter(destination.PixelFormat)
             {
@@ -97,7 +97,7 @@ namespace Dalrivex.DesignAtoms.Common
         /// <summary>
         /// The sRGB colour the colour is shown with on screen.
         /// </summary>
-        public static RgbColor GetPreviewColor(IColorManagement colorManagement, Color color)
+        public static RgbColor GetPreviewColor(DesignAtoms.ColorManagement.IColorManagement colorManagement, Color color)
         {
             return (RgbColor)ConvertColor(colorManagement, color, new ImageParams(GetPixelFormat(ColorSpace.Rgb), GetSrgbProfile()));
         }

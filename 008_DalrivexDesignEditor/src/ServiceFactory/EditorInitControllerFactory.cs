@@ -63,7 +63,7 @@ namespace Dalrivex.DesignEditor.ServiceFactory
                 scope.Resolve<ITokenService>(),
                 scope.Resolve<ISpConfiguration>(),
                 scope.Resolve<IConfiguration>(),
-                scope.Resolve<IColorManagement>(),
+                scope.Resolve<Dalrivex.DesignAtoms.ColorManagement.IColorManagement>(),
                 scope.Resolve<ILogger>(),
                 scope.Resolve<IMergeUtil>(),
                 scope,

@@ -7,6 +7,7 @@ using Dalrivex.GraphicsMill;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using NLog;
 using JsonSerializer = Newtonsoft.Json.JsonSerializer;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 
 namespace Dalrivex.DesignAtoms.Serialization.Json
 {

@@ -4,6 +4,7 @@ using System.Web.Http;
 using Dalrivex.DesignAtoms.Common;
 using Dalrivex.DesignEditor.Code.Filters;
 using Dalrivex.GraphicsMill;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 
 namespace Dalrivex.DesignEditor.Code.Controllers {
     [ApiKeyAuthorizationFilter]

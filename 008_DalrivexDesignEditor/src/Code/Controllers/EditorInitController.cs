@@ -28,6 +28,7 @@ using Dalrivex.DesignEditor.Code.ProductCachingService;
 using Dalrivex.DesignEditor.Code.Services;
 using Dalrivex.DesignEditor.Code.StateManagement;
 using RenderingConfig = Dalrivex.DesignAtoms.Configuration.RenderingConfig.RenderingConfig;
+using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 
 namespace Dalrivex.DesignEditor.Code.Controllers
 {
