@@ -60,6 +60,9 @@ namespace Dalrivex.DesignAtoms.Licensing
             // object is read.
             CheckLicenseKey();
             var gmLicense = GraphicsMill.Configuration.License;
+            // The library found no key: refused like an invalid key.
+            if (gmLicense == null)
+                throw new LicenseException("License key not found.");
             ParseFeatures(gmLicense);
 
             Uri referrerUri = null;

@@ -34,7 +34,7 @@ namespace Dalrivex.DesignEditor
         {
             _logger.InfoExt($"{nameof(CustomersCanvasInitialization)}.{nameof(Load)} start");
 
-            var container = BuildContainer(GlobalConfiguration.Configuration, new SpConfiguration());
+            var container = BuildContainer(GlobalConfiguration.Configuration, new SpConfiguration("~/Resources"));
             Injector.CurrentFactory = () => container;
 
             GlobalConfiguration.Configure(WebApiConfig.GetRegisterAction(container));

@@ -66,7 +66,7 @@ namespace Dalrivex.DesignEditor.Resources.SPEditor.Pages
 
         protected override void OnPreInit(EventArgs e)
         {
-            MasterPageFile = "./Master/Standalone.Master";
+            MasterPageFile = "~/Resources/SPEditor/Pages/Master/Standalone.Master";
             // Must run before base.OnPreInit, because the master page can only be changed up to
             // this point in the page life cycle.
             HandlePageRoutingData();
@@ -110,10 +110,10 @@ namespace Dalrivex.DesignEditor.Resources.SPEditor.Pages
             {
                 case "parameterizediframe":
                 case "iframe":
-                    MasterPageFile = "./Master/IFrame.Master";
+                    MasterPageFile = "~/Resources/SPEditor/Pages/Master/IFrame.Master";
                     break;
                 case "standalone":
-                    MasterPageFile = "./Master/Standalone.Master";
+                    MasterPageFile = "~/Resources/SPEditor/Pages/Master/Standalone.Master";
                     break;
                 default:
                     // Response.End stops the request, so an unknown page name never reaches
