@@ -1,11 +1,8 @@
 using System;
-using System.Collections.Specialized;
 using System.Linq;
-using System.Web.Http;
 using System.Web.Http.Controllers;
 using Autofac;
 using Autofac.Core;
-using Dalrivex.DesignEditor.Code.Configuration.MessageBus;
 using Xunit;
 
 namespace Dalrivex.DesignEditor.Tests
@@ -13,16 +10,22 @@ namespace Dalrivex.DesignEditor.Tests
     /// <summary>
     /// The container the start class builds serves every Web API controller it registers.
     /// </summary>
+    [Collection(EditorHostCollection.Name)]
     public class ContainerTests
     {
+        private readonly IContainer _container;
+
+        public ContainerTests(EditorHost host)
+        {
+            _container = host.Container;
+        }
+
         [Fact]
         public void EveryRegisteredControllerResolvesInARequestScope()
         {
-            using (var container = CustomersCanvasInitialization.BuildContainer(new HttpConfiguration(), TestConfiguration.Create(
-                ("MessageBusConfiguration", MessageBusConfiguration.FromAppSettings(new NameValueCollection())))))
-            using (var scope = container.BeginLifetimeScope("AutofacWebRequest"))
+            using (var scope = _container.BeginLifetimeScope("AutofacWebRequest"))
             {
-                var controllers = container.ComponentRegistry.Registrations
+                var controllers = _container.ComponentRegistry.Registrations
                     .SelectMany(r => r.Services.OfType<TypedService>())
                     .Select(s => s.ServiceType)
                     .Where(t => typeof(IHttpController).IsAssignableFrom(t))
