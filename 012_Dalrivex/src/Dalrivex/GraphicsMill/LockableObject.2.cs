@@ -21,6 +21,16 @@ namespace Dalrivex.GraphicsMill
             }
         }        
 
+        /// <summary>
+        /// Closes the native semaphore and marks the object disposed.
+        /// </summary>
+        public virtual void Dispose()
+        {
+            Dispose(true);
+            m_bDisposed = true;
+            System.GC.SuppressFinalize(this);
+        }
+
         private protected bool m_bDisposed;
 
         private protected unsafe void* m_hSemaphore;

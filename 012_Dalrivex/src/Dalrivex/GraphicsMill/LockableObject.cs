@@ -43,7 +43,7 @@ namespace Dalrivex.GraphicsMill
             if (m_bLockingEnabled && m_hSemaphore != new System.IntPtr(-1).ToPointer())
             {
                 m_intLockedThreadId = -1;
-                Module1.ReleaseSemaphore(m_hSemaphore, 1, 0);
+                Module1.ReleaseSemaphore(m_hSemaphore, 1, null);
             }
         }
 
