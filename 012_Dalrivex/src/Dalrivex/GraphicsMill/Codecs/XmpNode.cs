@@ -11,7 +11,7 @@ namespace Dalrivex.GraphicsMill.Codecs
         /// <summary>
         /// An object type
         /// </summary>
-        private protected XmpNodeType _nodeType;
+        protected internal XmpNodeType _nodeType;
 
         /// <summary>
         /// A node name
