@@ -268,6 +268,30 @@ namespace Dalrivex.GraphicsMill
             m_enUnit = m_enOldUnit;
         }
 
+        /// <summary>
+        /// Conversions between the current unit and pixels at the object's resolution; pixel
+        /// results are rounded to the nearest pixel.
+        /// </summary>
+        internal float _HorizontalPixelsToUnits(int pixels)
+        {
+            return UnitConverter.ConvertPixelsToUnits(_HorizontalResolution, pixels, m_enUnit);
+        }
+
+        internal float _VerticalPixelsToUnits(int pixels)
+        {
+            return UnitConverter.ConvertPixelsToUnits(_VerticalResolution, pixels, m_enUnit);
+        }
+
+        internal int _HorizontalUnitsToPixels(float units)
+        {
+            return (int)System.Math.Round(UnitConverter.ConvertUnitsToPixels(_HorizontalResolution, units, m_enUnit));
+        }
+
+        internal int _VerticalUnitsToPixels(float units)
+        {
+            return (int)System.Math.Round(UnitConverter.ConvertUnitsToPixels(_VerticalResolution, units, m_enUnit));
+        }
+
         private protected Unit m_enUnit;
         private protected Unit m_enOldUnit;
     }
