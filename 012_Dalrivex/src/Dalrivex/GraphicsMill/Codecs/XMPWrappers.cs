@@ -21,7 +21,7 @@ namespace Dalrivex.GraphicsMill.Codecs
         /// Items are kept in order and addressed by position. Every path that stores a node first
         /// checks it with CheckNode and then rejects cycles.
         /// </summary>
-        private ArrayList _contents;
+        private ArrayList _contents = new ArrayList();
 
 
         //
@@ -460,7 +460,7 @@ namespace Dalrivex.GraphicsMill.Codecs
         /// <summary>
         /// Child nodes keyed by name. Hashtable order is unspecified, so enumeration order is too.
         /// </summary>
-        private protected System.Collections.Hashtable _contents;
+        private protected System.Collections.Hashtable _contents = new System.Collections.Hashtable();
     }
 
     internal class XmpDictionaryNodeEnumerator : IEnumerator
