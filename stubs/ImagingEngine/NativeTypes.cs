@@ -237,7 +237,3 @@ namespace ImagingFramework
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
 	public struct AdobeResources { private IntPtr _handle; }
 }
-
-/// <summary>The event block a worker thread shares with the engine: the engine reads its abort flag.</summary>
-[StructLayout(LayoutKind.Sequential, Size = 8)]
-public struct InternalEvents { private IntPtr _handle; }
