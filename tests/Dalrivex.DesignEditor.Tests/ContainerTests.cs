@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Web.Http.Controllers;
 using Autofac;
@@ -8,7 +9,7 @@ using Xunit;
 namespace Dalrivex.DesignEditor.Tests
 {
     /// <summary>
-    /// The container the start class builds serves every Web API controller it registers.
+    /// The container the start class builds serves every service and Web API controller it registers.
     /// </summary>
     [Collection(EditorHostCollection.Name)]
     public class ContainerTests
@@ -20,23 +21,34 @@ namespace Dalrivex.DesignEditor.Tests
             _container = host.Container;
         }
 
+        /// <summary>
+        /// Services made with data given at the call are resolved as their callers get them: through
+        /// their factories.
+        /// </summary>
+        private static readonly Dictionary<Type, Type> MadeThroughFactories = new Dictionary<Type, Type>
+        {
+            { typeof(DesignAtoms.ItemDataHandler), typeof(DesignAtoms.ItemDataHandler.Factory) },
+            { typeof(DesignAtoms.Validators.ItemDataValidator), typeof(DesignAtoms.Validators.ItemDataValidator.Factory) },
+            { typeof(DesignAtoms.Convert.IFrameConfigHandler), typeof(DesignAtoms.Convert.IFrameConfigHandlerFactory) },
+        };
+
         [Fact]
-        public void EveryRegisteredControllerResolvesInARequestScope()
+        public void EveryRegisteredServiceAndControllerResolvesInARequestScope()
         {
             using (var scope = _container.BeginLifetimeScope("AutofacWebRequest"))
             {
-                var controllers = _container.ComponentRegistry.Registrations
+                var services = _container.ComponentRegistry.Registrations
                     .SelectMany(r => r.Services.OfType<TypedService>())
                     .Select(s => s.ServiceType)
-                    .Where(t => typeof(IHttpController).IsAssignableFrom(t))
+                    .Where(t => !t.ContainsGenericParameters)
                     .Distinct()
                     .ToList();
-                var failures = controllers
-                    .Select(t => { try { scope.Resolve(t); return null; } catch (Exception e) { return t.Name + ": " + e.GetBaseException().Message; } })
+                var failures = services
+                    .Select(t => { try { scope.Resolve(MadeThroughFactories.TryGetValue(t, out var factory) ? factory : t); return null; } catch (Exception e) { return t.Name + ": " + e.GetBaseException().Message; } })
                     .Where(f => f != null)
                     .ToList();
 
-                Assert.NotEmpty(controllers);
+                Assert.Contains(services, t => typeof(IHttpController).IsAssignableFrom(t));
                 Assert.True(failures.Count == 0, string.Join(Environment.NewLine, failures));
             }
         }
