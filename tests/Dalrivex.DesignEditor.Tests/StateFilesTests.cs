@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using Dalrivex.DesignAtoms.Common.Threading;
+using Dalrivex.DesignEditor.Code.StateManagement;
+using Xunit;
+
+namespace Dalrivex.DesignEditor.Tests
+{
+    /// <summary>
+    /// The state files kept under the user data folder (backups and temp states), found again by
+    /// user and state after a restart.
+    /// </summary>
+    public class StateFilesTests : IDisposable
+    {
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "userdata-" + Guid.NewGuid().ToString("N"));
+
+        public StateFilesTests()
+        {
+            Directory.CreateDirectory(_root);
+        }
+
+        [Fact]
+        public async Task BackupsAreReadBackByUserAndStateAndStayInTheirFolder()
+        {
+            var storage = new BackupStateStorage(new BackupStatePathResolver(TestConfiguration.Create(("UserDataFolderPath", _root))), new LockerProvider());
+
+            await storage.BackupState("u1", "s1", new MemoryStream(new byte[] { 1, 2, 3 }));
+            var escape = await Assert.ThrowsAsync<Exception>(() => storage.BackupState("u1", "../s2", new MemoryStream(new byte[1])));
+
+            Assert.Equal(new[] { new KeyValuePair<string, string>("u1", "s1") }, storage.GetStates());
+            Assert.Equal(new byte[] { 1, 2, 3 }, ((MemoryStream)await storage.GetState("u1", "s1")).ToArray());
+            Assert.IsType<ArgumentException>(escape.InnerException);
+        }
+
+        [Fact]
+        public void LeftoverTempStatesKeepTheirFilesProtected()
+        {
+            var resolver = new TempStateStorage.UserDataTempStatePathResolver(TestConfiguration.Create(("UserDataFolderPath", _root)));
+            Directory.CreateDirectory(resolver.GetTempStateFolderPath("u1"));
+            File.WriteAllText(resolver.GetTempStatePath("u1", "s1"), "[\"image-1\",\"state-1\"]");
+            var storage = new TempStateStorage(null, null, null, null, resolver);
+
+            Assert.Equal(new[] { new KeyValuePair<string, string>("u1", "s1") }, storage.GetDelayedTempStates());
+            Assert.True(storage.IsProtected("image-1") && storage.IsProtected("state-1"));
+            Assert.Throws<ArgumentException>(() => resolver.GetTempStatePath("u1", "../s1"));
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_root, true);
+        }
+    }
+}
