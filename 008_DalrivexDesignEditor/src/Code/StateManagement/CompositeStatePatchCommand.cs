@@ -12,6 +12,7 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
 	/// </summary>
 	public class CompositeStatePatchCommand : IStatePatchCommand
 	{
+		[Newtonsoft.Json.JsonProperty(ItemConverterType = typeof(Serialization.StatePatchCommandConvertor))]
 		public List<IStatePatchCommand> Commands { get; set; }
 
 		public async Task Patch(SpState state, IFileCache fileCache)
