@@ -3,6 +3,7 @@ using System.Collections.Specialized;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using Dalrivex.DesignAtoms.Convert.Unit;
 using Dalrivex.DesignEditor.Code;
 using Dalrivex.DesignEditor.Code.Controllers;
 using Dalrivex.DesignEditor.Code.IframeApiModel;
@@ -23,7 +24,8 @@ namespace Dalrivex.DesignEditor.Tests
             {
                 { "userId", "u1" }, { "stateId", "s1" }, { "design", "card" }, { "design_page2", "card-back" },
                 { "mockup", "shirt" }, { "foregroundMockupEnabled", "true" }, { "designLocation", "{\"X\":5,\"Y\":6}" },
-                { "visiblePrintAreaEnabled", "true" }, { "simpleModeEnabled", "false" }, { "RenderExt", "jpg" },
+                { "visiblePrintAreaEnabled", "true" }, { "foldingLines", "[{\"m\":\"50%\"}]" },
+                { "simpleModeEnabled", "false" }, { "RenderExt", "jpg" },
             };
 
             var parameters = new QueryParameters(query, TestConfiguration.Create());
@@ -37,6 +39,7 @@ namespace Dalrivex.DesignEditor.Tests
             Assert.Equal(new PointF(5, 6), printArea.DesignLocation);
             var line = printArea.SafetyLines.Single();
             Assert.Equal((0f, System.Drawing.Color.Red.ToArgb()), (line.Margin.Left, line.Color.ToGdiPlusColor().ToArgb()));
+            Assert.Equal(Unit.Percentage(50), surfaces[0].FoldingLines.Single().Margin);
             Assert.Equal("Advanced", (string)request.ConfigFromApi["initialMode"]);
             Assert.Equal("Jpeg", (string)request.ConfigFromApi["rendering"]["hiResOutputFileFormat"]);
         }
