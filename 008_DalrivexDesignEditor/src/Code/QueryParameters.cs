@@ -207,9 +207,9 @@ namespace Dalrivex.DesignEditor.Code
                 {
                     var margin = DesignAtoms.Convert.Unit.Unit.Parse(M, CultureInfo.InvariantCulture);
 
-                    // A percentage margin is kept; any other is converted to points with its
-                    // value truncated to an integer, e.g. "2.7mm" becomes 2 points.
-                    if (margin.Type != DesignAtoms.Convert.Unit.UnitType.Percentage)
+                    // Any non-pixel margin is converted to points with its value truncated to an
+                    // integer, e.g. "2.7mm" becomes 2 points and the unit is lost.
+                    if (margin.Type != DesignAtoms.Convert.Unit.UnitType.Pixel)
                     {
                         margin = Dalrivex.DesignAtoms.Convert.Unit.Unit.Point((int)margin.Value);
                     }
