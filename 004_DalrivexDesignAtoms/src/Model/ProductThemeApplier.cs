@@ -207,8 +207,8 @@ namespace Dalrivex.DesignAtoms.Model
 
         /// <summary>
         /// Copies every non-null public property of notApplied onto applied and changes applied in
-        /// place. When applied is null, notApplied itself is returned, so later merges write into
-        /// the style's own object.
+        /// place. When applied is null, the values go onto a new object, so later merges never
+        /// write into the theme's own style.
         /// </summary>
         private T Apply<T>(T applied, T notApplied)
             where T : class
@@ -216,7 +216,7 @@ namespace Dalrivex.DesignAtoms.Model
             if (notApplied == null)
                 return applied;
             if (applied == null)
-                return notApplied;
+                applied = (T)System.Activator.CreateInstance(typeof(T));
 
             foreach (var propInfo in typeof(T).GetProperties())
             {
