@@ -63,7 +63,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
                 && overlayEffectProperty["blendMode"] != null 
                 && overlayEffectProperty["blendMode"].Type != JTokenType.Null)
             {
-                overlayEffectProperty["blendMode"] = Enum.GetName(typeof(BlendMode), overlayEffectProperty["blendMode"].ToObject<int>());
+                overlayEffectProperty["blendMode"] = Enum.GetName(typeof(BlendMode), overlayEffectProperty["blendMode"].ToObject<int>()) is string name ? "Blend" + name : null;
             }
             
             return itemJObject;

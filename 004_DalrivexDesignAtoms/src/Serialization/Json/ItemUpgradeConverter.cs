@@ -16,15 +16,12 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
             get { return _upgradeAlgorithms; }
         }
 
-        /// <summary>
-        /// The 4.3.7 step's output does not fall in the next pattern, which starts at 4.3.8.
-        /// </summary>
         private static readonly List<UpgradeAlgorithm> _upgradeAlgorithms = new List<UpgradeAlgorithm>
             {
                 new UpgradeAlgorithm(new VersionPattern("3.1.1", "4.0.98"), "4.1.0", UpgradeVersion40),
                 new UpgradeAlgorithm(new VersionPattern("4.1", "4.1.98"), "4.2.0", UpgradeVersion41),
                 new UpgradeAlgorithm(new VersionPattern("4.2.0", "4.3.6"), "4.3.7", UpgradeVersion43),
-                new UpgradeAlgorithm(new VersionPattern("4.3.8", "6.1.*"), "6.2.0", UpgradeToVersion62),
+                new UpgradeAlgorithm(new VersionPattern("4.3.7", "6.1.*"), "6.2.0", UpgradeToVersion62),
                 new UpgradeAlgorithm(new VersionPattern("6.2.*", "6.5.0"), "6.5.1", UpgradeToVersion65),
             };
 
@@ -97,8 +94,9 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
         static JObject UpgradeToVersion62(JObject itemJObject, JsonSerializer serializer)
         {
             JToken blendMode = itemJObject["blendMode"];
-            // Only numeric blend modes are converted to their GraphicsMill BlendMode names; names
-            // and missing values pass through.
+            // Only numeric blend modes, which are GraphicsMill BlendMode values, are converted to
+            // the model's names (the library's name with a Blend prefix); names and missing values
+            // pass through.
             if (blendMode == null || blendMode.Type != JTokenType.Integer)
             {
                 return itemJObject;
@@ -106,7 +104,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
 
             // A number with no matching enum member gives null from Enum.GetName.
             itemJObject["blendMode"] =
-                Enum.GetName(typeof(Dalrivex.GraphicsMill.Transforms.BlendMode), itemJObject["blendMode"].ToObject<int>());
+                Enum.GetName(typeof(Dalrivex.GraphicsMill.Transforms.BlendMode), itemJObject["blendMode"].ToObject<int>()) is string name ? "Blend" + name : null;
             return itemJObject;
         }
 
