@@ -18,7 +18,7 @@ namespace Dalrivex.DesignAtoms.Tests
     /// </summary>
     public class StateUpgradeTests
     {
-        private static RectangleItem ReadOldBox(string version, Action<JObject> makeOld)
+        private static Product ReadOld(string version, Action<JObject> makeOld, Action<JObject> makeSurfaceOld = null)
         {
             using (var container = new CoreContainer())
             {
@@ -27,6 +27,7 @@ namespace Dalrivex.DesignAtoms.Tests
                 surfaceContainer.Items.Add(new RectangleItem(0, 0, 30, 40) { Name = "box" });
                 var surface = new Surface(200, 100);
                 surface.Containers.Add(surfaceContainer);
+                surface.PrintAreas.Add(new PrintArea(new RectangleF(0, 0, 200, 100)));
                 var product = new Product();
                 product.Surfaces.Add(surface);
                 var state = JObject.Parse(serializer.Serialize(new State(product)));
@@ -34,21 +35,22 @@ namespace Dalrivex.DesignAtoms.Tests
                 item["version"] = version;
                 item["sourceRectangle"] = new JObject { ["Left"] = 1, ["Top"] = 2, ["Width"] = 3, ["Height"] = 4 };
                 makeOld(item);
+                makeSurfaceOld?.Invoke((JObject)state.SelectToken("Product.surfaces[0]"));
 
-                var read = serializer.Deserialize<State>(state.ToString()).Product;
-
-                return (RectangleItem)read.GetAllItems().Single();
+                return serializer.Deserialize<State>(state.ToString()).Product;
             }
         }
+
+        private static RectangleItem Box(Product product) => (RectangleItem)product.GetAllItems().Single();
 
         [Fact]
         public void Version4ItemGetsResizeGripsLayoutPermissionAndLowerCaseRectangle()
         {
-            var box = ReadOldBox("4.0.5", item =>
+            var box = Box(ReadOld("4.0.5", item =>
             {
                 item["manipulationPermissions"] = new JObject { ["allowArbitraryResize"] = true, ["allowProportionalResize"] = false };
                 item["itemPermissions"]["allowRemoveOnLayoutChange"] = true;
-            });
+            }));
 
             Assert.Equal(new RectangleF(1, 2, 3, 4), box.SourceRectangle);
             Assert.Equal(new[] { ResizeGripsPermissions.Arbitrary }, box.ManipulationPermissions.ResizeGrips.Corner);
@@ -56,13 +58,34 @@ namespace Dalrivex.DesignAtoms.Tests
         }
 
         [Fact]
+        public void Version4SurfaceMovesPrintAreaContainersUpAndShiftsTheirItemsByTheAreasOffset()
+        {
+            var product = ReadOld("4.2.0", item => { }, surface =>
+            {
+                surface["version"] = "4.2.0";
+                var printArea = (JObject)surface["printAreas"][0];
+                printArea.Remove("version");
+                printArea["bounds"] = new JObject { ["Left"] = 10, ["Top"] = 20, ["Width"] = 100, ["Height"] = 50 };
+                printArea["containers"] = surface["containers"];
+                printArea["mainContainer"] = new JObject();
+                surface.Remove("containers");
+            });
+
+            var box = Box(product);
+            Assert.Equal(Const.MainContainerName, product.Surfaces.Single().Containers.Single().Name);
+            Assert.Equal(10, box.Transform.TranslateX);
+            Assert.Equal(20, box.Transform.TranslateY);
+            Assert.Equal(new RectangleF(10, 20, 100, 50), product.Surfaces.Single().PrintAreas.Single().Bounds);
+        }
+
+        [Fact]
         public void Version43ItemGetsNamedBlendModeAndRegionWarningAsViolationSetting()
         {
-            var box = ReadOldBox("4.3.7", item =>
+            var box = Box(ReadOld("4.3.7", item =>
             {
                 item["blendMode"] = (int)Dalrivex.GraphicsMill.Transforms.BlendMode.Multiply;
                 item["frontendPermissions"]["showOutOfRegionWarning"] = false;
-            });
+            }));
 
             Assert.Equal(BlendMode.BlendMultiply, box.BlendMode);
             Assert.False(box.ViolationSettings.AllowRegion);
