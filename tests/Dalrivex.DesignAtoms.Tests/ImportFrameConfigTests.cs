@@ -61,21 +61,22 @@ namespace Dalrivex.DesignAtoms.Tests
         }
 
         [Fact]
-        public void TemplateConfigIsFoundByPathAndShortcutsMergeUnderTheFramesOwnSettings()
+        public void TemplateConfigIsFoundByPathOverridesTheNameAndShortcutsMergeUnderTheFramesOwnSettings()
         {
             using (var container = new CoreContainer())
             {
                 var handler = CreateHandler(container,
                     shortcuts: "{\"lockedText|LK\": {\"locked\": true, \"textPermissions\": {\"allowChangeFont\": false, \"allowChangeText\": false}}}",
-                    templateConfig: "{\"frames\": {\"Card\": {\"frames\": {\"TITLE\": {\"lockedText\": true, \"textPermissions\": {\"allowChangeText\": true}}}}}}");
+                    templateConfig: "{\"frames\": {\"Card\": {\"frames\": {\"TITLE\": {\"lockedText\": true, \"allowedTabs\": [\"x\"], \"textPermissions\": {\"allowChangeText\": true}}}}}}");
 
-                var config = handler.GetConfig(Frame(" Title <FR> ", Frame("card")));
+                var config = handler.GetConfig(Frame(" Title <FR><AT_a,b> ", Frame("card")));
                 var viaShortcut = handler.GetConfig(Frame("Name <LK>"));
 
                 Assert.True(config.Locked);
                 Assert.True(config.Frame);
                 Assert.True(config.TextPermissions.AllowChangeText);
                 Assert.False(config.TextPermissions.AllowChangeFont);
+                Assert.Equal(new[] { "x" }, config.AllowedTabs);
                 Assert.True(viaShortcut.Locked);
                 Assert.False(viaShortcut.TextPermissions.AllowChangeFont);
                 Assert.Null(handler.GetConfig(Frame("Title", Frame("Other"))).TextPermissions.AllowChangeText);
