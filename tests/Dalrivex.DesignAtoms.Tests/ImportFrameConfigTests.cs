@@ -67,7 +67,7 @@ namespace Dalrivex.DesignAtoms.Tests
             {
                 var handler = CreateHandler(container,
                     shortcuts: "{\"lockedText|LK\": {\"locked\": true, \"textPermissions\": {\"allowChangeFont\": false, \"allowChangeText\": false}}}",
-                    templateConfig: "{\"frames\": {\"Card\": {\"frames\": {\"TITLE\": {\"lockedText\": true, \"allowedTabs\": [\"x\"], \"textPermissions\": {\"allowChangeText\": true}}}}}}");
+                    templateConfig: "{\"frames\": {\"Code\": {\"locked\": true}, \"Card\": {\"frames\": {\"TITLE\": {\"lockedText\": true, \"allowedTabs\": [\"x\"], \"textPermissions\": {\"allowChangeText\": true}}}}}}");
 
                 var config = handler.GetConfig(Frame(" Title <FR><AT_a,b> ", Frame("card")));
                 var viaShortcut = handler.GetConfig(Frame("Name <LK>"));
@@ -80,6 +80,7 @@ namespace Dalrivex.DesignAtoms.Tests
                 Assert.True(viaShortcut.Locked);
                 Assert.False(viaShortcut.TextPermissions.AllowChangeFont);
                 Assert.Null(handler.GetConfig(Frame("Title", Frame("Other"))).TextPermissions.AllowChangeText);
+                Assert.True(((TemplateConfig.FrameConfig)handler.GetConfig(Frame("Code <VAR>"))).IsVariable);
             }
         }
     }

@@ -265,8 +265,10 @@ namespace Dalrivex.DesignAtoms.Convert
 
             /// <summary>
             /// Unlike most settings here, this flag is not nullable, so an omitted value means
-            /// false rather than "leave unchanged".
+            /// false rather than "leave unchanged" when applied. A false value is not written when
+            /// configs are merged, so it never clears a true one set earlier.
             /// </summary>
+            [JsonProperty(DefaultValueHandling = DefaultValueHandling.Ignore)]
             public bool IsVariable { get; set; } = false;
             public bool? RasterizeShape { get; set; }
             public bool? RasterizeVectorContentInSmartFrame { get; set; }
