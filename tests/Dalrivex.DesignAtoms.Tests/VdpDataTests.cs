@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using Dalrivex.DesignAtoms.Exceptions;
 using Dalrivex.DesignAtoms.Model;
@@ -49,6 +50,29 @@ namespace Dalrivex.DesignAtoms.Tests
 
                 Assert.Equal("Hello", Title(state.Product.Surfaces.Single()));
                 Assert.Equal("Jane", Title(vdp.GetCombinedVdpProductFromStateAsync(state).GetAwaiter().GetResult().Surfaces.Single()));
+            }
+        }
+
+        [Fact]
+        public void InterpolationPlaceholdersTakeTheValueAsWritten()
+        {
+            using (var container = new CoreContainer())
+            {
+                File.Copy("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf", Path.Combine(container.Settings["FontDirectory"], "DejaVuSans.ttf"));
+                var source = new Product();
+                var main = new SurfaceContainer { Name = Const.MainContainerName };
+                main.Items.Add(new PlainTextItem("Price: {{Price}}", new PointF(10, 20), "DejaVuSans", 12) { Name = "price" });
+                main.Items.Add(new PlainTextItem("Cost: ...", new PointF(10, 50), "DejaVuSans", 12)
+                {
+                    Name = "cost", OriginalText = "Cost: [p]", Placeholders = new[] { new InStringPlaceholder { Id = "[p]", Name = "price" } },
+                });
+                source.Surfaces.Add(new Surface(200, 100));
+                source.Surfaces[0].Containers.Add(main);
+
+                var filled = container.Resolve<IVdpProductBuilder>().BuildProduct(source, JsonConvert.DeserializeObject<ItemsData>("{\"placeholders\": {\"price\": \"$0.99\"}}"));
+
+                var texts = filled.GetAllItems().OfType<PlainTextItem>().Select(t => t.Text);
+                Assert.Equal(new[] { "Price: $0.99", "Cost: $0.99" }, texts);
             }
         }
 

@@ -450,8 +450,9 @@ namespace Dalrivex.DesignAtoms.Model
             }
             else
             {
-                // Plain text is replaced ignoring case, so {{Name}} and {{name}} are both filled.
-                textItem.Text = Regex.Replace(textItem.Text, Regex.Escape(placeholderId), placeholderValue, RegexOptions.IgnoreCase);
+                // Plain text is replaced ignoring case, so {{Name}} and {{name}} are both filled. A
+                // '$' in the value is doubled so it stays literal text, not a substitution.
+                textItem.Text = Regex.Replace(textItem.Text, Regex.Escape(placeholderId), placeholderValue.Replace("$", "$$"), RegexOptions.IgnoreCase);
             }
         }
 
@@ -463,8 +464,9 @@ namespace Dalrivex.DesignAtoms.Model
         public static string ReplaceInStringPlaceholdersValueInText(BaseTextItem textItem)
         {
             // Each placeholder Id is replaced in turn on OriginalText; a value containing a later
-            // placeholder's Id would be replaced again by that later step.
-            return textItem.Placeholders.Aggregate(textItem.OriginalText, (current, inStringPlaceholder) => Regex.Replace(current, Regex.Escape(inStringPlaceholder.Id), inStringPlaceholder.Value));
+            // placeholder's Id would be replaced again by that later step. A '$' in a value stays
+            // literal text.
+            return textItem.Placeholders.Aggregate(textItem.OriginalText, (current, inStringPlaceholder) => Regex.Replace(current, Regex.Escape(inStringPlaceholder.Id), inStringPlaceholder.Value?.Replace("$", "$$")));
         }
 
         public static void ShowStubContent(Surface surface)
