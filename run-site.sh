@@ -31,6 +31,11 @@ if [ -n "$PROJECT" ]; then
     dotnet build "$PROJECT" -nologo -v quiet
 fi
 
+# A site with an empty Fonts folder gets one free font from Debian's fonts-dejavu-core.
+if [ -d "$SITE/Fonts" ] && ! ls "$SITE/Fonts" | grep -qiE '\.(ttf|otf)$'; then
+    cp /usr/share/fonts/truetype/dejavu/DejaVuSans.ttf "$SITE/Fonts/" 2>/dev/null || true
+fi
+
 TMP=$(mktemp -d "${TMPDIR:-/tmp}/run-site.XXXXXX")
 mkdir -p "$TMP/body" "$TMP/fastcgi" "$TMP/proxy" "$TMP/uwsgi" "$TMP/scgi"
 cat > "$TMP/nginx.conf" <<EOF
