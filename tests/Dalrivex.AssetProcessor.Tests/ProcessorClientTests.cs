@@ -43,6 +43,21 @@ namespace Dalrivex.AssetProcessor.Tests
             Assert.Equal(404, otherUser.StatusCode);
         }
 
+        [Fact]
+        public async Task DesignCustomFieldsAreSentAsOneJsonFieldAndReadBack()
+        {
+            var storage = new Storage.PrivateDesignsApiClient(new Storage.ApiClientConfiguration { ApiUrl = _server.Url + "/", ApiKey = "test-key" }, _http);
+            var processor = new PrivateDesignProcessorApiClient(new ApiClientConfiguration { ApiUrl = _server.Url + "/", ApiKey = "test-key" }, _http);
+            await storage.CreateAsync(5, "user1", "state2", file: new Storage.FileParameter(new MemoryStream(new byte[] { 1 })), path: "/", name: "a.st");
+
+            var fields = new System.Collections.Generic.Dictionary<string, object> { { "product", "card" }, { "pages", 2 } };
+            var updated = await processor.UpdateAsync("state2", 5, "user1", designParams_customFields: DictionaryAdapter.Create(fields));
+
+            Assert.Equal("card", updated.CustomFields["product"]);
+            Assert.Equal(2L, updated.CustomFields["pages"]);
+            Assert.Equal("a.st", updated.Name);
+        }
+
         public void Dispose()
         {
             _server.Dispose();

@@ -67,6 +67,20 @@ namespace Dalrivex.AssetStorage.Tests
             Assert.Equal(401, error.StatusCode);
         }
 
+        [Fact]
+        public async Task FontListIsFilteredByEveryPostscriptNameGiven()
+        {
+            var fonts = new FontsApiClient(Config("test-key"), _http);
+            foreach (var name in new[] { "A-Regular", "B-Bold", "C-Italic" })
+            {
+                await fonts.CreateAsync(8, name, name, "Regular", new FileParameter(new MemoryStream(new byte[] { 1 }), name + ".ttf"), "/", name + ".ttf");
+            }
+
+            var found = await fonts.GetAllAsync(CollectionAdapter.Create(new[] { "A-Regular", "C-Italic" }), tenantId: 8);
+
+            Assert.Equal(new[] { "A-Regular", "C-Italic" }, found.Items.Select(f => f.Metadata.PostscriptName).OrderBy(n => n));
+        }
+
         public void Dispose()
         {
             _server.Dispose();
