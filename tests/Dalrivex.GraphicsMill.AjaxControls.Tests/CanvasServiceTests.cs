@@ -25,5 +25,22 @@ namespace Dalrivex.GraphicsMill.AjaxControls.Tests
             Assert.Equal(20, updated.Rectangle.Location.Y, 1);
             Assert.True(File.Exists(FileCache.GetInstance().GetAbsolutePublicCachePath(result.Prv)));
         }
+
+        [Fact]
+        public void UpdateTextVObject_KeepsPostedWebColorsAndClip()
+        {
+            var data = new TextVObjectData(new TextVObject("Hi", new PointF(0, 0), "DejaVu Sans", 12))
+            {
+                TC = "rgba(255,0,0,0.502)",
+                FC = "#00ff00",
+                Cl = new float[] { 30, 20, 40, 10, 15 }
+            };
+
+            TextVObjectData result = new CanvasService().UpdateTextVObject(data, 72, 1);
+
+            Assert.Equal("rgba(255,0,0,0.502)", result.TC);
+            Assert.Equal("rgba(0,255,0,1)", result.FC);
+            Assert.Equal(new float[] { 30, 20, 40, 10, 15 }, result.Cl);
+        }
     }
 }
