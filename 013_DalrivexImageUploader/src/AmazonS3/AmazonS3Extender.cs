@@ -330,9 +330,9 @@ namespace Dalrivex.ImageUploader.AmazonS3 {
             policyBody.AppendFormat(", {{\"x-amz-credential\":\"{0}/{1}/{2}/s3/aws4_request\"}}", AWSAccessKeyId, date, Region);
             policyBody.Append(", {\"success_action_status\":\"200\"}");
             
-            // A length range is added only when both limits are narrowed: MinFileSize above 0 and
-            // MaxFileSize below 5 GB. Setting just one of them adds no size condition at all.
-            if (fs.MinFileSize > 0 && fs.MaxFileSize < AmazonS3MaxFileSize)
+            // A length range is added when either limit is narrowed: MinFileSize above 0 or
+            // MaxFileSize below 5 GB.
+            if (fs.MinFileSize > 0 || fs.MaxFileSize < AmazonS3MaxFileSize)
                 policyBody.AppendFormat(", [\"content-length-range\", {0}, {1}]", fs.MinFileSize, fs.MaxFileSize);
 
             // Only the key prefix before the first '$' is enforced. For example,
