@@ -244,10 +244,10 @@ namespace Dalrivex.ImageUploader.Nirvanix
                         switch (elemName)
                         {
                             case "ResponseCode":
-                                responseCode = reader.ReadElementContentAsInt();
+                                responseCode = XmlConvert.ToInt32(reader.ReadString());
                                 // Any nonzero response code aborts the render with a
                                 // NirvanixException whose message carries the code and its name.
-                                // ReadElementContentAsInt throws if the element text is not an
+                                // XmlConvert.ToInt32 throws if the element text is not an
                                 // integer.
                                 if (responseCode != null && responseCode != 0)
                                     throw new NirvanixException(String.Format(
@@ -255,11 +255,11 @@ namespace Dalrivex.ImageUploader.Nirvanix
                                 break;
 
                             case "UploadHost":
-                                uploadHost = reader.ReadElementContentAsString();
+                                uploadHost = reader.ReadString();
                                 break;
 
                             case "UploadToken":
-                                uploadToken = reader.ReadElementContentAsString();
+                                uploadToken = reader.ReadString();
                                 break;
                         }
 
@@ -292,7 +292,7 @@ namespace Dalrivex.ImageUploader.Nirvanix
                         switch (elemName)
                         {
                             case "ResponseCode":
-                                responseCode = reader.ReadElementContentAsInt();
+                                responseCode = XmlConvert.ToInt32(reader.ReadString());
                                 // A nonzero code stops the login here, before any upload token is
                                 // requested.
                                 if (responseCode != null && responseCode != 0)
@@ -301,7 +301,7 @@ namespace Dalrivex.ImageUploader.Nirvanix
                                 break;
 
                             case "SessionToken":
-                                sessionToken = reader.ReadElementContentAsString();
+                                sessionToken = reader.ReadString();
                                 break;
 
                         }
