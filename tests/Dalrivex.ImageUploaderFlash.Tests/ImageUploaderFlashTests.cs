@@ -40,5 +40,19 @@ namespace Dalrivex.ImageUploaderFlash.Tests
 
 			Assert.Contains("Flash1.set(Dalrivex.ImageUploaderFlash.language.de);", html);
 		}
+
+		[Fact]
+		public void RestrictionsAreWrittenInTheirClientTypesOnlyWhereChanged()
+		{
+			ImageUploaderFlash uploader = new ImageUploaderFlash { ID = "Flash1" };
+			uploader.Restrictions.FileMask = "['*.jpg;*.png']";
+			uploader.Restrictions.MaxFileSize = 1048576;
+			uploader.Restrictions.MaxFileCount = 5;
+			uploader.Restrictions.DeniedFileMask = "*.exe;it's";
+
+			string html = Render(uploader);
+
+			Assert.Contains("restrictions: { deniedFileMask: '*.exe;it\\'s', fileMask: ['*.jpg;*.png'], maxFileCount: 5, maxFileSize: '1048576'}", html);
+		}
 	}
 }
