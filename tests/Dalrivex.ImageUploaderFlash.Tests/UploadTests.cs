@@ -60,6 +60,17 @@ namespace Dalrivex.ImageUploaderFlash.Tests
 		}
 
 		[Fact]
+		public void SecondPostOfTheSameNamesIsSavedUnderNumberedNames()
+		{
+			Handler().ProcessRequest(Post());
+			Handler().ProcessRequest(Post());
+
+			string[] saved = Directory.GetFiles(Path.Combine(_root, "dest"));
+			Array.Sort(saved, StringComparer.Ordinal);
+			Assert.Equal(new[] { "a.jpg", "a_2.jpg", "b.jpg", "b_2.jpg" }, Array.ConvertAll(saved, Path.GetFileName));
+		}
+
+		[Fact]
 		public void PostWithoutPackageGuidIsRefused()
 		{
 			HttpContext context = FlashPost.Create(_root, new Dictionary<string, string> { { "RequestComplete", "1" } }, new Dictionary<string, string>());
