@@ -35,5 +35,26 @@ namespace Dalrivex.GraphicsMill.Templates.Tests
                 Assert.False(resolver.Find("NoSuchFont-Regular"));
             }
         }
+
+        [Fact]
+        public void Find_KeepsAnotherFontOfTheSameFileNameUnderANumberedName()
+        {
+            var resolver = new FontResolver(Path.Combine(_folder, "cache"));
+            foreach (var face in new[] { "DejaVuSans", "DejaVuSerif" })
+            {
+                string fonts = Path.Combine(_folder, face);
+                Directory.CreateDirectory(fonts);
+                File.Copy(Path.Combine(FontSourceTests.DejaVuFolder, face + ".ttf"), Path.Combine(fonts, "Font.ttf"));
+                resolver.AddSource(new FileSystemSource(fonts));
+            }
+
+            Assert.True(resolver.Find("DejaVuSans"));
+            Assert.True(resolver.Find("DejaVuSerif"));
+
+            string[] cached = Array.ConvertAll(Directory.GetFiles(Path.Combine(_folder, "cache")), Path.GetFileName);
+            Array.Sort(cached, StringComparer.Ordinal);
+            Assert.Equal(new[] { "Font.ttf", "Font_1.ttf" }, cached);
+            Assert.True(resolver.FontRegistry.Contains("DejaVuSerif"));
+        }
     }
 }
