@@ -5,6 +5,7 @@ using Xunit;
 
 namespace Dalrivex.TextWhizz.Tests
 {
+    [Collection("TextViewer")]
     public class TextViewerTests
     {
         [Fact]

@@ -58,7 +58,10 @@ namespace Dalrivex.TextWhizz.Shaping
                 libraryName = installed.Name;
                 return installed;
             }
-            return FindInstalled(postscriptName.Split('-')[0]);
+            family = FindInstalled(postscriptName.Split('-')[0]);
+            if (family != null)
+                libraryName = family.Name;
+            return family;
         }
 
         private static FontFamily FindInstalled(string name)
