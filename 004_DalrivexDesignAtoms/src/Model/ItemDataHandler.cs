@@ -33,7 +33,7 @@ namespace Dalrivex.DesignAtoms.Model
         private readonly IFileCacheImageParamsReader _fileCacheImageParamsReader;
 
         public ItemDataHandler(IConfiguration configuration, IFileCache fileCache, IImageLoader imageLoader, IItemHandlerFactory itemHandlerFactory,
-            IRemoteImageLoader remoteImageLoader, IFileCacheImageParamsReader fileCacheImageParamsReader, ItemData itemData, DesignAtoms.Configuration.RenderingConfig.RenderingConfig renderingConfig = null)
+            IRemoteImageLoader remoteImageLoader, IFileCacheImageParamsReader fileCacheImageParamsReader, ItemData itemData, Configuration.RenderingConfig.RenderingConfig renderingConfig = null)
             : this(configuration, fileCache, imageLoader, itemHandlerFactory, remoteImageLoader, fileCacheImageParamsReader, itemData, string.Empty, string.Empty)
         { }
 
@@ -534,17 +534,17 @@ namespace Dalrivex.DesignAtoms.Model
 
                 _itemData.BarcodeData.BarcodeFormat = _itemData.BarcodeData.BarcodeFormat ?? placeholder.BarcodeFormat.Value;
 
-                if (_itemData.BarcodeData.BarcodeFormat == WritableBarcodeFormat.QR_CODE && _itemData.BarcodeData.BarcodeSubType == BarcodeSubType.Regular)
+                if (_itemData.BarcodeData.BarcodeFormat == WritableBarcodeFormat.QRCode && _itemData.BarcodeData.BarcodeSubType == BarcodeSubType.Regular)
                     _itemData.BarcodeData.BarcodeSubType = BarcodeSubType.Framed;
 
-                var is2DBarcode = _itemData.BarcodeData.BarcodeFormat == WritableBarcodeFormat.QR_CODE || _itemData.BarcodeData.BarcodeFormat == WritableBarcodeFormat.DATA_MATRIX || _itemData.BarcodeData.BarcodeFormat == WritableBarcodeFormat.AZTEC;
+                var is2DBarcode = _itemData.BarcodeData.BarcodeFormat == WritableBarcodeFormat.QRCode || _itemData.BarcodeData.BarcodeFormat == WritableBarcodeFormat.DataMatrix || _itemData.BarcodeData.BarcodeFormat == WritableBarcodeFormat.Aztec;
                 var rect = new RotatedRectangleF(placeholder.SourceRectangle, 0);
                 rect.Width = is2DBarcode ? System.Math.Min(rect.Width, rect.Height)
                                             : System.Math.Max(rect.Width, rect.Height);
                 rect.Height = is2DBarcode ? rect.Width : (float)(rect.Width / 2.5);
 
                 var barcodeRectangle = rect.ToRectangleF();
-                content = new BarcodeItem(_itemData.BarcodeData.BarcodeFormat ?? WritableBarcodeFormat.QR_CODE, BarcodeDataSerializer.Serialize(_itemData.BarcodeData), new BarcodeItem.EncodingOptions() { PureBarcode = true }, barcodeRectangle.Location, barcodeRectangle.Width, barcodeRectangle.Height)
+                content = new BarcodeItem(_itemData.BarcodeData.BarcodeFormat ?? WritableBarcodeFormat.QRCode, BarcodeDataSerializer.Serialize(_itemData.BarcodeData), new BarcodeItem.EncodingOptions() { PureBarcode = true }, barcodeRectangle.Location, barcodeRectangle.Width, barcodeRectangle.Height)
                 {
                     FillColor = RgbColor.White
                 };

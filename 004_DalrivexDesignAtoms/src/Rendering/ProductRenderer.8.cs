@@ -20,9 +20,8 @@ using Dalrivex.GraphicsMill.Codecs;
 using Dalrivex.GraphicsMill.Transforms;
 using NLog;
 using Bitmap = Dalrivex.GraphicsMill.Bitmap;
+using Rectangle = Dalrivex.GraphicsMill.Rectangle;
 using ResizeInterpolationMode = Dalrivex.DesignAtoms.Configuration.RenderingConfig.ResizeInterpolationMode;
-using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
-using FlipType = Dalrivex.DesignAtoms.Configuration.RenderingConfig.FlipType;
 
 namespace Dalrivex.DesignAtoms.Rendering
 {
@@ -71,7 +70,7 @@ namespace Dalrivex.DesignAtoms.Rendering
             IColorProfilesProvider colorProfilesProvider = await CreateColorProfilesProvider(surface).ConfigureAwait(false);
             bool proofImageMockupEnabled = proofConfig.MockupEnabled.GetValueOrDefault();
 
-            var transformParams = new WorkspaceTransformParams(FlipType.None,
+            var transformParams = new WorkspaceTransformParams(FlipType.Unmodified,
                 NormalizeRotateMode(proofConfig.RotateMode, surface.RotateAngle));
 
 
@@ -107,14 +106,14 @@ namespace Dalrivex.DesignAtoms.Rendering
 
                     // With a quarter-turn rotation, the output's width and height are the bounds'
                     // height and width, so the watermark is sized for the rotated image.
-                    var isPortrait = transformParams.RotateMode == RotationType.Rotate90 ||
-                                     transformParams.RotateMode == RotationType.Rotate270;
+                    var isPortrait = transformParams.RotateMode == RotationType.Rotation90 ||
+                                     transformParams.RotateMode == RotationType.Rotation270;
                     float watermarkWidthPts = isPortrait ? renderBounds.Height : renderBounds.Width;
                     // Points are used directly as pixel counts here. For example, bounds of 600 by
                     // 800 points rotated 90 degrees give an 800 by 600 watermark.
-                    var watermarkWidthPx = System.Convert.ToInt32(watermarkWidthPts);
+                    var watermarkWidthPx = Convert.ToInt32(watermarkWidthPts);
                     float watermarkHeightPts = isPortrait ? renderBounds.Width : renderBounds.Height;
-                    var watermarkHeightPx = System.Convert.ToInt32(watermarkHeightPts);
+                    var watermarkHeightPx = Convert.ToInt32(watermarkHeightPts);
 
 
 
@@ -144,7 +143,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                 var printAreaForCrop = printAreaToCropRect.FirstOrDefault(d => d.CropRectangle != null);
 
                 Bitmap printAreaBitmap = null;
-                string tempFileName = FsUtils.GetTempFilePath(_configuration.TempDirectory, proofConfig.FileFormat.Value);
+                string tempFileName = FileSystemUtils.GetTempFilePath(_configuration.TempDirectory, proofConfig.FileFormat.Value);
                 try
                 {
                     // A smart item turns the proof into a 3D preview. Such a container may have
@@ -167,7 +166,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                     if (isProductSmartPattern)
                     {
                         // The 3D preview renderer works only with unrotated output.
-                        if (transformParams.RotateMode != RotationType.None)
+                        if (transformParams.RotateMode != RotationType.Rotation0)
                             throw new UnexpectedException("ProofImage rotation is not supported on 3d preview");
 
                         var smartPrintArea = printAreaForCrop != null ? printAreaForCrop.PrintArea : surface.PrintAreas.First();
@@ -220,8 +219,8 @@ namespace Dalrivex.DesignAtoms.Rendering
                                             surface.Height,
                                             renderBounds);
                                         var portionPosition = new Point(
-                                            Utils.Units.ConvertPointsToPixels(resolution, rotatedCropLocation.X),
-                                            Utils.Units.ConvertPointsToPixels(resolution, rotatedCropLocation.Y)
+                                            Utils.ConvertPointsToPixels(resolution, rotatedCropLocation.X),
+                                            Utils.ConvertPointsToPixels(resolution, rotatedCropLocation.Y)
                                         );
                                         bitmapGraphics.DrawImage(printAreaPortion,
                                             portionPosition.X,
@@ -240,8 +239,8 @@ namespace Dalrivex.DesignAtoms.Rendering
                                 {
                                     var paBounds = pa.GetBounds(PrintAreaBoundsType.Source);
                                     var portionPosition = new PointF(
-                                        Model.Math.Utils.ConvertPointsToPixels(resolution, paBounds.X - renderingSurfaceBounds.X),
-                                        Model.Math.Utils.ConvertPointsToPixels(resolution, paBounds.Y - renderingSurfaceBounds.Y));
+                                        Utils.ConvertPointsToPixels(resolution, paBounds.X - renderingSurfaceBounds.X),
+                                        Utils.ConvertPointsToPixels(resolution, paBounds.Y - renderingSurfaceBounds.Y));
                                     using (var printAreaPortion = await RenderPrintAreaProof(
                                             renderingContext, pa, proofConfig, proofRendering, colorProfilesProvider,
                                             resolution, printAreaPdfResolution.Value)
@@ -291,8 +290,8 @@ namespace Dalrivex.DesignAtoms.Rendering
                                     workspaceTransformParams: transformParams))
                             {
                                 var offsetToPrintArea = new PointF(
-                                    Model.Math.Utils.ConvertPointsToPixelsFloat(resolution, -renderBounds.X),
-                                    Model.Math.Utils.ConvertPointsToPixelsFloat(resolution, -renderBounds.Y));
+                                    Utils.ConvertPointsToPixelsFloat(resolution, -renderBounds.X),
+                                    Utils.ConvertPointsToPixelsFloat(resolution, -renderBounds.Y));
                                 bitmapGraphics.DrawImage(surfaceBitmapOver, offsetToPrintArea.X, offsetToPrintArea.Y,
                                     1);
                             }
@@ -357,7 +356,7 @@ namespace Dalrivex.DesignAtoms.Rendering
                     }
 
                 }
-                catch (global::System.Exception)
+                catch (Exception)
                 {
                     // A partly written temporary file is removed on any failure, then the
                     // exception is rethrown unchanged.

@@ -18,7 +18,7 @@ namespace Dalrivex.DesignAtoms.Services
     public class VdpProductBuilder : IVdpProductBuilder
     {
         private readonly IProductHandler _productHandler;
-        private readonly NLog.Logger _logger = LogManager.GetLogger("VdpProductBuilder");
+        private readonly Logger _logger = LogManager.GetLogger("VdpProductBuilder");
         private readonly IRemoteImageLoader _remoteImageLoader;
         private readonly IVdpDataSerializer _vdpDataSerializer;
 

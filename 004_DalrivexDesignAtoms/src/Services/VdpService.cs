@@ -12,7 +12,7 @@ namespace Dalrivex.DesignAtoms.Services
     public class VdpService : IVdpService
     {
         private readonly IProductHandler _productHandler;
-        private readonly NLog.Logger _logger = LogManager.GetCurrentClassLogger();
+        private readonly Logger _logger = LogManager.GetCurrentClassLogger();
         private readonly IVdpDataSerializer _vdpDataSerializer;
         private readonly IVdpProductBuilder _vdpProductBuilder;
         private readonly IItemsDataValidator _itemsDataValidator;

@@ -256,7 +256,7 @@ namespace Dalrivex.GraphicsMill
 			m_uintA = (ushort)array[1];
 		}
 
-		public override PixelFormat PixelFormat 
+		internal override PixelFormat PixelFormat 
 		{ 
 			get
 			{

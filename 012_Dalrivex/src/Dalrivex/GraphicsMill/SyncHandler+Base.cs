@@ -147,16 +147,6 @@ namespace Dalrivex.GraphicsMill
             m_pThread.Start();
         }
 
-        /// <summary>
-        /// Disposes the working thread, closes the native semaphore and marks the handler disposed.
-        /// </summary>
-        public virtual void Dispose()
-        {
-            Dispose(true);
-            m_bDisposed = true;
-            GC.SuppressFinalize(this);
-        }
-
         private protected bool m_bDisposed;
 
         private protected int m_intLockedThreadId;
@@ -241,7 +231,7 @@ namespace Dalrivex.GraphicsMill
                 // Clears the owner before releasing, so Locked turns false before another thread
                 // can acquire. Unlock does not check which thread is calling.
                 m_intLockedThreadId = -1;
-                Module1.ReleaseSemaphore(m_hSemaphore, 1, null);
+                Module1.ReleaseSemaphore(m_hSemaphore, 1, 0);
             }
         }
 

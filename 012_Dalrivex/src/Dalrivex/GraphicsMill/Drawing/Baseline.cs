@@ -1,6 +1,6 @@
 using System.Drawing;
 
-namespace Dalrivex.GraphicsMill.AdvancedDrawing {
+namespace Dalrivex.GraphicsMill.Drawing {
     /// <summary>
     /// Describes a text baseline: its origin, length, extreme ascender and descender and filled length.
     /// </summary>

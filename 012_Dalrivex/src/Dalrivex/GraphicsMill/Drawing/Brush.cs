@@ -1,4 +1,4 @@
-namespace Dalrivex.GraphicsMill.AdvancedDrawing
+namespace Dalrivex.GraphicsMill.Drawing
 {
 	/// <summary>
 	/// Base of all fill descriptions; each subclass builds the native brush from a native layout

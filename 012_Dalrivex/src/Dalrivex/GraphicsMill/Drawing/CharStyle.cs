@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 
 using Dalrivex.Graphics.Internal;
 
-namespace Dalrivex.GraphicsMill.AdvancedDrawing {
+namespace Dalrivex.GraphicsMill.Drawing {
     /// <summary>
     /// Stores setting used for the character level properties.
     /// </summary>

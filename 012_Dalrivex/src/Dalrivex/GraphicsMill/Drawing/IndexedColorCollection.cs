@@ -1,6 +1,6 @@
 using System;
 
-namespace Dalrivex.GraphicsMill.AdvancedDrawing
+namespace Dalrivex.GraphicsMill.Drawing
 {
     /// <summary>
     /// Represents a collection of the indexed colors.

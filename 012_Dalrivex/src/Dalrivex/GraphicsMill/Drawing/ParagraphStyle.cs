@@ -1,6 +1,6 @@
 using Dalrivex.Graphics.Internal;
 
-namespace Dalrivex.GraphicsMill.AdvancedDrawing {
+namespace Dalrivex.GraphicsMill.Drawing {
     /// <summary>
     /// Stores setting used for the paragraph level properties.
     /// </summary>

@@ -1,6 +1,6 @@
 using System;
 
-namespace Dalrivex.GraphicsMill.AdvancedDrawing
+namespace Dalrivex.GraphicsMill.Drawing
 {
 	/// <summary>
 	/// A fill made of one colour.

@@ -1,6 +1,6 @@
 using NativeLayouts;
 
-namespace Dalrivex.GraphicsMill.AdvancedDrawing {
+namespace Dalrivex.GraphicsMill.Drawing {
     /// <summary>
     /// Provides a common access to various text fill types.
     /// </summary>   

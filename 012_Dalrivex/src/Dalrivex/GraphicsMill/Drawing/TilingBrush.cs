@@ -3,7 +3,7 @@ using System.Drawing.Drawing2D;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 
-namespace Dalrivex.GraphicsMill.AdvancedDrawing
+namespace Dalrivex.GraphicsMill.Drawing
 {
 	/// <summary>
 	/// A pattern fill whose content is drawn through Graphics into a GraphicsContainer that this
