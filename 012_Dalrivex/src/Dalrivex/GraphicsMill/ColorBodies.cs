@@ -37,10 +37,10 @@ namespace Dalrivex.GraphicsMill
         {
             switch (index)
             {
-                case 0: return _b * 1;
-                case 1: return _g * 1;
-                case 2: return _r * 1;
-                case 3: return _alpha16 * 1;
+                case 0: return _b;
+                case 1: return _g;
+                case 2: return _r;
+                case 3: return _alpha16;
                 default: throw new ArgumentOutOfRangeException("index");
             }
         }
@@ -181,8 +181,8 @@ namespace Dalrivex.GraphicsMill
         {
             switch (index)
             {
-                case 0: return _l * 1;
-                case 1: return _alpha16 * 1;
+                case 0: return _l;
+                case 1: return _alpha16;
                 default: throw new ArgumentOutOfRangeException("index");
             }
         }
@@ -336,10 +336,10 @@ namespace Dalrivex.GraphicsMill
         {
             switch (index)
             {
-                case 0: return _l * 1;
-                case 1: return _aChannel * 1;
-                case 2: return _bChannel * 1;
-                case 3: return _alpha16 * 1;
+                case 0: return _l;
+                case 1: return _aChannel;
+                case 2: return _bChannel;
+                case 3: return _alpha16;
                 default: throw new ArgumentOutOfRangeException("index");
             }
         }
@@ -417,11 +417,11 @@ namespace Dalrivex.GraphicsMill
         {
             switch (index)
             {
-                case 0: return _c * 1;
-                case 1: return _m * 1;
-                case 2: return _y * 1;
-                case 3: return _k * 1;
-                case 4: return _alpha16 * 1;
+                case 0: return _c;
+                case 1: return _m;
+                case 2: return _y;
+                case 3: return _k;
+                case 4: return _alpha16;
                 default: throw new ArgumentOutOfRangeException("index");
             }
         }
