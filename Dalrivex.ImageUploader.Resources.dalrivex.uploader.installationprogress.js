@@ -1,1 +1,0 @@
-/* Placeholder for the uploader client script (dalrivex.uploader.installationprogress.js): the client program is not part of this library. */

@@ -1,1 +1,0 @@
-/* Placeholder for the uploader client localization script (nl). */
