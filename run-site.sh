@@ -37,6 +37,8 @@ if [ -d "$SITE/Fonts" ] && ! ls "$SITE/Fonts" | grep -qiE '\.(ttf|otf)$'; then
 fi
 
 TMP=$(mktemp -d "${TMPDIR:-/tmp}/run-site.XXXXXX")
+# nginx's worker (nobody, when started as root) writes request bodies under it.
+chmod 755 "$TMP"
 mkdir -p "$TMP/body" "$TMP/fastcgi" "$TMP/proxy" "$TMP/uwsgi" "$TMP/scgi"
 cat > "$TMP/nginx.conf" <<EOF
 daemon off;
