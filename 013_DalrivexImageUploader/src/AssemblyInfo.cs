@@ -28,3 +28,8 @@ using System.Web.UI;
 [assembly: WebResource("Dalrivex.ImageUploader.Resources.dalrivex.uploader.tr_localization.js", "text/javascript")]
 [assembly: WebResource("Dalrivex.ImageUploader.Resources.dalrivex.uploader.zh_cn_localization.js", "text/javascript")]
 [assembly: WebResource("Dalrivex.ImageUploader.Resources.dalrivex.uploader.zh_tw_localization.js", "text/javascript")]
+
+// Client binaries the ActiveX and Java controls name as their download locations.
+[assembly: WebResource("Dalrivex.ImageUploader.Resources.Uploader8.cab", "application/vnd.ms-cab-compressed")]
+[assembly: WebResource("Dalrivex.ImageUploader.Resources.Uploader8_x64.cab", "application/vnd.ms-cab-compressed")]
+[assembly: WebResource("Dalrivex.ImageUploader.Resources.Uploader8.jar", "application/java-archive")]
