@@ -239,7 +239,9 @@ namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
         {
             // This overload always measures, even when ValidRect is true, so GetDrawElement,
             // GetBitmap and GetBitmapGenerator work from a size taken at their own dpi.
-            var size = (new TextRenderer()).MeasureText(Text, FontName, FontSize, this.GetFontStyle(), dpi);
+            // The text is measured with the font, size and style it is drawn with.
+            var data = GetRenderOptions(dpi);
+            var size = (new TextRenderer()).MeasureText(data.Text, data.FontName, data.FontSize, data.FontStyle, dpi);
             // The renderer measures in pixels at the given dpi, and the rectangle is kept in
             // points. For example, 200 px wide at 144 dpi becomes 100 pt.
             size = new SizeF(Common.ConvertPixelsToPoints(dpi, size.Width), Common.ConvertPixelsToPoints(dpi, size.Height));
