@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using NLog;
@@ -6,7 +7,8 @@ namespace Dalrivex.DesignAtoms.Rendering
 {
     /// <summary>
     /// Logs each rendering: its print areas and files as they are produced, and at the end the
-    /// elapsed time with the totals, keyed by the state object passed to the render call.
+    /// elapsed time with the totals, keyed by the state object passed to the render call; the
+    /// totals are then handed to <see cref="OnRenderingFinished"/>.
     /// </summary>
     public class RenderingNotifier : IRenderingNotifier
     {
@@ -17,6 +19,7 @@ namespace Dalrivex.DesignAtoms.Rendering
         public void OnRenderingBegin(object state)
         {
             var stats = GetStats(state);
+            stats.StartTime = DateTime.UtcNow;
             stats.Stopwatch.Restart();
             _logger.Debug("Rendering started.");
         }
@@ -27,6 +30,8 @@ namespace Dalrivex.DesignAtoms.Rendering
             lock (stats)
             {
                 stats.PrintAreas++;
+                stats.Area += width * height;
+                stats.Dpi = dpi;
             }
 
             _logger.Debug("Rendered print area {0}x{1} at {2} dpi.", width, height, dpi);
@@ -50,6 +55,7 @@ namespace Dalrivex.DesignAtoms.Rendering
             stats.Stopwatch.Stop();
             _logger.Info("Rendering finished in {0} ms: {1} print area(s), {2} file(s), {3} bytes.",
                 stats.Stopwatch.ElapsedMilliseconds, stats.PrintAreas, stats.Files, stats.Bytes);
+            OnRenderingFinished(state, stats);
 
             if (state != null)
             {
@@ -57,14 +63,24 @@ namespace Dalrivex.DesignAtoms.Rendering
             }
         }
 
+        /// <summary>
+        /// Called at the end of each rendering with its totals; does nothing here.
+        /// </summary>
+        protected virtual void OnRenderingFinished(object state, RenderingStats stats)
+        {
+        }
+
         private RenderingStats GetStats(object state)
         {
             return state == null ? new RenderingStats() : _stats.GetOrCreateValue(state);
         }
 
-        private class RenderingStats
+        protected class RenderingStats
         {
             public readonly Stopwatch Stopwatch = new Stopwatch();
+            public DateTime StartTime;
+            public float Dpi;
+            public float Area;
             public int PrintAreas;
             public int Files;
             public long Bytes;

@@ -4,6 +4,7 @@ using Dalrivex.DesignAtoms;
 using Dalrivex.DesignAtoms.Common;
 using Dalrivex.DesignEditor.Code.Configuration;
 using Dalrivex.DesignAtoms.ExtensionMethods;
+using Dalrivex.DesignAtoms.Rendering;
 using Dalrivex.DesignEditor.Code.Services.MassTransit;
 using Autofac;
 using Dalrivex.AccountingService.Tracing.Producers.Producers;
@@ -106,7 +107,8 @@ namespace Dalrivex.DesignEditor.App_Start
         public static void RegisterTracingProducer(ContainerBuilder builder, ISpConfiguration configuration)
         {
             // The tracing producer is registered only when a queue name is set, so anything that
-            // resolves TracingProducer fails without one.
+            // resolves TracingProducer fails without one; the rendering notifier then sends each
+            // rendering's record through it.
             if (!string.IsNullOrEmpty(configuration.MessageBusConfiguration.TracingQueueName))
             {
                 // A null logger meets the producer's logging dependency without writing any
@@ -115,6 +117,7 @@ namespace Dalrivex.DesignEditor.App_Start
                 var settings = new TracingProducerSettings(configuration.MessageBusConfiguration.TracingQueueName);
                 builder.RegisterInstance(settings).As<TracingProducerSettings>();
                 builder.RegisterType<TracingProducer>();
+                builder.RegisterType<TracingRenderingNotifier>().As<IRenderingNotifier>().SingleInstance();
             }
         }
     }
