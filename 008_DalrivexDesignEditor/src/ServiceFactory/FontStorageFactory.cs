@@ -13,7 +13,8 @@ using System;
 namespace Dalrivex.DesignEditor.ServiceFactory
 {
     /// <summary>
-    /// Picks asset-store fonts or local fonts from configuration.
+    /// Picks asset-store fonts (under AssetStorageFontsPath, else the storage root) or local fonts
+    /// from configuration.
     /// </summary>
     public class FontStorageFactory
     {
@@ -35,7 +36,8 @@ namespace Dalrivex.DesignEditor.ServiceFactory
                 return new FontStorage(context.Resolve<IAssetStorageService>(),
                     context.Resolve<IFileCache>(),
                     notificationService,
-                    context.Resolve<IMemoryCachingService>(), tenantId);
+                    context.Resolve<IMemoryCachingService>(), tenantId,
+                    spConfiguration.AssetStorageFontsPath ?? "");
             }
 
             // Local fonts are the default whenever AssetStorageFonts is off, and then no tenant id
