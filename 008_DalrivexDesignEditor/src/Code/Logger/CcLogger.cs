@@ -40,12 +40,14 @@ namespace Dalrivex.DesignEditor.Code.Logger
             if (string.IsNullOrWhiteSpace(notificationMail)) return;
 
             // Mail is sent on a background task so the caller is not delayed. A send failure is
-            // logged as a warning and never reaches the caller.
+            // logged as a warning and never reaches the caller. The mail configuration folder is
+            // mapped here: the background task has no request to map it against.
+            var configurationFolder = System.Web.Hosting.HostingEnvironment.MapPath("~/Configuration/email");
             System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
                 try
                 {
-                    Sender.Send(new[] { notificationMail }, subject, message);
+                    Sender.Send(configurationFolder, new[] { notificationMail }, subject, message);
                 }
                 catch (Exception e)
                 {

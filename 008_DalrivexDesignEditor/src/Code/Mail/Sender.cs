@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Web.Hosting;
 using System.Xml.Serialization;
 using HigLabo.Net;
 using HigLabo.Net.Mail;
@@ -18,13 +17,14 @@ namespace Dalrivex.DesignEditor.Code.Mail
         /// <summary>
         /// Send message
         /// </summary>
+        /// <param name="configurationFolder">The mapped folder of mail.config (~/Configuration/email)</param>
         /// <param name="subject">Message subject</param>
         /// <param name="message">Message text</param>
-        public static void Send(IEnumerable<string> emails, string subject, string message)
+        public static void Send(string configurationFolder, IEnumerable<string> emails, string subject, string message)
         {
             var xs = new XmlSerializer(typeof (Configuration));
             Configuration configuration;
-            var fileName = HostingEnvironment.MapPath("~/Configuration/email/mail.config");
+            var fileName = Path.Combine(configurationFolder, "mail.config");
             using (var fs = new StreamReader(fileName))
             {
                 configuration = xs.Deserialize(fs) as Configuration;
@@ -38,8 +38,7 @@ namespace Dalrivex.DesignEditor.Code.Mail
             // A relative template path is taken relative to the email configuration folder.
             if (!Path.IsPathRooted(configuration.TemplateFileName))
             {
-                configuration.TemplateFileName = Path.Combine(HostingEnvironment.MapPath("~/Configuration/email"),
-                                                              configuration.TemplateFileName);
+                configuration.TemplateFileName = Path.Combine(configurationFolder, configuration.TemplateFileName);
             }
 
             using (

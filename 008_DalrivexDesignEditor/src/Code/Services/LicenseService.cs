@@ -9,8 +9,9 @@ using Dalrivex.DesignEditor.Code.Logger;
 namespace Dalrivex.DesignEditor.Code.Services
 {
     /// <summary>
-    /// Checks the licence when the editor starts. A missing or invalid licence is logged (requests
-    /// that need it are still refused by the filters); an enterprise licence that expires within
+    /// Checks the licence when the editor starts. A missing or invalid licence is logged and
+    /// reported by an issue notification (requests that need it are still refused by the
+    /// filters); an enterprise licence that expires within
     /// NotifyOnEnterpriseLicenseExpiration days is reported by an issue notification.
     /// </summary>
     public class LicenseService
@@ -32,7 +33,7 @@ namespace Dalrivex.DesignEditor.Code.Services
             }
             catch (LicenseException ex)
             {
-                _logger.Error("License check failed", ex);
+                _logger.IssueNotification("License check failed", "Customer`s Canvas license check failed", ex);
                 return;
             }
 
