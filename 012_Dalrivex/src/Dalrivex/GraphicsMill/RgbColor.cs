@@ -958,10 +958,8 @@ namespace Dalrivex.GraphicsMill {
         public override bool Equals(object obj) {
             if (obj == null)
                 throw new ArgumentNullException("obj");
-			// The cast requires the argument to be an RgbColor; any other type throws
-			// InvalidCastException.
-			RgbColor color = (RgbColor)obj;
-            return ((m_uintA == color.m_uintA) && (m_uintR == color.m_uintR) && (m_uintG == color.m_uintG) && (m_uintB == color.m_uintB));
+			// An object of another type is not equal.
+            return obj is RgbColor color && ((m_uintA == color.m_uintA) && (m_uintR == color.m_uintR) && (m_uintG == color.m_uintG) && (m_uintB == color.m_uintB));
 		}
 
         public override System.Drawing.Color ToGdiplusColor() {
