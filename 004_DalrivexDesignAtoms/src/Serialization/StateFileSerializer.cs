@@ -15,6 +15,7 @@ using Dalrivex.DesignAtoms.Serialization.Json;
 using Dalrivex.DesignAtoms.Serialization.Json.Product;
 using Dalrivex.DesignAtoms.Services;
 using Dalrivex.DesignAtoms.Storage;
+using Dalrivex.DesignAtoms.Storage.FileCache;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Serialization;
@@ -53,13 +54,20 @@ namespace Dalrivex.DesignAtoms.Serialization
 
 		private readonly IMergeUtil _mergeUtil;
 
+		/// <summary>
+		/// The imaging library's colour converter, for the rendering settings' background colours.
+		/// </summary>
+		private readonly Json.ColorConverter _gmColorConverter;
+
 		public StateFileSerializer(ProductJsonConverter.Factory productConverterFactory,
 			JsonColorConverter colorConverter,
-			IMergeUtil mergeUtil)
+			IMergeUtil mergeUtil,
+			IFileCache fileCache = null)
 		{
 			_createProductConverter = productConverterFactory;
 			_colorConverter = colorConverter;
 			_mergeUtil = mergeUtil;
+			_gmColorConverter = new Json.ColorConverter(fileCache, null);
 		}
 
 		public void Serialize(State state, Stream outStream, ISerializableStorage resourceStorage = null, bool convertUrlSourcesToStorage = false)
@@ -83,7 +91,7 @@ namespace Dalrivex.DesignAtoms.Serialization
 						_createProductConverter(resourceStorage, null, convertUrlSourcesToStorage));
 
 					_logger.TraceExt($"SerializeToStorage RenderingConfig");
-					SerializeToStorage(state.RenderingConfig, _renderingFileName, stateStorage, _colorConverter);
+					SerializeToStorage(state.RenderingConfig, _renderingFileName, stateStorage, _colorConverter, _gmColorConverter);
 
 					_logger.TraceExt($"SerializeToStorage UiConfig");
 					SerializeToStorage(state.UiConfig, _uiConfigFileName, stateStorage);
@@ -195,7 +203,7 @@ namespace Dalrivex.DesignAtoms.Serialization
 				else
 				{
 					state.RenderingConfig = DeserializeFromStorage<RenderingConfig>
-						(_renderingFileName, stateStorage, _colorConverter, new FileFormatConverter());
+						(_renderingFileName, stateStorage, _colorConverter, new FileFormatConverter(), _gmColorConverter);
 					// Packages older than 5.19 spell the hi-res key with a typo, so the value is
 					// read through the obsolete type and copied onto the current property.
 					if (IsStatePrior519(stateStorage))
