@@ -536,7 +536,7 @@ namespace Dalrivex.DesignEditor
                                                           },
                                                           {
                                                               typeof(StateFileSerializer),
-                                                              builder => builder.RegisterType<StateFileSerializer>().AsSelf().As<IStateFileSerializer>()
+                                                              builder => builder.RegisterType<SpStateFileSerializer>().As<StateFileSerializer>().As<IStateFileSerializer>()
                                                           },
                                                           {
                                                               typeof(BaseStateDataConverter),
