@@ -214,7 +214,7 @@ namespace Dalrivex.DesignEditor.Resources.SPEditor.Pages
                         Parameters = Parameters.Serialize(),
                         IsInternalWidgetsInitializationEnabled = !Parameters.IframeApi,
                         DebugConfiguration,
-                        LegacyTextEngineEnabled = !Configuration.LegacyTextEngineEnabled,
+                        LegacyTextEngineEnabled = Configuration.LegacyTextEngineEnabled,
                         CdnEndpoint = SpConfiguration.IsCdnEnabled() ? SpConfiguration.GetCdnEndpoint() : null
                     },
                     new JsonSerializerSettings { ContractResolver = new CamelCasePropertyNamesContractResolver() }
