@@ -41,6 +41,11 @@ namespace Dalrivex.DesignAtoms.Canvas
         private readonly FileInfo _sourceFile;
         private readonly string _resultName;
 
+        /// <summary>
+        /// A thumbnail of a file-cache source. The resizer converts every thumbnail to the
+        /// destination of its colour settings, so without settings (a preview or not) those of
+        /// colour management's previews apply.
+        /// </summary>
         public ResizeOptions(IConfiguration configuration, IFileCache fileCache, ISourceImageParamsReader imageParamsReader,
             IFileCacheImageParamsReader fileCacheImageParamsReader, string sourceImageId, Size size,
             IColorManagement colorManagement, IRenderingColorSettings colorSettings = null,
@@ -55,7 +60,7 @@ namespace Dalrivex.DesignAtoms.Canvas
             _fileCacheImageParamsReader = fileCacheImageParamsReader;
             SourceImageId = sourceImageId;
             Size = size;
-            ColorSettings = colorSettings ?? (preview ? colorManagement?.DefaultPreviewColorSettings : null);
+            ColorSettings = colorSettings ?? colorManagement?.DefaultPreviewColorSettings;
             ResizeMode = squared ? ResizeMode.Fill : keepProportions ? ResizeMode.Fit : ResizeMode.Resize;
             Effect = effect;
             Effects = effects ?? new List<BaseImageEffect>();
