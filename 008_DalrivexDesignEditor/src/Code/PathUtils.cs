@@ -5,19 +5,20 @@ using System.Text.RegularExpressions;
 namespace Dalrivex.DesignEditor.Code;
 
 /// <summary>
-/// Path helpers that work with Windows-style backslash separators.
+/// Path helpers that give paths with the host's directory separator.
 /// </summary>
 public static class PathUtils
 {
-    public static readonly Regex NormalizeRegex = new("^\\\\+|\\\\+$", RegexOptions.Compiled);
+    public static readonly Regex NormalizeRegex = new("^[\\\\/]+|[\\\\/]+$", RegexOptions.Compiled);
 
     /// <summary>
-    /// Null passes through unchanged. For example, "/a/b/" becomes "a\b": slashes turn into
-    /// backslashes, then leading and trailing backslashes are stripped.
+    /// Null passes through unchanged. For example, "/a\b/" becomes "a/b" on Linux and "a\b" on
+    /// Windows: both kinds of slash turn into the host's separator, then leading and trailing
+    /// separators are stripped.
     /// </summary>
     public static string NormalizePath(string path)
     {
-        path = path?.Replace('/', '\\');
+        path = path?.Replace('/', Path.DirectorySeparatorChar).Replace('\\', Path.DirectorySeparatorChar);
         if (path is not null)
         {
             path = NormalizeRegex.Replace(path, "");
@@ -78,7 +79,7 @@ public static class PathUtils
         var folder = NormalizePath(folderPath ?? string.Empty);
 
         return root.Length == 0 || folder.Equals(root, StringComparison.OrdinalIgnoreCase) ||
-            folder.StartsWith(root + "\\", StringComparison.OrdinalIgnoreCase);
+            folder.StartsWith(root + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
     }
 
     /// <summary>

@@ -662,10 +662,10 @@ namespace Dalrivex.DesignEditor.Code.Controllers
         string GetNewPath(string oldPath, string name, string path)
         {
             var oldName = Path.GetFileName(oldPath);
-            var oldFolderPath = oldPath.Remove(0, oldName.Length);
+            var oldFolderPath = oldPath.Remove(oldPath.Length - oldName.Length);
             if (oldFolderPath.Length > 0)
             {
-                oldFolderPath = oldFolderPath.TrimEnd(new[] { '\\' });
+                oldFolderPath = oldFolderPath.TrimEnd(new[] { Path.DirectorySeparatorChar });
             }
             var newFileName = string.IsNullOrEmpty(name) ? Path.GetFileName(oldPath) : name;
             if(newFileName == null)
