@@ -422,10 +422,19 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
 
         /// <summary>
         /// Resolves a name to a path in the folder of its type: designs, mockups and sources each
-        /// in their own folder, configs beside their design or mockup.
+        /// in their own folder, configs beside their design or mockup. A name that ends in an
+        /// extension allowed for its type (a full path, as the editor gives it) names the file
+        /// with that extension; no other extension is tried.
         /// </summary>
         private string GetFilePath(TemplateImageType type, string name, string defaultExt, string ext)
         {
+            var nameExt = ext == null ? TemplateStorageHelper.GetAllowedExtensionFromName(type, name) : null;
+            if (nameExt != null)
+            {
+                name = name.Substring(0, name.Length - nameExt.Length - 1);
+                ext = nameExt;
+            }
+
             switch (type)
             {
                 case TemplateImageType.Design:
