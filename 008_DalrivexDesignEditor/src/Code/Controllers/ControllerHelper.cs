@@ -233,10 +233,14 @@ namespace Dalrivex.DesignEditor.Code.Controllers
             return response;
         }
 
+        /// <summary>
+        /// The message is the body; the reason phrase, which may hold no line break, gives it on
+        /// one line.
+        /// </summary>
         public static HttpResponseMessage ErrorMessageToResponse(string message, HttpStatusCode statusCode) =>
             new HttpResponseMessage(statusCode)
             {
-                ReasonPhrase = message,
+                ReasonPhrase = message.Replace('\r', ' ').Replace('\n', ' '),
                 Content = new StringContent(message)
             };
 
