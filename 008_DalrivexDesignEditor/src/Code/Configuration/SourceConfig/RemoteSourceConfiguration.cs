@@ -93,8 +93,9 @@ namespace Dalrivex.DesignEditor.Code.Configuration.SourceConfig
         }
 
         /// <summary>
-        /// A null array gives null and a single element comes back unchanged. With several, the
-        /// first element's type picks the merge, and an empty array throws from First().
+        /// Null elements are left out (a caller that gives no params of its own). A null or empty
+        /// array gives null and a single element comes back unchanged. With several, the first
+        /// element's type picks the merge.
         /// </summary>
         public static AssetSourceParams Merge(IMergeUtil mergeUtil, params AssetSourceParams[] configs)
         {
@@ -103,9 +104,10 @@ namespace Dalrivex.DesignEditor.Code.Configuration.SourceConfig
                 return null;
             }
 
-            if (configs.Length == 1)
+            configs = configs.Where(c => c != null).ToArray();
+            if (configs.Length <= 1)
             {
-                return configs[0];
+                return configs.FirstOrDefault();
             }
             
             return configs.First().Merge(mergeUtil, configs.Skip(1));
