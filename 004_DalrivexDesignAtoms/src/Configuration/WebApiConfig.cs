@@ -87,6 +87,7 @@ namespace Dalrivex.DesignAtoms.Configuration
 				new PrintAreaUpgradeConverter(),
 				new ProofImageRenderingConverter(scope),
 				new JsonColorConverter(new ColorSerializer(), new GmColorSerializer(fileCache, colorManagement, signatureStorage, cmykStorage)),
+				new Serialization.Json.ColorConverter(fileCache, colorManagement),
 				new MarginConverter(),
 				new SafetyLineUpgradeConverter(),
 				new BasePermissionsConverter(),

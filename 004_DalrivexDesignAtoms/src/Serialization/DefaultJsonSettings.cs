@@ -19,7 +19,10 @@ namespace Dalrivex.DesignAtoms.Serialization
                 NullValueHandling = NullValueHandling.Ignore,
                 Converters = new List<JsonConverter>
                 {
-                    new EffectConverter(configuration.SepiaAlgorithm)
+                    new EffectConverter(configuration.SepiaAlgorithm),
+                    // Imaging-library colours as effects carry them (web-colour strings or
+                    // objects); a colour with a profile needs a file cache, which these lack.
+                    new ColorConverter(null, null)
                 }
             };
         }

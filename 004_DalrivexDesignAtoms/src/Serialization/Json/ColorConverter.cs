@@ -164,7 +164,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
             // of an object.
             if (reader.TokenType == JsonToken.String)
             {
-                return ColorUtils.ParseWebColor((string)reader.Value);
+                return Common.ColorUtils.ParseWebColor((string)reader.Value);
             }
 
             var jo = JObject.Load(reader);
