@@ -39,6 +39,7 @@ namespace Dalrivex.DesignEditor.Tests
 
             public Host()
             {
+                ForgetConfigFiles();
                 Directory.CreateDirectory(Root);
                 File.WriteAllText(Path.Combine(Root, "client.json"), "{}");
                 File.WriteAllText(Path.Combine(Root, "sources.json"), "{ \"Remote1\": { \"hiResSecret\": { \"httpHeader\": \"X-Secret\", \"secret\": \"s\" } } }");
@@ -61,8 +62,18 @@ namespace Dalrivex.DesignEditor.Tests
                     return action(scope);
             }
 
+            /// <summary>
+            /// The editor keeps configuration files read in a process-wide cache, under fixed keys.
+            /// </summary>
+            private static void ForgetConfigFiles()
+            {
+                System.Runtime.Caching.MemoryCache.Default.Remove("clientConfig");
+                System.Runtime.Caching.MemoryCache.Default.Remove("assetSourcesConfig");
+            }
+
             public void Dispose()
             {
+                ForgetConfigFiles();
                 JsonConvert.DefaultSettings = _jsonDefaults;
                 Container.Dispose();
                 try { Directory.Delete(Root, true); } catch (IOException) { }
