@@ -61,35 +61,62 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 
     public partial class Text
     {
-        /// <summary>Gets the System.Drawing family the text's font names, or the generic sans-serif family.</summary>
+        /// <summary>
+        /// Gets the System.Drawing family the text's font names, or the generic sans-serif family. A font
+        /// added to a custom registry is drawn with the installed family of its name when there is one:
+        /// libgdiplus gives no metrics for families loaded from memory.
+        /// </summary>
         internal static FontFamily ResolveFamily(string postScriptName)
         {
             FontFamily added = PrivateFonts.Find(postScriptName);
             if (added != null)
-                return added;
+                return FindInstalled(added.Name) ?? added;
             if (!string.IsNullOrEmpty(postScriptName))
-            {
-                string name = postScriptName.Split('-')[0];
-                foreach (FontFamily family in FontFamily.Families)
-                {
-                    if (string.Equals(family.Name, name, StringComparison.OrdinalIgnoreCase)
-                        || string.Equals(family.Name.Replace(" ", string.Empty), name, StringComparison.OrdinalIgnoreCase))
-                        return family;
-                }
-            }
+                return FindInstalled(postScriptName.Split('-')[0]) ?? FontFamily.GenericSansSerif;
             return FontFamily.GenericSansSerif;
+        }
+
+        private static FontFamily FindInstalled(string name)
+        {
+            foreach (FontFamily family in FontFamily.Families)
+            {
+                if (string.Equals(family.Name, name, StringComparison.OrdinalIgnoreCase)
+                    || string.Equals(family.Name.Replace(" ", string.Empty), name, StringComparison.OrdinalIgnoreCase))
+                    return family;
+            }
+            return null;
+        }
+
+        /// <summary>Gets the bold and italic style the style part of the PostScript name gives (DejaVuSans-BoldOblique: bold italic).</summary>
+        internal static System.Drawing.FontStyle ResolveStyle(string postScriptName)
+        {
+            System.Drawing.FontStyle style = System.Drawing.FontStyle.Regular;
+            int dash = postScriptName == null ? -1 : postScriptName.IndexOf('-');
+            if (dash < 0)
+                return style;
+            string part = postScriptName.Substring(dash + 1);
+            if (part.IndexOf("Bold", StringComparison.OrdinalIgnoreCase) >= 0)
+                style |= System.Drawing.FontStyle.Bold;
+            if (part.IndexOf("Italic", StringComparison.OrdinalIgnoreCase) >= 0 || part.IndexOf("Oblique", StringComparison.OrdinalIgnoreCase) >= 0)
+                style |= System.Drawing.FontStyle.Italic;
+            return style;
         }
 
         /// <summary>Builds the outline of the text with its first baseline at y = 0, in pixels of the resolution.</summary>
         internal GraphicsPath CreateOutline(float dpiY)
         {
             FontFamily family = ResolveFamily(CharStyle.PostScriptName);
+            System.Drawing.FontStyle style = ResolveStyle(CharStyle.PostScriptName);
+            if (CharStyle.FauxBold)
+                style |= System.Drawing.FontStyle.Bold;
+            if (CharStyle.FauxItalic)
+                style |= System.Drawing.FontStyle.Italic;
             float emSize = CharStyle.Size * dpiY / 72f;
-            float ascent = emSize * family.GetCellAscent(System.Drawing.FontStyle.Regular) / family.GetEmHeight(System.Drawing.FontStyle.Regular);
+            float ascent = emSize * family.GetCellAscent(style) / family.GetEmHeight(style);
             Art.RoundText round = this as Art.RoundText;
             if (round != null)
             {
-                GraphicsPath arc = round.CreateRoundOutline(family, emSize, ascent);
+                GraphicsPath arc = round.CreateRoundOutline(family, style, emSize, ascent);
                 arc.Transform(Transform);
                 return arc;
             }
@@ -98,13 +125,13 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             if (plain != null && plain.Vertical)
             {
                 // Each character is centred on x = 0 and set one line below the one before.
-                float lineHeight = emSize * family.GetLineSpacing(System.Drawing.FontStyle.Regular) / family.GetEmHeight(System.Drawing.FontStyle.Regular);
+                float lineHeight = emSize * family.GetLineSpacing(style) / family.GetEmHeight(style);
                 string chars = String ?? string.Empty;
                 for (int i = 0; i < chars.Length; i++)
                 {
                     using (GraphicsPath glyph = new GraphicsPath())
                     {
-                        glyph.AddString(chars.Substring(i, 1), family, (int)System.Drawing.FontStyle.Regular, emSize, new PointF(0, -ascent + i * lineHeight), StringFormat.GenericTypographic);
+                        glyph.AddString(chars.Substring(i, 1), family, (int)style, emSize, new PointF(0, -ascent + i * lineHeight), StringFormat.GenericTypographic);
                         if (glyph.PointCount == 0)
                             continue;
                         RectangleF glyphBounds = glyph.GetBounds();
@@ -114,7 +141,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
                 }
             }
             else
-                path.AddString(String ?? string.Empty, family, (int)System.Drawing.FontStyle.Regular, emSize, new PointF(0, -ascent), StringFormat.GenericTypographic);
+                path.AddString(String ?? string.Empty, family, (int)style, emSize, new PointF(0, -ascent), StringFormat.GenericTypographic);
             if (CharStyle.Underline && path.PointCount > 0)
             {
                 // The underline runs under the glyphs a tenth of the em below the baseline, a twentieth of the em thick;

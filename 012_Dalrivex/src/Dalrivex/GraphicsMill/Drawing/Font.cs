@@ -217,11 +217,11 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 
         /// <summary>
         /// Creates the System.Drawing font of the family, size in pixels at the vertical resolution
-        /// and the bold, italic and underline settings.
+        /// and the style of the PostScript name with the bold, italic and underline settings.
         /// </summary>
         private System.Drawing.Font CreateGdiFont()
         {
-            System.Drawing.FontStyle style = System.Drawing.FontStyle.Regular;
+            System.Drawing.FontStyle style = Text.ResolveStyle(_postscriptName);
             if (Bold)
                 style |= System.Drawing.FontStyle.Bold;
             if (Italic)

@@ -275,10 +275,9 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing.Art
         /// straight, 1 or -1 closes the first line into a circle, bulging up or down. Each further
         /// line lies one line height below the previous one.
         /// </summary>
-        internal System.Drawing.Drawing2D.GraphicsPath CreateRoundOutline(FontFamily family, float emSize, float ascent)
+        internal System.Drawing.Drawing2D.GraphicsPath CreateRoundOutline(FontFamily family, System.Drawing.FontStyle style, float emSize, float ascent)
         {
             System.Drawing.Drawing2D.GraphicsPath result = new System.Drawing.Drawing2D.GraphicsPath();
-            System.Drawing.FontStyle style = System.Drawing.FontStyle.Regular;
             float lineHeight = emSize * family.GetLineSpacing(style) / family.GetEmHeight(style);
             float descent = emSize * family.GetCellDescent(style) / family.GetEmHeight(style);
             string[] lines = (String ?? string.Empty).Replace("\r\n", "\n").Split('\n');
