@@ -288,8 +288,8 @@ namespace Dalrivex.TextWhizz
                 FontName = font.Key,
                 Family = font.Value,
                 Em = em,
-                Advance = _fonts.MeasureAdvance(font.Value, em, text) * style.HorizontalScale,
-                TrimmedAdvance = _fonts.MeasureAdvance(font.Value, em, text.TrimEnd()) * style.HorizontalScale
+                Advance = _fonts.MeasureAdvance(font.Value, FontCatalog.Style(font.Key), em, text) * style.HorizontalScale,
+                TrimmedAdvance = _fonts.MeasureAdvance(font.Value, FontCatalog.Style(font.Key), em, text.TrimEnd()) * style.HorizontalScale
             };
         }
 

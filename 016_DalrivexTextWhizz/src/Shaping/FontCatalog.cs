@@ -41,8 +41,10 @@ namespace Dalrivex.TextWhizz.Shaping
 
         /// <summary>
         /// Gets the family of the PostScript name, or null when neither an added nor an installed font
-        /// has it, and the name the imaging library is to find it by. An added font that is installed
-        /// too is found as the installed family: libgdiplus gives no metrics for fonts added from memory.
+        /// has it, and the name the imaging library is to find it by: the PostScript name, whose style
+        /// part (Bold, Italic, Oblique) the library draws with. An added font that is installed too is
+        /// found as the installed family, as the library finds it: libgdiplus gives no metrics for
+        /// fonts added from memory.
         /// </summary>
         public FontFamily Find(string postscriptName, out string libraryName)
         {
@@ -51,17 +53,23 @@ namespace Dalrivex.TextWhizz.Shaping
                 return null;
             FontFamily family;
             if (_added.TryGetValue(postscriptName, out family))
-            {
-                FontFamily installed = FindInstalled(family.Name);
-                if (installed == null)
-                    return family;
-                libraryName = installed.Name;
-                return installed;
-            }
-            family = FindInstalled(postscriptName.Split('-')[0]);
-            if (family != null)
-                libraryName = family.Name;
-            return family;
+                return FindInstalled(family.Name) ?? family;
+            return FindInstalled(postscriptName.Split('-')[0]);
+        }
+
+        /// <summary>Gets the bold and italic style the style part of the PostScript name gives, as the imaging library reads it.</summary>
+        public static FontStyle Style(string postscriptName)
+        {
+            FontStyle style = FontStyle.Regular;
+            int dash = postscriptName == null ? -1 : postscriptName.IndexOf('-');
+            if (dash < 0)
+                return style;
+            string part = postscriptName.Substring(dash + 1);
+            if (part.IndexOf("Bold", StringComparison.OrdinalIgnoreCase) >= 0)
+                style |= FontStyle.Bold;
+            if (part.IndexOf("Italic", StringComparison.OrdinalIgnoreCase) >= 0 || part.IndexOf("Oblique", StringComparison.OrdinalIgnoreCase) >= 0)
+                style |= FontStyle.Italic;
+            return style;
         }
 
         private static FontFamily FindInstalled(string name)
@@ -75,12 +83,12 @@ namespace Dalrivex.TextWhizz.Shaping
             return null;
         }
 
-        /// <summary>Gets the advance width of the text in pixels, trailing spaces included.</summary>
-        public float MeasureAdvance(FontFamily family, float emPixels, string text)
+        /// <summary>Gets the advance width of the text in pixels in the style, trailing spaces included.</summary>
+        public float MeasureAdvance(FontFamily family, FontStyle style, float emPixels, string text)
         {
             if (string.IsNullOrEmpty(text))
                 return 0f;
-            using (Font font = new Font(family, emPixels, FontStyle.Regular, GraphicsUnit.Pixel))
+            using (Font font = new Font(family, emPixels, style, GraphicsUnit.Pixel))
             using (StringFormat format = (StringFormat)StringFormat.GenericTypographic.Clone())
             {
                 format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
