@@ -4,6 +4,7 @@ using Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.DesignAtoms.Rendering;
+using Dalrivex.DesignAtoms.Storage.FileCache;
 using Xunit;
 
 namespace Dalrivex.DesignAtoms.Tests
@@ -41,6 +42,34 @@ namespace Dalrivex.DesignAtoms.Tests
                         for (var y = 0; y < image.Height; y++)
                             dark += image.GetPixel(x, y).GetBrightness() < 0.5f ? 1 : 0;
                     Assert.True(dark > 100, dark.ToString());
+                }
+            }
+        }
+
+        [Fact]
+        public void PlaceholderProofShowsItsContentInsideItsShapeOnly()
+        {
+            using (var core = new CoreContainer())
+            using (var red = new Bitmap(20, 10))
+            using (var source = new MemoryStream())
+            using (var proof = new MemoryStream())
+            {
+                using (var g = Graphics.FromImage(red))
+                    g.Clear(Color.Red);
+                red.Save(source, System.Drawing.Imaging.ImageFormat.Png);
+                source.Position = 0;
+                var content = new ImageItem(core.Resolve<IFileCache>().AddFile("png", source, true), new PointF(0, 0), 200, 100);
+                var product = ProductOf(new PlaceholderItem(content, new RectangleF(50, 25, 100, 50)));
+                var config = new RenderingConfig { DefaultProofRendering = new RenderingConfig.ProofImageRendering { FileFormat = GraphicsMill.Codecs.FileFormat.Png } };
+
+                core.Resolve<IProductRenderer>().RenderProof(proof, product.Surfaces[0], config, new Size(200, 100)).Wait();
+
+                proof.Position = 0;
+                using (var image = new Bitmap(proof))
+                {
+                    Assert.Equal(Color.Red.ToArgb(), image.GetPixel(100, 50).ToArgb());
+                    Assert.NotEqual(Color.Red.ToArgb(), image.GetPixel(20, 50).ToArgb());
+                    Assert.NotEqual(Color.Red.ToArgb(), image.GetPixel(100, 10).ToArgb());
                 }
             }
         }

@@ -15,6 +15,8 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             }
             _bitmap = bitmap;
             _transform = new System.Drawing.Drawing2D.Matrix();
+            _clippingPaths = new ClippingPathCollection(this);
+            _indexedColors = new IndexedColorCollection(this);
         }
 
         /// <summary>Gets the bitmap the graphics draws on.</summary>

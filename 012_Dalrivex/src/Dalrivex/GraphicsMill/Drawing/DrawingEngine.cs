@@ -263,6 +263,8 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
                 throw new ArgumentNullException("container");
             _container = container;
             _transform = new System.Drawing.Drawing2D.Matrix();
+            _clippingPaths = new ClippingPathCollection(this);
+            _indexedColors = new IndexedColorCollection(this);
         }
 
         /// <summary>Creates a graphics that draws into a vector writer.</summary>
@@ -272,6 +274,8 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
                 throw new ArgumentNullException("writer");
             _writer = writer;
             _transform = new System.Drawing.Drawing2D.Matrix();
+            _clippingPaths = new ClippingPathCollection(this);
+            _indexedColors = new IndexedColorCollection(this);
         }
 
         public float DpiX
