@@ -30,6 +30,9 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         /// <summary>Gets the System.Drawing brush that paints like this one; brushes that only the engine's renderer paints throw NotSupportedException.</summary>
         public virtual System.Drawing.Brush ToGdiplusBrush()
         {
+            GradientBrush gradient = this as GradientBrush;
+            if (gradient != null)
+                return GradientPainter.ToGdiplusBrush(gradient);
             throw new NotSupportedException("The imaging engine stand-in cannot paint a " + GetType().Name + ".");
         }
 
@@ -41,6 +44,90 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         /// <summary>Writes the brush's settings for the renderer; the managed renderer reads the brush itself.</summary>
         internal virtual unsafe void _Export(ImagingFramework.BrushSettings* settings, System.Drawing.Drawing2D.FillMode mode)
         {
+        }
+    }
+
+    /// <summary>
+    /// Paints linear and radial gradient brushes with System.Drawing's gradient brushes from their
+    /// colour stops. The System.Drawing gradient is laid far beyond the brush's ends: there it keeps
+    /// the end colours where the brush extends, else the background colour (transparent without one).
+    /// </summary>
+    internal static class GradientPainter
+    {
+        /// <summary>How far beyond its ends the gradient is laid, in lengths of the gradient.</summary>
+        private const float Reach = 50f;
+
+        public static System.Drawing.Brush ToGdiplusBrush(GradientBrush brush)
+        {
+            if (brush.ColorStops == null || brush.ColorStops.Length == 0)
+                throw new InvalidOperationException("The gradient brush has no colour stops.");
+            LinearGradientBrush linear = brush as LinearGradientBrush;
+            if (linear != null)
+            {
+                PointF start = linear.StartPoint, end = linear.EndPoint;
+                float dx = end.X - start.X, dy = end.Y - start.Y;
+                if (dx == 0 && dy == 0)
+                    return new System.Drawing.SolidBrush(brush.ColorStops[brush.ColorStops.Length - 1].Color.ToGdiplusColor());
+                System.Drawing.Drawing2D.LinearGradientBrush gdiLinear = new System.Drawing.Drawing2D.LinearGradientBrush(
+                    new PointF(start.X - dx * Reach, start.Y - dy * Reach), new PointF(end.X + dx * Reach, end.Y + dy * Reach),
+                    System.Drawing.Color.Black, System.Drawing.Color.White);
+                gdiLinear.InterpolationColors = Blend(brush, -Reach, 1 + Reach, p => (p + Reach) / (1 + 2 * Reach));
+                if (brush.Transform != null)
+                    gdiLinear.MultiplyTransform(brush.Transform);
+                return gdiLinear;
+            }
+            RadialGradientBrush radial = (RadialGradientBrush)brush;
+            float startRadius = radial.StartRadius, endRadius = radial.EndRadius;
+            if (startRadius == endRadius)
+                return new System.Drawing.SolidBrush(brush.ColorStops[brush.ColorStops.Length - 1].Color.ToGdiplusColor());
+            // The circle of the gradient at p has the radius startRadius + p * (endRadius - startRadius); a path
+            // gradient runs from its outline (blend position 0) to its centre point (blend position 1).
+            float outer = Math.Max(startRadius, endRadius) * (1 + Reach);
+            float atCentre = -startRadius / (endRadius - startRadius), atOutline = (outer - startRadius) / (endRadius - startRadius);
+            System.Drawing.Drawing2D.GraphicsPath circle = new System.Drawing.Drawing2D.GraphicsPath();
+            circle.AddEllipse(radial.EndPoint.X - outer, radial.EndPoint.Y - outer, outer * 2, outer * 2);
+            System.Drawing.Drawing2D.PathGradientBrush gdiRadial = new System.Drawing.Drawing2D.PathGradientBrush(circle);
+            gdiRadial.CenterPoint = radial.StartPoint;
+            gdiRadial.InterpolationColors = Blend(brush, Math.Min(atCentre, atOutline), Math.Max(atCentre, atOutline),
+                p => 1 - (startRadius + p * (endRadius - startRadius)) / outer);
+            if (brush.Transform != null)
+                gdiRadial.MultiplyTransform(brush.Transform);
+            return gdiRadial;
+        }
+
+        /// <summary>Builds the blend of the stops, with the colours before and after them, from the gradient position low to high, placed by the function.</summary>
+        private static System.Drawing.Drawing2D.ColorBlend Blend(GradientBrush brush, float low, float high, Func<float, float> place)
+        {
+            ColorStop[] stops = (ColorStop[])brush.ColorStops.Clone();
+            Array.Sort(stops, (a, b) => a.Position.CompareTo(b.Position));
+            System.Drawing.Color background = brush.BackgroundColor != null ? brush.BackgroundColor.ToGdiplusColor() : System.Drawing.Color.Transparent;
+            System.Drawing.Color before = brush.StartExtend ? stops[0].Color.ToGdiplusColor() : background;
+            System.Drawing.Color after = brush.EndExtend ? stops[stops.Length - 1].Color.ToGdiplusColor() : background;
+            float edge = (high - low) * 1e-5f;
+            System.Collections.Generic.List<float> positions = new System.Collections.Generic.List<float> { low };
+            System.Collections.Generic.List<System.Drawing.Color> colors = new System.Collections.Generic.List<System.Drawing.Color> { before };
+            float first = Math.Max(0f, Math.Min(1f, stops[0].Position)), last = Math.Max(0f, Math.Min(1f, stops[stops.Length - 1].Position));
+            positions.Add(first - edge);
+            colors.Add(before);
+            foreach (ColorStop stop in stops)
+            {
+                positions.Add(Math.Max(0f, Math.Min(1f, stop.Position)));
+                colors.Add(stop.Color.ToGdiplusColor());
+            }
+            positions.Add(last + edge);
+            colors.Add(after);
+            positions.Add(high);
+            colors.Add(after);
+            float[] placed = positions.ConvertAll(p => Math.Max(0f, Math.Min(1f, place(p)))).ToArray();
+            System.Drawing.Color[] blendColors = colors.ToArray();
+            if (placed[0] > placed[placed.Length - 1])
+            {
+                Array.Reverse(placed);
+                Array.Reverse(blendColors);
+            }
+            placed[0] = 0f;
+            placed[placed.Length - 1] = 1f;
+            return new System.Drawing.Drawing2D.ColorBlend { Positions = placed, Colors = blendColors };
         }
     }
 
