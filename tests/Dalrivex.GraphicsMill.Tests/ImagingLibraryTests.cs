@@ -30,5 +30,30 @@ namespace Dalrivex.GraphicsMill.Tests
                 Assert.Equal(right, outside);
             }
         }
+
+        [Fact]
+        public void ColourAdjustmentsChangeTheImageAsDocumented()
+        {
+            using (var bitmap = new Bitmap(40, 20, PixelFormat.Format24bppRgb, RgbColor.FromRgb(100, 100, 100)))
+            {
+                bitmap.ColorAdjustment.Brightness(50);
+                Assert.Equal(System.Drawing.Color.FromArgb(150, 150, 150), Pixel(bitmap, 1, 1));
+                bitmap.ColorAdjustment.ChannelBalance(new float[] { 30, 0, -30 }, new float[] { 1, 1, 1 });
+                Assert.Equal(System.Drawing.Color.FromArgb(180, 150, 120), Pixel(bitmap, 1, 1));
+                bitmap.ColorAdjustment.AdjustHsl(0.5f, 0, 0);
+                Assert.Equal(System.Drawing.Color.FromArgb(120, 150, 180), Pixel(bitmap, 1, 1));
+
+                using (var noisy = new Transforms.AddNoise(0.2f).Apply(bitmap))
+                    Assert.NotEqual(Pixel(noisy, 1, 1), Pixel(noisy, 2, 1));
+
+                using (var path = Path.CreateRectanglePath(new System.Drawing.RectangleF(0, 0, 20, 20)))
+                    bitmap.GetAdvancedGraphics().FillPath(new SolidBrush(RgbColor.FromRgb(255, 0, 0)), path);
+                using (var tiled = new Transforms.Texturize(2, 1, 0, 0, Transforms.FlipType.None, Transforms.FadeType.Linear, Transforms.InterpolationMode.NearestNeighbor).Apply(bitmap))
+                {
+                    Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0), Pixel(tiled, 22, 10));
+                    Assert.Equal(System.Drawing.Color.FromArgb(120, 150, 180), Pixel(tiled, 17, 10));
+                }
+            }
+        }
     }
 }

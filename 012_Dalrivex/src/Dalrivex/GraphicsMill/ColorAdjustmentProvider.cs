@@ -54,7 +54,8 @@ namespace Dalrivex.GraphicsMill
 		/// <param name="amount">Absolute brightness value to add to the pixel values of the active bitmap. -255.0 until 255.0.</param>
 		public void Brightness(float amount)
 		{
-			ApplyAndDeleteTransform(new Dalrivex.GraphicsMill.Transforms.Brightness(amount)); 
+			// The transform takes the amount as a fraction of the full range, -1 to 1.
+			ApplyAndDeleteTransform(new Dalrivex.GraphicsMill.Transforms.Brightness(amount / 255f)); 
 		}
 
 		/// <summary>
@@ -76,7 +77,7 @@ namespace Dalrivex.GraphicsMill
 		/// <param name="amount">Contrast value in the range from -255.0 until 255.0</param>
 		public void Contrast(float amount)
 		{
-			ApplyAndDeleteTransform(new Dalrivex.GraphicsMill.Transforms.Contrast(amount));
+			ApplyAndDeleteTransform(new Dalrivex.GraphicsMill.Transforms.Contrast(amount / 255f));
 		}
 
 		/// <summary>
@@ -88,7 +89,7 @@ namespace Dalrivex.GraphicsMill
 		{
 			// Applies both changes in one transform, so the bitmap is written and swapped once
 			// instead of twice.
-			ApplyAndDeleteTransform(new Dalrivex.GraphicsMill.Transforms.BrightnessContrast(brightnessAmount, contrastAmount)); 
+			ApplyAndDeleteTransform(new Dalrivex.GraphicsMill.Transforms.BrightnessContrast(brightnessAmount / 255f, contrastAmount / 255f)); 
 		}
 
 		/// <summary>
@@ -98,10 +99,10 @@ namespace Dalrivex.GraphicsMill
 		/// <param name="multipliers">A 3 element array containing multipliers for red, green and blue.</param>
 		public void ChannelBalance(float[] addends, float[] multipliers)
 		{
-			// The arrays are handed to the transform as given, and each is expected to hold three
-			// entries: red, green, blue.
+			// Each array is expected to hold three entries: red, green, blue. The transform takes
+			// the addends as fractions of the full range, -1 to 1.
 			Dalrivex.GraphicsMill.Transforms.ChannelBalance transform = new Dalrivex.GraphicsMill.Transforms.ChannelBalance();
-			transform.Addends = addends;
+			transform.Addends = addends == null ? null : Array.ConvertAll(addends, a => a / 255f);
 			transform.Multipliers = multipliers;
 			ApplyAndDeleteTransform(transform);
 		}

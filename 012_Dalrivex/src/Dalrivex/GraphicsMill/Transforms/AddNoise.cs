@@ -277,6 +277,46 @@ namespace Dalrivex.GraphicsMill.Transforms
             }
         }
 
+        /// <summary>
+        /// Adds to each colour channel a random value of up to the amount of the full range (uniform),
+        /// or with a spread of half the amount (Gaussian); gray noise adds the same value to every
+        /// colour channel of a pixel. The same seed gives the same noise; alpha is kept.
+        /// </summary>
+        internal override Bitmap Process(Bitmap source)
+        {
+            Bitmap image = TransformHelper.Direct(source);
+            Bitmap result = new Bitmap(image);
+            PixelAccess access = new PixelAccess(result);
+            int colourChannels = access.Channels - (access.AlphaIndex >= 0 ? 1 : 0);
+            Random random = new Random(_seed);
+            ushort[] values = new ushort[access.Channels];
+            for (int y = 0; y < result.Height; y++)
+            {
+                for (int x = 0; x < result.Width; x++)
+                {
+                    access.Get(x, y, values);
+                    double noise = 0;
+                    for (int c = 0; c < colourChannels; c++)
+                    {
+                        if (c == 0 || !_grayNoise)
+                        {
+                            if (_dk == DistributionKind.Gaussian)
+                                noise = _amount / 2 * Math.Sqrt(-2 * Math.Log(1 - random.NextDouble())) * Math.Cos(2 * Math.PI * random.NextDouble());
+                            else
+                                noise = _amount * (2 * random.NextDouble() - 1);
+                        }
+                        values[c] = (ushort)Math.Max(0, Math.Min(65535, Math.Round(values[c] + noise * 65535)));
+                    }
+                    access.Set(x, y, values);
+                }
+            }
+            if (!ReferenceEquals(image, source))
+            {
+                image.Dispose();
+            }
+            return result;
+        }
+
         #region Private stuff
 
         private float _amount;

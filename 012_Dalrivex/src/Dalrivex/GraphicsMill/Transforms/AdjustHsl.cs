@@ -140,5 +140,56 @@ namespace Dalrivex.GraphicsMill.Transforms
                 _lightness = value;
             }
         }
+
+        /// <summary>
+        /// Turns the hue of each pixel by the hue amount of a full turn, and moves its saturation and
+        /// lightness towards full (positive amounts) or none (negative amounts) by the fraction of
+        /// the way; alpha is kept.
+        /// </summary>
+        internal override Bitmap Process(Bitmap source)
+        {
+            Bitmap image = TransformHelper.Direct(source);
+            Bitmap result = new Bitmap(image);
+            PixelAccess access = new PixelAccess(result);
+            ushort[] buffer = new ushort[5];
+            for (int y = 0; y < result.Height; y++)
+            {
+                for (int x = 0; x < result.Width; x++)
+                {
+                    int r, g, b, a;
+                    access.GetRgba(x, y, buffer, out r, out g, out b, out a);
+                    double red = r / 65535.0, green = g / 65535.0, blue = b / 65535.0;
+                    double max = Math.Max(red, Math.Max(green, blue)), min = Math.Min(red, Math.Min(green, blue));
+                    double l = (max + min) / 2, h = 0, s = 0;
+                    if (max > min)
+                    {
+                        double d = max - min;
+                        s = l > 0.5 ? d / (2 - max - min) : d / (max + min);
+                        h = max == red ? (green - blue) / d + (green < blue ? 6 : 0) : max == green ? (blue - red) / d + 2 : (red - green) / d + 4;
+                        h /= 6;
+                    }
+                    h = (h + _hue) % 1;
+                    if (h < 0)
+                        h += 1;
+                    s = _saturation >= 0 ? s + (1 - s) * _saturation : s * (1 + _saturation);
+                    l = _lightness >= 0 ? l + (1 - l) * _lightness : l * (1 + _lightness);
+                    double q = l < 0.5 ? l * (1 + s) : l + s - l * s, p = 2 * l - q;
+                    access.SetRgba(x, y, buffer, Channel(p, q, h + 1.0 / 3), Channel(p, q, h), Channel(p, q, h - 1.0 / 3), a);
+                }
+            }
+            if (!ReferenceEquals(image, source))
+            {
+                image.Dispose();
+            }
+            return result;
+        }
+
+        private static int Channel(double p, double q, double t)
+        {
+            if (t < 0) t += 1;
+            if (t > 1) t -= 1;
+            double v = t < 1.0 / 6 ? p + (q - p) * 6 * t : t < 0.5 ? q : t < 2.0 / 3 ? p + (q - p) * (2.0 / 3 - t) * 6 : p;
+            return (int)Math.Round(Math.Max(0, Math.Min(1, v)) * 65535);
+        }
     }
 }

@@ -165,7 +165,11 @@ namespace Dalrivex.GraphicsMill.Transforms
         }
     }
 
-    /// <summary>A transform that maps each colour channel through a level function; alpha is kept.</summary>
+    /// <summary>
+    /// A transform that maps each colour channel through a level function; alpha is kept. The
+    /// function gets the channels of RGB images in red, green, blue order, of other images in
+    /// their own order.
+    /// </summary>
     public abstract class LevelFunctionTransform : MaskTransform
     {
         protected LevelFunctionTransform(string name)
@@ -187,11 +191,13 @@ namespace Dalrivex.GraphicsMill.Transforms
             ushort[][] tables = new ushort[colourChannels][];
             for (int c = 0; c < colourChannels; c++)
             {
+                // RGB pixels hold blue, green, red in memory.
+                int channel = image.PixelFormat.IsRgb && c < 3 ? 2 - c : c;
                 tables[c] = new ushort[65536];
                 for (int v = 0; v < 65536; v++)
                 {
                     double input = subtractive ? 1 - v / 65535.0 : v / 65535.0;
-                    double output = Math.Max(0, Math.Min(1, function(c, input)));
+                    double output = Math.Max(0, Math.Min(1, function(channel, input)));
                     tables[c][v] = (ushort)Math.Round((subtractive ? 1 - output : output) * 65535);
                 }
             }
@@ -279,7 +285,7 @@ namespace Dalrivex.GraphicsMill.Transforms
         }
     }
 
-    /// <summary>Multiplies each colour channel and adds a value to it.</summary>
+    /// <summary>Multiplies each colour channel and adds a value, from -1 to 1, to it; for RGB images the channels are red, green, blue.</summary>
     public sealed class ChannelBalance : LevelFunctionTransform
     {
         public ChannelBalance() : base("ChannelBalance") { }

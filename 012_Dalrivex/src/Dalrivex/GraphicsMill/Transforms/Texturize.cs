@@ -366,5 +366,82 @@ namespace Dalrivex.GraphicsMill.Transforms
                 this._interpolationMode = value;
             }
         }
+
+        /// <summary>
+        /// Fills the image with a grid of the columns and rows of copies of itself, shrunk so that
+        /// neighbouring copies overlap by the intersection sizes; in an overlap one copy fades into
+        /// the next (linearly or exponentially). The flip mode mirrors every other column
+        /// (horizontal), row (vertical), both, or every other copy (diagonal).
+        /// </summary>
+        internal override Bitmap Process(Bitmap source)
+        {
+            Bitmap image = TransformHelper.Direct(source);
+            int width = image.Width, height = image.Height;
+            int columns = Math.Max(1, _columnCount), rows = Math.Max(1, _rowCount);
+            int overlapX = Math.Min(_horizontalIntersection, Math.Max(0, width - 1)), overlapY = Math.Min(_verticalIntersection, Math.Max(0, height - 1));
+            int tileWidth = Math.Max(1, (width + (columns - 1) * overlapX) / columns), tileHeight = Math.Max(1, (height + (rows - 1) * overlapY) / rows);
+            ResizeInterpolationMode resizeMode = _interpolationMode == InterpolationMode.NearestNeighbor ? ResizeInterpolationMode.NearestNeighbour : ResizeInterpolationMode.Medium;
+            Bitmap result = new Bitmap(image);
+            using (Bitmap tile = new Resize(tileWidth, tileHeight, resizeMode).Process(image))
+            {
+                PixelAccess from = new PixelAccess(tile), to = new PixelAccess(result);
+                int channels = to.Channels;
+                double[] sums = new double[width * height * channels], weights = new double[width * height];
+                ushort[] values = new ushort[channels];
+                for (int row = 0; row < rows; row++)
+                {
+                    for (int column = 0; column < columns; column++)
+                    {
+                        bool diagonal = _flipMode == FlipType.Diagonal && (row + column) % 2 == 1;
+                        bool mirrorX = diagonal || (_flipMode == FlipType.Horizontal || _flipMode == FlipType.Both) && column % 2 == 1;
+                        bool mirrorY = diagonal || (_flipMode == FlipType.Vertical || _flipMode == FlipType.Both) && row % 2 == 1;
+                        int left = column * (tileWidth - overlapX), top = row * (tileHeight - overlapY);
+                        for (int ty = 0; ty < tileHeight && top + ty < height; ty++)
+                        {
+                            double wy = Weight(ty, tileHeight, overlapY, row > 0, row < rows - 1);
+                            for (int tx = 0; tx < tileWidth && left + tx < width; tx++)
+                            {
+                                double w = wy * Weight(tx, tileWidth, overlapX, column > 0, column < columns - 1);
+                                if (w <= 0)
+                                    continue;
+                                from.Get(mirrorX ? tileWidth - 1 - tx : tx, mirrorY ? tileHeight - 1 - ty : ty, values);
+                                int index = (top + ty) * width + left + tx;
+                                weights[index] += w;
+                                for (int c = 0; c < channels; c++)
+                                    sums[index * channels + c] += values[c] * w;
+                            }
+                        }
+                    }
+                }
+                for (int y = 0; y < height; y++)
+                {
+                    for (int x = 0; x < width; x++)
+                    {
+                        int index = y * width + x;
+                        if (weights[index] <= 0)
+                            continue;
+                        for (int c = 0; c < channels; c++)
+                            values[c] = (ushort)Math.Round(sums[index * channels + c] / weights[index]);
+                        to.Set(x, y, values);
+                    }
+                }
+            }
+            if (!ReferenceEquals(image, source))
+            {
+                image.Dispose();
+            }
+            return result;
+        }
+
+        /// <summary>Gets the weight of a copy at the position along its side: it rises across the overlap with the copy before and falls across the one with the copy after.</summary>
+        private double Weight(int position, int size, int overlap, bool before, bool after)
+        {
+            double weight = 1;
+            if (overlap > 0 && before && position < overlap)
+                weight = (position + 0.5) / overlap;
+            else if (overlap > 0 && after && position >= size - overlap)
+                weight = (size - position - 0.5) / overlap;
+            return _fadeType == FadeType.Exponential ? weight * weight : weight;
+        }
     }
 }
