@@ -55,5 +55,12 @@ namespace Dalrivex.GraphicsMill.Tests
                 }
             }
         }
+
+        [Fact]
+        public void CmykConvertsToRgbFromItsOwnChannels()
+        {
+            Assert.Equal(System.Drawing.Color.FromArgb(0, 255, 255), new CmykColor(255, 0, 0, 0).ToGdiplusColor());
+            Assert.Equal(System.Drawing.Color.FromArgb(0, 0, 0), ((RgbColor)new CmykColor(0, 0, 0, 255)).ToGdiplusColor());
+        }
     }
 }

@@ -613,9 +613,7 @@ namespace Dalrivex.GraphicsMill
     {
         private static void Rgba(Color color, out int r, out int g, out int b, out int a)
         {
-            ushort[] channels = new ushort[5];
-            for (int i = 0; i < color.ChannelCount && i < channels.Length; i++)
-                channels[i] = (ushort)color.GetChannel32(i);
+            ushort[] channels = color.GetPixelChannels();
             PixelAccess.ToRgba(color.PixelFormat, null, channels, out r, out g, out b, out a);
         }
 

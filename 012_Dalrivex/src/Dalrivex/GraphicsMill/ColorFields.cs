@@ -13,6 +13,12 @@ namespace Dalrivex.GraphicsMill
     {
         /// <summary>Channel values, 16 bits each.</summary>
         internal ushort m_uintC, m_uintM, m_uintY, m_uintK, m_uintA;
+
+        /// <summary>Gets cyan, magenta, yellow, black and alpha: the colour's own channels run black, yellow, magenta, cyan.</summary>
+        internal override ushort[] GetPixelChannels()
+        {
+            return new ushort[] { m_uintC, m_uintM, m_uintY, m_uintK, m_uintA };
+        }
     }
 
     public partial class GrayScaleColor
@@ -34,11 +40,7 @@ namespace Dalrivex.GraphicsMill
                 return (Color)Clone();
             }
 
-            ushort[] channels = new ushort[5];
-            for (int i = 0; i < ChannelCount && i < channels.Length; i++)
-            {
-                channels[i] = (ushort)GetChannel32(i);
-            }
+            ushort[] channels = GetPixelChannels();
             int r, g, b, a;
             PixelAccess.ToRgba(PixelFormat, null, channels, out r, out g, out b, out a);
 
@@ -55,6 +57,17 @@ namespace Dalrivex.GraphicsMill
                 default:
                     throw new ArgumentException(ExceptionMessages.UNDEFINED_COLOR_SPACE, "colorSpace");
             }
+        }
+
+        /// <summary>Gets the channels, 16 bits each, in the memory order of a pixel of the colour's pixel format (five entries).</summary>
+        internal virtual ushort[] GetPixelChannels()
+        {
+            ushort[] channels = new ushort[5];
+            for (int i = 0; i < ChannelCount && i < channels.Length; i++)
+            {
+                channels[i] = (ushort)GetChannel32(i);
+            }
+            return channels;
         }
     }
 }
