@@ -29,6 +29,7 @@ namespace ImagingFramework
 		private readonly string _format;
 		private System.Drawing.Bitmap _image;
 		private Stream _ownStream;
+		private List<Tuple<int, short, byte[]>> _exifTags;
 
 		public EngineDecoder(string format)
 		{
@@ -51,6 +52,15 @@ namespace ImagingFramework
 					break;
 				default:
 					throw new NotSupportedException("The imaging engine stand-in cannot decode " + _format + " images.");
+			}
+			if (_format == "JPEG")
+			{
+				// libgdiplus gives no tags for an image decoded from a stream: the EXIF block is read from the data.
+				MemoryStream data = new MemoryStream();
+				stream.CopyTo(data);
+				_exifTags = ExifSegment.Read(data.ToArray());
+				data.Position = 0;
+				stream = data;
 			}
 			try
 			{
@@ -76,11 +86,17 @@ namespace ImagingFramework
 
 		public float DpiY { get { return _image.VerticalResolution > 0 ? _image.VerticalResolution : 72f; } }
 
-		/// <summary>Gets the EXIF and TIFF tags of the image: tag id, type and raw value bytes.</summary>
+		/// <summary>Gets the EXIF and TIFF tags of the image: tag id (with the EXIF directory of a JPEG's tags above the low 16 bits), type and raw value bytes.</summary>
 		public IEnumerable<Tuple<int, short, byte[]>> GetTags()
 		{
 			if (_image == null)
 				yield break;
+			if (_exifTags != null)
+			{
+				foreach (Tuple<int, short, byte[]> tag in _exifTags)
+					yield return tag;
+				yield break;
+			}
 			foreach (PropertyItem item in _image.PropertyItems)
 				yield return Tuple.Create(item.Id, item.Type, item.Value ?? new byte[0]);
 		}

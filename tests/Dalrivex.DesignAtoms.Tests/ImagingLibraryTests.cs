@@ -1,10 +1,13 @@
 using System.Drawing;
 using System.IO;
+using System.Linq;
+using Dalrivex.DesignAtoms.Common;
 using Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.DesignAtoms.Rendering;
 using Dalrivex.DesignAtoms.Storage.FileCache;
+using Dalrivex.GraphicsMill.Codecs;
 using Xunit;
 
 namespace Dalrivex.DesignAtoms.Tests
@@ -71,6 +74,46 @@ namespace Dalrivex.DesignAtoms.Tests
                     Assert.NotEqual(Color.Red.ToArgb(), image.GetPixel(20, 50).ToArgb());
                     Assert.NotEqual(Color.Red.ToArgb(), image.GetPixel(100, 10).ToArgb());
                 }
+            }
+        }
+
+        [Fact]
+        public void JpegWithExifOrientationIsTurnedUprightAndKeepsItsExifWhenSaved()
+        {
+            byte[] jpeg;
+            using (var image = new Bitmap(40, 20))
+            using (var stream = new MemoryStream())
+            {
+                using (var g = Graphics.FromImage(image))
+                {
+                    g.Clear(Color.White);
+                    g.FillRectangle(Brushes.Red, 0, 0, 10, 20);
+                }
+                image.Save(stream, System.Drawing.Imaging.ImageFormat.Jpeg);
+                jpeg = stream.ToArray();
+            }
+            // A big-endian EXIF block whose Orientation is 6 (turn a quarter clockwise), after the start marker.
+            byte[] exif = { 0xFF, 0xE1, 0, 34, (byte)'E', (byte)'x', (byte)'i', (byte)'f', 0, 0, (byte)'M', (byte)'M', 0, 42, 0, 0, 0, 8, 0, 1, 1, 0x12, 0, 3, 0, 0, 0, 1, 0, 6, 0, 0, 0, 0, 0, 0 };
+            var data = jpeg.Take(2).Concat(exif).Concat(jpeg.Skip(2)).ToArray();
+
+            using (var reader = new CcImageReader(new MemoryStream(data)))
+            using (var upright = new GraphicsMill.Bitmap())
+            {
+                Assert.Equal(new Size(20, 40), new Size(reader.Width, reader.Height));
+                var pipeline = reader.GetPipeline();
+                pipeline.Add(upright);
+                pipeline.Run();
+                Assert.Equal(new Size(20, 40), new Size(upright.Width, upright.Height));
+                Assert.True(upright.GetPixel(10, 3).ToGdiplusColor().G < 60 && upright.GetPixel(10, 36).ToGdiplusColor().G > 200);
+            }
+            using (var reader = ImageReader.Create(new MemoryStream(data)))
+            using (var saved = new MemoryStream())
+            {
+                using (var writer = ImageWriter.Create(saved, new JpegSettings { Quality = 90, Exif = reader.Exif }))
+                    GraphicsMill.Pipeline.Run(reader + writer);
+                saved.Position = 0;
+                using (var again = ImageReader.Create(saved))
+                    Assert.Equal("6", again.Exif.GetItemArray(ExifDictionary.Orientation)[0].ToString());
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 
 namespace Dalrivex.GraphicsMill.Codecs
@@ -181,8 +182,9 @@ namespace Dalrivex.GraphicsMill.Codecs
         }
 
         /// <summary>
-        /// Gets the EXIF tags of the file, keyed by tag id: text as strings, integers as numbers,
-        /// rationals as doubles, several values as arrays, other types as their bytes.
+        /// Gets the EXIF tags of the file, keyed as the ExifDictionary constants are (0xF0000000 with
+        /// the directory and the tag id: Orientation is 0xF0000112): text as strings, integers as
+        /// numbers, rationals as doubles, several values as arrays, other types as their bytes.
         /// </summary>
         public ExifDictionary Exif
         {
@@ -191,12 +193,74 @@ namespace Dalrivex.GraphicsMill.Codecs
                 ExifDictionary exif = new ExifDictionary();
                 foreach (Tuple<int, short, byte[]> tag in Decoder.GetTags())
                 {
+                    long key = ExifKeyBase | (uint)tag.Item1;
                     object value = DecodeTag(tag.Item2, tag.Item3);
-                    if (value != null && !exif.Contains(tag.Item1))
-                        exif.Add(tag.Item1, value);
+                    if (value != null && !exif.Contains(key))
+                        exif.Add(key, value);
                 }
                 return exif;
             }
+        }
+
+        private const long ExifKeyBase = 0xF0000000L;
+
+        /// <summary>
+        /// Gets the tags of an EXIF dictionary as the engine writes them: directory and tag id, TIFF
+        /// type and little-endian value bytes. Strings are written as text, bytes as undefined
+        /// data, unsigned 16-bit numbers as shorts, other integers as longs, fractions as rationals.
+        /// </summary>
+        internal static List<Tuple<int, short, byte[]>> EncodeTags(ExifDictionary exif)
+        {
+            List<Tuple<int, short, byte[]>> tags = new List<Tuple<int, short, byte[]>>();
+            foreach (object key in exif.Keys)
+            {
+                object value = exif[key];
+                object[] values = value as object[] ?? new object[] { value };
+                if (values.Length == 0 || values[0] == null)
+                    continue;
+                object first = values[0];
+                short type;
+                List<byte> bytes = new List<byte>();
+                if (first is string)
+                {
+                    type = 2;
+                    bytes.AddRange(System.Text.Encoding.ASCII.GetBytes((string)first + "\0"));
+                }
+                else if (first is byte[])
+                {
+                    type = 7;
+                    bytes.AddRange((byte[])first);
+                }
+                else if (first is ushort || first is byte)
+                {
+                    type = 3;
+                    foreach (object item in values)
+                        bytes.AddRange(BitConverter.GetBytes(Convert.ToUInt16(item)));
+                }
+                else if (first is double || first is float || first is decimal)
+                {
+                    bool signed = Array.Exists(values, item => Convert.ToDouble(item) < 0);
+                    type = (short)(signed ? 10 : 5);
+                    foreach (object item in values)
+                    {
+                        double number = Convert.ToDouble(item);
+                        uint denominator = 1;
+                        while (denominator < 100000 && Math.Abs(number * denominator - Math.Round(number * denominator)) > 1e-6)
+                            denominator *= 10;
+                        bytes.AddRange(signed ? BitConverter.GetBytes((int)Math.Round(number * denominator)) : BitConverter.GetBytes((uint)Math.Round(number * denominator)));
+                        bytes.AddRange(BitConverter.GetBytes(denominator));
+                    }
+                }
+                else
+                {
+                    bool signed = Array.Exists(values, item => Convert.ToInt64(item) < 0);
+                    type = (short)(signed ? 9 : 4);
+                    foreach (object item in values)
+                        bytes.AddRange(signed ? BitConverter.GetBytes(Convert.ToInt32(item)) : BitConverter.GetBytes(Convert.ToUInt32(item)));
+                }
+                tags.Add(Tuple.Create((int)(Convert.ToInt64(key) & ~ExifKeyBase), type, bytes.ToArray()));
+            }
+            return tags;
         }
 
         private static object DecodeTag(short type, byte[] bytes)

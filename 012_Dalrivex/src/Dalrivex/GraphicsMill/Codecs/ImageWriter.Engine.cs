@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 
 namespace Dalrivex.GraphicsMill.Codecs
@@ -95,6 +96,12 @@ namespace Dalrivex.GraphicsMill.Codecs
             get { return 75; }
         }
 
+        /// <summary>Gets the EXIF tags the encoder writes with the image, or null for none.</summary>
+        private protected virtual IList<Tuple<int, short, byte[]>> EncoderTags
+        {
+            get { return null; }
+        }
+
         /// <summary>A writer at the end of a pipeline encodes the image, converting it first when its format is not accepted.</summary>
         internal override void Consume(Bitmap image)
         {
@@ -111,7 +118,19 @@ namespace Dalrivex.GraphicsMill.Codecs
             }
             try
             {
-                ImagingFramework.EngineDecoder.Encode(source.EngineBitmap, _engineFormat, _stream, EncoderQuality);
+                IList<Tuple<int, short, byte[]>> tags = EncoderTags;
+                if (tags == null)
+                {
+                    ImagingFramework.EngineDecoder.Encode(source.EngineBitmap, _engineFormat, _stream, EncoderQuality);
+                }
+                else
+                {
+                    using (MemoryStream encoded = new MemoryStream())
+                    {
+                        ImagingFramework.EngineDecoder.Encode(source.EngineBitmap, _engineFormat, encoded, EncoderQuality);
+                        ImagingFramework.ExifSegment.Write(encoded.ToArray(), tags, _stream);
+                    }
+                }
                 _stream.Flush();
             }
             finally
@@ -191,11 +210,22 @@ namespace Dalrivex.GraphicsMill.Codecs
             get { return _quality; }
         }
 
+        /// <summary>Gets or sets the EXIF tags written into the file, or null for none.</summary>
+        public ExifDictionary Exif { get; set; }
+
+        private protected override IList<Tuple<int, short, byte[]>> EncoderTags
+        {
+            get { return Exif == null || Exif.Count == 0 ? null : ImageReader.EncodeTags(Exif); }
+        }
+
         internal override void Setup(WriterSettings settings)
         {
             JpegSettings jpeg = settings as JpegSettings;
             if (jpeg != null)
+            {
                 Quality = jpeg.Quality;
+                Exif = jpeg.Exif;
+            }
         }
 
         public override PixelFormat GetAppropriatePixelFormat(PixelFormat format)
