@@ -24,7 +24,7 @@ namespace ImagingFramework
 	}
 
 	/// <summary>A decoder of one of the formats System.Drawing reads; other formats throw NotSupportedException naming them.</summary>
-	public sealed class EngineDecoder : IDisposable
+	public sealed partial class EngineDecoder : IDisposable
 	{
 		private readonly string _format;
 		private System.Drawing.Bitmap _image;
@@ -49,6 +49,12 @@ namespace ImagingFramework
 			{
 				case "PNG": case "JPEG": case "GIF": case "BMP": case "TIFF":
 					break;
+				case "PSD":
+					OpenPsd(stream);
+					return;
+				case "SVG":
+					OpenSvg(stream);
+					return;
 				default:
 					throw new NotSupportedException("The imaging engine stand-in cannot decode " + _format + " images.");
 			}
@@ -64,7 +70,7 @@ namespace ImagingFramework
 
 		public int FrameCount
 		{
-			get { return _image == null ? 0 : Math.Max(1, _image.GetFrameCount(FrameDimension.Page)); }
+			get { return _image == null ? 0 : _layers != null ? _layers.Count + 1 : Math.Max(1, _image.GetFrameCount(FrameDimension.Page)); }
 		}
 
 		public int Width { get { return _image.Width; } }
@@ -123,6 +129,8 @@ namespace ImagingFramework
 		{
 			if (_image == null)
 				throw new InvalidOperationException("The decoder is not opened.");
+			if (_layers != null && index > 0)
+				return _layers[index - 1].Bitmap.Clone();
 			if (index > 0)
 				_image.SelectActiveFrame(FrameDimension.Page, index);
 			EngineBitmap result = new EngineBitmap();

@@ -188,6 +188,7 @@ namespace Dalrivex.GraphicsMill.Codecs
                 case FileFormat.Gif: return new GifWriter(stream);
                 case FileFormat.Bmp: return new BmpWriter(stream);
                 case FileFormat.Tiff: return new TiffWriter(stream);
+                case FileFormat.Pdf: return new PdfWriter(stream);
                 default: throw new MediaUnsupportedException();
             }
         }
@@ -201,6 +202,7 @@ namespace Dalrivex.GraphicsMill.Codecs
                 case FileFormat.Gif: return new GifWriter(fileName);
                 case FileFormat.Bmp: return new BmpWriter(fileName);
                 case FileFormat.Tiff: return new TiffWriter(fileName);
+                case FileFormat.Pdf: return new PdfWriter(fileName);
                 default: throw new MediaUnsupportedException();
             }
         }

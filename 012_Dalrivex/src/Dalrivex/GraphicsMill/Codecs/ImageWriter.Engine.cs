@@ -131,9 +131,22 @@ namespace Dalrivex.GraphicsMill.Codecs
         /// <summary>Closes the writer; a file it opened is closed.</summary>
         public void Close()
         {
-            if (_stream != null && _ownsStream)
-                _stream.Dispose();
-            _stream = null;
+            try
+            {
+                if (_stream != null)
+                    Finish(_stream);
+            }
+            finally
+            {
+                if (_stream != null && _ownsStream)
+                    _stream.Dispose();
+                _stream = null;
+            }
+        }
+
+        /// <summary>Writes what the writer keeps until it is closed; a writer that encodes each image at once keeps nothing.</summary>
+        private protected virtual void Finish(Stream stream)
+        {
         }
 
         private void DestroyIImageWriter()

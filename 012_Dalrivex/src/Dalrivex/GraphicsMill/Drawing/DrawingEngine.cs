@@ -238,12 +238,14 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             _transform = new System.Drawing.Drawing2D.Matrix();
         }
 
-        /// <summary>Creates a graphics that draws into a vector writer.</summary>
+        /// <summary>Creates a graphics that draws into a vector writer: on a PDF writer, on its current page.</summary>
         internal Graphics(Codecs.ImageWriter writer)
         {
             if (writer == null)
                 throw new ArgumentNullException("writer");
             _writer = writer;
+            Codecs.PdfWriter pdfWriter = writer as Codecs.PdfWriter;
+            _bitmap = pdfWriter != null ? pdfWriter.Page : null;
             _transform = new System.Drawing.Drawing2D.Matrix();
         }
 

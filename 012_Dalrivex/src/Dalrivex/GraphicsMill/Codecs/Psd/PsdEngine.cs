@@ -13,6 +13,7 @@ namespace Dalrivex.GraphicsMill.Codecs.Psd
             {
                 SetupInternalDecoder(ImagingHelper.NewDecoder("PSD"), stream);
                 _features = new HashSet<PsdFeature>();
+                LoadFrames();
             }
             catch
             {
@@ -28,6 +29,7 @@ namespace Dalrivex.GraphicsMill.Codecs.Psd
             {
                 SetupInternalDecoder(ImagingHelper.NewDecoder("PSD"), fileName);
                 _features = new HashSet<PsdFeature>();
+                LoadFrames();
             }
             catch
             {
@@ -36,10 +38,40 @@ namespace Dalrivex.GraphicsMill.Codecs.Psd
             }
         }
 
-        /// <summary>Gets the composite image the file stores, or null when it has none.</summary>
+        private Frame _mergedImageFrame;
+
+        /// <summary>
+        /// Lists the layers the engine's PSD decoder read, bottom first, as frames 1 to n of the
+        /// decoder. The decoder reads no groups, so every layer stands at the top level.
+        /// </summary>
+        private unsafe void LoadFrames()
+        {
+            int count = ImagingHelper.Decoder(_pIfwDecoder).Layers.Count;
+            List<PsdFrame> frames = new List<PsdFrame>(count);
+            for (int i = 1; i <= count; i++)
+            {
+                PsdFrame frame = new PsdFrame();
+                frame.Attach(this, i);
+                frames.Add(frame);
+            }
+            _planeFrames = new PlainFrameCollection(frames);
+            _psdFrames = new GroupedFrameCollection(frames);
+            _spotChannels = new SpotChannelCollection(new List<PsdSpotChannel>());
+        }
+
+        /// <summary>Gets the composite image of the file, frame 0 of the engine's decoder (which composes the layers when the file stores no composite).</summary>
         public Frame MergedImageFrame
         {
-            get { return null; }
+            get
+            {
+                ValidateState();
+                if (_mergedImageFrame == null)
+                {
+                    _mergedImageFrame = new Frame();
+                    _mergedImageFrame.Attach(this, 0);
+                }
+                return _mergedImageFrame;
+            }
         }
 
         /// <summary>Gets the features the layers of the file use.</summary>
@@ -48,11 +80,13 @@ namespace Dalrivex.GraphicsMill.Codecs.Psd
             get { return _features ?? (_features = new HashSet<PsdFeature>()); }
         }
 
-        /// <summary>Reads a layer of the file; layers are read by the engine's PSD decoder.</summary>
-        internal PsdFrame LoadFrame(int index)
+        /// <summary>Reads the settings of a layer (frame 1 to n) from the engine's PSD decoder, once.</summary>
+        internal unsafe PsdFrame LoadFrame(int index)
         {
             ValidateState();
-            throw new NotSupportedException("The imaging engine stand-in cannot decode PSD layers.");
+            PsdFrame frame = _planeFrames[index - 1];
+            frame.Load(ImagingHelper.Decoder(_pIfwDecoder).Layers[index - 1]);
+            return frame;
         }
     }
 
@@ -62,6 +96,30 @@ namespace Dalrivex.GraphicsMill.Codecs.Psd
         internal PsdReader HostReader
         {
             get { return (PsdReader)Reader; }
+        }
+
+        /// <summary>
+        /// Takes the settings of a layer of the engine's PSD decoder. The decoder tells no text or
+        /// shape layers apart, so the layer is a raster layer.
+        /// </summary>
+        internal void Load(ImagingFramework.EnginePsdLayer layer)
+        {
+            if (_dataLoaded)
+                return;
+            _dataLoaded = true;
+            _type = FrameType.RasterImage;
+            _name = layer.Name;
+            _x = layer.X;
+            _y = layer.Y;
+            _visible = layer.Visible;
+            _opacity = layer.Opacity;
+            _blendMode = (BlendMode)layer.BlendMode;
+            _layerID = Index;
+            _features = new HashSet<PsdFeature>();
+            if (_opacity != 255)
+                _features.Add(PsdFeature.Opacity);
+            if (_blendMode != BlendMode.Normal)
+                _features.Add(PsdFeature.BlendMode);
         }
 
         /// <summary>Reads the layer's settings from the engine's PSD decoder, once.</summary>
@@ -75,20 +133,32 @@ namespace Dalrivex.GraphicsMill.Codecs.Psd
 
         /// <summary>
         /// Gets the layer mask as a greyscale bitmap of the frame's size, or null when the layer has
-        /// none; the mask is read by the engine's PSD decoder.
+        /// none. The engine's PSD decoder applies each layer mask to the layer's pixels, so no layer
+        /// has a mask of its own.
         /// </summary>
         public Bitmap GetLayerMask()
         {
-            throw new NotSupportedException("The imaging engine stand-in cannot decode PSD layer masks.");
+            ValidateState();
+            return null;
         }
 
         /// <summary>
-        /// Renders the layer (a group or a smart object) into a graphics container, drawing its text
-        /// with the fonts of the registry; layers are rendered by the engine's PSD decoder.
+        /// Renders the layer into a graphics container reaching from the document's origin to the
+        /// layer's far corner, with the layer's pixels at its offset. The engine's PSD decoder reads
+        /// raster layers only; groups and smart objects are not rendered.
         /// </summary>
         public AdvancedDrawing.GraphicsContainer ToGraphicsContainer(AdvancedDrawing.FontRegistry fontRegistry)
         {
-            throw new NotSupportedException("The imaging engine stand-in cannot render PSD layers.");
+            if (Type != FrameType.RasterImage)
+                throw new NotSupportedException("The imaging engine stand-in cannot render PSD group or smart object layers.");
+            int x = X, y = Y, width = Width, height = Height;
+            System.Drawing.Bitmap surface = new System.Drawing.Bitmap(Math.Max(1, width), Math.Max(1, height), System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            using (Bitmap layer = GetBitmap())
+            using (Bitmap argb = new Transforms.ColorConverter(PixelFormat.Format32bppArgb).Process(layer))
+                AdvancedDrawing.Graphics.CopyPixels(argb, surface, true);
+            AdvancedDrawing.GraphicsContainer container = new AdvancedDrawing.GraphicsContainer(x + width, y + height, DpiX, DpiY);
+            container.Record(g => g.DrawImage(surface, x, y, width, height));
+            return container;
         }
 
         /// <summary>Reads the layer's vector mask from the engine's PSD decoder, once.</summary>
