@@ -38,8 +38,10 @@ namespace ImagingFramework
 			_svgDpiY = dpiY;
 		}
 
+		/// <summary>Reads the drawing from the stream; a stream that can seek is left at the position it had.</summary>
 		private void OpenSvg(Stream stream)
 		{
+			long position = stream.CanSeek ? stream.Position : 0;
 			try
 			{
 				_svg = SvgDocument.Open<SvgDocument>(stream);
@@ -47,6 +49,11 @@ namespace ImagingFramework
 			catch (System.Xml.XmlException e)
 			{
 				throw new InvalidDataException("The SVG data cannot be decoded.", e);
+			}
+			finally
+			{
+				if (stream.CanSeek)
+					stream.Position = position;
 			}
 			_svg.Ppi = 72;
 			SizeF size = _svg.GetDimensions();
@@ -60,8 +67,15 @@ namespace ImagingFramework
 		public Action<Graphics> GetSvgDrawing()
 		{
 			SvgDocument svg = _svg;
-			SizeF size = new SizeF(_image.Width, _image.Height);
-			return graphics => svg.Draw(graphics, size);
+			SizeF size = _svg.GetDimensions();
+			float scaleX = _image.Width / size.Width, scaleY = _image.Height / size.Height;
+			return graphics =>
+			{
+				System.Drawing.Drawing2D.GraphicsState state = graphics.Save();
+				graphics.ScaleTransform(scaleX, scaleY);
+				svg.Draw(graphics);
+				graphics.Restore(state);
+			};
 		}
 
 		/// <summary>Gets the filled or stroked shapes of the SVG drawing, in document order.</summary>

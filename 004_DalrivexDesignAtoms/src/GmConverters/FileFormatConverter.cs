@@ -39,6 +39,7 @@ namespace Dalrivex.DesignAtoms.GmConverters
                     return Dalrivex.GraphicsMill.Codecs.FileFormat.Exif;
 
                 case FileFormat.Png:
+                case FileFormat.PngPsd:
                     return Dalrivex.GraphicsMill.Codecs.FileFormat.Png;
 
                 case FileFormat.Tga:
@@ -58,6 +59,9 @@ namespace Dalrivex.DesignAtoms.GmConverters
 
                 case FileFormat.Pdf:
                     return Dalrivex.GraphicsMill.Codecs.FileFormat.Pdf;
+
+                case FileFormat.Svg:
+                    return Dalrivex.GraphicsMill.Codecs.FileFormat.Svg;
 
                 case FileFormat.GifMultiple:
                     return Dalrivex.GraphicsMill.Codecs.FileFormat.GifMultiple;
@@ -119,6 +123,9 @@ namespace Dalrivex.DesignAtoms.GmConverters
 
                 case Dalrivex.GraphicsMill.Codecs.FileFormat.Pdf:
                     return FileFormat.Pdf;
+
+                case Dalrivex.GraphicsMill.Codecs.FileFormat.Svg:
+                    return FileFormat.Svg;
 
                 case Dalrivex.GraphicsMill.Codecs.FileFormat.GifMultiple:
                     return FileFormat.GifMultiple;
