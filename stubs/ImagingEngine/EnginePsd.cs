@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.InteropServices;
 using ImageMagick;
 using ImageLockMode = System.Drawing.Imaging.ImageLockMode;
 
@@ -24,6 +25,36 @@ namespace ImagingFramework
 
 		/// <summary>Gets the pixels of the layer, of the layer's own size.</summary>
 		public EngineBitmap Bitmap { get; internal set; }
+	}
+
+	/// <summary>
+	/// Loads Magick.NET's native engine. The engine carries its own GLib, and libgdiplus (System.Drawing
+	/// under Mono) loads the system GLib: loaded the ordinary way after libgdiplus, the engine's GLib
+	/// would register its types in the system one and abort the process. So on Linux the engine is
+	/// loaded first from beside this assembly, binding its own symbols before the system's
+	/// (RTLD_DEEPBIND); Magick.NET then finds it loaded.
+	/// </summary>
+	internal static class MagickEngine
+	{
+		private const int RTLD_NOW = 2, RTLD_DEEPBIND = 8;
+
+		[DllImport("libdl.so.2")]
+		private static extern IntPtr dlopen(string fileName, int flags);
+
+		static MagickEngine()
+		{
+			if (Environment.OSVersion.Platform != PlatformID.Unix)
+				return;
+			string architecture = RuntimeInformation.ProcessArchitecture == Architecture.Arm64 ? "arm64" : "x64";
+			string path = Path.Combine(Path.GetDirectoryName(typeof(MagickEngine).Assembly.Location), "libMagick.Native-Q8-" + architecture + ".dll.so");
+			if (File.Exists(path))
+				dlopen(path, RTLD_NOW | RTLD_DEEPBIND);
+		}
+
+		/// <summary>Loads the engine once, before the first use of Magick.NET.</summary>
+		public static void Load()
+		{
+		}
 	}
 
 	public sealed partial class EngineDecoder
@@ -48,6 +79,7 @@ namespace ImagingFramework
 
 		private void OpenPsd(Stream stream)
 		{
+			MagickEngine.Load();
 			using (MagickImageCollection images = new MagickImageCollection())
 			{
 				try
