@@ -159,6 +159,20 @@ namespace Dalrivex.DesignEditor.Tests
             Assert.Equal(80, (int)JObject.Parse(response.Content.ReadAsStringAsync().Result)["content"]["source"]["width"]);
         }
 
+        /// <summary>
+        /// The design (96 dpi) fills the surface its size in points gives: the red right half starts mid-way.
+        /// </summary>
+        [Fact]
+        public void ADesignThumbnailShowsTheWholeDesign()
+        {
+            Image(ImageFormat.Png, Path.Combine(_host.Root, "designs", "banner.png"));
+
+            var thumbnail = _host.Call(s => s.Resolve<ProductTemplatesController>().Designs("banner", 60, 60, null, ProductTemplatesController.Mode.Design).Result);
+
+            using (var image = new Bitmap(thumbnail.Content.ReadAsStreamAsync().Result))
+                Assert.Equal((new Size(60, 30), true), (image.Size, image.GetPixel(35, 15).G < 100));
+        }
+
         [Fact]
         public void AMissingFileIsRefusedWithItsMessage()
         {

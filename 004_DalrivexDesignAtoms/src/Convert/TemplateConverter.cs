@@ -1871,7 +1871,8 @@ namespace Dalrivex.DesignAtoms.Convert
                 var imageSource = _imageLoader.CreateImageSource(stream, 0);
                 var extendedImageSource = _imageLoader.GetExtendedImageSource(imageSource);
 
-                return new ImageItem(imageSource, new PointF(0f, 0f), extendedImageSource.Width, extendedImageSource.Height);
+                return new ImageItem(imageSource, new PointF(0f, 0f), Dalrivex.DesignAtoms.Model.Math.Utils.ConvertPixelsToPoints(extendedImageSource.DpiX, extendedImageSource.Width.Value),
+                    Dalrivex.DesignAtoms.Model.Math.Utils.ConvertPixelsToPoints(extendedImageSource.DpiY, extendedImageSource.Height.Value));
             }
         }
 
