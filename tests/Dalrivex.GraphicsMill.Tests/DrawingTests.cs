@@ -118,6 +118,15 @@ namespace Dalrivex.GraphicsMill.Tests
         }
     
         [Fact]
+        public void MarkupDrawsItsTextALineForEachParagraph()
+        {
+            Font font = FontRegistry.Installed.CreateFont("DejaVuSans", 20, 72, 72);
+            RectangleF markup = new PlainText("<p><span>Hi</span></p><p>Hi</p>", font).GetBlackBox(null, 72, 72);
+            RectangleF plain = new PlainText("Hi", font).GetBlackBox(null, 72, 72);
+            Assert.Equal((plain.Width, true), (markup.Width, markup.Height > plain.Height * 2));
+        }
+
+        [Fact]
         public void ContainerDrawingIsReplayedAtTheOffset()
         {
             using (Bitmap bitmap = new Bitmap(20, 20, PixelFormat.Format24bppRgb, RgbColor.FromRgb(255, 255, 255)))

@@ -102,6 +102,29 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             return style;
         }
 
+        /// <summary>
+        /// Gets the characters to draw: of &lt;p&gt;/&lt;span&gt; markup its text, a line for each paragraph and a line
+        /// break for each &lt;br/&gt; (the markup's styles are not applied); else the string as it is.
+        /// </summary>
+        internal string Characters
+        {
+            get
+            {
+                string text = String ?? string.Empty;
+                if (!text.StartsWith("<"))
+                    return text;
+                System.Xml.XmlDocument document = new System.Xml.XmlDocument();
+                try { document.LoadXml("<root>" + text + "</root>"); }
+                catch (System.Xml.XmlException) { return text; }
+                foreach (System.Xml.XmlNode br in document.SelectNodes("//br"))
+                    br.ParentNode.ReplaceChild(document.CreateTextNode("\n"), br);
+                List<string> lines = new List<string>();
+                foreach (System.Xml.XmlNode paragraph in document.DocumentElement.SelectNodes("p"))
+                    lines.Add(paragraph.InnerText);
+                return lines.Count == 0 ? document.DocumentElement.InnerText : string.Join("\n", lines);
+            }
+        }
+
         /// <summary>Builds the outline of the text with its first baseline at y = 0, in pixels of the resolution.</summary>
         internal GraphicsPath CreateOutline(float dpiY)
         {
@@ -126,7 +149,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             {
                 // Each character is centred on x = 0 and set one line below the one before.
                 float lineHeight = emSize * family.GetLineSpacing(style) / family.GetEmHeight(style);
-                string chars = String ?? string.Empty;
+                string chars = Characters;
                 for (int i = 0; i < chars.Length; i++)
                 {
                     using (GraphicsPath glyph = new GraphicsPath())
@@ -141,7 +164,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
                 }
             }
             else
-                path.AddString(String ?? string.Empty, family, (int)style, emSize, new PointF(0, -ascent), StringFormat.GenericTypographic);
+                path.AddString(Characters, family, (int)style, emSize, new PointF(0, -ascent), StringFormat.GenericTypographic);
             if (CharStyle.Underline && path.PointCount > 0)
             {
                 // The underline runs under the glyphs a tenth of the em below the baseline, a twentieth of the em thick;
