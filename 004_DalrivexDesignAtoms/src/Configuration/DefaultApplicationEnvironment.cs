@@ -50,8 +50,9 @@ namespace Dalrivex.DesignAtoms.Configuration
 
         private static string MapAppRelativePath(string path)
         {
-            if (HostingEnvironment.IsHosted)
-                return HostingEnvironment.MapPath(path);
+            // Mono's MapPath gives null outside a request: the path is then resolved against the root.
+            if (HostingEnvironment.IsHosted && HostingEnvironment.MapPath(path) is string mapped)
+                return mapped;
 
             var relative = path.TrimStart('~').TrimStart('/', '\\').Replace('/', Path.DirectorySeparatorChar);
             return Path.Combine(GetApplicationRoot(), relative);
