@@ -383,11 +383,12 @@ namespace Dalrivex.DesignEditor
                 defaults: new { controller = "ColorConvertor" }
             );
 
-            // The action defaults to optional, so the HTTP method selects the States action.
+            // The action and the state id default to optional, so the HTTP method selects the States
+            // action and api/users/{userId}/states reaches the list (GET) and a new state (POST).
             config.Routes.MapHttpRoute(
                 name: "StatesApi",
                 routeTemplate: "api/users/{userId}/states/{stateId}/",
-                defaults: new { controller = "States", action = RouteParameter.Optional }
+                defaults: new { controller = "States", action = RouteParameter.Optional, stateId = RouteParameter.Optional }
             );
 
             config.Routes.MapHttpRoute(
