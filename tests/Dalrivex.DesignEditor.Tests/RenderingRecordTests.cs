@@ -22,11 +22,11 @@ namespace Dalrivex.DesignEditor.Tests
     public class RenderingRecordTests
     {
         [Fact]
-        public async Task AHiResRenderingSendsItsRecordToTheTracingQueue()
+        public async Task AHiResRenderingSendsItsRecordWithTheConfiguredTenantToTheTracingQueue()
         {
             var busSettings = new NameValueCollection { { "MessageBus:AzureServiceBus", "Endpoint=sb://127.0.0.1/" }, { "Accounting:TracingQueueName", "accounting" } };
             using (var container = CustomersCanvasInitialization.BuildContainer(new HttpConfiguration(),
-                TestConfiguration.Create(("MessageBusConfiguration", MessageBusConfiguration.FromAppSettings(busSettings)))))
+                TestConfiguration.Create(("MessageBusConfiguration", MessageBusConfiguration.FromAppSettings(busSettings)), ("AssetStorageTenantId", (int?)7))))
             {
                 var received = new TaskCompletionSource<IRenderingInfo>();
                 await container.Resolve<IBus>().ConnectReceiveEndpoint("accounting", e => e.Handler<IRenderingInfo>(ctx => Task.FromResult(received.TrySetResult(ctx.Message)))).Ready;
@@ -45,7 +45,7 @@ namespace Dalrivex.DesignEditor.Tests
                 Assert.Same(received.Task, await Task.WhenAny(received.Task, Task.Delay(20000)));
                 var info = await received.Task;
                 Assert.Equal((1, new FileInfo(path).Length, 144, 20000), (info.PrintFileCount, info.TotalPrintFilesSizeInBytes, info.PrintFileDpi, info.RenderedAreaInPoints));
-                Assert.Equal(("state-1", 4), (info.DesignId, info.ProjectId));
+                Assert.Equal(("state-1", 4, 7), (info.DesignId, info.ProjectId, info.TenantId));
                 File.Delete(path);
             }
         }

@@ -1,6 +1,7 @@
 using System;
 using Dalrivex.AccountingService.Tracing.Producers.Producers;
 using Dalrivex.DesignAtoms.Rendering;
+using Dalrivex.DesignEditor.Code.Configuration;
 using Dalrivex.DesignEditor.Code.Model;
 using Dalrivex.MassTransit.Accounting;
 
@@ -8,15 +9,18 @@ namespace Dalrivex.DesignEditor.Code.Services.MassTransit
 {
     /// <summary>
     /// Logs each rendering as the design core's notifier does and sends its record through the
-    /// tracing producer; the ids come from the editor's rendering state when the render call has one.
+    /// tracing producer; the ids come from the editor's rendering state when the render call has one,
+    /// the tenant from the configured AssetStorageTenantId (0 when unset).
     /// </summary>
     public class TracingRenderingNotifier : RenderingNotifier
     {
         private readonly TracingProducer _producer;
+        private readonly int _tenantId;
 
-        public TracingRenderingNotifier(TracingProducer producer)
+        public TracingRenderingNotifier(TracingProducer producer, ISpConfiguration configuration)
         {
             _producer = producer;
+            _tenantId = configuration.AssetStorageTenantId ?? 0;
         }
 
         protected override void OnRenderingFinished(object state, RenderingStats stats)
@@ -24,6 +28,7 @@ namespace Dalrivex.DesignEditor.Code.Services.MassTransit
             var editorState = state as DesignEditorRenderingState;
             _producer.TraceRenderingInfoAsync(new RenderingInfo
             {
+                TenantId = _tenantId,
                 ProjectId = editorState?.ProjectId ?? 0,
                 DesignId = editorState?.StateId,
                 IsVdp = editorState?.IsVdp ?? false,
