@@ -360,7 +360,7 @@ namespace Dalrivex.DesignEditor.Code.Services.PublicGallery
             var deleteUrlFileStr = deleteUrl + Uri.EscapeDataString(fileName);
             var fileMeta = file.MetaData;
 
-            yield return CreateGalleryItem(_fileCacheImageParamsReader, fileMeta, fileName, null, deleteUrlFileStr, _isPublicGallery, _rootPath, _appUrl,
+            yield return CreateGalleryItem(_fileCacheImageParamsReader, fileMeta, fileName, null, deleteUrlFileStr, !_isPublicGallery, _rootPath, _appUrl,
                 null, file.FileName, svgAction, 0);
 
             // Every file yields page 0, plus one item for each further page reported in its
@@ -375,7 +375,7 @@ namespace Dalrivex.DesignEditor.Code.Services.PublicGallery
                         fileName, 
                         null, 
                         deleteUrlFileStr, 
-                        _isPublicGallery, 
+                        !_isPublicGallery, 
                         _rootPath, 
                         _appUrl,
                         null, 
