@@ -99,7 +99,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
         [HttpGet]
         public async Task<HttpResponseMessage> GetGalleryPreview(string id, int width, int maxHeight,
             PsdActionMode psdAction = PsdActionMode.Design, SvgActionMode svgAction = SvgActionMode.Vector,
-            PdfActionMode pdfAction = PdfActionMode.Vector, ProductThemeConfig productTheme = null, int pageIndex = 0,
+            PdfActionMode pdfAction = PdfActionMode.Vector, [FromUri] ProductThemeConfig productTheme = null, int pageIndex = 0,
             string themeName = null)
         {
             if (string.IsNullOrEmpty(id))
@@ -113,6 +113,12 @@ namespace Dalrivex.DesignEditor.Code.Controllers
             if (!await _publicGalleryService.FileExists(id).ConfigureAwait(false))
             {
                 return ControllerHelper.ErrorMessageToResponse($"Cannot find file with {id} id", HttpStatusCode.NotFound);
+            }
+
+            // Bound from the URI, a theme that is not given comes as an empty one.
+            if (productTheme != null && productTheme.Count == 0)
+            {
+                productTheme = null;
             }
 
             if (productTheme == null && !string.IsNullOrEmpty(themeName))
