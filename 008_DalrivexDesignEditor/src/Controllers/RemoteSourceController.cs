@@ -47,16 +47,16 @@ namespace Dalrivex.DesignEditor.Controllers
             // cache id and not from a stream.
             var thumbnailId = _fileCache.AddFile(extension, stream);
 
-            // The width and height arguments are not passed on, so the preview is always 400x400.
-            var downloadPath = await GeneratePreviewThumbnail(thumbnailId);
+            // The preview is width wide and at most height high.
+            var downloadPath = await GeneratePreviewThumbnail(thumbnailId, width, height);
 
             // The response is served from the file cache by the id the renderer returned.
             return ControllerHelper.CacheFileToResponse(_fileCache, downloadPath, false);
         }
 
-        private async Task<string> GeneratePreviewThumbnail(string sourceFileId)
+        private async Task<string> GeneratePreviewThumbnail(string sourceFileId, int width, int height)
         {
-            return await _renderingService.GetGalleryPreviewThumbnailId(_publicGalleryService, sourceFileId, 400, 400,
+            return await _renderingService.GetGalleryPreviewThumbnailId(_publicGalleryService, sourceFileId, width, height,
                 ImagePickerController.PsdActionMode.Merged,
                 ImagePickerController.SvgActionMode.Vector,
                 ImagePickerController.PdfActionMode.Vector, null);
