@@ -449,12 +449,13 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             }
 
             // The bytes are copied into a separate stream because the source stream is disposed by
-            // the caller. The rewind is needed because format recognition has read from the
-            // stream.
+            // the caller. The rewinds are needed because format recognition has read from the
+            // stream and the raster path reads the copy from its current position.
             var imageStream = new MemoryStream();
 
             stream.Seek(0, SeekOrigin.Begin);
             stream.CopyTo(imageStream);
+            imageStream.Seek(0, SeekOrigin.Begin);
 
             return new RasterContentDrawObject(imageStream, format);
         }

@@ -409,6 +409,20 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             if (pipeline == null)
                 throw new ArgumentNullException("pipeline");
             RequireBitmap();
+            // A transform that scales or turns the image draws it through System.Drawing; a plain
+            // move lays its pixels over the bitmap's as they are.
+            float[] m = Transform != null ? Transform.Elements : null;
+            if (m != null && (m[0] != 1f || m[1] != 0f || m[2] != 0f || m[3] != 1f))
+            {
+                using (Bitmap top = pipeline.ProduceOutput())
+                using (Bitmap argb = new Transforms.ColorConverter(PixelFormat.Format32bppArgb).Process(top))
+                {
+                    System.Drawing.Bitmap surface = new System.Drawing.Bitmap(Math.Max(1, argb.Width), Math.Max(1, argb.Height), System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                    CopyPixels(argb, surface, true);
+                    Render(g => g.DrawImage(surface, x, y, argb.Width, argb.Height), surface);
+                }
+                return;
+            }
             using (Transforms.Combiner combiner = new Transforms.Combiner(Transforms.CombineMode.Alpha, pipeline, false))
             {
                 combiner.X = (int)Math.Round(x + (Transform != null ? Transform.OffsetX : 0));

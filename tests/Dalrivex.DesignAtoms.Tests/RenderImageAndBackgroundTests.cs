@@ -1,0 +1,54 @@
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using Dalrivex.DesignAtoms.Configuration.RenderingConfig;
+using Dalrivex.DesignAtoms.Model;
+using Dalrivex.DesignAtoms.Model.Items;
+using Dalrivex.DesignAtoms.Rendering;
+using Dalrivex.DesignAtoms.Storage.FileCache;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.Advanced;
+using PdfSharp.Pdf.IO;
+using Xunit;
+
+namespace Dalrivex.DesignAtoms.Tests
+{
+    public class RenderImageAndBackgroundTests
+    {
+        [Fact]
+        public void AnImageItemRendersIntoAPdfPageOfTheProductsSize()
+        {
+            using (var core = new CoreContainer())
+            using (var stream = new MemoryStream())
+            {
+                string imageId;
+                using (var bitmap = new Bitmap(10, 10))
+                using (var png = new MemoryStream())
+                {
+                    using (var g = Graphics.FromImage(bitmap))
+                        g.Clear(Color.Blue);
+                    bitmap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                    png.Position = 0;
+                    imageId = core.Resolve<IFileCache>().AddFile("png", png, true);
+                }
+                var container = new SurfaceContainer { Name = Const.MainContainerName };
+                container.Items.Add(new ImageItem(imageId, new PointF(20, 10), 60, 40));
+                var surface = new Surface(200, 100);
+                surface.Containers.Add(container);
+                surface.PrintAreas.Add(new PrintArea(new RectangleF(0, 0, 200, 100)));
+                var product = new Product();
+                product.Surfaces.Add(surface);
+                var pdf = new RenderingConfig.HiResOutputRendering { FileFormat = GraphicsMill.Codecs.FileFormat.Pdf, ColorSpace = GraphicsMill.ColorSpace.Rgb, Dpi = 144 };
+
+                core.Resolve<IProductRenderer>().RenderHiRes(stream, product, new RenderingConfig { DefaultHiResOutputRendering = pdf }).Wait();
+
+                var page = PdfReader.Open(new MemoryStream(stream.ToArray()), PdfDocumentOpenMode.Import).Pages[0];
+                Assert.Equal(200, page.Width.Point, 1);
+                Assert.Equal(100, page.Height.Point, 1);
+                var image = (PdfDictionary)((PdfReference)page.Resources.Elements.GetDictionary("/XObject").Elements.Values.Single()).Value;
+                var rgb = image.Stream.UnfilteredValue;
+                Assert.Equal(new byte[] { 0, 0, 255 }, rgb.Skip((60 * 400 + 100) * 3).Take(3).ToArray());
+            }
+        }
+    }
+}
