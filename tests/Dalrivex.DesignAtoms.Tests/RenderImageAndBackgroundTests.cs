@@ -5,6 +5,7 @@ using Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.DesignAtoms.Rendering;
+using Dalrivex.DesignAtoms.Serialization;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.Advanced;
@@ -15,6 +16,41 @@ namespace Dalrivex.DesignAtoms.Tests
 {
     public class RenderImageAndBackgroundTests
     {
+        private static Product MakeProduct()
+        {
+            var surface = new Surface(200, 100);
+            surface.Containers.Add(new SurfaceContainer { Name = Const.MainContainerName });
+            surface.PrintAreas.Add(new PrintArea(new RectangleF(0, 0, 200, 100)));
+            var product = new Product();
+            product.Surfaces.Add(surface);
+            return product;
+        }
+
+        [Theory]
+        [InlineData(false, unchecked((int)0xFFFFFFFF))]
+        [InlineData(true, unchecked((int)0xFFFFFF00))]
+        public void AJpegHiResOfAStateHasItsBackground(bool yellow, int argb)
+        {
+            using (var core = new CoreContainer())
+            using (var file = new MemoryStream())
+            using (var jpeg = new MemoryStream())
+            {
+                var state = new State(MakeProduct());
+                state.RenderingConfig.DefaultHiResOutputRendering = new RenderingConfig.HiResOutputRendering { FileFormat = GraphicsMill.Codecs.FileFormat.Jpeg, Dpi = 72 };
+                if (yellow)
+                    state.RenderingConfig.DefaultHiResOutputRendering.BackgroundColor = new GraphicsMill.RgbColor(255, 255, 0);
+                var serializer = core.Resolve<IStateFileSerializer>();
+                serializer.Serialize(state, file);
+                file.Position = 0;
+                state = serializer.Deserialize(file);
+
+                core.Resolve<IProductRenderer>().RenderHiRes(jpeg, state.Product, state.RenderingConfig).Wait();
+
+                using (var image = new Bitmap(jpeg))
+                    Assert.Equal(argb, image.GetPixel(100, 50).ToArgb());
+            }
+        }
+
         [Fact]
         public void AnImageItemRendersIntoAPdfPageOfTheProductsSize()
         {

@@ -1,6 +1,7 @@
 using System.Linq;
 using Dalrivex.DesignAtoms.Serialization.Json;
 using Dalrivex.DesignAtoms.Serialization.Json.Product;
+using Dalrivex.DesignAtoms.Storage.FileCache;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
@@ -16,7 +17,7 @@ namespace Dalrivex.DesignAtoms.Services
     {
         private readonly JsonSerializer _mergeSerializer;
 
-        public MergeUtil(JsonColorConverter colorConverter)
+        public MergeUtil(JsonColorConverter colorConverter, IFileCache fileCache = null)
         {
             // Ignoring nulls means unset properties never overwrite earlier values.
             // TypeNameHandling.Auto keeps derived types across the round trip.
@@ -27,6 +28,9 @@ namespace Dalrivex.DesignAtoms.Services
                 TypeNameHandling = TypeNameHandling.Auto
             };
             _mergeSerializer.Converters.Add(colorConverter);
+            // The imaging library's colours (the rendering settings' background colours), which
+            // the reflection contract would write without their channels.
+            _mergeSerializer.Converters.Add(new Serialization.Json.ColorConverter(fileCache, null));
         }
 
         public T Merge<T>(params T[] objects) where T : class => Merge<T>((System.Collections.Generic.IEnumerable<T>)objects);
