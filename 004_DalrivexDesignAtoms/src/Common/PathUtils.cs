@@ -102,17 +102,19 @@ namespace Dalrivex.DesignAtoms.Common
         {
             const char systemSeparatorChar = '\\';
 
-            // Correct the path if needed
-            path = NormalizePath(path, systemSeparatorChar);
+            // Correct the path if needed. It is split here rather than by Path, which does not
+            // take '\' as a separator on every platform.
+            path = path.Replace('/', systemSeparatorChar);
             if (!path.StartsWith(systemSeparatorChar.ToString()))
                 path = path.PadLeft(path.Length + 1, systemSeparatorChar);
 
-            var folder = Path.GetDirectoryName(path);
+            var index = path.LastIndexOf(systemSeparatorChar);
+            var folder = index == 0 ? systemSeparatorChar.ToString() : path.Substring(0, index);
 
-            if (folder != null && systemSeparatorChar != separatorChar)
+            if (systemSeparatorChar != separatorChar)
                 folder = folder.Replace(systemSeparatorChar, separatorChar);
 
-            return new[] { folder, Path.GetFileName(path) };
+            return new[] { folder, path.Substring(index + 1) };
         }
 
         /// <summary>
