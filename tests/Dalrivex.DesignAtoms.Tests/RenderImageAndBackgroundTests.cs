@@ -16,10 +16,10 @@ namespace Dalrivex.DesignAtoms.Tests
 {
     public class RenderImageAndBackgroundTests
     {
-        private static Product MakeProduct()
+        private static Product MakeProduct(params BaseItem[] items)
         {
             var surface = new Surface(200, 100);
-            surface.Containers.Add(new SurfaceContainer { Name = Const.MainContainerName });
+            surface.Containers.Add(new SurfaceContainer(items) { Name = Const.MainContainerName });
             surface.PrintAreas.Add(new PrintArea(new RectangleF(0, 0, 200, 100)));
             var product = new Product();
             product.Surfaces.Add(surface);
@@ -67,13 +67,7 @@ namespace Dalrivex.DesignAtoms.Tests
                     png.Position = 0;
                     imageId = core.Resolve<IFileCache>().AddFile("png", png, true);
                 }
-                var container = new SurfaceContainer { Name = Const.MainContainerName };
-                container.Items.Add(new ImageItem(imageId, new PointF(20, 10), 60, 40));
-                var surface = new Surface(200, 100);
-                surface.Containers.Add(container);
-                surface.PrintAreas.Add(new PrintArea(new RectangleF(0, 0, 200, 100)));
-                var product = new Product();
-                product.Surfaces.Add(surface);
+                var product = MakeProduct(new ImageItem(imageId, new PointF(20, 10), 60, 40));
                 var pdf = new RenderingConfig.HiResOutputRendering { FileFormat = GraphicsMill.Codecs.FileFormat.Pdf, ColorSpace = GraphicsMill.ColorSpace.Rgb, Dpi = 144 };
 
                 core.Resolve<IProductRenderer>().RenderHiRes(stream, product, new RenderingConfig { DefaultHiResOutputRendering = pdf }).Wait();
