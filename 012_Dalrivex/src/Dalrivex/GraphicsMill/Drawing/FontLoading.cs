@@ -53,7 +53,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
                 if (existing != null)
                     fonts.Remove(existing);
                 fonts.Add(face);
-                PrivateFonts.Add(face.PostscriptName, data);
+                PrivateFonts.Add(face.PostscriptName, face.Family, data);
                 results.Add(new FontAddResult(face.PostscriptName, FontAddStatus.Added, null));
             }
             if (results.Count == 0)
@@ -84,13 +84,12 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         private static readonly PrivateFontCollection s_collection = new PrivateFontCollection();
         private static readonly Dictionary<string, FontFamily> s_families = new Dictionary<string, FontFamily>(StringComparer.OrdinalIgnoreCase);
 
-        public static void Add(string postscriptName, byte[] data)
+        public static void Add(string postscriptName, string family, byte[] data)
         {
             lock (s_families)
             {
                 if (s_families.ContainsKey(postscriptName))
                     return;
-                int before = s_collection.Families.Length;
                 IntPtr memory = Marshal.AllocCoTaskMem(data.Length);
                 Marshal.Copy(data, 0, memory, data.Length);
                 try
@@ -102,9 +101,10 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
                     Marshal.FreeCoTaskMem(memory);
                     return;
                 }
-                FontFamily[] families = s_collection.Families;
-                if (families.Length > before)
-                    s_families[postscriptName] = families[families.Length - 1];
+                // libgdiplus does not list the families in the order they were added: the family of the font's own name table is taken.
+                FontFamily added = Array.Find(s_collection.Families, f => string.Equals(f.Name, family, StringComparison.OrdinalIgnoreCase));
+                if (added != null)
+                    s_families[postscriptName] = added;
             }
         }
 
