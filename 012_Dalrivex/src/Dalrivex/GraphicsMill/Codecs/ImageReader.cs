@@ -297,7 +297,7 @@ namespace Dalrivex.GraphicsMill.Codecs
         /// <summary>Gets the frames of the file.</summary>
         public FrameCollectionBase Frames
         {
-            get { return _frames; }
+            get { return _frames ?? (_frames = new FrameCollectionBase(this)); }
         }
 
         /// <summary>A reader starts a pipeline with its first frame.</summary>
