@@ -74,7 +74,7 @@ namespace Dalrivex.DesignAtoms.Common
         /// </summary>
         public static string NormalizePath(string path, char pathSeparatorChar)
         {
-            return path?.Replace('/', Path.DirectorySeparatorChar).Replace('\\', pathSeparatorChar);
+            return path?.Replace('/', pathSeparatorChar).Replace('\\', pathSeparatorChar);
         }
 
         public static bool IsRootFolder(string path)
@@ -102,12 +102,12 @@ namespace Dalrivex.DesignAtoms.Common
         {
             const char systemSeparatorChar = '\\';
 
-            // Correct the path if needed. It is split here rather than by Path, which does not
-            // take '\' as a separator on every platform.
-            path = path.Replace('/', systemSeparatorChar);
+            // Correct the path if needed
+            path = NormalizePath(path, systemSeparatorChar);
             if (!path.StartsWith(systemSeparatorChar.ToString()))
                 path = path.PadLeft(path.Length + 1, systemSeparatorChar);
 
+            // Split here rather than by Path, which does not take '\' as a separator on every platform.
             var index = path.LastIndexOf(systemSeparatorChar);
             var folder = index == 0 ? systemSeparatorChar.ToString() : path.Substring(0, index);
 
