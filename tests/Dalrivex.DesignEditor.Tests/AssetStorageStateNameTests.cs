@@ -3,7 +3,6 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using System.Web.Http;
 using Autofac;
@@ -20,7 +19,6 @@ using Dalrivex.DesignEditor.ServiceFactory;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
-using StorageConfiguration = Dalrivex.DesignAtoms.StorageServices.Configuration.IConfiguration;
 
 namespace Dalrivex.DesignEditor.Tests
 {
@@ -29,19 +27,8 @@ namespace Dalrivex.DesignEditor.Tests
     /// </summary>
     public sealed class AssetStorageStateNameTests : IDisposable
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "editorstates-" + Guid.NewGuid().ToString("N"));
-        private readonly AssetStorageServer.AssetStorageServer _server;
+        private readonly AssetStorageStandIn _storage = new AssetStorageStandIn();
         private readonly Func<JsonSerializerSettings> _jsonDefaults = JsonConvert.DefaultSettings;
-
-        public AssetStorageStateNameTests()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            _server = new AssetStorageServer.AssetStorageServer($"http://127.0.0.1:{port}/", _folder, "test-key");
-            _server.Start();
-        }
 
         [Theory]
         [InlineData("a.png", "/", "a.png")]
@@ -63,7 +50,7 @@ namespace Dalrivex.DesignEditor.Tests
             using (var scope = container.BeginLifetimeScope(MatchingScopeLifetimeTags.RequestLifetimeScopeTag, b =>
             {
                 // The storage address that the site reads from Web.config, then the editor's state bindings over it.
-                b.RegisterInstance(new Storage(_server.Url)).As<StorageConfiguration>();
+                _storage.Register(b);
                 foreach (var type in new[] { typeof(IAssetStorageService), typeof(IStateStorageFactory), typeof(IStateOperationFactory), typeof(IStatesService) })
                     Global.DefaultDependecies[type](b);
             }))
@@ -77,8 +64,8 @@ namespace Dalrivex.DesignEditor.Tests
 
             using (var http = new HttpClient())
             {
-                http.DefaultRequestHeaders.Add("X-API-Key", "test-key");
-                var listed = JObject.Parse(await http.GetStringAsync(_server.Url + "api/storage/v1/private-designs?tenantId=1&userId=u1&path=/"));
+                http.DefaultRequestHeaders.Add("X-API-Key", AssetStorageStandIn.ApiKey);
+                var listed = JObject.Parse(await http.GetStringAsync(_storage.Server.Url + "api/storage/v1/private-designs?tenantId=1&userId=u1&path=/"));
                 var design = Assert.Single(listed["items"]);
                 Assert.Equal("card1", (string)design["name"]);
                 Assert.Null((string)design["folderId"]);
@@ -88,18 +75,7 @@ namespace Dalrivex.DesignEditor.Tests
         public void Dispose()
         {
             JsonConvert.DefaultSettings = _jsonDefaults;
-            _server.Dispose();
-            Directory.Delete(_folder, true);
-        }
-
-        private sealed class Storage : StorageConfiguration
-        {
-            public Storage(string url) => AssetStorageEndpoint = AssetProcessorEndpoint = url;
-            public int RetryCount => 0;
-            public string AssetStorageEndpoint { get; }
-            public string AssetStorageApiKey => "test-key";
-            public string AssetProcessorEndpoint { get; }
-            public string AssetProcessorApiKey => "test-key";
+            _storage.Dispose();
         }
     }
 }
