@@ -158,7 +158,7 @@ namespace Dalrivex.DesignAtoms.Storage.FileStorage
 
         public bool FileExists(string fileId)
         {
-            return File.Exists(GetFilePath(fileId));
+            return !string.IsNullOrEmpty(fileId) && File.Exists(GetFilePath(fileId));
         }
 
         public void UpdateLastAccessTime(string fileId)
