@@ -3,6 +3,7 @@ namespace Dalrivex.DesignAtoms.Services
     using System;
     using System.Collections.Generic;
     using System.IO;
+    using System.IO.Compression;
     using System.Linq;
     using System.Text;
     using System.Threading.Tasks;
@@ -20,7 +21,7 @@ namespace Dalrivex.DesignAtoms.Services
     /// postscript name, family and style. The fonts are loaded again when the storage reports a
     /// change.
     /// </summary>
-    public class FontService : IFontService, IDisposable
+    public class FontService : IFontService, IFontServiceExtended, IDisposable
     {
         /// <summary>
         /// Font files above this size in bytes raise a warning when used as fallback fonts.
@@ -325,6 +326,31 @@ namespace Dalrivex.DesignAtoms.Services
         public Task<Stream> GetFontStreamByPostscriptName(string psName)
         {
             return GetFontStreamByPostscriptNameAsync(psName);
+        }
+
+        /// <summary>
+        /// The font's file compressed with GZip, or null for a postscript name no loaded font has.
+        /// </summary>
+        public async Task<Stream> GetCompressedFontStreamAsync(string postscriptName)
+        {
+            using (var fontStream = await GetFontStreamByPostscriptNameAsync(postscriptName).ConfigureAwait(false))
+            {
+                if (fontStream == null)
+                    return null;
+
+                var compressed = new MemoryStream();
+                using (var gzip = new GZipStream(compressed, CompressionMode.Compress, true))
+                    await fontStream.CopyToAsync(gzip).ConfigureAwait(false);
+
+                compressed.Position = 0;
+                return compressed;
+            }
+        }
+
+        [Obsolete("This method is obsolete, use GetCompressedFontStreamAsync instead.")]
+        public Task<Stream> GetCompressedFontStream(string postscriptName)
+        {
+            return GetCompressedFontStreamAsync(postscriptName);
         }
 
         /// <summary>
