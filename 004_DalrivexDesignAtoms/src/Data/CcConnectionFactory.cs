@@ -18,7 +18,7 @@ namespace Dalrivex.DesignAtoms.Data
             {
                 // Without that entry a SQLite file in the application's data directory is used,
                 // with foreign keys enforced.
-                cs = "data source=|DataDirectory|\\ccdb.sqlite;Foreign Keys=True";
+                cs = "data source=|DataDirectory|/ccdb.sqlite;Foreign Keys=True";
                 provider = "System.Data.SQLite.EF6";
             }
             else

@@ -6,6 +6,7 @@ using Autofac;
 using Autofac.Integration.WebApi;
 using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.Convert.TemplateStorage;
+using Dalrivex.DesignAtoms.Data;
 using Dalrivex.DesignAtoms.ExtensionMethods;
 using Dalrivex.DesignAtoms.Services;
 using Dalrivex.DesignEditor.App_Start;
@@ -86,8 +87,9 @@ namespace Dalrivex.DesignEditor
         }
 
         /// <summary>
-        /// Starts the font loading that AwaitInitializationActionFilter waits for, the token
-        /// database update, the log clean-up and the licence check.
+        /// Starts the font loading that AwaitInitializationActionFilter waits for, creates or upgrades
+        /// the token database before the token service is first used, then starts the token database
+        /// update, the log clean-up and the licence check.
         /// </summary>
         private static void StartServices(IContainer container)
         {
@@ -96,6 +98,7 @@ namespace Dalrivex.DesignEditor
                 t => _logger.ErrorExt(t.Exception, "Font service initialization failed"),
                 System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
 
+            CcDbContext.Initialize();
             container.Resolve<UpdateAuthDbService>().Init();
             container.Resolve<CleanUpLogsService>().Init();
             container.Resolve<LicenseService>().Init();
