@@ -560,6 +560,7 @@ namespace Dalrivex.DesignAtoms.Canvas
                             Height = imageParams.Height;
                             HorizontalResolution = imageParams.DpiX;
                             VerticalResolution = imageParams.DpiY;
+                            fileStream.Position = 0;
                             IsVector = ImageItemHandler.VectorContentSupported(_configuration, ImageReader.RecognizeFormat(fileStream).ToModel());
                         }
 
