@@ -202,9 +202,9 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             else
             {
                 // In vertical text the leftover space is taken along the height, and Y is offset
-                // by the unscaled box top.
+                // by the scaled box top.
                 advancedText.Transform.Translate(textRectangle.X - textBounds.X*scaleX,
-                    textRectangle.Y - textBounds.Y + alignmentOffset);
+                    textRectangle.Y - textBounds.Y*scaleY + alignmentOffset);
             }
 
             if (!Model.Math.Utils.EqualsOfFloatNumbers(1, scaleX) || !Model.Math.Utils.EqualsOfFloatNumbers(1, scaleY))
