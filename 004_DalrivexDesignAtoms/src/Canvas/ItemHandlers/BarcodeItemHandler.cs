@@ -182,13 +182,15 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
             var fontRegistry = _fontService.GetFontRegistry();
 
+            var startPosition = stream.Position;
             using (var content = _svgReaderFactory.Create(stream, fontRegistry, destDpi))
             {
                 // A first reader measures the natural size to find the scale, and the second
                 // reader is created at dpi times scale so that vector content is rasterised at the
-                // final resolution. Stream position is not reset between the two reads.
+                // final resolution. Stream position is reset between the two reads.
                 scale = ImageResizer.CalculateScale(content.Size, destSize);
             }
+            stream.Position = startPosition;
 
             // Pure barcodes are scaled and clipped to the container, then resampled to exactly
             // destSize. Without this the output can miss the requested pixel size.
@@ -233,7 +235,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             {
                 Encode(destImageParams.DpiX, profilesProvider, colorSettings, isPreview);
             }
-            return base.GetImageCombiner(destImageParams, colorSettings, profilesProvider, scale, deps, alpha, offset, isPreview);
+            return base.GetImageCombiner(destImageParams, colorSettings, profilesProvider, scale, deps, alpha, offset, isPreview, isSingleColorTargetContainer);
         }
 
         #endregion Overrids
@@ -268,6 +270,8 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             if (Item.BarcodeFormat == WritableBarcodeFormat.Databar)
             {
                 separatedByteArray.AddRange(BitConverter.GetBytes(dpi));
+                separatedByteArray.AddRange(BitConverter.GetBytes(Width));
+                separatedByteArray.AddRange(BitConverter.GetBytes(Height));
             }
 
             // The adjusted SVG size depends on the item's Width and Height, so it is part of the
