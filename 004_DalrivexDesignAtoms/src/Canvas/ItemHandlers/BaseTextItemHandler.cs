@@ -318,6 +318,8 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 if (ValidRect || PreventUpdate)
                     return;
                 PreventUpdate = true;
+                try
+                {
                 // Measures at screen resolution (96 dpi times zoom), or at 72 dpi when there is no
                 // canvas. The result is then scaled back to points: at zoom 2 (192 dpi) the
                 // rectangle is scaled by 72/192 = 0.375.
@@ -355,9 +357,12 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
                 ActualAngle = Angle;
                 ValidRect = true;
-                // PreventUpdate is reset only on the normal path; if measuring throws, it stays
-                // true and blocks later updates.
-                PreventUpdate = false;
+                }
+                finally
+                {
+                    // PreventUpdate is reset whether or not measuring succeeds.
+                    PreventUpdate = false;
+                }
             }
         }
 
@@ -864,7 +869,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                                     _unsupportedGlyphService.FindAllMissingGlyphs(textExceptionIndex, Text,
                                     checkText =>
                                     {
-                                        var text = CreateTextForMeasure();
+                                        var text = (createAdvancedText ?? CreateAdvancedText)(checkText, graphics, false, fontRegistry);
                                         text.Brush =
                                             new GraphicsMill.AdvancedDrawing.SolidBrush(GraphicsMill.RgbColor.Black);
                                         text.GetBlackBox(fontRegistry, graphics.DpiX, graphics.DpiY);
