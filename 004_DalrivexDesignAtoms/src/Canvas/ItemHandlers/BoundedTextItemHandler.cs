@@ -421,9 +421,9 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
         protected internal override System.Drawing.RectangleF MeasureText(out bool? textCropped, float dpi = 72, bool includeMargins = true)
         {
-            // Crop detection runs only when CheckTextCrop is on and the strategy is not Auto.
+            // Crop detection runs only when CheckTextCrop is on.
             // IsTextCropped always returns false for any strategy other than Auto.
-            if (CheckTextCrop && Item.OverflowStrategy != OverflowStrategy.Auto)
+            if (CheckTextCrop)
             {
                 textCropped = IsTextCropped(dpi, includeMargins);
             }
