@@ -370,13 +370,14 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         }
 
         /// <summary>
-        /// These are the extra bytes for the curved fields. The path, Stretch, Start and End all
-        /// affect output, so they must change the byte key. FitToPath is not included.
+        /// These are the extra bytes for the curved fields. The path, FitToPath, Stretch, Start and End all
+        /// affect output, so they must change the byte key.
         /// </summary>
         protected override System.Collections.Generic.List<byte> GetBytes()
         {
             var result = base.GetBytes();
             result.AddRange(System.Text.Encoding.UTF8.GetBytes(TextPath.ToSvgString()));
+            result.AddRange(BitConverter.GetBytes(FitToPath));
             result.AddRange(BitConverter.GetBytes(Stretch));
             result.AddRange(BitConverter.GetBytes(Start));
             result.AddRange(BitConverter.GetBytes(End));
