@@ -131,6 +131,8 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                         continue;
                 }
 
+                if (onlyVisible && (!itemHandler.Visible || itemHandler.Permissions.NoPrint))
+                    continue;
                 result.Add(itemHandler);
             }
 
@@ -193,7 +195,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     return true;
                 };
 
-                this.UpdateNestedItemHandlers(positioning);
+                ItemHandlers.ForEach(h => positioning(h));
                 // Read after positioning so scaling works from the moved center, not the old one.
                 var positionedRectangle = this.Rectangle;
 
@@ -224,7 +226,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     return true;
                 };
 
-                this.UpdateNestedItemHandlers(scaling);
+                ItemHandlers.ForEach(h => scaling(h));
 
                 // Set last, once the members have been changed using the old bounds.
                 base.Rectangle = value;
