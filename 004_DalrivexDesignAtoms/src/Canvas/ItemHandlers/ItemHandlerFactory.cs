@@ -151,29 +151,29 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 // Content and frames are built recursively; a handler that is not a
                 // ContentItemHandler becomes null in the list rather than failing.
                 if (placeholderItem?.Content != null)
-                    handler.Content = CreateItemHandler(placeholderItem.Content) as ContentItemHandler;
+                    handler.Content = CreateItemHandler(placeholderItem.Content, forceLegacyTextItemHandler) as ContentItemHandler;
                 if (placeholderItem?.BottomFrames != null)
                 {
                     // A null frames list stays null on the handler, while an empty list yields an
                     // empty handler list.
                     handler.BottomFrames = new List<ContentItemHandler>();
                     foreach (var frame in placeholderItem.BottomFrames)
-                        handler.BottomFrames.Add(CreateItemHandler(frame) as ContentItemHandler);
+                        handler.BottomFrames.Add(CreateItemHandler(frame, forceLegacyTextItemHandler) as ContentItemHandler);
                 }
                 if (placeholderItem?.TopFrames != null)
                 {
                     handler.TopFrames = new List<ContentItemHandler>();
                     foreach (var frame in placeholderItem.TopFrames)
-                        handler.TopFrames.Add(CreateItemHandler(frame) as ContentItemHandler);
+                        handler.TopFrames.Add(CreateItemHandler(frame, forceLegacyTextItemHandler) as ContentItemHandler);
                 }
                 return handler;
             }
             if (type == typeof(GroupItem))
-                return new GroupItemHandler(_configuration, _fileCache, _colorManagement, _ccLogger, _gmColorConverter, (GroupItem)item) { ItemHandlers = ((GroupItem)item).Items.Select(CreateItemHandler).ToList() };
+                return new GroupItemHandler(_configuration, _fileCache, _colorManagement, _ccLogger, _gmColorConverter, (GroupItem)item) { ItemHandlers = ((GroupItem)item).Items.Select(i => CreateItemHandler(i, forceLegacyTextItemHandler)).ToList() };
             if (type == typeof(ClipartItem))
-                return new ClipartItemHandler(_configuration, _fileCache, _colorManagement, _ccLogger, _gmColorConverter, (ClipartItem)item) { ItemHandlers = ((ClipartItem)item).Items.Select(CreateItemHandler).ToList() };
+                return new ClipartItemHandler(_configuration, _fileCache, _colorManagement, _ccLogger, _gmColorConverter, (ClipartItem)item) { ItemHandlers = ((ClipartItem)item).Items.Select(i => CreateItemHandler(i, forceLegacyTextItemHandler)).ToList() };
             if (type == typeof(LayoutItem))
-                return new LayoutItemHandler(_configuration, _fileCache, _colorManagement, _ccLogger, _gmColorConverter, (LayoutItem)item) { ItemHandlers = ((LayoutItem)item).Items.Select(CreateItemHandler).ToList() };
+                return new LayoutItemHandler(_configuration, _fileCache, _colorManagement, _ccLogger, _gmColorConverter, (LayoutItem)item) { ItemHandlers = ((LayoutItem)item).Items.Select(i => CreateItemHandler(i, forceLegacyTextItemHandler)).ToList() };
 
             // Any item type not matched above is rejected.
             throw new NotSupportedException();
