@@ -103,7 +103,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         /// <summary>
         /// Keeps an existing source rectangle unless reset is set. Otherwise it becomes the union
         /// of the non-empty children, and the angle is taken from the union. If every child is
-        /// empty, sourceRectangle stays null.
+        /// empty, the source rectangle is left as it is.
         /// </summary>
         private void InitSourceRectangle(bool reset = false)
         {
@@ -126,6 +126,11 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 sourceRectangle = sourceRectangle != null
                     ? RotatedRectangleF.Union(sourceRectangle, itemHandlerRect)
                     : itemHandlerRect;
+            }
+
+            if (sourceRectangle == null)
+            {
+                return;
             }
 
             Item.SourceRectangle = sourceRectangle.ToRectangleF();
@@ -327,9 +332,9 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             }
         }
 
-        public List<LayoutItem> GetSortedItems()
+        public List<Model.Items.Item> GetSortedItems()
         {
-            return GetSortedItemHandlers()?.Select(h => h.Item) as List<LayoutItem>;
+            return GetSortedItemHandlers()?.Select(h => h.Item).ToList();
         }
 
         private class ItemHandlerComparer : IComparer<BaseRectangleItemHandler>
