@@ -364,7 +364,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
             var blackBox = text.GetBlackBox(fontRegistry, dpi, dpi);
             // Text that already lays out needs no growth.
-            if (!blackBox.IsEmpty)
+            if (!blackBox.IsEmpty || text.BoundingPaths.Count == 0)
             {
                 return;
             }
