@@ -197,10 +197,13 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
         internal override void Draw(RenderingContext renderingContext, Graphics graphics, GraphicsMill.IImageParams destImageParams, IRenderingColorSettings colorSettings, IColorProfilesProvider profilesProvider, Boolean rasterizeVectorLayers, Configuration.RenderingConfig.CompressionType? pdfCompression, Boolean isPreview, Boolean isSingleColorTargetContainer, Boolean isPdfRenderDeviceProfileEnabled)
         {
+            // Do not draw if no points available
+            if (Item.SourcePoints == null || Item.SourcePoints.Count == 0)
+                return;
+
             var bounds = this.Bounds;
 
-            // Do not draw if no points available
-            if (bounds.Width <= 0 || bounds.Height <= 0)
+            if (bounds.Width <= 0 && bounds.Height <= 0)
                 return;
 
             var dpi = graphics.DpiX;
@@ -229,7 +232,10 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         {
             GmPath path = new GmPath();
                        
-            // SourcePoints[0] must exist; with no points this throws.
+            // With no points the path stays empty.
+            if (this.Item.SourcePoints.Count == 0)
+                return path;
+
             path.MoveTo(this.GetActualPoint(this.Item.SourcePoints[0]));
 
             for (int i = 1; i < this.Item.SourcePoints.Count; i++)
