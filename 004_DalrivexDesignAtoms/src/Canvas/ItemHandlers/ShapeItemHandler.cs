@@ -213,9 +213,9 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             // calls save and the destination color will also be disposed during this call.
             using (var fillColor = GetDrawingFillColor(destinationPixelFormat, profilesProvider))
             {
-                // A transparent fill is skipped entirely, and no path or destination colour is
-                // created.
-                if (fillColor.IsTransparent)
+                // A missing or transparent fill is skipped entirely, and no path or destination
+                // colour is created.
+                if (fillColor == null || fillColor.IsTransparent)
                     return;
 
                 using (var path = GetDrawingPath(graphics.DpiX))
