@@ -52,7 +52,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
         /// <summary>
         /// Builds plain text from the markup: every br becomes a newline and every closing p
-        /// appends one. The final character is then dropped, so
+        /// appends one. A final newline is then dropped, so
         /// "&lt;p&gt;a&lt;/p&gt;&lt;p&gt;b&lt;/p&gt;" gives "a\nb" and not "a\nb\n".
         /// </summary>
         public static string ConvertXmlToPlain(string xml)
@@ -84,9 +84,9 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                             break;
                     }
 
-                // This drops the last character whatever it is, so text that does not end with a
-                // paragraph or br loses its own final character.
-                if (result.Length > 0)
+                // This drops only a trailing newline, so text that does not end with a
+                // paragraph or br keeps its own final character.
+                if (result.Length > 0 && result[result.Length - 1] == '\n')
                     result.Remove(result.Length - 1, 1);
                 return result.ToString();
             }
@@ -98,7 +98,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         /// </summary>
         public static string ProcessXmlTexts(string gmXml, Action<XText> processTextNode)
         {
-            var doc = XDocument.Parse(ToStandardXml(gmXml));
+            var doc = XDocument.Parse(ToStandardXml(gmXml), LoadOptions.PreserveWhitespace);
             foreach (var textNode in doc.DescendantNodes().OfType<XText>())
             {
                 processTextNode(textNode);
@@ -118,7 +118,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             {
                 var result = false;
                 float fontSize;
-                if (styles.ContainsKey("font-size") && float.TryParse(styles["font-size"][0].Replace("pt", ""), out fontSize))
+                if (styles.ContainsKey("font-size") && float.TryParse(styles["font-size"][0].Replace("pt", ""), NumberStyles.Float, CultureInfo.InvariantCulture, out fontSize))
                 {
                     fontSize = Model.Math.Utils.RoundFloat(Model.Math.Utils.ScaleFloat(fontSize, scale, minFontSize, maxFontSize), 1);
                     styles["font-size"] = new[] { fontSize.ToString(CultureInfo.InvariantCulture) + "pt" };
@@ -287,7 +287,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                                                                   if(spanStyles.ContainsKey("font-size"))
                                                                   {
                                                                       float fontSize;
-                                                                      if(float.TryParse(spanStyles["font-size"][0].Replace("pt", ""), out fontSize))
+                                                                      if(float.TryParse(spanStyles["font-size"][0].Replace("pt", ""), NumberStyles.Float, CultureInfo.InvariantCulture, out fontSize))
                                                                       {
                                                                           fontSizes.Add(fontSize);
                                                                       }
