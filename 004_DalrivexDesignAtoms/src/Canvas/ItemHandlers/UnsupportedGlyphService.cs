@@ -168,9 +168,9 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             {
                 if (_glyphsDictionary.ContainsKey(fontRegistry))
                 {
-                    // The live list is returned after the lock is released, so callers read it
-                    // without the lock held.
-                    return _glyphsDictionary[fontRegistry];
+                    // A copy of the list is returned, so callers can read it after the lock is
+                    // released.
+                    return _glyphsDictionary[fontRegistry].ToList();
                 }
             }
 
