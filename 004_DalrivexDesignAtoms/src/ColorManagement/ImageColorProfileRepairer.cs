@@ -59,6 +59,7 @@ namespace Dalrivex.DesignAtoms.ColorManagement
                 {
                     _logger.Warning($"Image {filename} contains incorrect or corrupted color profile. The profile will be deleted.");
 
+                    fileData.Position = originalFilePosition;
                     fixedFilePath = RemoveImageColorProfile(fileData, FileFormatConverter.ToModel(imageReader.FileFormat));
                 }
             }
