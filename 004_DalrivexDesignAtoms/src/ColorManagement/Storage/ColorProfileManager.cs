@@ -119,9 +119,11 @@ namespace Dalrivex.DesignAtoms.ColorManagement.Storage
         {
             foreach (var filename in filenames)
             {
-                var stream = await _colorProfilesStorage.LoadColorProfileAsync(filename).ConfigureAwait(false);
-                var colorProfile = new ColorProfile(stream);
-                AddOrReplaceSavedColorProfile(new StoredColorProfile(colorProfile, filename));
+                using (var stream = await _colorProfilesStorage.LoadColorProfileAsync(filename).ConfigureAwait(false))
+                {
+                    var colorProfile = new ColorProfile(stream);
+                    AddOrReplaceSavedColorProfile(new StoredColorProfile(colorProfile, filename));
+                }
             }
         }
 
