@@ -13,6 +13,8 @@ namespace Dalrivex.DesignAtoms.ColorManagement.Storage
         private readonly IColorProfileManagerStateContext _context;
         private readonly Action<IColorProfileManagerState> _setState;
         private readonly Task _updateProfilesTask;
+        private readonly object _sync = new object();
+        private bool _superseded;
 
         public UpdatingState(
             IColorProfileManagerStateContext context,
@@ -27,7 +29,15 @@ namespace Dalrivex.DesignAtoms.ColorManagement.Storage
 
         public async Task<bool> ContainsColorProfileAsync(string description)
         {
-            await _updateProfilesTask.ConfigureAwait(false);
+            try
+            {
+                await _updateProfilesTask.ConfigureAwait(false);
+            }
+            catch
+            {
+                SetIdleState();
+                throw;
+            }
 
             // Once the update finishes the manager returns to idle, so later calls skip the await.
             SetIdleState();
@@ -36,7 +46,15 @@ namespace Dalrivex.DesignAtoms.ColorManagement.Storage
 
         public async Task<ColorProfile> GetColorProfileAsync(string description)
         {
-            await _updateProfilesTask.ConfigureAwait(false);
+            try
+            {
+                await _updateProfilesTask.ConfigureAwait(false);
+            }
+            catch
+            {
+                SetIdleState();
+                throw;
+            }
 
             SetIdleState();
 
@@ -49,7 +67,15 @@ namespace Dalrivex.DesignAtoms.ColorManagement.Storage
 
         public async Task SaveColorProfileAsync(ColorProfile colorProfile, Func<Task> saveColorProfileTaskFactory)
         {
-            await _updateProfilesTask.ConfigureAwait(false);
+            try
+            {
+                await _updateProfilesTask.ConfigureAwait(false);
+            }
+            catch
+            {
+                SetIdleState();
+                throw;
+            }
 
             // Re-checked after the update, since the reload may already have brought in a profile
             // with this description.
@@ -65,12 +91,20 @@ namespace Dalrivex.DesignAtoms.ColorManagement.Storage
             // Updates are chained rather than run in parallel: the new reload starts only after
             // the current one ends, so reloads apply in arrival order.
             var nextUpdateProfilesTask = _updateProfilesTask.ContinueWith(_ => updateColorProfilesTaskFactory()).Unwrap();
-            _setState(new UpdatingState(_context, _setState, nextUpdateProfilesTask));
+            lock (_sync)
+            {
+                _superseded = true;
+                _setState(new UpdatingState(_context, _setState, nextUpdateProfilesTask));
+            }
         }
 
         private void SetIdleState()
         {
-            _setState(new IdleState(_context, _setState));
+            lock (_sync)
+            {
+                if (!_superseded)
+                    _setState(new IdleState(_context, _setState));
+            }
         }
     }
 }
