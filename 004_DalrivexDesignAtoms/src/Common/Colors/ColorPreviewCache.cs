@@ -63,9 +63,12 @@ namespace Dalrivex.DesignAtoms.Common.Colors
         /// </summary>
         private ICache<RgbColor> GetCache(string profileId)
         {
-            if (_caches.ContainsKey(profileId))
+            lock (_caches)
             {
-                return _caches[profileId];
+                if (_caches.ContainsKey(profileId))
+                {
+                    return _caches[profileId];
+                }
             }
 
             lock (_caches)
