@@ -56,7 +56,7 @@ namespace Dalrivex.DesignAtoms.Common.ExternalConverter
         public bool CanConvert(string path)
         {
             var format         = GetFormat(path);
-            var preparedFormat = GetConverter(format);
+            var preparedFormat = format != null ? GetConverter(format) : null;
 
             return preparedFormat != null;
         }
@@ -188,39 +188,45 @@ namespace Dalrivex.DesignAtoms.Common.ExternalConverter
                                            RedirectStandardError  = true
                                        };
 
-                var process = Process.Start(processStartInfo);
-                if (process == null)
+                using (var process = Process.Start(processStartInfo))
                 {
-                    _logger.Error("Converter: Unable to start conversion (process is null)");
-                    throw new InvalidOperationException("Unable to start conversion");
+                    if (process == null)
+                    {
+                        _logger.Error("Converter: Unable to start conversion (process is null)");
+                        throw new InvalidOperationException("Unable to start conversion");
+                    }
+
+                    var standardOutput = process.StandardOutput.ReadToEndAsync();
+                    var standardError  = process.StandardError.ReadToEndAsync();
+
+                    // TimeOut is in seconds. For example, 30 becomes a 30000 ms wait.
+                    process.WaitForExit(1000 * converter.TimeOut);
+
+                    // Still running here means the wait ran out before the process exited.
+                    if (!process.HasExited)
+                    {
+                        process.Kill();
+                        _logger.Error(string.Format("Converter process did not exit during {0} sec timeout", converter.TimeOut));
+                        throw new InvalidOperationException(string.Format("Converter process did not exit during {0} sec timeout", converter.TimeOut));
+                    }
+
+                    if (process.ExitCode != 0)
+                    {
+                        var errorMessage = string.Format("Converter: conversion failed with code: {0}", process.ExitCode);
+                        _logger.Error(errorMessage + Environment.NewLine + standardError.Result);
+                        throw new InvalidOperationException(errorMessage);
+                    }
+
+                    if (processStartInfo.RedirectStandardOutput)
+                    {
+                        _logger.Info("Converter: output\n\r" +
+                                     standardOutput.Result);
+                    }
+
+                    _logger.Info("Converter: conversion done");
+
+                    return outputPath;
                 }
-
-                // TimeOut is in seconds. For example, 30 becomes a 30000 ms wait.
-                process.WaitForExit(1000 * converter.TimeOut);
-
-                // Still running here means the wait ran out before the process exited.
-                if (!process.HasExited)
-                {
-                    _logger.Error(string.Format("Converter process did not exit during {0} sec timeout", converter.TimeOut));
-                    throw new InvalidOperationException(string.Format("Converter process did not exit during {0} sec timeout", converter.TimeOut));
-                }
-
-                if (process.ExitCode != 0)
-                {
-                    var errorMessage = string.Format("Converter: conversion failed with code: {0}", process.ExitCode);
-                    _logger.Error(errorMessage + Environment.NewLine + process.StandardError.ReadToEnd());
-                    throw new InvalidOperationException(errorMessage);
-                }
-
-                if (processStartInfo.RedirectStandardOutput)
-                {
-                    _logger.Info("Converter: output\n\r" +
-                                 process.StandardOutput.ReadToEnd());
-                }
-
-                _logger.Info("Converter: conversion done");
-
-                return outputPath;
             }
             catch (Exception e)
             {
