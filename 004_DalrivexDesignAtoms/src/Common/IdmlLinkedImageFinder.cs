@@ -44,7 +44,7 @@ namespace Dalrivex.DesignAtoms.Common
             if (linkedStream != null)
                 return linkedStream;
 
-            var pathParts = (string.IsNullOrEmpty(rootPath) ? normLinkedImagePath : normLinkedImagePath.Replace(rootPath, "")).Split('\\');
+            var pathParts = (string.IsNullOrEmpty(rootPath) ? normLinkedImagePath : normLinkedImagePath.Substring(rootPath.Length)).Split('\\');
             
             // The loop stops at i = 1, so the shortest sub-path tried here has two parts. The bare
             // file name was already tried above.
