@@ -52,11 +52,14 @@ namespace Dalrivex.DesignAtoms.Common
 
         private ICache<RgbColor> GetCache(string profileId)
         {
-            // Unlocked fast path; the check is repeated under the lock so two threads cannot both
+            // Locked fast path; the check is repeated under the lock so two threads cannot both
             // add the same profile.
-            if (_caches.ContainsKey(profileId))
+            lock (_caches)
             {
-                return _caches[profileId];
+                if (_caches.ContainsKey(profileId))
+                {
+                    return _caches[profileId];
+                }
             }
 
             lock (_caches)
