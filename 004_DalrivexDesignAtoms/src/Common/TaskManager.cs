@@ -62,7 +62,12 @@ namespace Dalrivex.DesignAtoms.Common
     private void OnOuterTaskCompleted(string key, Task<Task<T>> obj)
     {
       // The entry is removed only after the inner task finishes, so callers arriving meanwhile
-      // share it.
+      // share it; if the delegate itself failed, the entry is removed at once.
+      if (obj.Status != TaskStatus.RanToCompletion)
+      {
+        TryRemoveTask(key);
+        return;
+      }
       obj.Result.ContinueWith(innerTask =>
       {
         OnInnerTaskCompleted(key, innerTask);
