@@ -98,17 +98,17 @@ namespace Dalrivex.DesignAtoms.Configuration
         {
             // Color profile paths are re-read on every access and are not cached, unlike the flags
             // below.
-            get { return _applicationEnvironment.GetAbsolutePath(GetParameter("ColorProfilesDirectory"), GetParameter("GrayscaleColorProfileFileName")); }
+            get { return _applicationEnvironment.GetAbsolutePath(GetParameter("ColorProfilesDirectory") ?? "~/Resources/ColorProfiles", GetParameter("GrayscaleColorProfileFileName")); }
         }
 
         public string RgbColorProfileFileName
         {
-            get { return _applicationEnvironment.GetAbsolutePath(GetParameter("ColorProfilesDirectory"), GetParameter("RgbColorProfileFileName")); }
+            get { return _applicationEnvironment.GetAbsolutePath(GetParameter("ColorProfilesDirectory") ?? "~/Resources/ColorProfiles", GetParameter("RgbColorProfileFileName")); }
         }
 
         public string CmykColorProfileFileName
         {
-            get { return _applicationEnvironment.GetAbsolutePath(GetParameter("ColorProfilesDirectory"), GetParameter("CmykColorProfileFileName")); }
+            get { return _applicationEnvironment.GetAbsolutePath(GetParameter("ColorProfilesDirectory") ?? "~/Resources/ColorProfiles", GetParameter("CmykColorProfileFileName")); }
         }
 
         /// <summary>
