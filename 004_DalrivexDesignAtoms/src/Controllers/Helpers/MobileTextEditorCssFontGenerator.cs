@@ -172,11 +172,10 @@ namespace Dalrivex.DesignAtoms.Controllers.Helpers
                         continue;
                 }
 
-                // Every entry gets a trailing comma except the one in the last position of
-                // FileNames.
-                var delimiter = filesCounter < filesCount ? "," : "";
+                // Every entry is preceded by a comma except the first one written to src.
+                var delimiter = sb.Length > 0 ? "," : "";
 
-                sb.Append($" url(\"{fontUrl}\") format(\"{format}\"){delimiter}");
+                sb.Append($"{delimiter} url(\"{fontUrl}\") format(\"{format}\")");
             }
 
             return sb.ToString();
