@@ -129,8 +129,8 @@ namespace Dalrivex.DesignAtoms.Controllers
             var count = 0;
             var total = requestedFont.FileNames.Count;
 
-            // The separator is added from the position among all files, so a skipped unknown
-            // extension on the last file leaves a trailing semicolon after the previous entry.
+            // Every entry but the first one written is preceded by a comma, so a skipped unknown
+            // extension leaves no stray separator.
             foreach (var fontFile in requestedFont.FileNames)
             {
                 count++;
@@ -157,8 +157,8 @@ namespace Dalrivex.DesignAtoms.Controllers
                         continue;
                 }
 
-                var suffix = count < total ? ";" : "";
-                result.Append(" url(\"" + url + "\") format(\"" + format + "\")" + suffix);
+                var prefix = result.Length > 0 ? "," : "";
+                result.Append(prefix + " url(\"" + url + "\") format(\"" + format + "\")");
             }
             return result.ToString();
         }
