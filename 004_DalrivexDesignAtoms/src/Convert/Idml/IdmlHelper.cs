@@ -28,7 +28,7 @@ namespace Dalrivex.DesignAtoms.Convert.Idml
                 var result = new List<string>();
 
                 string documentUrl = Path.GetDirectoryName(filePath);
-                if (documentUrl == null)
+                if (string.IsNullOrEmpty(documentUrl))
                     return null;
                 // Walks the item tree breadth-first, so images nested inside groups are found too.
                 Queue<SpreadItem> queue = new Queue<SpreadItem>(idmlReader.Spreads.SelectMany(x => x.Items));
