@@ -113,6 +113,8 @@ namespace Dalrivex.DesignAtoms.Convert.Idml
         private static string RemoveFirstSpanStyles(string formattedText, TextStory story)
         {
             var firstParagraph = GetFirstParagraph(story);
+            if (firstParagraph == null)
+                return formattedText;
             var spanHtmlTag = Regex.Match(firstParagraph.FormattedText, "<span\\b[^>]*>");
             if (!spanHtmlTag.Success || !spanHtmlTag.Groups[0].Value.Contains("style"))
                 return formattedText;
@@ -133,11 +135,11 @@ namespace Dalrivex.DesignAtoms.Convert.Idml
             // A zero baseline shift or leading (within 0.0001) is left out of the style.
             if (!Model.Math.Utils.EqualsOfFloatNumbers(0, span.BaselineShift, FloatPrecision))
             {
-                styleString += $"baseline-shift:{span.BaselineShift}pt;";
+                styleString += $"baseline-shift:{span.BaselineShift.ToString(CultureInfo.InvariantCulture)}pt;";
             }
             if (!Model.Math.Utils.EqualsOfFloatNumbers(0, span.Leading, FloatPrecision))
             {
-                styleString += $"leading:{span.Leading}pt;";
+                styleString += $"leading:{span.Leading.ToString(CultureInfo.InvariantCulture)}pt;";
             }
             styleString += "\" ";
             // A plain string replace, so identical opening tags in later paragraphs are rewritten
