@@ -1530,6 +1530,7 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
                     {
                         _logger.ErrorExt(exc, $"Unable to extract source from frame {psdSmartFrame2.Name}. An empty ImageItem will be created.");
                         fileId = null;
+                        item = item ?? new ImageItem { Opacity = psdSmartFrame2.Opacity };
                     }
                     else
                     {
