@@ -58,5 +58,18 @@ namespace Dalrivex.DesignAtoms.Convert
 
             return this.Equals((StateSurfaceTemplate)obj);
         }
+
+        public override int GetHashCode()
+        {
+            if (this.State != null)
+            {
+                unchecked
+                {
+                    return (this.State.Product.GetHashCode() * 397) ^ this.Surface.GetHashCode();
+                }
+            }
+
+            return base.GetHashCode();
+        }
     }
 }
