@@ -372,7 +372,10 @@ namespace Dalrivex.DesignAtoms.Convert
                                 templateConfigShortcuts);
                             var surface = result.Item1;
                             var imageF = result.Item2;
-                            missingFonts.AddUnique(result.Item3);
+                            lock (missingFonts)
+                            {
+                                missingFonts.AddUnique(result.Item3);
+                            }
                             ApplyBaseTemplateParameters(surface, surfaceParam);
                             lock (surfaces)
                             {
