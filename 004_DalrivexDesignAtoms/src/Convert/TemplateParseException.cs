@@ -6,8 +6,8 @@ namespace Dalrivex.DesignAtoms.Convert
     {
         public string DesignName { get; set; }
         /// <summary>
-        /// This hides Exception.InnerException, and the base constructor never receives the inner
-        /// error, so code holding this as a plain Exception sees a null InnerException.
+        /// This hides Exception.InnerException; the base constructor also receives the inner
+        /// error, so code holding this as a plain Exception sees the same InnerException.
         /// </summary>
         public Exception InnerException { get; set; }
 
@@ -21,9 +21,9 @@ namespace Dalrivex.DesignAtoms.Convert
         }
 
         /// <summary>
-        /// The inner error is kept only in the property above.
+        /// The inner error is kept in the property above and passed to the base constructor.
         /// </summary>
-        public TemplateParseException(string message, string designName, Exception innerException) : base(message)
+        public TemplateParseException(string message, string designName, Exception innerException) : base(message, innerException)
         {
             DesignName = designName;
             InnerException = innerException;
