@@ -28,8 +28,8 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
         }
 
         /// <summary>
-        /// Each entry is handled in turn, so a duplicate or non-seekable stream throws partway,
-        /// after earlier entries have already been copied.
+        /// Each entry is handled in turn, so a duplicate name throws partway, after earlier entries
+        /// have already been copied.
         /// </summary>
         public StreamTemplateStorage(Dictionary<string, Stream> streams) : this()
         {
@@ -125,23 +125,24 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
         }
 
         /// <summary>
-        /// The stream is rewound before it is copied, so Length is read after the copy; the
+        /// A seekable stream is rewound before it is copied, and Length is taken from the copy; the
         /// recorded date is the time of loading, not a file date.
         /// </summary>
         private void HandleInputStream(string name, Stream stream)
         {
             TryToSetPosition(stream);
-            _imageStreams.Add(name, new StreamHolder(stream));
-            _imageMetadata.Add(new TemplateImageMetadata(name, stream.Length, DateTime.UtcNow));
+            var holder = new StreamHolder(stream);
+            _imageStreams.Add(name, holder);
+            _imageMetadata.Add(new TemplateImageMetadata(name, holder.Length, DateTime.UtcNow));
         }
 
         /// <summary>
-        /// A stream already at position zero is accepted even if it cannot seek; any other position
-        /// requires CanSeek, or NotSupportedException is thrown.
+        /// A stream that cannot seek is read from where it stands; a seekable stream is rewound to
+        /// position zero.
         /// </summary>
         private static void TryToSetPosition(Stream stream)
         {
-            if (stream.Position == 0)
+            if (!stream.CanSeek || stream.Position == 0)
             {
                 return;
             }
@@ -159,6 +160,8 @@ namespace Dalrivex.DesignAtoms.Convert.TemplateStorage
         {
             private readonly MemoryStream _stream;
             private readonly object _streamLocker = new object();
+
+            public long Length => _stream.Length;
 
             public StreamHolder(Stream stream)
             {
