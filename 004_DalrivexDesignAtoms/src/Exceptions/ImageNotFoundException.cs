@@ -68,7 +68,7 @@ namespace Dalrivex.DesignAtoms.Exceptions
         /// <param name="itemName">The item name</param>
         /// <param name="imagePath">The image path</param>
         public ItemDataImageNotFoundException(string itemName, string message, string imagePath)
-            : base(itemName, message, imagePath, null)
+            : base(itemName, imagePath, message, null)
         {
         }
     }
