@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Threading.Tasks;
 using Dalrivex.DesignAtoms.Canvas;
 using Dalrivex.DesignAtoms.Canvas.ItemHandlers;
@@ -259,11 +260,12 @@ namespace Dalrivex.DesignAtoms
 			ApplyBorderWidth(placeholder);
 			ApplyBorderColor(placeholder);
 			ApplyFillColor(placeholder);
-			// The content is visited again only when new content was supplied, so the remaining
-			// data also lands on the freshly built inner item.
+			// The content is visited again only when new content was supplied, so the nested
+			// content data lands on the freshly built inner item.
 			if (_itemData.Content != null && placeholder.Content != null)
 			{
-				await placeholder.Content.Accept(this).ConfigureAwait(false);
+				var contentHandler = new ItemDataHandler(_itemData.Content, _configuration, _imageLoader, _itemHandlerFactory, _remoteImageLoader, _fileCacheImageParamsReader, _userImagesProvider, _publicImagesProvider, _sessionContext);
+				await placeholder.Content.Accept(contentHandler).ConfigureAwait(false);
 			}
 		}
 
@@ -293,7 +295,7 @@ namespace Dalrivex.DesignAtoms
 				return;
 			}
 
-			for (int i = 0; i < _itemData.ClipartColors.Length; i++)
+			for (int i = 0; i < Math.Min(_itemData.ClipartColors.Length, clipartItem.ColorGroups.Count()); i++)
 			{
 				string colorStr = _itemData.ClipartColors[i];
 				if (colorStr == null)
@@ -883,7 +885,8 @@ namespace Dalrivex.DesignAtoms
 			var image = placeholder.Content as ImageItem;
 			// Content and frames are scaled along with the placeholder; frames use the
 			// placeholder's factors, not their own target size.
-			ApplySize(image);
+			if (image != null)
+				ApplySize(image);
 
 			if (placeholder.TopFrames != null)
 			{
@@ -950,7 +953,8 @@ namespace Dalrivex.DesignAtoms
 			placeholder.Transform.Translate(dx, dy);
 
 			var image = placeholder.Content as ImageItem;
-			ApplyLocation(image);
+			if (image != null)
+				ApplyLocation(image);
 
 			if (placeholder.TopFrames != null)
 			{
