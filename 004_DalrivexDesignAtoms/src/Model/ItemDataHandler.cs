@@ -255,7 +255,8 @@ namespace Dalrivex.DesignAtoms.Model
             ApplyFillColor(placeholder);
 
             if (_itemData.Content != null)
-                placeholder.Content?.Accept(new ItemDataHandler(_configuration, _fileCache, _imageLoader, _itemHandlerFactory, _remoteImageLoader, _fileCacheImageParamsReader, _itemData.Content));
+                placeholder.Content?.Accept(new ItemDataHandler(_configuration, _fileCache, _imageLoader, _itemHandlerFactory, _remoteImageLoader, _fileCacheImageParamsReader, _itemData.Content,
+                    _publicGalleryFolderPath, _userGalleryFolderPath));
         }
 
         public override void Visit(ShapeItem shape)
@@ -277,7 +278,7 @@ namespace Dalrivex.DesignAtoms.Model
             if (_itemData.ClipartColors == null)
                 return;
 
-            for (var i = 0; i < _itemData.ClipartColors.Length; ++i)
+            for (var i = 0; i < Math.Min(_itemData.ClipartColors.Length, clipartItem.ColorGroups.Count()); ++i)
             {
                 var color = _itemData.ClipartColors[i];
                 if (color == null)
@@ -588,7 +589,7 @@ namespace Dalrivex.DesignAtoms.Model
 
             if (imagePath.StartsWith("public:"))
             {
-                var path = Path.Combine(_publicGalleryFolderPath, imagePath.Replace("public:", ""));
+                var path = GetGalleryFilePath(_publicGalleryFolderPath, imagePath.Replace("public:", ""));
                 if (File.Exists(path))
                 {
                     imageLocation = path;
@@ -596,7 +597,7 @@ namespace Dalrivex.DesignAtoms.Model
             }
             else if (imagePath.StartsWith("user:"))
             {
-                var path = Path.Combine(_userGalleryFolderPath, imagePath.Replace("user:", ""));
+                var path = GetGalleryFilePath(_userGalleryFolderPath, imagePath.Replace("user:", ""));
                 if (File.Exists(path))
                 {
                     imageLocation = path;
@@ -634,6 +635,13 @@ namespace Dalrivex.DesignAtoms.Model
 
                 image.Source = new ImageItem.ImageSource(id, cci.Width, cci.Height, vectorContentSupported);
             }
+        }
+
+        private static string GetGalleryFilePath(string galleryFolderPath, string relativePath)
+        {
+            var root = Path.GetFullPath(Path.Combine(galleryFolderPath ?? string.Empty, ".")).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            var path = Path.GetFullPath(Path.Combine(root, relativePath));
+            return path.StartsWith(root, StringComparison.Ordinal) ? path : null;
         }
 
         private void ApplyOpacity(PlaceholderItem placeholder)
