@@ -150,7 +150,7 @@ namespace Dalrivex.DesignAtoms.Model
 			{
                 // When cropping to the bleed line, the slug is part of the proof, so its margins
                 // are hashed only in that case.
-                if (!Margin.IsEmpty(printArea.Bleed) && string.Equals(proofRendering.CropSafetyLineName, PrintArea.BleedSafetyLineName, StringComparison.CurrentCultureIgnoreCase))
+                if (!Margin.IsEmpty(printArea.Slug) && string.Equals(proofRendering.CropSafetyLineName, PrintArea.BleedSafetyLineName, StringComparison.CurrentCultureIgnoreCase))
 				{
 					cacheBytes.AddRange(printArea.Slug.GetBytes());
 				}
