@@ -165,9 +165,17 @@ namespace Dalrivex.DesignAtoms.Model
                 else if ((watermarkImageConfig.StorageId != null)
                     && _fileCache.FileExists(watermarkImageConfig.StorageId))
                 {
-                    // This branch leaves the width and height at 0, so the size checks below work
-                    // with zero dimensions.
+                    // The size is read from the cached file, without the upscale factor.
                     imageSource = new ImageItem.ImageSource(watermarkImageConfig.StorageId, 0);
+
+                    using (var cacheStream = _fileCache.GetReadStream(watermarkImageConfig.StorageId))
+                    using (var imageReader = new CcImageReader(cacheStream))
+                    {
+                        imageWidth = Model.Math.Utils.ConvertPixelsToPoints(
+                            imageReader.DpiX, imageReader.Width);
+                        imageHeight = Model.Math.Utils.ConvertPixelsToPoints(
+                            imageReader.DpiY, imageReader.Height);
+                    }
                 }
                 else
                  if (watermarkImageConfig.Name != null)
