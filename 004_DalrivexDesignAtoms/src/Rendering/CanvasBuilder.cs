@@ -156,7 +156,7 @@ namespace Dalrivex.DesignAtoms.Rendering
             // у всех печатаемых областей, если не задана конкретная поверхность (printArea)
             if (printArea == null && settings.IncludeCropMarks)
             {
-                foreach (PrintArea pa in surface.PrintAreas)
+                foreach (PrintArea pa in surface.PrintAreas.Where(x => x.CropMarks != null))
                 {
                     containers.AddRange(GetCropMarkContainers(pa));
                 }
