@@ -84,10 +84,10 @@ namespace Dalrivex.DesignAtoms.Rendering
         }
 
         /// <summary>
-        /// Brushes and pens are left untouched unless opacity, profile stripping, spot conversion
-        /// or a full destination color setup gives something to do.
+        /// Brushes and pens are left untouched unless single-ink output, opacity, profile stripping,
+        /// spot conversion or a full destination color setup gives something to do.
         /// </summary>
-        private bool NeedToProcess => _opacity < 1f || _pdfRenderDeviceProfileEnabled || _convertSpotColor || (_colorSettings != null && _destinationPixelFormat.HasValue);
+        private bool NeedToProcess => _singleColorTargetContainer || _opacity < 1f || _pdfRenderDeviceProfileEnabled || _convertSpotColor || (_colorSettings != null && _destinationPixelFormat.HasValue);
 
         private void ProcessTextItem(TextItem textItem)
         {
@@ -123,6 +123,7 @@ namespace Dalrivex.DesignAtoms.Rendering
             if (bitmap.PixelFormat.IsSpot)
             {
                 bitmap.ColorManagement.Convert(_pixelFormat.ToGm());
+                sourcePixelFormat = bitmap.PixelFormat.ToModel();
             }
             else
             {
@@ -152,12 +153,12 @@ namespace Dalrivex.DesignAtoms.Rendering
                 }
             }
 
-            if (IsColorConversionRequired(bitmap.PixelFormat.ToModel(), bitmap.ColorProfile))
+            if (IsColorConversionRequired(sourcePixelFormat, bitmap.ColorProfile))
             {
                 var colorSpace = bitmap.PixelFormat.ColorSpace;
                 if (colorSpace == GraphicsMill.ColorSpace.Rgb || colorSpace == GraphicsMill.ColorSpace.Cmyk)
                 {
-                    converter = GetColorConverter(bitmap.PixelFormat.ToModel(), bitmap.ColorProfile);
+                    converter = GetColorConverter(sourcePixelFormat, bitmap.ColorProfile);
                     converter.AddTo(transforms);
                 }
                 else
