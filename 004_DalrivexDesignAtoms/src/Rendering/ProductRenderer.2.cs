@@ -367,13 +367,12 @@ namespace Dalrivex.DesignAtoms.Rendering
         /// <param name="maxSize">Maximum allowed size of the output image.</param>
         /// <param name="resizeMode">The way the image will be resized.</param>
         /// <returns>The <see cref="Task"/>.</returns>
-        public Task RenderProof(Stream stream, Surface surface, RenderingConfig renderingConfig, System.Drawing.Size? maxSize, ResizeMode? resizeMode)
+        public async Task RenderProof(Stream stream, Surface surface, RenderingConfig renderingConfig, System.Drawing.Size? maxSize, ResizeMode? resizeMode)
         {
-            // The task is returned, not awaited, so the context is disposed as soon as the call
-            // returns, possibly while rendering is still running.
+            // The task is awaited, so the context is disposed only after rendering has finished.
             using (var renderingContext = this.CreateRenderingContext())
             {
-                return this.RenderProof(renderingContext, stream, surface, renderingConfig, maxSize, resizeMode);
+                await this.RenderProof(renderingContext, stream, surface, renderingConfig, maxSize, resizeMode).ConfigureAwait(false);
             }
         }
 
@@ -387,13 +386,13 @@ namespace Dalrivex.DesignAtoms.Rendering
         /// <param name="maxSize">Maximum allowed size of the output image.</param>
         /// <param name="resizeMode">The way the image will be resized.</param>
         /// <returns>The value of task that represents name of the image file that was rendered.</returns>
-        public Task<string> RenderProof(Surface surface, RenderingConfig renderingConfig, System.Drawing.Size? maxSize, ResizeMode? resizeMode)
+        public async Task<string> RenderProof(Surface surface, RenderingConfig renderingConfig, System.Drawing.Size? maxSize, ResizeMode? resizeMode)
         {
-            // The task is returned without awaiting, so the context is disposed before the
-            // returned task completes.
+            // The task is awaited, so the context is disposed only after the rendering task
+            // completes.
             using (var renderingContext = this.CreateRenderingContext())
             {
-                return this.RenderProof(renderingContext, surface, renderingConfig, maxSize, resizeMode);
+                return await this.RenderProof(renderingContext, surface, renderingConfig, maxSize, resizeMode).ConfigureAwait(false);
             }
         }
 
