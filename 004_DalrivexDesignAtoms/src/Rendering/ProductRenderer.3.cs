@@ -139,7 +139,7 @@ namespace Dalrivex.DesignAtoms.Rendering
             var dpi = CalculateProofImageDpi(ref maxSize, ref resizeMode, renderBounds, false, out var keyForCaching);
 
             // The proof background colour depends on the proof file format.
-            var backgroundColor = GetProofImageBackgroundColor(renderingConfig.GetSurfaceConfig(_mergeUtil, surface).ProofImage!.FileFormat!.Value);
+            var backgroundColor = GetProofImageBackgroundColor(proofConfig.FileFormat!.Value);
 
             var workspaceTransformParams = new WorkspaceTransformParams
             {
