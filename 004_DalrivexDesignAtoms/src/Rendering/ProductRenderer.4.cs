@@ -680,12 +680,12 @@ namespace Dalrivex.DesignAtoms.Rendering
                         printArea.X - renderBounds.X);
                 case RotationType.Rotate180:
                     return new PointF(
-                        printArea.X,
+                        renderBounds.X + renderBounds.Width - printArea.X - printArea.Width,
                         renderBounds.Y + renderBounds.Height - printArea.Y - printArea.Height);
                 case RotationType.Rotate270:
                     return new PointF(
                         printArea.Y - renderBounds.Y,
-                        printArea.X - renderBounds.X);
+                        renderBounds.X + renderBounds.Width - printArea.X - printArea.Width);
                 default:
                     return new PointF(
                         printArea.X - renderBounds.X,
