@@ -160,7 +160,7 @@ namespace Dalrivex.DesignAtoms.Rendering
             {
                 foreach (var itemHandler in ch)
                 {
-                    itemHandler.Permissions.NoPrint = true;
+                    itemHandler.Permissions.NoPrint = false;
                 }
             }
         }
