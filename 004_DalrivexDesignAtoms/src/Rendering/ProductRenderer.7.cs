@@ -21,7 +21,7 @@ namespace Dalrivex.DesignAtoms.Rendering
         public async Task RenderProductSurfacesToPDFAsync(Product product, RenderingConfig renderingConfig, IRenderingContext renderingContext, string fileName, Size? maxSize, IEnumerable<int> surfaceIndexes,
             ResizeMode? resizeMode, WatermarkConfiguration watermarkConfig)
         {
-            var imageWriter = this._fileFormatManager.OpenWriter(fileName + ".pdf"); 
+            using (var imageWriter = this._fileFormatManager.OpenWriter(fileName + ".pdf"))
             {
                 // The writer opened for a ".pdf" name is expected to be a PdfWriter; the cast
                 // throws otherwise.
