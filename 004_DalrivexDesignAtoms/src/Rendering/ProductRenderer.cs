@@ -554,6 +554,7 @@ namespace Dalrivex.DesignAtoms.Rendering
         {
             using var resultStream = new MemoryStream();
             await RenderHiRes(resultStream, printArea, renderingConfig, notificationState).ConfigureAwait(false);
+            resultStream.Position = 0;
             return new Dalrivex.GraphicsMill.Bitmap(resultStream);
         }
 
