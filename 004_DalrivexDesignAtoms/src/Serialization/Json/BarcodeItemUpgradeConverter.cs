@@ -24,7 +24,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
 		{
             new UpgradeAlgorithm(new VersionPattern("3.1.*", "4.3.8"), "4.3.9", UpgradeVersion31),
 			new UpgradeAlgorithm(new VersionPattern("4.3.9", "4.*.*"), "5.0.0", UpgradeToVersion5),
-			new UpgradeAlgorithm(new VersionPattern("5.0.1", "6.4.*"), "6.5.0", UpgradeToVersion65)
+			new UpgradeAlgorithm(new VersionPattern("5.0.0", "6.4.*"), "6.5.0", UpgradeToVersion65)
 		};
 
 		protected override List<UpgradeAlgorithm> UpgradeAlgorithms => _upgradeAlgorithms;
@@ -194,8 +194,8 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
 
                 if (newBarcodeData.BarcodeFormat == Model.Items.WritableBarcodeFormat.PDF_417)
                 {
-                    // PDF417 content is cut to at most 48 characters in the same way.
-                    serializedData = serializedData.Substring(0, 48);
+                    // PDF417 content is cut to at most 48 characters; shorter content is kept whole.
+                    serializedData = serializedData.Substring(0, Math.Min(48, serializedData.Length));
                     newBarcodeData.BarcodeValue = serializedData;
                 }
 
