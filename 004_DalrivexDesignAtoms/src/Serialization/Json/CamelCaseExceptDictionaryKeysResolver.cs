@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Reflection;
 using Dalrivex.DesignAtoms.Model;
@@ -19,9 +20,18 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
     {
         private readonly ILifetimeScope _lifetimeScope;
 
+        // Contracts hold creators bound to this instance's lifetime scope, so they are cached per instance.
+        private readonly ConcurrentDictionary<Type, JsonContract> _contractCache =
+            new ConcurrentDictionary<Type, JsonContract>();
+
         public CamelCaseExceptDictionaryKeysResolver(ILifetimeScope lifetimeScope)
         {
             _lifetimeScope = lifetimeScope;
+        }
+
+        public override JsonContract ResolveContract(Type type)
+        {
+            return _contractCache.GetOrAdd(type, CreateContract);
         }
 
         protected override JsonObjectContract CreateObjectContract(Type objectType)
