@@ -64,9 +64,9 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
                 };
                 if (jo.TryGetValue("sepiaAlgorithm", out var sepiaToken))
                 {
-                    if (sepiaToken.HasValues)
+                    if (sepiaToken.Type != JTokenType.Null && sepiaToken.Type != JTokenType.Undefined)
                     {
-                        result.SepiaAlgorithm = sepiaToken.Value<SepiaAlgorithm>();
+                        result.SepiaAlgorithm = sepiaToken.ToObject<SepiaAlgorithm>(serializer);
                     }
                 }
                 return result;
