@@ -24,8 +24,6 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
         {
             var logMsg = $@"{nameof(GroupItemsConverter)}.{nameof(WriteJson)}";
             _logger.TraceExt($"{logMsg} start", methodName: nameof(WriteJson));
-            // write json direct
-            serializer.Serialize(writer, value);
             // without this converter
             serializer.Converters.Remove(this);
             try
