@@ -11,7 +11,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
     {
         /// <summary>
         /// Ordered chain: each entry upgrades JSON whose version lies in the pattern range and
-        /// stamps the target version; 5.19.x has no step and is left untouched.
+        /// stamps the target version.
         /// </summary>
         private static readonly List<ModelComponentUpgradeConverter.UpgradeAlgorithm>
             _upgradeAlgorithms = new List<ModelComponentUpgradeConverter.UpgradeAlgorithm>()
@@ -42,7 +42,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
                     UpgradeToVersion51
                 ),
                 new ModelComponentUpgradeConverter.UpgradeAlgorithm(
-                    new ModelComponentUpgradeConverter.VersionPattern("5.20.0", "6.1.1"),
+                    new ModelComponentUpgradeConverter.VersionPattern("5.19.0", "6.1.1"),
                     "6.1.2",
                     UpgradeToVersion612
                 ),
