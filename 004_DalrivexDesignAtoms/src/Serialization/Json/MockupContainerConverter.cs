@@ -13,8 +13,6 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
     {
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
-            // write json direct
-            serializer.Serialize(writer, value);
             // without this converter
             serializer.Converters.Remove(this);
             try
