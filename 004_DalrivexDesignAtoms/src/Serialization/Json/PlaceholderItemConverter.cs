@@ -51,6 +51,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
                     placeholder.TopFrames?.ForEach(contentItem =>
                     {
                         var contentJObject = JObject.FromObject(contentItem, serializer);
+                        contentJObject[_typePropertyName] = contentItem.Type;
                         (placeholderJObject[_topFramesPropertyName] as JArray)?.Add(contentJObject);
                     });
                 }
@@ -61,6 +62,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
                     placeholder.BottomFrames?.ForEach(contentItem =>
                     {
                         var contentJObject = JObject.FromObject(contentItem, serializer);
+                        contentJObject[_typePropertyName] = contentItem.Type;
                         (placeholderJObject[_bottomFramesPropertyName] as JArray)?.Add(contentJObject);
                     });
                 }
