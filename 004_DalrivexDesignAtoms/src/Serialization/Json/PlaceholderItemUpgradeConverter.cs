@@ -32,7 +32,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
                 new UpgradeAlgorithm(new VersionPattern("4.1.0", "4.2.11"), "4.2.12", UpgradeVersion41),
                 new UpgradeAlgorithm(new VersionPattern("4.3.0", "4.3.1"), "4.3.2", UpgradeVersion43),
                 new UpgradeAlgorithm(new VersionPattern("4.3.2", "4.*.*"), "5.0.0", UpgradeToVersion5),
-                new UpgradeAlgorithm(new VersionPattern("5.0.1", "6.4.*"), "6.5.0", UpgradeToVersion65)
+                new UpgradeAlgorithm(new VersionPattern("5.0.0", "6.4.*"), "6.5.0", UpgradeToVersion65)
             };
 
 
