@@ -60,8 +60,12 @@ namespace Dalrivex.DesignAtoms.Serialization.Json.Product
                 jObject[_itemsPropertyName] = null;
                 toReturn = jObject.ToObject<ClipartItem>(serializer);
                 toReturn.Items = GroupItemsConverter.DeserializeItemsList(this, serializer, itemsObject, _logger);
-                // A missing colorGroups key makes the indexer return null and this line throw.
-                toReturn.ColorGroups = jObject[_colorGroupsPropertyName].ToObject<List<ClipartItem.ColorGroup>>(serializer);
+                // A missing colorGroups key makes the indexer return null, so the groups are only read when present.
+                JToken colorGroupsToken = jObject[_colorGroupsPropertyName];
+                if (colorGroupsToken != null)
+                {
+                    toReturn.ColorGroups = colorGroupsToken.ToObject<List<ClipartItem.ColorGroup>>(serializer);
+                }
             }
             finally
             {
