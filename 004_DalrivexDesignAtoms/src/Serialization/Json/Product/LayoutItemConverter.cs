@@ -27,16 +27,20 @@ namespace Dalrivex.DesignAtoms.Serialization.Json.Product
             // This converter is taken off the serializer so FromObject does not call back into it
             // for the same LayoutItem. The settings converter is added only for this call, and the
             // finally block restores both.
-            serializer.Converters.Remove(this);
-            serializer.Converters.Add(_layoutSettingsConverter);
+            var hadThis = serializer.Converters.Remove(this);
+            var addedSettings = !serializer.Converters.Contains(_layoutSettingsConverter);
+            if (addedSettings)
+                serializer.Converters.Add(_layoutSettingsConverter);
             try
             {
                 json = JObject.FromObject(layoutItem, serializer);
             }
             finally
             {
-                serializer.Converters.Remove(_layoutSettingsConverter);
-                serializer.Converters.Add(this);
+                if (addedSettings)
+                    serializer.Converters.Remove(_layoutSettingsConverter);
+                if (hadThis)
+                    serializer.Converters.Add(this);
             }
 
             // "$type" is always set from the item's Type, overwriting whatever FromObject
@@ -45,14 +49,15 @@ namespace Dalrivex.DesignAtoms.Serialization.Json.Product
 
             // This converter is passed to the items helper directly and kept off the serializer
             // while child items are written. It is re-added even if writing fails.
-            serializer.Converters.Remove(this);
+            var hadThisForItems = serializer.Converters.Remove(this);
             try
             {
                 json[_itemsPropertyName] = GroupItemsConverter.SerializeItemsList(this, serializer, layoutItem.Items);
             }
             finally
             {
-                serializer.Converters.Add(this);
+                if (hadThisForItems)
+                    serializer.Converters.Add(this);
             }
             json.WriteTo(writer);
         }
@@ -72,8 +77,10 @@ namespace Dalrivex.DesignAtoms.Serialization.Json.Product
             }
 
             LayoutItem result;
-            serializer.Converters.Remove(this);
-            serializer.Converters.Add(_layoutSettingsConverter);
+            var hadThis = serializer.Converters.Remove(this);
+            var addedSettings = !serializer.Converters.Contains(_layoutSettingsConverter);
+            if (addedSettings)
+                serializer.Converters.Add(_layoutSettingsConverter);
             try
             {
                 // Items are lifted out and nulled so ToObject does not bind them. They are then
@@ -85,8 +92,10 @@ namespace Dalrivex.DesignAtoms.Serialization.Json.Product
             }
             finally
             {
-                serializer.Converters.Remove(_layoutSettingsConverter);
-                serializer.Converters.Add(this);
+                if (addedSettings)
+                    serializer.Converters.Remove(_layoutSettingsConverter);
+                if (hadThis)
+                    serializer.Converters.Add(this);
             }
 
             return result;
