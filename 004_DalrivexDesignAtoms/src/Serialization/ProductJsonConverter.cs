@@ -127,7 +127,7 @@ namespace Dalrivex.DesignAtoms.Serialization
 
         private JsonSerializer CreateSerializer()
         {
-            var jsonSerializer = JsonSerializer.CreateDefault(_jsonSerializerSettings ?? JsonConvert.DefaultSettings());
+            var jsonSerializer = JsonSerializer.CreateDefault(_jsonSerializerSettings ?? JsonConvert.DefaultSettings?.Invoke());
             jsonSerializer.TypeNameHandling = TypeNameHandling.Auto;
             jsonSerializer.NullValueHandling = NullValueHandling.Ignore;
             foreach (var converter in GetConverters(_configuration, _fileCache, _serializationStorage,
