@@ -76,7 +76,7 @@ namespace Dalrivex.DesignAtoms.Serialization
 			{
 				// Positions are captured only for the debug log of how many bytes the package
 				// added to the stream.
-				var startPos = outStream.Position;
+				var startPos = outStream.CanSeek ? outStream.Position : -1;
 				_logger.TraceExt("begin ...");
 				// The archive must be disposed before the end position is read, so that the logged
 				// length covers everything the archive writes on close.
@@ -100,7 +100,7 @@ namespace Dalrivex.DesignAtoms.Serialization
 					SerializeCustomData(state, stateStorage);
 				}
 
-				var endPos = outStream.Position;
+				var endPos = outStream.CanSeek ? outStream.Position : -1;
 				_logger.DebugExt($"Serialized state to stream. Position at start: {startPos}, at end: {endPos}, length: {endPos-startPos}");
 			}
 			catch (Exception ex)
@@ -250,6 +250,8 @@ namespace Dalrivex.DesignAtoms.Serialization
 
 			foreach (var item in index)
 			{
+				if (!stateStorage.FileExists($@"CustomData/{item.Name}"))
+					continue;
 				var data = ReadCustomStateFile(item.Name, item.Type, stateStorage);
 				result.Add(item.Name, data);
 			}
