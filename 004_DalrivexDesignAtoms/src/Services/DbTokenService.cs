@@ -111,10 +111,10 @@ namespace Dalrivex.DesignAtoms.Services
                 using (var db = new CcDbContext())
                 {
                     var tt = db.Tokens.FirstOrDefault(x => x.TokenId == token.TokenId);
-                    if (tt != null)
+                    if (tt != null && token.OriginalSeconds > 0)
                     {
-                        // With OriginalSeconds of 0 (never-expiring token) this sets expiry to
-                        // now, ending the token's life.
+                        // Tokens with OriginalSeconds of 0 never expire, so their expiry is kept
+                        // as is.
                         tt.ExpireTime = DateTime.Now.AddSeconds(token.OriginalSeconds);
                         db.SaveChanges();
                     }
