@@ -177,7 +177,7 @@ namespace Dalrivex.DesignAtoms.Services.Fonts
         {
             string pathToFonts = CombineWithFontDirectory(path);
 
-            return await GetFontFilesAsync(pathToFonts, includeSubfolders).ConfigureAwait(false);
+            return await GetFontFilesAsync(path, includeSubfolders).ConfigureAwait(false);
         }
 
         public Task<IEnumerable<string>> GetFontFilesAsync(string path, bool includeSubfolders)
