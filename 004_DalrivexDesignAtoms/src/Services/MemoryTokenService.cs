@@ -326,8 +326,23 @@ namespace Dalrivex.DesignAtoms.Services
                 {
                     _logger.InfoExt("Updating tokens in storage begin");
                     // The pending items have already been drained, so if Update throws they are
-                    // lost rather than retried. The catch below only logs the error.
-                    _storage.Update(tokensToUpdate, tokensToDelete);
+                    // queued again for the next flush before the catch below logs the error.
+                    try
+                    {
+                        _storage.Update(tokensToUpdate, tokensToDelete);
+                    }
+                    catch
+                    {
+                        foreach (var token in tokensToUpdate.Where(t => _tokensByTokenId.ContainsKey(t.TokenId)))
+                        {
+                            _tokensToUpdate.TryAdd(token.TokenId, token);
+                        }
+                        foreach (var tokenId in tokensToDelete)
+                        {
+                            _tokensToDelete.Add(tokenId);
+                        }
+                        throw;
+                    }
                     _logger.InfoExt("Updating tokens in storage end");
                 }
 
