@@ -182,6 +182,9 @@ namespace Dalrivex.DesignAtoms.Services.RemoteImageLoader {
         private void OnRequestTaskComplete(bool isHeadRequest, Uri uri, Stream stream, WebImageMetadata metadata) {
             if (!isHeadRequest) {
                 this.UpdateImageInCache(stream, uri);
+            } else if (this._fileCache.FileExists(this.GetImageUrlCacheName(uri))
+                && !object.Equals(this.GetWebImageMetadataFromCache(uri), metadata)) {
+                return;
             }
 
             this.UpdateImageMetadataInCache(metadata, uri);
