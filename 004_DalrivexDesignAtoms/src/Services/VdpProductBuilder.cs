@@ -222,8 +222,14 @@ namespace Dalrivex.DesignAtoms.Services
             {
                 foreach (var surfaceName in surfaceBinding.SurfaceNames)
                 {
-                    // An unknown name yields null rather than throwing.
-                    yield return sourceProduct.Surfaces.FirstOrDefault(x => x.Name == surfaceName);
+                    // An unknown name throws a SurfaceBindingException.
+                    var surface = sourceProduct.Surfaces.FirstOrDefault(x => x.Name == surfaceName);
+                    if (surface == null)
+                    {
+                        throw new SurfaceBindingException(string.Format("Surfaces collection does not contain surface with name {0}", surfaceName));
+                    }
+
+                    yield return surface;
                 }
             }
 
