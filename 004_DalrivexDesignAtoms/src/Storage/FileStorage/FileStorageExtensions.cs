@@ -55,6 +55,7 @@ namespace Dalrivex.DesignAtoms.Storage.FileStorage
             }
 
             string fixedFilePath = null;
+            long startPosition = fileData.CanSeek ? fileData.Position : 0;
             if (externalConverter != null && externalConverter.CanConvertFormat(extension))
             {
                 fixedFilePath = externalConverter.Convert(fileData);
@@ -68,7 +69,11 @@ namespace Dalrivex.DesignAtoms.Storage.FileStorage
             {
                 return AddFixedFile(storage, ccLogger, fixedFilePath);
             }
-            // If conversion read the stream, its position may no longer be at the start here.
+            // If conversion read the stream, a seekable stream is returned to its starting position.
+            if (fileData.CanSeek)
+            {
+                fileData.Position = startPosition;
+            }
             return storage.AddFile(extension, fileData);
         }
 
