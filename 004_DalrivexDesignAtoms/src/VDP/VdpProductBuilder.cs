@@ -400,9 +400,14 @@ namespace Dalrivex.DesignAtoms.VDP
             {
                 foreach (var surfaceName in surfaceBinding.SurfaceNames)
                 {
-                    // A name with no matching surface yields null here rather than raising
-                    // SurfaceBindingException.
-                    yield return sourceProduct.Surfaces.FirstOrDefault(x => x.Name == surfaceName);
+                    // A name with no matching surface raises SurfaceBindingException.
+                    var namedSurface = sourceProduct.Surfaces.FirstOrDefault(x => x.Name == surfaceName);
+                    if (namedSurface == null)
+                    {
+                        throw new SurfaceBindingException(string.Format("Surfaces collection does not contain surface with name {0}", surfaceName));
+                    }
+
+                    yield return namedSurface;
                 }
             }
 
