@@ -66,7 +66,7 @@ namespace Dalrivex.DesignAtoms.VDP
             return RenderHiRes(product, data, null, renderingConfig);
         }
 
-        public Task<IList<string>> RenderHiRes(Product product, DataSet data, VdpOptions options, RenderingConfig renderingConfig)
+        public async Task<IList<string>> RenderHiRes(Product product, DataSet data, VdpOptions options, RenderingConfig renderingConfig)
         {
             if (product == null)
             {
@@ -84,7 +84,7 @@ namespace Dalrivex.DesignAtoms.VDP
 
             using (RenderingContext renderingContext = CreateRenderingContext(filledProduct))
             {
-                return _productRenderer.RenderHiRes(renderingContext, filledProduct, renderingConfig);
+                return await _productRenderer.RenderHiRes(renderingContext, filledProduct, renderingConfig).ConfigureAwait(false);
             }
         }
 
