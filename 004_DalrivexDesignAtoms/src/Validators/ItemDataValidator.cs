@@ -66,7 +66,7 @@ namespace Dalrivex.DesignAtoms.Validators
 
         public override Task<List<ValidationResult>> Visit(SmartItem smart)
         {
-            return null;
+            return Task.FromResult(new List<ValidationResult>());
         }
 
         public override async Task<List<ValidationResult>> Visit(BarcodeItem barcode)
