@@ -158,18 +158,18 @@ namespace Dalrivex.DesignAtoms
                 return new AmpEntity("&quot;");
             }
 
-            var substr7 = str.SafeSubstring(index, 7);
-            // Only numeric references with exactly four decimal digits, such as "&#0169;", are
-            // kept; "&#169;" gets its ampersand escaped.
-            if (substr7 != null && Regex.IsMatch(substr7.ToLowerInvariant(), @"^&#[\d]{4};$"))
+            var substr7 = Regex.Match(str.Substring(index), @"^&#[\d]+;").Value;
+            // Numeric references with any number of decimal digits, such as "&#169;" or "&#0169;",
+            // are kept.
+            if (substr7 != "")
             {
                 return new AmpEntity(substr7);
             }
 
-            var substr8 = str.SafeSubstring(index, 8);
-            // Hex references need exactly four hex digits after "&#x"; the matched text keeps its
+            var substr8 = Regex.Match(str.Substring(index), @"^&#x[\dabcdef]+;", RegexOptions.IgnoreCase).Value;
+            // Hex references need one or more hex digits after "&#x"; the matched text keeps its
             // original case.
-            if (substr8 != null && Regex.IsMatch(substr8.ToLowerInvariant(), @"^&#x[\dabcdef]{4};$"))
+            if (substr8 != "")
             {
                 return new AmpEntity(substr8);
             }
