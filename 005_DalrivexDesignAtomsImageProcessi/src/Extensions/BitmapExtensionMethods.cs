@@ -12,20 +12,22 @@ namespace Dalrivex.DesignAtoms.ImageProcessing.Extensions
         /// </summary>
         public static GrayscaleBitmap ToGrayscaleBitmap(this Bitmap bitmap)
         {
-            Bitmap converted = new Bitmap(bitmap);
-            converted.ColorManagement.Convert(PixelFormat.Format16bppAgrayscale);
-            var pixels = new GrayscalePixel[bitmap.Width, bitmap.Height];
-
-            for (int x = 0; x < converted.Width; x++)
+            using (Bitmap converted = new Bitmap(bitmap))
             {
-                for (int y = 0; y < converted.Height; y++)
-                {
-                    var gmPixel = converted.GetPixel(x, y);
-                    pixels[x, y] = GetGrayscalePixel(gmPixel);
-                }
-            }
+                converted.ColorManagement.Convert(PixelFormat.Format16bppAgrayscale);
+                var pixels = new GrayscalePixel[bitmap.Width, bitmap.Height];
 
-            return new GrayscaleBitmap(pixels);
+                for (int x = 0; x < converted.Width; x++)
+                {
+                    for (int y = 0; y < converted.Height; y++)
+                    {
+                        var gmPixel = converted.GetPixel(x, y);
+                        pixels[x, y] = GetGrayscalePixel(gmPixel);
+                    }
+                }
+
+                return new GrayscaleBitmap(pixels);
+            }
         }
 
         private static GrayscalePixel GetGrayscalePixel(Color color)
