@@ -15,7 +15,7 @@ namespace Dalrivex.DesignAtoms.ImageProcessing.GraphicsContainerProcessing
         {
             // Path and Pen are cloned and later disposed here, but Brush is shared by reference
             // and never disposed.
-            Path = path.Clone();
+            Path = path?.Clone();
             Pen = pen.Clone();
             Brush = brush;
         }
