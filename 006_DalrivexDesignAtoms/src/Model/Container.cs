@@ -116,7 +116,6 @@ namespace Dalrivex.DesignAtoms.Model
             unchecked
             {
                 int hashCode = base.GetHashCode();
-                hashCode = (hashCode * 397) ^ (ParentComponent != null ? ParentComponent.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ (Region.GetHashCode());
                 hashCode = (hashCode * 397) ^ (Items != null ? Items.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ (Locked.GetHashCode());
