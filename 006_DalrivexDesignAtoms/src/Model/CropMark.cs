@@ -33,7 +33,7 @@ namespace Dalrivex.DesignAtoms.Model
         public CropMark(string name, Color.Color color, float widthPx, float? margin = null, float? horizontalMargin = null, float? verticalMargin = null, float? length = null, float? horizontalLength = null, float? verticalLength = null)
         {
             this.Name = name;
-            this.Margin = margin;
+            this.Margin = margin ?? _defaultMargin;
             this.Color = color;
             this.WidthPx = widthPx;
 
@@ -90,10 +90,10 @@ namespace Dalrivex.DesignAtoms.Model
             var isEqualWidthPx = Math.Utils.EqualsOfFloatNumbers(this.WidthPx, other.WidthPx);
 
             // Notes must match in count, order and content, compared through CropMarkText.Equals.
-            var isEqualLeftNotes = (this.LeftNotes == null && other.LeftNotes == null) || (this.LeftNotes != null && this.LeftNotes.SequenceEqual(other.LeftNotes));
-            var isEqualTopNotes = (this.TopNotes == null && other.TopNotes == null) || (this.TopNotes != null && this.TopNotes.SequenceEqual(other.TopNotes));
-            var isEqualRightNotes = (this.RightNotes == null && other.RightNotes == null) || (this.RightNotes != null && this.RightNotes.SequenceEqual(other.RightNotes));
-            var isEqualBottomNotes = (this.BottomNotes == null && other.BottomNotes == null) || (this.BottomNotes != null && this.BottomNotes.SequenceEqual(other.BottomNotes));
+            var isEqualLeftNotes = (this.LeftNotes == null && other.LeftNotes == null) || (this.LeftNotes != null && other.LeftNotes != null && this.LeftNotes.SequenceEqual(other.LeftNotes));
+            var isEqualTopNotes = (this.TopNotes == null && other.TopNotes == null) || (this.TopNotes != null && other.TopNotes != null && this.TopNotes.SequenceEqual(other.TopNotes));
+            var isEqualRightNotes = (this.RightNotes == null && other.RightNotes == null) || (this.RightNotes != null && other.RightNotes != null && this.RightNotes.SequenceEqual(other.RightNotes));
+            var isEqualBottomNotes = (this.BottomNotes == null && other.BottomNotes == null) || (this.BottomNotes != null && other.BottomNotes != null && this.BottomNotes.SequenceEqual(other.BottomNotes));
 
             return isEqualName && isEqualMargin && isEqualColor && isEqualWidthPx && isEqualLength && isEqualLeftNotes && isEqualTopNotes && isEqualRightNotes && isEqualBottomNotes;
         }
