@@ -83,11 +83,21 @@ namespace Dalrivex.DesignAtoms.Model
     public class ShadowSettings
     {
         public string Color { get; set; }
+
+        public override int GetHashCode()
+        {
+            return Color != null ? Color.GetHashCode() : 0;
+        }
     }
 
     public class StrokeSettings
     {
         public string Color { get; set; }
+
+        public override int GetHashCode()
+        {
+            return Color != null ? Color.GetHashCode() : 0;
+        }
     }
 
     /// <summary>
