@@ -370,8 +370,6 @@ namespace Dalrivex.DesignAtoms.Model.Items
                 hashCode = (hashCode*397) ^ (int) BarcodeFormat;
                 hashCode = (hashCode*397) ^ (BarcodeContent != null ? BarcodeContent.GetHashCode() : 0);
                 hashCode = (hashCode*397) ^ (BarcodeOptions != null ? BarcodeOptions.GetHashCode() : 0);
-                hashCode = (hashCode*397) ^ (_barcodePermissions?.GetHashCode() ?? 0);
-                hashCode = (hashCode*397) ^ (_color?.GetHashCode() ?? 0);
                 return hashCode;
             }
         }
@@ -391,6 +389,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             (clone as BarcodeItem).BarcodeFormat = BarcodeFormat;
             (clone as BarcodeItem).BarcodeSubType = BarcodeSubType;
             (clone as BarcodeItem).BarcodeOptions = BarcodeOptions.Clone();
+            (clone as BarcodeItem).Color = Color;
             return clone;
         }
     }
