@@ -32,6 +32,18 @@ namespace Dalrivex.DesignAtoms.Model.Items
                     Text = Text
                 };
             }
+
+            public override bool Equals(object obj)
+            {
+                var other = obj as BaseTextValue;
+                return other != null && other.GetType() == GetType()
+                    && string.Equals(Name, other.Name) && string.Equals(Text, other.Text);
+            }
+
+            public override int GetHashCode()
+            {
+                return ((Name != null ? Name.GetHashCode() : 0) * 397) ^ (Text != null ? Text.GetHashCode() : 0);
+            }
         }
 
         //Fields
