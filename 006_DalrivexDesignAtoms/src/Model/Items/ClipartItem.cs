@@ -64,7 +64,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             _ignorePermissionsChange = true;
             GroupItemPermissions.AllowSelectNestedItems = false;
             GroupItemPermissions.AllowUngroup = false;
-            _ignorePermissionsChange = true;
+            _ignorePermissionsChange = false;
 
             ColorGroups = colorGroups ?? GenerateColorGroups(Items);
 
