@@ -21,11 +21,11 @@ namespace Dalrivex.DesignAtoms.Model.Items
         /// </summary>
         public GroupItem(IList<Item> items = null)
         {
-            Items = items ?? new List<Item>();
-
             ((INotifyCollectionChanged) Items).CollectionChanged += Items_CollectionChanged;
             ItemAddedEvent += OnItemAdded;
             ItemRemovedEvent += OnItemRemoved;
+
+            Items = items ?? new List<Item>();
 
             _groupItemPermissions = new GroupItemPermissions();
             _groupItemPermissions.PropertyChanged += OnPermissionsChanged;
@@ -60,11 +60,12 @@ namespace Dalrivex.DesignAtoms.Model.Items
         public IList<Item> Items
         {
             get { return _items; }
-            // Items are added one at a time so the collection raises an Add for each entry. Null
-            // only clears the collection.
+            // Items are removed and added one at a time so the collection raises a Remove or an
+            // Add for each entry. Null only clears the collection.
             set
             {
-                Items.Clear();
+                while (Items.Count > 0)
+                    Items.RemoveAt(Items.Count - 1);
                 if (value != null)
                 {
                     foreach (var item in value)
