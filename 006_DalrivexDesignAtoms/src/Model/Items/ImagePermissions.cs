@@ -113,9 +113,11 @@ namespace Dalrivex.DesignAtoms.Model.Items
 
     public ImagePermissions Clone()
     {
-      // MemberwiseClone also copies the PropertyChanged field, so the copy keeps the original's
-      // subscribers.
-      return (ImagePermissions)MemberwiseClone();
+      // MemberwiseClone also copies the PropertyChanged field. It is cleared so the copy does
+      // not notify the original's subscribers.
+      var clone = (ImagePermissions)MemberwiseClone();
+      clone.PropertyChanged = null;
+      return clone;
     }
 
     public event PropertyChangedEventHandler PropertyChanged;
