@@ -85,7 +85,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
 
     public override int GetHashCode()
     {
-      var hashCode = base.GetHashCode();
+      var hashCode = 0;
       // Arithmetic is unchecked by default, so overflow wraps rather than throwing.
       hashCode = (hashCode * 397) ^ (Id != null ? Id.GetHashCode() : 0);
       hashCode = (hashCode * 397) ^ (Name != null ? Name.GetHashCode() : 0);
