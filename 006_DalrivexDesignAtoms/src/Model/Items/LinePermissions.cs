@@ -80,7 +80,9 @@ namespace Dalrivex.DesignAtoms.Model.Items
         /// </summary>
         public LinePermissions Clone()
         {
-            return (LinePermissions)MemberwiseClone();
+            var clone = (LinePermissions)MemberwiseClone();
+            clone.PropertyChanged = null;
+            return clone;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
