@@ -200,7 +200,8 @@ namespace Dalrivex.DesignAtoms.Model.Items
             // grips.
             if (!Equals(ResizeGrips, null))
             {
-                result.ResizeGrips = (ResizeGripsPermissions)ResizeGrips.Clone();
+                result._resizeGrips = (ResizeGripsPermissions)ResizeGrips.Clone();
+                result._resizeGrips.PropertyChanged += result.ResizeGrips_PropertyChanged;
             }
 
             return result;
