@@ -54,6 +54,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             _pathBoundedTextPermissions = new PathBoundedTextPermissions();
             _pathBoundedTextPermissions.PropertyChanged += OnPermissionsChanged;
             
+            BoundingPaths = new Math.Path[0];
             Id = boundedText.Id;
             Name = boundedText.Name;
             Locked = boundedText.Locked;
