@@ -67,7 +67,9 @@ namespace Dalrivex.DesignAtoms.Model.Items
         public PathBoundedTextPermissions Clone()
         {
             // A field copy is enough because the only permission state is one bool.
-            return (PathBoundedTextPermissions)MemberwiseClone();
+            var clone = (PathBoundedTextPermissions)MemberwiseClone();
+            clone.PropertyChanged = null;
+            return clone;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
