@@ -9,7 +9,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
 	/// Flags stating which print checks are allowed for an item. Each setter raises PropertyChanged
 	/// only when the value actually changes.
 	/// </summary>
-	public class ViolationSettings
+	public class ViolationSettings : INotifyPropertyChanged
     {
         private bool _allowSafetyLines;
         public bool AllowSafetyLines
