@@ -132,8 +132,7 @@ namespace Dalrivex.DesignAtoms.Model
     {
       unchecked
       {
-        var hashCode = Tags?.GetHashCode() ?? 0;
-        hashCode = (hashCode * 397) ^ Id.GetHashCode();
+        var hashCode = Tags?.Count ?? 0;
         hashCode = (hashCode * 397) ^ (Name != null ? Name.GetHashCode() : 0);
         return hashCode;
       }
