@@ -74,7 +74,7 @@ namespace Dalrivex.DesignAtoms.Model
         if (_bleed != null)
           _bleed.PropertyChanged -= OnBleedPropertyChanged;
 
-        _bleed = value;
+        _bleed = value ?? new Margin(0f);
 
         // subscribe on new margin changing
         _bleed.PropertyChanged += OnBleedPropertyChanged;
@@ -114,7 +114,7 @@ namespace Dalrivex.DesignAtoms.Model
         if (_slug != null)
           _slug.PropertyChanged -= OnSlugPropertyChanged;
 
-        _slug = value;
+        _slug = value ?? new Margin(0f);
 
         // subscribe on new margin changing
         _slug.PropertyChanged += OnSlugPropertyChanged;
