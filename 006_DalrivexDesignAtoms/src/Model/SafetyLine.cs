@@ -195,7 +195,8 @@ namespace Dalrivex.DesignAtoms.Model
     {
       var list = new List<byte>();
 
-      list.AddRange(Encoding.UTF8.GetBytes(Name));
+      if (Name != null)
+        list.AddRange(Encoding.UTF8.GetBytes(Name));
 
       if (Margin != null)
         list.AddRange(Margin.GetBytes());
