@@ -314,8 +314,7 @@ namespace Dalrivex.DesignAtoms.Model
         }
 
         /// <summary>
-        /// Collections are compared in order. Watermark and PreviewMockups take no part in
-        /// equality.
+        /// Collections are compared in order. Watermark takes no part in equality.
         /// </summary>
         protected bool Equals(Surface other)
         {
@@ -326,8 +325,11 @@ namespace Dalrivex.DesignAtoms.Model
             var mockUpEquals = Equals(Mockup, other.Mockup);
             var printAreasEquals = PrintAreas.SequenceEqual(other.PrintAreas);
             var containersEquals = Containers.SequenceEqual(other.Containers);
+            var previewMockupsEquals = PreviewMockups == null
+                ? other.PreviewMockups == null
+                : other.PreviewMockups != null && PreviewMockups.SequenceEqual(other.PreviewMockups);
 
-            return baseEquals && widthEquals && heightEquals && rotateEquals && mockUpEquals && printAreasEquals && containersEquals;
+            return baseEquals && widthEquals && heightEquals && rotateEquals && mockUpEquals && printAreasEquals && containersEquals && previewMockupsEquals;
         }
 
         public override bool Equals(object obj)
