@@ -261,10 +261,13 @@ namespace Dalrivex.DesignAtoms.StorageServices.AssetStorage
 
                 var serviceFonts = await _assetStorageService.GetFonts(fullPath, includeSubfolders).ConfigureAwait(false);
 
-                // Every fresh list also updates the watcher's baseline hash and restarts its
-                // timer. This means a list fetched here does not trigger a change event on the
-                // next poll.
-                _designManagerFontWatcher.UpdateFonts(serviceFonts);
+                // A fresh list of the whole root with subfolders also updates the watcher's
+                // baseline hash and restarts its timer. This means such a list fetched here does
+                // not trigger a change event on the next poll.
+                if (includeSubfolders && fullPath == _rootPath)
+                {
+                    _designManagerFontWatcher.UpdateFonts(serviceFonts);
+                }
 
                 _cache.Set(cacheId, serviceFonts);
 
@@ -339,7 +342,7 @@ namespace Dalrivex.DesignAtoms.StorageServices.AssetStorage
         /// </summary>
         private async void NotificationServiceOnFontChanged(object sender, FontChangedEventArgs e)
         {
-            var logMsg = $"Font change notification tenant: {e.TenantId} ids: {string.Join(",", e.ItemIds)} notificationType: {e.NotificationType}";
+            var logMsg = $"Font change notification tenant: {e.TenantId} ids: {string.Join(",", e.ItemIds ?? new string[0])} notificationType: {e.NotificationType}";
 
             try
             {
