@@ -16,8 +16,9 @@ using NLog;
 namespace Dalrivex.DesignEditor.App_Start
 {
     /// <summary>
-    /// Registers MassTransit with RabbitMQ, Azure Service Bus or both, starts the bus once the
-    /// container is built, and registers the tracing producer.
+    /// Registers MassTransit with RabbitMQ or Azure Service Bus (RabbitMQ when both are
+    /// configured), starts the bus once the container is built, and registers the tracing
+    /// producer.
     /// </summary>
     public class MassTransitConfig
     {
@@ -58,8 +59,7 @@ namespace Dalrivex.DesignEditor.App_Start
                         });
                     });
                 }
-
-                if (azureConf != null)
+                else if (azureConf != null)
                 {
                     x.UsingAzureServiceBus((context, cfg) =>
                     {
