@@ -238,6 +238,8 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 finally
                 {
                     pipeline.DisposeAllElements();
+                    foreach (var disposeElement in disposeElements)
+                        disposeElement.Dispose();
                 }
             }
         }
