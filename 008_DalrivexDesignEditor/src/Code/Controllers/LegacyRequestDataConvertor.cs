@@ -93,8 +93,6 @@ namespace Dalrivex.DesignEditor.Code.Controllers
             {
                 canvas.Add("rulers", new JObject());
                 var rulers = canvas.GetValue("rulers") as JObject;
-                // The ruler origin is read without a null check, so a rulers object without an
-                // origin throws here.
                 rulers.Add("enabled", parameters.Rulers.e);
                 rulers.Add("unit", parameters.Rulers.u);
                 rulers.Add("origin", new JObject());
