@@ -274,7 +274,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
             }
 
 
-            if (path != null && !new System.Text.RegularExpressions.Regex(@"^(\w|./)(\w*/?)*$").IsMatch(path))
+            if (path != null && !new System.Text.RegularExpressions.Regex(@"^(\w|./)[\w/]*$").IsMatch(path))
             {
                 return ControllerHelper.ErrorMessageToResponse("Invalid path", HttpStatusCode.BadRequest);
             }
@@ -309,9 +309,14 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                     }
 
                     var linkInfo = new MoveFileInfo(Path.Combine(folder, linkRelativePath), null, Path.Combine(path ?? "", containingFolder), true, copy, _spConfiguration.DesignFolderPath);
+                    var linkTarget = GetFileNameAfterMove(linkInfo);
+                    if (String.Equals(Path.GetFullPath(linkTarget), Path.GetFullPath(linkInfo.SourceFile), StringComparison.OrdinalIgnoreCase))
+                    {
+                        continue;
+                    }
                     moveLinkInfos.Add(linkInfo);
 
-                    if (File.Exists(GetFileNameAfterMove(linkInfo)))
+                    if (File.Exists(linkTarget))
                     {
                         cannotBeOverwrittenLinks.Add(linkRelativePath);
                     }
@@ -352,7 +357,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 return ControllerHelper.ErrorMessageToResponse("You should fill name or path", HttpStatusCode.BadRequest);
             }
 
-            if (path != null && !new System.Text.RegularExpressions.Regex(@"^(\w|./)(\w*/?)*$").IsMatch(path))
+            if (path != null && !new System.Text.RegularExpressions.Regex(@"^(\w|./)[\w/]*$").IsMatch(path))
             {
                 return ControllerHelper.ErrorMessageToResponse("Invalid path", HttpStatusCode.BadRequest);
             }
@@ -411,6 +416,10 @@ namespace Dalrivex.DesignEditor.Code.Controllers
             folder = GetCleanFolderName(folder) ?? "";
 
             var folderPath = Path.Combine(root, folder);
+            if (!IsInsideFolder(root, folderPath, true))
+            {
+                throw new HttpResponseException(HttpStatusCode.BadRequest);
+            }
             if (!Directory.Exists(folderPath))
             {
                 Directory.CreateDirectory(folderPath);
@@ -588,7 +597,8 @@ namespace Dalrivex.DesignEditor.Code.Controllers
         {
             if (!String.IsNullOrEmpty(design))
             {
-                return GetTemplateFilePath(Path.Combine(config.DesignFolderPath, GetCleanFilePath(design)), _designExtensions, ext, ".psd");
+                var templatePattern = Path.Combine(config.DesignFolderPath, GetCleanFilePath(design));
+                return IsInsideFolder(config.DesignFolderPath, templatePattern, false) ? GetTemplateFilePath(templatePattern, _designExtensions, ext, ".psd") : null;
             }
 
             return null;
@@ -598,7 +608,8 @@ namespace Dalrivex.DesignEditor.Code.Controllers
         {
             if (!String.IsNullOrEmpty(folder))
             {
-                return Path.Combine(config.DesignFolderPath, GetCleanFilePath(folder));
+                var folderPath = Path.Combine(config.DesignFolderPath, GetCleanFilePath(folder));
+                return IsInsideFolder(config.DesignFolderPath, folderPath, true) ? folderPath : null;
             }
 
             return null;
@@ -608,7 +619,8 @@ namespace Dalrivex.DesignEditor.Code.Controllers
         {
             if (!String.IsNullOrEmpty(mockup))
             {
-                return GetTemplateFilePath(Path.Combine(config.MockupFolderPath, GetCleanFilePath(mockup)), _mockupExtensions, ext, defaultExt);
+                var templatePattern = Path.Combine(config.MockupFolderPath, GetCleanFilePath(mockup));
+                return IsInsideFolder(config.MockupFolderPath, templatePattern, false) ? GetTemplateFilePath(templatePattern, _mockupExtensions, ext, defaultExt) : null;
             }
 
             return null;
@@ -618,7 +630,8 @@ namespace Dalrivex.DesignEditor.Code.Controllers
         {
             if (!String.IsNullOrEmpty(folder))
             {
-                return Path.Combine(config.MockupFolderPath, GetCleanFilePath(folder));
+                var folderPath = Path.Combine(config.MockupFolderPath, GetCleanFilePath(folder));
+                return IsInsideFolder(config.MockupFolderPath, folderPath, true) ? folderPath : null;
             }
 
             return null;
@@ -631,7 +644,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
         /// <param name="validExtensions"></param>
         /// <param name="ext">Extension to use, templatePattern doesn't include extension</param>
         /// <param name="defaultExt">Using if principal extensions didn't allow to get file</param>
-        /// <returns>File path or null if file with any of valid extensions doesn't exist</returns>
+        /// <returns>File path with ext if ext is given, otherwise existing file path, or null if file with any of valid extensions doesn't exist and no defaultExt is given</returns>
         private static string GetTemplateFilePath(string templatePattern, string[] validExtensions, string ext = null, string defaultExt = null)
         {
             string filePath = null;
@@ -639,7 +652,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
             if (!String.IsNullOrEmpty(ext))
             {
                 filePath = templatePattern + "." + ext.ToLower();
-                return File.Exists(filePath) ? filePath : null;
+                return filePath;
             }
 
             foreach (var validExtension in validExtensions)
@@ -678,6 +691,13 @@ namespace Dalrivex.DesignEditor.Code.Controllers
             }
 
             return Path.GetInvalidPathChars().Aggregate(folderName, (current, c) => current.Replace(c.ToString(), "_"));
+        }
+
+        private static bool IsInsideFolder(string root, string path, bool allowRoot)
+        {
+            var fullRoot = Path.GetFullPath(root).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            var fullPath = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            return fullPath.StartsWith(fullRoot, StringComparison.OrdinalIgnoreCase) && (allowRoot || fullPath.Length > fullRoot.Length);
         }
         #endregion
 
@@ -772,6 +792,10 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                     return BadRequest(String.Format("{0} contains invalid path chars", "subfolder"));
                 }
                 folder = Path.Combine(root, subfolder);
+                if (!IsInsideFolder(root, folder, true))
+                {
+                    return BadRequest(String.Format("Cannot find folder '{0}'", subfolder));
+                }
             }
 
             if (!Directory.Exists(folder))
