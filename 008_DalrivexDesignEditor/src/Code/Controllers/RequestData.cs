@@ -102,9 +102,9 @@ namespace Dalrivex.DesignEditor.Code.Controllers
             {
                 var hashCode = (this.ProductDefinition != null ? this.ProductDefinition.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ (UserId != null ? UserId.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (States != null ? States.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (UserInfo != null ? UserInfo.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (ConfigFromApi != null ? ConfigFromApi.GetHashCode() : 0);
+                hashCode = (hashCode * 397) ^ (States != null ? States.Aggregate(0, (h, s) => (h * 397) ^ (s != null ? s.GetHashCode() : 0)) : 0);
+                hashCode = (hashCode * 397) ^ (UserInfo != null ? UserInfo.Count : 0);
+                hashCode = (hashCode * 397) ^ (ConfigFromApi != null ? JToken.EqualityComparer.GetHashCode(ConfigFromApi) : 0);
                 hashCode = (hashCode*397) ^ (ExampleName != null ? ExampleName.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ (HasExternalMockup.HasValue ? HasExternalMockup.GetHashCode() : 0);
                 return hashCode;
