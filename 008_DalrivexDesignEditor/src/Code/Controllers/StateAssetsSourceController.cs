@@ -72,7 +72,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 });
             }
 		
-            bool complete = items.Count() < take || !storage.GetStateFileInfos(1, skip + take, search).Any();
+            bool complete = !take.HasValue || items.Count() < take || !storage.GetStateFileInfos(1, skip + take, search).Any();
             return new GetListResponse { Complete = complete, Items = items }.ToJsonResponse();
         }
 
