@@ -293,7 +293,9 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
                     : string.Empty;
                 if (userFolder.Parent.Name == userDataFolderName && userFolder.Name.StartsWith("demo_"))
                 {
-                    File.Create(Path.Combine(userFolder.FullName, _timeStamp)).Close();
+                    var timeStampFile = Path.Combine(userFolder.FullName, _timeStamp);
+                    File.Create(timeStampFile).Close();
+                    File.SetCreationTime(timeStampFile, DateTime.Now);
                 }
             }
             catch (System.Exception ex)
