@@ -466,10 +466,17 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
                 return;
             }
 
-            UpdateFilesList(e.FullPath);
-            // Each created file rebuilds the whole map from disk. In first-level mode, deeper
-            // folders loaded earlier are dropped until requested again.
-            InitCategories();
+            try
+            {
+                UpdateFilesList(e.FullPath);
+                // Each created file rebuilds the whole map from disk. In first-level mode, deeper
+                // folders loaded earlier are dropped until requested again.
+                InitCategories();
+            }
+            catch (Exception ex)
+            {
+                _logger.Error(ex, ex.Message);
+            }
         }
 
         private void FileSystemOnDeleted(object sender, IO.FileSystemEventArgs e)
@@ -491,7 +498,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
                     _categories.Remove(category.HashCodeString);
                     // Removes descendants by path prefix, except the root category.
                     foreach (var delCategory in _categories.Values.Where(i =>
-                        i.ParentDirPath.StartsWith(delDdirPath) && !i.ParentDirAlias.Equals(_spConfiguration.RootCategoryName)).ToList())
+                        (i.ParentDirPath == delDdirPath || i.ParentDirPath.StartsWith(delDdirPath + IO.Path.DirectorySeparatorChar)) && !i.ParentDirAlias.Equals(_spConfiguration.RootCategoryName)).ToList())
                     {
                         _categories.Remove(delCategory.HashCodeString);
                     }
@@ -522,15 +529,17 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
                     lock (_categoriesLock)
                     {
                         renamedCategories = _categories.Values.Where(i =>
-                            i.ParentDirPath.StartsWith(renamedFrom) && !i.ParentDirAlias.Equals(_spConfiguration.RootCategoryName));
-                    }
+                            (i.ParentDirPath == renamedFrom || i.ParentDirPath.StartsWith(renamedFrom + IO.Path.DirectorySeparatorChar)) && !i.ParentDirAlias.Equals(_spConfiguration.RootCategoryName)).ToList();
 
-                    foreach (var category in renamedCategories)
-                    {
-                        _categories[category.HashCodeString].ParentDirPath =
-                            category.ParentDirPath.ReplaceFirst(renamedFrom, renamedTo);
-                        _categories[category.HashCodeString].ParentDirAlias =
-                            ConvertDirPathToAlias(category.ParentDirPath);
+                        foreach (var category in renamedCategories)
+                        {
+                            _categories.Remove(category.HashCodeString);
+                            category.ParentDirPath =
+                                category.ParentDirPath.ReplaceFirst(renamedFrom, renamedTo);
+                            category.ParentDirAlias =
+                                ConvertDirPathToAlias(category.ParentDirPath);
+                            _categories[category.HashCodeString] = category;
+                        }
                     }
                 }
                 else
