@@ -51,11 +51,15 @@ namespace Dalrivex.DesignEditor.Code.Logger
 
         private static NLog.Logger GetLogger(System.Diagnostics.StackTrace stack)
         {
-            // Frame 0 is the logging method and frame 1 its caller. That frame's text, including
+            // Frame 0 is the logging method; frames inside this logger or a derived logger are skipped
+            // to reach its caller. That frame's text, including
             // its source position when available, becomes the logger name.
-            var result = stack.FrameCount <= 1 
+            var frame = 1;
+            while (frame < stack.FrameCount && typeof(NLogWrapper).IsAssignableFrom(stack.GetFrame(frame).GetMethod()?.DeclaringType))
+                frame++;
+            var result = frame >= stack.FrameCount 
                 ? NLog.LogManager.GetCurrentClassLogger() 
-                : NLog.LogManager.GetLogger(stack.GetFrame(1).ToString());
+                : NLog.LogManager.GetLogger(stack.GetFrame(frame).ToString());
 
             return result;
         }
