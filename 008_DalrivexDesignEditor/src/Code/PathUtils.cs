@@ -41,16 +41,16 @@ public static class PathUtils
     {
         if (string.IsNullOrEmpty(relativeTo) || string.IsNullOrEmpty(path)) throw new ArgumentException($"{nameof(relativeTo)} or {nameof(path)} cannot be null or empty");
 
-        // The local function ignores its argument and always reads path, so the separator check is
-        // made against path.
-        Uri AppendPathSeparator(string s) => s.EndsWith(Path.DirectorySeparatorChar.ToString()) ? new Uri(path) : new Uri(path + Path.DirectorySeparatorChar);
+        // The local function ensures its argument ends with a separator, so the base is treated
+        // as a folder.
+        Uri AppendPathSeparator(string s) => s.EndsWith(Path.DirectorySeparatorChar.ToString()) ? new Uri(s) : new Uri(s + Path.DirectorySeparatorChar);
 
-        var relativeToUri = new Uri(relativeTo);
-        var pathUri = AppendPathSeparator(path);
+        var relativeToUri = AppendPathSeparator(relativeTo);
+        var pathUri = new Uri(path);
 
         // The result is URI-unescaped so that characters like spaces come back from their %20
         // form.
-        return Uri.UnescapeDataString(pathUri.MakeRelativeUri(relativeToUri).ToString().Replace('/', Path.DirectorySeparatorChar));
+        return Uri.UnescapeDataString(relativeToUri.MakeRelativeUri(pathUri).ToString().Replace('/', Path.DirectorySeparatorChar));
     }
 
     /// <summary>
