@@ -77,7 +77,9 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
 			}
 
 			var stateFileInfos = storage.GetStateFileInfos(stateFilesLimit, stateFilesOffset, null);
-			var stateFilesCount = stateFileInfos.Count();
+			var stateFilesCount = stateFilesLimit != null
+				? storage.GetStateFileInfos(null, null, null).Count()
+				: stateFileInfos.Count();
 			var pageCount = (pageSize != null && pageSize > 0)
 				? (int)Math.Ceiling((double)stateFilesCount / pageSize.Value)
 				: 1;
