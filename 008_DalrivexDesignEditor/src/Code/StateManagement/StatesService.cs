@@ -270,6 +270,7 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
         public async Task<bool> DeleteStateAsync(string userId, string stateId)
         {
             _logger.Info($"Delete state {stateId} of user {userId}...");
+            await _saveStateTaskQueue.CancelAndWaitAsync(GetTaskId(userId, stateId)).ConfigureAwait(false);
             var op = _stateOperationFactory.CreateDeleteStateOperation();
             var result = await op.RunAsync(userId, stateId).ConfigureAwait(false);
             _logger.Info($"Delete state {stateId} of user {userId} done. Result: {result}");
@@ -298,6 +299,7 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
                 ValidateStateName(userId, stateId);
             }
             _logger.InfoExt($"Saving state '{stateId}' to user '{userId}'");
+            await _saveStateTaskQueue.CancelAndWaitAsync(GetTaskId(userId, stateId)).ConfigureAwait(false);
             try
             {
                 var saveOperation = _stateOperationFactory.CreateSaveStateOperation();
