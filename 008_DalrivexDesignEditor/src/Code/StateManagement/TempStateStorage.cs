@@ -163,11 +163,19 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
 
             // Remove old state
             var fileId = FileCacheStateSerializer.GetCacheId(userId, stateId);
-            // The previous serialized state is released and removed before writing the new one, so
-            // its protection is not left behind.
+            // The previous state's protections are released and its serialized file removed before
+            // writing the new one, so its protection is not left behind.
             if (_fileCache.FileExists(fileId))
             {
-                this.SetProtection(fileId, false);
+                var oldTempStatePath = _userDataTempStatePathResolver.GetTempStatePath(userId, stateId);
+                if (File.Exists(oldTempStatePath))
+                {
+                    this.SetProtectionOnTempState(oldTempStatePath, false);
+                }
+                else
+                {
+                    this.SetProtection(fileId, false);
+                }
                 _fileCache.RemoveFile(fileId);
             }
 
