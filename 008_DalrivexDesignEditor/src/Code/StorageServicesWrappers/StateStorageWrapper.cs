@@ -44,14 +44,16 @@ namespace Dalrivex.DesignEditor.Code.StorageServicesWrappers
 
         public bool DeleteState(string stateId)
         {
-            // Does not clear the existence cache, so StateExists can still report true for up to 5
-            // seconds after a delete.
-            return _stateStorage.DeleteState(stateId);
+            // Updates the existence cache so StateExists does not report a deleted state.
+            var deleted = _stateStorage.DeleteState(stateId);
+            if (deleted) _existsCache.Set(stateId, false);
+            return deleted;
         }
 
-        public Task SaveStateAsync(Stream stateStream, string stateId, bool isOptimized)
+        public async Task SaveStateAsync(Stream stateStream, string stateId, bool isOptimized)
         {
-            return _stateStorage.SaveStateAsync(stateStream, stateId, isOptimized);
+            await _stateStorage.SaveStateAsync(stateStream, stateId, isOptimized).ConfigureAwait(false);
+            _existsCache.Set(stateId, true);
         }
 
         public void CopyState(string sourceStateId, string destUserId, string destStateId, bool overwrite = false)
@@ -96,8 +98,8 @@ namespace Dalrivex.DesignEditor.Code.StorageServicesWrappers
                 () => _stateStorage.StateExists(stateId)
             );
 
-            // Both true and false are cached, so a state saved right after a false answer reads as
-            // missing until the entry expires.
+            // Both true and false are cached; saves and deletes through this wrapper update the
+            // entry.
             _existsCache.Set(stateId, exists);
 
             return exists;
@@ -108,9 +110,9 @@ namespace Dalrivex.DesignEditor.Code.StorageServicesWrappers
             var optimizedResult = false;
             var cachedExists = _existsCache.Get(stateId);
 
-            // The cache holds only the exists flag, so on a hit optimized is always reported
-            // false.
-            if (cachedExists != null)
+            // The cache holds only the exists flag, so only a cached false (where optimized is
+            // false) is answered from the cache.
+            if (cachedExists != null && !cachedExists.Value)
             {
                 optimized = optimizedResult;
 
