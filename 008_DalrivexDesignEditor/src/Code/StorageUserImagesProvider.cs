@@ -380,6 +380,11 @@ namespace Dalrivex.DesignEditor.Code
             if (imageSource != null) {
                 ResetImageIdForSource(imageSource, id);
             }
+
+            foreach (var entry in _imagesIdsBySourceDict.Where(x => x.Value == id).ToArray()) {
+                _imagesIdsBySourceDict.TryRemove(entry.Key, out _);
+                _logger.TraceExt($"{nameof(ResetImageIdForSource)}: source '{entry.Key}' removedId '{id}'");
+            }
         }
         
         private void ResetImageIdForSource(string source, string id) {
