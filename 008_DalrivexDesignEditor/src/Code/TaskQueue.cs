@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Dalrivex.DesignAtoms.ExtensionMethods;
@@ -116,7 +117,7 @@ namespace Dalrivex.DesignEditor.Code
 			{
 				// Removal runs for every outcome; a faulted task is dropped too, so IsCompleted
 				// reports true for it afterwards.
-				_tasks.TryRemove(id, out _);
+				((ICollection<KeyValuePair<string, Task>>)_tasks).Remove(new KeyValuePair<string, Task>(id, task));
 
 				if (t.IsFaulted)
 				{
