@@ -55,6 +55,7 @@ namespace Dalrivex.DesignEditor.ServiceFactory
             // The public storage is built in the constructor, so a missing tenant id with
             // AssetStorageStates on makes construction throw.
             _publicStateStorage = CreatePublic();
+            _publicStateStorage.StateChanged += StorageOnStateChanged;
         }
 
         public IStateStorage CreatePublicStorage() => _publicStateStorage;
