@@ -56,11 +56,11 @@ namespace Dalrivex.DesignEditor.Services.AssetStorage
 
                 if (!string.IsNullOrEmpty(request.Subfolder))
                 {
-                    // Keeps only the parent folder of the subfolder. For "a/b/c/" this gives "a\b"
-                    // (the platform separator), so the listing runs on the folder that contains
+                    // Keeps only the parent folder of the subfolder. For "a/b/c/" this gives "a/b",
+                    // so the listing runs on the folder that contains
                     // the subfolder, and AllowedSubfolderFilter then picks the subfolder itself
                     // out of that listing.
-                    var subfolder = Path.GetDirectoryName(request.Subfolder.Trim('/'));
+                    var subfolder = Path.GetDirectoryName(request.Subfolder.Trim('/'))?.Replace("\\", "/");
                     path = path + "/" + subfolder;
                 }
 
@@ -382,7 +382,7 @@ namespace Dalrivex.DesignEditor.Services.AssetStorage
                 return true;
 
             // Both sides are trimmed of '/' so that "/a/b" and "a/b/" compare as equal.
-            var fullPath = Path.Combine(folder.Path, folder.Name).Trim('/');
+            var fullPath = Path.Combine(folder.Path ?? "", folder.Name).Replace("\\", "/").Trim('/');
             subfolder = subfolder.Trim('/');
 
             return fullPath == subfolder;
