@@ -759,12 +759,12 @@ namespace Dalrivex.GraphicsMill
       // end.
       Bitmap topBitmapCopy = topBitmap;
       // An indexed top image, or one whose extended-ness differs from this bitmap's, is first
-      // converted to 32bpp ARGB. The combiner then works on a direct, alpha-capable format on the
-      // top side.
+      // converted to ARGB matching this bitmap's extended-ness (64bpp or 32bpp). The combiner then
+      // works on a direct, alpha-capable format on the top side.
       if (topBitmap.PixelFormat.IsIndexed || (this.PixelFormat.IsExtended != topBitmap.PixelFormat.IsExtended))
       {
         topBitmapCopy = new Bitmap(topBitmap);
-        topBitmapCopy.ColorManagement.Convert((PixelFormat)PixelFormatEnum.Format32bppArgb);
+        topBitmapCopy.ColorManagement.Convert((PixelFormat)(this.PixelFormat.IsExtended ? PixelFormatEnum.Format64bppArgb : PixelFormatEnum.Format32bppArgb));
       }
 
       // Opacity is applied to a copy, never to topBitmap. An earlier format conversion already
