@@ -940,12 +940,11 @@ namespace Dalrivex.GraphicsMill
 		
 		
 		/// <summary>
-		/// The palette argument is accepted, but only width, height, format and background are
-		/// forwarded.
+		/// Width, height, format, palette and background are all forwarded.
 		/// </summary>
 		public void _Create(Single width, Single height, PixelFormat format, ColorPalette palette, Color background)
 		{
-			((Bitmap)m_pInstance)._Create(width, height, format, background);
+			((Bitmap)m_pInstance)._Create(width, height, format, palette, background);
 		}
 		
 		
@@ -955,7 +954,7 @@ namespace Dalrivex.GraphicsMill
 		/// </summary>
 		public void _Create(Int32 width, Int32 height, PixelFormat format, ColorPalette palette, Color background)
 		{
-			((Bitmap)m_pInstance)._Create(width, height, format, background);
+			((Bitmap)m_pInstance)._Create(width, height, format, palette, background);
 		}
 		
 		
