@@ -66,6 +66,7 @@ namespace Dalrivex.GraphicsMill.Codecs
 				// itself deleted.
 				ImagingHelper.FreeCustomDecoder(_p);
 				ImagingHelper.delete_NativeImageDecoder((void*)_p);
+				_pInternalImageDecoder = null;
 			}
 			if (_loadStripeDelegate != null)
 			{
