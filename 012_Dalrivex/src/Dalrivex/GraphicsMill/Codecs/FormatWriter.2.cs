@@ -553,20 +553,25 @@ namespace Dalrivex.GraphicsMill.Codecs
         protected internal override void OnThreadStopping(Exception exception)
         {
             // BitmapSaved is raised only on success, but the frame is unlocked in every case.
-            if (exception == null)
-                this.m_pFrameToSave._RaiseBitmapSavedEvent();
-
-            m_pFrameToSave.Unlock();
-
             try
             {
-                // The nested try ensures the lock taken for the save is released even if the base
-                // handler throws.
-                base.OnThreadStopping(exception);
+                if (exception == null)
+                    this.m_pFrameToSave._RaiseBitmapSavedEvent();
             }
             finally
             {
-                Unlock();
+                m_pFrameToSave.Unlock();
+
+                try
+                {
+                    // The nested try ensures the lock taken for the save is released even if the base
+                    // handler throws.
+                    base.OnThreadStopping(exception);
+                }
+                finally
+                {
+                    Unlock();
+                }
             }
         }
 
