@@ -612,8 +612,10 @@ namespace Dalrivex.GraphicsMill.Codecs.Idml
                 StreamUtils.Copy(e.Stream, piStream, 16 * 1024);
             }
 
+            s.Dispose();
+
             // ResolveStreamEventArgs does not implement IDisposable, so this cast always yields
-            // null and the handler's stream is left open.
+            // null; the handler's stream is disposed above.
             IDisposable e_as_IDisposable = e as IDisposable;
             if (e_as_IDisposable != null)
             {
