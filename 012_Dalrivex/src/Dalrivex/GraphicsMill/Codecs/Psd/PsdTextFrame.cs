@@ -232,14 +232,15 @@ namespace Dalrivex.GraphicsMill.Codecs.Psd
         }
 
         /// <summary>
-        /// Underline and Strikeout return their fields without loading text data, so they show only
-        /// what a setter stored.
+        /// Underline and Strikeout load text data on first read, like the other getters.
         /// </summary>
         public bool Underline
         {
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
+                LoadTextFrameData();
+
                 return _underline;
             }
             [param: MarshalAs(UnmanagedType.U1)]
@@ -254,6 +255,8 @@ namespace Dalrivex.GraphicsMill.Codecs.Psd
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
+                LoadTextFrameData();
+
                 return _strikeout;
             }
             [param: MarshalAs(UnmanagedType.U1)]
