@@ -163,6 +163,8 @@ namespace Dalrivex.GraphicsMill.Codecs
         /// </summary>
         public void Insert(int index, object node)
         {
+            if (ReferenceEquals(node, this))
+                throw new ArgumentException(ExceptionMessages.NODE_CREATES_GRAPH_CYCLE, "node");
             CheckNode(node);
             if (new XmpCycleDetector().DetectCycle((XmpNode)node, this))
                 throw new ArgumentException(ExceptionMessages.NODE_CREATES_GRAPH_CYCLE, "node");
