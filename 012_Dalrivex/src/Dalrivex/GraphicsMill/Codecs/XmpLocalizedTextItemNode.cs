@@ -43,7 +43,7 @@ namespace Dalrivex.GraphicsMill.Codecs
 
         public sealed override IEnumerator GetEnumerator()
         {
-            return null;
+            return new object[0].GetEnumerator();
         }
 
         /// <summary>
