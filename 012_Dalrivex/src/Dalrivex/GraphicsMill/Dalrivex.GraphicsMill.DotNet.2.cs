@@ -417,9 +417,10 @@ namespace Dalrivex.GraphicsMill
 			Lock();
 			try 
 			{
-				// The flag is set first, so completion processing raises Aborted even if the
-				// operation already finished.
-				m_bAborted = true;
+				// The flag is set only while an operation runs, and before the stop request, so
+				// completion processing raises Aborted even if the worker already finished.
+				if (!Completed)
+					m_bAborted = true;
 				if (!Completed && m_pInternalEvents != null) 
 					Module1.cdr(m_pInternalEvents);
 			}
