@@ -22,7 +22,11 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 
 		private void raise_Draw(object sender, AdvancedGraphicsDrawEventArgs e)
 		{
-			this._draw(sender, e);
+			EventHandler<AdvancedGraphicsDrawEventArgs> handler = this._draw;
+			if (handler != null)
+			{
+				handler(sender, e);
+			}
 		}
 	}
 }
