@@ -74,6 +74,8 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing.Art
                 this.Brush = color;
                 PointF tmp = new PointF(x, y);
                 this.Center = tmp;
+                this._leftScale = 1f;
+                this._rightScale = 1f;
                 GC.KeepAlive(this);
                 flag = true;
             }
@@ -95,6 +97,8 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing.Art
                 }
                 this.Brush = color;
                 this.Center = center;
+                this._leftScale = 1f;
+                this._rightScale = 1f;
                 flag = true;
             }
             finally
@@ -114,6 +118,8 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing.Art
                     throw new ArgumentNullException("color");
                 }
                 this.Brush = color;
+                this._leftScale = 1f;
+                this._rightScale = 1f;
                 flag = true;
             }
             finally
@@ -167,6 +173,8 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing.Art
             {
                 PointF tmp = new PointF(x, y);
                 this.Center = tmp;
+                this._leftScale = 1f;
+                this._rightScale = 1f;
                 GC.KeepAlive(this);
                 flag = true;
             }
@@ -183,6 +191,8 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing.Art
             try
             {
                 this.Center = center;
+                this._leftScale = 1f;
+                this._rightScale = 1f;
                 flag = true;
             }
             finally
@@ -194,7 +204,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing.Art
         public WedgeText(string text, Font font)
             : base(text, font)
         {
-            // Defaults of no tilt and scale 1 on both sides are set only in this two-argument
+            // Defaults of no tilt and scale 1 on both sides are set in this two-argument
             // constructor.
             this._tilt = 0f;
             this._leftScale = 1f;
