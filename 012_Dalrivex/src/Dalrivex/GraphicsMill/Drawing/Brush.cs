@@ -4,7 +4,7 @@ namespace Dalrivex.GraphicsMill.Drawing
 	/// Base of all fill descriptions; each subclass builds the native brush from a native layout
 	/// pointer.
 	/// </summary>
-	public abstract class Brush
+	public abstract partial class Brush
 	{
 		internal unsafe abstract NativeLayouts.lx* CreateIfwBrush(NativeLayouts.lx* p0);
 
