@@ -388,7 +388,7 @@ namespace Dalrivex.GraphicsMill.Drawing {
                 result = Hash.CombineHash(result, (int)feature.Tag * feature.Value);
             }
 
-            return result;
+            return base.GetHashCode();
         }
 
     }
