@@ -3102,6 +3102,7 @@ namespace Dalrivex.GraphicsMill.Drawing
 				System.IntPtr hRgn = clipRegion.GetHrgn(gr);
 				// Passes 4, the same code _SetClip uses for CombineMode.Exclude.
 				Module1.baw(m_pDc, (HRGN__*)hRgn.ToPointer(), 4);
+				clipRegion.ReleaseHrgn(hRgn);
 			}
 			finally
 			{
@@ -3140,6 +3141,7 @@ namespace Dalrivex.GraphicsMill.Drawing
 				System.IntPtr hRgn = clipRegion.GetHrgn(gr);
 				// Passes 1, the same code _SetClip uses for CombineMode.Intersect.
 				Module1.baw(m_pDc, (HRGN__*)hRgn.ToPointer(), 1);
+				clipRegion.ReleaseHrgn(hRgn);
 			}
 			finally
 			{
@@ -3211,6 +3213,7 @@ namespace Dalrivex.GraphicsMill.Drawing
 			{
 				System.IntPtr hRgn = clipRegion.GetHrgn(gr);
 				Module1.baw(m_pDc, (HRGN__*)hRgn.ToPointer(), combineMode2);
+				clipRegion.ReleaseHrgn(hRgn);
 			}
 			finally
 			{
@@ -3230,6 +3233,7 @@ namespace Dalrivex.GraphicsMill.Drawing
 			{
 				System.IntPtr hRgn = clipRegion.GetHrgn(gr);
 				Module1.baw(m_pDc, (HRGN__*)hRgn.ToPointer());
+				clipRegion.ReleaseHrgn(hRgn);
 			}
 			finally
 			{
