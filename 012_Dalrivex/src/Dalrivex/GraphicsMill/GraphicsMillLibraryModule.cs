@@ -42,7 +42,8 @@ namespace Dalrivex.GraphicsMill
 
 		public static void ShutDown()
 		{
-			((IDisposable)s_pInstance).Dispose();
+			if (s_pInstance != null)
+				((IDisposable)s_pInstance).Dispose();
 			s_pInstance = null;
 		}
 
