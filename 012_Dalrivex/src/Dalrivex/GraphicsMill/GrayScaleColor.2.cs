@@ -153,11 +153,13 @@ namespace Dalrivex.GraphicsMill
 		public override bool Equals(object obj)
 		{
 			if (obj == null) 
-				throw new System.ArgumentNullException("obj");
+				return false;
 
-			// The direct cast throws InvalidCastException when obj is not a GrayScaleColor, so
-			// Equals does not return false for other types.
-			GrayScaleColor color = (GrayScaleColor) obj;
+			// Objects that are not a GrayScaleColor never compare equal, so Equals returns false
+			// for other types.
+			GrayScaleColor color = obj as GrayScaleColor;
+			if ((object) color == null)
+				return false;
 
 			// Compares both channels at their full 16-bit precision. Two colors that look the same
 			// at 8 bits can still differ here.
