@@ -116,8 +116,10 @@ namespace Dalrivex.GraphicsMill
 		{
 			GrayScaleColor kObj = null;
 			if (obj == null)
-				throw new ArgumentNullException("obj");
-			kObj = (GrayScaleColor) obj;
+				return false;
+			kObj = obj as GrayScaleColor;
+			if (kObj == null)
+				return false;
 			
 			bool __getValue = m_uintA == kObj.m_uintA && m_uintGray == kObj.m_uintGray;
 			return (bool)(Convert.ToByte(__getValue) != 0);
