@@ -336,17 +336,35 @@ namespace Dalrivex.GraphicsMill
 
 		public virtual void Pause()
 		{
-			// Runs without the lock, unlike Abort, so the running-task list can change while it is
+			// Runs under the lock, like Abort, so the running-task list cannot change while it is
 			// being walked.
-			CheckIsObjectDisposed();
-			_Pause();
+			Lock();
+
+			try
+			{
+				CheckIsObjectDisposed();
+				_Pause();
+			}
+			finally
+			{
+				Unlock();
+			}
 		}
 
 
 		public virtual void Continue()
 		{
-			CheckIsObjectDisposed();
-			_Continue();
+			Lock();
+
+			try
+			{
+				CheckIsObjectDisposed();
+				_Continue();
+			}
+			finally
+			{
+				Unlock();
+			}
 		}
 
 
@@ -371,26 +389,34 @@ namespace Dalrivex.GraphicsMill
 				
 				for (i = 0; i < m_pTasks.Length; i++)
 				{
-					if (m_objStoppedTasks[i])
+					Lock();
+					try
 					{
-						continue;
-					}
-
-					bWhileEnd = false;
-					
-					blnSolveConflict = false;
-					pTask = (ISyncHandler)m_pTasks[i];
-					
-					// Only tasks that have raised Started are waited on directly; tasks still
-					// starting are left to later passes.
-					for (j = 0; j < m_pRunningTasks.Count; j++)
-					{
-						pOtherTask = (ISyncHandler)m_pRunningTasks[j];
-
-						if (pTask == pOtherTask)
+						if (m_objStoppedTasks[i])
 						{
-							blnSolveConflict = true;
+							continue;
 						}
+
+						bWhileEnd = false;
+					
+						blnSolveConflict = false;
+						pTask = (ISyncHandler)m_pTasks[i];
+					
+						// Only tasks that have raised Started are waited on directly; tasks still
+						// starting are left to later passes.
+						for (j = 0; j < m_pRunningTasks.Count; j++)
+						{
+							pOtherTask = (ISyncHandler)m_pRunningTasks[j];
+
+							if (pTask == pOtherTask)
+							{
+								blnSolveConflict = true;
+							}
+						}
+					}
+					finally
+					{
+						Unlock();
 					}
 
 					if (blnSolveConflict)
