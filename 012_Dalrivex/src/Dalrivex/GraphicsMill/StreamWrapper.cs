@@ -72,11 +72,11 @@ namespace Dalrivex.GraphicsMill
 			// null when they don't need them.
 			if (pcbRead != System.IntPtr.Zero)
 			{
-				*((int*)(pcbRead).ToPointer()) = intBytesRead;
+				*((long*)(pcbRead).ToPointer()) = intBytesRead;
 			}
 			if (pcbWritten != System.IntPtr.Zero)
 			{
-				*((int*)pcbWritten.ToPointer()) = *((int*)pcbWrite.ToPointer());
+				*((long*)pcbWritten.ToPointer()) = *((int*)pcbWrite.ToPointer());
 			}
 		}
 		public virtual void LockRegion(long libOffset, long cb, int dwLockType)
@@ -112,7 +112,6 @@ namespace Dalrivex.GraphicsMill
 			if (this.m_pStream.CanSeek)
 			{
 				System.IO.SeekOrigin eOrigin;
-				int intSetOrigin;
 
 				// The values 0, 1 and 2 map to Begin, Current and End. Any other value throws.
 				switch ((int)dwOrigin)
@@ -131,8 +130,7 @@ namespace Dalrivex.GraphicsMill
 				}
 				if (plibNewPosition != System.IntPtr.Zero)
 				{
-					intSetOrigin = Dalrivex.GraphicsMill.Utils.Convert(this.m_pStream.Seek((long)(int)dlibMove, eOrigin));
-					*((int*)plibNewPosition.ToPointer()) = intSetOrigin;
+					*((long*)plibNewPosition.ToPointer()) = this.m_pStream.Seek(dlibMove, eOrigin);
 				}
 				else
 				{
