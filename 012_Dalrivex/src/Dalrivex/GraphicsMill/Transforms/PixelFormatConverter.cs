@@ -805,6 +805,10 @@ namespace Dalrivex.GraphicsMill.Transforms
 				ColorProfile retValue = this.m_pRgbProfile;
 				return retValue;
 			}
+			set
+			{
+				this.m_pRgbProfile = value;
+			}
 		}
 		/// <exclude/>
 		internal ColorProfile _GrayScaleColorProfile
@@ -813,6 +817,10 @@ namespace Dalrivex.GraphicsMill.Transforms
 			{
 				ColorProfile retValue = this.m_pGrayScaleProfile;
 				return retValue;
+			}
+			set
+			{
+				this.m_pGrayScaleProfile = value;
 			}
 		}
 		/// <exclude/>
@@ -823,6 +831,10 @@ namespace Dalrivex.GraphicsMill.Transforms
 				ColorProfile retValue = this.m_pCmykProfile;
 				return retValue;
 			}
+			set
+			{
+				this.m_pCmykProfile = value;
+			}
 		}
 		/// <exclude/>
 		internal ColorProfile _TargetColorProfile
@@ -831,6 +843,10 @@ namespace Dalrivex.GraphicsMill.Transforms
 			{
 				ColorProfile retValue = this.m_pTargetProfile;
 				return retValue;
+			}
+			set
+			{
+				this.m_pTargetProfile = value;
 			}
 		}
 		/// <exclude/>
