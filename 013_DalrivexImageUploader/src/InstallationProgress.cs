@@ -701,9 +701,11 @@ namespace Dalrivex.ImageUploader
                     DefaultValueAttribute defaultValue = (DefaultValueAttribute)property.Attributes[typeof(DefaultValueAttribute)];
 
                     // Only values that differ from their DefaultValue emit a call, compared by
-                    // ToString text. Properties with no DefaultValue (the localized ones) always
-                    // emit when non-null, and null values never emit. A value equal to its default
-                    // is skipped and the client keeps its own default.
+                    // ToString text. For the localized properties the DefaultValue found is their
+                    // LocDefaultValue, whose value is the localized default text, so a text left
+                    // as it is does not emit and the language table applies. Null values never
+                    // emit. A value equal to its default is skipped and the client keeps its own
+                    // default.
                     bool valueChanged = value != null && (defaultValue == null || defaultValue.Value == null || !defaultValue.Value.ToString().Equals(value.ToString()));
                     if (valueChanged)
                     {
@@ -720,10 +722,13 @@ namespace Dalrivex.ImageUploader
                             // in single quotes, so a quote becomes \' and a backslash becomes \\.
                             value = string.Format(format, ValueRg.Replace(val, m => replaceTable[m.Value]));
                         }
+                        else if (type == ClientMethodTypes.JsBool && value is bool)
+                        {
+                            value = (bool)value ? "true" : "false";
+                        }
 
-                        // Non-string values go out as their raw ToString text. A bool prints as
-                        // "True" or "False" and an int as its decimal digits, so a JsBool value
-                        // reaches the script capitalized.
+                        // Other values go out as their raw ToString text; an int goes out as its
+                        // decimal digits.
                         sb.AppendFormat("ip.{0}({1});", clientMethod.MethodName, value.ToString());
                     }
                 }
