@@ -108,11 +108,15 @@ namespace Dalrivex.ImageUploader
                 // Reading timestamps in all session folders, deleting expired sessions
                 foreach (DirectoryInfo directory in CacheRoot.GetDirectories())
                 {
-                    DateTime? lastModified = new UploadTimestamp(this, directory.FullName).Scan();
+                    CallMutexProtected(directory.Name, delegate
+                    {
+                        DateTime? lastModified = new UploadTimestamp(this, directory.FullName).Scan();
 
-                    // A folder without a readable timestamp counts as expired and is removed.
-                    if ( lastModified == null || lastModified + CacheAliveTimeout < DateTime.UtcNow )
-                        Clean(directory.Name);
+                        // A folder without a readable timestamp counts as expired and is removed.
+                        if ( lastModified == null || lastModified + CacheAliveTimeout < DateTime.UtcNow )
+                            Clean(directory.Name);
+                        return null;
+                    });
                 }
 
                 // Updating cache root timestamp
@@ -387,8 +391,8 @@ namespace Dalrivex.ImageUploader
 
         private void MergeFileChunks(string srcFilePath, string dstFilePath, int chunkCount)
         {
-            // Append mode adds to any existing file of that name rather than replacing it.
-            using (FileStream dst = new FileStream(dstFilePath, FileMode.Append, FileAccess.Write, FileShare.None))
+            // Create mode replaces any existing file of that name rather than adding to it.
+            using (FileStream dst = new FileStream(dstFilePath, FileMode.Create, FileAccess.Write, FileShare.None))
                 for (int i = 0; i < chunkCount; i++)
                 {
                     using (FileStream chunk = new FileStream(Path.Combine(srcFilePath, i.ToString()), FileMode.Open, FileAccess.Read, FileShare.None))
