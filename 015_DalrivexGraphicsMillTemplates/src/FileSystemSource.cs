@@ -47,7 +47,7 @@ namespace Dalrivex.GraphicsMill.Templates
             string[] strArray = Directory.GetFiles(this.sourcePath, "*.*");
             // Rescans only when the folder holds more files than are already mapped or known bad,
             // so an unchanged folder costs just the directory listing.
-            if (strArray.Length > (this.fontMap.Count + this.invalidFontCount))
+            if (strArray.Length > (this.fontMap.Values.Distinct().Count() + this.invalidFontCount))
             {
                 using (CustomFontRegistry registry = new CustomFontRegistry())
                 {
