@@ -677,8 +677,8 @@ namespace Dalrivex.GraphicsMill.Templates
             if (frame.Type == FrameType.Shape)
                 return RenderShape((PsdShapeFrame)frame);
 
-            // Other frames such as raster layers are neither Set nor SmartObject, and reaching
-            // here with them throws.
+            // Other frames such as raster layers are neither Set nor SmartObject and are
+            // converted directly below.
             if (frame.Type == FrameType.Set || frame.Type == FrameType.SmartObject)
             {
                 return FrameCallback != null
@@ -686,7 +686,7 @@ namespace Dalrivex.GraphicsMill.Templates
                            : frame.ToGraphicsContainer(fontRegistry);
             }
 
-            throw new ArgumentException("Unsupported frame type.");
+            return frame.ToGraphicsContainer(fontRegistry);
         }
 
         private ShapeData CreateShapeData(PsdShapeFrame frame)
