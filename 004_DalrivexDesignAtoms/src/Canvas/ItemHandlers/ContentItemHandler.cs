@@ -1060,8 +1060,8 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     scale = ImageResizer.CalculateScale(svgReader.Size, destSize);
                 }
 
-                // The same stream is read a second time without a rewind here; the reader creation
-                // is assumed to handle stream position.
+                // The stream is rewound and read a second time at DPI times the scale.
+                stream.Seek(0, SeekOrigin.Begin);
                 var gContainer = _svgReaderFactory.Create(stream, fontRegistry, destDpi * scale);
                 pipeline.Add(ImageResizer.GraphicsContainerToPipelineElement(_colorManagement, gContainer.GetContent(), destSize, ResizeMode.Space));
                 disposables.Add(fontRegistry);
