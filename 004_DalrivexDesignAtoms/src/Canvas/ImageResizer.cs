@@ -334,6 +334,7 @@ namespace Dalrivex.DesignAtoms.Canvas
 							}
 
 							var scale = CalculateScale(srcSize, destinationSize);
+							sourceStream.Seek(0, SeekOrigin.Begin);
 							var svgReader = _svgReaderFactory.Create(sourceStream, fontRegistry, options.Dpi*scale);
 							var graphicsContainer = svgReader.GetContent();
 
