@@ -92,6 +92,41 @@ namespace Dalrivex.DesignAtoms.Tests
         }
     
         [Fact]
+        public void APolylineWithoutPointsAndAShapeWithoutFillAreRendered()
+        {
+            using (var core = WithDejaVu())
+            using (var stream = new MemoryStream())
+            {
+                var surface = MakeProduct("DejaVuSans").Surfaces[0];
+                surface.Containers[0].Items.Add(new PolylineItem());
+                surface.Containers[0].Items.Add(new RectangleItem(120, 10, 60, 40) { FillColor = null });
+
+                core.Resolve<IProductRenderer>().RenderProof(stream, surface, PngProof(), new Size(400, 400)).Wait();
+
+                stream.Position = 0;
+                using (var image = new Bitmap(stream))
+                    Assert.Equal(Red, image.GetPixel(45, 25).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void AHorizontalPolylineIsDrawn()
+        {
+            using (var core = WithDejaVu())
+            using (var stream = new MemoryStream())
+            {
+                var surface = MakeProduct("DejaVuSans").Surfaces[0];
+                surface.Containers[0].Items.Add(new PolylineItem { SourcePoints = new[] { new PointF(100, 20), new PointF(190, 20) }, Width = 4 });
+
+                core.Resolve<IProductRenderer>().RenderProof(stream, surface, PngProof(), new Size(400, 400)).Wait();
+
+                stream.Position = 0;
+                using (var image = new Bitmap(stream))
+                    Assert.True(DarkPixels(image, new Rectangle(200, 30, 180, 20)) > 100);
+            }
+        }
+
+        [Fact]
         public void AFontNotInstalledIsReportedAsMissing()
         {
             using (var core = WithDejaVu())
