@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using Dalrivex.DesignAtoms.Common.Caching;
 using Dalrivex.DesignAtoms.Convert;
 using Dalrivex.DesignAtoms.Convert.TemplateStorage;
@@ -53,6 +54,22 @@ namespace Dalrivex.DesignAtoms.Tests
         {
             Assert.Equal(Path.Combine("a", "card.json"), new MultipageTemplate { Filename = Path.Combine("a", "card.IDML") }.ConfigFileName);
             Assert.Equal(Path.Combine("a", "card.pdf.json"), new MultipageTemplate { Filename = Path.Combine("a", "card.pdf") }.ConfigFileName);
+        }
+
+        [Fact]
+        public void StreamStorageTakesAStreamThatCannotSeek()
+        {
+            var packed = new MemoryStream();
+            using (var zip = new GZipStream(packed, CompressionMode.Compress, true))
+            {
+                zip.Write(new byte[] { 1, 2, 3 }, 0, 3);
+            }
+            packed.Position = 0;
+
+            var storage = new StreamTemplateStorage("card", new GZipStream(packed, CompressionMode.Decompress));
+
+            Assert.Equal(3, storage.GetMetadata(TemplateImageType.Design, "card").FileSize);
+            Assert.Equal(3, storage.GetStream(TemplateImageType.Design, "card").Length);
         }
 
         public void Dispose()
