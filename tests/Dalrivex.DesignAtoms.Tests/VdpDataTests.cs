@@ -77,6 +77,23 @@ namespace Dalrivex.DesignAtoms.Tests
         }
 
         [Fact]
+        public void SizeDataResizesAnEmptyPlaceholder()
+        {
+            using (var container = new CoreContainer())
+            {
+                var source = new Product();
+                var main = new SurfaceContainer { Name = Const.MainContainerName };
+                main.Items.Add(new PlaceholderItem(null, new RectangleF(10, 40, 100, 50)) { Name = "photo" });
+                source.Surfaces.Add(new Surface(200, 100));
+                source.Surfaces[0].Containers.Add(main);
+
+                var filled = container.Resolve<IVdpProductBuilder>().BuildProduct(source, JsonConvert.DeserializeObject<ItemsData>("{\"photo\": {\"size\": {\"width\": 50, \"height\": 25}}}"));
+
+                Assert.Equal(0.5, filled.GetAllItems().OfType<PlaceholderItem>().Single().Transform.ScaleX, 3);
+            }
+        }
+
+        [Fact]
         public void RecordsSplitIntoProductsPerRecordOrPerSurfaceAndRecord()
         {
             using (var container = new CoreContainer())
