@@ -74,6 +74,22 @@ namespace Dalrivex.DesignAtoms.Tests
         }
 
         [Fact]
+        public void HiResBitmapOfAPrintAreaHoldsItsPixels()
+        {
+            using (var core = WithDejaVu())
+            {
+                var renderer = core.Resolve<IProductRenderer>();
+                var hiRes = new RenderingConfig { DefaultHiResOutputRendering = new RenderingConfig.HiResOutputRendering { FileFormat = GraphicsMill.Codecs.FileFormat.Png, ColorSpace = GraphicsMill.ColorSpace.Rgb, Dpi = 72 } };
+
+                using (var bitmap = renderer.RenderHiResBitmap(MakeProduct("DejaVuSans").Surfaces[0].PrintAreas[0], hiRes).Result)
+                {
+                    Assert.Equal(200, bitmap.Width);
+                    Assert.Equal(100, bitmap.Height);
+                }
+            }
+        }
+
+        [Fact]
         public void ThumbnailIsSmallerInProportion()
         {
             using (var core = WithDejaVu())
