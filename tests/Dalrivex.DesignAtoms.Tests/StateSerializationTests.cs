@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Color;
+using Dalrivex.DesignAtoms.Model.Effects;
 using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.DesignAtoms.Serialization;
 using Dalrivex.DesignAtoms.Serialization.Json;
@@ -10,6 +11,7 @@ using Dalrivex.DesignAtoms.Serialization.Json.Product;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using Dalrivex.DesignAtoms.VDP;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Dalrivex.DesignAtoms.Tests
@@ -59,6 +61,34 @@ namespace Dalrivex.DesignAtoms.Tests
                 Assert.IsType<GroupItem>(Find(read, "group"));
                 Assert.Equal(new RectangleF(5, 5, 10, 10), ((RectangleItem)Find(read, "inner")).SourceRectangle);
             }
+        }
+
+        [Fact]
+        public void ClipartSavedWithoutColorGroupsReadsBack()
+        {
+            using (var container = new CoreContainer())
+            {
+                var serializer = CreateSerializer(container);
+                var product = MakeProduct();
+                product.Surfaces[0].Containers[0].Items.Add(new ClipartItem(new Item[] { new RectangleItem(0, 0, 5, 5) }) { Name = "clipart" });
+                var state = JObject.Parse(serializer.Serialize(new State(product)));
+                ((JObject)state.SelectToken("$..items[?(@.name == 'clipart')]")).Remove("colorGroups");
+
+                var read = serializer.Deserialize<State>(state.ToString()).Product;
+
+                Assert.Single(Assert.IsType<ClipartItem>(Find(read, "clipart")).Items);
+            }
+        }
+
+        [Fact]
+        public void FiltersEffectKeepsItsSepiaAlgorithm()
+        {
+            var settings = new JsonSerializerSettings { ContractResolver = new CcCamelCaseNamesContractResolver(null), Converters = { new EffectConverter(SepiaAlgorithm.GIMP_FINITE) } };
+            var json = JsonConvert.SerializeObject(new FiltersEffect(SepiaAlgorithm.Vintage1) { Sepia = true }, settings);
+
+            var read = (FiltersEffect)JsonConvert.DeserializeObject<BaseImageEffect>(json, settings);
+
+            Assert.Equal(SepiaAlgorithm.Vintage1, read.SepiaAlgorithm);
         }
 
         [Fact]
