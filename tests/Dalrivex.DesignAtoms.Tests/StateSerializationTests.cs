@@ -108,6 +108,23 @@ namespace Dalrivex.DesignAtoms.Tests
         }
 
         [Fact]
+        public void APackageWithAnEmptyCustomDataEntryReadsBack()
+        {
+            using (var container = new CoreContainer())
+            using (var stream = new MemoryStream())
+            {
+                var serializer = container.Resolve<IStateFileSerializer>();
+                var state = new State(MakeProduct());
+                state.CustomData.Add("empty", null);
+                state.CustomData.AddData("note", "kept");
+                serializer.Serialize(state, stream);
+                stream.Position = 0;
+
+                Assert.Equal("kept", serializer.Deserialize(stream).CustomData.GetDataString("note"));
+            }
+        }
+
+        [Fact]
         public void VdpDataChangesTheNamedTextItem()
         {
             using (var container = new CoreContainer())
