@@ -47,5 +47,19 @@ namespace Dalrivex.DesignEditor.Tests
             Assert.True(Call((auth, tokens) => tokens.ValidateToken(kept, user) && tokens.ValidateToken(deleted, user) && auth.DeleteToken(deleted).IsSuccessStatusCode));
             Assert.Equal(new[] { kept }, Call((auth, _) => auth.Tokens(user).Tokens.Select(t => t.TokenId).ToArray()));
         }
+
+        [Fact]
+        public void ANeverExpiringTokenOfTheDatabaseServiceStaysValidWhenChecked()
+        {
+            var user = Guid.NewGuid().ToString("N");
+            Assert.True(Call((_, __) =>
+            {
+                var tokens = new DbTokenService();
+                var tokenId = tokens.CreateToken(user, 0).TokenId;
+                var valid = tokens.ValidateToken(tokenId, user) && tokens.ValidateToken(tokenId, user);
+                tokens.DeleteToken(tokenId);
+                return valid;
+            }));
+        }
     }
 }
