@@ -121,12 +121,14 @@ namespace Dalrivex.DesignAtoms.Model.Items
         }
 
         /// <summary>
-        /// MemberwiseClone also copies the PropertyChanged field, so the copy keeps the original's
-        /// subscribers.
+        /// MemberwiseClone also copies the PropertyChanged field. It is cleared so the copy does
+        /// not notify the original's subscribers.
         /// </summary>
         public PlaceholderPermissions Clone()
         {
-            return (PlaceholderPermissions)MemberwiseClone();
+            var clone = (PlaceholderPermissions)MemberwiseClone();
+            clone.PropertyChanged = null;
+            return clone;
         }
 
         public new event PropertyChangedEventHandler PropertyChanged;
