@@ -107,12 +107,14 @@ namespace Dalrivex.DesignAtoms.Model.Items
         }
 
         /// <summary>
-        /// MemberwiseClone also copies the PropertyChanged delegate, so the copy starts with the
-        /// same subscribers as the source.
+        /// MemberwiseClone also copies the PropertyChanged delegate. It is cleared so the copy does
+        /// not notify the source's subscribers.
         /// </summary>
         public BarcodePermissions Clone()
         { 
-            return (BarcodePermissions) MemberwiseClone();
+            var clone = (BarcodePermissions) MemberwiseClone();
+            clone.PropertyChanged = null;
+            return clone;
         }
         
         public event PropertyChangedEventHandler PropertyChanged;
