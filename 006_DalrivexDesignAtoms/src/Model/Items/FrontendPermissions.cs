@@ -64,8 +64,10 @@ namespace Dalrivex.DesignAtoms.Model.Items
 
 		public FrontendPermissions Clone()
 		{
-			// The shallow copy also keeps the PropertyChanged subscribers of the source.
-			return (FrontendPermissions) MemberwiseClone();
+			// The shallow copy drops the PropertyChanged subscribers of the source.
+			var clone = (FrontendPermissions) MemberwiseClone();
+			clone.PropertyChanged = null;
+			return clone;
 		}
 
         public event PropertyChangedEventHandler PropertyChanged;
