@@ -100,9 +100,11 @@ namespace Dalrivex.DesignAtoms.Model.Items
 
 		public GroupItemPermissions Clone()
 		{
-			// The shallow copy keeps the constraints and also the PropertyChanged subscribers of
+			// The shallow copy keeps the constraints but not the PropertyChanged subscribers of
 			// the source.
-			return (GroupItemPermissions) MemberwiseClone();
+			var clone = (GroupItemPermissions) MemberwiseClone();
+			clone.PropertyChanged = null;
+			return clone;
 		}
 
 		public event PropertyChangedEventHandler PropertyChanged;
