@@ -12,7 +12,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
 
         public new MockupVisualizationPermissions Clone()
         {
-            return (MockupVisualizationPermissions)MemberwiseClone();
+            return (MockupVisualizationPermissions)base.Clone();
         }
     }
 }
