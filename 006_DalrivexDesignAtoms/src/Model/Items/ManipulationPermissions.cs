@@ -196,6 +196,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
         public ManipulationPermissions Clone()
         {
             var result = (ManipulationPermissions)MemberwiseClone();
+            result.PropertyChanged = null;
             // MemberwiseClone copies the grips reference. Replacing it gives the copy its own
             // grips.
             if (!Equals(ResizeGrips, null))
