@@ -237,7 +237,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
 
             base.DeepClone(clone, keepIds);
             LineItem lineItem = clone as LineItem;
-            lineItem._linePermissions = _linePermissions.Clone();
+            lineItem.LinePermissions = _linePermissions.Clone();
             lineItem.Width = Width;
             lineItem.Color = Color;            
             // PointF is a struct, so the clone's endpoints are independent of this item.
