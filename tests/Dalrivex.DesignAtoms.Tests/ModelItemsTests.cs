@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Drawing;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Color;
@@ -92,6 +93,42 @@ namespace Dalrivex.DesignAtoms.Tests
             Assert.Equal(100, bounds.X, 3);
             Assert.Equal(140, bounds.Bottom, 3);
             Assert.Contains("C", shape.SourcePath.ToSvgString());
+        }
+
+        [Fact]
+        public void GroupChildrenPointToTheGroupOnlyWhileTheyAreIn()
+        {
+            var child = new RectangleItem(0, 0, 10, 10);
+            var group = new GroupItem(new List<Item> { child });
+
+            Assert.Same(group, child.ParentGroupItem);
+
+            group.Items = new List<Item>();
+            Assert.Null(child.ParentGroupItem);
+        }
+
+        [Fact]
+        public void DeepCloneKeepsTheBarcodeColourAndClonesAConvertedBoundedText()
+        {
+            var barcode = new BarcodeItem(WritableBarcodeFormat.QR_CODE, "hello") { Color = new RgbColor(200, 0, 0) };
+            Assert.Equal(barcode.Color, barcode.DeepClone<BarcodeItem>().Color);
+
+            var text = new PathBoundedTextItem(new BoundedTextItem("hello", new RectangleF(0, 0, 50, 20)));
+            Assert.Equal(text, text.DeepClone<PathBoundedTextItem>());
+        }
+
+        [Fact]
+        public void ClonedLinePermissionsNotifyTheCloneOnly()
+        {
+            var line = new LineItem(0, 0, 10, 10);
+            var clone = line.DeepClone<LineItem>();
+            var (onLine, onClone) = (0, 0);
+            line.PermissionsChanged += (s, e) => onLine++;
+            clone.PermissionsChanged += (s, e) => onClone++;
+
+            clone.LinePermissions.AllowChangeLineWidth = false;
+
+            Assert.Equal((0, 1), (onLine, onClone));
         }
     }
 }
