@@ -34,5 +34,17 @@ namespace Dalrivex.DesignAtoms.Tests
                 Assert.Equal(RectangleF.Empty, bounds[1]);
             }
         }
+
+        [Fact]
+        public void NullBleedAndSlugBecomeZeroMargins()
+        {
+            var printArea = new PrintArea(new RectangleF(0, 0, 100, 100), bleed: new Margin(5), slug: new Margin(5));
+
+            printArea.Bleed = null;
+            printArea.Slug = null;
+
+            Assert.Equal(new Margin(0), printArea.Bleed);
+            Assert.Equal(new Margin(0), printArea.Slug);
+        }
     }
 }
