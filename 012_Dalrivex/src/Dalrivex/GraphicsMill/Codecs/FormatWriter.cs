@@ -27,18 +27,24 @@ namespace Dalrivex.GraphicsMill.Codecs
 		/// </summary>
 		protected internal override void OnThreadStopping(Exception exception)
 		{
-			if (exception == null)
-            {
-				this.m_pFrameToSave._RaiseBitmapSavedEvent();				
-            }
-            this.m_pFrameToSave.Unlock();  							
 			try
 			{
-				base.OnThreadStopping(exception);
+				if (exception == null)
+				{
+					this.m_pFrameToSave._RaiseBitmapSavedEvent();
+				}
 			}
 			finally
 			{
-				this.Unlock();
+				this.m_pFrameToSave.Unlock();
+				try
+				{
+					base.OnThreadStopping(exception);
+				}
+				finally
+				{
+					this.Unlock();
+				}
 			}
 		}
 
