@@ -174,6 +174,31 @@ namespace Dalrivex.DesignEditor.Tests
         }
 
         [Fact]
+        public void ANewDesignIsPutWithTheGivenExtension()
+        {
+            var status = _host.Call(s =>
+            {
+                var controller = s.Resolve<ProductTemplatesController>();
+                controller.Request = new HttpRequestMessage { Content = new MultipartFormDataContent { { new ByteArrayContent(Image(ImageFormat.Png)), "file", "logo.png" } } };
+                return controller.PutDesign("logo", "png").Result.StatusCode;
+            });
+
+            Assert.Equal((HttpStatusCode.OK, true), (status, File.Exists(Path.Combine(_host.Root, "designs", "logo.png"))));
+        }
+
+        [Fact]
+        public void ADesignIdThatClimbsOutOfTheDesignsFolderDeletesNothing()
+        {
+            Directory.CreateDirectory(Path.Combine(_host.Root, "designs"));
+            var kept = Path.Combine(_host.Root, "kept", "a.png");
+            Image(ImageFormat.Png, kept);
+
+            var status = _host.Call(s => s.Resolve<ProductTemplatesController>().DeleteDesign("../kept").StatusCode);
+
+            Assert.Equal((HttpStatusCode.NotFound, true), (status, File.Exists(kept)));
+        }
+
+        [Fact]
         public void AMissingFileIsRefusedWithItsMessage()
         {
             var response = _host.Call(s => s.Resolve<PublicGalleryController>().GetFile("Animals/none.png"));
