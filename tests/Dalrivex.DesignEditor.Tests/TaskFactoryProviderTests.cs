@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Dalrivex.DesignEditor.Code;
 using Dalrivex.DesignEditor.Code.Services;
 using Xunit;
 
@@ -25,6 +26,23 @@ namespace Dalrivex.DesignEditor.Tests
             await Task.WhenAll(tasks);
 
             Assert.Equal(2, most);
+        }
+
+        [Fact]
+        public async Task AQueuedTaskStaysPendingWhenAnEarlierOneUnderItsIdFinishes()
+        {
+            var queue = new TaskQueue("save", 2, new TaskFactoryProvider());
+            var firstGate = new TaskCompletionSource<bool>();
+            var secondGate = new TaskCompletionSource<bool>();
+            var first = queue.AddTask("u1_s1.st", () => firstGate.Task);
+            var second = queue.AddTask("u1_s1.st", () => secondGate.Task);
+
+            firstGate.SetResult(true);
+            await first;
+
+            Assert.False(SpinWait.SpinUntil(() => queue.IsCompleted("u1_s1.st"), 300));
+            secondGate.SetResult(true);
+            await second;
         }
 
         private static void InterlockedMax(ref int target, int value)
