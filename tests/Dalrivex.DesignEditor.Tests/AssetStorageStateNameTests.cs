@@ -72,6 +72,29 @@ namespace Dalrivex.DesignEditor.Tests
             }
         }
 
+        [Fact]
+        public async Task AStateIsReportedToExistAfterItsSaveAndNotAfterItsDelete()
+        {
+            using (var container = CustomersCanvasInitialization.BuildContainer(new HttpConfiguration(), TestConfiguration.Create(
+                ("AssetStorageStates", true), ("AssetStorageTenantId", (int?)1), ("MasterUserId", "master"),
+                ("MessageBusConfiguration", MessageBusConfiguration.FromAppSettings(new NameValueCollection())))))
+            using (var scope = container.BeginLifetimeScope(MatchingScopeLifetimeTags.RequestLifetimeScopeTag, b =>
+            {
+                _storage.Register(b);
+                foreach (var type in new[] { typeof(IAssetStorageService), typeof(IStateStorageFactory) })
+                    Global.DefaultDependecies[type](b);
+            }))
+            {
+                var storage = scope.Resolve<IStateStorageFactory>().CreateUserStorage("u1");
+                var existed = storage.StateExists("card2");
+                await storage.SaveStateAsync(new MemoryStream(new byte[] { 1, 2, 3 }), "card2", false);
+                var saved = storage.StateExists("card2");
+                storage.DeleteState("card2");
+
+                Assert.Equal((false, true, false), (existed, saved, storage.StateExists("card2")));
+            }
+        }
+
         public void Dispose()
         {
             JsonConvert.DefaultSettings = _jsonDefaults;
