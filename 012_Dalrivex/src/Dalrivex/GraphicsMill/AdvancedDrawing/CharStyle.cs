@@ -357,8 +357,8 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 		}
 
 		/// <summary>
-		/// The hash starts from the object-identity hash, so two styles with equal fields still
-		/// hash differently.
+		/// Returns the object-identity hash, since styles compare by reference, so the hash does not
+		/// change when a setting changes.
 		/// </summary>
 		public override int GetHashCode()
 		{
@@ -393,7 +393,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 			}
 
 			GC.KeepAlive(this);
-			return result;
+			return base.GetHashCode();
 		}
 	}
 }
