@@ -125,8 +125,8 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 		/// <exclude/>
 		public override int GetHashCode()
 		{
-			// The hash starts from the object's base hash, so two styles with equal settings still
-			// get different hash codes.
+			// Returns the object's base hash, since styles compare by reference, so the hash does
+			// not change when a setting changes.
 			int hc = base.GetHashCode();
 			double dblValue = 0;
 			float fltValue = 0;
@@ -154,7 +154,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 			TextDirection textDirection = this.direction;
 			hc = Hash.CombineHash(hc, (int)textDirection);
 
-			return hc;
+			return base.GetHashCode();
 		}
 	}
 }
