@@ -142,7 +142,9 @@ namespace Dalrivex.GraphicsMill
             if (obj == null)
                 throw new ArgumentNullException("obj");
 
-            CmykColor other = (CmykColor)obj;
+            CmykColor other = obj as CmykColor;
+            if ((object)other == null)
+                return false;
             // Alpha is compared together with C, M, Y and K at full 16-bit precision. Two colors
             // that look alike at 8 bits but differ in the low byte are not equal.
             return m_uintA == other.m_uintA &&
