@@ -55,6 +55,21 @@ namespace Dalrivex.ImageUploader.Tests
 		}
 
 		[Fact]
+		public void InstallationProgressSendsAFalseSettingAsAScriptBoolean()
+		{
+			StringWriter output = new StringWriter();
+			Page page = new Page();
+			page.Controls.Add(new Uploader { ID = "Uploader1" });
+			page.Controls.Add(new InstallationProgress { TargetControlID = "Uploader1", ShowDownloadingScreen = false });
+
+			HttpContext context = new HttpContext(new SimpleWorkerRequest("/", _root, "Upload.aspx", "", output));
+			page.ProcessRequest(context);
+			context.Response.Flush();
+
+			Assert.Contains("ip.showDownloadingScreen(false);", output.ToString());
+		}
+
+		[Fact]
 		public void PostForThisUploaderIsSaved()
 		{
 			Assert.Equal(1, Post("Uploader1"));
