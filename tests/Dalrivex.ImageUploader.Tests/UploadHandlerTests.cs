@@ -82,6 +82,24 @@ namespace Dalrivex.ImageUploader.Tests
 		}
 
 		[Fact]
+		public void ChunkedFileSentAgainIsStoredOnce()
+		{
+			Dictionary<string, string> fields = PackageFields(1);
+			fields[PostFields.RequestCount] = "4";
+			fields[string.Format(PostFields.FileChunkCount, 0, 0)] = "2";
+			UploadHandler handler = Handler();
+			foreach (string chunk in new[] { "a", "b", "a", "b" })
+			{
+				fields[string.Format(PostFields.FileChunkIndex, 0, 0)] = chunk == "a" ? "0" : "1";
+				Dictionary<string, KeyValuePair<string, byte[]>> files = new Dictionary<string, KeyValuePair<string, byte[]>>();
+				files[string.Format(PostFields.File, 0, 0)] = new KeyValuePair<string, byte[]>("photo0.jpg", Encoding.ASCII.GetBytes(chunk));
+				handler.ProcessRequest(MultipartRequest.Post(_root, fields, files));
+			}
+
+			Assert.Equal("ab", File.ReadAllText(Path.Combine(_root, "dest", "photo0.jpg")));
+		}
+
+		[Fact]
 		public void PostWithoutRequestCompleteIsRefused()
 		{
 			UploadHandler handler = Handler();
