@@ -30,8 +30,7 @@ namespace Dalrivex.GraphicsMill.Codecs.Idml
             }
         }
         /// <summary>
-        /// Copied into native memory after the handler returns. The reader does not dispose it, so
-        /// the caller keeps ownership.
+        /// Copied into native memory after the handler returns; the reader then disposes it.
         /// </summary>
         public Stream Stream;
         #endregion
