@@ -27,6 +27,15 @@ namespace Dalrivex.GraphicsMill.Tests
         }
 
         [Fact]
+        public void GrayColourIsNotEqualToAColourOfAnotherTypeOrToNull()
+        {
+            GrayScaleColor gray = Color.FromGrayScale(128);
+
+            Assert.False(gray.Equals(new RgbColor(128, 128, 128)));
+            Assert.False(gray.Equals(null));
+        }
+
+        [Fact]
         public void ItemArrayHoldsTheAddedValues()
         {
             ExifDictionary exif = new ExifDictionary();
