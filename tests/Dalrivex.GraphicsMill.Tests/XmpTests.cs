@@ -19,5 +19,11 @@ namespace Dalrivex.GraphicsMill.Tests
             Assert.Empty(innermost);
             Assert.Single(outer);
         }
+
+        [Fact]
+        public void LocalizedTextItemHasNoChildrenToEnumerate()
+        {
+            Assert.Empty(new XmpLocalizedTextItemNode { Value = "Title" });
+        }
     }
 }
