@@ -89,6 +89,8 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             // Set before measuring, because measuring can raise property changes that would call
             // this method again.
             PreventUpdate = true;
+            try
+            {
 
             // On screen, measuring uses 96 DPI times the zoom. Without a canvas it uses 72, so
             // points equal pixels and no rescale is needed.
@@ -120,7 +122,11 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             ControlPoints = new[] {new Model.Math.PointF(bounds.Left, bounds.Top), new Model.Math.PointF(bounds.Right, bounds.Bottom)};
             
 			ValidRect = true;
-            PreventUpdate = false;
+            }
+            finally
+            {
+                PreventUpdate = false;
+            }
         }
 
         protected internal override void ApplyTransform(Model.Math.Transform transform)
