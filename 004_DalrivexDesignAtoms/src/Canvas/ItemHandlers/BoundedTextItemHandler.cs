@@ -82,6 +82,8 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             if (ValidRect || PreventUpdate)
                 return;
             PreventUpdate = true;
+            try
+            {
 
             var oldTransform = Transform.Clone();
             var oldAngle = ActualAngle;
@@ -115,7 +117,11 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             else
                 rect.RotateAt(Angle, rotationCenter);
             Path = Model.Math.Path.CreateRectanglePath(rect.ToRectangleF());
-            PreventUpdate = false;
+            }
+            finally
+            {
+                PreventUpdate = false;
+            }
         }
 
         public Path WrappingPath
