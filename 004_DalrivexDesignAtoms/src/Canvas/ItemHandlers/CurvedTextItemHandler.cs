@@ -206,6 +206,8 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 }
 
                 PreventUpdate = true;
+                try
+                {
 
 
                 var textSizeF = MeasureText(dpi);
@@ -263,7 +265,11 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                   };
 
                 ValidRect = true;
-                PreventUpdate = false;
+                }
+                finally
+                {
+                    PreventUpdate = false;
+                }
             }
         }
 
