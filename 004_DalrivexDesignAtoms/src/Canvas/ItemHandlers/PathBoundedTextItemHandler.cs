@@ -207,6 +207,8 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             // PreventUpdate guards against re-entering this method while the path and control
             // points are rebuilt.
             this.PreventUpdate = true;
+            try
+            {
 
             using (var temp = new GmPath())
             {
@@ -220,7 +222,11 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 this.UpdateControlPoints();
             }
             this.ValidRect = true;
-            this.PreventUpdate = false;
+            }
+            finally
+            {
+                this.PreventUpdate = false;
+            }
         }
 
         /// <summary>
