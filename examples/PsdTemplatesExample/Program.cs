@@ -39,8 +39,8 @@ namespace PsdTemplatesExample
 
             var processor = new PsdProcessor(resolver)
             {
-                // PsdProcessor draws text, shape, group and smart object layers; raster layers are
-                // drawn here, each at its offset.
+                // Raster layers are drawn here, each at its offset; the other layers go to
+                // PsdProcessor.
                 FrameCallback = (p, frame) => frame.Type == FrameType.RasterImage ? frame.ToGraphicsContainer(p.FontResolver.FontRegistry) : p.ProcessFrame(frame)
             };
             Console.WriteLine("Missing fonts: {0}", string.Join(", ", processor.GetMissingFonts(args[0])));
