@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Color;
+using Dalrivex.DesignAtoms.Model.Effects;
 using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.DesignAtoms.Serialization;
 using Dalrivex.DesignAtoms.Serialization.Json;
@@ -10,6 +11,7 @@ using Dalrivex.DesignAtoms.Serialization.Json.Product;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using Dalrivex.DesignAtoms.VDP;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Dalrivex.DesignAtoms.Tests
@@ -62,6 +64,34 @@ namespace Dalrivex.DesignAtoms.Tests
         }
 
         [Fact]
+        public void ClipartSavedWithoutColorGroupsReadsBack()
+        {
+            using (var container = new CoreContainer())
+            {
+                var serializer = CreateSerializer(container);
+                var product = MakeProduct();
+                product.Surfaces[0].Containers[0].Items.Add(new ClipartItem(new Item[] { new RectangleItem(0, 0, 5, 5) }) { Name = "clipart" });
+                var state = JObject.Parse(serializer.Serialize(new State(product)));
+                ((JObject)state.SelectToken("$..items[?(@.name == 'clipart')]")).Remove("colorGroups");
+
+                var read = serializer.Deserialize<State>(state.ToString()).Product;
+
+                Assert.Single(Assert.IsType<ClipartItem>(Find(read, "clipart")).Items);
+            }
+        }
+
+        [Fact]
+        public void FiltersEffectKeepsItsSepiaAlgorithm()
+        {
+            var settings = new JsonSerializerSettings { ContractResolver = new CcCamelCaseNamesContractResolver(null), Converters = { new EffectConverter(SepiaAlgorithm.GIMP_FINITE) } };
+            var json = JsonConvert.SerializeObject(new FiltersEffect(SepiaAlgorithm.Vintage1) { Sepia = true }, settings);
+
+            var read = (FiltersEffect)JsonConvert.DeserializeObject<BaseImageEffect>(json, settings);
+
+            Assert.Equal(SepiaAlgorithm.Vintage1, read.SepiaAlgorithm);
+        }
+
+        [Fact]
         public void StateSavedToAStreamReadsBack()
         {
             using (var container = new CoreContainer())
@@ -74,6 +104,23 @@ namespace Dalrivex.DesignAtoms.Tests
                 var read = serializer.Deserialize<State>(stream);
 
                 Assert.Equal("Hello", ((PlainTextItem)Find(read.Product, "title")).Text);
+            }
+        }
+
+        [Fact]
+        public void APackageWithAnEmptyCustomDataEntryReadsBack()
+        {
+            using (var container = new CoreContainer())
+            using (var stream = new MemoryStream())
+            {
+                var serializer = container.Resolve<IStateFileSerializer>();
+                var state = new State(MakeProduct());
+                state.CustomData.Add("empty", null);
+                state.CustomData.AddData("note", "kept");
+                serializer.Serialize(state, stream);
+                stream.Position = 0;
+
+                Assert.Equal("kept", serializer.Deserialize(stream).CustomData.GetDataString("note"));
             }
         }
 

@@ -89,6 +89,8 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             // Set before measuring, because measuring can raise property changes that would call
             // this method again.
             PreventUpdate = true;
+            try
+            {
 
             // On screen, measuring uses 96 DPI times the zoom. Without a canvas it uses 72, so
             // points equal pixels and no rescale is needed.
@@ -120,7 +122,11 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             ControlPoints = new[] {new Model.Math.PointF(bounds.Left, bounds.Top), new Model.Math.PointF(bounds.Right, bounds.Bottom)};
             
 			ValidRect = true;
-            PreventUpdate = false;
+            }
+            finally
+            {
+                PreventUpdate = false;
+            }
         }
 
         protected internal override void ApplyTransform(Model.Math.Transform transform)
@@ -202,9 +208,9 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             else
             {
                 // In vertical text the leftover space is taken along the height, and Y is offset
-                // by the unscaled box top.
+                // by the scaled box top.
                 advancedText.Transform.Translate(textRectangle.X - textBounds.X*scaleX,
-                    textRectangle.Y - textBounds.Y + alignmentOffset);
+                    textRectangle.Y - textBounds.Y*scaleY + alignmentOffset);
             }
 
             if (!Model.Math.Utils.EqualsOfFloatNumbers(1, scaleX) || !Model.Math.Utils.EqualsOfFloatNumbers(1, scaleY))

@@ -82,6 +82,8 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             if (ValidRect || PreventUpdate)
                 return;
             PreventUpdate = true;
+            try
+            {
 
             var oldTransform = Transform.Clone();
             var oldAngle = ActualAngle;
@@ -115,7 +117,11 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             else
                 rect.RotateAt(Angle, rotationCenter);
             Path = Model.Math.Path.CreateRectanglePath(rect.ToRectangleF());
-            PreventUpdate = false;
+            }
+            finally
+            {
+                PreventUpdate = false;
+            }
         }
 
         public Path WrappingPath
@@ -421,9 +427,9 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
         protected internal override System.Drawing.RectangleF MeasureText(out bool? textCropped, float dpi = 72, bool includeMargins = true)
         {
-            // Crop detection runs only when CheckTextCrop is on and the strategy is not Auto.
+            // Crop detection runs only when CheckTextCrop is on.
             // IsTextCropped always returns false for any strategy other than Auto.
-            if (CheckTextCrop && Item.OverflowStrategy != OverflowStrategy.Auto)
+            if (CheckTextCrop)
             {
                 textCropped = IsTextCropped(dpi, includeMargins);
             }

@@ -196,11 +196,13 @@ namespace Dalrivex.DesignAtoms.Model.Items
         public ManipulationPermissions Clone()
         {
             var result = (ManipulationPermissions)MemberwiseClone();
+            result.PropertyChanged = null;
             // MemberwiseClone copies the grips reference. Replacing it gives the copy its own
             // grips.
             if (!Equals(ResizeGrips, null))
             {
-                result.ResizeGrips = (ResizeGripsPermissions)ResizeGrips.Clone();
+                result._resizeGrips = (ResizeGripsPermissions)ResizeGrips.Clone();
+                result._resizeGrips.PropertyChanged += result.ResizeGrips_PropertyChanged;
             }
 
             return result;
