@@ -1,28 +1,53 @@
-using System.Collections.Generic;
-using System.Threading.Tasks;
-using Dalrivex.DesignAtoms.Model;
-using Dalrivex.DesignAtoms.Serialization.Json;
-
 namespace Dalrivex.DesignAtoms.VDP
 {
+    using System.Collections.Generic;
+    using System.Threading.Tasks;
+
+    using Newtonsoft.Json;
+    using Newtonsoft.Json.Linq;
+
+    using Model;
+    using Model.Items;
+
     public interface IVdpService
     {
         /// <summary>
-        /// When storeDataInState is false the data is built into the product; when true it is
-        /// validated and stored in the state's custom data.
+        /// Both this and its async twin build one combined Product from the state.
         /// </summary>
-        Task ApplyStateVdpData(State state, bool storeDataInState, DataSet dataSet, ItemsData itemsData);
-        Task ApplyStateVdpData(State state, bool storeDataInState, DataSet dataSet, ItemsData itemsData, VdpOptions options);
-        bool ContainsVdpData(State state);
-        DataSet GetDataSet(State state);
-        ItemsData GetItemsData(State state);
         Product GetCombinedVdpProductFromState(State state);
+
         Task<Product> GetCombinedVdpProductFromStateAsync(State state);
+
         /// <summary>
-        /// Returns at least one entry; the first one is what the combined product methods use.
+        /// Yields one VdpProductData per split that splitOptions selects.
         /// </summary>
         Task<IEnumerable<VdpProductData>> GetVdpProductsFromStateAsync(State state, SplitOptions splitOptions);
+
         void SetStateVdpData(State spState, DataSet dataSet, ItemsData itemsData);
+
         void SetStateVdpData(State spState, DataSet dataSet, ItemsData itemsData, VdpOptions options);
+
+        /// <summary>
+        /// storeDataInState chooses whether the applied data is also kept in the state.
+        /// </summary>
+        Task ApplyStateVdpData(State state, bool storeDataInState, DataSet dataSet, ItemsData itemsData);
+
+        Task ApplyStateVdpData(State state, bool storeDataInState, DataSet dataSet, ItemsData itemsData, VdpOptions options);
+
+        bool ContainsVdpData(State state);
+
+        DataSet GetDataSet(State state);
+
+        ItemsData GetItemsData(State state);
+    }
+
+    /// <summary>
+    /// Chooses how output is divided: not at all, by surface data, or by items data.
+    /// </summary>
+    public enum SplitOptions
+    {
+        None,
+        SurfaceData,
+        ItemsData,
     }
 }

@@ -1,18 +1,41 @@
-using Dalrivex.DesignAtoms.Model;
-
 namespace Dalrivex.DesignAtoms.Serialization.Json
 {
+    using Dalrivex.DesignAtoms.Model;
+
     /// <summary>
-    /// The same instance both writes and reads the custom data entries, so serialized formats must
-    /// round-trip.
+    /// JSON round-trips for VDP options, data sets and items data. Each Deserialize call reads what
+    /// its matching Serialize call writes.
     /// </summary>
     public interface IVdpDataSerializer
     {
-        string SerializeDataSet(DataSet dataSet);
-        string SerializeItemsData(ItemsData itemsData);
+        /// <summary>
+        /// Serializes VDP options to JSON.
+        /// </summary>
         string SerializeVdpOptions(VdpOptions vdpOptions);
-        DataSet DeserializeDataSet(string dataSet);
-        ItemsData DeserializeItemsData(string itemsData);
-        VdpOptions DeserializeVdpOptions(string itemsData);
+
+        /// <summary>
+        /// Reverses SerializeVdpOptions.
+        /// </summary>
+        VdpOptions DeserializeVdpOptions(string vdpOptionsJson);
+
+        /// <summary>
+        /// Serializes a data set to JSON.
+        /// </summary>
+        string SerializeDataSet(DataSet dataSet);
+
+        /// <summary>
+        /// Reverses SerializeDataSet.
+        /// </summary>
+        DataSet DeserializeDataSet(string dataSetJson);
+
+        /// <summary>
+        /// Serializes items data to JSON.
+        /// </summary>
+        string SerializeItemsData(ItemsData itemsData);
+
+        /// <summary>
+        /// Reverses SerializeItemsData.
+        /// </summary>
+        ItemsData DeserializeItemsData(string dataSetJson);
     }
 }
