@@ -708,7 +708,7 @@ namespace Dalrivex.DesignEditor
                                                           },
                                                           {
                                                               typeof(IUserDataPathResolver),
-                                                              builder => builder.RegisterType<UserDataPathResolver123>().As<IUserDataPathResolver>()
+                                                              builder => builder.RegisterType<UserDataPathResolver>().As<IUserDataPathResolver>()
                                                           },
                                                           {
                                                               typeof(UserDataTempStatePathResolver),

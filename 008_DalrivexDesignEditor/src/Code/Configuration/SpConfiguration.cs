@@ -117,7 +117,7 @@ namespace Dalrivex.DesignEditor.Code.Configuration
         }
 
         public ISerializableStorage StateFileStorage =>
-            _stateFileStorage ?? (_stateFileStorage = new StateStorage(new UserDataPathResolver123(this), new DefaultApplicationEnvironment()));
+            _stateFileStorage ?? (_stateFileStorage = new StateStorage(new UserDataPathResolver(this), new DefaultApplicationEnvironment()));
 
         public virtual bool LoadFontListAsPostScriptNames
         {

@@ -6,7 +6,7 @@ using JetBrains.Annotations;
 
 namespace Dalrivex.DesignEditor.Code.StateManagement
 {
-    public class BackupStatePathResolver : UserDataPathResolver123, IBackupStatePathResolver
+    public class BackupStatePathResolver : UserDataPathResolver, IBackupStatePathResolver
     {
         private const string BackupStateFolder = "backupstates";
         private const string BackupStateExtWithDot = ".st";

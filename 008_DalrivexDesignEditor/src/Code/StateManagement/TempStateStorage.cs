@@ -378,7 +378,7 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
             }
         }
 
-        public class UserDataTempStatePathResolver : UserDataPathResolver123
+        public class UserDataTempStatePathResolver : UserDataPathResolver
         {
             private static readonly string _tempStateFolder = "tmpstates";
             private static readonly string _tempStateExtension = ".json";

@@ -9,7 +9,7 @@ namespace Dalrivex.DesignEditor.Code
     using DesignAtoms.Common;
     using DesignAtoms.Configuration;
 
-    public class UserDataPathResolver123 : IUserDataPathResolver
+    public class UserDataPathResolver : IUserDataPathResolver
     {
         private const string _stateFolder = "states";
 
@@ -26,18 +26,18 @@ namespace Dalrivex.DesignEditor.Code
         /// <summary>
         /// The default environment supplies the long-path prefix.
         /// </summary>
-        public UserDataPathResolver123(ISpConfiguration spConfiguration)
+        public UserDataPathResolver(ISpConfiguration spConfiguration)
             : this(spConfiguration, new DefaultApplicationEnvironment())
         {
         }
 
-        public UserDataPathResolver123(ISpConfiguration spConfiguration, IApplicationEnvironment appEnvironment)
+        public UserDataPathResolver(ISpConfiguration spConfiguration, IApplicationEnvironment appEnvironment)
         {
             _spConfiguration = spConfiguration;
             _longPathPrefix = appEnvironment.GetLongPathPrefix();
         }
 
-        public UserDataPathResolver123(string userDataFolderPath, string longPathPrefix)
+        public UserDataPathResolver(string userDataFolderPath, string longPathPrefix)
         {
             _userDataFolderPath = userDataFolderPath;
             _longPathPrefix = longPathPrefix;
