@@ -782,8 +782,8 @@ namespace Dalrivex.DesignEditor
                                                               ).As<JsonSerializerSettings>().SingleInstance()
                                                           },
                                                           {
-                                                              typeof(INotificationService1),
-                                                              builder => builder.RegisterType<NotificationService1>().As<INotificationService1>().SingleInstance()
+                                                              typeof(IFinishProductDesignNotificationService),
+                                                              builder => builder.RegisterType<FinishProductDesignNotificationService>().As<IFinishProductDesignNotificationService>().SingleInstance()
                                                           },
                                                           {
                                                               typeof(Code.Services.VariableItemsHandler),

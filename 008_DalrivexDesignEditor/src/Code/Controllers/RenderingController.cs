@@ -83,7 +83,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
         private readonly IUserDataPathResolver _userDataPathResolver;
         private readonly IExternalConverter _externalConverter;
         private readonly IRenderingService _renderingService;
-        private readonly INotificationService1 _notificationService;
+        private readonly IFinishProductDesignNotificationService _notificationService;
         private readonly ISourceImageParamsReader _imageParamsReader;
         private readonly ISvgReaderFactory _svgReaderFactory;
 
@@ -116,7 +116,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
             IUserDataPathResolver userDataPathResolver,
             ITaskFactoryProvider taskFactoryProvider,
             IRenderingService renderingService,
-            INotificationService1 notificationService,
+            IFinishProductDesignNotificationService notificationService,
             ISourceImageParamsReader imageParamsReader,
             ISvgReaderFactory svgReaderFactory)
         {

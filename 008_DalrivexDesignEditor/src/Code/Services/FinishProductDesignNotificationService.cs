@@ -13,14 +13,14 @@ namespace Dalrivex.DesignEditor.Code.Services
     /// OnCompleteCallbackUrl. With no such URL the notification is off. DebugOnCompleteCallbackUrl
     /// logs each call and its answer.
     /// </summary>
-    public class NotificationService1 : INotificationService1
+    public class FinishProductDesignNotificationService : IFinishProductDesignNotificationService
     {
         private static readonly NLog.Logger _logger = LogManager.GetLogger("OnCompleteCallback");
 
         private readonly ISpConfiguration _spConfiguration;
         private readonly HttpClient _httpClient;
 
-        public NotificationService1(ISpConfiguration spConfiguration, HttpClient httpClient)
+        public FinishProductDesignNotificationService(ISpConfiguration spConfiguration, HttpClient httpClient)
         {
             _spConfiguration = spConfiguration;
             _httpClient = httpClient;

@@ -6,7 +6,7 @@ namespace Dalrivex.DesignEditor.Code.Services
     /// <summary>
     /// Callers should check the enabled flag before sending JSON data through Notify.
     /// </summary>
-    public interface INotificationService1
+    public interface IFinishProductDesignNotificationService
     {
         bool IsFinishProductDesignNotificationEnabled { get; }
 
