@@ -54,7 +54,7 @@ namespace Dalrivex.DesignAtoms.Rendering
             var colorSettings = await _colorSettingsFactory.CreateProofRenderingColorSettingsAsync(surfaceRendering.ProofImage, hiResRendering).ConfigureAwait(false);
             var profilesProvider = await CreateColorProfilesProvider(surface).ConfigureAwait(false);
 
-            using (new PrintAreaWorkaround22976(surface.PrintAreas))
+            using (new PrintAreaParentSurfaceRestorer(surface.PrintAreas))
             {
                 var sizeInSurfaceCoordinatesBased = new SizeF(size.Width, size.Height);
 

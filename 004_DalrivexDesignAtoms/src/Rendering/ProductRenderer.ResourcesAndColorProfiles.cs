@@ -220,7 +220,7 @@ namespace Dalrivex.DesignAtoms.Rendering
         /// The constructor records each print area's current parent surface, so callers may
         /// reassign ParentSurface inside a using block and have it restored on Dispose.
         /// </summary>
-        private class PrintAreaWorkaround22976 : IDisposable
+        private class PrintAreaParentSurfaceRestorer : IDisposable
         {
             private class PrntAreaData
             {
@@ -230,12 +230,12 @@ namespace Dalrivex.DesignAtoms.Rendering
 
             private readonly IEnumerable<PrntAreaData> _printAreas;
 
-            public PrintAreaWorkaround22976(PrintArea printArea)
+            public PrintAreaParentSurfaceRestorer(PrintArea printArea)
                 : this(new[] { printArea })
             {
             }
 
-            public PrintAreaWorkaround22976(IEnumerable<PrintArea> printAreas)
+            public PrintAreaParentSurfaceRestorer(IEnumerable<PrintArea> printAreas)
             {
                 // ToList captures the original surfaces now; a lazy query would read the
                 // already-changed parents at dispose time.

@@ -6,7 +6,7 @@ using Dalrivex.DesignAtoms.Model;
 namespace Dalrivex.DesignAtoms.Rendering
 {
     //The PrintArea.ParentSurface.FixedSizePrintArea.ParentSurface property is not set to the surface until rendering is completed.
-    public class PrintAreaWorkaround22976 : IDisposable
+    public class PrintAreaParentSurfaceRestorer : IDisposable
     {
         private class PrntAreaData
         {
@@ -19,11 +19,11 @@ namespace Dalrivex.DesignAtoms.Rendering
         /// <summary>
         /// Wraps a single print area as a one-item sequence.
         /// </summary>
-        public PrintAreaWorkaround22976(PrintArea printArea) : this(new[] {printArea})
+        public PrintAreaParentSurfaceRestorer(PrintArea printArea) : this(new[] {printArea})
         {
         }
 
-        public PrintAreaWorkaround22976(IEnumerable<PrintArea> printAreas)
+        public PrintAreaParentSurfaceRestorer(IEnumerable<PrintArea> printAreas)
         {
             // ToList snapshots the parents now; a lazy query would read them again at Dispose,
             // after rendering has changed them, and restore nothing.

@@ -4,12 +4,12 @@ using Dalrivex.DesignAtoms.Model;
 namespace Dalrivex.DesignAtoms.Rendering
 {
     //The ParentProduct property of the Surface is not set until rendering is completed.
-    public class SurfaceWorkaround22976 : IDisposable
+    public class SurfaceParentProductRestorer : IDisposable
     {
         private readonly Surface _surface;
         private readonly Product _oridParentProduct;
 
-        public SurfaceWorkaround22976(Surface surface)
+        public SurfaceParentProductRestorer(Surface surface)
         {
             _surface = surface;
             // The parent is captured at construction, so create this before rendering changes it;
