@@ -607,12 +607,12 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     // graphics transform at draw time rather than by resampling.
                     if (IsDownscaleRequired(imageRect, source))
                     {
-                        var mode = _configuration.UseAnisotropic9ResizeMode ? ResizeInterpolationMode.Anisotropic9 : GetInterpolationModeWorkaroundGmBug603(imageRect.Width, imageRect.Height);
+                        var mode = _configuration.UseAnisotropic9ResizeMode ? ResizeInterpolationMode.Anisotropic9 : GetInterpolationModeForSize(imageRect.Width, imageRect.Height);
                         coloredPipeline.Add(new Resize(imageRect.Width, imageRect.Height, mode));
                     }
                     else if (IsUpscaleRequired(isSingleColorTargetContainer,source, graphics.DpiX, graphics.DpiY))
                     {
-                        var mode = _configuration.UseAnisotropic9ResizeMode ? ResizeInterpolationMode.Anisotropic9 : GetInterpolationModeWorkaroundGmBug603(imageRect.Width, imageRect.Height);
+                        var mode = _configuration.UseAnisotropic9ResizeMode ? ResizeInterpolationMode.Anisotropic9 : GetInterpolationModeForSize(imageRect.Width, imageRect.Height);
                         coloredPipeline.Add(new Resize(imageRect.Width, imageRect.Height, mode));
                     }
                     else if(source.Width != imageRect.Width || source.Height != imageRect.Height)
@@ -752,7 +752,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             return false;
         }
 
-        private ResizeInterpolationMode GetInterpolationModeWorkaroundGmBug603(int width, int height)
+        private ResizeInterpolationMode GetInterpolationModeForSize(int width, int height)
         {
             // Above 21000 pixels on either side, Anisotropic9 is used instead of the configured
             // mode.
