@@ -245,7 +245,7 @@ namespace Dalrivex.DesignAtoms.Services
 
         /// <summary>
         /// Checks if font specified in tenant configuration is present in system
-        /// Should be invoked on service startup in order to avoid runtime errors (DA-15858)
+        /// Should be invoked on service startup in order to avoid runtime errors
         /// </summary>
         /// <exception cref="FontMissingException">Thrown when font specified in configuration is not present</exception>
         public void ValidateSubstitutionFontPostScriptName()

@@ -260,7 +260,6 @@ namespace Dalrivex.DesignAtoms.Model.Items
             get { return _tracking; }
             set
             {
-                //Fix for bug 8335
                 if (Math.Utils.EqualsOfFloatNumbers(_tracking, value, 0.0001))
                     return;
 
@@ -527,7 +526,6 @@ namespace Dalrivex.DesignAtoms.Model.Items
             return true;
         }
 
-        //Following bug 14542
         protected override void SubscribeToPermissionChanged()
         {
             // Keeps the text permissions handler in step with the base subscriptions. Each
@@ -537,7 +535,6 @@ namespace Dalrivex.DesignAtoms.Model.Items
             _textPermissions.PropertyChanged += OnPermissionsChanged;
         }
 
-        //Following bug 14542
         protected override void UnsubscribeFromPermissionChanged()
         {
             base.UnsubscribeFromPermissionChanged();
