@@ -8,13 +8,13 @@ namespace Dalrivex.DesignAtoms.Rendering
     //The PrintArea.ParentSurface.FixedSizePrintArea.ParentSurface property is not set to the surface until rendering is completed.
     public class PrintAreaParentSurfaceRestorer : IDisposable
     {
-        private class PrntAreaData
+        private class PrintAreaData
         {
             public PrintArea PrintArea;
             public Surface OrigSurface;
         }
 
-        private readonly IEnumerable<PrntAreaData> _printAreas;
+        private readonly IEnumerable<PrintAreaData> _printAreas;
 
         /// <summary>
         /// Wraps a single print area as a one-item sequence.
@@ -27,7 +27,7 @@ namespace Dalrivex.DesignAtoms.Rendering
         {
             // ToList snapshots the parents now; a lazy query would read them again at Dispose,
             // after rendering has changed them, and restore nothing.
-            _printAreas = printAreas.Select(p => new PrntAreaData { PrintArea = p, OrigSurface = p.ParentSurface }).ToList();
+            _printAreas = printAreas.Select(p => new PrintAreaData { PrintArea = p, OrigSurface = p.ParentSurface }).ToList();
         }
 
         public void Dispose()

@@ -222,13 +222,13 @@ namespace Dalrivex.DesignAtoms.Rendering
         /// </summary>
         private class PrintAreaParentSurfaceRestorer : IDisposable
         {
-            private class PrntAreaData
+            private class PrintAreaData
             {
                 public PrintArea PrintArea;
                 public Surface OrigSurface;
             }
 
-            private readonly IEnumerable<PrntAreaData> _printAreas;
+            private readonly IEnumerable<PrintAreaData> _printAreas;
 
             public PrintAreaParentSurfaceRestorer(PrintArea printArea)
                 : this(new[] { printArea })
@@ -239,7 +239,7 @@ namespace Dalrivex.DesignAtoms.Rendering
             {
                 // ToList captures the original surfaces now; a lazy query would read the
                 // already-changed parents at dispose time.
-                _printAreas = printAreas.Select(p => new PrntAreaData { PrintArea = p, OrigSurface = p.ParentSurface }).ToList();
+                _printAreas = printAreas.Select(p => new PrintAreaData { PrintArea = p, OrigSurface = p.ParentSurface }).ToList();
             }
 
             public void Dispose()

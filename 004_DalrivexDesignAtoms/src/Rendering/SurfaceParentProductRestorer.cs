@@ -7,19 +7,19 @@ namespace Dalrivex.DesignAtoms.Rendering
     public class SurfaceParentProductRestorer : IDisposable
     {
         private readonly Surface _surface;
-        private readonly Product _oridParentProduct;
+        private readonly Product _origParentProduct;
 
         public SurfaceParentProductRestorer(Surface surface)
         {
             _surface = surface;
             // The parent is captured at construction, so create this before rendering changes it;
             // Dispose restores exactly this value, even if it was null.
-            _oridParentProduct = surface.ParentProduct;
+            _origParentProduct = surface.ParentProduct;
         }
 
         public void Dispose()
         {
-            _surface.ParentProduct = _oridParentProduct;
+            _surface.ParentProduct = _origParentProduct;
         }
     }
 }

@@ -11,11 +11,11 @@ namespace Dalrivex.DesignAtoms.Model
     {
         public abstract void Visit(SmartItem smart);
 
-        public abstract void Visit(BarcodeItem image);
+        public abstract void Visit(BarcodeItem barcode);
 
         public abstract void Visit(ImageItem image);
 
-        public abstract void Visit(DashedLineItem dahedLine);
+        public abstract void Visit(DashedLineItem dashedLine);
         
         public abstract void Visit(LineItem line);
         

@@ -9,7 +9,7 @@ namespace Dalrivex.DesignAtoms.Model
   public abstract class ItemVisitor<T>
   {
     public abstract T Visit(SmartItem smart);
-    public abstract T Visit(BarcodeItem image);
+    public abstract T Visit(BarcodeItem barcode);
     public abstract T Visit(ImageItem image);
     public abstract T Visit(DashedLineItem dashedLine);
     public abstract T Visit(LineItem line);

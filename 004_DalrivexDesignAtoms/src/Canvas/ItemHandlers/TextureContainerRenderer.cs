@@ -86,7 +86,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             //Because PDF document page size measured in points, we need to scale bounds from cm to points (here we converted bounds to pixelsBounds)
             if (pdfWriter != null)
             {
-                var destinationProlife = colorSettings.DestinationProfile;
+                var destinationProfile = colorSettings.DestinationProfile;
                 // For a quarter or three-quarter turn the page width and height swap, and the
                 // boxes below are built for the rotated page.
                 var isRotate = workspaceTransformParams.RotateMode == RenderingConfig.RotationType.Rotate90 || workspaceTransformParams.RotateMode == RenderingConfig.RotationType.Rotate270;
@@ -100,7 +100,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 // is converted here into the destination pixel format.
                 if (isPdfRenderDeviceProfileEnabled)
                 {
-                    destinationProlife = null;
+                    destinationProfile = null;
                     backgroundColor = _colorManagement.ConvertColor(backgroundColor, colorSettings, actualPixelFormat, true);
                 }
 
@@ -113,7 +113,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 // instead of being sent down the vector path below.
                 if (isPreview)
                 {
-                    pdfWriter.AddPage(pdfWriterSize.Width, pdfWriterSize.Height, textureDpi, textureDpi, backgroundColor, destinationProlife, cropBox, trimBox, bleedBox);
+                    pdfWriter.AddPage(pdfWriterSize.Width, pdfWriterSize.Height, textureDpi, textureDpi, backgroundColor, destinationProfile, cropBox, trimBox, bleedBox);
                     using (var previewReady = _renderer.RenderLayers(renderingContext, canvas.Layers, bounds, destinationColorSpace, colorSettings, profilesProvider, textureDpi, backgroundColor, isPreview, true, textureDpi, workspaceTransformParams))
                     using (var renderedBitmap = ProcessBitmap(previewReady))
                     {
