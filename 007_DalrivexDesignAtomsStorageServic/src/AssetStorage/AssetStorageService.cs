@@ -931,19 +931,19 @@ namespace Dalrivex.DesignAtoms.StorageServices.AssetStorage
         /// _configuration.RetryCount. Whether an exception is retried is decided by CheckException,
         /// using the status code extractor of the client that was passed in.
         /// </summary>
-        private Task<T> WithRetry<T>(Func<Task<T>> taskFactory, Func<Exception, int?> getStatueCode = null)
+        private Task<T> WithRetry<T>(Func<Task<T>> taskFactory, Func<Exception, int?> getStatusCode = null)
         {
-            return TaskRetryHelper.RetryOnExceptionAsync(_configuration.RetryCount, taskFactory, ex => CheckException(ex, getStatueCode), null, _logger);            
+            return TaskRetryHelper.RetryOnExceptionAsync(_configuration.RetryCount, taskFactory, ex => CheckException(ex, getStatusCode), null, _logger);            
         }
 
         // Designs or Images 400-500 => status codes to continue retry
-        private static bool CheckException(Exception ex, Func<Exception, int?> getStatueCode)
+        private static bool CheckException(Exception ex, Func<Exception, int?> getStatusCode)
         {
-            if (getStatueCode == null)
+            if (getStatusCode == null)
             {
                 return false;
             }
-            var statusCode = getStatueCode(ex);
+            var statusCode = getStatusCode(ex);
             switch (statusCode)
             {
                 case >= 400 and < 500:
