@@ -15,7 +15,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers {
     /// </summary>
     [ApiKeyAuthorizationFilter]
     public class SourceImagesController : ApiController {
-        public static readonly Dictionary<string, object> _lockDictyionary = new Dictionary<string, object>();
+        public static readonly Dictionary<string, object> _lockDictionary = new Dictionary<string, object>();
 
         private readonly ILogger _ccLogger;
         private readonly ISpConfiguration _spConfiguration;
@@ -52,7 +52,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers {
 
             // Holds the full paths saved so far in this request, so they can be deleted if a later
             // file fails.
-            var _fileSteam = new List<string>();
+            var savedFiles = new List<string>();
             for (var i = 0; i < CurrentHttpContext.Request.Files.Count; i++) {
                 var file = CurrentHttpContext.Request.Files[i];
                 // An empty file ends the request with 204, but files saved before it stay on disk.
@@ -66,31 +66,31 @@ namespace Dalrivex.DesignEditor.Code.Controllers {
                 object lockObject;
                 // The shared dictionary is guarded by its own lock; the per-name lock object is
                 // created on first use.
-                lock (_lockDictyionary) {
-                    if (!_lockDictyionary.TryGetValue(fileName, out lockObject)) {
+                lock (_lockDictionary) {
+                    if (!_lockDictionary.TryGetValue(fileName, out lockObject)) {
                         lockObject = new object();
-                        _lockDictyionary.Add(fileName, lockObject);
+                        _lockDictionary.Add(fileName, lockObject);
                     }
                 }
 
                 lock (lockObject) {
                     try {
-                        _fileSteam.Add(SaveImage(file, fileName, overwriteExistingFiles));
+                        savedFiles.Add(SaveImage(file, fileName, overwriteExistingFiles));
                     } catch (Exception ex) {
                         string errMessage = string.Format("Unable to save {0} file.", fileName);
                         _ccLogger.Warning(errMessage, ex);
 
                         // Only files from this request are removed; files saved by other requests
                         // are left alone.
-                        foreach (string failFile in _fileSteam)
+                        foreach (string failFile in savedFiles)
                             File.Delete(failFile);
 
                         throw ControllerHelper.CreateHttpResponseException(errMessage, HttpStatusCode.BadRequest);
                     } finally {
                         // The entry is dropped after each save, so a later request for the same
                         // name creates a new lock object.
-                        lock (_lockDictyionary) {
-                            _lockDictyionary.Remove(fileName);
+                        lock (_lockDictionary) {
+                            _lockDictionary.Remove(fileName);
                         }
                     }
                 }

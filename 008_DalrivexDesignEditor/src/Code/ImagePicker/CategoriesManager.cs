@@ -582,7 +582,7 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
                 var pathAlias = isRootFolder ? "" : RemoveBasePath(directoryName);
                 var category = new Category(pathAlias);
                 var categoryHashCode = category.HashCodeString;
-                var fileFame = IO.Path.GetFileName(path);
+                var fileName = IO.Path.GetFileName(path);
 
                 var categoryExists = _categories.ContainsKey(categoryHashCode);
                 if (categoryExists)
@@ -593,9 +593,9 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
 
                 if (remove)
                 {
-                    if (category.HasFile(fileFame))
+                    if (category.HasFile(fileName))
                     {
-                        category.RemoveFile(fileFame);
+                        category.RemoveFile(fileName);
                         // Uses Files, so a folder left with only Thumbs.db or .DS_Store is
                         // removed.
                         if (!category.Files.Any())
@@ -611,8 +611,8 @@ namespace Dalrivex.DesignEditor.Code.ImagePicker
                     }
 
                     // Case-insensitive check, so "A.png" is not added beside "a.png".
-                    if (!category.HasFile(fileFame))
-                        category.AddFile(fileFame);
+                    if (!category.HasFile(fileName))
+                        category.AddFile(fileName);
                 }
             }
         }
