@@ -277,18 +277,18 @@ namespace Dalrivex.ImageUploaderFlash
 
             Type enumType = typeof(T);
 
-            foreach (BaseClientEvent<T> missile in events)
+            foreach (BaseClientEvent<T> clientEvent in events)
             {
-                if (!eventsDict.ContainsKey(missile.EventName))
+                if (!eventsDict.ContainsKey(clientEvent.EventName))
                 {
                     // Each enum member used must carry ClientMethodAttribute, or indexing [0]
                     // throws.
-                    string clientMethodName = ((ClientMethodAttribute)enumType.GetField(missile.EventName.ToString()).GetCustomAttributes(typeof(ClientMethodAttribute), false)[0]).MethodName;
+                    string clientMethodName = ((ClientMethodAttribute)enumType.GetField(clientEvent.EventName.ToString()).GetCustomAttributes(typeof(ClientMethodAttribute), false)[0]).MethodName;
                     KeyValuePair<string, List<string>> kvp = new KeyValuePair<string, List<string>>(clientMethodName, new List<string>());
-                    eventsDict.Add(missile.EventName, kvp);
+                    eventsDict.Add(clientEvent.EventName, kvp);
                 }
                 
-                eventsDict[missile.EventName].Value.Add(missile.HandlerName);
+                eventsDict[clientEvent.EventName].Value.Add(clientEvent.HandlerName);
             }
 
             if (eventsDict.Count > 0)
