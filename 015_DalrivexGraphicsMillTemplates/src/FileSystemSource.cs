@@ -27,15 +27,15 @@ namespace Dalrivex.GraphicsMill.Templates
 
             if (this.fontMap.ContainsKey(fontName))
             {
-                string str = this.fontMap[fontName];
-                string str2 = Path.Combine(cachePath, Path.GetFileName(str));
+                string fontPath = this.fontMap[fontName];
+                string cachedFontPath = Path.Combine(cachePath, Path.GetFileName(fontPath));
                 // An existing cache copy is kept as is, so a second request for the same font does
                 // not fail on copy.
-                if (!File.Exists(str2))
+                if (!File.Exists(cachedFontPath))
                 {
-                    File.Copy(str, str2);
+                    File.Copy(fontPath, cachedFontPath);
                 }
-                return str2;
+                return cachedFontPath;
             }
             // Empty string means this source has no such font; FontResolver then tries the next
             // source.
