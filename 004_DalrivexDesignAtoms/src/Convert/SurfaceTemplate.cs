@@ -59,19 +59,19 @@ namespace Dalrivex.DesignAtoms.Convert
         /// </summary>
         protected bool Equals(SurfaceTemplate other)
         {
-            var bool1 = this.DesignFilename == other.DesignFilename;
-            var bool2 = this.MockupFileNameUp == other.MockupFileNameUp;
-            var bool3 = this.MockupFileNameDown == other.MockupFileNameDown;
-            var bool4 = this.PreviewMockupsFileNamesUp.SequenceEqual(other.PreviewMockupsFileNamesUp);
-            var bool5 = this.PreviewMockupsFileNamesDown.SequenceEqual(other.PreviewMockupsFileNamesDown);
-            var bool6 = this.PreviewMockupsNames.SequenceEqual(other.PreviewMockupsNames);
-            var bool7 = this.Size.Equals(other.Size);
+            var sameDesignFilename = this.DesignFilename == other.DesignFilename;
+            var sameMockupFileNameUp = this.MockupFileNameUp == other.MockupFileNameUp;
+            var sameMockupFileNameDown = this.MockupFileNameDown == other.MockupFileNameDown;
+            var samePreviewMockupsFileNamesUp = this.PreviewMockupsFileNamesUp.SequenceEqual(other.PreviewMockupsFileNamesUp);
+            var samePreviewMockupsFileNamesDown = this.PreviewMockupsFileNamesDown.SequenceEqual(other.PreviewMockupsFileNamesDown);
+            var samePreviewMockupsNames = this.PreviewMockupsNames.SequenceEqual(other.PreviewMockupsNames);
+            var sameSize = this.Size.Equals(other.Size);
             // The explicit null pair is needed because null?.Equals yields null, which is not ==
             // true.
-            var bool8 = (this.PrintArea == null && other.PrintArea == null) || this.PrintArea?.Equals(other.PrintArea) == true;
-            var bool9 = (this.SecondPrintArea == null && other.SecondPrintArea == null) || this.SecondPrintArea?.Equals(other.SecondPrintArea) == true;
+            var samePrintArea = (this.PrintArea == null && other.PrintArea == null) || this.PrintArea?.Equals(other.PrintArea) == true;
+            var sameSecondPrintArea = (this.SecondPrintArea == null && other.SecondPrintArea == null) || this.SecondPrintArea?.Equals(other.SecondPrintArea) == true;
 
-            return base.Equals(other) && bool1 && bool3 && bool2 && bool4 && bool5 && bool8 && bool7 && bool6 && bool9;
+            return base.Equals(other) && sameDesignFilename && sameMockupFileNameDown && sameMockupFileNameUp && samePreviewMockupsFileNamesUp && samePreviewMockupsFileNamesDown && samePrintArea && sameSize && samePreviewMockupsNames && sameSecondPrintArea;
         }
 
         public override bool Equals(object obj)
@@ -346,10 +346,10 @@ namespace Dalrivex.DesignAtoms.Convert
 
             protected bool Equals(Spine other)
             {
-                var bool1 = base.Equals(other);
-                var bool2 = this.Width.Equals(other.Width);
-                var bool3 = this.FillColor.Equals(other.FillColor);
-                return bool1 && bool2 && bool3;
+                var sameBase = base.Equals(other);
+                var sameWidth = this.Width.Equals(other.Width);
+                var sameFillColor = this.FillColor.Equals(other.FillColor);
+                return sameBase && sameWidth && sameFillColor;
             }
 
             public override bool Equals(object obj)
