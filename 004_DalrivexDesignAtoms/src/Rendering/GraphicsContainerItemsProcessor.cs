@@ -4,7 +4,7 @@ using Dalrivex.DesignAtoms.ImageProcessing.Effects;
 using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.GraphicsMill.Transforms;
-using DAColor = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
+using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
 using NLog;
 using System;
 using System.Collections.Generic;
@@ -21,13 +21,13 @@ namespace Dalrivex.DesignAtoms.Rendering
         private readonly bool _convertSpotColor;
         private readonly IColorManagement _colorManagement;
         private readonly IRenderingColorSettings _colorSettings;
-        private readonly DAColor? _destinationPixelFormat;
+        private readonly PixelFormat? _destinationPixelFormat;
         private readonly bool _singleColorTargetContainer;
         private readonly Dalrivex.GraphicsMill.Color _singleTargetColor;
 
-        private DAColor _pixelFormat;
+        private PixelFormat _pixelFormat;
 
-        public GraphicsContainerItemsProcessor(float opacity, bool pdfRenderDeviceProfileEnabled, bool convertSpotColor, IColorManagement colorManagement, IRenderingColorSettings colorSettings = null, DAColor? destinationPixelFormat = null, bool singleColorTargetContainer = false, Dalrivex.GraphicsMill.Color singleTargetColor = null)
+        public GraphicsContainerItemsProcessor(float opacity, bool pdfRenderDeviceProfileEnabled, bool convertSpotColor, IColorManagement colorManagement, IRenderingColorSettings colorSettings = null, PixelFormat? destinationPixelFormat = null, bool singleColorTargetContainer = false, Dalrivex.GraphicsMill.Color singleTargetColor = null)
         {
             _opacity = opacity;
             _pdfRenderDeviceProfileEnabled = pdfRenderDeviceProfileEnabled;
@@ -208,7 +208,7 @@ namespace Dalrivex.DesignAtoms.Rendering
         /// Conversion needs both color settings and a destination pixel format; otherwise it is
         /// skipped. With matching formats it is still needed when the profiles differ.
         /// </summary>
-        private bool IsColorConversionRequired(DAColor sourcePixelFormat, ColorProfile sourceColorProfile)
+        private bool IsColorConversionRequired(PixelFormat sourcePixelFormat, ColorProfile sourceColorProfile)
         {
             if (_colorSettings == null || !_destinationPixelFormat.HasValue)
             {
@@ -348,10 +348,10 @@ namespace Dalrivex.DesignAtoms.Rendering
         /// This overload converts to an explicit pixel format using the source and target device
         /// profiles, without the destination profile.
         /// </summary>
-        private IColorConverter GetColorConverter(DAColor sourcePixelFormat, ColorProfile sourceColorProfile, DAColor destinationPixelFormat) =>
+        private IColorConverter GetColorConverter(PixelFormat sourcePixelFormat, ColorProfile sourceColorProfile, PixelFormat destinationPixelFormat) =>
             _colorManagement.GetColorConverter(sourcePixelFormat, sourceColorProfile, new RenderingColorSettings(_colorSettings?.SourceProfiles, _colorSettings?.TargetDeviceProfile, null), destinationPixelFormat);
 
-        private IColorConverter GetColorConverter(DAColor sourcePixelFormat, ColorProfile sourceColorProfile) =>
+        private IColorConverter GetColorConverter(PixelFormat sourcePixelFormat, ColorProfile sourceColorProfile) =>
             _colorManagement.GetColorConverter(sourcePixelFormat, sourceColorProfile, _colorSettings, _destinationPixelFormat);
 
         /// <summary>

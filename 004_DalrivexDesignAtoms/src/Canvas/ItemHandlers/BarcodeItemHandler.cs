@@ -31,7 +31,6 @@ using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
 using PointF = System.Drawing.PointF;
 using RgbColor = Dalrivex.GraphicsMill.RgbColor;
 using SolidBrush = Dalrivex.GraphicsMill.AdvancedDrawing.SolidBrush;
-using xu = Dalrivex.DesignAtoms.ExtensionMethods.ColorExtensionMethods;
 
 namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 {
@@ -565,7 +564,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
         private string GetSvgFillColor(bool useRgbColorSpace, IColorProfilesProvider profilesProvider, IRenderingColorSettings colorSettings, out bool appendColorProfile)
         {
             appendColorProfile = false;
-            var itemColor = xu.ToGmColor(Item.Color, profilesProvider);
+            var itemColor = ColorExtensionMethods.ToGmColor(Item.Color, profilesProvider);
             if (!useRgbColorSpace)
             { // for printing rendering
                 if (itemColor is Dalrivex.GraphicsMill.CmykColor)
@@ -593,7 +592,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
         private void WriteImbToStream(Stream stream, string content, IColorProfilesProvider profilesProvider)
         {
-            _imbHelper.EncodeToPdfStream(content, xu.ToGmColor(Item.Color, profilesProvider), stream, _imbDefaultMargin);
+            _imbHelper.EncodeToPdfStream(content, ColorExtensionMethods.ToGmColor(Item.Color, profilesProvider), stream, _imbDefaultMargin);
         }
 
         private void WriteDatabarToStream(Stream stream, string content, float dpi, IColorProfilesProvider profilesProvider, IRenderingColorSettings colorSettings)

@@ -18,7 +18,6 @@ using Path = Dalrivex.DesignAtoms.Model.Math.Path;
 using PointF = Dalrivex.DesignAtoms.Model.Math.PointF;
 using PixelFormat = Dalrivex.DesignAtoms.Model.Color.PixelFormat;
 using Dalrivex.DesignAtoms.ExtensionMethods;
-using xu = Dalrivex.DesignAtoms.ExtensionMethods.ColorExtensionMethods;
 using IColorManagement = Dalrivex.DesignAtoms.ColorManagement.IColorManagement;
 using IGmColorConverter = Dalrivex.DesignAtoms.ColorManagement.IGmColorConverter;
 using Color = Dalrivex.GraphicsMill.Color;
@@ -114,17 +113,17 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
         public Color GetBorderColor(IColorProfilesProvider profilesProvider)
         {
-            return xu.ToGmColor(Item.BorderColor, profilesProvider);
+            return ColorExtensionMethods.ToGmColor(Item.BorderColor, profilesProvider);
         }
 
         public Color GetAltBorderColor(IColorProfilesProvider profilesProvider)
         {
-            return xu.ToGmColor(Item.AltBorderColor, profilesProvider);
+            return ColorExtensionMethods.ToGmColor(Item.AltBorderColor, profilesProvider);
         }
 
         public Color GetFillColor(IColorProfilesProvider profilesProvider)
         {
-            return xu.ToGmColor(Item.FillColor, profilesProvider);
+            return ColorExtensionMethods.ToGmColor(Item.FillColor, profilesProvider);
         }
 
         public Path GetTransformedPath()
