@@ -1,9 +1,8 @@
 using System;
 using Dalrivex.DesignAtoms.Model.Items;
-using AT = Dalrivex.GraphicsMill.AdvancedDrawing.TextAlignment;
-using IT = Dalrivex.GraphicsMill.Codecs.Idml.Justification;
-using PT = Dalrivex.GraphicsMill.Codecs.Psd.TextJustification;
-using TwT = Dalrivex.DesignAtoms.Model.Items.TextAlignment;
+using GmTextAlignment = Dalrivex.GraphicsMill.AdvancedDrawing.TextAlignment;
+using IdmlJustification = Dalrivex.GraphicsMill.Codecs.Idml.Justification;
+using PsdTextJustification = Dalrivex.GraphicsMill.Codecs.Psd.TextJustification;
 
 // ReSharper disable once CheckNamespace
 namespace Dalrivex.DesignAtoms.Convert;
@@ -13,24 +12,24 @@ public static class JustificationConverter
     /// <summary>
     /// Unknown IDML values throw, unlike the PSD mapping below, which falls back to Left.
     /// </summary>
-    public static TextAlignment ConvertJustificationFromIdml(IT justification)
+    public static TextAlignment ConvertJustificationFromIdml(IdmlJustification justification)
     {
         switch (justification)
         {
-            case IT.LeftAlign:
-                return TwT.Left;
-            case IT.LeftJustified:
-                return TwT.JustifyLastLineLeft;
-            case IT.RightAlign:
-                return TwT.Right;
-            case IT.CenterAlign:
-                return TwT.Center;
-            case IT.RightJustified:
-                return TwT.JustifyLastLineRight;
-            case IT.FullyJustified:
-                return TwT.Justify;
-            case IT.CenterJustified:
-                return TwT.JustifyLastLineCenter;
+            case IdmlJustification.LeftAlign:
+                return TextAlignment.Left;
+            case IdmlJustification.LeftJustified:
+                return TextAlignment.JustifyLastLineLeft;
+            case IdmlJustification.RightAlign:
+                return TextAlignment.Right;
+            case IdmlJustification.CenterAlign:
+                return TextAlignment.Center;
+            case IdmlJustification.RightJustified:
+                return TextAlignment.JustifyLastLineRight;
+            case IdmlJustification.FullyJustified:
+                return TextAlignment.Justify;
+            case IdmlJustification.CenterJustified:
+                return TextAlignment.JustifyLastLineCenter;
             default:
                 throw new NotImplementedException();
         }
@@ -39,26 +38,26 @@ public static class JustificationConverter
     /// <summary>
     /// Unrecognized PSD justification values become Left instead of failing the conversion.
     /// </summary>
-    public static TextAlignment ConvertJustificationFromPsd(PT psdTextJustification)
+    public static TextAlignment ConvertJustificationFromPsd(PsdTextJustification psdTextJustification)
     {
         switch (psdTextJustification)
         {
-            case PT.Left:
-                return TwT.Left;
-            case PT.JustifyLastRight:
-                return TwT.JustifyLastLineRight;
-            case PT.Full:
-                return TwT.Justify;
-            case PT.JustifyLastCenter:
-                return TwT.JustifyLastLineCenter;
-            case PT.Right:
-                return TwT.Right;
-            case PT.Center:
-                return TwT.Center;
-            case PT.JustifyLastLeft:
-                return TwT.JustifyLastLineLeft;
+            case PsdTextJustification.Left:
+                return TextAlignment.Left;
+            case PsdTextJustification.JustifyLastRight:
+                return TextAlignment.JustifyLastLineRight;
+            case PsdTextJustification.Full:
+                return TextAlignment.Justify;
+            case PsdTextJustification.JustifyLastCenter:
+                return TextAlignment.JustifyLastLineCenter;
+            case PsdTextJustification.Right:
+                return TextAlignment.Right;
+            case PsdTextJustification.Center:
+                return TextAlignment.Center;
+            case PsdTextJustification.JustifyLastLeft:
+                return TextAlignment.JustifyLastLineLeft;
             default:
-                return TwT.Left;
+                return TextAlignment.Left;
         }
     }
 
@@ -91,24 +90,24 @@ public static class JustificationConverter
     /// <summary>
     /// Throws for any value outside the seven known alignments.
     /// </summary>
-    public static AT FromModelToGm(TextAlignment alignment)
+    public static GmTextAlignment FromModelToGm(TextAlignment alignment)
     {
         switch (alignment)
         {
             case TextAlignment.Justify:
-                return AT.Justify;
+                return GmTextAlignment.Justify;
             case TextAlignment.Center:
-                return AT.Center;
+                return GmTextAlignment.Center;
             case TextAlignment.Left:
-                return AT.Left;
+                return GmTextAlignment.Left;
             case TextAlignment.Right:
-                return AT.Right;
+                return GmTextAlignment.Right;
             case TextAlignment.JustifyLastLineCenter:
-                return AT.JustifyLastLineCenter;
+                return GmTextAlignment.JustifyLastLineCenter;
             case TextAlignment.JustifyLastLineLeft:
-                return AT.JustifyLastLineLeft;
+                return GmTextAlignment.JustifyLastLineLeft;
             case TextAlignment.JustifyLastLineRight:
-                return AT.JustifyLastLineRight;
+                return GmTextAlignment.JustifyLastLineRight;
             default:
                 throw new NotImplementedException(string.Format("Unsupported TextJustification value [{0}]", alignment));
         }
