@@ -900,7 +900,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             var maxFontSize = TextUtils.GetMaxFontSize(this, IsFormatted);
             // An estimate of the largest glyph side: 15 times the largest font size, in pixels at
             // the given dpi.
-            return (int)dpi.ConvertPointsToPixels((float) 15 * maxFontSize);
+            return (int)dpi.ConvertPointsToPixels(15 * maxFontSize);
         }
 
         private RotatedRectangleF GetDrawingRectangle(float dpi = 72)

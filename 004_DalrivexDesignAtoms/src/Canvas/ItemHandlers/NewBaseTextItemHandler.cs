@@ -316,7 +316,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             sbDerived.Append("horz-scale:" + this.Item.HorizontalScale.ToString(System.Globalization.CultureInfo.InvariantCulture) + ";");
 
             foreach (var openTypeFeature in this.Item.Font.OpenTypeFeatures)
-                sbDerived.Append(string.Format("ot:{0},{1};", (object)openTypeFeature.Tag.ToString().ToLowerInvariant(), (object)openTypeFeature.Value));
+                sbDerived.Append(string.Format("ot:{0},{1};", openTypeFeature.Tag.ToString().ToLowerInvariant(), openTypeFeature.Value));
             // Text and stroke colours are referenced by palette index; a missing colour is
             // appended to the item's palette, so this method changes the item and the palette
             // grows before GetColorPalette is built.
@@ -326,7 +326,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 this.Item.ColorPalette.Add(this.Item.Color);
                 index = this.Item.ColorPalette.Count - 1;
             }
-            sbDerived.Append(string.Format("color:{0};", (object)index));
+            sbDerived.Append(string.Format("color:{0};", index));
 
             var strokeSettings = this.Item.Stroke;
             if (strokeSettings != null)
@@ -337,7 +337,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     this.Item.ColorPalette.Add(strokeSettings.Color);
                     num = this.Item.ColorPalette.Count - 1;
                 }
-                sbDerived.Append(string.Format("pen-color:{0};", (object)num));
+                sbDerived.Append(string.Format("pen-color:{0};", num));
                 sbDerived.Append("pen-width:" + strokeSettings.Size.ToString(System.Globalization.CultureInfo.InvariantCulture) + "pt;");
             }
 

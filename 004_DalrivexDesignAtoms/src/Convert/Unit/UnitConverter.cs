@@ -69,9 +69,9 @@ namespace Dalrivex.DesignAtoms.Convert.Unit
             // passed.
             string s = str.Trim();
             if (s.Length == 0)
-                return (object)Unit.Empty;
+                return Unit.Empty;
             else
-                return (object)Unit.Parse(s, culture ?? CultureInfo.CurrentCulture);
+                return Unit.Parse(s, culture ?? CultureInfo.CurrentCulture);
         }
 
         /// <summary>
@@ -90,22 +90,22 @@ namespace Dalrivex.DesignAtoms.Convert.Unit
                 // as Unit.Empty. Any non-null value that is not a Unit makes the cast throw
                 // InvalidCastException.
                 if (value == null || ((Unit)value).IsEmpty)
-                    return (object)string.Empty;
+                    return string.Empty;
                 else
-                    return (object)((Unit)value).ToString(culture);
+                    return ((Unit)value).ToString(culture);
             }
             else
             {
                 if (!(destinationType == typeof(InstanceDescriptor)) || value == null)
                     return base.ConvertTo(context, culture, value, destinationType);
                 Unit unit = (Unit)value;
-                MemberInfo member = (MemberInfo)null;
-                object[] arguments = (object[])null;
+                MemberInfo member = null;
+                object[] arguments = null;
                 if (!unit.IsEmpty)
                 {
                     // The arguments built below must stay in the same order as this (double,
                     // UnitType) constructor signature.
-                    member = (MemberInfo)typeof(Unit).GetConstructor(new Type[2]
+                    member = typeof(Unit).GetConstructor(new Type[2]
                     {
             typeof (double),
             typeof (UnitType)
@@ -113,13 +113,13 @@ namespace Dalrivex.DesignAtoms.Convert.Unit
                     arguments = new object[2] { unit.Value, unit.Type };
                 }
                 else
-                    member = (MemberInfo)typeof(Unit).GetField("Empty");
+                    member = typeof(Unit).GetField("Empty");
                 // If the reflected member cannot be found, null is returned instead of an
                 // exception.
-                if (!(member == (MemberInfo)null))
-                    return (object)new InstanceDescriptor(member, (System.Collections.ICollection)arguments);
+                if (!(member == null))
+                    return new InstanceDescriptor(member, arguments);
                 else
-                    return (object)null;
+                    return null;
             }
         }
     }
