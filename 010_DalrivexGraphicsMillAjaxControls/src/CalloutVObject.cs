@@ -302,8 +302,7 @@ namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
         // Untransformed outline, with no scale, rotation or translation applied.
         using (var path = GetOriginalPath())
         {
-          RectangleF result = path.GetBounds();
-          return result;
+          return path.GetBounds();
         }
       }
     }
@@ -317,8 +316,7 @@ namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
           using (var pen = new Pen(StrokeColor, Width))
           {
             // Transformed outline, widened by the pen so the stroke is inside the bounds.
-            RectangleF result = path.GetBounds(null, pen);
-            return result;
+            return path.GetBounds(null, pen);
           }
         }
       }

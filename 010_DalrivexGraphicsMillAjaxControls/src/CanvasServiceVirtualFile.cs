@@ -21,8 +21,7 @@ namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
 		public override Stream Open() {
 			const string scr = "<%@ WebService Class=\"Dalrivex.GraphicsMill.AjaxControls.VectorObjects.CanvasService\" %>";
 			byte[] content = Encoding.UTF8.GetBytes(scr);
-			MemoryStream memory = new MemoryStream(content);
-			return memory;
+			return new MemoryStream(content);
 		}
 	}
 }

@@ -83,8 +83,7 @@ namespace Dalrivex.GraphicsMill.AjaxControls.VectorObjects
 
         protected virtual TextRenderData GetRenderOptions(float dpi)
         {
-            var data = new TextRenderData(Text, FontName, FontSize, this.GetFontStyle(), this.TextColor, dpi);
-            return data;
+            return new TextRenderData(Text, FontName, FontSize, this.GetFontStyle(), this.TextColor, dpi);
         }
 
         public override String Data
