@@ -428,8 +428,7 @@ namespace Dalrivex.DesignAtoms.Convert
 
             // The config from the frame name is passed first and the template config second. Which
             // one wins on a conflict is decided by the merge implementation.
-            var result = _mergeUtil.Merge(configFromFrameName, configFromTemplateConfig);
-            return result;
+            return _mergeUtil.Merge(configFromFrameName, configFromTemplateConfig);
         }
 
         public IIdmlFrameConfig GetConfig(GraphicsMill.Codecs.Idml.SpreadItem idmlItem)
@@ -444,8 +443,7 @@ namespace Dalrivex.DesignAtoms.Convert
             }
             var configFromTemplateConfig = GetConfigFromTemplateConfig(framePath);
 
-            var result = _mergeUtil.Merge(configFromFrameName, configFromTemplateConfig);
-            return result;
+            return _mergeUtil.Merge(configFromFrameName, configFromTemplateConfig);
         }
 
         internal TemplateConfig.FrameConfig GetConfigFromFrameName(string frameName, bool psdOnly = false)

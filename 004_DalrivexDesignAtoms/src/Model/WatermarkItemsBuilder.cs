@@ -270,8 +270,7 @@ namespace Dalrivex.DesignAtoms.Model
             float imageHeight = 1080;
             float xScale = imageWidth / width;
             float yScale = imageHeight / height;
-            float result = System.Math.Max(System.Math.Max(xScale, yScale), 1.0f);
-            return result;
+            return System.Math.Max(System.Math.Max(xScale, yScale), 1.0f);
         }
 
         public ImageItem.ImageSource CreateStubWatermarkImage(float upScale)

@@ -62,8 +62,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
         public override ItemHandlerData GetItemHandlerData()
         {
-            ItemHandlerData data = new ItemHandlerData();
-            return data;
+            return new ItemHandlerData();
         }
 
         public override string GetItemHandlerDataType()

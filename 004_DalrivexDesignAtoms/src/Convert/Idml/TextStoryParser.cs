@@ -212,8 +212,7 @@ namespace Dalrivex.DesignAtoms.Convert.Idml
                 return defaultValue;
 
             // Only the first paragraph's settings are used; an empty story returns defaultValue.
-            var ps = ParagraphSettingsConverter.ConvertFromIdml(firstParagraph);
-            return ps;
+            return ParagraphSettingsConverter.ConvertFromIdml(firstParagraph);
         }
 
         public static TextAlignment? GetAlignment(TextStory story)

@@ -45,8 +45,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
             serializer.Converters.Remove(this);
             try
             {
-                var proofImageRendering = jsonObject.ToObject<RenderingConfig.ProofImageRendering>(serializer);
-                return proofImageRendering;
+                return jsonObject.ToObject<RenderingConfig.ProofImageRendering>(serializer);
             }
             finally
             {

@@ -74,8 +74,7 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
             {
                 // Loading into a JObject first reads the whole document before any converter runs.
                 JObject stateJObject = JObject.Load(jsonReader);
-                TState state = stateJObject.ToObject<TState>(_jsonSerializer);
-                return state;
+                return stateJObject.ToObject<TState>(_jsonSerializer);
             }
         }
     }

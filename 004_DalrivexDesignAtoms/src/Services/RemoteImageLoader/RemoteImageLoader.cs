@@ -37,8 +37,7 @@ namespace Dalrivex.DesignAtoms.Services.RemoteImageLoader {
         /// query get separate files.
         /// </summary>
         public string GetImageUrlCacheName(Uri url) {
-            string fileName = Md5Utils.ComputeStringId(url.ToString()) + ".url.tmp";
-            return fileName;
+            return Md5Utils.ComputeStringId(url.ToString()) + ".url.tmp";
         }
 
         public async Task<bool> IsExistsAsync(string url) {
