@@ -45,8 +45,7 @@ namespace Dalrivex.DesignEditor.Code.Services
             var state = this._stateSerializer.Deserialize<State>(data.SerializedState);
             this._logger.Trace("UserInfoService.UpdateUserInfoCore(data) deserialized state from data");
             this._logger.Trace("UserInfoService.UpdateUserInfoCore(data) await UpdateUserInfoCore");
-            var result = await UpdateUserInfoCore(data.UserInfo, data.UserId, state.Product).ConfigureAwait(false);
-            return result;
+            return await UpdateUserInfoCore(data.UserInfo, data.UserId, state.Product).ConfigureAwait(false);
         }
 
         /// <summary>

@@ -94,8 +94,7 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
 
 				// The file is copied fully into memory before the read lock is released, so the
 				// caller's stream cannot see a later write.
-				Stream stateStream = CreateLockedStream(statePath, readlock);
-				return stateStream;
+				return CreateLockedStream(statePath, readlock);
 			}
 		}
 
