@@ -18,7 +18,7 @@ namespace Dalrivex.DesignAtoms.Model
         /// </summary>
         protected bool Equals(ItemMask other)
         {
-            return VectorMask?.Equals(other.VectorMask, 0.0001) ?? other.VectorMask == null;
+            return VectorMask?.Equals(other.VectorMask, Math.Utils.DefaultTolerance) ?? other.VectorMask == null;
         }
 
         public override bool Equals(object obj)

@@ -142,8 +142,8 @@ namespace Dalrivex.DesignAtoms.Model
       var colorEquals = Utils.ColorUtils.EqualsOfColor(Color, other.Color);
       var altColorEquals = Utils.ColorUtils.EqualsOfColor(AltColor, other.AltColor);
       // Pixel values are compared with a tolerance of 0.0001 rather than exactly.
-      var stepPxEquals = Math.Utils.EqualsOfFloatNumbers(StepPx, other.StepPx, 0.0001);
-      var widthPxEquals = Math.Utils.EqualsOfFloatNumbers(WidthPx, other.WidthPx, 0.0001);
+      var stepPxEquals = Math.Utils.EqualsOfFloatNumbers(StepPx, other.StepPx, Math.Utils.DefaultTolerance);
+      var widthPxEquals = Math.Utils.EqualsOfFloatNumbers(WidthPx, other.WidthPx, Math.Utils.DefaultTolerance);
       var borderRadiusEquals = string.Equals(BorderRadius, other.BorderRadius);
       var pdfBoxEquals = Nullable.Equals(PdfBox, other.PdfBox);
 

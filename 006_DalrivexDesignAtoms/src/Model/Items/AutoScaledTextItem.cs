@@ -108,7 +108,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
         {
             var baseEquals = base.Equals(other);
             // Rectangles count as equal within 0.0001, so float rounding does not break equality.
-            var textRectangleEquals = Math.Utils.EqualsOfRectangleF(TextRectangle, other.TextRectangle, 0.0001);
+            var textRectangleEquals = Math.Utils.EqualsOfRectangleF(TextRectangle, other.TextRectangle, Math.Utils.DefaultTolerance);
             var verticalEquals = IsVertical.Equals(other.IsVertical);
 
             return baseEquals && textRectangleEquals && verticalEquals;

@@ -261,7 +261,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             set
             {
                 //Fix for bug 8335
-                if (Math.Utils.EqualsOfFloatNumbers(_tracking, value, 0.0001))
+                if (Math.Utils.EqualsOfFloatNumbers(_tracking, value, Math.Utils.DefaultTolerance))
                     return;
 
                 _tracking = value;
@@ -277,7 +277,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             get { return _leading; }
             set
             {
-                if (Math.Utils.EqualsOfFloatNumbers(_leading, value, 0.0001))
+                if (Math.Utils.EqualsOfFloatNumbers(_leading, value, Math.Utils.DefaultTolerance))
                     return;
 
                 _leading = value;
@@ -296,9 +296,9 @@ namespace Dalrivex.DesignAtoms.Model.Items
                 // A scale within 0.0001 of zero is stored as 1, so the factor is never zero.
                 // Example: setting 0.00005 stores 1 and raises the event if the old value was not
                 // 1.
-                value = !Math.Utils.EqualsOfFloatNumbers(0, value, 0.0001) ? value : 1;
+                value = !Math.Utils.EqualsOfFloatNumbers(0, value, Math.Utils.DefaultTolerance) ? value : 1;
 
-                if (Math.Utils.EqualsOfFloatNumbers(_horizontalScale, value, 0.0001))
+                if (Math.Utils.EqualsOfFloatNumbers(_horizontalScale, value, Math.Utils.DefaultTolerance))
                     return;
 
                 _horizontalScale = value;
@@ -315,9 +315,9 @@ namespace Dalrivex.DesignAtoms.Model.Items
             set
             {
                 // Same rule as HorizontalScale: a value near zero becomes 1.
-                value = !Math.Utils.EqualsOfFloatNumbers(0, value, 0.0001) ? value : 1;
+                value = !Math.Utils.EqualsOfFloatNumbers(0, value, Math.Utils.DefaultTolerance) ? value : 1;
 
-                if (Math.Utils.EqualsOfFloatNumbers(_verticalScale, value, 0.0001))
+                if (Math.Utils.EqualsOfFloatNumbers(_verticalScale, value, Math.Utils.DefaultTolerance))
                     return;
 
                 _verticalScale = value;
@@ -368,7 +368,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             get { return _previewScale; }
             set
             {
-                if (Math.Utils.EqualsOfFloatNumbers(_previewScale, value, 0.0001))
+                if (Math.Utils.EqualsOfFloatNumbers(_previewScale, value, Math.Utils.DefaultTolerance))
                     return;
 
                 _previewScale = value;
@@ -447,7 +447,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             get { return _baselineShift; }
             set
             {
-                if (Math.Utils.EqualsOfFloatNumbers(_baselineShift, value, 0.0001))
+                if (Math.Utils.EqualsOfFloatNumbers(_baselineShift, value, Math.Utils.DefaultTolerance))
                     return;
 
                 _baselineShift = value;
@@ -619,12 +619,12 @@ namespace Dalrivex.DesignAtoms.Model.Items
             var originalTextEquals = string.Equals(OriginalText, other.OriginalText);
             var placeholders = Placeholders.SequenceEqual(other.Placeholders);
 
-            var trackingEquals = Math.Utils.EqualsOfFloatNumbers(Tracking, other.Tracking, 0.0001);
-            var leadingEquals = Math.Utils.EqualsOfFloatNumbers(Leading, other.Leading, 0.0001);
-            var horizontalScaleEquals = Math.Utils.EqualsOfFloatNumbers(HorizontalScale, other.HorizontalScale, 0.0001);
-            var verticalScaleEquals = Math.Utils.EqualsOfFloatNumbers(VerticalScale, other.VerticalScale, 0.0001);
+            var trackingEquals = Math.Utils.EqualsOfFloatNumbers(Tracking, other.Tracking, Math.Utils.DefaultTolerance);
+            var leadingEquals = Math.Utils.EqualsOfFloatNumbers(Leading, other.Leading, Math.Utils.DefaultTolerance);
+            var horizontalScaleEquals = Math.Utils.EqualsOfFloatNumbers(HorizontalScale, other.HorizontalScale, Math.Utils.DefaultTolerance);
+            var verticalScaleEquals = Math.Utils.EqualsOfFloatNumbers(VerticalScale, other.VerticalScale, Math.Utils.DefaultTolerance);
             var overlapLinesEnabled = OverlapLinesEnabled == other.OverlapLinesEnabled;
-            var previewScaleEquals = Math.Utils.EqualsOfFloatNumbers(PreviewScale, other.PreviewScale, 0.0001);
+            var previewScaleEquals = Math.Utils.EqualsOfFloatNumbers(PreviewScale, other.PreviewScale, Math.Utils.DefaultTolerance);
             var isTextPlaceholder = IsTextPlaceholder == other.IsTextPlaceholder;
             var strokeEquals = Equals(Stroke, other.Stroke);
             var shadowEquals = Equals(Shadow, other.Shadow);
@@ -632,7 +632,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             var maxLineCountEquals = MaxLineCount == other.MaxLineCount;
             var characterLimitEquals = CharacterLimit == other.CharacterLimit;
             var colorPaletteEquals = ColorPalette.SequenceEqual(other.ColorPalette);
-            var baselineShiftEquals = Math.Utils.EqualsOfFloatNumbers(BaselineShift, other.BaselineShift, 0.0001);
+            var baselineShiftEquals = Math.Utils.EqualsOfFloatNumbers(BaselineShift, other.BaselineShift, Math.Utils.DefaultTolerance);
             var overprintTextEquals = OverprintText == other.OverprintText;
             var listStylesEquals = ListStyles == other.ListStyles;
 

@@ -131,7 +131,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             {
                 // The setter uses a 0.0001 tolerance, while Equals uses 0.01. A path that differs
                 // by 0.005 is therefore stored and notified, yet the items still compare equal.
-                if (Path.Equals(_textPath, value, 0.0001))
+                if (Path.Equals(_textPath, value, Model.Math.Utils.DefaultTolerance))
                     return;
                 _textPath = value;
                 OnPropertyChanged(nameof(TextPath));

@@ -111,7 +111,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
         protected bool Equals(GridItem other)
         {
             return base.Equals(other)
-                   && Math.Utils.EqualsOfFloatNumbers(LineWidth, other.LineWidth, 0.0001)
+                   && Math.Utils.EqualsOfFloatNumbers(LineWidth, other.LineWidth, Math.Utils.DefaultTolerance)
                    && Cols == other.Cols
                    && Rows == other.Rows
                    && StepX.Equals(other.StepX)

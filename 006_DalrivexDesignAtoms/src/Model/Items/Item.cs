@@ -98,7 +98,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             {
                 // A new value within 0.0001 of the current one leaves the field unchanged and
                 // raises nothing. For example, setting 0.50005 when the opacity is 0.5 keeps 0.5.
-                if (Math.Utils.EqualsOfFloatNumbers(_opacity, value, 0.0001))
+                if (Math.Utils.EqualsOfFloatNumbers(_opacity, value, Math.Utils.DefaultTolerance))
                 {
                     return;
                 }
@@ -369,7 +369,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             var isLockedEqual = Locked.Equals(other.Locked);
             var areFrontendPermissionsEqual = Equals(FrontendPermissions, other.FrontendPermissions);
             var isTextWrappingModeEqual = TextWrappingMode.Equals(other.TextWrappingMode);
-            var isOpacityEqual = Math.Utils.EqualsOfFloatNumbers(Opacity, other.Opacity, 0.0001);
+            var isOpacityEqual = Math.Utils.EqualsOfFloatNumbers(Opacity, other.Opacity, Math.Utils.DefaultTolerance);
             var isMaskEqual = Mask?.Equals(other.Mask) ?? other.Mask == null;
             var isBlendModeEqual = BlendMode == other.BlendMode;
             var isViolationSettingsEqual = ViolationSettings.Equals(other.ViolationSettings);

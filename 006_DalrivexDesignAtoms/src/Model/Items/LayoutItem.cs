@@ -41,7 +41,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             {
                 // Changes smaller than 0.0001 are ignored, so float drift raises no
                 // PropertyChanged.
-                if (Math.Utils.EqualsOfRectangleF(value, _sourceRectangle, 0.0001)) return;
+                if (Math.Utils.EqualsOfRectangleF(value, _sourceRectangle, Math.Utils.DefaultTolerance)) return;
                 _sourceRectangle = value;
                 OnPropertyChanged();
             }

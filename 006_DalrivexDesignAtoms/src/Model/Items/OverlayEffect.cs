@@ -74,7 +74,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             // compared exactly, and two nulls are equal.
             return Model.Utils.ColorUtils.EqualsOfColor(Color, overlayEffect.Color) &&
                    BlendMode == overlayEffect.BlendMode &&
-                   Math.Utils.EqualsOfNullableFloats(Opacity, overlayEffect.Opacity, 0.0001);
+                   Math.Utils.EqualsOfNullableFloats(Opacity, overlayEffect.Opacity, Math.Utils.DefaultTolerance);
         }
 
         /// <summary>

@@ -158,7 +158,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
             {
                 // Changes smaller than 0.0001 are ignored and raise no event. For example, going
                 // from 2.0 to 2.00005 keeps the old value.
-                if (Math.Utils.EqualsOfNullableFloats(_firstBaselineMinOffset, value, 0.0001)) return;
+                if (Math.Utils.EqualsOfNullableFloats(_firstBaselineMinOffset, value, Math.Utils.DefaultTolerance)) return;
                 
                 _firstBaselineMinOffset = value;
                 OnPropertyChanged(nameof(FirstBaselineMinOffset));
@@ -223,7 +223,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
                 TextUtils.EqualsOfParagraphSettings(ParagraphSettings, other.ParagraphSettings);
             var equalsIsVertical = IsVertical.Equals(other.IsVertical);
             var equalsFirstBaselineOffset = FirstBaselineOffset == other.FirstBaselineOffset;
-            var equalsFirstBaselineMinOffset = Math.Utils.EqualsOfFloatNumbers(FirstBaselineMinOffset, other.FirstBaselineMinOffset, 0.0001);
+            var equalsFirstBaselineMinOffset = Math.Utils.EqualsOfFloatNumbers(FirstBaselineMinOffset, other.FirstBaselineMinOffset, Math.Utils.DefaultTolerance);
 
             return equalsBase && equalsBoundingPath && equalsPathBoundedTextPermissions && equalsWrappingMargin &&
                    equalsWrappingPath && equalsParagraphSettings && equalsIsVertical && equalsFirstBaselineOffset && equalsFirstBaselineMinOffset;

@@ -285,7 +285,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
         protected bool Equals(ShapeItem other)
         {
             return base.Equals(other)
-                && Path.Equals(SourcePath, other.SourcePath, 0.0001)
+                && Path.Equals(SourcePath, other.SourcePath, Model.Math.Utils.DefaultTolerance)
                 && Model.Math.Utils.EqualsOfFloatNumbers(BorderWidth, other.BorderWidth)
                 && FixedBorderWidth == other.FixedBorderWidth
                 && Equals(BorderColor, other.BorderColor)
