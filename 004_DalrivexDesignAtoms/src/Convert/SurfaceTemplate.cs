@@ -110,8 +110,8 @@ namespace Dalrivex.DesignAtoms.Convert
 
             protected bool Equals(Pen other)
             {
-                var bool1 = Model.Math.Utils.EqualsOfFloatNumbers(this.Width, other.Width, 0.0001);
-                var bool2 = Model.Math.Utils.EqualsOfFloatNumbers(this.DashStep, other.DashStep, 0.0001);
+                var bool1 = Model.Math.Utils.EqualsOfFloatNumbers(this.Width, other.Width, Model.Math.Utils.DefaultTolerance);
+                var bool2 = Model.Math.Utils.EqualsOfFloatNumbers(this.DashStep, other.DashStep, Model.Math.Utils.DefaultTolerance);
                 var bool3 = this.Color.Equals(other.Color);
                 var bool4 = this.AltColor.Equals(other.AltColor);
                 return bool1 && bool2 && bool3 && bool4;
@@ -237,7 +237,7 @@ namespace Dalrivex.DesignAtoms.Convert
             {
                 var bool2 = this.IsVertical.Equals(other.IsVertical);
                 var bool3 = this.Margin.Equals(other.Margin);
-                var bool4 = Model.Math.Utils.EqualsOfFloatNumbers(this.Bleed, other.Bleed, 0.0001);
+                var bool4 = Model.Math.Utils.EqualsOfFloatNumbers(this.Bleed, other.Bleed, Model.Math.Utils.DefaultTolerance);
                 var bool5 = this.Pen.Equals(other.Pen);
                 return bool2 && bool3 && bool4 && bool5;
             }
@@ -276,7 +276,7 @@ namespace Dalrivex.DesignAtoms.Convert
             public Item[] CreateItems(RectangleF printAreaBounds)
             {
                 // A zero-width spine falls back to a single folding line.
-                if (Model.Math.Utils.EqualsOfFloatNumbers(this.Width, 0, 0.0001))
+                if (Model.Math.Utils.EqualsOfFloatNumbers(this.Width, 0, Model.Math.Utils.DefaultTolerance))
                 {
                     return new[] { this.CreateItem(printAreaBounds) };
                 }

@@ -117,8 +117,8 @@ public class FlipImage
 
         // backgroud was already scaled
         // for vector image we need scale graphics during flip cause graphics DPI = 96 for vector
-        if (!Model.Math.Utils.EqualsOfFloatNumbers(graphics.DpiX, imageDpiX, 0.0001) ||
-            !Model.Math.Utils.EqualsOfFloatNumbers(graphics.DpiY, imageDpiY, 0.0001))
+        if (!Model.Math.Utils.EqualsOfFloatNumbers(graphics.DpiX, imageDpiX, Model.Math.Utils.DefaultTolerance) ||
+            !Model.Math.Utils.EqualsOfFloatNumbers(graphics.DpiY, imageDpiY, Model.Math.Utils.DefaultTolerance))
         {
             // Example: a 300 DPI image drawn on 96 DPI vector graphics is scaled by 300/96 = 3.125
             // so its size matches.

@@ -652,8 +652,8 @@ namespace Dalrivex.DesignAtoms.Rendering
 
         private static RectangleF RotateRectangle(RectangleF rectangle, float angle)
         {
-            if (Model.Math.Utils.EqualsOfFloatNumbers((double)90, (double)angle, 0.0001) ||
-                Model.Math.Utils.EqualsOfFloatNumbers((double)270, (double)angle, 0.0001))
+            if (Model.Math.Utils.EqualsOfFloatNumbers((double)90, (double)angle, Model.Math.Utils.DefaultTolerance) ||
+                Model.Math.Utils.EqualsOfFloatNumbers((double)270, (double)angle, Model.Math.Utils.DefaultTolerance))
             {
                 // Swaps X with Y and width with height; it doesn't move the origin.
                 return RectangleF.FromLTRB(rectangle.Top, rectangle.Left, rectangle.Bottom, rectangle.Right);

@@ -67,7 +67,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
             // Converts back to 72-dpi points; at zoom 1.5 the dpi is 144, so the rectangle scales
             // by 0.5.
-            if (!Model.Math.Utils.EqualsOfFloatNumbers(72, dpi, 0.0001))
+            if (!Model.Math.Utils.EqualsOfFloatNumbers(72, dpi, Model.Math.Utils.DefaultTolerance))
                 measurementRectangle.Scale(72 / dpi, 72 / dpi);
 
             Path = Model.Math.Path.CreateRectanglePath(measurementRectangle.ToRectangleF());
@@ -117,9 +117,9 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     if (Canvas.MaxFontSize.HasValue)
                         fontSize = System.Math.Min(fontSize, Canvas.MaxFontSize.Value);
                     // Zero leading is never clamped, so it keeps its own meaning.
-                    if (Canvas.MinLeading.HasValue && !Model.Math.Utils.EqualsOfFloatNumbers(leading, 0, 0.0001))
+                    if (Canvas.MinLeading.HasValue && !Model.Math.Utils.EqualsOfFloatNumbers(leading, 0, Model.Math.Utils.DefaultTolerance))
                         leading = System.Math.Max(leading, Canvas.MinLeading.Value);
-                    if (Canvas.MaxLeading.HasValue && !Model.Math.Utils.EqualsOfFloatNumbers(leading, 0, 0.0001))
+                    if (Canvas.MaxLeading.HasValue && !Model.Math.Utils.EqualsOfFloatNumbers(leading, 0, Model.Math.Utils.DefaultTolerance))
                         leading = System.Math.Min(leading, Canvas.MaxLeading.Value);
                 }
 
@@ -178,8 +178,8 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 			};
 
 
-			if (!Model.Math.Utils.EqualsOfFloatNumbers(1, HorizontalScale, 0.0001)
-				|| !Model.Math.Utils.EqualsOfFloatNumbers(1, VerticalScale, 0.0001))
+			if (!Model.Math.Utils.EqualsOfFloatNumbers(1, HorizontalScale, Model.Math.Utils.DefaultTolerance)
+				|| !Model.Math.Utils.EqualsOfFloatNumbers(1, VerticalScale, Model.Math.Utils.DefaultTolerance))
 			{
 				// Divides the center by the scale first, so applying the text transform puts it
 				// back on the real center.

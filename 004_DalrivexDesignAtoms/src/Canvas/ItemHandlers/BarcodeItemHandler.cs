@@ -744,7 +744,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
             // The size is in points, 1/72 inch, and is converted to pixels rounding up. For
             // example, 100 pt at 300 dpi gives 417 px.
-            var pixelSize = MathUtils.EqualsOfFloatNumbers(dpi, 72d, 0.0001)
+            var pixelSize = MathUtils.EqualsOfFloatNumbers(dpi, 72d, MathUtils.DefaultTolerance)
                 ? imageSize.ToSize()
                 : new Size(
                     ((int)Math.Ceiling(imageSize.Width * dpi / 72f)),

@@ -252,7 +252,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
             // Rotation is skipped for angles within 0.0001 of zero. The inverse rotation and scale
             // below undo these in reverse order, so the shared transform returns to its prior
             // state.
-            if (!Model.Math.Utils.EqualsOfFloatNumbers(this.Angle, 0d, 0.0001))
+            if (!Model.Math.Utils.EqualsOfFloatNumbers(this.Angle, 0d, Model.Math.Utils.DefaultTolerance))
             {
                 graphics.Transform.RotateAt((float)this.Angle, rotationCenter);
             }
@@ -268,7 +268,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
             graphics.Transform.Scale(1f / previewScale, 1f / previewScale);
 
-            if (!Model.Math.Utils.EqualsOfFloatNumbers(this.Angle, 0d, 0.0001))
+            if (!Model.Math.Utils.EqualsOfFloatNumbers(this.Angle, 0d, Model.Math.Utils.DefaultTolerance))
             {
                 graphics.Transform.RotateAt(-(float)this.Angle, rotationCenter);
             }

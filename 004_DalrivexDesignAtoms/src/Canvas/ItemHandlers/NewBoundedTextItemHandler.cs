@@ -223,7 +223,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 				Path wrappingPathTransformed = Model.Math.Utils.ConvertPointsToPixels(scaleFactor, wrappedItem.WrappingPath);
 				// Rotates the wrap shape back by the item angle so it lines up with the unrotated
 				// frames.
-				if (!Model.Math.Utils.EqualsOfFloatNumbers(Angle, 0, 0.0001d))
+				if (!Model.Math.Utils.EqualsOfFloatNumbers(Angle, 0, Model.Math.Utils.DefaultTolerance))
 				{
 					wrappingPathTransformed.RotateAt(-Angle, new PointF(center));
 				}

@@ -116,7 +116,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
 			var firstPoint = new PointF(Item.TextPath.GetFirstPoint());
 			// Skips scaling at 72 dpi, where the ratio is 1.
-			if (!Model.Math.Utils.EqualsOfFloatNumbers(72, dpi, 0.0001d))
+			if (!Model.Math.Utils.EqualsOfFloatNumbers(72, dpi, Model.Math.Utils.DefaultTolerance))
 			{
 				return firstPoint.Scale(dpi / 72, dpi / 72);
 			}

@@ -85,10 +85,10 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
                 && Caps == other.Caps
                 && Color == other.Color
                 && FontName == other.FontName
-                && Model.Math.Utils.EqualsOfFloatNumbers(FontSize, other.FontSize, 0.0001)
-                && Model.Math.Utils.EqualsOfFloatNumbers(HorizontalScale, other.HorizontalScale, 0.0001)
-                && Model.Math.Utils.EqualsOfFloatNumbers(Tracking, other.Tracking, 0.0001) 
-                && Model.Math.Utils.EqualsOfFloatNumbers(VerticalScale, other.VerticalScale, 0.0001)
+                && Model.Math.Utils.EqualsOfFloatNumbers(FontSize, other.FontSize, Model.Math.Utils.DefaultTolerance)
+                && Model.Math.Utils.EqualsOfFloatNumbers(HorizontalScale, other.HorizontalScale, Model.Math.Utils.DefaultTolerance)
+                && Model.Math.Utils.EqualsOfFloatNumbers(Tracking, other.Tracking, Model.Math.Utils.DefaultTolerance) 
+                && Model.Math.Utils.EqualsOfFloatNumbers(VerticalScale, other.VerticalScale, Model.Math.Utils.DefaultTolerance)
                 && OpenTypeFeatures.SequenceEqual(other.OpenTypeFeatures);
         }
     }

@@ -2214,7 +2214,7 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
                 new PointF(leftTop.X + size.Width, leftTop.Y + size.Height),
             };
 
-            return !pointsToCalculate.SequenceEqual(expectedPoints, new PointFEqualityComparer(0.0001));
+            return !pointsToCalculate.SequenceEqual(expectedPoints, new PointFEqualityComparer(Model.Math.Utils.DefaultTolerance));
         }
 
         private OverlayEffect ReadOverlayEffect(Frame frame)

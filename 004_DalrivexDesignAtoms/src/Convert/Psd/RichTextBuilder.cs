@@ -311,13 +311,13 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
              // The font size is divided by PreviewScale to get points. For example, 24 at scale 2
              // becomes font-size:12pt.
              double size = System.Math.Round(span.FontSize / text.PreviewScale, 2);
-             if (!Model.Math.Utils.EqualsOfFloatNumbers(size, text.Font.Size, 0.0001))
+             if (!Model.Math.Utils.EqualsOfFloatNumbers(size, text.Font.Size, Model.Math.Utils.DefaultTolerance))
              {
                  builder.AppendFormat("font-size:{0}pt;", size.ToString(CultureInfo.InvariantCulture));
              }
  
              double tracking = System.Math.Round(span.Tracking, 1);
-             if (!Model.Math.Utils.EqualsOfFloatNumbers(tracking, text.Tracking, 0.0001))
+             if (!Model.Math.Utils.EqualsOfFloatNumbers(tracking, text.Tracking, Model.Math.Utils.DefaultTolerance))
              {
                  builder.AppendFormat("tracking:{0};", tracking.ToString(CultureInfo.InvariantCulture));
              }
@@ -345,31 +345,31 @@ namespace Dalrivex.DesignAtoms.Convert.Psd
              StringBuilder builder = new StringBuilder();
  
              double firstLineIndent = System.Math.Round(paragraph.FirstLineIndent / text.PreviewScale, 1);
-             if (!Model.Math.Utils.EqualsOfFloatNumbers(firstLineIndent, 0, 0.0001))
+             if (!Model.Math.Utils.EqualsOfFloatNumbers(firstLineIndent, 0, Model.Math.Utils.DefaultTolerance))
              {
                  builder.AppendFormat("first-line-indent:{0}pt;", firstLineIndent.ToString(CultureInfo.InvariantCulture));
              }
  
              double spaceAfter = System.Math.Round(paragraph.SpaceAfterParagraph / text.PreviewScale, 1);
-             if (!Model.Math.Utils.EqualsOfFloatNumbers(spaceAfter, 0, 0.0001))
+             if (!Model.Math.Utils.EqualsOfFloatNumbers(spaceAfter, 0, Model.Math.Utils.DefaultTolerance))
              {
                  builder.AppendFormat("space-after:{0}pt;", spaceAfter.ToString(CultureInfo.InvariantCulture));
              }
  
              double spaceBefore = System.Math.Round(paragraph.SpaceBeforeParagraph / text.PreviewScale, 1);
-             if (!Model.Math.Utils.EqualsOfFloatNumbers(spaceBefore, 0, 0.0001))
+             if (!Model.Math.Utils.EqualsOfFloatNumbers(spaceBefore, 0, Model.Math.Utils.DefaultTolerance))
              {
                  builder.AppendFormat("space-before:{0}pt;", spaceBefore.ToString(CultureInfo.InvariantCulture));
              }
 
              double leftIndent = System.Math.Round(paragraph.LeftIndent / text.PreviewScale, 1);
-             if (!Model.Math.Utils.EqualsOfFloatNumbers(leftIndent, 0, 0.0001))
+             if (!Model.Math.Utils.EqualsOfFloatNumbers(leftIndent, 0, Model.Math.Utils.DefaultTolerance))
              {
                  builder.AppendFormat("left-indent:{0}pt;", leftIndent.ToString(CultureInfo.InvariantCulture));
              }
 
              double rightIndent = System.Math.Round(paragraph.RightIndent / text.PreviewScale, 1);
-             if (!Model.Math.Utils.EqualsOfFloatNumbers(rightIndent, 0, 0.0001))
+             if (!Model.Math.Utils.EqualsOfFloatNumbers(rightIndent, 0, Model.Math.Utils.DefaultTolerance))
              {
                  builder.AppendFormat("right-indent:{0}pt;", rightIndent.ToString(CultureInfo.InvariantCulture));
              }
