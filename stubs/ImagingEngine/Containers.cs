@@ -104,7 +104,7 @@ public static unsafe partial class NativeMethods
 public static unsafe partial class Module1
 {
 	/// <summary>Destroys a drawing item block.</summary>
-	public static void ndd(NativeItemHandle* item)
+	public static void DestroyItemHandle(NativeItemHandle* item)
 	{
 		Blocks.Release(item);
 	}

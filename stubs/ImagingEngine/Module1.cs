@@ -26,14 +26,14 @@ public static unsafe partial class Module1
 	#region Bitmap data
 
 	/// <summary>Constructs empty bitmap data in place.</summary>
-	public static BitmapData* qem(BitmapData* data, ContextId context)
+	public static BitmapData* ConstructBitmapData(BitmapData* data, ContextId context)
 	{
 		Blocks.Set(data, new EngineBitmap());
 		return data;
 	}
 
 	/// <summary>Constructs bitmap data in place as a copy of the source data.</summary>
-	public static BitmapData* qem(BitmapData* data, ContextId context, BitmapData* source)
+	public static BitmapData* ConstructBitmapData(BitmapData* data, ContextId context, BitmapData* source)
 	{
 		EngineBitmap src = Blocks.Get<EngineBitmap>(source);
 		Blocks.Set(data, src != null ? src.Clone() : new EngineBitmap());
@@ -41,26 +41,26 @@ public static unsafe partial class Module1
 	}
 
 	/// <summary>Constructs a bitmap handle that owns the data.</summary>
-	public static NativeBitmapHandle* qdb(NativeBitmapHandle* handle, BitmapData* data)
+	public static NativeBitmapHandle* ConstructBitmapHandle(NativeBitmapHandle* handle, BitmapData* data)
 	{
 		*(BitmapData**)handle = data;
 		return handle;
 	}
 
 	/// <summary>Gets the data a bitmap handle owns.</summary>
-	public static BitmapData* qcz(NativeBitmapHandle* handle)
+	public static BitmapData* GetBitmapData(NativeBitmapHandle* handle)
 	{
 		return *(BitmapData**)handle;
 	}
 
 	/// <summary>Gets the image parameters of a bitmap handle.</summary>
-	public static BitmapData* qin(NativeBitmapHandle* handle)
+	public static BitmapData* GetImageParams(NativeBitmapHandle* handle)
 	{
 		return *(BitmapData**)handle;
 	}
 
 	/// <summary>Destroys the data a bitmap handle owns.</summary>
-	public static void ngt(NativeBitmapHandle* handle)
+	public static void DestroyBitmapData(NativeBitmapHandle* handle)
 	{
 		BitmapData* data = *(BitmapData**)handle;
 		if (data != null)
@@ -72,14 +72,14 @@ public static unsafe partial class Module1
 	}
 
 	/// <summary>Swaps the data of two bitmap handles.</summary>
-	public static void qjp(NativeBitmapHandle* a, NativeBitmapHandle* b)
+	public static void SwapBitmapData(NativeBitmapHandle* a, NativeBitmapHandle* b)
 	{
 		BitmapData* t = *(BitmapData**)a;
 		*(BitmapData**)a = *(BitmapData**)b;
 		*(BitmapData**)b = t;
 	}
 
-	public static ContextId nfq(uint appDomainId)
+	public static ContextId GetContextId(uint appDomainId)
 	{
 		return new ContextId(appDomainId);
 	}
@@ -101,44 +101,44 @@ public static unsafe partial class Module1
 	}
 
 	/// <summary>Width in pixels.</summary>
-	public static uint ogt(ImageParams* p) { return (uint)Bitmap(p).Width; }
+	public static uint GetWidth(ImageParams* p) { return (uint)Bitmap(p).Width; }
 
 	/// <summary>Height in pixels.</summary>
-	public static uint ogs(ImageParams* p) { return (uint)Bitmap(p).Height; }
+	public static uint GetHeight(ImageParams* p) { return (uint)Bitmap(p).Height; }
 
 	/// <summary>Horizontal resolution per unit.</summary>
-	public static double ogq(ImageParams* p, LinearUnit unit) { return ToUnit(Bitmap(p).DpiX, unit); }
+	public static double GetDpiX(ImageParams* p, LinearUnit unit) { return ToUnit(Bitmap(p).DpiX, unit); }
 
 	/// <summary>Vertical resolution per unit.</summary>
-	public static double ogp(ImageParams* p, LinearUnit unit) { return ToUnit(Bitmap(p).DpiY, unit); }
+	public static double GetDpiY(ImageParams* p, LinearUnit unit) { return ToUnit(Bitmap(p).DpiY, unit); }
 
 	/// <summary>Sets the horizontal resolution per unit.</summary>
-	public static void qkg(BitmapData* p, float value, LinearUnit unit) { Bitmap(p).DpiX = value / ToUnit(1.0, unit); }
+	public static void SetDpiX(BitmapData* p, float value, LinearUnit unit) { Bitmap(p).DpiX = value / ToUnit(1.0, unit); }
 
 	/// <summary>Sets the vertical resolution per unit.</summary>
-	public static void qkh(BitmapData* p, float value, LinearUnit unit) { Bitmap(p).DpiY = value / ToUnit(1.0, unit); }
+	public static void SetDpiY(BitmapData* p, float value, LinearUnit unit) { Bitmap(p).DpiY = value / ToUnit(1.0, unit); }
 
 	/// <summary>Pixel format code.</summary>
-	public static int qkj(BitmapData* p) { return Bitmap(p).PixelFormat; }
+	public static int GetPixelFormat(BitmapData* p) { return Bitmap(p).PixelFormat; }
 
 	/// <summary>Stride in bytes.</summary>
-	public static uint qkb(BitmapData* p) { return (uint)Bitmap(p).Stride; }
+	public static uint GetStride(BitmapData* p) { return (uint)Bitmap(p).Stride; }
 
 	/// <summary>Address of the first scan line.</summary>
-	public static void* qka(BitmapData* p) { return (void*)Bitmap(p).Scan0; }
+	public static void* GetScan0(BitmapData* p) { return (void*)Bitmap(p).Scan0; }
 
 	#endregion
 
 	#region Value blocks
 
 	/// <summary>Copies a fixed-size block.</summary>
-	public static void pwe<T>(T* target, T* source) where T : unmanaged
+	public static void CopyBlock<T>(T* target, T* source) where T : unmanaged
 	{
 		*target = *source;
 	}
 
 	/// <summary>Releases a fixed-size block.</summary>
-	public static void pwd<T>(T* block) where T : unmanaged
+	public static void ReleaseBlock<T>(T* block) where T : unmanaged
 	{
 		Blocks.Release(block);
 	}

@@ -15,14 +15,14 @@ namespace NativeLayouts
             // A null target makes the copy do nothing. The source is passed through unchecked.
             if (target != null)
             {
-                Module1.pwe(target, source);
+                Module1.CopyBlock(target, source);
             }
         }
 
         [SpecialName]
         public static unsafe void Release(NativeBlock2* block)
         {
-            Module1.pwd(block);
+            Module1.ReleaseBlock(block);
         }
 
 

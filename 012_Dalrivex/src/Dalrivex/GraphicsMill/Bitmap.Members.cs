@@ -77,7 +77,7 @@ namespace Dalrivex.GraphicsMill
     /// <summary>Gets the engine bitmap that holds the pixels.</summary>
     internal unsafe ImagingFramework.EngineBitmap EngineBitmap
     {
-      get { return ImagingHelper.BitmapData_Get(Module1.qin(GetIfwBitmapData())); }
+      get { return ImagingHelper.BitmapData_Get(Module1.GetImageParams(GetIfwBitmapData())); }
     }
 
     /// <summary>Gives the bitmap new pixels of the size and format, filled with the colour when one is given.</summary>

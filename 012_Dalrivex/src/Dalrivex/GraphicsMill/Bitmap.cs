@@ -302,7 +302,7 @@ namespace Dalrivex.GraphicsMill
         ImagingFramework.BitmapData* bitmapData = (ImagingFramework.BitmapData*)Module1.@new(304ul);
         ImagingFramework.BitmapData* constructedData = null;
         // If the 304-byte allocation returns null, constructedData stays null and is passed to
-        // Module1.qdb as it is.
+        // Module1.ConstructBitmapHandle as it is.
         if (bitmapData != null)
         {
           bool dataConstructed = false;
@@ -310,16 +310,16 @@ namespace Dalrivex.GraphicsMill
           {
             if (source != null)
             {
-              ImagingFramework.BitmapData* sourceData = Module1.qcz(source._pIfwBitmapData);
+              ImagingFramework.BitmapData* sourceData = Module1.GetBitmapData(source._pIfwBitmapData);
               // Both branches derive the context from the current AppDomain id before constructing
               // the data.
-              ImagingFramework.ContextId contextId = Module1.nfq((uint)AppDomain.CurrentDomain.Id);
-              constructedData = Module1.qem(bitmapData, contextId, sourceData);
+              ImagingFramework.ContextId contextId = Module1.GetContextId((uint)AppDomain.CurrentDomain.Id);
+              constructedData = Module1.ConstructBitmapData(bitmapData, contextId, sourceData);
             }
             else
             {
-              ImagingFramework.ContextId contextId = Module1.nfq((uint)AppDomain.CurrentDomain.Id);
-              constructedData = Module1.qem(bitmapData, contextId);
+              ImagingFramework.ContextId contextId = Module1.GetContextId((uint)AppDomain.CurrentDomain.Id);
+              constructedData = Module1.ConstructBitmapData(bitmapData, contextId);
             }
             dataConstructed = true;
           }
@@ -332,7 +332,7 @@ namespace Dalrivex.GraphicsMill
           }
         }
 
-        NativeBitmapHandle* result = Module1.qdb(handle, constructedData);
+        NativeBitmapHandle* result = Module1.ConstructBitmapHandle(handle, constructedData);
         handleConstructed = true;
         return result;
       }
@@ -370,7 +370,7 @@ namespace Dalrivex.GraphicsMill
       if (numPtr != null)
       {
         NativeBitmapHandle* pMt = numPtr;
-        Module1.ngt(pMt);
+        Module1.DestroyBitmapData(pMt);
         Module1.delete((void*)pMt, 16ul);
       }
 
@@ -455,7 +455,7 @@ namespace Dalrivex.GraphicsMill
       get
       {
         ValidateState();
-        int width = (int)Module1.ogt((ImagingFramework.ImageParams*)Module1.qin(_pIfwBitmapData));
+        int width = (int)Module1.GetWidth((ImagingFramework.ImageParams*)Module1.GetImageParams(_pIfwBitmapData));
         GC.KeepAlive(this);
         return width;
       }
@@ -467,7 +467,7 @@ namespace Dalrivex.GraphicsMill
       get
       {
         ValidateState();
-        int height = (int)Module1.ogs((ImagingFramework.ImageParams*)Module1.qin(_pIfwBitmapData));
+        int height = (int)Module1.GetHeight((ImagingFramework.ImageParams*)Module1.GetImageParams(_pIfwBitmapData));
         GC.KeepAlive(this);
         return height;
       }
@@ -481,7 +481,7 @@ namespace Dalrivex.GraphicsMill
         ValidateState();
         // The value is requested in inches, so the result is in dots per inch whatever unit the
         // native data uses.
-        float dpiX = (float)Module1.ogq((ImagingFramework.ImageParams*)Module1.qin(_pIfwBitmapData), ImagingFramework.LinearUnit.lu_Inch);
+        float dpiX = (float)Module1.GetDpiX((ImagingFramework.ImageParams*)Module1.GetImageParams(_pIfwBitmapData), ImagingFramework.LinearUnit.lu_Inch);
         GC.KeepAlive(this);
         return dpiX;
       }
@@ -489,7 +489,7 @@ namespace Dalrivex.GraphicsMill
       {
         ValidateState();
         // The setter stores the value in inches, matching the getter.
-        Module1.qkg(Module1.qin(_pIfwBitmapData), value, ImagingFramework.LinearUnit.lu_Inch);
+        Module1.SetDpiX(Module1.GetImageParams(_pIfwBitmapData), value, ImagingFramework.LinearUnit.lu_Inch);
         GC.KeepAlive(this);
       }
     }
@@ -500,14 +500,14 @@ namespace Dalrivex.GraphicsMill
       get
       {
         ValidateState();
-        float dpiY = (float)Module1.ogp((ImagingFramework.ImageParams*)Module1.qin(_pIfwBitmapData), ImagingFramework.LinearUnit.lu_Inch);
+        float dpiY = (float)Module1.GetDpiY((ImagingFramework.ImageParams*)Module1.GetImageParams(_pIfwBitmapData), ImagingFramework.LinearUnit.lu_Inch);
         GC.KeepAlive(this);
         return dpiY;
       }
       set
       {
         ValidateState();
-        Module1.qkh(Module1.qin(_pIfwBitmapData), value, ImagingFramework.LinearUnit.lu_Inch);
+        Module1.SetDpiY(Module1.GetImageParams(_pIfwBitmapData), value, ImagingFramework.LinearUnit.lu_Inch);
         GC.KeepAlive(this);
       }
     }
@@ -518,7 +518,7 @@ namespace Dalrivex.GraphicsMill
       get
       {
         ValidateState();
-        PixelFormat ret = (PixelFormatEnum)Module1.qkj(Module1.qin(_pIfwBitmapData));
+        PixelFormat ret = (PixelFormatEnum)Module1.GetPixelFormat(Module1.GetImageParams(_pIfwBitmapData));
         GC.KeepAlive(this);
         return ret;
       }
@@ -580,7 +580,7 @@ namespace Dalrivex.GraphicsMill
       // pixel.
       get
       {
-        int stride = (int)Module1.qkb(Module1.qin(_pIfwBitmapData));
+        int stride = (int)Module1.GetStride(Module1.GetImageParams(_pIfwBitmapData));
         GC.KeepAlive(this);
         return stride;
       }
@@ -594,7 +594,7 @@ namespace Dalrivex.GraphicsMill
       // the pointer.
       get
       {
-        IntPtr ret = new IntPtr(Module1.qka(Module1.qin(_pIfwBitmapData)));
+        IntPtr ret = new IntPtr(Module1.GetScan0(Module1.GetImageParams(_pIfwBitmapData)));
         GC.KeepAlive(this);
         return ret;
       }
@@ -1310,7 +1310,7 @@ namespace Dalrivex.GraphicsMill
     }
 
     /// <summary>
-    /// Takes ownership of pBitmapData. Any handle already held is released first (Module1.ngt, then
+    /// Takes ownership of pBitmapData. Any handle already held is released first (Module1.DestroyBitmapData, then
     /// its 16-byte block is freed), so replacing the data never leaks the old block. Null is
     /// rejected, which also catches a failed allocation from CreateNativeBitmapData.
     /// </summary>
@@ -1325,7 +1325,7 @@ namespace Dalrivex.GraphicsMill
       if (numPtr != null)
       {
         NativeBitmapHandle* pMt = numPtr;
-        Module1.ngt(pMt);
+        Module1.DestroyBitmapData(pMt);
         Module1.delete((void*)pMt, 16ul);
       }
 
@@ -1339,7 +1339,7 @@ namespace Dalrivex.GraphicsMill
     /// </summary>
     internal unsafe void Swap(Bitmap bitmap)
     {
-      Module1.qjp(this._pIfwBitmapData, bitmap._pIfwBitmapData);
+      Module1.SwapBitmapData(this._pIfwBitmapData, bitmap._pIfwBitmapData);
       ColorProfile profile1 = this._profile;
       this._profile = bitmap._profile;
       bitmap._profile = profile1;

@@ -336,9 +336,9 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             if (pIfwItem != null)
             {
                 NativeItemHandle* pMqItem = pIfwItem;
-                // The native item is passed to Module1.ndd before its 16-byte block is handed to
-                // Module1.delete, so ndd runs while the block is still allocated.
-                Module1.ndd(pMqItem);
+                // The native item is passed to Module1.DestroyItemHandle before its 16-byte block is handed to
+                // Module1.delete, so DestroyItemHandle runs while the block is still allocated.
+                Module1.DestroyItemHandle(pMqItem);
                 Module1.delete((void*)pMqItem, 16UL);
             }
             // Clearing the field even when it was already null keeps repeated Dispose calls and a
