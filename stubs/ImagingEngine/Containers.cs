@@ -95,7 +95,7 @@ public static unsafe partial class NativeMethods
 		return (ImagingFramework.Drawing.Graphics*)block;
 	}
 
-	public static void DestroyGraphics(Block16Bytes30* graphics)
+	public static void DestroyGraphics(NativeGraphicsHandle* graphics)
 	{
 		Blocks.Release(graphics);
 	}
@@ -113,7 +113,7 @@ public static unsafe partial class Module1
 public static unsafe partial class NativeMethods
 {
 	/// <summary>Releases the image a resolver put in an image block.</summary>
-	public static void ReleaseImage(Block16Bytes39* image)
+	public static void ReleaseImage(NativeImageHandle* image)
 	{
 		Blocks.Release(image);
 	}

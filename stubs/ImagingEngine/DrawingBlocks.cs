@@ -33,11 +33,11 @@ namespace NativeLayouts
 
 	/// <summary>A graphics block of the drawing engine.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
-	public struct Block16Bytes30 { private IntPtr _handle; }
+	public struct NativeGraphicsHandle { private IntPtr _handle; }
 
 	/// <summary>An effect block of the drawing engine.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
-	public struct Block16Bytes36 { private IntPtr _handle; }
+	public struct NativeEffectHandle { private IntPtr _handle; }
 
 	/// <summary>A font registry block of the text engine; the managed registry keeps the fonts.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
@@ -85,11 +85,11 @@ namespace NativeLayouts
 {
 	/// <summary>An image block a resolver fills for the SVG and IDML decoders.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
-	public struct Block16Bytes39 { private IntPtr _handle; }
+	public struct NativeImageHandle { private IntPtr _handle; }
 
 	/// <summary>The image parameters block of a custom decoder.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
-	public struct Block16Bytes41 { private IntPtr _handle; }
+	public struct NativeImageParams { private IntPtr _handle; }
 
 	/// <summary>A stripe of pixels a custom decoder or encoder exchanges.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)]

@@ -133,7 +133,7 @@ public static unsafe class WrappersHelper
 	}
 
 	/// <summary>Gets the frame a frame block refers to.</summary>
-	public static void* NativeBlock030_GetFrame<T>(T* block) where T : unmanaged
+	public static void* NativeFrameHandle_GetFrame<T>(T* block) where T : unmanaged
 	{
 		return block;
 	}

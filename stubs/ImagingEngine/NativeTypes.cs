@@ -224,7 +224,7 @@ namespace NativeLayouts
 {
 	/// <summary>The frame block of a decoder.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
-	public struct NativeBlock030 { private IntPtr _handle; }
+	public struct NativeFrameHandle { private IntPtr _handle; }
 }
 
 namespace ImagingFramework

@@ -5,5 +5,5 @@ namespace Dalrivex.GraphicsMill.Codecs
     /// <summary>
     /// Takes and returns pointers to the same 16-byte native layout.
     /// </summary>
-    internal unsafe delegate NativeLayouts.Block16Bytes41* NativeImageParamsDelegate(NativeLayouts.Block16Bytes41* p0);
+    internal unsafe delegate NativeLayouts.NativeImageParams* NativeImageParamsDelegate(NativeLayouts.NativeImageParams* p0);
 }

@@ -7,6 +7,6 @@ namespace Dalrivex.GraphicsMill.Codecs
     /// U1 marshals the result as a single byte, matching a native bool.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe delegate bool NativeResolveImageDelegate(NativeLayouts.NativeString* href, NativeLayouts.Block16Bytes39* pImage,
+    internal unsafe delegate bool NativeResolveImageDelegate(NativeLayouts.NativeString* href, NativeLayouts.NativeImageHandle* pImage,
         NativeLayouts.NativeContainerHandle* pGraphicsContainer);
 }

@@ -20,7 +20,7 @@ namespace Dalrivex.GraphicsMill.Codecs
 				{
 					// The native frame is taken from the frame block on every call; nothing is
 					// cached.
-					ImagingFramework.PngFrame* pIfwFrame = (ImagingFramework.PngFrame*)WrappersHelper.NativeBlock030_GetFrame((NativeLayouts.NativeBlock030*)this._pIfwFrame.get());
+					ImagingFramework.PngFrame* pIfwFrame = (ImagingFramework.PngFrame*)WrappersHelper.NativeFrameHandle_GetFrame((NativeLayouts.NativeFrameHandle*)this._pIfwFrame.get());
 					result = WrappersHelper.PngFrame_GetIsInterlaced(pIfwFrame);
 				}
 				// Keeps this frame, and with it the native frame block, alive until the native

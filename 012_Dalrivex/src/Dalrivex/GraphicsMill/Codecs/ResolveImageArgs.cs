@@ -17,7 +17,7 @@ namespace Dalrivex.GraphicsMill.Codecs
         string _href;
         Image _image;
         GraphicsContainer _graphicsContainer;
-        unsafe NativeLayouts.Block16Bytes39* _pIfwImage;
+        unsafe NativeLayouts.NativeImageHandle* _pIfwImage;
         unsafe NativeLayouts.NativeContainerHandle* _pIfwGraphicsContainer;
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace Dalrivex.GraphicsMill.Codecs
         /// </summary>
         unsafe internal ResolveImageArgs(
             string href,
-            NativeLayouts.Block16Bytes39* pIfwImage,
+            NativeLayouts.NativeImageHandle* pIfwImage,
             NativeLayouts.NativeContainerHandle* pIfwGraphicsContainer)
         {
             _href = href;

@@ -286,7 +286,7 @@ namespace Dalrivex.GraphicsMill.Codecs
         /// native code that resolving failed.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
-        unsafe internal bool NativeResolveImageCallback(NativeLayouts.NativeString* href, NativeLayouts.Block16Bytes39* pImage, NativeLayouts.NativeContainerHandle* pGraphicsContainer)
+        unsafe internal bool NativeResolveImageCallback(NativeLayouts.NativeString* href, NativeLayouts.NativeImageHandle* pImage, NativeLayouts.NativeContainerHandle* pGraphicsContainer)
         {
             // With no callback registered, it reports success and leaves the native image
             // untouched.

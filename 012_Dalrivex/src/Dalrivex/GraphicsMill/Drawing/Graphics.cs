@@ -22,7 +22,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         /// This is null once _Destroy has run. GetIfwGraphics and CheckIfDisposed treat null as
         /// disposed.
         /// </summary>
-        private unsafe NativeLayouts.Block16Bytes30* _pGraphics;
+        private unsafe NativeLayouts.NativeGraphicsHandle* _pGraphics;
         private Layer _layer;
         private SoftMask _softMask;
         private IndexedColorCollection _indexedColors;
@@ -834,7 +834,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 
         internal unsafe ImagingFramework.Drawing.Graphics* GetIfwGraphics()
         {
-            NativeLayouts.Block16Bytes30* result;
+            NativeLayouts.NativeGraphicsHandle* result;
             result = _pGraphics;
             if (result == null)
             {
@@ -995,7 +995,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             // The pointer is read once into a local. The native block is torn down with
             // DestroyGraphics before its memory is released with Delete. Swapping the two calls
             // would run teardown on memory that has already been freed.
-            NativeLayouts.Block16Bytes30* graphics = _pGraphics;
+            NativeLayouts.NativeGraphicsHandle* graphics = _pGraphics;
             if (graphics != null)
             {
                 NativeMethods.DestroyGraphics(graphics);

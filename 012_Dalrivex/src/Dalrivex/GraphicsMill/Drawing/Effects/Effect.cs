@@ -13,7 +13,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing.Effects {
         /// Each effect supplies its own native description; the parameter is not read in this
         /// declaration.
         /// </summary>
-        internal unsafe virtual Block16Bytes36* GetIfwEffect(Block16Bytes36* unused)
+        internal unsafe virtual NativeEffectHandle* GetIfwEffect(NativeEffectHandle* unused)
         {
             // The engine block refers to this effect; the renderer reads the effect itself.
             ImagingFramework.Blocks.Set(unused, this);
