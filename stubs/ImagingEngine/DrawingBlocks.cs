@@ -6,15 +6,15 @@ namespace std
 {
 	/// <summary>A brush block of the drawing engine.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
-	public struct ky { private IntPtr _handle; }
+	public struct NativeBrushHandle { private IntPtr _handle; }
 
 	/// <summary>A font registry block of the drawing engine.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
-	public struct lk { private IntPtr _handle; }
+	public struct NativeFontRegistryHandle { private IntPtr _handle; }
 
 	/// <summary>A text frame list block of the text engine.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
-	public struct li { private IntPtr _handle; }
+	public struct NativeTextFramesHandle { private IntPtr _handle; }
 
 	/// <summary>A font block of the text engine.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)]

@@ -11,7 +11,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 		/// Each concrete brush builds its own native brush from the pointer it is given and returns
 		/// the result.
 		/// </summary>
-		internal unsafe virtual std.ky* CreateIfwBrush(std.ky* p0)
+		internal unsafe virtual std.NativeBrushHandle* CreateIfwBrush(std.NativeBrushHandle* p0)
 		{
 			// The engine block refers to this brush; the renderer reads it through ToGdiplusBrush.
 			ImagingFramework.Blocks.Set(p0, this);

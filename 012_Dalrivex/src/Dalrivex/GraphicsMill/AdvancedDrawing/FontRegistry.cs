@@ -11,7 +11,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         /// <summary>
         /// Native registry handle; null means disposed, which CheckIfDisposed relies on.
         /// </summary>
-        private unsafe std.lk* _pFontRegistry;
+        private unsafe std.NativeFontRegistryHandle* _pFontRegistry;
         private List<string> _fontFamilies;
         private List<FontInfo> _fonts;
 
@@ -28,9 +28,9 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         internal unsafe FontRegistry()
         {
             // Allocates the 16-byte native object that ihh then sets up in place.
-            std.lk* native1 = (std.lk*) Module1.@new(16UL);
+            std.NativeFontRegistryHandle* native1 = (std.NativeFontRegistryHandle*) Module1.@new(16UL);
             bool success = false;
-            std.lk* native2;
+            std.NativeFontRegistryHandle* native2;
             try
             {
                 if (native1 != null)
@@ -65,12 +65,12 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 
         private unsafe void FinalDispose2()
         {
-            std.lk* pFontRegistry = this._pFontRegistry;
+            std.NativeFontRegistryHandle* pFontRegistry = this._pFontRegistry;
             if (pFontRegistry != null)
             {
                 // igd runs first, then gzz, then the 16-byte block is freed; keep this order.
                 Module1.igd(pFontRegistry);
-                std.lk* p = this._pFontRegistry;
+                std.NativeFontRegistryHandle* p = this._pFontRegistry;
                 if (p != null)
                 {
                     Module1.gzz(p);
@@ -78,7 +78,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
                 }
             }
             // Clearing the handle makes a second dispose do nothing.
-            this._pFontRegistry = (std.lk*) null;
+            this._pFontRegistry = (std.NativeFontRegistryHandle*) null;
         }
 
         public static FontRegistry Installed

@@ -13,7 +13,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 		/// <summary>
 		/// Each subclass supplies its native frames when given p0.
 		/// </summary>
-		internal virtual unsafe std.li *GetIfwTextFrames(std.li* p0)
+		internal virtual unsafe std.NativeTextFramesHandle *GetIfwTextFrames(std.NativeTextFramesHandle* p0)
 		{
 			// The engine block refers to this frame; the text layout reads the frame itself.
 			ImagingFramework.Blocks.Set(p0, this);
