@@ -55,7 +55,7 @@ namespace ImagingFramework
 
 	/// <summary>A reference-counted engine object.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
-	public struct lw { private IntPtr _handle; }
+	public struct NativeMetadata { private IntPtr _handle; }
 }
 
 namespace ImagingFramework.StripeTransforms

@@ -5,10 +5,10 @@ namespace Dalrivex.GraphicsMill
         /// <summary>Points the handle at another block, or at none for zero.</summary>
         public unsafe void reset(long value)
         {
-            this.m_native_ptr = (ImagingFramework.lw*)value;
+            this.m_native_ptr = (ImagingFramework.NativeMetadata*)value;
         }
 
-        public unsafe void reset(ImagingFramework.lw* value)
+        public unsafe void reset(ImagingFramework.NativeMetadata* value)
         {
             this.m_native_ptr = value;
         }

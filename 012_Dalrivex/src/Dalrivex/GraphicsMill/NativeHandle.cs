@@ -11,7 +11,7 @@ namespace Dalrivex.GraphicsMill
 		/// Raw pointer to the native object; null until something sets it, so callers of the
 		/// accessors below must handle null.
 		/// </summary>
-		private unsafe ImagingFramework.lw* m_native_ptr;
+		private unsafe ImagingFramework.NativeMetadata* m_native_ptr;
 
 		/// <summary>
 		/// Dispose(true) path. It releases the same way as the finalizer path.
@@ -61,7 +61,7 @@ namespace Dalrivex.GraphicsMill
 		}
 
 		[SpecialName]
-		public static unsafe ImagingFramework.lw* op_MemberSelection(NativeHandle sptr)
+		public static unsafe ImagingFramework.NativeMetadata* op_MemberSelection(NativeHandle sptr)
 		{
 			return sptr.m_native_ptr;
 		}
@@ -70,7 +70,7 @@ namespace Dalrivex.GraphicsMill
 		/// The handle still owns the object; the pointer is invalid once this handle is disposed or
 		/// reset.
 		/// </summary>
-		public unsafe ImagingFramework.lw* GetNativePointer()
+		public unsafe ImagingFramework.NativeMetadata* GetNativePointer()
 		{
 			return this.m_native_ptr;
 		}

@@ -11,7 +11,7 @@ namespace Dalrivex.GraphicsMill.Codecs
 		/// disposes the base.
 		/// </summary>
 		internal unsafe AdobeResourceDictionary(ImagingFramework.AdobeResources* pAdobeResources)
-			: base((ImagingFramework.lw*)pAdobeResources)
+			: base((ImagingFramework.NativeMetadata*)pAdobeResources)
 		{
 			bool a = false;
 			try

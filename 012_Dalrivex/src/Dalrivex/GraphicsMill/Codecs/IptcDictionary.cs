@@ -58,7 +58,7 @@ namespace Dalrivex.GraphicsMill.Codecs
 		/// undo the base setup.
 		/// </summary>
 		internal unsafe IptcDictionary(ImagingFramework.IptcDataStorage* iptc)
-			: base((ImagingFramework.lw*)iptc)
+			: base((ImagingFramework.NativeMetadata*)iptc)
 		{
 			// Becomes true only once validation passes. The finally block uses it to tell failure
 			// from success without catching the exception.

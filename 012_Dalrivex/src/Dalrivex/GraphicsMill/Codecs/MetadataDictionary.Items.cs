@@ -13,7 +13,7 @@ namespace Dalrivex.GraphicsMill.Codecs
         }
 
         /// <summary>Creates a dictionary over a metadata block of the engine.</summary>
-        private protected unsafe MetadataDictionary(ImagingFramework.lw* metadata)
+        private protected unsafe MetadataDictionary(ImagingFramework.NativeMetadata* metadata)
             : this()
         {
             _pInternalMetaData.reset(metadata);
