@@ -9,6 +9,6 @@ namespace std
 	[DebugInfoInPDB, MiscellaneousBits(65), NativeCppClass, StructLayout(LayoutKind.Sequential, Size = 4)]
 	internal struct _Bool_struct
 	{
-		private int ghf;
+		private int _data;
 	}
 }

@@ -9,6 +9,6 @@ namespace std
 	[DebugInfoInPDB, MiscellaneousBits(64), NativeCppClass, StructLayout(LayoutKind.Sequential, Size = 16)]
 	internal struct _Exception_ptr
 	{
-		private long ghj;
+		private long _data;
 	}
 }
