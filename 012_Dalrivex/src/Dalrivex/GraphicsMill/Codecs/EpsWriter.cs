@@ -47,21 +47,21 @@ namespace Dalrivex.GraphicsMill.Codecs
                 }
                 // Native storage is allocated first and the encoder is then constructed into it.
                 // Delete must be passed the same size as New so the two calls stay matched.
-                ImagingFramework.EpsEncoder* point2 = (ImagingFramework.EpsEncoder*) Dalrivex.GraphicsMill.Module.New(0x1C8uL);
-                ImagingFramework.EpsEncoder* point4;
+                ImagingFramework.EpsEncoder* encoderBlock = (ImagingFramework.EpsEncoder*) Dalrivex.GraphicsMill.Module.New(0x1C8uL);
+                ImagingFramework.EpsEncoder* encoder;
                 try
                 {
-                    // When New returns null, construction is skipped and point4 stays null.
-                    if (point2 != null)
+                    // When New returns null, construction is skipped and encoder stays null.
+                    if (encoderBlock != null)
                     {
                         // The native encoder is bound to a context looked up by the current
                         // application domain's id.
                         ImagingFramework.ContextId contextId = Dalrivex.GraphicsMill.Module.GetContextId((uint) AppDomain.CurrentDomain.Id);
-                        point4 = Dalrivex.GraphicsMill.Module.ConstructEpsEncoder(point2, (uint) width, (uint) height, dpiX, dpiY, contextId);
+                        encoder = Dalrivex.GraphicsMill.Module.ConstructEpsEncoder(encoderBlock, (uint) width, (uint) height, dpiX, dpiY, contextId);
                     }
                     else
                     {
-                        point4 = null;
+                        encoder = null;
                     }
                 }
                 catch
@@ -69,12 +69,12 @@ namespace Dalrivex.GraphicsMill.Codecs
                     // Until SetupInternalEncoder takes the pointer, nothing else owns this block.
                     // If the encoder constructor throws, the block must be freed here with the
                     // allocation size, or it is lost.
-                    Dalrivex.GraphicsMill.Module.Delete(point2, 0x1C8uL);
+                    Dalrivex.GraphicsMill.Module.Delete(encoderBlock, 0x1C8uL);
                     throw;
                 }
                 // From here on, the base writer holds the encoder. The option defaults are set
                 // only after the hand-over succeeds.
-                base.SetupInternalEncoder((ImagingFramework.ImageEncoder*) point4, stream);
+                base.SetupInternalEncoder((ImagingFramework.ImageEncoder*) encoder, stream);
                 this._compression = CompressionType.Zip;
                 this._quality = 0x55;
                 this._alphaThreshold = 0.5f;
@@ -116,26 +116,26 @@ namespace Dalrivex.GraphicsMill.Codecs
                 {
                     throw new ArgumentOutOfRangeException("dpiY");
                 }
-                ImagingFramework.EpsEncoder* point2 = (ImagingFramework.EpsEncoder*) Dalrivex.GraphicsMill.Module.New(0x1C8uL);
-                ImagingFramework.EpsEncoder* point4;
+                ImagingFramework.EpsEncoder* encoderBlock = (ImagingFramework.EpsEncoder*) Dalrivex.GraphicsMill.Module.New(0x1C8uL);
+                ImagingFramework.EpsEncoder* encoder;
                 try
                 {
-                    if (point2 != null)
+                    if (encoderBlock != null)
                     {
                         ImagingFramework.ContextId contextId = Dalrivex.GraphicsMill.Module.GetContextId((uint) AppDomain.CurrentDomain.Id);
-                        point4 = Dalrivex.GraphicsMill.Module.ConstructEpsEncoder(point2, (uint) width, (uint) height, dpiX, dpiY, contextId);
+                        encoder = Dalrivex.GraphicsMill.Module.ConstructEpsEncoder(encoderBlock, (uint) width, (uint) height, dpiX, dpiY, contextId);
                     }
                     else
                     {
-                        point4 = null;
+                        encoder = null;
                     }
                 }
                 catch
                 {
-                    Dalrivex.GraphicsMill.Module.Delete(point2, 0x1C8uL);
+                    Dalrivex.GraphicsMill.Module.Delete(encoderBlock, 0x1C8uL);
                     throw;
                 }
-                base.SetupInternalEncoder((ImagingFramework.ImageEncoder*) point4, fileName);
+                base.SetupInternalEncoder((ImagingFramework.ImageEncoder*) encoder, fileName);
                 this._compression = CompressionType.Zip;
                 this._quality = 0x55;
                 this._alphaThreshold = 0.5f;
@@ -167,26 +167,26 @@ namespace Dalrivex.GraphicsMill.Codecs
                 {
                     throw new ArgumentOutOfRangeException("height");
                 }
-                ImagingFramework.EpsEncoder* point2 = (ImagingFramework.EpsEncoder*) Dalrivex.GraphicsMill.Module.New(0x1C8uL);
-                ImagingFramework.EpsEncoder* point4;
+                ImagingFramework.EpsEncoder* encoderBlock = (ImagingFramework.EpsEncoder*) Dalrivex.GraphicsMill.Module.New(0x1C8uL);
+                ImagingFramework.EpsEncoder* encoder;
                 try
                 {
-                    if (point2 != null)
+                    if (encoderBlock != null)
                     {
                         ImagingFramework.ContextId contextId = Dalrivex.GraphicsMill.Module.GetContextId((uint) AppDomain.CurrentDomain.Id);
-                        point4 = Dalrivex.GraphicsMill.Module.ConstructEpsEncoder(point2, (uint) width, (uint) height, 72.0, 72.0, contextId);
+                        encoder = Dalrivex.GraphicsMill.Module.ConstructEpsEncoder(encoderBlock, (uint) width, (uint) height, 72.0, 72.0, contextId);
                     }
                     else
                     {
-                        point4 = null;
+                        encoder = null;
                     }
                 }
                 catch
                 {
-                    Dalrivex.GraphicsMill.Module.Delete(point2, 0x1C8uL);
+                    Dalrivex.GraphicsMill.Module.Delete(encoderBlock, 0x1C8uL);
                     throw;
                 }
-                base.SetupInternalEncoder((ImagingFramework.ImageEncoder*) point4, stream);
+                base.SetupInternalEncoder((ImagingFramework.ImageEncoder*) encoder, stream);
                 this._compression = CompressionType.Zip;
                 this._quality = 0x55;
                 this._alphaThreshold = 0.5f;
@@ -214,26 +214,26 @@ namespace Dalrivex.GraphicsMill.Codecs
                 {
                     throw new ArgumentOutOfRangeException("height");
                 }
-                ImagingFramework.EpsEncoder* point2 = (ImagingFramework.EpsEncoder*) Dalrivex.GraphicsMill.Module.New(0x1C8uL);
-                ImagingFramework.EpsEncoder* point4;
+                ImagingFramework.EpsEncoder* encoderBlock = (ImagingFramework.EpsEncoder*) Dalrivex.GraphicsMill.Module.New(0x1C8uL);
+                ImagingFramework.EpsEncoder* encoder;
                 try
                 {
-                    if (point2 != null)
+                    if (encoderBlock != null)
                     {
                         ImagingFramework.ContextId contextId = Dalrivex.GraphicsMill.Module.GetContextId((uint) AppDomain.CurrentDomain.Id);
-                        point4 = Dalrivex.GraphicsMill.Module.ConstructEpsEncoder(point2, (uint) width, (uint) height, 72.0, 72.0, contextId);
+                        encoder = Dalrivex.GraphicsMill.Module.ConstructEpsEncoder(encoderBlock, (uint) width, (uint) height, 72.0, 72.0, contextId);
                     }
                     else
                     {
-                        point4 = null;
+                        encoder = null;
                     }
                 }
                 catch
                 {
-                    Dalrivex.GraphicsMill.Module.Delete(point2, 0x1C8uL);
+                    Dalrivex.GraphicsMill.Module.Delete(encoderBlock, 0x1C8uL);
                     throw;
                 }
-                base.SetupInternalEncoder((ImagingFramework.ImageEncoder*) point4, fileName);
+                base.SetupInternalEncoder((ImagingFramework.ImageEncoder*) encoder, fileName);
                 this._compression = CompressionType.Zip;
                 this._quality = 0x55;
                 this._alphaThreshold = 0.5f;
@@ -257,26 +257,26 @@ namespace Dalrivex.GraphicsMill.Codecs
                 {
                     throw new ArgumentNullException("stream");
                 }
-                ImagingFramework.EpsEncoder* point2 = (ImagingFramework.EpsEncoder*) Dalrivex.GraphicsMill.Module.New(0x1C8uL);
-                ImagingFramework.EpsEncoder* point4;
+                ImagingFramework.EpsEncoder* encoderBlock = (ImagingFramework.EpsEncoder*) Dalrivex.GraphicsMill.Module.New(0x1C8uL);
+                ImagingFramework.EpsEncoder* encoder;
                 try
                 {
-                    if (point2 != null)
+                    if (encoderBlock != null)
                     {
                         ImagingFramework.ContextId contextId = Dalrivex.GraphicsMill.Module.GetContextId((uint) AppDomain.CurrentDomain.Id);
-                        point4 = Dalrivex.GraphicsMill.Module.ConstructEpsEncoder(point2, 0, 0, 72.0, 72.0, contextId);
+                        encoder = Dalrivex.GraphicsMill.Module.ConstructEpsEncoder(encoderBlock, 0, 0, 72.0, 72.0, contextId);
                     }
                     else
                     {
-                        point4 = null;
+                        encoder = null;
                     }
                 }
                 catch
                 {
-                    Dalrivex.GraphicsMill.Module.Delete(point2, 0x1C8uL);
+                    Dalrivex.GraphicsMill.Module.Delete(encoderBlock, 0x1C8uL);
                     throw;
                 }
-                base.SetupInternalEncoder((ImagingFramework.ImageEncoder*) point4, stream);
+                base.SetupInternalEncoder((ImagingFramework.ImageEncoder*) encoder, stream);
                 this._compression = CompressionType.Zip;
                 this._quality = 0x55;
                 this._alphaThreshold = 0.5f;
@@ -296,26 +296,26 @@ namespace Dalrivex.GraphicsMill.Codecs
                 {
                     throw new ArgumentNullException("fileName");
                 }
-                ImagingFramework.EpsEncoder* point2 = (ImagingFramework.EpsEncoder*) Dalrivex.GraphicsMill.Module.New(0x1C8uL);
-                ImagingFramework.EpsEncoder* point4;
+                ImagingFramework.EpsEncoder* encoderBlock = (ImagingFramework.EpsEncoder*) Dalrivex.GraphicsMill.Module.New(0x1C8uL);
+                ImagingFramework.EpsEncoder* encoder;
                 try
                 {
-                    if (point2 != null)
+                    if (encoderBlock != null)
                     {
                         ImagingFramework.ContextId contextId = Dalrivex.GraphicsMill.Module.GetContextId((uint) AppDomain.CurrentDomain.Id);
-                        point4 = Dalrivex.GraphicsMill.Module.ConstructEpsEncoder(point2, 0, 0, 72.0, 72.0, contextId);
+                        encoder = Dalrivex.GraphicsMill.Module.ConstructEpsEncoder(encoderBlock, 0, 0, 72.0, 72.0, contextId);
                     }
                     else
                     {
-                        point4 = null;
+                        encoder = null;
                     }
                 }
                 catch
                 {
-                    Dalrivex.GraphicsMill.Module.Delete(point2, 0x1C8uL);
+                    Dalrivex.GraphicsMill.Module.Delete(encoderBlock, 0x1C8uL);
                     throw;
                 }
-                base.SetupInternalEncoder((ImagingFramework.ImageEncoder*) point4, fileName);
+                base.SetupInternalEncoder((ImagingFramework.ImageEncoder*) encoder, fileName);
                 this._compression = CompressionType.Zip;
                 this._quality = 0x55;
                 this._alphaThreshold = 0.5f;
