@@ -140,7 +140,7 @@ namespace TextWhizz
 		PATH_JOIN_BEVEL = 2
 	}
 
-	public static class globalFinctions
+	public static class globalFunctions
 	{
 		public static void setMinAreaThreshold(float delta, float miterLimit, float arcTolerance)
 		{

@@ -457,7 +457,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
             }
             // This runs before the enum mapping, so it has already been called when an invalid
             // fillingRule or lineJoin throws.
-            TextWhizz.globalFinctions.setMinAreaThreshold(delta, miterLimit, arcTolerance);
+            TextWhizz.globalFunctions.setMinAreaThreshold(delta, miterLimit, arcTolerance);
             TextWhizz.Path* pPath = GetIfwPath()->GetPath();
             TextWhizz.PathFillRule pfr;
             // Only NonZero and EvenOdd map to a native rule. Any other value throws before the
