@@ -3,7 +3,7 @@ namespace Dalrivex.GraphicsMill.Codecs
     public sealed partial class XmpNamespace
     {
         /// <summary>Adds the namespaces of the XMP specification and of the schemas the library reads.</summary>
-        private static void GetResisteredNamespaces()
+        private static void GetRegisteredNamespaces()
         {
             string[,] known =
             {

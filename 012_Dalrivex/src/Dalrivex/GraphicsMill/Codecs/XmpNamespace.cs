@@ -23,7 +23,7 @@ namespace Dalrivex.GraphicsMill.Codecs
             s_pNamespaceMutex.WaitOne();
             try
             {
-                GetResisteredNamespaces();
+                GetRegisteredNamespaces();
             }
             finally
             {
