@@ -98,10 +98,10 @@ namespace agg
 		public void LineToD(double x, double y) { Add(ImagingFramework.PathCommandType.LineTo, x, y); }
 
 		/// <summary>Adds a cubic curve: two control points and the end point.</summary>
-		public void Curve3FromIfwToIfw2(float c1x, float c1y, float c2x, float c2y, float x, float y) { Add(ImagingFramework.PathCommandType.Cubic, x, y, c1x, c1y, c2x, c2y); }
+		public void CubicCurveFromIfwToIfw2(float c1x, float c1y, float c2x, float c2y, float x, float y) { Add(ImagingFramework.PathCommandType.Cubic, x, y, c1x, c1y, c2x, c2y); }
 
 		/// <summary>Adds a quadratic curve: one control point and the end point.</summary>
-		public void Curve4FromIfwToIfw2(float cx, float cy, float x, float y) { Add(ImagingFramework.PathCommandType.Quadratic, x, y, cx, cy); }
+		public void QuadraticCurveFromIfwToIfw2(float cx, float cy, float x, float y) { Add(ImagingFramework.PathCommandType.Quadratic, x, y, cx, cy); }
 
 		public void CloseFigure(int flags) { Add(ImagingFramework.PathCommandType.Close, 0, 0); }
 

@@ -209,7 +209,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 
             CheckForNonEmpty();
 
-            GetPathStorage()->Curve3FromIfwToIfw2(ctrlX1, ctrlY1, ctrlX2, ctrlY2, x, y);
+            GetPathStorage()->CubicCurveFromIfwToIfw2(ctrlX1, ctrlY1, ctrlX2, ctrlY2, x, y);
             GC.KeepAlive(this);
         }
 
@@ -260,7 +260,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
 
             CheckForNonEmpty();
 
-            GetPathStorage()->Curve4FromIfwToIfw2(ctrlX, ctrlY, x, y);
+            GetPathStorage()->QuadraticCurveFromIfwToIfw2(ctrlX, ctrlY, x, y);
             GC.KeepAlive(this);
         }
 
