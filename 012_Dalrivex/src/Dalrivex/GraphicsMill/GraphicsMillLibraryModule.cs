@@ -57,8 +57,7 @@ namespace Dalrivex.GraphicsMill
 				s_pInstance = new GraphicsMillLibraryModule();
 			}
 			UnlockGetInstance();
-			GraphicsMillLibraryModule p = s_pInstance;
-			return p;
+			return s_pInstance;
 		}
 
 		static void LockGetInstance()

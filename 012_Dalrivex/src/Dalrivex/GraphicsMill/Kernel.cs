@@ -7,8 +7,7 @@ namespace Dalrivex.GraphicsMill
     {
         public static Exception CreateManagedException(ImagingFramework.Exception* exception)
         {
-            GMException result = new GMException(GMException.CreateErrorString(exception));
-            return result;
+            return new GMException(GMException.CreateErrorString(exception));
         }
 
         public static Exception CreateTextWhizzManagedException(TextWhizz.Exception* exception)

@@ -23,8 +23,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing {
             if (brush == null) {
                 throw new ArgumentNullException("brush");
             }
-            System.Drawing.Brush returnValue = brush.ToGdiplusBrush();
-            return returnValue;
+            return brush.ToGdiplusBrush();
         }
 
         /// <summary>
@@ -51,23 +50,20 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing {
             get {
                 // Each call returns a new SolidBrush flagged empty, so callers get separate
                 // instances that cannot affect one another.
-                Brush returnValue = new SolidBrush(true);
-                return returnValue;
+                return new SolidBrush(true);
             }
         }
 
         public bool IsEmpty {
             [return: MarshalAs(UnmanagedType.U1)]
             get {
-                bool returnValue = this.m_bEmpty;
-                return returnValue;
+                return this.m_bEmpty;
             }
         }
 
         public BrushType Type {
             get {
-                BrushType returnValue = this.m_enBrushType;
-                return returnValue;
+                return this.m_enBrushType;
             }
         }
         internal bool _IsEmpty {

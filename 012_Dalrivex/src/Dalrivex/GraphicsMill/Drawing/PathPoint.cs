@@ -97,8 +97,7 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         /// </returns>
         public static implicit operator PointF(PathPoint pathPoint)
         {            
-            PointF pointF = new PointF(pathPoint._x, pathPoint._y);
-            return pointF;
+            return new PointF(pathPoint._x, pathPoint._y);
         }
     }
 }
