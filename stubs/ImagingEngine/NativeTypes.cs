@@ -55,7 +55,7 @@ namespace ImagingFramework
 
 	/// <summary>A reference-counted engine object.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
-	public struct lw { private IntPtr _handle; }
+	public struct NativeMetadata { private IntPtr _handle; }
 }
 
 namespace ImagingFramework.StripeTransforms
@@ -224,7 +224,7 @@ namespace NativeLayouts
 {
 	/// <summary>The frame block of a decoder.</summary>
 	[StructLayout(LayoutKind.Sequential, Size = 16)]
-	public struct NativeBlock030 { private IntPtr _handle; }
+	public struct NativeFrameHandle { private IntPtr _handle; }
 }
 
 namespace ImagingFramework
