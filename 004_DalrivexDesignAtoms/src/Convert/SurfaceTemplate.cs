@@ -110,11 +110,11 @@ namespace Dalrivex.DesignAtoms.Convert
 
             protected bool Equals(Pen other)
             {
-                var bool1 = Model.Math.Utils.EqualsOfFloatNumbers(this.Width, other.Width, Model.Math.Utils.DefaultTolerance);
-                var bool2 = Model.Math.Utils.EqualsOfFloatNumbers(this.DashStep, other.DashStep, Model.Math.Utils.DefaultTolerance);
-                var bool3 = this.Color.Equals(other.Color);
-                var bool4 = this.AltColor.Equals(other.AltColor);
-                return bool1 && bool2 && bool3 && bool4;
+                var sameWidth = Model.Math.Utils.EqualsOfFloatNumbers(this.Width, other.Width, Model.Math.Utils.DefaultTolerance);
+                var sameDashStep = Model.Math.Utils.EqualsOfFloatNumbers(this.DashStep, other.DashStep, Model.Math.Utils.DefaultTolerance);
+                var sameColor = this.Color.Equals(other.Color);
+                var sameAltColor = this.AltColor.Equals(other.AltColor);
+                return sameWidth && sameDashStep && sameColor && sameAltColor;
             }
 
             public override bool Equals(object obj)
@@ -235,11 +235,11 @@ namespace Dalrivex.DesignAtoms.Convert
 
             protected bool Equals(FoldingLine other)
             {
-                var bool2 = this.IsVertical.Equals(other.IsVertical);
-                var bool3 = this.Margin.Equals(other.Margin);
-                var bool4 = Model.Math.Utils.EqualsOfFloatNumbers(this.Bleed, other.Bleed, Model.Math.Utils.DefaultTolerance);
-                var bool5 = this.Pen.Equals(other.Pen);
-                return bool2 && bool3 && bool4 && bool5;
+                var sameOrientation = this.IsVertical.Equals(other.IsVertical);
+                var sameMargin = this.Margin.Equals(other.Margin);
+                var sameBleed = Model.Math.Utils.EqualsOfFloatNumbers(this.Bleed, other.Bleed, Model.Math.Utils.DefaultTolerance);
+                var samePen = this.Pen.Equals(other.Pen);
+                return sameOrientation && sameMargin && sameBleed && samePen;
             }
 
             public override bool Equals(object obj)
