@@ -31,6 +31,18 @@ namespace Dalrivex.GraphicsMill.Tests
         }
 
         [Fact]
+        public void DrawingABitmapOnAnotherChangesThePlacedPixelsOnly()
+        {
+            using (Bitmap bottom = new Bitmap(20, 20, PixelFormat.Format24bppRgb, RgbColor.FromRgb(255, 255, 255)))
+            using (Bitmap top = new Bitmap(5, 5, PixelFormat.Format24bppRgb, RgbColor.FromRgb(0, 0, 255)))
+            {
+                bottom.Draw(top, 10, 10, Transforms.CombineMode.Copy);
+                Assert.Equal(System.Drawing.Color.FromArgb(0, 0, 255).ToArgb(), Argb(bottom, 12, 12));
+                Assert.Equal(White, Argb(bottom, 5, 5));
+            }
+        }
+
+        [Fact]
         public void BentRoundTextRisesInTheMiddle()
         {
             using (Bitmap bitmap = new Bitmap(10, 10, PixelFormat.Format24bppRgb))

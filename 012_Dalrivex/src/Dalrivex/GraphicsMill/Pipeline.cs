@@ -98,7 +98,13 @@ namespace Dalrivex.GraphicsMill
                 PipelineElement last = Resolve(_elements[_elements.Count - 1], false);
                 if (!last.IsReceiver)
                     throw new InvalidOperationException(ExceptionMessages.CANNOT_CREATE_PIPELINE);
-                last.Consume(current);
+                // A pipeline from a bitmap that ends in a transform works in place: the bitmap
+                // takes the transform's output, as Bitmap.Draw relies on.
+                Bitmap source = first as Bitmap;
+                if (source != null && last is Transforms.Transform)
+                    source.Consume(current = Step(current, last.Process(current)));
+                else
+                    last.Consume(current);
             }
             finally
             {
