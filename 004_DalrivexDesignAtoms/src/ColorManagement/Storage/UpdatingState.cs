@@ -29,15 +29,7 @@ namespace Dalrivex.DesignAtoms.ColorManagement.Storage
 
         public async Task<bool> ContainsColorProfileAsync(string description)
         {
-            try
-            {
-                await _updateProfilesTask.ConfigureAwait(false);
-            }
-            catch
-            {
-                SetIdleState();
-                throw;
-            }
+            await AwaitUpdateAsync().ConfigureAwait(false);
 
             // Once the update finishes the manager returns to idle, so later calls skip the await.
             SetIdleState();
@@ -46,15 +38,7 @@ namespace Dalrivex.DesignAtoms.ColorManagement.Storage
 
         public async Task<ColorProfile> GetColorProfileAsync(string description)
         {
-            try
-            {
-                await _updateProfilesTask.ConfigureAwait(false);
-            }
-            catch
-            {
-                SetIdleState();
-                throw;
-            }
+            await AwaitUpdateAsync().ConfigureAwait(false);
 
             SetIdleState();
 
@@ -67,15 +51,7 @@ namespace Dalrivex.DesignAtoms.ColorManagement.Storage
 
         public async Task SaveColorProfileAsync(ColorProfile colorProfile, Func<Task> saveColorProfileTaskFactory)
         {
-            try
-            {
-                await _updateProfilesTask.ConfigureAwait(false);
-            }
-            catch
-            {
-                SetIdleState();
-                throw;
-            }
+            await AwaitUpdateAsync().ConfigureAwait(false);
 
             // Re-checked after the update, since the reload may already have brought in a profile
             // with this description.
@@ -95,6 +71,23 @@ namespace Dalrivex.DesignAtoms.ColorManagement.Storage
             {
                 _superseded = true;
                 _setState(new UpdatingState(_context, _setState, nextUpdateProfilesTask));
+            }
+        }
+
+        /// <summary>
+        /// Awaits the pending update; if it failed, the manager returns to idle before the error is
+        /// rethrown, so later calls do not meet the same failed task.
+        /// </summary>
+        private async Task AwaitUpdateAsync()
+        {
+            try
+            {
+                await _updateProfilesTask.ConfigureAwait(false);
+            }
+            catch
+            {
+                SetIdleState();
+                throw;
             }
         }
 
