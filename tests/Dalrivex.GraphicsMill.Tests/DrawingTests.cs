@@ -153,6 +153,16 @@ namespace Dalrivex.GraphicsMill.Tests
                 Assert.Equal(White, Argb(bitmap, 2, 2));
             }
         }
+
+        [Fact]
+        public void ContainerDisposedHandlerCanStillReadTheContainer()
+        {
+            GraphicsContainer container = new GraphicsContainer(10, 10, 96, 72);
+            float dpiX = 0;
+            container.Disposed += (sender, e) => dpiX = ((GraphicsContainer)sender).DpiX;
+            container.Dispose();
+            Assert.Equal(96f, dpiX);
+        }
     
         [Fact]
         public void IntersectKeepsTheSharedArea()

@@ -91,19 +91,18 @@ namespace Dalrivex.GraphicsMill.AdvancedDrawing
         }
 
         /// <summary>
-        /// Managed disposal order: native memory is released first, then Disposed subscribers run,
-        /// then child items are disposed. Handlers therefore see a container whose native accessors
-        /// already throw ObjectDisposedException.
+        /// Managed disposal order: Disposed subscribers run first, then native memory is released,
+        /// then child items are disposed. Handlers therefore still see a container whose native
+        /// accessors work.
         /// </summary>
         private void ReleaseAll()
         {
-            ReleaseNative();
-
             if (_disposed != null) {
             EventArgs args = new EventArgs();
             _disposed.Invoke(this, args);
             GC.KeepAlive(this);
 }
+            ReleaseNative();
             ContainerItemCollection items = _items;
 
             if (items != null) {
