@@ -9,16 +9,16 @@ namespace Dalrivex.GraphicsMill
     {
         public GrayscaleChannelSplitter() : base()
         {
-            // This check reads Receivers and ChannelCount before this constructor assigns them.
-            if (Receivers.Length > ChannelCount)
-            {
-                throw new ArgumentException(ExceptionMessages.CHANNEL_RECEIVERS_TOO_LARGE);
-            }
-
             // The array is sized from ChannelCount, so this value must be set first.
             ChannelCount        = 2;
             ExpectedColorSpace	= ColorSpace.Grayscale;
 			Receivers			= new PipelineElement[ChannelCount];
+
+            // This check reads Receivers and ChannelCount after this constructor has assigned them.
+            if (Receivers.Length > ChannelCount)
+            {
+                throw new ArgumentException(ExceptionMessages.CHANNEL_RECEIVERS_TOO_LARGE);
+            }
 
 			CreateTransmitters();
 		}
