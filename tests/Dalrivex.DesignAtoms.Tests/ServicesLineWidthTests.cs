@@ -1,5 +1,6 @@
 using System.Linq;
 using Dalrivex.DesignAtoms.ImageProcessing;
+using Dalrivex.DesignAtoms.ImageProcessing.GraphicsContainerProcessing;
 using Dalrivex.DesignAtoms.ImageProcessing.LineWidthMeasuring;
 using Dalrivex.DesignAtoms.ImageProcessing.LineWidthMeasuring.ColorGradient;
 using Dalrivex.DesignAtoms.ImageProcessing.LineWidthMeasuring.ColorGradient.Model;
@@ -7,6 +8,7 @@ using Dalrivex.DesignAtoms.ImageProcessing.LineWidthMeasuring.ColorGradient.Stra
 using Dalrivex.DesignAtoms.ImageProcessing.LineWidthMeasuring.Normals;
 using Dalrivex.DesignAtoms.ImageProcessing.LineWidthMeasuring.RayCasting.Factories;
 using Dalrivex.DesignAtoms.ImageProcessing.Parsing;
+using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Xunit;
 
@@ -46,6 +48,26 @@ namespace Dalrivex.DesignAtoms.Tests
             Assert.NotEmpty(measurements);
             Assert.All(measurements, m => Assert.Equal(m.Origin.Y, m.End.Y));
             Assert.All(measurements, m => Assert.InRange(m.Length, 9f, 10f));
+        }
+
+        [Fact]
+        public void ExtractingATransformedShapeTwiceLeavesTheItemAndGivesTheSameGeometry()
+        {
+            using (var container = new GraphicsContainer(100, 100, 72, 72))
+            {
+                var item = new ShapeItem { Path = Path.CreateRectanglePath(new System.Drawing.RectangleF(0, 0, 10, 10)),
+                    Brush = new SolidBrush(RgbColor.FromRgb(0, 0, 255)), Transform = new System.Drawing.Drawing2D.Matrix(1, 0, 0, 1, 5, 5) };
+                container.Items.Add(item);
+                var extractor = new GraphicsContainerShapeExtractor(false);
+
+                using (var first = extractor.ProcessContainerItems(container))
+                using (var second = extractor.ProcessContainerItems(container))
+                {
+                    Assert.Equal(new System.Drawing.RectangleF(5, 5, 10, 10), first.ShapeData.Single().Path.GetBounds());
+                    Assert.Equal(new System.Drawing.RectangleF(5, 5, 10, 10), second.ShapeData.Single().Path.GetBounds());
+                }
+                Assert.Equal(new System.Drawing.RectangleF(0, 0, 10, 10), item.Path.GetBounds());
+            }
         }
 
         /// <summary>

@@ -176,12 +176,12 @@ namespace Dalrivex.DesignAtoms.ImageProcessing.GraphicsContainerProcessing
 
         private ShapeData GetShapeDataFromItem(ShapeItem item, Path boundsPath)
         {
-            var path = item.Path;
+            var path = item.Path.Clone();
             var shapeItem = new ShapeData(item.Pen, item.Brush, new Path());
 
             if (item.Transform != null)
             {
-                // Applies the transform to the item's own path, so the item itself is changed.
+                // Applies the transform to a copy of the item's path, so the item itself is left unchanged.
                 path.ApplyTransform(item.Transform);
             }
 
@@ -200,6 +200,7 @@ namespace Dalrivex.DesignAtoms.ImageProcessing.GraphicsContainerProcessing
                 }
             }
 
+            path.Dispose();
             return shapeItem;
         }
         
