@@ -70,6 +70,25 @@ namespace Dalrivex.DesignAtoms.Tests
             }
         }
 
+        [Fact]
+        public void AFillAndAStrokeOfTheSamePathMergeIntoOneShape()
+        {
+            using (var container = new GraphicsContainer(100, 100, 72, 72))
+            {
+                container.Items.Add(new ShapeItem { Path = Path.CreateRectanglePath(new System.Drawing.RectangleF(0, 0, 10, 10)),
+                    Brush = new SolidBrush(RgbColor.FromRgb(0, 0, 255)) });
+                container.Items.Add(new ShapeItem { Path = Path.CreateRectanglePath(new System.Drawing.RectangleF(0, 0, 10, 10)),
+                    Pen = new Pen(RgbColor.FromRgb(255, 0, 0), 2) });
+
+                using (var result = new GraphicsContainerShapeExtractor(false).ProcessContainerItems(container))
+                {
+                    var shape = Assert.Single(result.ShapeData);
+                    Assert.NotNull(shape.Pen);
+                    Assert.NotNull(shape.Brush);
+                }
+            }
+        }
+
         /// <summary>
         /// Transparent black with an opaque black band 10 pixels wide from x = 20, between top and
         /// bottom.

@@ -2,6 +2,7 @@ using Dalrivex.GraphicsMill;
 using Dalrivex.GraphicsMill.AdvancedDrawing;
 using Dalrivex.DesignAtoms.ImageProcessing.Extensions;
 using System;
+using System.Linq;
 
 namespace Dalrivex.DesignAtoms.ImageProcessing.GraphicsContainerProcessing
 {
@@ -50,9 +51,14 @@ namespace Dalrivex.DesignAtoms.ImageProcessing.GraphicsContainerProcessing
                 ||
                 (this.Brush == null && shapeData.Brush != null && shapeData.Pen == null))
             {
-                // The pair also needs identical geometry, compared through their GDI+ path forms.
-                return this.Path.ToGdiPlusGraphicsPath().Equals(
-                    shapeData.Path.ToGdiPlusGraphicsPath());
+                // The pair also needs identical geometry: the same points and point types of their
+                // GDI+ path forms.
+                using (var path = this.Path.ToGdiPlusGraphicsPath())
+                using (var otherPath = shapeData.Path.ToGdiPlusGraphicsPath())
+                {
+                    return path.PointCount == otherPath.PointCount && (path.PointCount == 0
+                        || path.PathPoints.SequenceEqual(otherPath.PathPoints) && path.PathTypes.SequenceEqual(otherPath.PathTypes));
+                }
             }
             return false;
         }
