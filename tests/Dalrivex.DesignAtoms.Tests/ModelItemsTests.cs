@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.DesignAtoms.Model.Items;
@@ -129,6 +130,18 @@ namespace Dalrivex.DesignAtoms.Tests
             clone.LinePermissions.AllowChangeLineWidth = false;
 
             Assert.Equal((0, 1), (onLine, onClone));
+        }
+
+        [Fact]
+        public void DeepCloneOfAnImageItemKeepsItsOwnValues()
+        {
+            var item = new ImageItem { Values = new List<ImageItem.ImageItemValue> { new ImageItem.ImageItemValue { Name = "a", Value = new ImageItem.ImageSource("id1", 0) } } };
+            var clone = item.DeepClone<ImageItem>();
+
+            clone.Values.First().Name = "b";
+            ((List<ImageItem.ImageItemValue>)item.Values).Add(new ImageItem.ImageItemValue { Name = "c", Value = new ImageItem.ImageSource("id2", 0) });
+
+            Assert.Equal(new[] { "b" }, clone.Values.Select(v => v.Name));
         }
     }
 }

@@ -669,9 +669,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
 			// Effect is shared by reference, not copied.
 			imageClone.Effect = Effect;
 			imageClone.IsUserImage = IsUserImage;
-			// Select is deferred: every enumeration of the clone's Values builds fresh copies and
-			// follows later changes to this item's sequence.
-			imageClone.Values = Values?.Select(x => x.Clone());
+			imageClone.Values = Values?.Select(x => x.Clone()).ToList();
 			imageClone.MviKeepTemplateTransform = MviKeepTemplateTransform;
 			imageClone.OverlayEffect = OverlayEffect?.Clone();
 
