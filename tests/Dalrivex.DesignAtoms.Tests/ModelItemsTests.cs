@@ -137,6 +137,7 @@ namespace Dalrivex.DesignAtoms.Tests
         {
             var item = new ImageItem { Values = new List<ImageItem.ImageItemValue> { new ImageItem.ImageItemValue { Name = "a", Value = new ImageItem.ImageSource("id1", 0) } } };
             var clone = item.DeepClone<ImageItem>();
+            Assert.Equal(item, clone);
 
             clone.Values.First().Name = "b";
             ((List<ImageItem.ImageItemValue>)item.Values).Add(new ImageItem.ImageItemValue { Name = "c", Value = new ImageItem.ImageSource("id2", 0) });

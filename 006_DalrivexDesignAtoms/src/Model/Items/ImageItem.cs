@@ -357,6 +357,18 @@ namespace Dalrivex.DesignAtoms.Model.Items
 					TransformedRectangle = TransformedRectangle?.Clone()
 				};
 			}
+
+			public override bool Equals(object obj)
+			{
+				var other = obj as ImageItemValue;
+				return other != null && other.GetType() == GetType()
+					&& string.Equals(Name, other.Name) && Equals(Value, other.Value) && Equals(TransformedRectangle, other.TransformedRectangle);
+			}
+
+			public override int GetHashCode()
+			{
+				return Name != null ? Name.GetHashCode() : 0;
+			}
 		}
 
 		private ImageSource _source;
@@ -606,8 +618,7 @@ namespace Dalrivex.DesignAtoms.Model.Items
 
 			var permissionsEquals = Equals(ImagePermissions, other.ImagePermissions);
 			var sourceEquals = Equals(Source, other.Source);
-			// ImageItemValue does not override Equals, so Values match only when they hold the
-			// same instances in the same order.
+			// Values match when they hold equal values in the same order.
 			var valuesEquals = Values.SequenceEqual(other.Values);
 
 			var allowedSubfolderEquals = Equals(AllowedSubfolder, other.AllowedSubfolder);
