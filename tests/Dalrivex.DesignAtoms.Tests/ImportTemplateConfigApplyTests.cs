@@ -1,6 +1,9 @@
 using System.Drawing;
+using Dalrivex.DesignAtoms.Canvas.ItemHandlers;
 using Dalrivex.DesignAtoms.Convert;
+using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Items;
+using NLog;
 using Newtonsoft.Json;
 using Xunit;
 
@@ -53,6 +56,26 @@ namespace Dalrivex.DesignAtoms.Tests
             Assert.False(placeholder.ContentPermissions.ImagePermissions.AllowChangeImage);
             Assert.True(placeholder.IsCoverMode);
             Assert.Null(placeholder.LinkId);
+        }
+
+        [Fact]
+        public void TextWrapsAroundItemsAboveItOnly()
+        {
+            using (var container = new CoreContainer())
+            {
+                var text = new BoundedTextItem("Hello", new RectangleF(0, 0, 100, 100));
+                var surface = new Surface(200, 200);
+                surface.Containers.Add(new SurfaceContainer { Name = Const.BgContainerName });
+                surface.Containers.Add(new SurfaceContainer { Name = Const.MainContainerName });
+                surface.Containers.Add(new SurfaceContainer { Name = Const.FgContainerName });
+                surface.BgContainer.Items.Add(new RectangleItem(0, 0, 20, 20) { TextWrappingMode = TextWrappingMode.BoundingBox, BorderWidth = 0 });
+                surface.MainContainer.Items.Add(text);
+                surface.FgContainer.Items.Add(new RectangleItem(50, 50, 20, 20) { TextWrappingMode = TextWrappingMode.BoundingBox, BorderWidth = 0 });
+
+                ParserHelper.CalculateWrappingRectangles(LogManager.GetCurrentClassLogger(), container.Resolve<IItemHandlerFactory>(), surface, false);
+
+                Assert.Equal(new RectangleF(50, 50, 20, 20), text.WrappingPath.GetBounds());
+            }
         }
     }
 }

@@ -499,14 +499,16 @@ namespace Dalrivex.DesignAtoms.Convert
         {
             var allItems = new List<Item>();
 
-            if (surface.BgContainer?.Items != null)
-                allItems.AddRange(surface.BgContainer.Items.OfType<Item>().Reverse());
+            // Containers are stored bottom (background) to top (foreground), so they are taken
+            // in reverse as well.
+            if (surface.FgContainer?.Items != null)
+                allItems.AddRange(surface.FgContainer.Items.OfType<Item>().Reverse());
 
             if (surface.MainContainer?.Items != null)
                 allItems.AddRange(surface.MainContainer.Items.OfType<Item>().Reverse());
 
-            if (surface.FgContainer?.Items != null)
-                allItems.AddRange(surface.FgContainer.Items.OfType<Item>().Reverse());
+            if (surface.BgContainer?.Items != null)
+                allItems.AddRange(surface.BgContainer.Items.OfType<Item>().Reverse());
 
             // Flatten group items into a simple subitem list
             var allItemsFlattened = new List<Item>();
