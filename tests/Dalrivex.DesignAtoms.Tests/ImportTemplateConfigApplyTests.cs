@@ -59,6 +59,20 @@ namespace Dalrivex.DesignAtoms.Tests
         }
 
         [Fact]
+        public void BleedIsAllowedForAnItemCrossingTheTrimLineOfALaterPrintArea()
+        {
+            using (var container = new CoreContainer())
+            {
+                var printAreas = new[] { new PrintArea(new RectangleF(0, 0, 100, 100), bleed: new Margin(5)), new PrintArea(new RectangleF(200, 0, 100, 100), bleed: new Margin(5)) };
+                var item = new RectangleItem(290, 10, 20, 20);
+
+                ParserHelper.ApplyViolationSettings(item, printAreas, container.Resolve<IItemHandlerFactory>(), new TemplateConfig.ViolationSettings());
+
+                Assert.True(item.ViolationSettings.AllowBleedArea);
+            }
+        }
+
+        [Fact]
         public void TextWrapsAroundItemsAboveItOnly()
         {
             using (var container = new CoreContainer())

@@ -437,9 +437,9 @@ namespace Dalrivex.DesignAtoms.Convert
                         appliedByIntersection = true;
                     }
 
-                    // The first checked print area that the item does not cross ends the loop, so
-                    // later areas are not checked.
-                    if (!appliedByIntersection)
+                    // The first checked print area that the item crosses ends the loop, so later
+                    // areas are not checked.
+                    if (appliedByIntersection)
                     {
                         break;
                     }
