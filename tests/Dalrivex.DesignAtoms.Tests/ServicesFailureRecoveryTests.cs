@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Dalrivex.DesignAtoms.ColorManagement.Storage;
 using Dalrivex.DesignAtoms.Common;
+using Dalrivex.DesignAtoms.ExtensionMethods;
 using Xunit;
 
 namespace Dalrivex.DesignAtoms.Tests
@@ -36,6 +37,16 @@ namespace Dalrivex.DesignAtoms.Tests
             Assert.Throws<InvalidOperationException>(() => tasks.GetOrAddTask("a", () => throw new InvalidOperationException()).GetAwaiter().GetResult());
             // The failed entry is removed by a continuation, so the retry may need a moment.
             Assert.True(SpinWait.SpinUntil(() => tasks.GetOrAddTask("a", () => Task.FromResult(7)).ContinueWith(t => t.Status == TaskStatus.RanToCompletion).Result, 5000));
+        }
+
+        [Fact]
+        public void ARetryRunsTheWorkAgain()
+        {
+            var calls = 0;
+            Func<Task<int>> work = () => ++calls == 1 ? Task.FromException<int>(new IOException("busy")) : Task.FromResult(7);
+
+            Assert.Equal(7, work.Retry(2).GetAwaiter().GetResult());
+            Assert.Equal(2, calls);
         }
     }
 }

@@ -8,12 +8,11 @@ namespace Dalrivex.DesignAtoms.ExtensionMethods
     public static class TaskExtensionsMethods
     {
         /// <summary>
-        /// The same source task is handed back on every attempt, so retries re-await one task
-        /// instead of starting new work.
+        /// The source is called on every attempt, so each retry starts the work anew.
         /// </summary>
-        public static Task<T> Retry<T>(this Task<T> source, int retryCount, Func<Exception, bool> exceptionChecker = null, TimeSpan[] delays = null, ILogger logger = null)
+        public static Task<T> Retry<T>(this Func<Task<T>> source, int retryCount, Func<Exception, bool> exceptionChecker = null, TimeSpan[] delays = null, ILogger logger = null)
         {
-            return TaskRetryHelper.RetryOnExceptionAsync(retryCount, () => source, exceptionChecker, delays, logger);
+            return TaskRetryHelper.RetryOnExceptionAsync(retryCount, source, exceptionChecker, delays, logger);
         }
     }
 }
