@@ -1,11 +1,15 @@
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using Dalrivex.DesignAtoms.Canvas.ItemHandlers;
+using Dalrivex.DesignAtoms.ColorManagement;
+using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.Configuration.RenderingConfig;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Items;
 using Dalrivex.DesignAtoms.Rendering;
 using Dalrivex.DesignAtoms.Serialization;
+using Dalrivex.DesignAtoms.Services.Logger;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.Advanced;
@@ -79,6 +83,38 @@ namespace Dalrivex.DesignAtoms.Tests
                 var rgb = image.Stream.UnfilteredValue;
                 Assert.Equal(new byte[] { 0, 0, 255 }, rgb.Skip((60 * 400 + 100) * 3).Take(3).ToArray());
             }
+        }
+
+        private static void WithATextureRenderer(System.Action<TextureContainerRenderer, Canvas.RenderingContext, Canvas.Canvas, IRenderingColorSettings> render)
+        {
+            using (var core = new CoreContainer())
+            using (var context = new Canvas.RenderingContext())
+            {
+                var configuration = core.Resolve<IConfiguration>();
+                var colorManagement = core.Resolve<IColorManagement>();
+                var canvas = new Canvas.Canvas(configuration, core.Resolve<IFileCache>(), core.Resolve<ILogger>(), colorManagement) { WorkspaceWidth = 200, WorkspaceHeight = 100 };
+                var renderer = new TextureContainerRenderer(configuration, colorManagement);
+                render(renderer, context, canvas, new RenderingColorSettings(null, null, colorManagement.Srgb));
+            }
+        }
+
+        [Fact]
+        public void ATextureRendererWritesAPdfPageWithoutTransformParameters()
+        {
+            WithATextureRenderer((renderer, context, canvas, colors) =>
+            {
+                using (var stream = new MemoryStream())
+                {
+                    using (var writer = new GraphicsMill.Codecs.PdfWriter(stream))
+                    {
+                        renderer.Render(context, writer, canvas, 72, GraphicsMill.RgbColor.White, Model.Color.ColorSpace.Rgb, colors, ColorProfilesPreloader.Empty);
+                        writer.Close();
+                    }
+                    var page = PdfReader.Open(new MemoryStream(stream.ToArray()), PdfDocumentOpenMode.Import).Pages[0];
+                    Assert.Equal(200, page.Width.Point, 1);
+                    Assert.Equal(100, page.Height.Point, 1);
+                }
+            });
         }
     }
 }

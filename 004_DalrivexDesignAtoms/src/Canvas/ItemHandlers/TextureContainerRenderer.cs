@@ -89,7 +89,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 var destinationProfile = colorSettings.DestinationProfile;
                 // For a quarter or three-quarter turn the page width and height swap, and the
                 // boxes below are built for the rotated page.
-                var isRotate = workspaceTransformParams.RotateMode == RenderingConfig.RotationType.Rotate90 || workspaceTransformParams.RotateMode == RenderingConfig.RotationType.Rotate270;
+                var isRotate = workspaceTransformParams?.RotateMode == RenderingConfig.RotationType.Rotate90 || workspaceTransformParams?.RotateMode == RenderingConfig.RotationType.Rotate270;
                 var pdfWriterSize = pixelsBounds.Size;
                 if(isRotate)
                 {
