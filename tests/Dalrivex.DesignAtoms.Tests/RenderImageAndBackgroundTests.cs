@@ -85,23 +85,37 @@ namespace Dalrivex.DesignAtoms.Tests
             }
         }
 
-        private static void WithATextureRenderer(System.Action<TextureContainerRenderer, Canvas.RenderingContext, Canvas.Canvas, IRenderingColorSettings> render)
+        private static void WithATextureRenderer(bool textured, System.Action<TextureContainerRenderer, Canvas.RenderingContext, Canvas.Canvas, IRenderingColorSettings> render)
         {
             using (var core = new CoreContainer())
             using (var context = new Canvas.RenderingContext())
             {
+                // The texture resize picks a mode the converter knows only with this setting on.
+                core.Settings["UseAnisotropic9ResizeMode"] = "true";
                 var configuration = core.Resolve<IConfiguration>();
                 var colorManagement = core.Resolve<IColorManagement>();
                 var canvas = new Canvas.Canvas(configuration, core.Resolve<IFileCache>(), core.Resolve<ILogger>(), colorManagement) { WorkspaceWidth = 200, WorkspaceHeight = 100 };
-                var renderer = new TextureContainerRenderer(configuration, colorManagement);
+                var renderer = new TextureContainerRenderer(configuration, colorManagement, textured
+                    ? () => new GraphicsMill.Bitmap(20, 10, GraphicsMill.PixelFormat.Format24bppRgb, GraphicsMill.RgbColor.Red)
+                    : (System.Func<GraphicsMill.Bitmap>)null);
                 render(renderer, context, canvas, new RenderingColorSettings(null, null, colorManagement.Srgb));
             }
         }
 
         [Fact]
+        public void ATexturedRenderComesBackAtTheRequestedSize()
+        {
+            WithATextureRenderer(true, (renderer, context, canvas, colors) =>
+            {
+                using (var bitmap = renderer.Render(context, canvas, 72, GraphicsMill.RgbColor.White, Model.Color.ColorSpace.Rgb, colors, ColorProfilesPreloader.Empty))
+                    Assert.Equal((200, 100), (bitmap.Width, bitmap.Height));
+            });
+        }
+
+        [Fact]
         public void ATextureRendererWritesAPdfPageWithoutTransformParameters()
         {
-            WithATextureRenderer((renderer, context, canvas, colors) =>
+            WithATextureRenderer(false, (renderer, context, canvas, colors) =>
             {
                 using (var stream = new MemoryStream())
                 {

@@ -211,14 +211,14 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                             Dalrivex.GraphicsMill.PixelFormat.Format8bppGrayscale) { DitheringIntensity = 0 });
                 }
                 
-                // The resize comes after the result bitmap in the pipeline. With a divider of 1 it
+                // The resize comes before the result bitmap in the pipeline. With a divider of 1 it
                 // keeps the same size, and with a texture it brings the mask back to the requested
                 // DPI.
-                pipeline.Add(resultBitmap);
-
                 var divider = _getTextureBitmap == null ? 1 : _resizeMultiplier;
 
                 pipeline.Add(new Dalrivex.GraphicsMill.Transforms.Resize((int)(alphaChannelBitmap.Width / divider), (int)(alphaChannelBitmap.Height / divider)));
+
+                pipeline.Add(resultBitmap);
 
                 pipeline.Run();                
 
