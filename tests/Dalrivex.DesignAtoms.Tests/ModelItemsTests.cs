@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
+using Dalrivex.DesignAtoms.Canvas.ItemHandlers;
 using Dalrivex.DesignAtoms.Model;
 using Dalrivex.DesignAtoms.Model.Color;
 using Dalrivex.DesignAtoms.Model.Items;
@@ -129,6 +131,23 @@ namespace Dalrivex.DesignAtoms.Tests
             clone.LinePermissions.AllowChangeLineWidth = false;
 
             Assert.Equal((0, 1), (onLine, onClone));
+        }
+
+        [Fact]
+        public void AnExpandingBoundedTextIsMeasuredAgainAfterItsTextChanges()
+        {
+            using (var core = new CoreContainer())
+            {
+                File.Copy("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf", Path.Combine(core.Settings["FontDirectory"], "DejaVuSans.ttf"));
+                var text = new BoundedTextItem("<p>a</p>", new RectangleF(0, 0, 100, 20), "DejaVuSans", 10) { OverflowStrategy = OverflowStrategy.ExpandBox, FirstBaselineMinOffset = 1 };
+                var handler = core.Resolve<IItemHandlerFactory>().CreateItemHandler(text);
+                Assert.IsType<NewBoundedTextItemHandler>(handler);
+                Assert.Equal(20, handler.ControlPoints[1].Y - handler.ControlPoints[0].Y, 1);
+
+                text.Text = "<p>a</p><p>a</p><p>a</p><p>a</p><p>a</p>";
+
+                Assert.True(handler.ControlPoints[1].Y - handler.ControlPoints[0].Y > 40);
+            }
         }
     }
 }

@@ -26,14 +26,20 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 	public class NewBoundedTextItemHandler : NewBaseTextItemHandler
 	{
 		/// <summary>
-		/// AutoSize rectangle, computed once on first need and reused by later calls on this
-		/// handler.
+		/// AutoSize rectangle, computed on first need and reused by later calls on this handler
+		/// until an item property changes.
 		/// </summary>
 		private RectangleF? _validatedTextRectangle = null;
 
 		public NewBoundedTextItemHandler(IConfiguration configuration, IFileCache fileCache, IColorManagement colorManagement, ILogger ccLogger, IFontService fontService, IGmColorConverter gmColorConverter, IBoundedTextItem item) :
 			base(configuration, fileCache, colorManagement, ccLogger, fontService, gmColorConverter, (BaseTextItem)item)
 		{
+		}
+
+		protected override void ItemOnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs propertyChangedEventArgs)
+		{
+			base.ItemOnPropertyChanged(sender, propertyChangedEventArgs);
+			_validatedTextRectangle = null;
 		}
 
 		#region Properties
