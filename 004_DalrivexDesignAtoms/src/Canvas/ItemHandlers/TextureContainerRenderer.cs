@@ -89,7 +89,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 var destinationProfile = colorSettings.DestinationProfile;
                 // For a quarter or three-quarter turn the page width and height swap, and the
                 // boxes below are built for the rotated page.
-                var isRotate = workspaceTransformParams.RotateMode == RenderingConfig.RotationType.Rotate90 || workspaceTransformParams.RotateMode == RenderingConfig.RotationType.Rotate270;
+                var isRotate = workspaceTransformParams?.RotateMode == RenderingConfig.RotationType.Rotate90 || workspaceTransformParams?.RotateMode == RenderingConfig.RotationType.Rotate270;
                 var pdfWriterSize = pixelsBounds.Size;
                 if(isRotate)
                 {
@@ -211,14 +211,14 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                             Dalrivex.GraphicsMill.PixelFormat.Format8bppGrayscale) { DitheringIntensity = 0 });
                 }
                 
-                // The resize comes after the result bitmap in the pipeline. With a divider of 1 it
+                // The resize comes before the result bitmap in the pipeline. With a divider of 1 it
                 // keeps the same size, and with a texture it brings the mask back to the requested
                 // DPI.
-                pipeline.Add(resultBitmap);
-
                 var divider = _getTextureBitmap == null ? 1 : _resizeMultiplier;
 
                 pipeline.Add(new Dalrivex.GraphicsMill.Transforms.Resize((int)(alphaChannelBitmap.Width / divider), (int)(alphaChannelBitmap.Height / divider)));
+
+                pipeline.Add(resultBitmap);
 
                 pipeline.Run();                
 
