@@ -90,8 +90,6 @@ namespace Dalrivex.DesignAtoms.Tests
             using (var core = new CoreContainer())
             using (var context = new Canvas.RenderingContext())
             {
-                // The texture resize picks a mode the converter knows only with this setting on.
-                core.Settings["UseAnisotropic9ResizeMode"] = "true";
                 var configuration = core.Resolve<IConfiguration>();
                 var colorManagement = core.Resolve<IColorManagement>();
                 var canvas = new Canvas.Canvas(configuration, core.Resolve<IFileCache>(), core.Resolve<ILogger>(), colorManagement) { WorkspaceWidth = 200, WorkspaceHeight = 100 };

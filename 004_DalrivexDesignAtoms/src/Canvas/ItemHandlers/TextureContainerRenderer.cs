@@ -242,9 +242,8 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 offeredTextureBitmap.DpiX = dpiX;
                 offeredTextureBitmap.DpiY = dpiY;
 
-                // The value 9 is cast to the interpolation enum and 0 means the default mode.
-                var resizeInterpolationModeOption = _configuration.UseAnisotropic9ResizeMode ? 9 : 0;
-                var resizeInterpolationMode = ResizeInterpolationModeConverter.ToGm((RenderingConfig.ResizeInterpolationMode)resizeInterpolationModeOption);
+                // Anisotropic9 when the setting is on, else the default (Medium) mode of a resize.
+                var resizeInterpolationMode = _configuration.UseAnisotropic9ResizeMode ? ResizeInterpolationMode.Anisotropic9 : ResizeInterpolationMode.Medium;
             
                 // Cover mode fills the whole mask area while keeping the aspect ratio, so no part
                 // of the mask is left without texture.
