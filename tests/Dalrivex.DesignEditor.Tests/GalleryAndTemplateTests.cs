@@ -140,6 +140,17 @@ namespace Dalrivex.DesignEditor.Tests
             Assert.True(File.Exists(Path.Combine(images, "Animals", "kitty.png")));
         }
 
+        [Fact]
+        public void ANewFileNameThatClimbsOutOfTheUserFolderMovesNothing()
+        {
+            var cat = Path.Combine(_host.Root, "u2", "images", "Animals", "cat.png");
+            Image(ImageFormat.Png, cat);
+
+            var status = _host.Call(s => s.Resolve<PrivateGalleryController>().ChangeUserFile("u2", "Animals/cat.png", "../../cat.png").StatusCode);
+
+            Assert.Equal((HttpStatusCode.BadRequest, true, false), (status, File.Exists(cat), File.Exists(Path.Combine(_host.Root, "u2", "cat.png"))));
+        }
+
         /// <summary>
         /// The definition names the design without extension; the editor hands the storage its full path.
         /// </summary>

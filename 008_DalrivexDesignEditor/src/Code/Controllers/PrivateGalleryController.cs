@@ -401,6 +401,10 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 }
                 var relativeNewFilePath = GetNewPath(originalPath, name, path);
                 var newFilePath = Path.Combine(userFolder, relativeNewFilePath);
+                if (!IsInsideFolder(userFolder, newFilePath, false))
+                {
+                    return "Invalid file path".ErrorMessageToResponse(HttpStatusCode.BadRequest);
+                }
                 
                 if (!string.IsNullOrEmpty(path))
                 {
