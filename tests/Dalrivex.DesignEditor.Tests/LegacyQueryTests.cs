@@ -24,7 +24,7 @@ namespace Dalrivex.DesignEditor.Tests
             {
                 { "userId", "u1" }, { "stateId", "s1" }, { "design", "card" }, { "design_page2", "card-back" },
                 { "mockup", "shirt" }, { "foregroundMockupEnabled", "true" }, { "designLocation", "{\"X\":5,\"Y\":6}" },
-                { "visiblePrintAreaEnabled", "true" }, { "foldingLines", "[{\"m\":\"2.7mm\"}]" },
+                { "visiblePrintAreaEnabled", "true" }, { "foldingLines", "[{\"m\":\"2.7mm\"},{\"m\":\"0.5in\"},{\"m\":\"25%\"}]" },
                 { "simpleModeEnabled", "false" }, { "RenderExt", "jpg" },
             };
 
@@ -39,7 +39,7 @@ namespace Dalrivex.DesignEditor.Tests
             Assert.Equal(new PointF(5, 6), printArea.DesignLocation);
             var line = printArea.SafetyLines.Single();
             Assert.Equal((0f, System.Drawing.Color.Red.ToArgb()), (line.Margin.Left, line.Color.ToGdiPlusColor().ToArgb()));
-            Assert.Equal(Unit.Point(2), surfaces[0].FoldingLines.Single().Margin);
+            Assert.Equal(new[] { "7.65pt", "36pt", "25%" }, surfaces[0].FoldingLines.Select(l => new Unit(Math.Round(l.Margin.Value, 2), l.Margin.Type).ToString(System.Globalization.CultureInfo.InvariantCulture)));
             Assert.Equal("Advanced", (string)request.ConfigFromApi["initialMode"]);
             Assert.Equal("Jpeg", (string)request.ConfigFromApi["rendering"]["hiResOutputFileFormat"]);
         }

@@ -207,11 +207,14 @@ namespace Dalrivex.DesignEditor.Code
                 {
                     var margin = DesignAtoms.Convert.Unit.Unit.Parse(M, CultureInfo.InvariantCulture);
 
-                    // Any non-pixel margin is converted to points with its value truncated to an
-                    // integer, e.g. "2.7mm" becomes 2 points and the unit is lost.
-                    if (margin.Type != DesignAtoms.Convert.Unit.UnitType.Pixel)
+                    // Pixel and percentage margins are kept; any other unit is converted to points,
+                    // e.g. "2.7mm" becomes about 7.65 points.
+                    var type = margin.Type;
+                    if (type != DesignAtoms.Convert.Unit.UnitType.Pixel && type != DesignAtoms.Convert.Unit.UnitType.Percentage)
                     {
-                        margin = Dalrivex.DesignAtoms.Convert.Unit.Unit.Point((int)margin.Value);
+                        var pointsPerUnit = type == DesignAtoms.Convert.Unit.UnitType.Inch ? 72 : type == DesignAtoms.Convert.Unit.UnitType.Cm ? 72 / 2.54
+                            : type == DesignAtoms.Convert.Unit.UnitType.Mm ? 72 / 25.4 : type == DesignAtoms.Convert.Unit.UnitType.Pica ? 12 : 1;
+                        margin = new DesignAtoms.Convert.Unit.Unit(margin.Value * pointsPerUnit, DesignAtoms.Convert.Unit.UnitType.Point);
                     }
 
                     foldingLine.Margin = margin;
