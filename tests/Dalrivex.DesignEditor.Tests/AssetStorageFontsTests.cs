@@ -10,12 +10,14 @@ using Dalrivex.DesignAtoms;
 using Dalrivex.DesignAtoms.Services;
 using Dalrivex.DesignAtoms.StorageServices.AssetStorage.Interfaces;
 using Dalrivex.DesignEditor.Code.Configuration.MessageBus;
+using Editor = Dalrivex.DesignEditor.Code.Services.AssetStorage;
+using StorageConfiguration = Dalrivex.DesignAtoms.StorageServices.Configuration.IConfiguration;
 using Xunit;
 
 namespace Dalrivex.DesignEditor.Tests
 {
     /// <summary>
-    /// The editor's fonts in asset-storage mode, over the asset-storage stand-in.
+    /// The editor's fonts and asset lists in asset-storage mode, over the asset-storage stand-in.
     /// </summary>
     public sealed class AssetStorageFontsTests : IDisposable
     {
@@ -40,6 +42,34 @@ namespace Dalrivex.DesignEditor.Tests
             }))
             using (var stream = await scope.Resolve<IFontService>().GetFontStreamByPostscriptNameAsync("DejaVuSans"))
                 Assert.Equal(new FileInfo(Font).Length, stream.Length);
+        }
+
+        [Fact]
+        public async Task ListsWithSubfoldersReachAssetsInASubfolder()
+        {
+            var remote = new ApiClientConfiguration { ApiUrl = _storage.Server.Url, ApiKey = AssetStorageStandIn.ApiKey };
+            FileParameter OneByte() => new FileParameter(new MemoryStream(new byte[] { 1 }), "a.bin");
+            var builder = new ContainerBuilder();
+            _storage.Register(builder);
+            using (var container = builder.Build())
+            using (var http = new HttpClient())
+            {
+                await new FontsApiClient(remote, http).CreateAsync(1, "A", "A", "Book", OneByte(), "/top/sub", "a.ttf");
+                await new ImagesApiClient(remote, http).CreateAsync(1, file: OneByte(), path: "/top/sub", name: "a.png");
+                await new DesignsApiClient(remote, http).CreateAsync(1, file: OneByte(), path: "/top/sub", name: "a.st");
+                await new PrivateImagesApiClient(remote, http).CreateAsync(1, "u1", file: OneByte(), path: "/top/sub", name: "a.png");
+                await new PrivateDesignsApiClient(remote, http).CreateAsync(1, "u1", file: OneByte(), path: "/top/sub", name: "a.st");
+                var config = container.Resolve<StorageConfiguration>();
+
+                Assert.Equal(new[] { 1, 1, 1, 1, 1 }, new[]
+                {
+                    (await new Editor.PublicFontsApiClient(config, http).GetAllAsync(1, "/top", true)).Total,
+                    (await new Editor.PublicImagesApiClient(config, http).GetAllAsync(1, "/top", true)).Total,
+                    (await new Editor.PublicDesignsApiClient(config, http).GetAllAsync(1, "/top", true, null, null)).Total,
+                    (await new Editor.PrivateImagesApiClient(config, http).GetAllAsync(1, "u1", "/top", true, null, null)).Total,
+                    (await new Editor.PrivateDesignsApiClient(config, http).GetAllAsync(1, "u1", "/top", true, null, null)).Total,
+                });
+            }
         }
 
         public void Dispose()

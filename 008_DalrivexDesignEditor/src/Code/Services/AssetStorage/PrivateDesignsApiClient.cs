@@ -66,15 +66,14 @@ namespace Dalrivex.DesignEditor.Code.Services.AssetStorage
         }
 
         /// <summary>
-        /// includeSubfolders is not forwarded; subfolders are always excluded. Note that skip is
-        /// passed before take here, the reverse of this method's own order.
+        /// Note that skip is passed before take here, the reverse of this method's own order.
         /// </summary>
         public async Task<PagedOfDesignDto> GetAllAsync(int tenantId, string userId, string path, bool includeSubfolders, int? take, int? skip, string search = null)
         {
             try
             {
                 // A missing folder yields null rather than an empty page.
-                var designsDto = await _assetStorageApiClient.GetAllAsync(null, null, path, false, skip, take, null, search, null, tenantId, userId, CancellationToken.None).ConfigureAwait(false);
+                var designsDto = await _assetStorageApiClient.GetAllAsync(null, null, path, includeSubfolders, skip, take, null, search, null, tenantId, userId, CancellationToken.None).ConfigureAwait(false);
 
                 return _mapper.Map<Dalrivex.DesignAtoms.StorageServices.AssetStorage.Dto.Designs.PagedOfDesignDto>(designsDto);
             }

@@ -47,12 +47,11 @@ namespace Dalrivex.DesignEditor.Code.Services.AssetStorage
         }
 
         /// <summary>
-        /// includeSubfolders is ignored and false is always sent; skip precedes take in the remote
-        /// call.
+        /// Skip precedes take in the remote call.
         /// </summary>
         public async Task<PagedOfImageDto> GetAllAsync(int tenantId, string userId, string path, bool includeSubfolders, int? take, int? skip, string search = null)
         {
-            var imagesDto = await _assetStorageApiClient.GetAllAsync(path, false, skip, take, null, search, null, tenantId, userId, CancellationToken.None).ConfigureAwait(false);
+            var imagesDto = await _assetStorageApiClient.GetAllAsync(path, includeSubfolders, skip, take, null, search, null, tenantId, userId, CancellationToken.None).ConfigureAwait(false);
 
             return _mapper.Map<Dalrivex.DesignAtoms.StorageServices.AssetStorage.Dto.Images.PagedOfImageDto>(imagesDto);
         }

@@ -50,12 +50,11 @@ namespace Dalrivex.DesignEditor.Code.Services.AssetStorage
         }
 
         /// <summary>
-        /// includeSubfolders is accepted but false is always sent, so only the given folder is
-        /// listed; take and skip pass straight through.
+        /// Take and skip pass straight through.
         /// </summary>
         public async Task<PagedOfDesignDto> GetAllAsync(int tenantId, string path, bool includeSubfolders, int? take, int? skip, string search = null) {
             try {
-                var result = await _assetStorageApiClient.GetAllAsync(null, null, path, false, skip, take, null, search, null, tenantId)
+                var result = await _assetStorageApiClient.GetAllAsync(null, null, path, includeSubfolders, skip, take, null, search, null, tenantId)
                     .ConfigureAwait(false);
                 return _mapper.Map<PagedOfDesignDto>(result);
             } catch (ApiClientException<ProblemDetails> e) {

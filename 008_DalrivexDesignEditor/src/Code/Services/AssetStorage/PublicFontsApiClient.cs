@@ -49,12 +49,11 @@ namespace Dalrivex.DesignEditor.Code.Services.AssetStorage
         }
 
         /// <summary>
-        /// includeSubfolders is ignored and false is always sent; null take and skip leave paging
-        /// to the storage service defaults.
+        /// Null take and skip leave paging to the storage service defaults.
         /// </summary>
         public async Task<PagedOfFontDto> GetAllAsync(int tenantId, string path, bool includeSubfolders, int? take = null, int? skip = null, string search = null) {
             var result =
-                await _assetStorageApiClient.GetAllAsync(null, path, false, skip, take, null, search, null, tenantId).ConfigureAwait(false);
+                await _assetStorageApiClient.GetAllAsync(null, path, includeSubfolders, skip, take, null, search, null, tenantId).ConfigureAwait(false);
             return _mapper.Map<PagedOfFontDto>(result);
         }
     }

@@ -53,13 +53,9 @@ namespace Dalrivex.DesignEditor.Code.Services.AssetStorage
             }
         }
 
-        /// <summary>
-        /// includeSubfolders is accepted but false is always passed, so results never include
-        /// nested folders.
-        /// </summary>
         public async Task<PagedOfImageDto> GetAllAsync(int tenantId, string path, bool includeSubfolders, int? take = null, int? skip = null, string search = null) {
             var result = await
-                _assetStorageApiClient.GetAllAsync(path, false, skip, take, null, search, null,tenantId).ConfigureAwait(false);
+                _assetStorageApiClient.GetAllAsync(path, includeSubfolders, skip, take, null, search, null,tenantId).ConfigureAwait(false);
             return _mapper.Map<PagedOfImageDto>(result);
         }
 
