@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -16,7 +17,12 @@ using Autofac;
 using Autofac.Core.Lifetime;
 using Autofac.Integration.WebApi;
 using Dalrivex.DesignAtoms.Configuration;
+using Dalrivex.DesignAtoms.Storage.FileCache;
 using Dalrivex.DesignEditor.Code.Configuration.MessageBus;
+using Dalrivex.DesignEditor.Code.Controllers;
+using Dalrivex.DesignEditor.Code.Model;
+using Dalrivex.DesignEditor.Code.Services;
+using Dalrivex.DesignEditor.Code.Services.PublicGallery;
 using Dalrivex.DesignEditor.Controllers;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -97,6 +103,39 @@ namespace Dalrivex.DesignEditor.Tests
             Assert.Equal("OK 40x20 ff00ff00", SizeAndColour(await Get($"api/GalleryDialog/GetGalleryPreview/{items[0]["storageId"]}/40/40")));
             Assert.Equal("OK 30x15 ffff0000", SizeAndColour(await Get($"api/ImagePicker/GetGalleryPreview?id={items[1]["storageId"]}&width=30&maxHeight=40")));
             Assert.Equal("BadRequest id is empty", SizeAndColour(await Get("api/ImagePicker/GetGalleryPreview?id=&width=30&maxHeight=40")));
+        }
+
+        /// <summary>
+        /// A later page of a vector file previewed as a shape is rasterized to a one-page PNG, whose
+        /// size gives the preview's. The imaging stand-in reads no PDF, so an SVG served as having
+        /// two pages stands in for one.
+        /// </summary>
+        [Fact]
+        public async Task AShapePreviewOfALaterPageIsSizedFromItsRasterizedPage()
+        {
+            using (var scope = _container.BeginLifetimeScope(MatchingScopeLifetimeTags.RequestLifetimeScopeTag))
+            {
+                var id = await scope.Resolve<IRenderingService>().GetGalleryPreviewThumbnailId(new TwoPageGallery(), "leaf.svg", 40, 40,
+                    ImagePickerController.PsdActionMode.Design, ImagePickerController.SvgActionMode.Shape, ImagePickerController.PdfActionMode.Vector, null, 1);
+
+                using (var stream = scope.Resolve<IFileCache>().GetReadStream(id, false))
+                using (var image = new Bitmap(stream))
+                    Assert.Equal(new Size(40, 20), image.Size);
+            }
+        }
+
+        /// <summary>A gallery of one blue 40x20 SVG whose every page is 40x20.</summary>
+        private sealed class TwoPageGallery : IGalleryService
+        {
+            public Task<Stream> GetFileStream(string fileId) => Task.FromResult<Stream>(new MemoryStream(Encoding.UTF8.GetBytes(
+                "<svg xmlns='http://www.w3.org/2000/svg' width='40' height='20'><rect width='40' height='20' fill='#0000ff'/></svg>")));
+            public Task<Size> GetFilePageSize(string fileId, int pageIndex) => Task.FromResult(new Size(40, 20));
+            public Task<bool> FileExists(string fileId) => Task.FromResult(true);
+            public Task<IEnumerable<GalleryCategory>> GetCategories(GetCategoriesRequest request) => throw new NotSupportedException();
+            public Task<GetCategoryFilesPageResponse> GetCategoryFilesPage(GetCategoryFilesPageRequest request) => throw new NotSupportedException();
+            public Task<IEnumerable<CategoryFileInfo>> GetCategoryFiles(GetCategoryFilesPageRequest request) => throw new NotSupportedException();
+            public IEnumerable<GalleryItem> ToGalleryItems(IEnumerable<CategoryFileInfo> fileInfo, ImagePickerController.SvgActionMode svgAction) => throw new NotSupportedException();
+            public Task<int> GetFilePageCount(CategoryFileInfo file) => Task.FromResult(2);
         }
 
         [Fact]

@@ -158,15 +158,14 @@ namespace Dalrivex.DesignEditor.Code.Services
 
             // Fits the page to the requested width, then shrinks both sides proportionally if the
             // height exceeds maxHeight. Example: a 1000x2000 page at width 200 gives 200x400; with
-            // maxHeight 300 the multiplier is 0.75, giving 150x300. The index argument is ignored;
-            // the captured pageIndex is read instead.
+            // maxHeight 300 the multiplier is 0.75, giving 150x300.
             Func<string, int, bool, Task<Size>> calculateTargetSize = async (sourceId, index, fromFileCache) =>
             {
                 Size actualSize;
                 if (fromFileCache)
-                    actualSize = ImageUtils.GetPageSize(_fileCacheImageParamsReader, sourceId, pageIndex);
+                    actualSize = ImageUtils.GetPageSize(_fileCacheImageParamsReader, sourceId, index);
                 else
-                    actualSize = await galleryService.GetFilePageSize(sourceId, pageIndex).ConfigureAwait(false);
+                    actualSize = await galleryService.GetFilePageSize(sourceId, index).ConfigureAwait(false);
                 var targetWidth = width;
                 var targetHeight = (int) (actualSize.Height * ((double) targetWidth / actualSize.Width));
                 if (targetHeight > maxHeight)
@@ -200,9 +199,8 @@ namespace Dalrivex.DesignEditor.Code.Services
                                 isPdf && pdfAction == ImagePickerController.PdfActionMode.Group;
                 Func<string, Task<Stream>> f = async fileId => await galleryService.GetFileStream(fileId).ConfigureAwait(false);
                 newId = await RenderShapeThumbnail(f, id, width, pageIndex, isAsGroup).ConfigureAwait(false);
-                // The size is recomputed from the rasterized PNG in the file cache; pageIndex must
-                // be reset after this call, because the lambda reads the captured pageIndex and
-                // the PNG has only page 0.
+                // The size is recomputed from the rasterized PNG in the file cache, which has only
+                // page 0, so pageIndex is reset for the resizer too.
                 targetSize = await calculateTargetSize(newId, 0, true).ConfigureAwait(false);
                 pageIndex = 0;
             }
