@@ -106,6 +106,26 @@ namespace Dalrivex.DesignEditor.Tests
         }
 
         /// <summary>
+        /// Total, pages, next page and items of pages of two: a page counts the files past it.
+        /// </summary>
+        [Fact]
+        public async Task APageOfACategoryCountsTheFilesPastIt()
+        {
+            Image(Color.Blue, Path.Combine(_root, "public", "Animals", "blue.png"));
+            Image(Color.Yellow, Path.Combine(_root, "public", "Animals", "yellow.png"));
+            var categories = JArray.Parse(await (await Get("api/ImagePicker/GetPublicCategories")).Content.ReadAsStringAsync());
+            async Task<string> Page(string name, int page)
+            {
+                var id = categories.Single(c => (string)c["name"] == name)["id"];
+                var json = JObject.Parse(await (await Get($"api/ImagePicker/GetPublicFiles/{id}?pageSize=2&page={page}")).Content.ReadAsStringAsync());
+                return $"{json["total"]} {json["totalPages"]} {json["nextPage"]} {json["items"].Count()}";
+            }
+
+            Assert.Equal(new[] { "3 2 1 2", "3 2 -1 1", "3 2 1 2", "4 2 -1 2" },
+                new[] { await Page("Animals", 0), await Page("Animals", 1), await Page("all", 0), await Page("all", 1) });
+        }
+
+        /// <summary>
         /// A later page of a vector file previewed as a shape is rasterized to a one-page PNG, whose
         /// size gives the preview's. The imaging stand-in reads no PDF, so an SVG served as having
         /// two pages stands in for one.

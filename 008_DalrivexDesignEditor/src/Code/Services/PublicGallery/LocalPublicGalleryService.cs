@@ -262,14 +262,23 @@ namespace Dalrivex.DesignEditor.Code.Services.PublicGallery
                 customCategoryRequest = (request.Page + 1) * request.PageSize;
             }
 
+            // The files are read from the first one up to the cap below rather than as the
+            // requested page, so the counts see past that page; the page is taken out last.
+            var cappedRequest = new GetCategoryFilesPageRequest
+            {
+                CategoryId = request.CategoryId, RootFolder = request.RootFolder, Subfolder = request.Subfolder,
+                PageSize = customCategoryRequest + 1, Page = 0, AllowedExtensions = request.AllowedExtensions,
+                Filter = request.Filter, FileOrderBy = request.FileOrderBy, Reversed = request.Reversed
+            };
+
             IEnumerable<CategoryFileInfo> files;
             if (request.CategoryId.Equals(_allCategoryName))
             {
-                files = GetAllCategoryFileInfo(request);
+                files = GetAllCategoryFileInfo(cappedRequest);
             }
             else
             {
-                files = GetCategoryFileInfo(request);
+                files = GetCategoryFileInfo(cappedRequest);
             }
 
             // Caps the files read at one more than everything up to the end of the requested page.
@@ -280,7 +289,7 @@ namespace Dalrivex.DesignEditor.Code.Services.PublicGallery
             // Rounds up, so 11 files with PageSize 10 give 2 pages.
             var totalPages = (int)Math.Ceiling(publicFiles.Length * 1.0 / request.PageSize);
 
-            var pageFiles = publicFiles.Take(request.PageSize);
+            var pageFiles = publicFiles.Skip(request.Page * request.PageSize).Take(request.PageSize);
 
             return new GetCategoryFilesPageResponse()
             {
