@@ -3,14 +3,15 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using Dalrivex.DesignAtoms.Common.Threading;
+using Dalrivex.DesignEditor.Code;
 using Dalrivex.DesignEditor.Code.StateManagement;
 using Xunit;
 
 namespace Dalrivex.DesignEditor.Tests
 {
     /// <summary>
-    /// The state files kept under the user data folder (backups and temp states), found again by
-    /// user and state after a restart.
+    /// The state files kept under the user data folder (states, backups and temp states), found
+    /// again by user and state after a restart.
     /// </summary>
     public class StateFilesTests : IDisposable
     {
@@ -45,6 +46,27 @@ namespace Dalrivex.DesignEditor.Tests
             Assert.Equal(new[] { new KeyValuePair<string, string>("u1", "s1") }, storage.GetDelayedTempStates());
             Assert.True(storage.IsProtected("image-1") && storage.IsProtected("state-1"));
             Assert.Throws<ArgumentException>(() => resolver.GetTempStatePath("u1", "../s1"));
+        }
+
+        [Fact]
+        public async Task AFailedStateWriteReachesTheCallerAndLeavesTheFormerState()
+        {
+            var storage = new LocalStateStorage(new LockerProvider(), new UserDataPathResolver(_root, ""), "u1");
+            await storage.SaveStateAsync(new MemoryStream(new byte[] { 1 }), "s2", false);
+
+            await Assert.ThrowsAsync<IOException>(() => storage.SaveStateAsync(new BrokenStream(), "s1", false));
+            await Assert.ThrowsAsync<IOException>(() => storage.SaveStateAsync(new BrokenStream(), "s2", false));
+
+            Assert.False(storage.StateExists("s1"));
+            Assert.Equal(new byte[] { 1 }, ((MemoryStream)storage.GetStateStream("s2", out _)).ToArray());
+        }
+
+        /// <summary>A stream of ten bytes whose reading fails, as a dropped upload does.</summary>
+        private sealed class BrokenStream : MemoryStream
+        {
+            public BrokenStream() : base(new byte[10]) { }
+            public override int Read(byte[] buffer, int offset, int count) => throw new IOException("The upload broke off.");
+            public override Task<int> ReadAsync(byte[] buffer, int offset, int count, System.Threading.CancellationToken cancellationToken) => throw new IOException("The upload broke off.");
         }
 
         public void Dispose()

@@ -40,7 +40,8 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
 		/// <summary>
 		/// Replaces the state under a write lock: the old file is moved aside to
 		/// "&lt;path&gt;.backup", the stream is written, then the backup is dropped; if the write
-		/// throws, the backup is moved back.
+		/// throws, the backup is moved back (a new state's file is removed) and the exception is
+		/// rethrown.
 		/// </summary>
 		public async Task SaveStateAsync(Stream stateStream, string stateId, bool isOptimized)
 		{
@@ -51,13 +52,14 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
 				string backupPath = null;
 				PathUtils.EnsureFolderExists(_userDataPathResolver.GetStateFolderPath(_userId));
 				var statePath = EnsureInStateFolder(_userId, _userDataPathResolver.GetStatePath(_userId, stateId, GetStateFileExtension(isOptimized)));
+				var isNewState = !StateExists(stateId, isOptimized);
 
 				try
 				{
 					// Only the file with the requested extension is backed up, so saving an
 					// optimized state leaves an existing plain one untouched, and the plain one
 					// still wins in FindStatePath.
-					if (StateExists(stateId, isOptimized))
+					if (!isNewState)
 						backupPath = BackupState(stateId, statePath);
 
 					await WriteStateStreamToFile(stateStream, stateId, isOptimized)
@@ -72,6 +74,9 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
 				{
 					if (backupPath != null)
 						RollbackState(stateId, statePath, backupPath);
+					else if (isNewState)
+						File.Delete(statePath);
+					throw;
 				}
 			}
 		}
