@@ -61,6 +61,18 @@ namespace Dalrivex.DesignEditor.Tests
             Assert.Equal(new byte[] { 1 }, ((MemoryStream)storage.GetStateStream("s2", out _)).ToArray());
         }
 
+        [Fact]
+        public async Task AnOptimizedSaveOverAPlainStateIsReadBack()
+        {
+            var storage = new LocalStateStorage(new LockerProvider(), new UserDataPathResolver(_root, ""), "u1");
+            await storage.SaveStateAsync(new MemoryStream(new byte[] { 1 }), "s3", false);
+            await storage.SaveStateAsync(new MemoryStream(new byte[] { 2 }), "s3", true);
+
+            var stream = (MemoryStream)storage.GetStateStream("s3", out var optimized);
+
+            Assert.Equal(("2", true), (string.Join(",", stream.ToArray()), optimized));
+        }
+
         /// <summary>A stream of ten bytes whose reading fails, as a dropped upload does.</summary>
         private sealed class BrokenStream : MemoryStream
         {

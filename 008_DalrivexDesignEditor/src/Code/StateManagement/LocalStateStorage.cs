@@ -56,14 +56,15 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
 
 				try
 				{
-					// Only the file with the requested extension is backed up, so saving an
-					// optimized state leaves an existing plain one untouched, and the plain one
-					// still wins in FindStatePath.
+					// Only the file with the requested extension is backed up; once the new file is
+					// written, a file of the state with the other extension is stale and removed,
+					// so a plain one cannot shadow a new optimized one in FindStatePath.
 					if (!isNewState)
 						backupPath = BackupState(stateId, statePath);
 
 					await WriteStateStreamToFile(stateStream, stateId, isOptimized)
 						.ConfigureAwait(false);
+					File.Delete(GetStatePath(_userId, stateId, !isOptimized));
 
 					if (backupPath != null)
 						RemoveStateBackup(backupPath);
