@@ -149,6 +149,13 @@ namespace Dalrivex.DesignEditor.Tests
             var status = _host.Call(s => s.Resolve<PrivateGalleryController>().ChangeUserFile("u2", "Animals/cat.png", "../../cat.png").StatusCode);
 
             Assert.Equal((HttpStatusCode.BadRequest, true, false), (status, File.Exists(cat), File.Exists(Path.Combine(_host.Root, "u2", "cat.png"))));
+
+            // A file path that climbs out is neither deleted nor moved.
+            var outside = Path.Combine(_host.Root, "u2", "dog.png");
+            Image(ImageFormat.Png, outside);
+            var deleted = _host.Call(s => s.Resolve<PrivateGalleryController>().DeleteUserFile("u2", "../dog.png").StatusCode);
+            var moved = _host.Call(s => s.Resolve<PrivateGalleryController>().ChangeUserFile("u2", "../dog.png", "dog2.png").StatusCode);
+            Assert.Equal((HttpStatusCode.BadRequest, HttpStatusCode.BadRequest, true), (deleted, moved, File.Exists(outside)));
         }
 
         /// <summary>

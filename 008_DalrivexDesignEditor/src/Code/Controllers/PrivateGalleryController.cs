@@ -73,6 +73,10 @@ namespace Dalrivex.DesignEditor.Code.Controllers
         {
             itemPath = PathUtils.NormalizePath(itemPath);
             var filePath = Path.Combine(_userDataPathResolver.GetImageFolderPath(userId), itemPath);
+            if (!IsInsideFolder(_userDataPathResolver.GetImageFolderPath(userId), filePath, false))
+            {
+                return "Invalid file path".ErrorMessageToResponse(HttpStatusCode.BadRequest);
+            }
             var sourceRectangle = new Rectangle(x, y, originalWidth, originalHeight);
             try
             {
@@ -105,6 +109,10 @@ namespace Dalrivex.DesignEditor.Code.Controllers
 
             path = PathUtils.NormalizePath(path);
             var filePath = Path.Combine(_userDataPathResolver.GetImageFolderPath(userId), path);
+            if (!IsInsideFolder(_userDataPathResolver.GetImageFolderPath(userId), filePath, false))
+            {
+                return "Invalid file path".ErrorMessageToResponse(HttpStatusCode.BadRequest);
+            }
 
             var metaData = _metaDataCache.GetImageMetaData(filePath);
 
@@ -357,6 +365,10 @@ namespace Dalrivex.DesignEditor.Code.Controllers
             {
                 path = PathUtils.NormalizePath(path);
                 var filePath = Path.Combine(_userDataPathResolver.GetImageFolderPath(userId), path);
+                if (!IsInsideFolder(_userDataPathResolver.GetImageFolderPath(userId), filePath, false))
+                {
+                    return "Invalid file path".ErrorMessageToResponse(HttpStatusCode.BadRequest);
+                }
                 if (File.Exists(filePath))
                 {
                     var fileInfo = new FileInfo(filePath);
@@ -401,7 +413,7 @@ namespace Dalrivex.DesignEditor.Code.Controllers
                 }
                 var relativeNewFilePath = GetNewPath(originalPath, name, path);
                 var newFilePath = Path.Combine(userFolder, relativeNewFilePath);
-                if (!IsInsideFolder(userFolder, newFilePath, false))
+                if (!IsInsideFolder(userFolder, oldFilePath, false) || !IsInsideFolder(userFolder, newFilePath, false))
                 {
                     return "Invalid file path".ErrorMessageToResponse(HttpStatusCode.BadRequest);
                 }
