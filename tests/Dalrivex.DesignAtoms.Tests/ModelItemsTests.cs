@@ -37,6 +37,28 @@ namespace Dalrivex.DesignAtoms.Tests
             Assert.Equal(new RectangleF(10, 20, 100, 50), placeholder.SourceRectangle);
         }
 
+        [Theory]
+        [InlineData(PlaceholderItem.HorizontalContentAlignment.Left, PlaceholderItem.VerticalContentAlignment.Top, 0, 0)]
+        [InlineData(PlaceholderItem.HorizontalContentAlignment.Center, PlaceholderItem.VerticalContentAlignment.Center, 40, 20)]
+        [InlineData(PlaceholderItem.HorizontalContentAlignment.Right, PlaceholderItem.VerticalContentAlignment.Bottom, 80, 40)]
+        public void ContentSmallerThanItsPlaceholderSitsWhereItIsAligned(PlaceholderItem.HorizontalContentAlignment horizontal, PlaceholderItem.VerticalContentAlignment vertical, float x, float y)
+        {
+            using (var core = new CoreContainer())
+            using (var bitmap = new Bitmap(10, 10))
+            using (var png = new MemoryStream())
+            {
+                bitmap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                png.Position = 0;
+                var content = new ImageItem(core.Resolve<Storage.FileCache.IFileCache>().AddFile("png", png, true), new PointF(0, 0), 20, 20);
+                var placeholder = new PlaceholderItem(content, new RectangleF(0, 0, 100, 60)) { ContentHorizontalAlignment = horizontal, ContentVerticalAlignment = vertical };
+                var handler = (ContentItemHandler)core.Resolve<IItemHandlerFactory>().CreateItemHandler(content);
+
+                handler.UpdateRectangle(true, PlaceholderItem.ResizeMode.Fit, placeholder);
+
+                Assert.Equal(new RectangleF(x, y, 20, 20), handler.Rectangle.Bounds);
+            }
+        }
+
         [Fact]
         public void PermissionChangeRaisesPermissionsChangedOnce()
         {

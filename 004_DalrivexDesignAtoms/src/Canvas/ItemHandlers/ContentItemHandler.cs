@@ -1179,25 +1179,25 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
 
                 // The offsets are computed from the centres and the size difference. For example,
                 // a placeholder with CenterY 100 and height 80 holding content of height 40 gives
-                // Center => 100 - 20 = 80, Bottom => 100, Top => 100 + 20 = 120. Any alignment
+                // Top => 100 - 20 = 80, Center => 100, Bottom => 100 + 20 = 120. Any alignment
                 // value not listed leaves CenterY unchanged.
                 switch (parentPlaceholder.ContentVerticalAlignment)
                 {
-                    case PlaceholderItem.VerticalContentAlignment.Center:
+                    case PlaceholderItem.VerticalContentAlignment.Top:
                         rectangle.CenterY =
                             placeholderRectangle.CenterY - ((placeholderRectangle.Height - rectangle.Height)/2);
                         break;
-                    case PlaceholderItem.VerticalContentAlignment.Bottom:
+                    case PlaceholderItem.VerticalContentAlignment.Center:
                         rectangle.CenterY = placeholderRectangle.CenterY;
                         break;
-                    case PlaceholderItem.VerticalContentAlignment.Top:
+                    case PlaceholderItem.VerticalContentAlignment.Bottom:
                         rectangle.CenterY =
                             placeholderRectangle.CenterY + ((placeholderRectangle.Height - rectangle.Height)/2);
                         break;
                 }
 
                 // The horizontal offsets work the same way as the vertical ones. With CenterX 100,
-                // a placeholder width of 80 and content width 40: Left => 80, Right => 100, Center
+                // a placeholder width of 80 and content width 40: Left => 80, Center => 100, Right
                 // => 120. Any other alignment value leaves CenterX unchanged.
                 switch (parentPlaceholder.ContentHorizontalAlignment)
                 {
@@ -1205,10 +1205,10 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                         rectangle.CenterX = placeholderRectangle.CenterX -
                                             ((placeholderRectangle.Width - rectangle.Width)/2);
                         break;
-                    case PlaceholderItem.HorizontalContentAlignment.Right:
+                    case PlaceholderItem.HorizontalContentAlignment.Center:
                         rectangle.CenterX = placeholderRectangle.CenterX;
                         break;
-                    case PlaceholderItem.HorizontalContentAlignment.Center:
+                    case PlaceholderItem.HorizontalContentAlignment.Right:
                         rectangle.CenterX = placeholderRectangle.CenterX +
                                             ((placeholderRectangle.Width - rectangle.Width)/2);
                         break;
