@@ -695,8 +695,10 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                     var opacity = IsNormalRenderingType() ? Opacity : 1f;
                     if (isPdfRenderDeviceProfileEnabled)
                     {
-                        var bitmapWithoutProfile = GetImageBitmapWithoutProfile(coloredPipeline, reader, colorSettings, destinationPixelFormat);
-                        graphics.DrawImage(bitmapWithoutProfile, location.X, location.Y, opacity);
+                        using (var bitmapWithoutProfile = GetImageBitmapWithoutProfile(coloredPipeline, reader, colorSettings, destinationPixelFormat))
+                        {
+                            graphics.DrawImage(bitmapWithoutProfile, location.X, location.Y, opacity);
+                        }
                     }
                     else
                     {
