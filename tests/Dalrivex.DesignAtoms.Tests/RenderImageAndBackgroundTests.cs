@@ -106,7 +106,26 @@ namespace Dalrivex.DesignAtoms.Tests
             WithATextureRenderer(true, (renderer, context, canvas, colors) =>
             {
                 using (var bitmap = renderer.Render(context, canvas, 72, GraphicsMill.RgbColor.White, Model.Color.ColorSpace.Rgb, colors, ColorProfilesPreloader.Empty))
-                    Assert.Equal((200, 100), (bitmap.Width, bitmap.Height));
+                    Assert.Equal((200, 100, 72f, 72f), (bitmap.Width, bitmap.Height, bitmap.DpiX, bitmap.DpiY));
+            });
+        }
+
+        [Fact]
+        public void ATexturedPreviewPdfPageHasTheCanvasSize()
+        {
+            WithATextureRenderer(true, (renderer, context, canvas, colors) =>
+            {
+                using (var stream = new MemoryStream())
+                {
+                    using (var writer = new GraphicsMill.Codecs.PdfWriter(stream))
+                    {
+                        renderer.Render(context, writer, canvas, 72, GraphicsMill.RgbColor.White, Model.Color.ColorSpace.Rgb, colors, ColorProfilesPreloader.Empty, isPreview: true);
+                        writer.Close();
+                    }
+                    var page = PdfReader.Open(new MemoryStream(stream.ToArray()), PdfDocumentOpenMode.Import).Pages[0];
+                    Assert.Equal(200, page.Width.Point, 1);
+                    Assert.Equal(100, page.Height.Point, 1);
+                }
             });
         }
 

@@ -113,7 +113,7 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 // instead of being sent down the vector path below.
                 if (isPreview)
                 {
-                    pdfWriter.AddPage(pdfWriterSize.Width, pdfWriterSize.Height, textureDpi, textureDpi, backgroundColor, destinationProfile, cropBox, trimBox, bleedBox);
+                    pdfWriter.AddPage(pdfWriterSize.Width, pdfWriterSize.Height, dpi, dpi, backgroundColor, destinationProfile, cropBox, trimBox, bleedBox);
                     using (var previewReady = _renderer.RenderLayers(renderingContext, canvas.Layers, bounds, destinationColorSpace, colorSettings, profilesProvider, textureDpi, backgroundColor, isPreview, true, textureDpi, workspaceTransformParams))
                     using (var renderedBitmap = ProcessBitmap(previewReady))
                     {
@@ -212,11 +212,12 @@ namespace Dalrivex.DesignAtoms.Canvas.ItemHandlers
                 }
                 
                 // The resize comes before the result bitmap in the pipeline. With a divider of 1 it
-                // keeps the same size, and with a texture it brings the mask back to the requested
-                // DPI.
+                // keeps the same size, and with a texture it brings the mask, and its declared
+                // resolution, back to the requested DPI.
                 var divider = _getTextureBitmap == null ? 1 : _resizeMultiplier;
 
                 pipeline.Add(new Dalrivex.GraphicsMill.Transforms.Resize((int)(alphaChannelBitmap.Width / divider), (int)(alphaChannelBitmap.Height / divider)));
+                pipeline.Add(new ResolutionModifier(alphaChannelBitmap.DpiX / divider, alphaChannelBitmap.DpiY / divider));
 
                 pipeline.Add(resultBitmap);
 
