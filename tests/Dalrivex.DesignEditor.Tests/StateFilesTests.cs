@@ -73,6 +73,19 @@ namespace Dalrivex.DesignEditor.Tests
             Assert.Equal(("2", true), (string.Join(",", stream.ToArray()), optimized));
         }
 
+        [Fact]
+        public void DeletingAStateRemovesBothItsPlainAndItsOptimizedFile()
+        {
+            var resolver = new UserDataPathResolver(_root, "");
+            var storage = new LocalStateStorage(new LockerProvider(), resolver, "u1");
+            Directory.CreateDirectory(resolver.GetStateFolderPath("u1"));
+            File.WriteAllBytes(resolver.GetStatePath("u1", "s4", "st"), new byte[] { 1 });
+            File.WriteAllBytes(resolver.GetStatePath("u1", "s4", "sto"), new byte[] { 2 });
+
+            Assert.True(storage.DeleteState("s4"));
+            Assert.False(storage.StateExists("s4"));
+        }
+
         /// <summary>A stream of ten bytes whose reading fails, as a dropped upload does.</summary>
         private sealed class BrokenStream : MemoryStream
         {

@@ -186,6 +186,8 @@ namespace Dalrivex.DesignEditor.Code.StateManagement
 				try
 				{
 					File.Delete(statePath);
+					// A plain file is found first; an optimized file of the same state left beside it goes too.
+					File.Delete(GetStatePath(_userId, stateId, true));
 					_logger.InfoExt($"{logMsg}. Delete state file.");
 					StateChanged?.Invoke(this, new StateChangedEventArgs(_userId, stateId));
 					return true;
