@@ -51,32 +51,47 @@ namespace Dalrivex.GraphicsMill
 		{
 			int intBytesRead;
 			int intBytesWritten;
+			long lngTotalRead;
+			long lngTotalWritten;
 			byte[] Buffer;
 
 			intBytesRead = 0;
 			intBytesWritten = 0;
+			lngTotalRead = 0;
+			lngTotalWritten = 0;
 			Buffer = null;
 			if (pstm == null)
 			{
 				throw new ArgumentNullException("pstm");
 			}
 			intBytesRead = 0;
-			Buffer = new byte[(int)cb];
+			// A bounded buffer, refilled until cb bytes are copied or the stream ends, since cb
+			// may mean "everything" and one Read may return fewer bytes than asked.
+			Buffer = new byte[81920];
 			IntPtr pcbWrite;
 			// The target's written count lands in a local so that pstm.Write always gets a valid
 			// pointer, even when pcbWritten is null.
 			pcbWrite = new System.IntPtr(&intBytesWritten);
-			intBytesRead = this.m_pStream.Read(Buffer, 0, Buffer.Length);
-			pstm.Write(Buffer, intBytesRead, pcbWrite);
+			while (lngTotalRead < cb)
+			{
+				intBytesRead = this.m_pStream.Read(Buffer, 0, (int)Math.Min(Buffer.Length, cb - lngTotalRead));
+				if (intBytesRead <= 0)
+				{
+					break;
+				}
+				pstm.Write(Buffer, intBytesRead, pcbWrite);
+				lngTotalRead += intBytesRead;
+				lngTotalWritten += *((int*)pcbWrite.ToPointer());
+			}
 			// Counts are written only through non-null pointers, because IStream callers may pass
 			// null when they don't need them.
 			if (pcbRead != System.IntPtr.Zero)
 			{
-				*((long*)(pcbRead).ToPointer()) = intBytesRead;
+				*((long*)(pcbRead).ToPointer()) = lngTotalRead;
 			}
 			if (pcbWritten != System.IntPtr.Zero)
 			{
-				*((long*)pcbWritten.ToPointer()) = *((int*)pcbWrite.ToPointer());
+				*((long*)pcbWritten.ToPointer()) = lngTotalWritten;
 			}
 		}
 		public virtual void LockRegion(long libOffset, long cb, int dwLockType)
