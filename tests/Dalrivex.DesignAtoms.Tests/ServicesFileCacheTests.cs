@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using Dalrivex.DesignAtoms.Common;
 using Dalrivex.DesignAtoms.Configuration;
 using Dalrivex.DesignAtoms.Storage.FileCache;
 using Xunit;
@@ -33,6 +34,23 @@ namespace Dalrivex.DesignAtoms.Tests
                 Assert.True(fileCache.FileExists(sourceId));
                 Assert.Null(fileCache.GetReadStream(cachedId));
             }
+        }
+
+        [Fact]
+        public void ASpilledMemoryStreamClosedByItsWriterRemovesItsFile()
+        {
+            Directory.CreateDirectory(_root);
+            var path = Path.Combine(_root, "spill.tmp");
+            using (var writer = new StreamWriter(new LimitedMemoryStream(path, 4)))
+            {
+                writer.Write("0123456789");
+                writer.Flush();
+                writer.Write("x");
+                writer.Flush();
+                Assert.True(File.Exists(path));
+            }
+
+            Assert.False(File.Exists(path));
         }
 
         public void Dispose()

@@ -70,7 +70,7 @@ namespace Dalrivex.DesignAtoms.Common
             set => _stream.Position = value;
         }
 
-        public new void Dispose()
+        protected override void Dispose(bool disposing)
         {
             _ms.Dispose();
             _fs?.Dispose();
