@@ -273,5 +273,19 @@ namespace Dalrivex.DesignEditor.Tests
 
             Assert.Equal(new[] { new Size(1, 1), new Size(1, 1) }, sizes);
         }
+
+        [Fact]
+        public void TheViewerLeavesNoCachedResourceOpen()
+        {
+            var root = Path.Combine(_host.Root, "viewer-cache");
+            using (var cache = new FileCache(new FileCacheConfiguration(new DefaultApplicationEnvironment()) { RootPath = root }))
+            {
+                for (var i = 0; i < 2; i++)
+                    _host.Call(s => s.Resolve<ViewerController>(new TypedParameter(typeof(IFileCache), cache)).Resource("background")).Dispose();
+
+                var file = Directory.GetFiles(root, "*Background*", SearchOption.AllDirectories).Single();
+                using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.None)) { }
+            }
+        }
     }
 }

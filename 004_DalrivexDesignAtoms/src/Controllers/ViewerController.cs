@@ -584,9 +584,9 @@ namespace Dalrivex.DesignAtoms.Controllers
                 {
                     _fileCache.AddFileWithId(resource, resourceStream, false);
                 }
-            }
 
-            stream = _fileCache.GetReadStream(resource, false);
+                stream = _fileCache.GetReadStream(resource, false);
+            }
 
             return new HttpResponseMessage(HttpStatusCode.OK)
             {
