@@ -90,5 +90,14 @@ namespace Dalrivex.DesignAtoms.Tests
             Assert.Equal(BlendMode.BlendMultiply, box.BlendMode);
             Assert.False(box.ViolationSettings.AllowRegion);
         }
+
+        [Fact]
+        public void Version62ItemWithoutFrontendPermissionsIsRead()
+        {
+            var box = Box(ReadOld("6.2.0", item => item.Remove("frontendPermissions")));
+
+            Assert.Equal("box", box.Name);
+            Assert.True(box.ViolationSettings.AllowRegion);
+        }
     }
 }

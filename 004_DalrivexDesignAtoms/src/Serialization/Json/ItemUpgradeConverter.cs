@@ -26,13 +26,13 @@ namespace Dalrivex.DesignAtoms.Serialization.Json
             };
 
         /// <summary>
-        /// showOutOfRegionWarning moves into violationSettings.allowRegion; this expects
-        /// frontendPermissions to be present.
+        /// showOutOfRegionWarning moves into violationSettings.allowRegion; an item without
+        /// frontendPermissions has nothing to move.
         /// </summary>
         private static JObject UpgradeToVersion65(JObject itemJObject, JsonSerializer serializer)
         {
             JToken frontendPermissions = itemJObject["frontendPermissions"];
-            if (frontendPermissions["showOutOfRegionWarning"] != null)
+            if (frontendPermissions?["showOutOfRegionWarning"] != null)
             {
                 // With no violationSettings, the default settings class for the item's $type is
                 // built, so the other settings keep their defaults.
