@@ -46,5 +46,18 @@ namespace Dalrivex.DesignAtoms.Tests
             Assert.Equal(new Margin(0), printArea.Bleed);
             Assert.Equal(new Margin(0), printArea.Slug);
         }
+
+        [Fact]
+        public void ACloneOfAPlainContainerHoldsCopiesOfItsItems()
+        {
+            var container = new Container(new[] { new RectangleItem(0, 0, 10, 10) { Name = "box" } });
+
+            var clone = (Container)container.Clone();
+
+            var item = clone.Items.Single();
+            Assert.Equal("box", item.Name);
+            Assert.NotSame(container.Items.Single(), item);
+            Assert.Same(clone, item.ParentContainer);
+        }
     }
 }

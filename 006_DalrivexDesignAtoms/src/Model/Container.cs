@@ -65,12 +65,17 @@ namespace Dalrivex.DesignAtoms.Model
         }
 
         /// <summary>
-        /// Always passes keepIds as false to the base class. The clone must already be a Container,
-        /// normally created by a subclass override. Adding the cloned items raises ItemAdded on the
-        /// clone, which reparents them to it. ParentComponent is not copied.
+        /// Always passes keepIds as false to the base class. Without a clone, a new Container is
+        /// created; a subclass override passes its own. Adding the cloned items raises ItemAdded on
+        /// the clone, which reparents them to it. ParentComponent is not copied.
         /// </summary>
         public override TItem DeepClone<TItem>(TItem clone = null, bool keepIds = false)
         {
+            if (clone == null)
+            {
+                clone = new Container() as TItem;
+            }
+
             base.DeepClone(clone, false);
 
             (clone as Container).Items.AddRange(Items.Select(x => (x.Clone() as BaseItem)));
