@@ -135,6 +135,20 @@ namespace Dalrivex.DesignAtoms.Tests
         }
 
         [Fact]
+        public void ClonedGroupPermissionsNotifyTheCloneOnly()
+        {
+            var group = new GroupItem(new List<Item> { new RectangleItem(0, 0, 10, 10) });
+            var clone = group.DeepClone<GroupItem>();
+            var (onGroup, onClone) = (0, 0);
+            group.PermissionsChanged += (s, e) => onGroup++;
+            clone.PermissionsChanged += (s, e) => onClone++;
+
+            clone.GroupItemPermissions.AllowUngroup = false;
+
+            Assert.Equal((0, 1), (onGroup, onClone));
+        }
+
+        [Fact]
         public void DeepCloneOfAnImageItemKeepsItsOwnValues()
         {
             var item = new ImageItem { Values = new List<ImageItem.ImageItemValue> { new ImageItem.ImageItemValue { Name = "a", Value = new ImageItem.ImageSource("id1", 0) } } };
