@@ -143,31 +143,22 @@ namespace Dalrivex.DesignAtoms.Tests
         }
 
         [Fact]
-        public void ClonedLinePermissionsNotifyTheCloneOnly()
+        public void ClonedLineAndGroupPermissionsNotifyTheCloneOnly()
         {
             var line = new LineItem(0, 0, 10, 10);
-            var clone = line.DeepClone<LineItem>();
-            var (onLine, onClone) = (0, 0);
-            line.PermissionsChanged += (s, e) => onLine++;
-            clone.PermissionsChanged += (s, e) => onClone++;
-
-            clone.LinePermissions.AllowChangeLineWidth = false;
-
-            Assert.Equal((0, 1), (onLine, onClone));
-        }
-
-        [Fact]
-        public void ClonedGroupPermissionsNotifyTheCloneOnly()
-        {
             var group = new GroupItem(new List<Item> { new RectangleItem(0, 0, 10, 10) });
-            var clone = group.DeepClone<GroupItem>();
-            var (onGroup, onClone) = (0, 0);
-            group.PermissionsChanged += (s, e) => onGroup++;
-            clone.PermissionsChanged += (s, e) => onClone++;
+            var lineClone = line.DeepClone<LineItem>();
+            var groupClone = group.DeepClone<GroupItem>();
+            var counts = new int[4];
+            line.PermissionsChanged += (s, e) => counts[0]++;
+            lineClone.PermissionsChanged += (s, e) => counts[1]++;
+            group.PermissionsChanged += (s, e) => counts[2]++;
+            groupClone.PermissionsChanged += (s, e) => counts[3]++;
 
-            clone.GroupItemPermissions.AllowUngroup = false;
+            lineClone.LinePermissions.AllowChangeLineWidth = false;
+            groupClone.GroupItemPermissions.AllowUngroup = false;
 
-            Assert.Equal((0, 1), (onGroup, onClone));
+            Assert.Equal(new[] { 0, 1, 0, 1 }, counts);
         }
 
         [Fact]
